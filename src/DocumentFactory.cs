@@ -1,0 +1,29 @@
+using Connectivity.Services.Document;
+
+namespace Connectivity.Explorer.Document
+{
+	/// <summary>
+	/// Instantiate all the concrete Document objects
+	/// </summary>
+	public class DocumentFactory : Factory, Folder.IFactory, File.IFactory, FileVersion.IFactory
+	{
+		/// <summary>
+		/// Explicit interface implementations can only be called through a Folder, File or
+		/// FileVersion factory interface reference, never through DocumentFactory itself.
+		/// </summary>
+		Folder Folder.IFactory.Create(ServerState serverState, Folders folderService)
+		{
+			return new DocFolder(serverState, folderService);
+		}
+
+		File File.IFactory.Create(ServerState serverState, Files fileService)
+		{
+			return new DocFile(serverState, fileService);
+		}
+
+		FileVersion FileVersion.IFactory.Create(ServerState serverState, Files fileService)
+		{
+			return new DocFileVersion(serverState, fileService);
+		}
+	}
+}

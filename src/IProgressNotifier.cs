@@ -1,0 +1,28 @@
+namespace Connectivity.Explorer.Document
+{
+	/// <summary>
+	/// Interface to be implemented by all Progress Notifier classes in the framework.
+	/// </summary>
+	public interface IProgressNotifier
+	{
+		/// <summary>
+		/// Sets or gets the number of files.
+		/// </summary>
+		int NumFiles { get; set; }
+
+		/// <summary>
+		/// Called to increment the progress bar.
+		/// </summary>
+		void IncrementProgress();
+
+		/// <summary>
+		/// Sets the text String of the LabelText.
+		/// </summary>
+		string LabelText { set; }
+
+		/// <summary>
+		/// Checks if the user has clicked the cancel button.
+		/// </summary>
+		bool DialogCancelled { get; }
+	}
+}

@@ -1,0 +1,11 @@
+using Autodesk.Connectivity.WebServices;
+using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
+using Connectivity.Explorer.Document.CustomObjects;
+using Connectivity.Request.Document.Currency;
+using Connectivity.Services.Foundation;
+using Connectivity.ClientShared.Doc.Presentation.API;
+using Connectivity.Request.Foundation.Currency;
+
+namespace Connectivity.Explorer.Document.ViewModel
+{
+}

@@ -1,0 +1,13 @@
+namespace Connectivity.Explorer.Document.ViewModel
+{
+    /// <summary>
+    /// The kind of object that is being packed.
+    /// </summary>
+    public enum PackedObjectType
+    {
+        File,
+        FileVersion,
+        Item,
+        Label,
+    }
+}
