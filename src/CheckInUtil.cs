@@ -216,7 +216,7 @@ namespace Connectivity.Explorer.Document
 
 					// bomData stays null when updateBOM is false. In that case
 					// excludeUpdatingBomTable tells the checkin not to touch the BOM tables.
-					Services.Document.BOMData bomData = null;
+					Connectivity.Services.Document.BOMData bomData = null;
 					if (updateBOM)
 					{
 						bomData = RequestWrapper.UpdateBOMDataRequestWrapper(node,node.UpdatePartNumber, m_filesList);
@@ -384,7 +384,7 @@ namespace Connectivity.Explorer.Document
 
                     // bomData stays null when updateBOM is false. In that case
                     // excludeUpdatingBomTable tells the checkin not to touch the BOM tables.
-                    Services.Document.BOMData bomData = null;
+                    Connectivity.Services.Document.BOMData bomData = null;
                     if (updateBOM)
                     {
                         // FindPhantomComponent reads m_filesList2, so that field must be set
@@ -442,7 +442,7 @@ namespace Connectivity.Explorer.Document
         /// phantomXRef, or -1. The original version is tried first. Only the first matching node is
         /// examined.
         /// </summary>
-        private int FindPhantomComponent(Services.Document.BOMData bomData, long phantomXRef, string phantomName)
+        private int FindPhantomComponent(Connectivity.Services.Document.BOMData bomData, long phantomXRef, string phantomName)
         {
             int componentIndex = -1;
             // The node list comes from the last ExecuteCheckinUsingOperationNodes call on this
@@ -554,7 +554,7 @@ namespace Connectivity.Explorer.Document
 		/// <param name="deleteLocalCopyState">to delete local copy state</param>
 		/// <returns>FileVersion[] - the array of FileVersions that have been checked-in</returns>
 		public List<FileVersion> ExecuteCheckinUsingOperationNodes(List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodes,
-			List<Services.Document.BOMData> bomData, string comment, bool keepCheckedOutState, bool deleteLocalCopyState, bool allowCancel, bool breakDwfLinks)
+			List<Connectivity.Services.Document.BOMData> bomData, string comment, bool keepCheckedOutState, bool deleteLocalCopyState, bool allowCancel, bool breakDwfLinks)
 		{
 			// Only nodes that allow checkout are turned into items. pos still advances for every
 			// node, so bomData must be aligned one-to-one with opNodes, including the skipped

@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document
         public List<Connectivity.Services.Document.FileVersion> Checkin(List<EnhancedHierarchyItem> selectedEnhancedHierarchyItems, string comment, bool keepCheckedOutState, bool deleteLocalCopyState, Boolean breakDwfLinks)
         {
 
-            List<Connectivity.Services.Document.FileVersion> fvls = new List<Services.Document.FileVersion>();
+            List<Connectivity.Services.Document.FileVersion> fvls = new List<Connectivity.Services.Document.FileVersion>();
 
             if (selectedEnhancedHierarchyItems == null || selectedEnhancedHierarchyItems.Count == 0) return fvls;
 

@@ -192,7 +192,7 @@ namespace Connectivity.Explorer.Document
         #region tab pages
         private bool CreateTabPages()
         {
-            var tabDescriptors = TabManager.GetTabPages(typeof(Services.Document.CustomEntity));
+            var tabDescriptors = TabManager.GetTabPages(typeof(Connectivity.Services.Document.CustomEntity));
 
             // change the existing way of overriding the view, 
             // this is to keep also the default tab of CE,

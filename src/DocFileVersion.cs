@@ -212,7 +212,7 @@ namespace Connectivity.Explorer.Document
             get { return null; }
         }
 
-        public System.Collections.Generic.List<Services.Document.FileVersion> GetFileVersions()
+        public System.Collections.Generic.List<Connectivity.Services.Document.FileVersion> GetFileVersions()
         {
             System.Collections.Generic.List<FileVersion> files = new System.Collections.Generic.List<FileVersion>();
             files.Add(this);

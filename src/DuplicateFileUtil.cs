@@ -27,7 +27,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="dupList">The list of paths to be gathered.</param>
         /// <returns>The list of files that were found to be restricted.
         /// Null is returned if the supplied list was null or empty.</returns>
-        public static List<Restrictionsdialog.RestrictionReasonPair> GatherRestrictionsList(List<Services.Document.FileVersion.Path> dupList)
+        public static List<Restrictionsdialog.RestrictionReasonPair> GatherRestrictionsList(List<Connectivity.Services.Document.FileVersion.Path> dupList)
         {
             //
             //  If the total dupList is null or empty then
@@ -40,13 +40,13 @@ namespace Connectivity.Explorer.Document
             //  Create mapping which stores a mapping of
             //  filenames to lists of duplicate paths.
             //
-            List<Services.Document.FileVersion.Path> subFileDupList = null;
-            Dictionary<string, List<Services.Document.FileVersion.Path>> fileNameToDupPathMap = new Dictionary<string, List<Services.Document.FileVersion.Path>>();
+            List<Connectivity.Services.Document.FileVersion.Path> subFileDupList = null;
+            Dictionary<string, List<Connectivity.Services.Document.FileVersion.Path>> fileNameToDupPathMap = new Dictionary<string, List<Connectivity.Services.Document.FileVersion.Path>>();
             
             //
             //  Organize the duplicate paths
             //
-            foreach (Services.Document.FileVersion.Path duplicatePath in dupList)
+            foreach (Connectivity.Services.Document.FileVersion.Path duplicatePath in dupList)
             {
                 // Reset per path, so a stale list from the previous iteration is never reused
                 // unless this name matches.
@@ -64,7 +64,7 @@ namespace Connectivity.Explorer.Document
                     {
                         // Reuse the list already started for this name so every path sharing the
                         // name ends up in one dialog entry.
-                        subFileDupList = (List<Services.Document.FileVersion.Path>)fileNameToDupPathMap[fileName];
+                        subFileDupList = (List<Connectivity.Services.Document.FileVersion.Path>)fileNameToDupPathMap[fileName];
                         found = true;
                         break;
                     }
@@ -78,7 +78,7 @@ namespace Connectivity.Explorer.Document
                 {
                     // The map key keeps this path's casing, and the dialog shows that key as the
                     // restricted item.
-                    subFileDupList = new List<Services.Document.FileVersion.Path>();
+                    subFileDupList = new List<Connectivity.Services.Document.FileVersion.Path>();
                     fileNameToDupPathMap.Add(duplicatePath.File.Name, subFileDupList);
                 }
 
@@ -107,7 +107,7 @@ namespace Connectivity.Explorer.Document
                 message.Append(Resource.duplicateRestrictionReason);
                 message.Append(Environment.NewLine);
 
-                foreach (Services.Document.FileVersion.Path path in subFileDupList)
+                foreach (Connectivity.Services.Document.FileVersion.Path path in subFileDupList)
                 {
                     message.Append(path.VirtualPath);
                     message.Append(Environment.NewLine);
@@ -128,7 +128,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="duplicateVersionPaths">the version paths that have name duplicates with filePaths</param>
         /// <returns>An array list of RestrictionReasonPair objects where the item indicates the path
         /// of the item for which the duplicateVersionPaths were matched.</returns>
-        public static ArrayList GatherAddFilesRestrictionsList(string[] filePaths, List<List<Services.Document.FileVersion.Path>> duplicateVersionPaths)
+        public static ArrayList GatherAddFilesRestrictionsList(string[] filePaths, List<List<Connectivity.Services.Document.FileVersion.Path>> duplicateVersionPaths)
         {
             // Null input yields null rather than an empty list, and the display methods treat null
             // as "no duplicates".
@@ -149,12 +149,12 @@ namespace Connectivity.Explorer.Document
                 //  being Add and the restriction reason as well as a list 
                 //  of reasons/other paths
 
-                List<Services.Document.FileVersion.Path> matchedFilePaths = duplicateVersionPaths[i];
+                List<Connectivity.Services.Document.FileVersion.Path> matchedFilePaths = duplicateVersionPaths[i];
                 // Files with no matches add no entry, so the result can be shorter than filePaths.
                 // Index i must still line up filePaths with duplicateVersionPaths.
                 if (matchedFilePaths.Count > 0)
                 {
-                    foreach (Services.Document.FileVersion.Path p in matchedFilePaths)
+                    foreach (Connectivity.Services.Document.FileVersion.Path p in matchedFilePaths)
                     {
                         // A cloaked match is listed with a placeholder text instead of its virtual
                         // path.
@@ -183,15 +183,15 @@ namespace Connectivity.Explorer.Document
         /// Gets the vault Folder objects associated with unique file name excluded folders
         /// </summary>
         /// <returns>List of Folder objects representing excluded folders</returns>
-        public static List<Services.Document.Folder> GetUniqueFileNameExcludedFolders()
+        public static List<Connectivity.Services.Document.Folder> GetUniqueFileNameExcludedFolders()
         {
-            List<Services.Document.Folder> folders = new List<Services.Document.Folder>();
+            List<Connectivity.Services.Document.Folder> folders = new List<Connectivity.Services.Document.Folder>();
             bool uniqueFileNameExcludedFoldersAllowed = false;
             try
             {
                 // A communication failure leaves the flag false, so a disconnected client gets an
                 // empty folder list and no folder is exempted.
-                uniqueFileNameExcludedFoldersAllowed = Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedFoldersAllowed(VaultBase.ConnectionManager.Instance.Connection);
+                uniqueFileNameExcludedFoldersAllowed = Connectivity.Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedFoldersAllowed(VaultBase.ConnectionManager.Instance.Connection);
 
             }
             catch (Autodesk.Connectivity.WebServices.VaultServiceCommunicationException)
@@ -204,7 +204,7 @@ namespace Connectivity.Explorer.Document
             {
                 // Reached only when the server allows excluded folders. This call sits outside the
                 // try, so its communication failures propagate to the caller.
-                long[] excludedFolders = Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedFolders(VaultBase.ConnectionManager.Instance.Connection);
+                long[] excludedFolders = Connectivity.Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedFolders(VaultBase.ConnectionManager.Instance.Connection);
 
                 // Skip the folder lookup when the server lists no excluded folders. The result
                 // stays the empty list created above.
@@ -212,7 +212,7 @@ namespace Connectivity.Explorer.Document
                     excludedFolders.Any())
                 {
                     folders =
-                        Services.Document.FolderServices.Instance.GetFolders(VaultBase.ConnectionManager.Instance.Connection, excludedFolders);
+                        Connectivity.Services.Document.FolderServices.Instance.GetFolders(VaultBase.ConnectionManager.Instance.Connection, excludedFolders);
                 }
             }
 
@@ -235,7 +235,7 @@ namespace Connectivity.Explorer.Document
             {
                 // The same disconnected handling as for the folders: the exception is swallowed
                 // and nothing is excluded.
-                uniqueFileNameExcludedExtsAllowed = Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedExtsAllowed(VaultBase.ConnectionManager.Instance.Connection);
+                uniqueFileNameExcludedExtsAllowed = Connectivity.Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedExtsAllowed(VaultBase.ConnectionManager.Instance.Connection);
             }
             catch (Autodesk.Connectivity.WebServices.VaultServiceCommunicationException)
             {
@@ -243,7 +243,7 @@ namespace Connectivity.Explorer.Document
             }
             if (uniqueFileNameExcludedExtsAllowed)
             {
-                excludedExts = Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedExts(VaultBase.ConnectionManager.Instance.Connection);
+                excludedExts = Connectivity.Services.Document.KnowledgeVaultServices.Instance.GetUniqueFileNameExcludedExts(VaultBase.ConnectionManager.Instance.Connection);
             }
 
             return excludedExts;
@@ -257,13 +257,13 @@ namespace Connectivity.Explorer.Document
         /// <param name="fileNames">The names of the files that are to be check for duplicates</param>
         /// <param name="excludedFolders">The folders with duplicate name checks set off</param>
         /// <returns>A list of matched file path lists, one list for each file path exist</returns>
-        public static List<List<Services.Document.FileVersion.Path>> GetRealDuplicateFilePathLists(string[] fileNames, List<Services.Document.Folder> excludedFolders)
+        public static List<List<Connectivity.Services.Document.FileVersion.Path>> GetRealDuplicateFilePathLists(string[] fileNames, List<Connectivity.Services.Document.Folder> excludedFolders)
         {
             //
             //  Descend the children folder to gather versions that match
             //  the given file version
             //
-            List<List<Services.Document.FileVersion.Path>> duplicateVersionPathLists =
+            List<List<Connectivity.Services.Document.FileVersion.Path>> duplicateVersionPathLists =
                 RequestWrapper.GetLatestVersionPathsByNamesRequestWrapper(fileNames.ToArray());
 
             // Now remove any duplicate lists that are in the excluded folders.
@@ -299,7 +299,7 @@ namespace Connectivity.Explorer.Document
         ///
         /// One more case is possible.  That is where the new check-in name given is the exact same as the old
         /// check-in name (Note: This will fail regardless of whether or not the file exists in vault)</remarks>
-        public static ArrayList GatherCheckInFilesRestrictionsList(List<Services.Document.File> filesToCheckin, string[] filePaths, List<List<Services.Document.FileVersion.Path>> duplicateVersionPaths)
+        public static ArrayList GatherCheckInFilesRestrictionsList(List<Connectivity.Services.Document.File> filesToCheckin, string[] filePaths, List<List<Connectivity.Services.Document.FileVersion.Path>> duplicateVersionPaths)
         {
             // Null input yields null, matching GatherAddFilesRestrictionsList.
             if (filePaths == null || duplicateVersionPaths == null)
@@ -312,10 +312,10 @@ namespace Connectivity.Explorer.Document
             {
                 // filesToCheckin, filePaths and duplicateVersionPaths are indexed together, so all
                 // three must be built in the same order.
-                Services.Document.File currentFile = filesToCheckin[i];
+                Connectivity.Services.Document.File currentFile = filesToCheckin[i];
                 // The file's parent folders are needed below to recognise matches that are this
                 // same file seen from another folder.
-                Services.Document.Folder[] folders = currentFile.ParentFolders(VaultBase.ConnectionManager.Instance.Connection);
+                Connectivity.Services.Document.Folder[] folders = currentFile.ParentFolders(VaultBase.ConnectionManager.Instance.Connection);
 
                 StringBuilder sb = new StringBuilder();
 
@@ -324,8 +324,8 @@ namespace Connectivity.Explorer.Document
                 //  being Add and the restriction reason as well as a list 
                 //  of reasons/other paths
 
-                List<Services.Document.FileVersion.Path> matchedFilePaths = duplicateVersionPaths[i];
-                foreach (Services.Document.FileVersion.Path path in matchedFilePaths)
+                List<Connectivity.Services.Document.FileVersion.Path> matchedFilePaths = duplicateVersionPaths[i];
+                foreach (Connectivity.Services.Document.FileVersion.Path path in matchedFilePaths)
                 {
                     bool foundPath = false;
 
@@ -333,7 +333,7 @@ namespace Connectivity.Explorer.Document
                     // a duplicate.
                     if (string.Compare(filePaths[i], path.VirtualPath, true) != 0)
                     {
-                        foreach (Services.Document.Folder folder in folders)
+                        foreach (Connectivity.Services.Document.Folder folder in folders)
                         {
                             // A match at "<parent folder>/<current version name>", compared
                             // case-insensitively, is this file in one of its other parent folders.
@@ -556,7 +556,7 @@ namespace Connectivity.Explorer.Document
             List<string> oldNameCheckinPaths = new List<string>();
             List<string> newNameRestrictionPaths = new List<string>();
             List<string>  oldNameRestrictionPaths = new List<string>();
-            List<Services.Document.File> filesToCheckin = new List<Services.Document.File>();
+            List<Connectivity.Services.Document.File> filesToCheckin = new List<Connectivity.Services.Document.File>();
 
             foreach (var node in opNodesToCheckin)
             {
@@ -587,7 +587,7 @@ namespace Connectivity.Explorer.Document
             {
                 // This path uses the unfiltered name lookup; excluded folders and extensions are
                 // not applied here.
-                List<List<Services.Document.FileVersion.Path>> newNameDuplicateVersionPaths =
+                List<List<Connectivity.Services.Document.FileVersion.Path>> newNameDuplicateVersionPaths =
                     RequestWrapper.GetLatestVersionPathsByNamesRequestWrapper(newNameCheckinPaths.ToArray());
                 rrList.AddRange(GatherAddFilesRestrictionsList(newNameRestrictionPaths.ToArray(), newNameDuplicateVersionPaths));
             }
@@ -595,7 +595,7 @@ namespace Connectivity.Explorer.Document
             // Get the old name duplicate files list
             if (oldNameCheckinPaths.Count > 0)
             {
-                List<List<Services.Document.FileVersion.Path>> oldNameDuplicateVersionPaths =
+                List<List<Connectivity.Services.Document.FileVersion.Path>> oldNameDuplicateVersionPaths =
                     RequestWrapper.GetLatestVersionPathsByNamesRequestWrapper(oldNameCheckinPaths.ToArray());
                 rrList.AddRange(Connectivity.Explorer.Document.DuplicateFileUtil.GatherCheckInFilesRestrictionsList(filesToCheckin, oldNameRestrictionPaths.ToArray(), oldNameDuplicateVersionPaths));
             }
@@ -615,10 +615,10 @@ namespace Connectivity.Explorer.Document
             List<string> oldNameCheckinPaths = new List<string>();
             List<string> newNameRestrictionPaths = new List<string>();
             List<string> oldNameRestrictionPaths = new List<string>();
-            List<Services.Document.File> filesToCheckin = new List<Services.Document.File>();
+            List<Connectivity.Services.Document.File> filesToCheckin = new List<Connectivity.Services.Document.File>();
 
             // Fetched once per call, so every item is checked against the same server settings.
-            List<Services.Document.Folder> excludedFolders = GetUniqueFileNameExcludedFolders();
+            List<Connectivity.Services.Document.Folder> excludedFolders = GetUniqueFileNameExcludedFolders();
             string[] excludedExtensions = GetUniqueFileNameExcludedExts();
 
             foreach (var node in ehiFilesToCheckin)
@@ -651,7 +651,7 @@ namespace Connectivity.Explorer.Document
             if (newNameCheckinPaths.Count > 0)
             {
                 // Matches inside excluded folders are removed before the restrictions are built.
-                List<List<Services.Document.FileVersion.Path>> newNameDuplicateVersionPaths =
+                List<List<Connectivity.Services.Document.FileVersion.Path>> newNameDuplicateVersionPaths =
                     GetRealDuplicateFilePathLists(newNameCheckinPaths.ToArray(), excludedFolders);
                 rrList.AddRange(GatherAddFilesRestrictionsList(newNameRestrictionPaths.ToArray(), newNameDuplicateVersionPaths));
             }
@@ -659,7 +659,7 @@ namespace Connectivity.Explorer.Document
             // Get the old name duplicate files list
             if (oldNameCheckinPaths.Count > 0)
             {
-                List<List<Services.Document.FileVersion.Path>> oldNameDuplicateVersionPaths =
+                List<List<Connectivity.Services.Document.FileVersion.Path>> oldNameDuplicateVersionPaths =
                     GetRealDuplicateFilePathLists(oldNameCheckinPaths.ToArray(), excludedFolders);
                 rrList.AddRange(Connectivity.Explorer.Document.DuplicateFileUtil.GatherCheckInFilesRestrictionsList(filesToCheckin, oldNameRestrictionPaths.ToArray(), oldNameDuplicateVersionPaths));
             }
@@ -711,7 +711,7 @@ namespace Connectivity.Explorer.Document
         /// The current folder (may be the root folder) 
         /// in which the file name is to be saved
         /// </summary>
-        public Services.Document.Folder CurrentFolder { get; private set; }
+        public Connectivity.Services.Document.Folder CurrentFolder { get; private set; }
 
         /// <summary>
         /// The file name as it currently exists
@@ -726,7 +726,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         /// <param name="folder">The folder in which the file save is taking place</param>
         /// <param name="fileName">The original file name given by the user</param>
-        public SaveFileEventArgs(Services.Document.Folder folder, string fileName)
+        public SaveFileEventArgs(Connectivity.Services.Document.Folder folder, string fileName)
         {
             // Starts unrestricted. Event handlers set it to veto the save.
             Restricted = false;

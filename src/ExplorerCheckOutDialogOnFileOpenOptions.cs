@@ -61,14 +61,14 @@ namespace Connectivity.Explorer.Document
 		/// Whether to get the links or uses or none [Get and Set]
 		/// The default is selected relations is 0 - Links
 		/// </summary>
-		public static Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
+		public static Connectivity.Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
 		{
 			get
 			{
 				// The value round-trips as an int with an unchecked cast back.
 				// DependencyRelationChildren is returned when nothing is stored.
 				return (cs.FileVersion.DependencyRelationEnum)GlobalPreferences.Get( CATEGORY, RELATIONSHIPS_SETTING, 
-					(int)Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
+					(int)Connectivity.Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
 			}
 			set
 			{

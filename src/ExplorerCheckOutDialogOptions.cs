@@ -81,7 +81,7 @@ namespace Connectivity.Explorer.Document
 		/// Whether to select links or Uses rel [Get and Set]
 		/// The default is selected relations is 0 - Links
 		/// </summary>
-		public static Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
+		public static Connectivity.Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
 		{
 			get
 			{
@@ -89,7 +89,7 @@ namespace Connectivity.Explorer.Document
 				// changes the meaning of saved values. When nothing is stored, the default is
 				// DependencyRelationChildren.
 				return (cs.FileVersion.DependencyRelationEnum)GlobalPreferences.Get( CATEGORY, RELATIONSHIPS_SETTING, 
-					(int)Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
+					(int)Connectivity.Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
 			}
 			set
 			{

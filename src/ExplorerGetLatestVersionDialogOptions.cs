@@ -45,14 +45,14 @@ namespace Connectivity.Explorer.Document
 		/// Whether to select links or Uses rel [Get and Set]
 		/// The default is selected relations is 0 - Links
 		/// </summary>
-		public static Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
+		public static Connectivity.Services.Document.FileVersion.DependencyRelationEnum DependencyRelation
 		{
 			get
 			{
 				// The value is stored as an int and cast back unchecked. Unset means
 				// DependencyRelationChildren.
 				return (cs.FileVersion.DependencyRelationEnum)GlobalPreferences.Get( CATEGORY, RELATIONSHIPS_SETTING, 
-					(int)Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
+					(int)Connectivity.Services.Document.FileVersion.DependencyRelationEnum.DependencyRelationChildren );
 			}
 			set
 			{

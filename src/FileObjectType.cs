@@ -154,7 +154,7 @@ namespace Connectivity.Explorer.Document
 			File file= Files.FindFilebyPath(uri.Substring(URIscheme.Length));
 			// Hidden files resolve only when the visibility setting shows all files; otherwise
 			// they resolve to null as if missing.
-			if (file==null||(HiddenFilesVisibility.Setting!=Services.Document.File.Attributes.AllFiles && file.Hidden))
+			if (file==null||(HiddenFilesVisibility.Setting!=Connectivity.Services.Document.File.Attributes.AllFiles && file.Hidden))
 				return null;
 			// Looks the path up a second time instead of reusing the file found above.
 			return Files.FindFilebyPath(uri.Substring(URIscheme.Length)) as IExplorerObject;
@@ -261,7 +261,7 @@ namespace Connectivity.Explorer.Document
 		}
 
         #region Search Method
-		public ArrayList Search(SearchData srchData,Services.Document.File.Attributes fileAttribs)
+		public ArrayList Search(SearchData srchData,Connectivity.Services.Document.File.Attributes fileAttribs)
 		{            
 
             SearchParameters searchParameters = srchData.m_searchParameters;
@@ -275,7 +275,7 @@ namespace Connectivity.Explorer.Document
 			}
 
 			//Setup search conditions
-			Services.Document.File.SearchCondition[] serverconditions = new Services.Document.File.SearchCondition[conditions.Count];
+			Connectivity.Services.Document.File.SearchCondition[] serverconditions = new Connectivity.Services.Document.File.SearchCondition[conditions.Count];
             for (int i = 0; i < conditions.Count; i++)
             {
                 SearchCondition cond = conditions[i] as SearchCondition;

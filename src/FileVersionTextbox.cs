@@ -19,11 +19,11 @@ namespace Connectivity.Explorer.Document
 
 		class SelectionInfo
 		{
-			public Services.Document.FileVersion m_version;
+			public Connectivity.Services.Document.FileVersion m_version;
 			public int m_positionStart;
 			public int m_positionEnd;
 			
-			public SelectionInfo(Services.Document.FileVersion version, int start, int end)
+			public SelectionInfo(Connectivity.Services.Document.FileVersion version, int start, int end)
 			{
 				m_version = version;
 				m_positionStart = start;
@@ -52,7 +52,7 @@ namespace Connectivity.Explorer.Document
 			m_selections.Clear();
 		}
 
-		public void AddSelection(Services.Document.FileVersion selection)
+		public void AddSelection(Connectivity.Services.Document.FileVersion selection)
 		{
             if (m_singleSelection)
             {
@@ -67,9 +67,9 @@ namespace Connectivity.Explorer.Document
 			AppendText(selection.Name + Utilities.ResourceUtil.GetString("attachFilesSeparator"));
 		}
 
-		public Services.Document.FileVersion[] GetSelections()
+		public Connectivity.Services.Document.FileVersion[] GetSelections()
 		{
-			Services.Document.FileVersion[] arr = new Services.Document.FileVersion[m_selections.Count];
+			Connectivity.Services.Document.FileVersion[] arr = new Connectivity.Services.Document.FileVersion[m_selections.Count];
 			for( int i = 0; i < m_selections.Count; i++)
 			{
 				arr[i] = ((SelectionInfo)m_selections[i]).m_version;

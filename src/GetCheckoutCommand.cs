@@ -88,7 +88,7 @@ namespace Connectivity.Explorer.Document
             interactiveSettings.OptionsResolution.UpdateReferencesModel.UpdateVaultStatus = true;
             // Hidden entities are gathered as relationships only when the hidden-files view
             // setting shows all files.
-            interactiveSettings.OptionsRelationshipGathering.FileRelationshipSettings.IncludeHiddenEntities = HiddenFilesVisibility.Setting == Services.Document.File.Attributes.AllFilesOn;
+            interactiveSettings.OptionsRelationshipGathering.FileRelationshipSettings.IncludeHiddenEntities = HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.AllFilesOn;
 
             interactiveSettings.AddEntityToAcquire(entities.Select(entity => entity.ConvertToVdfIEntity(ExplorerApp.Application.GetVdfConnection())));
 

@@ -6,10 +6,6 @@ namespace Connectivity.Explorer.Document
 	/// Holds whichever move handler is currently active; it may be null, and setting it replaces
 	/// the previous one.
 	/// </summary>
-	public interface IMoveProviderService
-	{
-		IMoveProvider Provider { get; set; }
-	}
 	public class MoveProviderService : IMoveProviderService
 	{
 		IMoveProvider m_moveProvider = null;

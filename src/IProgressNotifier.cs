@@ -14,15 +14,5 @@ namespace Connectivity.Explorer.Document
 		/// Called to increment the progress bar.
 		/// </summary>
 		void IncrementProgress();
-
-		/// <summary>
-		/// Sets the text String of the LabelText.
-		/// </summary>
-		string LabelText { set; }
-
-		/// <summary>
-		/// Checks if the user has clicked the cancel button.
-		/// </summary>
-		bool DialogCancelled { get; }
 	}
 }

@@ -6,7 +6,7 @@ namespace Connectivity.Explorer.Document
 	/// </summary>
 	public class KnowledgeVaults
 	{
-		private static Services.Document.KnowledgeVaults KnowledgeVaultServices
+		private static Connectivity.Services.Document.KnowledgeVaults KnowledgeVaultServices
 		{
 			get
 			{

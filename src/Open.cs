@@ -453,7 +453,7 @@ namespace Connectivity.Explorer.Document {
         /// Returns false only for a null or cloaked file. Along the way it sets m_editable, so this
         /// must run before DownloadFiles.
         /// </summary>
-        internal bool CheckForRestrictions(Services.Document.FileVersion fileVersion, ref ArrayList restrictionList)
+        internal bool CheckForRestrictions(Connectivity.Services.Document.FileVersion fileVersion, ref ArrayList restrictionList)
         {
             if (fileVersion == null)
                 return false;

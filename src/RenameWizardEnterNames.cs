@@ -55,7 +55,7 @@ namespace Connectivity.Explorer.Document
         private DevExpress.XtraGrid.Columns.GridColumn m_UpdateNumEnGridColumn;
 		private DevExpress.XtraBars.BarButtonItem m_checkAllMenuItem;
 		private DevExpress.XtraBars.BarButtonItem m_uncheckAllMenuItem;
-		private Services.Document.INamingSchemeController m_controller = new NamingSchemeController();
+		private Connectivity.Services.Document.INamingSchemeController m_controller = new NamingSchemeController();
 
     public RenameWizardEnterNames(Connectivity.Explorer.Framework.WizardDialog wizard)
 			: this()
@@ -105,7 +105,7 @@ namespace Connectivity.Explorer.Document
 			m_NewNameEnGridColumn.FieldName = "NewName";
 			m_UpdateNumEnGridColumn.FieldName = "UpdatePartNumber";
 
-            m_controller.Options = new Services.Document.NamingSchemeOptions();
+            m_controller.Options = new Connectivity.Services.Document.NamingSchemeOptions();
 
 			//get saved options
 			m_controller.Options.PrefixChecked = true;
@@ -395,7 +395,7 @@ namespace Connectivity.Explorer.Document
 				wizard.CancelButtonStyle.Text = Utilities.ResourceUtil.GetString("renameOKButtonLabel");
 				m_wizard.CancelButtonEvent -= new EventHandler(m_wizard_CancelButtonEvent);
 
-				foreach (Services.Document.FileNamingDescription fnd in m_fileNamingDescrs)
+				foreach (Connectivity.Services.Document.FileNamingDescription fnd in m_fileNamingDescrs)
 				{
 					m_renameData.CurrentFileNamingDescrs.Add(fnd);
 				}
@@ -407,11 +407,11 @@ namespace Connectivity.Explorer.Document
 					for (int i = m_gridRecordList.Count - 1; i >= 0; i--)
 					{
 						EnGridRecord gridRecord = m_gridRecordList[i] as EnGridRecord;
-						if (string.Compare(gridRecord.NewName, ((Services.Document.FileNamingDescription)m_fileNamingDescrs[i]).Value, true) == 0)
+						if (string.Compare(gridRecord.NewName, ((Connectivity.Services.Document.FileNamingDescription)m_fileNamingDescrs[i]).Value, true) == 0)
 						{
 							m_fileNamingDescrs.RemoveAt(i);
 						}
-						if ((m_persistedFileNamingDescrs.Count > i) && (string.Compare(gridRecord.NewName, ((Services.Document.FileNamingDescription)m_persistedFileNamingDescrs[i]).Value, true) == 0))
+						if ((m_persistedFileNamingDescrs.Count > i) && (string.Compare(gridRecord.NewName, ((Connectivity.Services.Document.FileNamingDescription)m_persistedFileNamingDescrs[i]).Value, true) == 0))
 						{
 							m_persistedFileNamingDescrs.RemoveAt(i);
 						}
@@ -465,8 +465,8 @@ namespace Connectivity.Explorer.Document
 		{
 			// Assigned on every click so the naming dialog's Apply and Revert call back into this
 			// page's grid.
-			m_controller.Apply = new Services.Document.ApplyDelegate(ApplyNamingScheme);
-			m_controller.Revert = new Services.Document.RevertDelegate(RevertNamingScheme);
+			m_controller.Apply = new Connectivity.Services.Document.ApplyDelegate(ApplyNamingScheme);
+			m_controller.Revert = new Connectivity.Services.Document.RevertDelegate(RevertNamingScheme);
             NamingSchemeForm form = new NamingSchemeForm(m_controller);
 			form.ShowDialog();
 			form.Dispose();
@@ -621,12 +621,12 @@ namespace Connectivity.Explorer.Document
 			{
 				//is it already applied
 				if ((m_fileNamingDescrs.Count == m_gridRecordList.Count) && (m_gridRecordList.Count > 0) &&
-					(((Services.Document.FileNamingDescription)(m_fileNamingDescrs[0])).SchemeId == controller.Options.SelectedSchemeId))
+					(((Connectivity.Services.Document.FileNamingDescription)(m_fileNamingDescrs[0])).SchemeId == controller.Options.SelectedSchemeId))
 				{
 					for (int i = 0; i < m_gridRecordList.Count; i++)
 					{
 						EnGridRecord gridRecord = m_gridRecordList[i] as EnGridRecord;
-						gridRecord.NewName = (m_fileNamingDescrs[i] as Services.Document.FileNamingDescription).Value;
+						gridRecord.NewName = (m_fileNamingDescrs[i] as Connectivity.Services.Document.FileNamingDescription).Value;
 					}
 					m_enGridControl.EndUpdate();
 					return;
@@ -648,7 +648,7 @@ namespace Connectivity.Explorer.Document
 							// The service may answer with a different scheme id. That id is
 							// adopted here and saved to UseFileNamingScheme so the next rename
 							// asks for it directly.
-							long realSchemeId = ((Services.Document.FileNamingDescription)(m_persistedFileNamingDescrs[0])).SchemeId;
+							long realSchemeId = ((Connectivity.Services.Document.FileNamingDescription)(m_persistedFileNamingDescrs[0])).SchemeId;
 							//check if it changed
 							if (realSchemeId != m_persistedSchemeId)
 							{
@@ -686,7 +686,7 @@ namespace Connectivity.Explorer.Document
 					for (int i = 0; i < m_gridRecordList.Count; i++)
 					{
 						EnGridRecord gridRecord = m_gridRecordList[i] as EnGridRecord;
-						gridRecord.NewName = (m_fileNamingDescrs[i] as Services.Document.FileNamingDescription).Value;
+						gridRecord.NewName = (m_fileNamingDescrs[i] as Connectivity.Services.Document.FileNamingDescription).Value;
 					}
 					m_enGridControl.EndUpdate();
 					return;
@@ -842,7 +842,7 @@ namespace Connectivity.Explorer.Document
 		private void RollBackFileNamingDescs(bool all)
 		{
 			//if the list is the newly retrieved list (from names or naming scheme) then remove it
-			if (m_fileNamingDescrs.Count > 0 && (((Services.Document.FileNamingDescription)(m_fileNamingDescrs[0])).SchemeId != m_persistedSchemeId))
+			if (m_fileNamingDescrs.Count > 0 && (((Connectivity.Services.Document.FileNamingDescription)(m_fileNamingDescrs[0])).SchemeId != m_persistedSchemeId))
 			{
 				m_controller.RollbackFileNamingDescriptions(m_fileNamingDescrs);
 				m_fileNamingDescrs.Clear();

@@ -61,7 +61,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public virtual bool IsCheckStateLocked(IEntity entity)
         {
-            var file = entity as Services.Document.FileVersion;
+            var file = entity as Connectivity.Services.Document.FileVersion;
             if (file != null)
             {
                 if (file.File.Cloaked || IsDesignVisualization(entity))
@@ -73,7 +73,7 @@ namespace Connectivity.Explorer.Document
 
         public virtual bool GetInitialCheckState(IEntity entity)
         {
-            var file = entity as Services.Document.FileVersion;
+            var file = entity as Connectivity.Services.Document.FileVersion;
             if (file != null)
             {
                 if (file.File.Cloaked || IsDesignVisualization(entity))
@@ -84,7 +84,7 @@ namespace Connectivity.Explorer.Document
 
         public virtual bool IsDesignVisualization(IEntity entity)
         {
-            var file = entity as Services.Document.FileVersion;
+            var file = entity as Connectivity.Services.Document.FileVersion;
             // Only FileVersion entities can be visualizations. Any other entity gives false.
             return (file != null && file.FileClass == Autodesk.Connectivity.WebServices.FileClassification.DesignVisualization);
         }
@@ -96,7 +96,7 @@ namespace Connectivity.Explorer.Document
         public virtual String GetImageCode(IEntity entity)
         {
             string imageLetters = null;
-            var file = entity as Services.Document.FileVersion;
+            var file = entity as Connectivity.Services.Document.FileVersion;
 
             if (file != null)
             {

@@ -19,7 +19,7 @@ namespace Connectivity.Explorer.Document
             m_fileObject = fileObject;
         }
 
-        internal Files.File File
+        internal Connectivity.Services.Document.File File
         {
             get { return m_fileObject.File; }
         }

@@ -21,7 +21,7 @@ namespace Connectivity.Explorer.Document
             m_folder = folder;
         }
 
-        internal Files.Folder Folder
+        internal Connectivity.Services.Document.Folder Folder
         {
             get { return m_folder.Folder; }
         }

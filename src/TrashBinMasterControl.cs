@@ -434,7 +434,7 @@ namespace Connectivity.Explorer.Document
                 return results; // controlling will no longer exist to handle this
             }
 
-            bool hideHiddenFiles = HiddenFilesVisibility.Setting == Services.Document.File.Attributes.Visible;
+            bool hideHiddenFiles = HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Visible;
 
             // Folders are added before files, so all deleted folders are listed ahead of files in
             // the results.
@@ -444,8 +444,8 @@ namespace Connectivity.Explorer.Document
                 results.Add(new TrashBinFolder(new DocFolder(folder)));
             }
 
-            List<Services.Document.File> filesTrashed = RequestWrapper.GetTrashedFilesRequestWrapper(true, hideHiddenFiles);
-            foreach (Services.Document.File file in filesTrashed)
+            List<Connectivity.Services.Document.File> filesTrashed = RequestWrapper.GetTrashedFilesRequestWrapper(true, hideHiddenFiles);
+            foreach (Connectivity.Services.Document.File file in filesTrashed)
             {
                 results.Add(new TrashBinFile(new FileExplorerObject(file)));
             }

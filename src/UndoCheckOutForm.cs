@@ -334,7 +334,7 @@ namespace Connectivity.Explorer.Document
             {
                 // The cast assumes the grid only reports file versions; any other entity type
                 // throws InvalidCastException.
-                m_restrictionManager.RemoveRestriction((Services.Document.FileVersion) removedFile);
+                m_restrictionManager.RemoveRestriction((Connectivity.Services.Document.FileVersion) removedFile);
             }
 
             // add restriction for the manually added file
@@ -342,7 +342,7 @@ namespace Connectivity.Explorer.Document
             {
                 // Only added files are checked, because files already present were evaluated when
                 // they were added.
-                CheckErrorMessage((Services.Document.FileVersion)addedFile);
+                CheckErrorMessage((Connectivity.Services.Document.FileVersion)addedFile);
             }
 
             // need to end update last so if one file has errors and the other have not
@@ -354,7 +354,7 @@ namespace Connectivity.Explorer.Document
         /// The only restriction recorded is for cloaked files. Null input and accessible files
         /// leave the manager unchanged.
         /// </summary>
-        private void CheckErrorMessage(Services.Document.FileVersion fileVersion)
+        private void CheckErrorMessage(Connectivity.Services.Document.FileVersion fileVersion)
         {
             if (fileVersion == null)
             {

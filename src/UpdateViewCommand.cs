@@ -79,7 +79,7 @@ namespace Connectivity.Explorer.Document
 
                 // Only the first refreshed file is used, which matches OnUpdate enabling the
                 // command for a single selection only.
-                Services.Document.FileVersion iFileVersion = iFileList[0].FileVersion;
+                Connectivity.Services.Document.FileVersion iFileVersion = iFileList[0].FileVersion;
 
                 // If the original selected file version object is the same as the refreshed
                 // version, there's no point to switch it (any version is fine), but if we have a FileView

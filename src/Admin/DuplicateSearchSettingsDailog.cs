@@ -639,7 +639,7 @@ namespace Connectivity.Explorer.Document.Admin
                 if (folder.Cloaked)
                 {
                     restrictionText = Resource.folderIsInaccessible;
-                    m_restrictionManager.AddOrUpdateRestriction(new Services.Document.Folder(folder), restrictionText, RestrictionType.Information);
+                    m_restrictionManager.AddOrUpdateRestriction(new Connectivity.Services.Document.Folder(folder), restrictionText, RestrictionType.Information);
                 }
             });
             m_restrictionManager.EndUpdate();

@@ -60,7 +60,7 @@ namespace Connectivity.Explorer.Document.Controls
         /// <summary>
         /// One file can appear at several places in the tree, so each file maps to all of its rows.
         /// </summary>
-        private Dictionary <Services.Document.File, List<TreeListNode>>  m_opNodeItemMap = new Dictionary<Services.Document.File, List<TreeListNode>>();
+        private Dictionary <Connectivity.Services.Document.File, List<TreeListNode>>  m_opNodeItemMap = new Dictionary<Connectivity.Services.Document.File, List<TreeListNode>>();
         protected bool m_circularReference = false;
         protected TreeList m_treeView;
         protected ImageInfoList m_imageInfoList = new ImageInfoList (false);
@@ -481,7 +481,7 @@ namespace Connectivity.Explorer.Document.Controls
         /// CellValueChange subscribers are detached while cells are written here, so these SetValue
         /// calls are not reported as edits. They are reattached afterwards in the same order.
         /// </summary>
-        protected override void OnModelNodeChanged(List<PluginOperationNode> opNodeList)
+        protected override void OnModelNodeChanged(System.Collections.ICollection opNodeList)
         {
             // An empty map means no rows have been built yet, so there is nothing to refresh.
             if (m_opNodeItemMap.Count == 0)
@@ -502,7 +502,7 @@ namespace Connectivity.Explorer.Document.Controls
             Dictionary<long, Object> processedFiles = new Dictionary<long, Object>();
             foreach (PluginOperationNode operationNode in opNodeList)
             {
-                Services.Document.File myFile = operationNode.FileVersion.File;
+                Connectivity.Services.Document.File myFile = operationNode.FileVersion.File;
 
                 // Several operation nodes can refer to the same file. Keying by file Id means only
                 // the first one seen updates that file's rows; later duplicates are skipped.
@@ -617,7 +617,7 @@ namespace Connectivity.Explorer.Document.Controls
         /// Uses the preloaded icon when there is one. Otherwise the icon is fetched for this file
         /// version on each call.
         /// </summary>
-        protected int GetImageIndexFromFileVersion(Services.Document.FileVersion fileVersion)
+        protected int GetImageIndexFromFileVersion(Connectivity.Services.Document.FileVersion fileVersion)
         {
             int index = 0;
             if (m_entityIconCache.ContainsKey(fileVersion))
@@ -651,7 +651,7 @@ namespace Connectivity.Explorer.Document.Controls
         /// Rows are grouped by file, not by version, so every place a file appears in the tree is
         /// tracked together. Adding the same row twice is ignored.
         /// </summary>
-        public void AddNodeItemMap(Services.Document.FileVersion fileVersion, TreeListNode treeNode)
+        public void AddNodeItemMap(Connectivity.Services.Document.FileVersion fileVersion, TreeListNode treeNode)
         {
             List<TreeListNode> nodeList = null;
             if (m_opNodeItemMap.ContainsKey(fileVersion.File))
@@ -671,7 +671,7 @@ namespace Connectivity.Explorer.Document.Controls
         /// Returns the first non-root row for the file whose design-document branch flag matches,
         /// or null if there is none. Root rows are never returned.
         /// </summary>
-        protected TreeListNode FindTreeListNode(Services.Document.FileVersion fileVersion, bool bDesignDocBranch)
+        protected TreeListNode FindTreeListNode(Connectivity.Services.Document.FileVersion fileVersion, bool bDesignDocBranch)
         {
             if (m_opNodeItemMap.ContainsKey(fileVersion.File))
             {

@@ -81,7 +81,7 @@ namespace Connectivity.Explorer.Document.ViewModel
 					// that some are hidden.
 					if (dependency.Child.File.Cloaked == false)
 					{
-						if (HiddenFilesVisibility.Setting == Services.Document.File.Attributes.Normal || dependency.Child.File.Hidden == false)
+						if (HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Normal || dependency.Child.File.Hidden == false)
 						{
 							list.Add(new FileVersionExplorerObject(dependency.Child));
 						}

@@ -17,10 +17,10 @@ namespace Connectivity.Explorer.Document.ViewModel
     {
         #region methods
 
-        public CustomEntityRelationshipGatherer(IEnumerable<Services.Document.CustomEntity> initialSelectedCustomEntities)
+        public CustomEntityRelationshipGatherer(IEnumerable<Connectivity.Services.Document.CustomEntity> initialSelectedCustomEntities)
         {
             // The selection is cloned with link info removed, as it is for folders.
-            var customEntitiesOnly = EntityRelationshipGathererUtil.CloneAndRemoveLinkInfoForEntities<Services.Document.CustomEntity>(initialSelectedCustomEntities);
+            var customEntitiesOnly = EntityRelationshipGathererUtil.CloneAndRemoveLinkInfoForEntities<Connectivity.Services.Document.CustomEntity>(initialSelectedCustomEntities);
             m_initialSelectedCustomEntities= customEntitiesOnly.ToList();
         }
 
@@ -145,7 +145,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         }
 
 
-        private EntityInstance AddGatheredEntity(Services.Document.CustomEntity customEntity)
+        private EntityInstance AddGatheredEntity(Connectivity.Services.Document.CustomEntity customEntity)
         {
             if (m_allGatheredEntities.ContainsKey(customEntity))
             {
@@ -204,7 +204,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         #endregion helpers
 
         #region fields
-        private List<Services.Document.CustomEntity> m_initialSelectedCustomEntities;
+        private List<Connectivity.Services.Document.CustomEntity> m_initialSelectedCustomEntities;
 
         private readonly Dictionary<IEntity, Dictionary<string, EntityRelationship>> m_allChildRelationships =
             new Dictionary<IEntity, Dictionary<string, EntityRelationship>>();

@@ -14,10 +14,10 @@ namespace Connectivity.Explorer.Document.ViewModel
     /// </summary>
     public class FolderSecurityProperties : EntitySecurityProperties
     {
-        Services.Document.Folder m_folder;
+        Connectivity.Services.Document.Folder m_folder;
         PropagateType m_prpg;
-        Services.Document.Folder m_parentFolder;
-        public FolderSecurityProperties( Services.Document.Folder initFolder)
+        Connectivity.Services.Document.Folder m_parentFolder;
+        public FolderSecurityProperties( Connectivity.Services.Document.Folder initFolder)
         {
             m_folder = initFolder;
             InitACLs();

@@ -49,7 +49,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         
         private List<FileVersion> FileVersionList { get; set; }
 
-        public override Services.Document.File GetProjectForFile(Services.Document.File file)
+        public override Connectivity.Services.Document.File GetProjectForFile(Connectivity.Services.Document.File file)
         {
             return RequestWrapper.GetProjectForFileRequestWrapper(PackAndGoContext, file);
         }

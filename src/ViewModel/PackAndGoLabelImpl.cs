@@ -25,7 +25,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             IsRevisionSupported = isRevisionSupported;
         }
 
-        public override Services.Document.File GetProjectForFile(Services.Document.File file)
+        public override Connectivity.Services.Document.File GetProjectForFile(Connectivity.Services.Document.File file)
         {
             return null;
         }

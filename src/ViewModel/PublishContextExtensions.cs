@@ -21,21 +21,21 @@ namespace Connectivity.Explorer.Document.ViewModel
             return request.Result ;
         }
 
-        public static IEnumerable<RestrictionReasonPair> GetRestrictions(this PublishContext context, Services.Document.FileVersion fileVersion)
+        public static IEnumerable<RestrictionReasonPair> GetRestrictions(this PublishContext context, Connectivity.Services.Document.FileVersion fileVersion)
         {
             var request = new GetRestrictions(ConnectionManager.Instance.Connection, context, fileVersion);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
         }
 
-        public static bool CanPublish(this PublishContext context, Services.Document.FileVersion fileVersion, PublishFormatType formatType)
+        public static bool CanPublish(this PublishContext context, Connectivity.Services.Document.FileVersion fileVersion, PublishFormatType formatType)
         {
             var request = new CanPublish(ConnectionManager.Instance.Connection, context, fileVersion, formatType);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
         }
 
-        public static CreateDwfFileResult Publish(this PublishContext context, Connection vdfConn, Services.Document.FileVersion fileVersion, string workingFolder, PublishFormatType formatType, bool supportsRevision, bool includeHidden) 
+        public static CreateDwfFileResult Publish(this PublishContext context, Connection vdfConn, Connectivity.Services.Document.FileVersion fileVersion, string workingFolder, PublishFormatType formatType, bool supportsRevision, bool includeHidden) 
         {
             // The vdfConn argument is not used; the request always takes the connection from
             // ConnectionManager.

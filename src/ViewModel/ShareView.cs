@@ -29,7 +29,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         private string m_collabPath;
         private string m_downloadDirectory;
         private PublishContext m_context;
-        private readonly Services.Document.FileVersion m_fileVersion;
+        private readonly Connectivity.Services.Document.FileVersion m_fileVersion;
         private IShareViewProxy m_shareViewProxy;
         private string m_shareViewName;
         private string m_viewerID;
@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         [DllImport(@"SimpleShareDataWrapper.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         private static extern void SimpleShareDataWrapper_Zip(string sourceDirectoryPath, string destinationFilePath);
 
-        public ShareView(Services.Document.FileVersion fileVersion)
+        public ShareView(Connectivity.Services.Document.FileVersion fileVersion)
         {
             m_fileVersion = fileVersion;
             // The proxy is shared through the service registry, so it is created and has its log
@@ -83,7 +83,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         }
 
         public IMultiSiteSyncProvider MultiSiteSyncProvider { get; set; }
-        public Services.Document.FileVersion SelectedFileVersion { get { return m_fileVersion; } }
+        public Connectivity.Services.Document.FileVersion SelectedFileVersion { get { return m_fileVersion; } }
 
         #region Initialize
 
@@ -453,7 +453,7 @@ namespace Connectivity.Explorer.Document.ViewModel
 
         private static bool GetIncludeHidden()
         {
-            return HiddenFilesVisibility.Setting == Services.Document.File.Attributes.HiddenFiles;
+            return HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.HiddenFiles;
         }
         #endregion
 
