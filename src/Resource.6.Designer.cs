@@ -258,6 +258,76 @@ namespace Connectivity.Explorer.Document
 
         public static global::System.Drawing.Bitmap Vault_Setting { get { object obj = ResourceManager.GetObject("Vault_Setting", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
 
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutCurrent_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutCurrent_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutCurrent_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutCurrent_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutIndeterminate_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutIndeterminate_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutMissing_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutMissing_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutMissing_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutMissing_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutNew_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutNew_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutNew_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutNew_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutOld_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutOld_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusCheckedOutOld_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusCheckedOutOld_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedCurrent_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedCurrent_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedCurrent_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedCurrent_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedMissing_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedMissing_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedMissing_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedMissing_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedNew_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedNew_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedNew_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedNew_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedOld_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedOld_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusLockedOld_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusLockedOld_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutCurrent_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutCurrent_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutCurrent_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutCurrent_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutIndeterminate_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutIndeterminate_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutMissing_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutMissing_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutMissing_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutMissing_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutNew_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutNew_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutNew_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutNew_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutOld_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutOld_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusMyCheckOutOld_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusMyCheckOutOld_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutCurrent_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutCurrent_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutCurrent_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutCurrent_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutIndeterminate_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutIndeterminate_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutMissing_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutMissing_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutMissing_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutMissing_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutNew_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutNew_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutNew_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutNew_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutOld_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutOld_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
+        public static global::System.Drawing.Bitmap VaultStatusNotCheckedOutOld_Bigger_16 { get { object obj = ResourceManager.GetObject("VaultStatusNotCheckedOutOld_Bigger_16", resourceCulture); return ((global::System.Drawing.Bitmap)(obj)); } }
+
         public static string VaultClientDistributedConfigsPromptCommand { get { return ResourceManager.GetString("VaultClientDistributedConfigsPromptCommand", resourceCulture); } }
 
         public static string VaultClientDistributedConfigsPromptMsg { get { return ResourceManager.GetString("VaultClientDistributedConfigsPromptMsg", resourceCulture); } }
