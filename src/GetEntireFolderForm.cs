@@ -305,7 +305,7 @@ namespace Connectivity.Explorer.Document
 		/// </summary>
 		private void SetDialogData()
 		{
-			Form wMainFrm = CommonApp.MainForm;
+			Form wMainFrm = CommonApp.Instance.MainForm;
 
 			// DoWork may run off the UI thread. Control updates are therefore marshalled through
 			// the main form, and only when it exists and reports InvokeRequired.
