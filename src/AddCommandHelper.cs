@@ -605,7 +605,7 @@ namespace Connectivity.Explorer.Document
 
             string strProgressTitle = string.Format(Utilities.ResourceUtil.GetString("uploadProgressBarTitle"), 0, 0, progressFormData.m_totalFilesCount);
             string strMinuteRemaining = Utilities.ResourceUtil.GetString("uploadProgressBarLabel3");
-            string strFileSize = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Utilities.GenerateProgressBarTotalSizeString(progressFormData.m_totalFilesSize));
+            string strFileSize = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(progressFormData.m_totalFilesSize));
 
             CommonProgressDlg progForm = new CommonProgressDlg(strProgressTitle,
             			                                                 strMinuteRemaining,
@@ -638,7 +638,7 @@ namespace Connectivity.Explorer.Document
             string strProgressTitle = string.Format(Utilities.ResourceUtil.GetString("uploadProgressBarTitle"), iCompleted, progressData.m_currFilesCount, progressData.m_totalFilesCount);
             string strMinuteRemaining = Utilities.ResourceUtil.GetString("uploadProgressBarLabel3");
             string strCurrentFileInfo = string.Format(Utilities.ResourceUtil.GetString("uploadProgressBarLabel"), filePath);
-            string strFileSize = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Utilities.GenerateProgressBarTotalSizeString(progressData.m_totalFilesSize));
+            string strFileSize = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(progressData.m_totalFilesSize));
             progressData.m_progressForm.ReportProgress(iCompleted,
                                                         strProgressTitle,
                                                         strMinuteRemaining,

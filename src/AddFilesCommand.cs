@@ -320,7 +320,7 @@ namespace Connectivity.Explorer.Document
             // The title starts at 0 percent and 0 of the total file count.
             string title = string.Format(Resource.uploadProgressBarTitle, 0, 0, progressFormData.m_totalFilesCount);
             string label3 = Resource.uploadProgressBarLabel3;
-            string labelForSize = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(progressFormData.m_totalFilesSize));
+            string labelForSize = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(progressFormData.m_totalFilesSize));
 
             var progressdlg = new CommonProgressDlg(title,    //bar
                                                        label3,           //1st label
@@ -372,7 +372,7 @@ namespace Connectivity.Explorer.Document
             string labelOfCurrentFile = string.Format(Resource.uploadProgressBarLabel, RequestWrapper.FormatUserReadablePath(filePath, Path.AltDirectorySeparatorChar));
 
             // Size label
-            string labelForSize = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(progressData.m_totalFilesSize));
+            string labelForSize = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(progressData.m_totalFilesSize));
 
             // Backgroud worker report progress
             progressData.m_progressForm.ReportProgress(percentage, titleBar, label3, labelOfCurrentFile, labelForSize);

@@ -79,7 +79,7 @@ namespace Connectivity.Explorer.Document
             {
                 // The file's parent folder is resolved here too, so a file shortcut always records
                 // the folder it sits in.
-                Utilities.GetSingleSelectedFileAndParentFolder(context, true, out file, out folder);
+                Connectivity.Common.Utilities.GetSingleSelectedFileAndParentFolder(context, true, out file, out folder);
             }
             else
                 return;

@@ -44,7 +44,7 @@ namespace Connectivity.Explorer.Document
             try
             {
                 // This API is guaranteed to have one selected file due to Update()
-                if (!Utilities.GetSingleSelectedFileAndParentFolder(context, true, out selectedFile, out selectedFolder))
+                if (!Connectivity.Common.Utilities.GetSingleSelectedFileAndParentFolder(context, true, out selectedFile, out selectedFolder))
                 {
                     return;
                 }
@@ -102,7 +102,7 @@ namespace Connectivity.Explorer.Document
                         bBreakLink);
 
                     // This ensures RefreshView() gets the latest values including attachment icons on File.
-                    Utilities.ForceFileRefresh(context, new FileExplorerObject(viewModel.File));
+                    Connectivity.Common.Utilities.ForceFileRefresh(context, new FileExplorerObject(viewModel.File));
                 }
                 else
                 {

@@ -9,6 +9,7 @@ using Autodesk.DataManagement.Client.Framework;
 using Connectivity.Explorer.Framework;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Autodesk.DataManagement.Client.Framework.Forms.Controls;
+using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 namespace Connectivity.Explorer.Document
 {
@@ -60,7 +61,7 @@ namespace Connectivity.Explorer.Document
             m_auxFilesControl.EnableExplorerObjectMenus = false;
             m_auxFilesControl.SetExecuteDefaultCmdOnDblClk(false);
             m_auxFilesControl.ServiceName = SERVICE_NAME;
-            Dictionary<string, Dictionary<Connectivity.Services.Document.File, bool>> dictionaryFilePins = Utilities.TransformArrayListFVPtoHashFVP(arrayListFVPs);
+            Dictionary<string, Dictionary<Connectivity.Services.Document.File, bool>> dictionaryFilePins = Connectivity.Common.Utilities.TransformArrayListFVPtoHashFVP(arrayListFVPs);
 
             PinnedFileVersionObjectTypePropertyProvider provider;
 

@@ -23,6 +23,7 @@ using Connectivity.Request.Foundation.Shared;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Commands;
 using Connectivity.Common.Utils;
+using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 namespace Connectivity.Explorer.Document
 {

@@ -185,7 +185,7 @@ namespace Connectivity.Explorer.Document
 
 			string dialogTitle = string.Format(Resource.uploadProgressBarTitle, 0, 0, totalFileCount);
 			string text2 = string.Empty;
-			string text3 = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeToCheckin));
+			string text3 = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeToCheckin));
 			string text4 = Resource.uploadProgressBarLabel3;
 			progressBarReporter.ReportProgress(0, dialogTitle, text2, text3,text4);
 
@@ -347,7 +347,7 @@ namespace Connectivity.Explorer.Document
 
             string dialogTitle = string.Format(Resource.uploadProgressBarTitle, 0, 0, totalFileCount);
             string text2 = string.Empty;
-            string text3 = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeToCheckin));
+            string text3 = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeToCheckin));
             string text4 = Resource.uploadProgressBarLabel3;
             progressBarReporter.ReportProgress(0, dialogTitle, text2, text3, text4);
 
@@ -624,7 +624,7 @@ namespace Connectivity.Explorer.Document
 			{
 				cumulativeSizeOfUpload += iwc.m_ehi.FileVersion.FileSize;
 			}
-			string text2 = string.Format(Resource.checkinProgressBarTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeOfUpload));
+			string text2 = string.Format(Resource.checkinProgressBarTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeOfUpload));
 
 			m_progressDlg.ReportProgress(0, dialogTitle, m_progressDlg.Text1, text2, m_progressDlg.Text3);
 

@@ -5,6 +5,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.FileSystem;
 using Autodesk.DataManagement.Client.Framework.Vault.Library;
 using Autodesk.DataManagement.Client.Framework.Currency;
 using Connectivity.Application.VaultBase;
+using ConnectionManager = Connectivity.Application.VaultBase.ConnectionManager;
 
 namespace Connectivity.Explorer.Document
 {

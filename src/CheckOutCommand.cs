@@ -399,7 +399,7 @@ namespace Connectivity.Explorer.Document
 							}
 
 							SelectFolder dlgOldFolder = 
-								new SelectFolder(shareFile, shareFile.ParentFolders);
+								new SelectFolder(shareFile, shareFile.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection));
 
 
 							DialogResult result = dlgOldFolder.ShowDialog();
@@ -909,7 +909,7 @@ namespace Connectivity.Explorer.Document
 
 
 			// there should be _some_ file version selected
-			if (Utilities.HasInvalidObjsInSelectionList(context) == true) 
+			if (Connectivity.Common.Utilities.HasInvalidObjsInSelectionList(context) == true) 
 			{
 				commandState.Enabled = false;
 				return;

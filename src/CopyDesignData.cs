@@ -789,7 +789,7 @@ namespace Connectivity.Explorer.Document
                 // combined name.
                 if (m_applyIncrement)
                 {
-                    opNode.NewFileName = Utilities.IncrementFileName(opNode.NewFileName);
+                    opNode.NewFileName = Connectivity.Common.Utilities.IncrementFileName(opNode.NewFileName);
                 }
 
                 string tempFileName = opNode.NewFileName;

@@ -41,6 +41,8 @@ using Connectivity.Explorer.Admin;
 using Connectivity.Common.PropertySync;
 using Connectivity.Common.Vault;
 using Connectivity.Common.Logging;
+using Path = System.IO.Path;
+using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 
 namespace Connectivity.Explorer.Document
 {

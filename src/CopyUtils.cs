@@ -400,7 +400,7 @@ namespace Connectivity.Explorer.Document
                 totalSize += node.FileVersion.FileSize;
             }
 
-            downloadProgBar.Label2Text = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(totalSize));
+            downloadProgBar.Label2Text = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
 
             int filesProcessed = 0;
             foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode component in copyFiles)
@@ -496,7 +496,7 @@ namespace Connectivity.Explorer.Document
             {
                 totalSize += operationNode.FileVersion.FileSize;
             }
-            var downloadProgressText2 = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(totalSize));
+            var downloadProgressText2 = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
             progressDlgReporter.ReportProgress(0, progReporterText, progressDlgReporter.Text1, downloadProgressText2, downloadProgressText1);
 
             // Create a FileResolutionSettings object to pass to the ExecuteOperationBatch wrapper call.
@@ -724,7 +724,7 @@ namespace Connectivity.Explorer.Document
             {
                 totalSize += operationNode.FileVersion.FileSize;
             }
-            var downloadProgressText2 = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(totalSize));
+            var downloadProgressText2 = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
             progressDlgReporter.ReportProgress(0, progReporterText, progressDlgReporter.Text1, downloadProgressText2, downloadProgressText1);
 
             int filesProcessed = 0;

@@ -51,9 +51,9 @@ namespace Connectivity.Explorer.Document
             if (selectedFolder == null) return;
 
             AddFolder model = new AddFolder(selectedFolder, m_createType);
-            using (CreateFolderForm dlg = new CreateFolderForm(model))
+            using (CreateFolderForm dlg = new CreateFolderForm(model.CreatingLibrary))
             {
-                dlg.ShowDialog();
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK) model.Create(dlg.Folder);
             }
         }
 

@@ -11,7 +11,7 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Applet.Common.CommandMenu;
 using Connectivity.Common.Vault;
 using Connectivity.Services.Document.Common;
-using Connectivity.Services.Document.Folders;
+using static Connectivity.Services.Document.Folders;
 using Connectivity.Request.Document.Request.Links;
 using Connectivity.Common;
 using Connectivity.Request.Document.Construct;

@@ -12,6 +12,7 @@ using Connectivity.Services.Document;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
 namespace Connectivity.Explorer.Document
 {

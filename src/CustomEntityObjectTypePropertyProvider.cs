@@ -17,6 +17,7 @@ using Autodesk.Connectivity.WebServices;
 using Connectivity.Services.Document;
 using Connectivity.Request.Foundation.Shared;
 using Connectivity.Application.VaultBase;
+using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
 namespace Connectivity.Explorer.Document
 {

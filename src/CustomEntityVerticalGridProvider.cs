@@ -7,6 +7,7 @@ using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Requests;
 using Connectivity.Services.Document;
 using System.Collections.Generic;
+using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
 namespace Connectivity.Explorer.Document
 {

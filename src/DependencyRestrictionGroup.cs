@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Connectivity.Services.Document;
 using Connectivity.Utilities;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document
 {

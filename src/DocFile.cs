@@ -18,7 +18,7 @@ namespace Connectivity.Explorer.Document
     /// </summary>
     public class DocFile : Connectivity.Services.Document.File, IExplorerObject, IDownloadable, IUrlGenerator, IPlotable
     {
-        internal DocFile(ServerState serverState, Files fileService) : base(serverState, fileService)
+        internal DocFile(ServerState serverState, Connectivity.Services.Document.Files fileService) : base(serverState, fileService)
         {
         }
 
@@ -107,7 +107,7 @@ namespace Connectivity.Explorer.Document
             // Only the first parent folder is used, so ParentFolders must hold at least one entry.
             // For example, "$/Designs" and "a b.dwg" join to "$/Designs/a b.dwg", which UrlEncode
             // turns into "%24%2fDesigns%2fa+b.dwg".
-            string fileFullName = ParentFolders[0].FullName + "/";
+            string fileFullName = ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0].FullName + "/";
             string cryptedFileFullName = HttpUtility.UrlEncode(fileFullName + Name);
             string vaultName = VaultExplorerAppBase.Instance.VaultManager.Connection.VaultName;
             string host = VaultExplorerAppBase.Instance.VaultManager.Connection.Host;

@@ -14,7 +14,7 @@ namespace Connectivity.Explorer.Document
 
     public class DocFileVersion : FileVersion, IExplorerObject, IComparable, IDownloadable, IUrlGenerator, Connectivity.Common.BatchPlot.IPlotable
     {
-        internal DocFileVersion(ServerState serverState, Files fileService):
+        internal DocFileVersion(ServerState serverState, Connectivity.Services.Document.Files fileService):
             base (serverState, fileService)
         {
         }
@@ -144,7 +144,7 @@ namespace Connectivity.Explorer.Document
             File.GetLatestFileVersion();
             File f = File;
 
-            string folder = f.ParentFolders[0].FullName + "/";
+            string folder = f.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0].FullName + "/";
             // The folder path and name are encoded as one value, so slashes and spaces stay inside
             // the ObjectId parameter. Only the first parent folder is used.
             string encodeStr = HttpUtility.UrlEncode(folder + this.Name);

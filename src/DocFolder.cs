@@ -17,6 +17,18 @@ namespace Connectivity.Explorer.Document
 		{
 		}
 
+		public DocFolder(Connectivity.Services.Document.Folder folder) : base(folder.ServerState, null)
+		{
+		}
+
+		/// <summary>
+		/// The server folder this node shows, for the calls that take a plain folder.
+		/// </summary>
+		public Connectivity.Services.Document.Folder Folder
+		{
+			get { return this; }
+		}
+
         #region IExplorerTreenode Members
 
         /// <summary>

@@ -35,6 +35,7 @@ using Autodesk.Connectivity.Explorer.ExtensibilityTools;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.DocumentPropertyFieldHandlers;
 using Connectivity.Application.VaultBase;
+using Path = System.IO.Path;
 
 
 namespace Connectivity.Explorer.Document
@@ -59,7 +60,7 @@ namespace Connectivity.Explorer.Document
 		public DownloadManager()
 		{
 			this.m_zipstream = null;
-			m_tempDir = Utilities.GetTemporaryDirName();
+			m_tempDir = Connectivity.Common.Utilities.GetTemporaryDirName();
 		}
 		#endregion Constructors
 

@@ -276,7 +276,7 @@ namespace Connectivity.Explorer.Document
 
                 // Remove any duplicate paths that are in the excluded folders
                 pathsList.RemoveAll(f =>
-                    Utilities.DoesPathExistInGivenVaultFolders(f.VirtualPath, excludedFolders));
+                    Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(f.VirtualPath, excludedFolders));
             }
 
             return duplicateVersionPathLists;
@@ -625,8 +625,8 @@ namespace Connectivity.Explorer.Document
             {
                 // Items whose extension or folder is exempt from unique-name checks are dropped
                 // before any lookup, and they appear in no list.
-                if (Utilities.DoesFileExtensionExistInGivenExtList(node.Name, excludedExtensions) ||
-                    Utilities.DoesPathExistInGivenVaultFolders(node.VirtualPath, excludedFolders))
+                if (Connectivity.Common.Utilities.DoesFileExtensionExistInGivenExtList(node.Name, excludedExtensions) ||
+                    Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(node.VirtualPath, excludedFolders))
                     continue;
 
                 // Ordinal, case-sensitive compare: a case-only rename counts as a new name.

@@ -39,11 +39,11 @@ namespace Connectivity.Explorer.Document
                 if(context.CurrentSelectionSet.Objects.Count != 1)
                     return;
             
-                FileVersion fileVersion = Utilities.GetSingleSelectedFileVersion(context, true);
+                FileVersion fileVersion = Connectivity.Common.Utilities.GetSingleSelectedFileVersion(context, true);
                 if (!CheckForRestrictions(fileVersion))
                     return;
 
-                Folder folder = Utilities.GetFolderForSelectedFile(context, fileVersion.File, true);
+                Folder folder = Connectivity.Common.Utilities.GetFolderForSelectedFile(context, fileVersion.File, true);
                 if(folder == null)
                     return;
 
@@ -184,7 +184,7 @@ namespace Connectivity.Explorer.Document
                 commandState.Visible = true;
                 commandState.Enabled = true;
                 
-                FileVersion fileVersion = Utilities.GetSingleSelectedFileVersion(context, true);
+                FileVersion fileVersion = Connectivity.Common.Utilities.GetSingleSelectedFileVersion(context, true);
 
                 UpdateCommandState(fileVersion, ref commandState);				
             }

@@ -163,7 +163,7 @@ namespace Connectivity.Explorer.Document
 							// so the file in the working folder is left untouched.
 							ehiFileVersion.File.CheckoutLatestFileVersion(ehiFileVersion.File.ParentFolders[0],
 								System.Environment.MachineName,
-								Utilities.GetTemporaryDirName(),Utilities.ResourceUtil.GetString("editCheckoutComment"),
+								Connectivity.Common.Utilities.GetTemporaryDirName(),Utilities.ResourceUtil.GetString("editCheckoutComment"),
 								null, VaultUtils.CommandMultiSiteSyncProvider);
 							ehiFileVersion.File.UndoCheckout(null);
 							// CheckoutEditFile and UndoCheckoutEditFile act only when this record

@@ -60,7 +60,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public EditPropertiesDataModel( ArrayList fvSelectionList )
         {
-            m_tempDir = Utilities.GetTemporaryDirName();
+            m_tempDir = Connectivity.Common.Utilities.GetTemporaryDirName();
             m_fvSelectionList = fvSelectionList;
             m_nonEditableProperties = new Dictionary<string,string>();
             m_nonEditableProperties.Add(PROP_DATABASE_ID, string.Empty);
@@ -386,9 +386,9 @@ namespace Connectivity.Explorer.Document
                 }
                 else
                 {
-                    string name = fv.File.ParentFolders[0].FullName + "/" + fv.File.Name;
+                    string name = fv.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0].FullName + "/" + fv.File.Name;
                     EditPropertiesPluginOperationNode opNode = new EditPropertiesPluginOperationNode(fv, name);
-                    opNode.Folder = fv.File.ParentFolders[0];
+                    opNode.Folder = fv.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
 
                     bool okToReserveFile = PrecheckReserveFile(fv, ref fileRestrictions);
 
@@ -437,7 +437,7 @@ namespace Connectivity.Explorer.Document
 
             foreach (FileVersion fv in m_fvSelectionList)
             {
-                Folder folder = fv.File.ParentFolders[0];
+                Folder folder = fv.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
                 // This node is never used; AddFile builds its own from the first parent folder.
                 EditPropertiesPluginOperationNode opNode = new EditPropertiesPluginOperationNode(fv, null);
                 opNode.Folder = folder;
@@ -541,7 +541,7 @@ namespace Connectivity.Explorer.Document
  
             string text1 = string.Format(Utilities.ResourceUtil.GetString("downloadDirCreationHelperDownloadBarTitle"), "0", "1", totalDownloads.ToString());
             string text3 = Utilities.ResourceUtil.GetString("downloadDirCreationHelperDownloadBarLabel3");
-            string totalSizeString = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Utilities.GenerateProgressBarTotalSizeString(totalSize));
+            string totalSizeString = string.Format(Utilities.ResourceUtil.GetString("downAndUploadProgressBarTotalSizeLabel"), Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
             progressBar.ReportProgress(0, text1, progressBar.Text1, totalSizeString, text3);
 
 
@@ -743,7 +743,7 @@ namespace Connectivity.Explorer.Document
             m_checkedInFiles = checkedInFiles;
             // The temp folder is deleted whatever the check-in result, so downloaded copies do not
             // outlive this call.
-            Utilities.DeleteTempDirectory(m_tempDir);
+            Connectivity.Common.Utilities.DeleteTempDirectory(m_tempDir);
 
             // Returns the checked-out files whose master id is not in the checked-in list.
             return GetFilesFailedCheckin(checkedInFiles);
@@ -1037,7 +1037,7 @@ namespace Connectivity.Explorer.Document
                     opNode.FileVersion.File.CheckoutLatestFileVersion(
                         opNode.Folder,
                         System.Environment.MachineName,
-                        Utilities.GetTemporaryDirName(),
+                        Connectivity.Common.Utilities.GetTemporaryDirName(),
                         Utilities.ResourceUtil.GetString("propertyEditComment"),
                         null, VaultUtils.CommandMultiSiteSyncProvider);
 

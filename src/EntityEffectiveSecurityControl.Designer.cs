@@ -32,7 +32,7 @@ namespace Connectivity.Explorer.Document
             this.m_securityModeLabel = new DevExpress.XtraEditors.LabelControl();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.m_securityModeComboBox = new DevExpress.XtraEditors.ComboBoxEdit();
-            this.m_userEffectiveControl = new UserEffectiveControl();
+            this.m_userEffectiveControl = new UserAndGroupControl();
             this.tableLayoutPanel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.m_securityModeComboBox.Properties)).BeginInit();
             this.SuspendLayout();
@@ -83,6 +83,6 @@ namespace Connectivity.Explorer.Document
         private DevExpress.XtraEditors.LabelControl m_securityModeLabel;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
         private DevExpress.XtraEditors.ComboBoxEdit m_securityModeComboBox;
-        private UserEffectiveControl m_userEffectiveControl;
+        private UserAndGroupControl m_userEffectiveControl;
     }
 }

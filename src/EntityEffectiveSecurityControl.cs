@@ -220,7 +220,7 @@ namespace Connectivity.Explorer.Document
             m_securityModeComboBox.Visible = m_viewModel.SupportsSecurityMode;
 
             m_userEffectiveControl.InitializeControl();
-            m_userEffectiveControl.OnACEListChanged += new UserEffectiveControl.ACEListChangedEventHandler(ACEListChanged);
+            m_userEffectiveControl.OnACEListChanged += new UserAndGroupControl.ACEListChangedEventHandler(ACEListChanged);
 
             // The items are filled only when the mode controls are shown; OnVisibleChanged
             // rebuilds them on every showing anyway.
@@ -285,7 +285,7 @@ namespace Connectivity.Explorer.Document
                 m_securityModeComboBox.Enabled = m_securityModeComboBox.Properties.Items.Count > 1;
 
                 // The grid stays disabled in every mode.
-                m_userEffectiveControl.SetGridEnable(false);
+                m_userEffectiveControl.SetGridEnable(false, false);
                 UpdateButtons();
             }
         }
@@ -324,7 +324,7 @@ namespace Connectivity.Explorer.Document
 
                 UpdateEffectiveSecurity();
                 UpdateButtons();
-                m_userEffectiveControl.SetGridEnable(false);
+                m_userEffectiveControl.SetGridEnable(false, false);
             }
         }
     }

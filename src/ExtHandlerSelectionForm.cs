@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Connectivity.Common;
 using Connectivity.Utilities;
 using Connectivity.Explorer.Framework;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document
 {

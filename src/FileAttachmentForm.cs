@@ -61,7 +61,7 @@ namespace Connectivity.Explorer.Document
 		{
 			// The list of file/version-and-pin entries is turned into a hashtable, which is the
 			// form the control's SetFiles takes.
-			Hashtable filesHash = Utilities.TransformArrayListFVPtoHashFVP(fileNumbersAndPins);
+			Hashtable filesHash = Connectivity.Common.Utilities.TransformArrayListFVPtoHashFVP(fileNumbersAndPins);
 			m_fileAttachmentControl.SetFiles(filesHash);
 		}
 

@@ -13,6 +13,7 @@ using Connectivity.Services.Document;
 using Connectivity.Utilities;
 using Connectivity.Common;
 using System.Drawing;
+using Connectivity.Explorer.Document.Utilities;
 
 
 namespace Connectivity.Explorer.Document
@@ -372,7 +373,7 @@ namespace Connectivity.Explorer.Document
 
             catch (SoapException ex)
             {
-                string errorcode= Utilities.GetExceptionErrorCode (ex);
+                string errorcode= Connectivity.Common.Utilities.GetExceptionErrorCode (ex);
                 // These two server error codes mean content indexing is unavailable; each has its
                 // own resource message keyed by the code.
                 if (errorcode=="1105" || errorcode=="1106")

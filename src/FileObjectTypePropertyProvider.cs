@@ -923,7 +923,7 @@ namespace Connectivity.Explorer.Document
 										// check-out it takes two, the user name and then the date.
 										// The resource strings must use placeholders that match
 										// these arguments.
-										strTip = String.Format( metaData.DataTip, Utilities.FormatDateTime(currentVersion.CreateDate));
+										strTip = String.Format( metaData.DataTip, Connectivity.Common.Utilities.FormatDateTime(currentVersion.CreateDate));
 										break;
 									//O status
 									case "OI":
@@ -933,7 +933,7 @@ namespace Connectivity.Explorer.Document
 									case "OX":
 									case "OF":
 									case "OL":
-										strTip = String.Format( metaData.DataTip, currentVersion.CreateUserName, Utilities.FormatDateTime(currentVersion.CreateDate));
+										strTip = String.Format( metaData.DataTip, currentVersion.CreateUserName, Connectivity.Common.Utilities.FormatDateTime(currentVersion.CreateDate));
 										break;
 									default:
 										strTip = metaData.DataTip;

@@ -14,7 +14,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Currency;
 using Autodesk.DataManagement.Client.Framework.Forms;
-using Autodesk.DataManagement.Client.Framework.Vault.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Vault.Forms.Library;
 using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Framework.Services;
@@ -52,6 +52,7 @@ using Environment = System.Environment;
 using File = System.IO.File;
 
 using FileAcquisitionArg = Autodesk.DataManagement.Client.Framework.Forms.Services.FileAcquisitionArg;
+using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
 namespace Connectivity.Explorer.Document
 {
@@ -87,7 +88,7 @@ namespace Connectivity.Explorer.Document
                 m_gridView.OptionsSelection.MultiSelect = true;
                 m_gridView.OptionsCustomization.AllowColumnMoving = true;
                 m_gridView.OptionsView.ColumnAutoWidth = true;
-                m_gridView.OptionsView.ShowButtonMode = ShowButtonModeEnum.ShowOnlyInEditor;
+                m_gridView.OptionsView.ShowButtonMode = DevExpress.XtraGrid.Views.Base.ShowButtonModeEnum.ShowOnlyInEditor;
                 m_gridView.Images = this.m_imageInfoList.ImageList;
                 m_gridView.RowHeight = 20;
 

@@ -29,6 +29,7 @@ using Connectivity.Request.Document.Commands;
 using Connectivity.Request.Vault;
 using Connectivity.Request.Vault.Currency;
 using Autodesk.DataManagement.Client.Framework.Forms;
+using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 namespace Connectivity.Explorer.Document
 {

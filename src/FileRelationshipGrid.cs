@@ -20,7 +20,7 @@ using DevExpress.XtraBars;
 
 using Autodesk.DataManagement.Client.Framework;
 using Autodesk.DataManagement.Client.Framework.Forms;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 using Autodesk.DataManagement.Client.Framework.Vault.Library;
 using Autodesk.DataManagement.Client.Framework.Vault.Settings;
@@ -33,6 +33,7 @@ using Connectivity.Explorer.Framework.Services;
 using Connectivity.Request.Common.DataType;
 using Connectivity.Request.Foundation.Currency;
 using Newtonsoft.Json;
+using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 namespace Connectivity.Explorer.Document
 {

@@ -108,7 +108,7 @@ namespace Connectivity.Explorer.Document
 				commandState.Enabled = false;
 				return;
 			}
-			if(Utilities.HasInvalidObjsInSelectionList(context))
+			if(Connectivity.Common.Utilities.HasInvalidObjsInSelectionList(context))
 			{
 				commandState.Enabled = false;
 				return;

@@ -7,7 +7,7 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Foundation;
 using Connectivity.Services.Document;
-using AppLocalizer = Connectivity.Explorer.Document.Resources.Resource;
+using AppLocalizer = Connectivity.Explorer.Document.Resource;
 
 namespace Connectivity.Explorer.Document
 {

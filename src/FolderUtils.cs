@@ -242,7 +242,7 @@ namespace Connectivity.Explorer.Document
             }
             // Only the first parent folder is used, so a file shared into several folders resolves
             // against one of them.
-            string fileParentFolder = filePathTo.ParentFolders[0].FullName;
+            string fileParentFolder = filePathTo.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0].FullName;
             string relativePath = string.Empty;
             // This is a plain prefix test, so "$/AB" counts as inside "$/A" and leaves a remainder
             // of "B".

@@ -4,10 +4,11 @@ using System.Windows.Forms;
 using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
-using Connectivity.Services.Document.File;
+using static Connectivity.Services.Document.File;
 using Connectivity.Utilities;
 using Connectivity.Explorer.Document.OfflineSync;
 using Connectivity.Common.Vault;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document
 {

@@ -62,7 +62,7 @@ namespace Connectivity.Explorer.Document
                 if (fvSelectionSet.Count > 0)
                 {
                     FileVersion fv = fvSelectionSet[0] as FileVersion;
-                    activeFolder = fv.File.ParentFolders[0];
+                    activeFolder = fv.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
                 }
             }
 
@@ -159,7 +159,7 @@ namespace Connectivity.Explorer.Document
                 return;
             }
 
-            if (Utilities.HasInvalidObjsInSelectionList(context))
+            if (Connectivity.Common.Utilities.HasInvalidObjsInSelectionList(context))
             {
                 commandState.Enabled = false;
                 return;

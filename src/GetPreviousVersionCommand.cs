@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document
 			{
 				// The selection came from the navigation window, so the first of the file's parent
 				// folders is used when it has several.
-				parentFolder = file.File.ParentFolders[0];
+				parentFolder = file.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
 			}
 			else if (context.NavSelectionSet != null && context.NavSelectionSet.Objects.Count == 1)
 			{
@@ -118,7 +118,7 @@ namespace Connectivity.Explorer.Document
 				return;
 			}
 
-            FileVersion selFile = Utilities.GetSingleSelectedFileVersion(context, true);
+            FileVersion selFile = Connectivity.Common.Utilities.GetSingleSelectedFileVersion(context, true);
             if (selFile == null)
             {
                 commandState.Enabled = false;

@@ -10,6 +10,7 @@ using DevExpress.XtraEditors.Repository;
 using Microsoft.Win32;
 
 using Utilities;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document
 {

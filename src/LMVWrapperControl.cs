@@ -18,6 +18,7 @@ namespace Connectivity.Explorer.Document
     using Connectivity.Explorer.Framework;
     using DataManagement.Common.Logging;
     using Connectivity.Application.VaultBase;
+    using Path = System.IO.Path;
 
     internal class LMVWrapperControl: IDisposable
     {

@@ -9,7 +9,7 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Request.Foundation;
 using Connectivity.Explorer.Foundation.ExtensionMethods;
 using Connectivity.Request.Foundation.Currency.Context;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Connectivity.Explorer.Document;
 using Common = Connectivity.Common;
 using Connectivity.Common;

@@ -1,7 +1,7 @@
 using Autodesk.DataManagement.Client.Framework;
 using Connectivity.Explorer.Document.ExplorerDialogs.Rename;
 using Connectivity.Explorer.Document.UIModel;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Settings;
 using Connectivity.Request.Foundation;

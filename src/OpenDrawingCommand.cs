@@ -20,6 +20,7 @@ using Connectivity.Application.VaultBase;
 using IFolder = Autodesk.Connectivity.WebServices.Folder;
 using File = Connectivity.Services.Document.File;
 using FileIteration = Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.FileIteration;
+using ConnectionManager = Connectivity.Application.VaultBase.ConnectionManager;
 
 namespace Connectivity.Explorer.Document
 {
@@ -111,7 +112,7 @@ namespace Connectivity.Explorer.Document
                 if (drwFileVersion == null)
                     return;
 
-                Connectivity.Services.Document.Folder drwFolder = Utilities.GetFolderForSelectedFile(context, drwFileVersion.File, true);
+                Connectivity.Services.Document.Folder drwFolder = Connectivity.Common.Utilities.GetFolderForSelectedFile(context, drwFileVersion.File, true);
 
                 // Vault Office shows the drawing in a viewer window instead of opening it, so no
                 // latest-version lookup or update list applies.

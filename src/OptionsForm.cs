@@ -872,7 +872,7 @@ namespace Connectivity.Explorer.Document
         
         private void LoadDistributedSettingsFromLocal()
         {
-            this.m_largeIconsCheckBox.Checked = Connectivity.Explorer.Document.Objects.UseLargeStatusIcons.Setting;
+            this.m_largeIconsCheckBox.Checked = Connectivity.Explorer.Document.UseLargeStatusIcons.Setting;
             this.m_wflInTitleCheckBox.Checked = ShowWorkingFolderInTitleBar.Setting;
             File.Attributes hiddenAttr = HiddenFilesVisibility.Setting;
             if (hiddenAttr == File.Attributes.Hidden)
@@ -1175,10 +1175,10 @@ namespace Connectivity.Explorer.Document
                 }
             }
             bool changed = false;
-            if (Connectivity.Explorer.Document.Objects.UseLargeStatusIcons.Setting != this.m_largeIconsCheckBox.Checked)
+            if (Connectivity.Explorer.Document.UseLargeStatusIcons.Setting != this.m_largeIconsCheckBox.Checked)
             {
                 changed = true;
-                Connectivity.Explorer.Document.Objects.UseLargeStatusIcons.Setting = this.m_largeIconsCheckBox.Checked;
+                Connectivity.Explorer.Document.UseLargeStatusIcons.Setting = this.m_largeIconsCheckBox.Checked;
             }
             if (ShowWorkingFolderInTitleBar.Setting != this.m_wflInTitleCheckBox.Checked)
             {

@@ -40,7 +40,8 @@ namespace Connectivity.Explorer.Document
             Ignore = 4,
             Replace = 8, 
             Move = 0x00000016, 
-            Rename = 0x00000032
+            Rename = 0x00000032,
+            Update, Checkin, Exclude, CopyDesign
         }
 
         public enum GenCopyFileName
@@ -183,7 +184,7 @@ namespace Connectivity.Explorer.Document
                 return false;
 
             System.String nameOfDWF = FileVersion.Name;
-            if (!Utilities.CheckForVisualizationFileExtension(nameOfDWF))
+            if (!Connectivity.Common.Utilities.CheckForVisualizationFileExtension(nameOfDWF))
                 return false;
 
             List<PluginOperationNode> parents = ParentDependencies;

@@ -7,6 +7,7 @@ namespace Connectivity.Explorer.Document
     {
         None, // Not Determined; Default.
         ResetParents, // Walk to all parents to reset code state before rename
-        ResetChildren // Check-up all children to reset all code state after a rename
+        ResetChildren, // Check-up all children to reset all code state after a rename
+        PromoteDocAction, DemoteDocAction
     }
 }

@@ -26,6 +26,7 @@ using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using Connectivity.Proxies.Document;
 using Utilities;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document
 {

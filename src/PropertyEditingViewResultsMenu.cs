@@ -333,7 +333,7 @@ namespace Connectivity.Explorer.Document
 					commandState.Enabled = false;
 					return;
 				}
-				else if(Utilities.HasInvalidObjsInSelectionList(context))
+				else if(Connectivity.Common.Utilities.HasInvalidObjsInSelectionList(context))
 				{
 					commandState.Enabled = false;
 					return;

@@ -1,5 +1,5 @@
 using System;
-using Connectivity.Services.Document.File.Property;
+using static Connectivity.Services.Document.File.Property;
 
 namespace Connectivity.Explorer.Document
 {

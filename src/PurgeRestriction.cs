@@ -1,6 +1,7 @@
 using Connectivity.Services.Document.Purge;
 using Connectivity.Explorer.Framework;
 using Connectivity.Utilities;
+using Connectivity.Explorer.Document.Utilities;
 
 
 namespace Connectivity.Explorer.Document

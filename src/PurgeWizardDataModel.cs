@@ -363,7 +363,7 @@ namespace Connectivity.Explorer.Document
             }
             catch ( SoapException se )
             {                
-                String errorCode = Utilities.GetExceptionErrorCode(se);				
+                String errorCode = Connectivity.Common.Utilities.GetExceptionErrorCode(se);				
 				if (errorCode == "303")
 				{					
 					isPermitted = false;

@@ -20,9 +20,10 @@ using Connectivity.Request.Document.VaultServices;
 using System.Windows.Forms;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties.Forms.Navigation;
 using Autodesk.DataManagement.Client.Framework.Forms.Currency;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using System.Resources;
 using WW = Autodesk.Connectivity.WebServices;
+using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
 namespace Connectivity.Explorer.Document
 {

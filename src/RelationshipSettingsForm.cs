@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Connectivity.Services.Document.FileVersion;
+using static Connectivity.Services.Document.FileVersion;
 namespace Connectivity.Explorer.Document
 {
 	/// <summary>

@@ -593,8 +593,8 @@ namespace Connectivity.Explorer.Document
                             if ((record != null) &&
                                 (record.FullNewName.Length > 0) &&
                                 (record.NewName.Length > 0) && // skip the files with the new scheme but not generated yet.
-                                !Utilities.DoesFileExtensionExistInGivenExtList(record.FullNewName, extensionsToExclude) &&
-                                !Utilities.DoesPathExistInGivenVaultFolders(file.VirtualPath.FolderPath, excludedFolderList))
+                                !Connectivity.Common.Utilities.DoesFileExtensionExistInGivenExtList(record.FullNewName, extensionsToExclude) &&
+                                !Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(file.VirtualPath.FolderPath, excludedFolderList))
                             {
                                 newNameCollection.Add(record.FullNewName);
                                 oldNameCollection.Add(file.FileVersion.Name);

@@ -1027,7 +1027,7 @@ namespace Connectivity.Explorer.Document
             int progressBarValue = 0;
             string progressDlgBoxTitle = string.Format(Resource.downloadProgressReporterTitle, 0, 1, totalFileCount);
             string progressDlgBoxText = Resource.downloadInProgressPleaseWait;
-            string progressDlgBoxTotalSize = string.Format(Resource.progressReporterTotalSizeLabel, Utilities.GenerateProgressBarTotalSizeString(totalSize));
+            string progressDlgBoxTotalSize = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
             string progressDlgBoxDownloadLabel = string.Empty;
 
             vpListEnum = vpList.GetEnumerator();

@@ -735,7 +735,7 @@ namespace Connectivity.Explorer.Document
 				record.NewName = prefix + record.NewName + suffix;
 				if (controller.Options.IncrementChecked)
 				{
-					record.NewName = Utilities.IncrementFileName(record.NewName);
+					record.NewName = Connectivity.Common.Utilities.IncrementFileName(record.NewName);
 				}
 			}
 

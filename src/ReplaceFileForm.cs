@@ -719,7 +719,7 @@ namespace Connectivity.Explorer.Document
                     (explorerObject as FileVersion);
                 if (bUpdateFolder)
                 {
-                    m_folder = selection.File.ParentFolders[0];
+                    m_folder = selection.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
                     OnFolderChange();
                 }
                 m_textFileNames.AddSelection(selection);
@@ -730,7 +730,7 @@ namespace Connectivity.Explorer.Document
                     (explorerObject as File);
                 if (bUpdateFolder)
                 {
-                    m_folder = selection.ParentFolders[0];
+                    m_folder = selection.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0];
                     OnFolderChange();
                 }
                 m_textFileNames.AddSelection(selection.FileVersion);

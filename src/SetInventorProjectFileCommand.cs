@@ -73,7 +73,7 @@ namespace Connectivity.Explorer.Document
             if (selected is FileExplorerObject || selected is FileVersionExplorerObject)
             {
                 // Get the single selected file and parentFolder file.
-                Utilities.GetSingleSelectedFileAndParentFolder(context, true, out nextFile, out folder);
+                Connectivity.Common.Utilities.GetSingleSelectedFileAndParentFolder(context, true, out nextFile, out folder);
             } 
             else
             {

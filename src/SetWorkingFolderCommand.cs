@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Autodesk.DataManagement.Client.Framework.Forms.Dialogs;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Connectivity.Common.Vault;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
@@ -90,7 +90,7 @@ namespace Connectivity.Explorer.Document
                 if (folderBrowserDialogEx.ShowDialog(null) == DialogResult.OK)
                 {
                     // Paths that fail validation or sit under Autodesk Drive control are refused.
-                    if (Utilities.IsFolderValid(folderBrowserDialogEx.SelectedPath) && 
+                    if (Connectivity.Common.Utilities.IsFolderValid(folderBrowserDialogEx.SelectedPath) && 
 						!AutodeskDriveUtils.IsPathUnderAutodeskDriveControl(folderBrowserDialogEx.SelectedPath))
                     {
                         currentWorkingFolder.Add(ConnectionManager.Instance.Connection, strLocalPath, folderBrowserDialogEx.SelectedPath);

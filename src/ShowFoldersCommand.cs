@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Explorer.Framework;

@@ -1,4 +1,4 @@
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Forms.Settings;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;

@@ -108,7 +108,7 @@ namespace Connectivity.Explorer.Document
             for (int i = 0; i < parentFolders.Count; i++)
             {
                 List<Folder> parentFolder = parentFolders[i];
-                if (parentFolder.Any(fldr => folders.Any(folder => folder.Id == fldr.Id) || Utilities.DoesPathExistInGivenVaultFolders(fldr.FullName, folders.ToList())))
+                if (parentFolder.Any(fldr => folders.Any(folder => folder.Id == fldr.Id) || Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(fldr.FullName, folders.ToList())))
                     nestedDsgnFiles.Add(filesToConsider[i]);
             }
 

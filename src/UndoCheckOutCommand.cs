@@ -269,7 +269,7 @@ namespace Connectivity.Explorer.Document
                         progressBar.Text3 = Resource.undocheckoutBarLabel3;
                         progressBar.Text2 =
                             string.Format(Resource.undocheckoutProgressBarTotalSizeLabel,
-                            Utilities.GenerateProgressBarTotalSizeString(data.TotalSize)
+                            Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(data.TotalSize)
                             );
 
                         progressBar.DoWork += new DoWorkEventHandler(m_progressBar_DoWork);

@@ -316,7 +316,7 @@ namespace Connectivity.Explorer.Document
                 MarkVisualizationVerified(m_specifiedFileVersion);
 
             // The refresh runs whether or not the status was changed.
-            Utilities.ForceFileRefresh(context, new FileExplorerObject(m_specifiedFileVersion.File));
+            Connectivity.Common.Utilities.ForceFileRefresh(context, new FileExplorerObject(m_specifiedFileVersion.File));
         }
 
         /// <summary>

@@ -181,7 +181,7 @@ namespace Connectivity.Explorer.Document
 
             // Always refreshes the file that owns the viewed version, whatever happened with the
             // DWFs above.
-            Utilities.ForceFileRefresh(context, new FileExplorerObject(m_specifiedFileVersion.File));
+            Connectivity.Common.Utilities.ForceFileRefresh(context, new FileExplorerObject(m_specifiedFileVersion.File));
 
         }
 

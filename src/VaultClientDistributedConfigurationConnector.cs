@@ -7,7 +7,7 @@ using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 
 using Autodesk.DataManagement.Client.Framework.Forms.Currency;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 using Autodesk.DataManagement.Client.Framework.Services;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities;
@@ -164,7 +164,7 @@ namespace Connectivity.Explorer.Document
         private List<DistributedConfigurationItem> GetOpenBehaviorsDistributedConfigurationItemsList()
         {
             List<DistributedConfigurationItem> list = new List<DistributedConfigurationItem>();
-            Connectivity.Explorer.Document.ViewModel.FileOpenBehavior fileOpenBehavior = new Connectivity.Explorer.Document.ViewModel.FileOpenBehavior();
+            Connectivity.Explorer.Document.FileOpenBehavior fileOpenBehavior = new Connectivity.Explorer.Document.FileOpenBehavior();
 
             if (FilePreviewerManager.Instance.InstalledPreviewers != null)
             {

@@ -12,8 +12,7 @@ using Autodesk.DataManagement.Client.Library;
 using Resource = Connectivity.Explorer.Document.Properties.Resources;
 
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Extensibility.FileExplorer;
-using Connectivity.Explorer.Document.AddFilesForm;
-using Connectivity.Explorer.Document.AddFilesForm.Controls;
+using static Connectivity.Explorer.Document.AddFilesForm;
 using Connectivity.Services.Document;
 using Connectivity.Request.Document;
 using DevExpress.XtraEditors;

@@ -5,7 +5,7 @@ using System.Text;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document;
 using Connectivity.Common.Vault;
-using Connectivity.Services.Document.Folders;
+using static Connectivity.Services.Document.Folders;
 
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Document.Construct;

@@ -29,6 +29,7 @@ namespace Connectivity.Explorer.Document.Admin
    using Connectivity.Explorer.Document;
    using Connectivity.Explorer.Framework;
    using Connectivity.Explorer.Framework.Icons;
+   using Resource = Connectivity.Explorer.Document.Resource;
 
    /// <summary>
    /// The Options form displays all of our configurable options to the user, and provides 

@@ -17,7 +17,7 @@ using Connectivity.Explorer.Foundation.Controls;
 using Connectivity.Request.Foundation.Currency;
 
 using Autodesk.DataManagement.Client.Framework.Forms;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Forms.Interfaces;
 using Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 using Connectivity.Explorer.Framework;

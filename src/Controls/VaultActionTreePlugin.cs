@@ -21,7 +21,7 @@ using Connectivity.Explorer.Framework.Util;
 using Connectivity.Explorer.Document;
 using Connectivity.Common;
 using Autodesk.DataManagement.Client.Framework;
-using Autodesk.DataManagement.Client.Framework.Forms.Library;
+using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common.Vault;
 using Connectivity.Request.Runtime;

@@ -16,7 +16,7 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Document.AddFilesForm;
+using static Connectivity.Explorer.Document.AddFilesForm;
 
 namespace Connectivity.Explorer.Document.Controls
 {

@@ -9,6 +9,7 @@ using Connectivity.Explorer.Framework;
 using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Common.Vault.Interfaces.ShareView;
+using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 
 namespace Connectivity.Explorer.Document.Dialogs
 {

@@ -3,7 +3,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Currency;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Dialogs;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Models;
-using Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings.SelectEntitySettings;
+using static Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings.SelectEntitySettings; using IEntity = Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.IEntity;
 using Connectivity.Application.VaultBase;
 using Connectivity.ClientShared.Doc.Presentation.WPF.ViewModel;
 using Connectivity.ClientShared.Doc.Request.Util;

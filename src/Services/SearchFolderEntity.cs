@@ -7,6 +7,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using Autodesk.DataManagement.Client.Framework.Currency;
 using Autodesk.DataManagement.Client.Framework.Vault.Library;
 using Connectivity.Explorer.Framework;
+using ImageInfo = Connectivity.Request.Foundation.Currency.ImageInfo;
 
 namespace Connectivity.Explorer.Document.Services
 {

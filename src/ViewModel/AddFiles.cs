@@ -7,12 +7,13 @@ using Connectivity.Services.Document;
 using Autodesk.DataManagement.Client.Framework.Currency;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Autodesk.DataManagement.Client.Framework.Internal;
-using Connectivity.Explorer.Document.AddFilesForm;
+using static Connectivity.Explorer.Document.AddFilesForm;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Common;
 using static Connectivity.Request.Document.Request.ExtensionHandler.CommandValidator;
 using FileClassification = Autodesk.Connectivity.WebServices.FileClassification;
+using Connectivity.Explorer.Document.Utilities;
 
 namespace Connectivity.Explorer.Document.ViewModel
 {
@@ -564,9 +565,9 @@ namespace Connectivity.Explorer.Document.ViewModel
             //Add duplicate files to the file names that will be checked
             foreach (AddFilesVaultHierarchyItem ahi in m_filesToAdd)
             {
-                if (!Utilities.DoesFileExtensionExistInGivenExtList(ahi.Name, ignoredExtensions))
+                if (!Connectivity.Common.Utilities.DoesFileExtensionExistInGivenExtList(ahi.Name, ignoredExtensions))
                 {
-                    if (!Utilities.DoesPathExistInGivenVaultFolders(ahi?.ParentFolder?.Folder?.FullName, ignoredFolders))
+                    if (!Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(ahi?.ParentFolder?.Folder?.FullName, ignoredFolders))
                     {
                         fileNamesToCheck.Add(ahi.Name);
                         fileFullPathsToCheck.Add(ahi.LocalPath);

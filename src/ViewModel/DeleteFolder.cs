@@ -66,7 +66,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             cwf.Clear(ConnectionManager.Instance.Connection, m_folder.FullName);
             // The false argument is passed as it stands; which subfolders come back depends on the
             // wrapper, so deeper levels are cleared only if it returns them.
-            Folder[] subFolders = RequestWrapper.GetFoldersRequestWrapper(m_folder, false);
+            System.Collections.Generic.List<Folder> subFolders = RequestWrapper.GetFoldersRequestWrapper(m_folder, false);
 			foreach (Folder subFolder in subFolders)
 			{
                 cwf.Clear(ConnectionManager.Instance.Connection, subFolder.FullName);

@@ -18,6 +18,7 @@ using static Connectivity.Request.Foundation.Requests.GetCategoriesAssignedToEnt
 namespace Connectivity.Explorer.Document.ViewModel
 {
     using EDataType = PropertyDefinition.EDataType;
+    using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
     /// <summary>
     /// Holds one edit or resync session over a set of entities. It reserves them, keeps the pending

@@ -5,7 +5,7 @@ namespace Connectivity.Explorer.Document.ViewModel
     using System.Windows.Forms;
     using System.Linq;
     using System.IO;
-    using Autodesk.DataManagement.Client.Framework.Forms.Library;
+    using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
     using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
     using Connectivity.Explorer.Document.Extensibility;
     using Connectivity.Request.Document.Currency.ExtensionHandler;

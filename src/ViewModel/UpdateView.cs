@@ -470,7 +470,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                 DuplicateFileUtil.GetUniqueFileNameExcludedFolders();
 
             // Only the first parent folder is checked against the excluded folders.
-            if (Utilities.DoesPathExistInGivenVaultFolders(
+            if (Connectivity.Common.Utilities.DoesPathExistInGivenVaultFolders(
                 RequestWrapper.GetParentFolders(m_fileVersion.File)[0].FullName,
                 uniqueFileNameRestrictionExcludedFolders
             ))
@@ -504,7 +504,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                 }
 
                 // Files whose extension is on the excluded list are not checked for uniqueness.
-                if (!fileName.Equals(string.Empty) && !Utilities.DoesFileExtensionExistInGivenExtList(fileName, excludedDwfTypeMappingList))
+                if (!fileName.Equals(string.Empty) && !Connectivity.Common.Utilities.DoesFileExtensionExistInGivenExtList(fileName, excludedDwfTypeMappingList))
                 {
                     dwfFileNames.Add(fileName);
                 }

@@ -167,7 +167,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             bIsMessage = false;
 
             // check file extension. if PU is being viewed, do not throw warning, since its not essential.
-            if (Utilities.CheckForVisualizationFileExtension(fileVersion.Name))
+            if (Connectivity.Common.Utilities.CheckForVisualizationFileExtension(fileVersion.Name))
                 return string.Empty;
 
             // Get associated vizualization attachment fileversion.
