@@ -33,7 +33,7 @@ using Connectivity.Services.Job;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Results;
 using Connectivity.Explorer.ConnectedDrive;
 using ConnectivityFile = Connectivity.Services.Document.File;
-using static Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode;
+using static Connectivity.Explorer.Document.PluginOperationNode;
 using Connectivity.Resolve.ResolveHelper;
 using static Connectivity.Request.Document.Currency.VirtualFolder;
 using Autodesk.DataManagement.Client.Framework;

@@ -110,7 +110,7 @@ namespace Connectivity.Explorer.Document
         /// parent or child perspectives.
         /// </summary>
         public static bool ValidateDependencies(
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode,
+            Connectivity.Explorer.Document.PluginOperationNode opNode,
             long replaceFileVersionId)
         {
 
@@ -125,14 +125,14 @@ namespace Connectivity.Explorer.Document
         /// Check to see if replacement file is an acceptable candidate from child perspective.
         /// </summary>
         public static bool ValidateChildDependencies(
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode,
+            Connectivity.Explorer.Document.PluginOperationNode opNode,
             long replaceFileVersionId)
         {
             // Walks the whole child subtree depth-first and stops at the first match. An empty
             // child list returns true.
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginVersionDependency> childDepList = opNode.ChildDependencies;
+            List<Connectivity.Explorer.Document.PluginVersionDependency> childDepList = opNode.ChildDependencies;
 
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginVersionDependency dep in childDepList)
+            foreach (Connectivity.Explorer.Document.PluginVersionDependency dep in childDepList)
             {
                 // A child's MasterId is compared with the id passed in, so callers must pass a
                 // master id for the comparison to match.
@@ -157,15 +157,15 @@ namespace Connectivity.Explorer.Document
         /// Check to see if replacement file is an acceptable candidate from parent perspective.
         /// </summary>
         public static bool ValidateParentDependencies(
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode,
+            Connectivity.Explorer.Document.PluginOperationNode opNode,
             long replaceFileVersionId)
         {
             //If a matching partent dependency exists, return false
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> parentDepList = opNode.ParentDependencies;
+            List<Connectivity.Explorer.Document.PluginOperationNode> parentDepList = opNode.ParentDependencies;
 
             // Walks every ancestor through ParentDependencies. The first match anywhere up the
             // chain rejects the replacement.
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode pNode in parentDepList)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode pNode in parentDepList)
             {
                 if (pNode.FileVersion.MasterId == replaceFileVersionId)
                 {
@@ -186,21 +186,21 @@ namespace Connectivity.Explorer.Document
         /// value show as an empty string.
         /// </summary>
         public static string OperationTypeToString(
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType type)
+            Connectivity.Explorer.Document.PluginOperationNode.FileOperationType type)
         {
             switch (type)
             {
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Copy:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Copy:
                     return Resource.Copy;
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Reuse_File:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Reuse_File:
                     return Resource.Reuse;
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Ignore:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Ignore:
                     return Resource.Ignore;
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Replace:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Replace:
                     return Resource.Replace;
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.None:
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Check_Only:
-                case Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Delete:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.None:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Check_Only:
+                case Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Delete:
                 default:
                     return String.Empty;
             }
@@ -209,10 +209,10 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// A node with no child dependencies returns true, because the check passes vacuously.
         /// </summary>
-        public static bool IsAllChildrenSameState(Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode parentNode,
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType state)
+        public static bool IsAllChildrenSameState(Connectivity.Explorer.Document.PluginOperationNode parentNode,
+            Connectivity.Explorer.Document.PluginOperationNode.FileOperationType state)
         {
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginVersionDependency child in parentNode.ChildDependencies)
+            foreach (Connectivity.Explorer.Document.PluginVersionDependency child in parentNode.ChildDependencies)
             {
                 if (child.OperationNode.OperationType != state)
                     return false;
@@ -225,7 +225,7 @@ namespace Connectivity.Explorer.Document
         /// Returns true only when the user cancels or answers No. An empty result list, or a list
         /// with no failed statuses, shows no dialog and returns false.
         /// </summary>
-        public static bool ShowRestrictions(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginStatus> copyResults,
+        public static bool ShowRestrictions(List<Connectivity.Explorer.Document.PluginStatus> copyResults,
             string title, string infoText, string questionText, string listText)
         {
             // Show the restrictions dialog
@@ -233,7 +233,7 @@ namespace Connectivity.Explorer.Document
             System.Collections.ArrayList list = new System.Collections.ArrayList();
             if (copyResults.Count > 0)
             {
-                foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginStatus status in copyResults)
+                foreach (Connectivity.Explorer.Document.PluginStatus status in copyResults)
                 {
                     if (!status.Success)
                     {
@@ -379,7 +379,7 @@ namespace Connectivity.Explorer.Document
         }
 
         /// Download the PluginOperationNodes for copyFiles
-        public static bool DownloadFiles(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> copyFiles,
+        public static bool DownloadFiles(List<Connectivity.Explorer.Document.PluginOperationNode> copyFiles,
             Connectivity.Explorer.Framework.ProgressBarForm downloadProgBar)
         {
             // This overload drives a ProgressBarForm directly. Cancel is read from the form's
@@ -393,7 +393,7 @@ namespace Connectivity.Explorer.Document
             downloadProgBar.Visible = true;
             long totalSize = 0;
 
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode node in copyFiles)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode node in copyFiles)
             {
                 // The total size is summed before the loop. A node with a null FileVersion throws
                 // here, even though the loop below skips such nodes.
@@ -403,7 +403,7 @@ namespace Connectivity.Explorer.Document
             downloadProgBar.Label2Text = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(totalSize));
 
             int filesProcessed = 0;
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode component in copyFiles)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode component in copyFiles)
             {
                 // Cancel is checked before the counter moves, so a cancelled file is never counted
                 // or started.
@@ -479,7 +479,7 @@ namespace Connectivity.Explorer.Document
 
         /// Download the PluginOperationNodes for copyFiles
         public static bool DownloadFiles(
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> copyFiles,
+            List<Connectivity.Explorer.Document.PluginOperationNode> copyFiles,
             Connectivity.Common.ICommonProgressReporter progressDlgReporter)
         {
             // This overload reports through ICommonProgressReporter and builds one
@@ -506,7 +506,7 @@ namespace Connectivity.Explorer.Document
             resolveSettings.CreateResolveCache = false;
 
             //Iterate the list for Inventor proejct file and creat the path map:
-            Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode m_InventorProjectFileNode = null;  
+            Connectivity.Explorer.Document.PluginOperationNode m_InventorProjectFileNode = null;  
             foreach (var pluginOperationNode in copyFiles)
             {
                 // Every vault version is mapped to its local target, so references between copied
@@ -790,13 +790,13 @@ namespace Connectivity.Explorer.Document
         /// Sort the PluginOperationNodes in proper download order. Parent dependencies need
         /// to be downloaded first followed by child dependencies. This is accomplished using
         /// a recursive depth first traversal.
-        public static void SortOperationNodes(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> filesList)
+        public static void SortOperationNodes(List<Connectivity.Explorer.Document.PluginOperationNode> filesList)
         {
             // make copy
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> tempList =
-                new List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode>();
+            List<Connectivity.Explorer.Document.PluginOperationNode> tempList =
+                new List<Connectivity.Explorer.Document.PluginOperationNode>();
             // A snapshot is taken because filesList is cleared and then refilled by the traversal.
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode in filesList)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode opNode in filesList)
             {
                 tempList.Add(opNode);
             }
@@ -812,20 +812,20 @@ namespace Connectivity.Explorer.Document
         /// Sort the PluginOperationNodes in proper download order. Parent dependencies need
         /// to be downloaded first followed by child dependencies. This is accomplished using
         /// a recursive depth first traversal.
-        public static void SortOperationNodes(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> depNodeList,
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> filesList)
+        public static void SortOperationNodes(List<Connectivity.Explorer.Document.PluginOperationNode> depNodeList,
+            List<Connectivity.Explorer.Document.PluginOperationNode> filesList)
         {
             // Visits each node in input order. A node reached earlier as another node's child is
             // skipped here.
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode dep in depNodeList)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode dep in depNodeList)
             {
                 AddOperationNode(dep, filesList);
             }
         }
 
         /// Sort the Plugin Operation Node based on child dependency list
-        public static void AddOperationNode(Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode depNode,
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> filesList)
+        public static void AddOperationNode(Connectivity.Explorer.Document.PluginOperationNode depNode,
+            List<Connectivity.Explorer.Document.PluginOperationNode> filesList)
         {
             // Processed is set before the children are visited. This stops cycles and shared
             // children from being added twice. The flag is never reset, so sorting the same nodes
@@ -836,7 +836,7 @@ namespace Connectivity.Explorer.Document
             depNode.Processed = true;
 
             // Sort the child dependency list
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginVersionDependency dep in depNode.ChildDependencies)
+            foreach (Connectivity.Explorer.Document.PluginVersionDependency dep in depNode.ChildDependencies)
             {
                 AddOperationNode(dep.OperationNode, filesList);
             }
@@ -849,13 +849,13 @@ namespace Connectivity.Explorer.Document
         /// Collects every ancestor of each node marked Replace. Results are keyed by File, so a
         /// parent reached through several replaced children appears once.
         /// </summary>
-        public static Dictionary<Connectivity.Services.Document.File, Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> GetParentsOfReplacedChildren(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodes)
+        public static Dictionary<Connectivity.Services.Document.File, Connectivity.Explorer.Document.PluginOperationNode> GetParentsOfReplacedChildren(List<Connectivity.Explorer.Document.PluginOperationNode> opNodes)
         {
-            Dictionary<Connectivity.Services.Document.File, Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> parentsList = new Dictionary<Connectivity.Services.Document.File, Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode>();
+            Dictionary<Connectivity.Services.Document.File, Connectivity.Explorer.Document.PluginOperationNode> parentsList = new Dictionary<Connectivity.Services.Document.File, Connectivity.Explorer.Document.PluginOperationNode>();
 
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode in opNodes)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode opNode in opNodes)
             {
-                if (opNode.OperationType == Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Replace)
+                if (opNode.OperationType == Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Replace)
                 {
                     GetAllParents(opNode, parentsList);
                 }
@@ -863,9 +863,9 @@ namespace Connectivity.Explorer.Document
             return parentsList;
         }
 
-        private static void GetAllParents(Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode opNode, Dictionary<Connectivity.Services.Document.File, Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> parentsList)
+        private static void GetAllParents(Connectivity.Explorer.Document.PluginOperationNode opNode, Dictionary<Connectivity.Services.Document.File, Connectivity.Explorer.Document.PluginOperationNode> parentsList)
         {
-            foreach (Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode pNode in opNode.ParentDependencies)
+            foreach (Connectivity.Explorer.Document.PluginOperationNode pNode in opNode.ParentDependencies)
             {
                 // The indexer overwrites instead of throwing, so an ancestor reached by more than
                 // one path is stored once.

@@ -4,11 +4,7 @@ using Connectivity.Application.VaultBase;
 using Connectivity.ClientShared.Doc.API.STEP;
 using Connectivity.Common;
 using Connectivity.Explorer.Document;
-using Connectivity.Explorer.Document.Constants;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.Properties;
-using Connectivity.Explorer.Document.UI.Dialogs.CreateEstimatedObjectDialog;
-using Connectivity.Explorer.Document.UI.Dialogs.CreateObjectDialog;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Job;
 

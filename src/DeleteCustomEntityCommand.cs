@@ -11,7 +11,6 @@ using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.ClientShared.Doc.Presentation.API;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.UI;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Services.Job;

@@ -1,7 +1,6 @@
 using Connectivity.Explorer.Framework;
 using System.Windows.Forms;
 using Autodesk.Connectivity.WebServices;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Request.Foundation.Requests;
 using Connectivity.ClientShared.Doc.Presentation.API;
 using Connectivity.Application.VaultBase;

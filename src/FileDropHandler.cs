@@ -12,7 +12,6 @@ using Connectivity.Common.Utils;
 using Connectivity.Common.Vault;
 using Connectivity.Common.View;
 using Connectivity.Explorer;
-using Connectivity.Explorer.Document.Actions;
 
 namespace Connectivity.Explorer.Document
 {

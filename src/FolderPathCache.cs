@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Autodesk.Connectivity.WebServices;
-using Connectivity.Explorer.Document.Objects;
 
 namespace Connectivity.Explorer.Document
 {

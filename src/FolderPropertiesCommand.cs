@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using Connectivity.Common.Vault;
-using Connectivity.Explorer.Document.Check;
-using Connectivity.Explorer.Document.Resources;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;

@@ -12,7 +12,6 @@ using VDFCurrency = Autodesk.DataManagement.Client.Framework.Currency;
 using VDFVault = Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities;
 using VDFRes = Autodesk.DataManagement.Client.Framework.Vault.Results;
 using Connectivity.Services.Document;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Common;
 using Connectivity.Request.Document.Request.File;

@@ -6,7 +6,6 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
 using static Connectivity.Services.Document.File;
 using Connectivity.Utilities;
-using Connectivity.Explorer.Document.OfflineSync;
 using Connectivity.Common.Vault;
 using Connectivity.Explorer.Document.Utilities;
 

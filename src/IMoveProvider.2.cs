@@ -15,7 +15,7 @@ namespace Connectivity.Explorer.Document
         /// restrictions is passed by ref, so an implementation may replace the list, not only add
         /// to it.
         /// </summary>
-        bool CheckApplicationRestrictions(List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodes, Dictionary<MoveContext, Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> extHandlerParentOpNodes, ref ArrayList restrictions);
-        bool CheckApplicationRestrictions(Dictionary<File, List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode>> parentToDeps, ref ArrayList restrictions);
+        bool CheckApplicationRestrictions(List<Connectivity.Explorer.Document.PluginOperationNode> opNodes, Dictionary<MoveContext, Connectivity.Explorer.Document.PluginOperationNode> extHandlerParentOpNodes, ref ArrayList restrictions);
+        bool CheckApplicationRestrictions(Dictionary<File, List<Connectivity.Explorer.Document.PluginOperationNode>> parentToDeps, ref ArrayList restrictions);
     }
 }

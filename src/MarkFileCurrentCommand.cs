@@ -1,7 +1,5 @@
 using Connectivity.Application.VaultBase;
 using Connectivity.Common.Vault;
-using Connectivity.Explorer.Document.Check;
-using Connectivity.Explorer.Document.Resources;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Foundation;

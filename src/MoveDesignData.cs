@@ -5,11 +5,9 @@ using System.IO;
 using System.Windows.Forms;
 
 using Connectivity.Explorer.Document.Properties;
-using Connectivity.Explorer.Document.Misc;
 using Connectivity.Explorer.Window;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Framework.RestrictionsDialog;
-using Connectivity.Explorer.Document.Misc.File;
 
 
 using Connectivity.Application.VaultBase;
@@ -34,9 +32,6 @@ using Connectivity.Request.Foundation.DMC;
 using VDFV = Autodesk.DataManagement.Client.Framework.Vault;
 
 
-using Connectivity.Explorer.Document.Properties.RestrictionsDialog;
-using Connectivity.Explorer.Document.Misc.RestrictionsDialog;
-using Connectivity.Explorer.Document.WindowForms.RestrictionsDialog;
 using Connectivity.Request.Document.Currency;
 
 

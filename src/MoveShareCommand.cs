@@ -12,7 +12,6 @@ using Autodesk.DataManagement.Client.Framework.Forms.Currency;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Common.Vault.Interfaces;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Framework;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Document.Currency.ExtensionHandler;

@@ -8,7 +8,6 @@ using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Enumeration;
 using Connectivity.Explorer.Foundation;
 
-using Connectivity.Explorer.Document.Objects;
 
 
 

@@ -1,12 +1,8 @@
 using Autodesk.DataManagement.Client.Framework;
-using Connectivity.Explorer.Document.ExplorerDialogs.Rename;
-using Connectivity.Explorer.Document.UIModel;
 using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Settings;
 using Connectivity.Request.Foundation;
-using Connectivity.Explorer.Document.UIModel.ModelOperations;
-using Connectivity.Explorer.Document.Menu.Commands.Client;
 
 namespace Connectivity.Explorer.Document
 {

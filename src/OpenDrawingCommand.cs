@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
@@ -89,7 +88,7 @@ namespace Connectivity.Explorer.Document
                     return;
 
                 FileVersion drwFileVersion = null;
-                List<FileVersion> associatedDrawingList = ViewModel.Open.GetAssociatedDesignDocuments(selected);
+                List<FileVersion> associatedDrawingList = Open.GetAssociatedDesignDocuments(selected);
                 // No associated drawings shows an error, one opens directly, and several go
                 // through the picker dialog.
                 if (associatedDrawingList.Count == 0)

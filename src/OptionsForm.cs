@@ -23,7 +23,6 @@ using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Common.Utils;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Services.Document;
 using Connectivity.Application.VaultBase;
 using Connectivity.Request.Document.Shared;

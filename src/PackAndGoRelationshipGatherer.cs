@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Connectivity.Explorer.Document.Commands.ViewModel;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework.Explorer;
 using Connectivity.Explorer.Framework;
@@ -50,8 +49,8 @@ namespace Connectivity.Explorer.Document
 
         public void GatherRelationships(RelationshipConfiguration relationshipConfiguration)
         {
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodes;
-            List<Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode> filteredOpNodes;
+            List<Connectivity.Explorer.Document.PluginOperationNode> opNodes;
+            List<Connectivity.Explorer.Document.PluginOperationNode> filteredOpNodes;
             List<EntityInstance> projectFiles;
 
             // The revisions capability is checked again on every gather rather than cached.

@@ -3,7 +3,6 @@ using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Common.Vault;
 
 using Connectivity.Request.Foundation.Requests;

@@ -16,6 +16,7 @@ using Connectivity.Request.Document.Request.File;
 using Connectivity.Request.Document.Currency;
 
 using Connectivity.Services.Document;
+using PropertyValues = Connectivity.Request.Foundation.Currency.PropertyValues;
 
 namespace Connectivity.Explorer.Document
 {

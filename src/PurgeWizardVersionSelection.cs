@@ -6,7 +6,6 @@ using Autodesk.Connectivity.WebServices;
 using Connectivity.Common;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Explorer.Document.ViewModel;
-using Connectivity.Explorer.Document.ViewModel.Controls;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors;
 

@@ -396,7 +396,7 @@ namespace Connectivity.Explorer.Document
                 // reported as a restriction.
                 FileReserved(opNode.FileVersion.File, folder, reserveFile);
             }
-            catch (Connectivity.Request.Vault.MultiSyncException)
+            catch (Connectivity.Explorer.Document.MultiSyncException)
             {
                 restrictionList.Add(new RestrictionReasonPair(opNode.FileVersion.File.Name, Resource.requiredFileNotDownloaded));
             }

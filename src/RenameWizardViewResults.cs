@@ -15,7 +15,6 @@ using DevExpress.XtraBars;
 
 using Autodesk.Connectivity.WebServices;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Common;
 using Connectivity.Request.Foundation;
 using Connectivity.Request.Document.Currency;

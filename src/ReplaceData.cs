@@ -205,7 +205,7 @@ namespace Connectivity.Explorer.Document
         /// This method does all of the ILogic to replace references and set links for dependents
         /// in a parent, once all of the replacements have been identified.
         /// </summary>
-        public List<PluginStatus> UpdateReferences(Connectivity.Request.Document.Currency.IProgressNotifier progressBar, out string projectNodeUsed)
+        public List<PluginStatus> UpdateReferences(Connectivity.Explorer.Document.IProgressNotifier progressBar, out string projectNodeUsed)
         {
             List<PluginStatus> returnList = new List<PluginStatus>();
             projectNodeUsed = string.Empty;

@@ -13,7 +13,6 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using DevExpress.Utils.Drawing;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.VaultFiles;
-using Connectivity.Explorer.Document.Objects;
 using DevExpress.XtraTreeList;
 using Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Explorer.Framework.GridState;

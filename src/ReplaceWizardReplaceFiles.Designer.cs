@@ -1,5 +1,4 @@
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Document.Presentation;
 namespace Connectivity.Explorer.Document
 {
     partial class ReplaceWizardReplaceFiles

@@ -7,7 +7,6 @@ using Autodesk.DataManagement.Client.Framework.Forms.Settings;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common.Logging;
-using Connectivity.Explorer.Document.Presentation;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Framework;

@@ -23,7 +23,6 @@ using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Explorer.Document.Admin;
 using Connectivity.Explorer.Document.Dialogs;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.Services;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;

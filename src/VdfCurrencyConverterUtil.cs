@@ -13,10 +13,7 @@ using Connectivity.Request.Document.Currency.ExtensionHandler;
 
 using Connectivity.Common;
 using Connectivity.Request.Document.Request.ExtensionHandler.ResolveGroupMove;
-using Connectivity.Explorer.Document.Misc.RestrictionsDialog;
 using Connectivity.Request.Foundation.DMSData;
-using Connectivity.Explorer.Document.Misc;
-using Connectivity.Explorer.Document.Properties.RestrictionsDialog;
 
 
 using VDF = Autodesk.DataManagement.Client.Framework;

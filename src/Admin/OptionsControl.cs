@@ -10,7 +10,6 @@ using DevExpress.XtraEditors.Controls;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Explorer.Admin;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Framework;
 using Connectivity.Request.Document.Request;
 using Connectivity.Request.Document.Request.KnowledgeVault;

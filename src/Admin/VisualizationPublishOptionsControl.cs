@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Connectivity.Explorer.Admin;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Common.Utils;
 
 namespace Connectivity.Explorer.Document.Admin

@@ -1,4 +1,3 @@
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;

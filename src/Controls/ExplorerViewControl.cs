@@ -116,7 +116,7 @@ namespace Connectivity.Explorer.Document.Controls
 			set
 			{
 				// Any value that is not a PluginOperationNode, null included, is stored as null.
-				m_selectedNode = value as Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode;
+				m_selectedNode = value as Connectivity.Explorer.Document.PluginOperationNode;
 				
 			}
 		}

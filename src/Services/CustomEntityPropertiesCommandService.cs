@@ -7,7 +7,6 @@ using Connectivity.Application.VaultBase;
 using Connectivity.Explorer.Document;
 using Connectivity.Explorer.Document.Commands;
 using Connectivity.Explorer.Document.ViewModel;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.Services;
 using Connectivity.Explorer.Document.Settings;
 using Connectivity.Explorer.Framework;

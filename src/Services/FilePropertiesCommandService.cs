@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using Connectivity.Explorer.Document;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Explorer.Document.Services;
 using Connectivity.Explorer.Document.Settings;

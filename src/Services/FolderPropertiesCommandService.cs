@@ -1,7 +1,6 @@
 using System;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document.Commands;
-using Connectivity.Explorer.Document.Objects;
 
 namespace Connectivity.Explorer.Document.Services
 {

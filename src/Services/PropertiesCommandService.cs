@@ -1,7 +1,5 @@
 using Connectivity.Common;
-using Connectivity.Explorer.Document.CustomObjects;
 using Connectivity.Explorer.Document.Dialogs;
-using Connectivity.Explorer.Document.Interfaces;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Explorer.Framework;
 using Connectivity.Request.Document;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Foundation.Currency;

@@ -4,7 +4,6 @@ using Connectivity.Request.Foundation.Currency;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Request.Document.Request.File;
 using Connectivity.Request.Common;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;

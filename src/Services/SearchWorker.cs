@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Connectivity.Explorer.Document.Objects;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Request.Foundation.Currency;

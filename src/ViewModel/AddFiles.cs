@@ -11,7 +11,7 @@ using static Connectivity.Explorer.Document.AddFilesForm;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Common;
-using static Connectivity.Request.Document.Request.ExtensionHandler.CommandValidator;
+using Connectivity.Request.Document.Request.ExtensionHandler.CommandValidator;
 using FileClassification = Autodesk.Connectivity.WebServices.FileClassification;
 using Connectivity.Explorer.Document.Utilities;
 

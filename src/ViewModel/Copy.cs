@@ -17,6 +17,7 @@ using Connectivity.Services.Document;
 using File = Connectivity.Services.Document.File;
 using FileClassification = Autodesk.Connectivity.WebServices.FileClassification;
 using FolderPathAbsolute = Autodesk.DataManagement.Client.Framework.Currency.FilePathAbsolute;
+using PropertyValues = Connectivity.Request.Foundation.Currency.PropertyValues;
 
 namespace Connectivity.Explorer.Document.ViewModel
 {

@@ -4,7 +4,6 @@ namespace Connectivity.Explorer.Document.ViewModel
     using System.Linq;
     using Connectivity.Application.VaultBase;
     using Connectivity.Common;
-    using Connectivity.Explorer.Document.Objects;
     using Connectivity.Request.Document.Request;
     using Connectivity.Request.Document.Request.File;
     using Connectivity.Request.Document.Request.Links;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Connectivity.Explorer.Document.CustomObjects;
 using Connectivity.Request.Foundation.Currency;
 using ServiceData = Connectivity.Services.Document;
 

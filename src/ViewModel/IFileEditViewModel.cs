@@ -1,6 +1,5 @@
 using Autodesk.Connectivity.WebServices;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
-using Connectivity.Explorer.Document.CustomObjects;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Foundation;
 using Connectivity.ClientShared.Doc.Presentation.API;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Connectivity.Explorer.Document.ViewModels.Interfaces;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Document;
 

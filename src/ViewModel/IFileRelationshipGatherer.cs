@@ -1,7 +1,6 @@
 namespace Connectivity.Explorer.Document.ViewModel
 {
     using System.Collections.Generic;
-    using Connectivity.Explorer.Document.Objects;
     using Connectivity.Services.Document;
 
     /// <summary>

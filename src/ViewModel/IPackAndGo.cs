@@ -8,9 +8,8 @@ using Connectivity.Services.Document;
 using Autodesk.DataManagement.Client.Framework.Vault;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Settings;
-using Connectivity.Explorer.Document.ViewModels.Interfaces;
 using System.IO;
-using PluginOperationNode = Connectivity.Request.Document.Currency.ExtensionHandler.PluginOperationNode;
+using PluginOperationNode = Connectivity.Explorer.Document.PluginOperationNode;
 
 namespace Connectivity.Explorer.Document.ViewModel
 {

@@ -7,7 +7,6 @@ namespace Connectivity.Explorer.Document.ViewModel
     using System.IO;
     using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Library = Autodesk.DataManagement.Client.Framework.Forms.Library;
     using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
-    using Connectivity.Explorer.Document.Extensibility;
     using Connectivity.Request.Document.Currency.ExtensionHandler;
     using Connectivity.Services.Document;
     using Connectivity.Services.Job;

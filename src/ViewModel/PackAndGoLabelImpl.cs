@@ -2,7 +2,6 @@ namespace Connectivity.Explorer.Document.ViewModel
 {
     using System;
     using System.Collections.Generic;
-    using Connectivity.Explorer.Document.Extensibility;
     using Connectivity.Request.Document.Currency.ExtensionHandler;
     using Connectivity.Services.Document;
     using Connectivity.Request.Document.Currency;

@@ -3,7 +3,6 @@ namespace Connectivity.Explorer.Document.ViewModel
     using System.Collections.Generic;
     using Connectivity.Application.VaultBase;
     using Connectivity.Common;
-    using Connectivity.Explorer.Document.Objects;
     using Connectivity.Request.Document.Request;
     using Connectivity.Request.Document.Request.File;
     using Connectivity.Request.Foundation.Shared;
