@@ -1,6 +1,6 @@
 using System;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Autodesk.DataManagement.Client.Framework.Forms;
 
 namespace Connectivity.Explorer.Document

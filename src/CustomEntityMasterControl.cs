@@ -9,7 +9,7 @@ using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Common.Utils;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.FrameworkImages;
+using static Connectivity.Explorer.Framework.FrameworkImages;
 using Connectivity.Request.Common;
 using Connectivity.Request.Foundation.PropDefGroups;
 using Connectivity.Request.Foundation.Requests;

@@ -6,7 +6,7 @@ using Connectivity.Application.VaultBase;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Connectivity.Proxies.Foundation;
 using Connectivity.Request.Common;
 using Connectivity.Request.Foundation.Currency;

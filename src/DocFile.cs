@@ -56,7 +56,11 @@ namespace Connectivity.Explorer.Document
             ResetServerState(file);
         }
 
-        int IExplorerObject.GetImageIndex(ImageType typeEnum)
+        object IExplorerObject.ContainedObject { get { return this; } }
+
+        Connectivity.Request.Foundation.Currency.ImageInfo IExplorerObject.GetImage() { return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Document); }
+
+        public int GetImageIndex(ImageType typeEnum)
         {
             if (FileVersion.FileClass == Connectivity.Proxies.Document.DocumentServiceProxy.FileClassification.DesignVisualization)
                 return FrameworkImages.GetImageIndex(FrameworkImages.ImageIds16.Drawing);

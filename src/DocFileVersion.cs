@@ -48,7 +48,11 @@ namespace Connectivity.Explorer.Document
             this.RefreshState(match);
         }
 
-        int IExplorerObject.GetImageIndex(ImageType typeEnum)
+        object IExplorerObject.ContainedObject { get { return this; } }
+
+        Connectivity.Request.Foundation.Currency.ImageInfo IExplorerObject.GetImage() { return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Document); }
+
+        public int GetImageIndex(ImageType typeEnum)
         {
             ImageManager imageMan = ExplorerApp.ImageManager;
 

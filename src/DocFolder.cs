@@ -152,7 +152,11 @@ namespace Connectivity.Explorer.Document
             this.RefreshStateInternal(folder);
         }
 
-        int IExplorerObject.GetImageIndex(ImageType typeEnum)
+        object IExplorerObject.ContainedObject { get { return this; } }
+
+        Connectivity.Request.Foundation.Currency.ImageInfo IExplorerObject.GetImage() { return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Folder); }
+
+        public int GetImageIndex(ImageType typeEnum)
         {
             int imageIndex = 0;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Connectivity.Services.Document;
 using Connectivity.Request.Foundation;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Explorer.Framework;
 using Connectivity.Application.VaultBase;
 

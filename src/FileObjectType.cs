@@ -7,8 +7,8 @@ using System.Web.Services.Protocols;
 
 using Connectivity.Application.VaultBase;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ShortcutMgr;
-using Connectivity.Explorer.Framework.AnyObjectType;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.AnyObjectType;
 using Connectivity.Services.Document;
 using Connectivity.Utilities;
 using Connectivity.Common;

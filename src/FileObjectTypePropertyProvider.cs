@@ -11,7 +11,7 @@ using Connectivity.Services.Document;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using Connectivity.Explorer.Framework.PropertyProvider;
+using static Connectivity.Explorer.Framework.PropertyProvider;
 using System.ComponentModel;
 
 namespace Connectivity.Explorer.Document

@@ -12,7 +12,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Config
 
 using Connectivity.Request.Foundation.Requests;
 using Connectivity.Common;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Application.VaultBase;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities;
 
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Connectivity.Services.Document;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Resolve.ResolveHelper;

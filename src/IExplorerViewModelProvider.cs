@@ -1,5 +1,4 @@
 using System.Collections;
-using Connectivity.Explorer.Forms;
 using System.Windows.Forms;
 using Connectivity.Services.Document;
 using Connectivity.Services.Document.Properties.Interfaces;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Explorer.Window;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 
 
 using Connectivity.Application.VaultBase;

@@ -1,7 +1,7 @@
 using System;
 
 using Connectivity.Services.Document;
-using Connectivity.Explorer.Framework.GridState;
+using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document;

@@ -17,7 +17,7 @@ using Autodesk.DataManagement.Client.Framework.Internal;
 
 using Connectivity.Explorer.Document;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Request.Document.Currency;
 
 using Connectivity.Request.Vault.Internal.Cache;

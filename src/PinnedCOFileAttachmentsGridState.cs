@@ -5,7 +5,7 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 
 
-using Connectivity.Explorer.Framework.GridState;
+using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document;

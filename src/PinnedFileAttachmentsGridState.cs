@@ -1,6 +1,6 @@
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
-using Connectivity.Explorer.Framework.GridState;
+using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Services.Document;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document;

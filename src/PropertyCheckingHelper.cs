@@ -6,7 +6,7 @@ using System.Collections;
 
 using Connectivity.Explorer.Admin;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Explorer.Foundation;
 
 using Connectivity.Request.Foundation.Currency;

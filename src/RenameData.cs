@@ -13,7 +13,7 @@ using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Foundation.ExtensionMethods;
 using Connectivity.Request.Foundation;
 using Connectivity.Application.VaultBase;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Common.Vault;
 
 namespace Connectivity.Explorer.Document

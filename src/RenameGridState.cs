@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.GridState;
+using static Connectivity.Explorer.Framework.GridState;
 
 namespace Connectivity.Explorer.Document
 {

@@ -10,7 +10,7 @@ using Autodesk.DataManagement.Client.Framework.Internal;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Explorer.User;
 using Connectivity.Request.Document.Currency;
 using FileAttributes = Connectivity.Services.Document.File.Attributes;

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Connectivity.Common;
 using Connectivity.Services.Document;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ThemedWizardDialog;
+using static Connectivity.Explorer.Framework.ThemedWizardDialog;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using DevExpress.XtraTreeList.Nodes;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
@@ -14,8 +14,8 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using DevExpress.Utils.Drawing;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.VaultFiles;
 using DevExpress.XtraTreeList;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
-using Connectivity.Explorer.Framework.GridState;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Request.Foundation.Currency;
 
 namespace Connectivity.Explorer.Document

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Document;
 using File = Connectivity.Services.Document.File;

@@ -4,7 +4,7 @@ using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Settings;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Common.Vault.Interfaces;
 namespace Connectivity.Explorer.Document
 {

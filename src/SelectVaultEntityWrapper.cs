@@ -17,7 +17,7 @@ using Connectivity.Common;
 using Connectivity.Explorer.Document.Services;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Services.Document;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Services.Document;
 using Connectivity.Common.Vault.Interfaces;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Application.VaultBase;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Currency;
 

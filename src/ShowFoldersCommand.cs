@@ -4,7 +4,7 @@ using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Libra
 using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Connectivity.Services.Document;
 
 namespace Connectivity.Explorer.Document

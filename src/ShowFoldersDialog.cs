@@ -7,7 +7,7 @@ using System.IO;
 
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
-using Connectivity.Explorer.Framework.ShortcutMgr;
+using static Connectivity.Explorer.Framework.ShortcutMgr;
 using Autodesk.DataManagement.Client.Framework.Forms;
 
 using File = Connectivity.Services.Document.File;

@@ -10,7 +10,7 @@ using Connectivity.Common;
 using Connectivity.Common.Extensions;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Request.Common.Currency;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Document;

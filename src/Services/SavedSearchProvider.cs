@@ -32,7 +32,7 @@ namespace Connectivity.Explorer.Document.Services
 
         IEnumerable<Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.IEntity> _searchedEntities;
 
-        System.Windows.Forms.Control ISearchProvider.SearchControl
+        public System.Windows.Forms.Control SearchControl
         {
             get { return this._control; }
             set

@@ -9,7 +9,7 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Autodesk.DataManagement.Client.Framework.Internal;
 using static Connectivity.Explorer.Document.AddFilesForm;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Common;
 using Connectivity.Request.Document.Request.ExtensionHandler.CommandValidator;
 using FileClassification = Autodesk.Connectivity.WebServices.FileClassification;

@@ -7,7 +7,7 @@ using System.Text;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.FileSystem;
 using Autodesk.DataManagement.Client.Framework.Vault.Library;
 using Connectivity.Common;
-using Connectivity.Explorer.Framework.RestrictionsDialog;
+using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Request.Document;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Document.Currency.ExtensionHandler;

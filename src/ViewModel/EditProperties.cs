@@ -3,7 +3,7 @@ using Connectivity.ClientShared.Doc.Presentation.API.Dialogs;
 using Connectivity.Common;
 using Connectivity.Explorer.Document.Dialogs;
 using Connectivity.Explorer.Framework;
-using Connectivity.Explorer.Framework.PropertyProvider;
+using static Connectivity.Explorer.Framework.PropertyProvider;
 using Connectivity.Explorer.Framework.Services;
 using Connectivity.Request.Common.Currency;
 using Connectivity.Request.Document.Request.Folder;
