@@ -1,0 +1,459 @@
+// Stand-in for the host explorer shell: its main window (folder tree, the selected location's entries, tabs, menus built from the command definitions).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Connectivity.Explorer.Framework
+{
+    /// <summary>The navigation (tree) side of the main window as commands see it.</summary>
+    public class NavigationControl
+    {
+        private readonly ExplorerForm m_form;
+        public NavigationControl(ExplorerForm form) { m_form = form; }
+
+        public ExplorerSelectionSet SelectionSet => m_form.TreeSelection;
+        public object ActiveGroup => m_form.TreeSelection.Objects.Count > 0 ? (object)m_form.TreeSelection : null;
+
+        /// <summary>Selects the object in the tree (by name path when it is a tree node) and shows its view.</summary>
+        public void SetSelection(IExplorerObject selection, SetSelectionCallback callback)
+        {
+            bool ok = m_form.SelectInTree(selection);
+            callback?.Invoke(ok);
+        }
+
+        public void RefreshControl() => m_form.RefreshAll();
+    }
+
+    /// <summary>
+    /// The explorer's main window: the navigation tree of every registered object type's roots on the left, the selected
+    /// location's entries on the right, the tabs registered for the selected entry below, and menus built from the
+    /// command configuration (main menu entries "Menu/Item") with the context menus the plug-in registered.
+    /// </summary>
+    public class ExplorerForm : DevExpress.XtraEditors.XtraForm
+    {
+        private readonly MenuStrip m_menu = new MenuStrip();
+        private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
+        private readonly TabControl m_tabs = new TabControl { Dock = DockStyle.Fill };
+        private readonly Panel m_viewHost = new Panel { Dock = DockStyle.Fill };
+        private readonly StatusStrip m_status = new StatusStrip();
+        private readonly ToolStripStatusLabel m_statusLabel = new ToolStripStatusLabel();
+        private readonly Dictionary<string, ToolStripMenuItem> m_commandItems = new Dictionary<string, ToolStripMenuItem>();
+        private IExplorerControl m_activeView;
+        private bool m_listFocused;
+
+        public ExplorerForm()
+        {
+            Text = ExplorerApp.Application?.Title ?? "Explorer";
+            Size = new Size(1100, 720);
+            StartPosition = FormStartPosition.CenterScreen;
+            KeyPreview = true;
+            NavigationControl = new NavigationControl(this);
+            CommandManager = new CommandManager();
+
+            m_list.Columns.Add("Name", 260);
+            m_list.Columns.Add("Type", 160);
+            m_list.Columns.Add("Details", 300);
+            m_status.Items.Add(m_statusLabel);
+
+            SplitContainer main = new SplitContainer { Dock = DockStyle.Fill };
+            SplitContainer right = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+            // Splitter positions are set once the window has its size (a distance beyond the control's size throws).
+            Load += (s, e) =>
+            {
+                try { main.SplitterDistance = Math.Min(260, Math.Max(50, main.Width / 4)); right.SplitterDistance = Math.Max(50, right.Height * 3 / 5); }
+                catch (InvalidOperationException) { }
+            };
+            main.Panel1.Controls.Add(m_tree);
+            m_viewHost.Controls.Add(m_list);
+            right.Panel1.Controls.Add(m_viewHost);
+            right.Panel2.Controls.Add(m_tabs);
+            main.Panel2.Controls.Add(right);
+            Controls.Add(main);
+            Controls.Add(m_status);
+            Controls.Add(m_menu);
+            MainMenuStrip = m_menu;
+
+            m_tree.BeforeExpand += (s, e) => ExplorerTreeViewHelper.FillChildren(e.Node);
+            m_tree.AfterSelect += (s, e) => { m_listFocused = false; ShowLocation(e.Node?.Tag as IExplorerObject); };
+            m_tree.NodeMouseClick += (s, e) => { if (e.Button == MouseButtons.Right) { m_tree.SelectedNode = e.Node; m_listFocused = false; ShowContextMenu(m_tree, e.Location, TreeSelection); } };
+            m_tree.Enter += (s, e) => m_listFocused = false;
+            m_list.Enter += (s, e) => m_listFocused = true;
+            m_list.SelectedIndexChanged += (s, e) => { m_listFocused = true; ShowTabs(ListSelection.GetSingleSelection()); };
+            m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
+            m_list.DoubleClick += (s, e) => RunDefaultCommand();
+            KeyDown += OnKeyDownShell;
+        }
+
+        public NavigationControl NavigationControl { get; }
+        public CommandManager CommandManager { get; }
+        public ToolStripStatusLabel ExplorerStatusBar => m_statusLabel;
+        public object ExplorerPreviewPanel { get; private set; }
+        public Control ViewControl => (m_activeView as Control) ?? m_list;
+        public event EventHandler<ViewStyleChangedEventArgs> ViewStyleChanged;
+
+        /// <summary>The tree's selected object.</summary>
+        public ExplorerSelectionContainer TreeSelection
+            => new ExplorerSelectionContainer(m_tree.SelectedNode?.Tag is IExplorerObject o ? new object[] { o } : new object[0]);
+
+        /// <summary>The selected entries of the current view.</summary>
+        public ExplorerSelectionContainer ListSelection
+        {
+            get
+            {
+                if (m_activeView != null) return new ExplorerSelectionContainer(m_activeView.SelectionSet?.Objects ?? new ArrayList());
+                return new ExplorerSelectionContainer(m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList());
+            }
+        }
+
+        /// <summary>Context for a command: the current selection is the focused side's (list or tree).</summary>
+        public ExplorerCommandContext CreateContext()
+        {
+            ExplorerSelectionContainer nav = TreeSelection, view = ListSelection;
+            ExplorerCommandContext ctx = new ExplorerCommandContext
+            {
+                NavSelectionSet = nav,
+                ViewSelectionSet = view,
+                CurrentSelectionSet = m_listFocused && view.Objects.Count > 0 ? view : nav,
+                ActiveControl = new ExplorerPanel(m_activeView, ViewControl),
+            };
+            ctx.DynamicContext["ActiveExplorerTreeViewNode"] = m_tree.SelectedNode;
+            ctx.DynamicContext[CommandManager.CommonCommandContext] = CommandContext.Default;
+            return ctx;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            BuildMenus();
+            RefreshAll();
+        }
+
+        /// <summary>The main menu: each command whose Menus name "Menu/Item" goes under that top menu; Tools gets Administration.</summary>
+        public void BuildMenus()
+        {
+            m_menu.Items.Clear();
+            m_commandItems.Clear();
+            var app = ExplorerApp.Application;
+            ToolStripMenuItem file = TopMenu("File");
+            foreach (CommandConfiguration.Command c in app.CommandConfiguration.Commands)
+                foreach (string m in c.Menus.Where(x => x.StartsWith("MainMenu/")))
+                {
+                    ToolStripMenuItem top = TopMenu(m.Substring("MainMenu/".Length));
+                    ToolStripMenuItem item = new ToolStripMenuItem(c.Text ?? c.Name) { Tag = c };
+                    item.Click += (s, e) => RunCommand(c);
+                    top.DropDownItems.Add(item);
+                    m_commandItems[c.Name] = item;
+                    top.DropDownOpening -= OnTopMenuOpening;
+                    top.DropDownOpening += OnTopMenuOpening;
+                }
+            file.DropDownItems.Add(new ToolStripSeparator());
+            ToolStripMenuItem exit = new ToolStripMenuItem("Exit");
+            exit.Click += (s, e) => Close();
+            file.DropDownItems.Add(exit);
+            ToolStripMenuItem view = TopMenu("View");
+            ToolStripMenuItem refresh = new ToolStripMenuItem("Refresh") { ShortcutKeys = Keys.F5 };
+            refresh.Click += (s, e) => app.RefreshForm();
+            view.DropDownItems.Add(refresh);
+            ToolStripMenuItem tools = TopMenu("Tools");
+            ToolStripMenuItem admin = new ToolStripMenuItem("Administration...");
+            admin.Click += (s, e) => ShowAdministration();
+            tools.DropDownItems.Add(admin);
+            foreach (var extra in m_extraItems)
+            {
+                ToolStripMenuItem item = new ToolStripMenuItem(extra.Item2);
+                Action action = extra.Item3;
+                item.Click += (s, e) =>
+                {
+                    try { action(); }
+                    catch (Exception ex) { MessageBox.Show(this, (ex.InnerException ?? ex).Message, extra.Item2, MessageBoxButtons.OK, MessageBoxIcon.Error); }
+                };
+                TopMenu(extra.Item1).DropDownItems.Add(item);
+            }
+        }
+
+        private readonly List<Tuple<string, string, Action>> m_extraItems = new List<Tuple<string, string, Action>>();
+
+        /// <summary>Adds a main-menu item the host itself provides (such as Tools &gt; Options).</summary>
+        public void AddMenuItem(string menu, string text, Action action) => m_extraItems.Add(Tuple.Create(menu, text, action));
+
+        private ToolStripMenuItem TopMenu(string name)
+        {
+            ToolStripMenuItem top = m_menu.Items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == name);
+            if (top == null) { top = new ToolStripMenuItem(name); m_menu.Items.Add(top); }
+            return top;
+        }
+
+        /// <summary>Before a menu opens, each command's OnUpdate decides whether its item is enabled, visible and checked.</summary>
+        private void OnTopMenuOpening(object sender, EventArgs e)
+        {
+            ExplorerCommandContext ctx = CreateContext();
+            foreach (ToolStripItem i in ((ToolStripMenuItem)sender).DropDownItems)
+            {
+                if (!(i is ToolStripMenuItem mi) || !(mi.Tag is CommandConfiguration.Command c)) continue;
+                ExplorerCommand h = c.GetHandler(ctx.CurrentSelectionSet);
+                ExplorerCommand.CommandState st = new ExplorerCommand.CommandState();
+                if (h == null) st.Enabled = false;
+                else try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
+                mi.Visible = st.Visible;
+                mi.Enabled = st.Enabled;
+                mi.Checked = st.Checked;
+            }
+        }
+
+        /// <summary>Runs the command's handler for the current selection; false when it has none.</summary>
+        public bool RunCommand(CommandConfiguration.Command command)
+        {
+            ExplorerCommandContext ctx = CreateContext();
+            ExplorerCommand handler = command.GetHandler(ctx.CurrentSelectionSet);
+            if (handler == null) return false;
+            ShellCommandRunner.Execute(handler, ctx);
+            return true;
+        }
+
+        /// <summary>Runs the named command if it is defined and has a handler.</summary>
+        public bool RunCommand(string name)
+        {
+            CommandConfiguration.Command c = ExplorerApp.Application.CommandConfiguration.FindCommand(name);
+            return c != null && RunCommand(c);
+        }
+
+        private void OnKeyDownShell(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Delete && (m_list.Focused || m_tree.Focused)) { e.Handled = RunCommand("Delete"); }
+            else if (e.KeyCode == Keys.Enter && m_list.Focused) { RunDefaultCommand(); e.Handled = true; }
+        }
+
+        /// <summary>Double-click: the default command of the entry's context menu (SetDefaultCommand), else open the entry as a location.</summary>
+        public void RunDefaultCommand()
+        {
+            object o = ListSelection.GetSingleSelection();
+            if (o == null) return;
+            ExplorerContextMenu menu = Connectivity.Common.CommonApp.Instance.ContextManager.GetDefaultConfiguration<ExplorerContextMenu>(o.GetType()).FirstOrDefault();
+            if (menu?.DefaultCommand != null && RunCommand(menu.DefaultCommand)) return;
+            if (o is IExplorerTreenode node) SelectInTree(node);
+        }
+
+        private void ShowContextMenu(Control owner, Point location, ExplorerSelectionSet selection)
+        {
+            object first = selection.Objects.Count > 0 ? selection.Objects[0] : null;
+            if (first == null) return;
+            ExplorerContextMenu menu = Connectivity.Common.CommonApp.Instance.ContextManager.GetDefaultConfiguration<ExplorerContextMenu>(first.GetType()).FirstOrDefault();
+            if (menu == null) return;
+            ExplorerCommandContext ctx = CreateContext();
+            ctx.CurrentSelectionSet = selection;
+            menu.BuildMenu(ctx).Show(owner, location);
+        }
+
+        /// <summary>Tools &gt; Administration: one tab per administration page type the plug-ins gave.</summary>
+        public void ShowAdministration()
+        {
+            using (Form f = new Form { Text = "Administration", Size = new Size(800, 600), StartPosition = FormStartPosition.CenterParent })
+            {
+                TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+                foreach (Type t in PluginLoader.AdministrationTabs)
+                {
+                    try
+                    {
+                        Control page = (Control)Activator.CreateInstance(t);
+                        page.Dock = DockStyle.Fill;
+                        string label = (page as Connectivity.Explorer.Admin.AdminTab)?.Label ?? t.Name;
+                        if (page is Connectivity.Explorer.Admin.IAdminInitializer init)
+                            init.Initialize((page as Connectivity.Explorer.Admin.AdminTab)?.AdminTabType ?? Connectivity.Explorer.Admin.AdminToolRightsTypeEnum.Server);
+                        TabPage tp = new TabPage(label);
+                        tp.Controls.Add(page);
+                        tabs.TabPages.Add(tp);
+                    }
+                    catch (Exception ex)
+                    {
+                        TabPage tp = new TabPage(t.Name);
+                        tp.Controls.Add(new Label { Dock = DockStyle.Fill, Text = (ex.InnerException ?? ex).Message });
+                        tabs.TabPages.Add(tp);
+                    }
+                }
+                FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
+                buttons.Controls.Add(new Button { Text = "Close", DialogResult = DialogResult.OK });
+                f.Controls.Add(tabs);
+                f.Controls.Add(buttons);
+                f.ShowDialog(this);
+            }
+        }
+
+        /// <summary>Rebuilds the tree from every registered object type's root node, keeping the selection path.</summary>
+        public void RefreshAll()
+        {
+            string path = m_tree.SelectedNode?.FullPath;
+            m_tree.BeginUpdate();
+            m_tree.Nodes.Clear();
+            foreach (IExplorerObjectType t in ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())
+            {
+                IExplorerTreenode root;
+                try { root = t.TreenodeProvider?.GetRootnode(); } catch (Exception) { root = null; }
+                if (root != null) m_tree.Nodes.Add(ExplorerTreeViewHelper.MakeNode(root));
+            }
+            m_tree.EndUpdate();
+            // Selecting a node shows its location (AfterSelect).
+            if (path != null) SelectPath(path);
+            if (m_tree.SelectedNode == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
+            if (m_tree.SelectedNode == null) ShowLocation(null);
+        }
+
+        /// <summary>Updates the views after a command changed data.</summary>
+        public void OnDataChange(ExplorerChangeList changes)
+        {
+            if (changes == null || changes.IsEmpty) return;
+            if (changes.Additions.Count + changes.Removals.Count > 0) RefreshAll();
+            else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
+        }
+
+        private void SelectPath(string path)
+        {
+            TreeNodeCollection nodes = m_tree.Nodes;
+            TreeNode found = null;
+            foreach (string part in path.Split(new[] { m_tree.PathSeparator }, StringSplitOptions.None))
+            {
+                found = nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == part);
+                if (found == null) break;
+                ExplorerTreeViewHelper.FillChildren(found);
+                nodes = found.Nodes;
+            }
+            if (found != null) m_tree.SelectedNode = found;
+        }
+
+        /// <summary>Selects the object in the tree: by equality among loaded nodes, else by walking its parents.</summary>
+        public bool SelectInTree(IExplorerObject obj)
+        {
+            if (obj == null) return false;
+            TreeNode n = FindNode(m_tree.Nodes, obj);
+            if (n == null && obj is IExplorerTreenode tn)
+            {
+                List<IExplorerTreenode> chain = new List<IExplorerTreenode>();
+                for (IExplorerTreenode p = tn; p != null && chain.Count < 64; p = SafeParent(p)) chain.Insert(0, p);
+                TreeNodeCollection nodes = m_tree.Nodes;
+                foreach (IExplorerTreenode p in chain)
+                {
+                    TreeNode match = nodes.Cast<TreeNode>().FirstOrDefault(x => Equals(x.Tag, p) || (x.Tag as IExplorerObject)?.Name == p.Name);
+                    if (match == null) continue;
+                    ExplorerTreeViewHelper.FillChildren(match);
+                    match.Expand();
+                    n = match;
+                    nodes = match.Nodes;
+                }
+            }
+            if (n != null) m_tree.SelectedNode = n;
+            else ShowLocation(obj);
+            return n != null;
+        }
+
+        private static IExplorerTreenode SafeParent(IExplorerTreenode n) { try { return n.GetParent(); } catch (Exception) { return null; } }
+
+        private static TreeNode FindNode(TreeNodeCollection nodes, IExplorerObject obj)
+        {
+            foreach (TreeNode n in nodes)
+            {
+                if (Equals(n.Tag, obj)) return n;
+                TreeNode c = FindNode(n.Nodes, obj);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        /// <summary>Shows the location's view: its object type's content view if it has one, else a list of its contained objects.</summary>
+        public void ShowLocation(IExplorerObject location)
+        {
+            m_activeView?.Deactivate();
+            m_activeView = null;
+            m_viewHost.Controls.Clear();
+            if (location == null) { m_viewHost.Controls.Add(m_list); return; }
+
+            IExplorerObjectType type = ExplorerApp.Application.ExplorerTypeManager[location.GetType()];
+            IViewProvider vp = null;
+            try { vp = type?.ContentViewProvider(location); } catch (Exception) { vp = null; }
+            if (vp?.Control is Control c)
+            {
+                m_activeView = vp.Control;
+                c.Dock = DockStyle.Fill;
+                m_viewHost.Controls.Add(c);
+                try { m_activeView.Activate(location); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+            }
+            else
+            {
+                m_viewHost.Controls.Add(m_list);
+                FillList(location as IExplorerTreenode);
+            }
+            ShowTabs(location);
+            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name;
+        }
+
+        private void FillList(IExplorerTreenode node)
+        {
+            m_list.BeginUpdate();
+            m_list.Items.Clear();
+            ArrayList items = null;
+            try { items = node?.GetContainedObjects(); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+            foreach (object o in items ?? new ArrayList())
+            {
+                IExplorerObject eo = o as IExplorerObject;
+                string name = eo?.Name ?? o?.ToString();
+                m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (eo?.ContainedObject ?? "").ToString() }) { Tag = o });
+            }
+            m_list.EndUpdate();
+            m_statusLabel.Text = m_list.Items.Count + " object(s)";
+        }
+
+        /// <summary>The tabs registered with the tab manager for the object's type (or its base types and interfaces).</summary>
+        public void ShowTabs(IExplorerObject obj)
+        {
+            m_tabs.TabPages.Clear();
+            if (obj == null) return;
+            foreach (Tuple<string, Control> tab in TabSource?.Invoke(obj) ?? new List<Tuple<string, Control>>())
+            {
+                TabPage tp = new TabPage(tab.Item1);
+                tab.Item2.Dock = DockStyle.Fill;
+                tp.Controls.Add(tab.Item2);
+                m_tabs.TabPages.Add(tp);
+                if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception) { } }
+            }
+        }
+
+        /// <summary>Gives the tab pages for an object; the start sets it to read the plug-in's tab manager.</summary>
+        public Func<IExplorerObject, IList<Tuple<string, Control>>> TabSource { get; set; }
+
+        public void UpdateMenuItem(string commandName, string toolTip, string caption, Image image)
+        {
+            if (!m_commandItems.TryGetValue(commandName, out ToolStripMenuItem i)) return;
+            if (caption != null) i.Text = caption;
+            if (toolTip != null) i.ToolTipText = toolTip;
+            if (image != null) i.Image = image;
+        }
+
+        public void RaiseViewStyleChanged(IEnumerable<ViewStyleManager.ViewStyleDefinition> views) => ViewStyleChanged?.Invoke(this, new ViewStyleChangedEventArgs(views));
+    }
+
+    /// <summary>Loads a plug-in as the host does and keeps what it registers.</summary>
+    public static class PluginLoader
+    {
+        public static List<Type> AdministrationTabs { get; } = new List<Type>();
+        public static List<Connectivity.Application.VaultBase.IVaultApplicationBasePlugin> Plugins { get; } = new List<Connectivity.Application.VaultBase.IVaultApplicationBasePlugin>();
+
+        /// <summary>Creates the plug-in, calls Initialize, registers its object types, takes its administration tabs, reads its command definitions, calls LoadComplete.</summary>
+        public static Connectivity.Application.VaultBase.IVaultApplicationBasePlugin Load(Type pluginType)
+        {
+            var app = ExplorerApp.Application;
+            var plugin = (Connectivity.Application.VaultBase.IVaultApplicationBasePlugin)Activator.CreateInstance(pluginType);
+            app.CommandConfiguration.Load(pluginType.Assembly);
+            plugin.Initialize();
+            foreach (object t in plugin.ExplorerObjectTypes ?? new ArrayList())
+                if (t is IExplorerObjectType ot) app.ExplorerTypeManager.Register(ot);
+            foreach (object t in plugin.AdministrationTabs ?? new ArrayList())
+                if (t is Type tt) AdministrationTabs.Add(tt);
+            plugin.LoadComplete();
+            Plugins.Add(plugin);
+            return plugin;
+        }
+    }
+}

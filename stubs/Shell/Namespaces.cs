@@ -1,0 +1,22 @@
+// Stand-in for the host explorer shell: namespaces the plug-in imports that hold nothing it uses (one marker type each).
+namespace Connectivity.Explorer.Window { public static class WindowNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Explorer { public static class ExplorerNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Controls { public static class ControlsNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.API { public static class ApiNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Docking { public static class DockingNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Events { public static class EventsNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Helpers { public static class HelpersNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Icons { public static class IconsNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.MenuUtils { public static class MenuUtilsNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.PluginFactories.Extensions { public static class PluginFactoriesNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Properties { public static class PropertiesNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Services.LinkManager { public static class LinkManagerNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Util { public static class UtilNamespaceMarker { } }
+namespace Connectivity.Explorer.Framework.Win { public static class WinNamespaceMarker { } }
+namespace Connectivity.Explorer.Foundation.Utils { public static class FoundationUtilsNamespaceMarker { } }
+namespace Connectivity.Explorer.Foundation.DataGrid.Gui { public static class DataGridGuiNamespaceMarker { } }
+namespace Connectivity.Explorer.Foundation.DataGrid.Model { public static class DataGridModelNamespaceMarker { } }
+namespace Connectivity.Explorer.Foundation.Admin.Services { public static class AdminServicesNamespaceMarker { } }
+namespace Connectivity.Application.VaultBase.Command { public static class CommandNamespaceMarker { } }
+namespace Connectivity.Application.VaultBase.Request { public static class RequestNamespaceMarker { } }
+namespace Connectivity.Application.VaultBase.Synchronization { public static class SynchronizationNamespaceMarker { } }
