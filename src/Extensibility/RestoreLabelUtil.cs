@@ -7,7 +7,7 @@ using Connectivity.Common;
 using Connectivity.Services.Document;
 using File = Connectivity.Services.Document.File;
 
-namespace Connectivity.Explorer.Document
+namespace Connectivity.Explorer.Document.Extensibility
 {
     /// <summary>
     /// Brings the files of a label back to the versions the label holds: each file whose latest
