@@ -13,6 +13,7 @@ using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document.ViewModel;
+using ExtensionException = Connectivity.Request.Document.Currency.ExtensionHandler.ExtensionException;
 
 namespace Connectivity.Explorer.Document
 {

@@ -9,7 +9,6 @@ using Connectivity.Request.Foundation;
 using Connectivity.Application.VaultBase.Request;
 using Connectivity.Explorer.Document;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Document.ExtensionHandler.Request;
 
 namespace Connectivity.Explorer.Document
 {

@@ -21,7 +21,6 @@ using Autodesk.DataManagement.Client.Framework.Internal;
 using Connectivity.Request.Foundation.Shared;
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Foundation.Commands;
 using Connectivity.Common.Utils;
 using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 

@@ -11,7 +11,6 @@ using Connectivity.Common.Utils;
 using Connectivity.Explorer.Framework;
 using static Connectivity.Explorer.Framework.FrameworkImages;
 using Connectivity.Request.Common;
-using Connectivity.Request.Foundation.PropDefGroups;
 using Connectivity.Request.Foundation.Requests;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;

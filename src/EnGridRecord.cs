@@ -9,11 +9,8 @@ using Connectivity.Explorer.Window;
 using Connectivity.Application.VaultBase;
 using Connectivity.Services.Document;
 using Connectivity.Request.Foundation;
-using Connectivity.Request.Document.Bridge.Foundation;
 using Connectivity;
-using Connectivity.Request.Document.Request.Document;
 using Connectivity.Request.Document.Request;
-using Connectivity.Request.Document.Bridge.Document;
 
 using VDF = Autodesk.DataManagement.Client.Framework;
 using VDFV = Autodesk.DataManagement.Client.Framework.Vault;

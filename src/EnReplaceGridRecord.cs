@@ -5,7 +5,6 @@ using Connectivity.Explorer.Window;
 using Connectivity.Application.VaultBase;
 using Connectivity.Services.Document;
 using Connectivity.Request.Foundation;
-using Connectivity.Request.Document.Request.Document;
 
 using VDF = Autodesk.DataManagement.Client.Framework;
 using VDFV = Autodesk.DataManagement.Client.Framework.Vault;

@@ -2,14 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Connectivity.Explorer.User;
 using Connectivity.Request.Document;
-using Connectivity.Request.Document.Request.AssocRelations;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Runtime;
-using Connectivity.Request.Document.Request.Entities;
 using Connectivity.Common;
 using Connectivity.Explorer.Document.Properties;
 
-using Connectivity.Request.Document.Configuration;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
 using Connectivity.Application.VaultBase;
 

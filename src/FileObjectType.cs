@@ -14,6 +14,8 @@ using Connectivity.Utilities;
 using Connectivity.Common;
 using System.Drawing;
 using Connectivity.Explorer.Document.Utilities;
+using SearchCondition = Connectivity.Request.Foundation.Currency.SearchCondition;
+using SearchType = Connectivity.Request.Foundation.Currency.SearchType;
 
 
 namespace Connectivity.Explorer.Document

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Connectivity.Explorer.Foundation;
-using Connectivity.Request.Document.Configuration;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
 
 namespace Connectivity.Explorer.Document

@@ -43,8 +43,6 @@ using static Connectivity.Explorer.Framework.PropertyProvider;
 using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.DSF.ExtendedFramework.Services;
-using Connectivity.Request.Document.DocumentFormat;
-using Connectivity.Request.Foundation.BaseInterfaces;
 using Connectivity.Request.Foundation.Shared;
 using Environment = System.Environment;
 using File = System.IO.File;

@@ -25,9 +25,7 @@ using System.Data;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Explorer.Framework.Util;
-using Connectivity.Request.Document.Commands;
 using Connectivity.Request.Vault;
-using Connectivity.Request.Vault.Currency;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;
 

@@ -1291,6 +1291,7 @@ namespace Connectivity.Explorer.Document
             {
                 if (!ShowContextMenu)
                     return null;
+                FillContextMenus();
                 TagObject tag = node.Tag as TagObject;
                 m_treeListCheckMenuItem.Tag = node;
                 m_treeListUncheckMenuItem.Tag = node;
@@ -1311,6 +1312,7 @@ namespace Connectivity.Explorer.Document
             {
                 if (!ShowContextMenu)
                     return null;
+                FillContextMenus();
                 m_treeListCheckAllMenuItem.Tag = node;
                 m_treeListUncheckAllMenuItem.Tag = node;
                 m_treeListExpandAllMenuItem.Tag = node;
@@ -1325,6 +1327,7 @@ namespace Connectivity.Explorer.Document
             {
                 if (!ShowContextMenu)
                     return null;
+                FillContextMenus();
                 m_treeListCheckAllMenuItem.Tag = m_treeList;
                 m_treeListUncheckAllMenuItem.Tag = m_treeList;
                 m_treeListExpandAllMenuItem.Tag = m_treeList;
@@ -1339,8 +1342,13 @@ namespace Connectivity.Explorer.Document
             /// <summary>
             /// Fills the menus with the items InitializeContextMenu made.
             /// </summary>
+            private bool m_contextMenusFilled;
+
             private void FillContextMenus()
             {
+                if (m_contextMenusFilled)
+                    return;
+                m_contextMenusFilled = true;
                 m_singleFileContextMenuStrip.AddItems(new BarItem[] { m_treeListCheckMenuItem, m_treeListUncheckMenuItem });
                 m_compositeFileContextMenuStrip.AddItems(new BarItem[] { m_treeListCheckMenuItem, m_treeListUncheckMenuItem, m_treeListCheckAllMenuItem, m_treeListUncheckAllMenuItem, m_treeListExpandAllMenuItem, m_treeListCollapseAllMenuItem });
                 m_folderContextMenuStrip.AddItems(new BarItem[] { m_treeListCheckAllMenuItem, m_treeListUncheckAllMenuItem, m_treeListExpandAllMenuItem, m_treeListCollapseAllMenuItem });

@@ -30,7 +30,6 @@ using DevExpress.XtraEditors.Controls;
 using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Framework.Services;
-using Connectivity.Request.Common.DataType;
 using Connectivity.Request.Foundation.Currency;
 using Newtonsoft.Json;
 using SkinUtils = Autodesk.DataManagement.Client.Framework.Forms.SkinUtils;

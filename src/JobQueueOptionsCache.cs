@@ -9,7 +9,6 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Application.VaultBase;
 using Connectivity.Request.Vault.Request.Vault;
 using Connectivity.Request.Runtime;
-using Connectivity.Request.Document.VaultServices;
 using Connectivity.Common;
 using Connectivity.Services.Job;
 

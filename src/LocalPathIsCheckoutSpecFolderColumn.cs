@@ -10,12 +10,8 @@ using Autodesk.Connectivity.WebServices;
 using Connectivity.Services.Document.Context;
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Document.Construct;
-using Connectivity.Request.Foundation.Context;
 using Connectivity.Request.Foundation.Shared;
-using Connectivity.Request.Document.Context;
 using Connectivity.Request.Document.Request;
-using Connectivity.Request.Document.Response;
 using Connectivity.Services.Document;
 
 namespace Connectivity.Explorer.Document

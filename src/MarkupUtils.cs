@@ -8,7 +8,6 @@ using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Request.Common;
 using Connectivity.Request.Document.Request.File;
-using Connectivity.Request.Document.Structs;
 using Connectivity.Request.Runtime;
 using Connectivity.Services.Document;
 using Connectivity.Services.Job;

@@ -20,7 +20,6 @@ using Connectivity.Request.Foundation;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Job;
 using Autodesk.Connectivity.JobProcessor.Extensibility;
-using Connectivity.Request.Document.Currency.Ordering;
 using ReferenceIdsGenerator;
 
 using Autodesk.Connectivity.WebServices;

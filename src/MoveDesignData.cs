@@ -28,7 +28,6 @@ using VDF = Autodesk.DataManagement.Client.Framework;
 using IExtensibility = Connectivity.Request.Foundation.Extensibility;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Services;
-using Connectivity.Request.Foundation.DMC;
 using VDFV = Autodesk.DataManagement.Client.Framework.Vault;
 
 

@@ -5,7 +5,6 @@ using Connectivity.Common;
 using Connectivity.Application.VaultBase;
 
 using Connectivity.Request.Foundation.Currency; 
-using Connectivity.Request.Foundation.Enumeration;
 using Connectivity.Explorer.Foundation;
 
 

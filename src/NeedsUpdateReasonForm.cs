@@ -10,6 +10,7 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Explorer.Framework;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms;
 using Connectivity.Explorer.Framework.Util;
+using ImageInfoList = Connectivity.Request.Foundation.Currency.ImageInfoList;
 
 namespace Connectivity.Explorer.Document
 {

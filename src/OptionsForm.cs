@@ -32,10 +32,7 @@ using Connectivity.Request.Document.Operations;
 using Connectivity.Request.Vault.Request;
 using Connectivity.Request.Vault.Exceptions.Document;
 using Connectivity.Request.Vault.Request.Files;
-using Connectivity.Request.Vault.Request.Folders;
 using Connectivity.Request.Vault.Request.OffLine.Cache;
-using Connectivity.Request.Vault.Request.SearchFiles.Excel;
-using Connectivity.Request.Vault.Request.Skins;
 using Connectivity.Request.Vault.Request.InventorProjectFile;
 
 using DevExpress.XtraEditors;

@@ -6,7 +6,6 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Common.Vault;
 
 using Connectivity.Request.Foundation.Requests;
-using Connectivity.Request.Foundation.Enumeration;
 using Connectivity.Request.Foundation.Currency;
 
 namespace Connectivity.Explorer.Document

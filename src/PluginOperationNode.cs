@@ -49,7 +49,7 @@ namespace Connectivity.Explorer.Document
             UsingOrigName = 1,
             UsingFolderName = 2,
             UsingParentName = 3,
-            Custom, NameMatch
+            Custom, NameMatch, ParentFileName, SimilarFileName
         }
 
         /// <summary>

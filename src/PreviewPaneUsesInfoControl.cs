@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Foundation.Enumeration;
 
 using Connectivity.Common;
 

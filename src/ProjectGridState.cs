@@ -2,9 +2,9 @@ using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Application.VaultBase;
 using Connectivity.Explorer.Framework;
-using Connectivity.Request.Foundation.Enumeration;
 using Connectivity.Request.Foundation.Requests;
 using Connectivity.Request.Foundation.Currency;
+using ItemCOUIEnablementCache = Connectivity.Request.Vault.Request.OffLine.Cache.ItemCOUIEnablementCache;
 
 
 namespace Connectivity.Explorer.Document

@@ -10,7 +10,6 @@ using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Explorer.Foundation;
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Vault.Common;
 using Connectivity.Request.Document.Request.File;
 
 using Connectivity.Request.Document.Currency;

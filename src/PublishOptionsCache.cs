@@ -5,7 +5,6 @@ using Autodesk.DataManagement.Client.Framework.CommonServices;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Internal.ConnectionServiceMethods;
 using Connectivity.ClientShared.Doc.API.Options;
-using Connectivity.Request.Document.VaultServices;
 using Connectivity.Application.VaultBase;
 using Autodesk.DataManagement.Client.Framework.Vault.Internal.ConnectionServiceMethods.CredentialCache;
 using Autodesk.DataManagement.Client.Framework.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Connectivity.Explorer.Framework;
-using Connectivity.Request.Foundation.GetEntity;
 using Connectivity.Services.Document;
 using Connectivity.Explorer.Document.ViewModel;
 using Autodesk.DataManagement.Client.Framework.Forms;

@@ -5,12 +5,8 @@ using Connectivity.Services.Document;
 using Connectivity.Explorer.Document;
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Document.Construct;
-using Connectivity.Request.Foundation.Context;
 using Connectivity.Request.Foundation.Shared;
-using Connectivity.Request.Document.Context;
 using Connectivity.Request.Document.Request;
-using Connectivity.Request.Document.Response;
 using Connectivity.Services.Document.Common;
 
 namespace Connectivity.Explorer.Document

@@ -16,7 +16,6 @@ using Autodesk.DataManagement.Client.Framework.Vault;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Extensibility.PropertyMappers;
 using Autodesk.DataManagement.Client.Framework.Vault.Extensibility.UIExtension;
-using Connectivity.Request.Document.VaultServices;
 using System.Windows.Forms;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties.Forms.Navigation;
 using Autodesk.DataManagement.Client.Framework.Forms.Currency;

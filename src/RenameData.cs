@@ -8,7 +8,6 @@ using Connectivity.Request.Document;
 using Connectivity.Common;
 using Connectivity.Resolve.ResolveHelper;
 using Autodesk.Connectivity.JobProcessor.Extensibility;
-using Connectivity.Request.Document.Admin;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Explorer.Foundation.ExtensionMethods;
 using Connectivity.Request.Foundation;

@@ -5,7 +5,6 @@ using System.IO;
 
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Document;
-using Connectivity.Request.Document.Request.Document;
 using Connectivity.Request.Runtime;
 using Connectivity.Request.Common;
 using Connectivity.Request.Vault.Request.Vault;
@@ -16,7 +15,6 @@ using Autodesk.Connectivity.WebServices;
 
 using Connectivity.Services.Document.Currency;
 using Connectivity.Request.Foundation.Services;
-using Connectivity.Request.Document.Request.Currency;
 using Connectivity.Services.Currency;
 
 using FileVersion = Connectivity.Services.Document.FileVersion;

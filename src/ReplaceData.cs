@@ -12,7 +12,6 @@ using Connectivity.Explorer.Foundation.DataGrid.Gui;
 using Connectivity.Explorer.Foundation.DataGrid.Model;
 using Connectivity.Currency.Services;
 
-using Connectivity.Request.Document.Request.Currency;
 using Connectivity.Request.Document;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Runtime;

@@ -27,6 +27,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Linq;
 using File = Connectivity.Services.Document.File;
+using ExtensionException = Connectivity.Request.Document.Currency.ExtensionHandler.ExtensionException;
 
 namespace Connectivity.Explorer.Document
 {

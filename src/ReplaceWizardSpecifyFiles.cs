@@ -8,7 +8,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Connectivity.Explorer.Framework;
-using Connectivity.Request.Common.Currency.Events;
 using Connectivity.Request.Document;
 using Connectivity.Services.Document;
 

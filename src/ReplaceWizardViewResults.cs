@@ -12,9 +12,7 @@ using Connectivity.Explorer.Admin;
 using Connectivity.Explorer.Framework;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Vault.Currency;
 using Connectivity.Request.Document;
-using Connectivity.Request.Common.Currency.Events;
 using Connectivity.Common;
 using Connectivity.Services.Document;
 

@@ -15,7 +15,8 @@ namespace Connectivity.Explorer.Document
             TXT,
             CSV,
             HTML,
-            XML
+            XML,
+            TextFile = TXT
         }
 
         /// <summary>

@@ -63,14 +63,6 @@ namespace Connectivity.Explorer.Document
             return request.Result;
         }
 
-        public static bool IsOperationSupportedRequestWrapper(CopyContext context, PluginOperationNode node,
-            Connectivity.Explorer.Document.PluginOperationNode.FileOperationType operationType, bool checkAvailable)
-        {
-            ReqCopy.IsOperationSupported request = new ReqCopy.IsOperationSupported(Connection, context, node.FileVersion, operationType.ToString());
-            RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
-        }
-
         /// <summary>
         /// The operations the node may take, in the order the operation type lists them.
         /// </summary>

@@ -14,6 +14,7 @@ using File = Connectivity.Services.Document.File;
 using FileVersion = Connectivity.Services.Document.FileVersion;
 using Folder = Connectivity.Services.Document.Folder;
 using PluginOperationNode = Connectivity.Explorer.Document.PluginOperationNode;
+using PluginStatus = Connectivity.Explorer.Document.PluginStatus;
 using ReqBom = Connectivity.Request.Document.Request.ExtensionHandler.BomBuilder;
 using ReqMove = Connectivity.Request.Document.Request.ExtensionHandler.Move;
 using ReqOpen = Connectivity.Request.Document.Request.ExtensionHandler.Open;
@@ -198,51 +199,153 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// The files the moved files pull in, downloaded below localRootDir, with the nodes that
-        /// depend on each.
+        /// What GetMoveDependenciesRequestWrapper hands back: per file, its node first and then the
+        /// nodes of the versions whose references it must update.
         /// </summary>
-        public static ReqMove.GetMoveDependencies.ResultData GetMoveDependenciesRequestWrapper(List<File> files, string localRootDir,
+        public class MoveDependenciesResult
+        {
+            public bool result;
+            public Dictionary<File, List<PluginOperationNode>> opNodeDict = new Dictionary<File, List<PluginOperationNode>>();
+        }
+
+        /// <summary>
+        /// The parents a moved node pulls in, and why the move cannot go on (empty when it can).
+        /// </summary>
+        public class AdditionalDependenciesResult
+        {
+            public List<PluginOperationNode> additionalDependencies = new List<PluginOperationNode>();
+            public string restriction = string.Empty;
+        }
+
+        /// <summary>
+        /// One status per dependency whose reference was read; result is false when one failed.
+        /// </summary>
+        public class GatherReferencesResult
+        {
+            public bool result;
+            public List<PluginStatus> references = new List<PluginStatus>();
+        }
+
+        /// <summary>
+        /// One status per dependency whose reference was rewritten, and the node of the project
+        /// file used for it (null when none).
+        /// </summary>
+        public class UpdateReferencesResult
+        {
+            public bool result;
+            public List<PluginStatus> statusList = new List<PluginStatus>();
+            public PluginOperationNode projectNode;
+        }
+
+        /// <summary>
+        /// The nodes of a move: for each file the server links to the moved files, its node first
+        /// and then the nodes of what it references. Moved files sit in the source folder and take
+        /// the Move operation; every node gets localRootDir.
+        /// </summary>
+        public static MoveDependenciesResult GetMoveDependenciesRequestWrapper(List<File> files, string localRootDir,
             Folder sourceFolder, bool useRevisions)
         {
             ReqMove.GetMoveDependencies request = new ReqMove.GetMoveDependencies(Connection, files, localRootDir, sourceFolder, useRevisions);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
+
+            HashSet<File> moved = new HashSet<File>(files);
+            Dictionary<File, PluginOperationNode> nodes = new Dictionary<File, PluginOperationNode>();
+            Func<FileVersion, PluginOperationNode> nodeOf = version =>
+            {
+                PluginOperationNode node;
+                if (!nodes.TryGetValue(version.File, out node))
+                {
+                    bool isMoved = moved.Contains(version.File);
+                    node = CreateOperationNode(version, isMoved ? sourceFolder : null);
+                    node.LocalRootDir = localRootDir;
+                    if (isMoved)
+                        node.OperationType = PluginOperationNode.FileOperationType.Move;
+                    nodes[version.File] = node;
+                }
+                return node;
+            };
+
+            MoveDependenciesResult result = new MoveDependenciesResult();
+            result.result = request.Result.result;
+            foreach (KeyValuePair<File, List<FileVersion>> pair in request.Result.opNodeDict)
+            {
+                PluginOperationNode parent = nodeOf(pair.Key.FileVersion);
+                List<PluginOperationNode> list = new List<PluginOperationNode>();
+                list.Add(parent);
+                foreach (FileVersion version in pair.Value)
+                {
+                    PluginOperationNode child = nodeOf(version);
+                    parent.AddChild(child, false, null, null, false, null);
+                    child.AddParent(parent);
+                    list.Add(child);
+                }
+                result.opNodeDict[pair.Key] = list;
+            }
+            return result;
         }
 
-        public static ReqMove.GatherAdditionalDependencies.ResultData GatherAdditionalDependenciesRequestWrapper(MoveContext context,
-            PluginOperationNode node)
+        /// <summary>
+        /// The parents the handler wants moved or updated with the node, linked to it and rooted
+        /// where it is.
+        /// </summary>
+        public static AdditionalDependenciesResult GatherAdditionalDependenciesRequestWrapper(MoveContext context, PluginOperationNode node)
         {
             ReqMove.GatherAdditionalDependencies request = new ReqMove.GatherAdditionalDependencies(Connection, context, node.FileVersion, node.LocalPath);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
+            AdditionalDependenciesResult result = new AdditionalDependenciesResult();
+            result.restriction = request.Result.restriction ?? string.Empty;
+            foreach (FileVersion version in request.Result.additionalDependencies)
+            {
+                PluginOperationNode parent = CreateOperationNode(version, null);
+                if (node.LocalRootDir != null)
+                    parent.LocalRootDir = node.LocalRootDir;
+                parent.AddChild(node, false, null, null, false, null);
+                node.AddParent(parent);
+                result.additionalDependencies.Add(parent);
+            }
+            return result;
         }
 
         /// <summary>
         /// Lets the handler read the references the parent holds to the given dependencies; the
         /// notifier moves on once per dependency.
         /// </summary>
-        public static ReqMove.GatherReferences.ResultData GatherReferencesRequestWrapper(MoveContext context, PluginOperationNode parent,
+        public static GatherReferencesResult GatherReferencesRequestWrapper(MoveContext context, PluginOperationNode parent,
             List<PluginOperationNode> dependencies, IProgressNotifier progressNotifier)
         {
             ReqMove.GatherReferences request = new ReqMove.GatherReferences(Connection, context, parent.FileVersion, parent.LocalPath,
                 dependencies.Select(node => node.FileVersion).ToList(), dependencies.Select(node => node.LocalPath).ToList(),
                 progressNotifier == null ? (Action)null : progressNotifier.IncrementProgress);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
+            GatherReferencesResult result = new GatherReferencesResult();
+            result.result = request.Result.result;
+            result.references = request.Result.references.Select(ToPluginStatus).ToList();
+            return result;
         }
 
         /// <summary>
         /// Lets the handler rewrite the parent's references to the dependencies' new locations;
         /// the notifier moves on once per dependency.
         /// </summary>
-        public static ReqMove.UpdateReferences.ResultData UpdateReferencesRequestWrapper(MoveContext context, PluginOperationNode parent,
+        public static UpdateReferencesResult UpdateReferencesRequestWrapper(MoveContext context, PluginOperationNode parent,
             List<PluginOperationNode> dependencies, IProgressNotifier progressNotifier)
         {
             ReqMove.UpdateReferences request = new ReqMove.UpdateReferences(Connection, context, parent.FileVersion, parent.LocalPath,
                 dependencies.Select(node => node.FileVersion).ToList(), dependencies.Select(node => node.NewFilePath).ToList(),
                 progressNotifier == null ? (Action)null : progressNotifier.IncrementProgress);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
+            UpdateReferencesResult result = new UpdateReferencesResult();
+            result.result = request.Result.result;
+            result.statusList = request.Result.statusList.Select(ToPluginStatus).ToList();
+            result.projectNode = request.Result.projectNode == null ? null : CreateOperationNode(request.Result.projectNode, null);
+            return result;
+        }
+
+        private static PluginStatus ToPluginStatus(ReferenceStatus status)
+        {
+            return new PluginStatus(status.FileVersion.Name,
+                status.Success ? PluginStatus.PluginStatusCode.SUCCEED : PluginStatus.PluginStatusCode.FAIL,
+                status.Message ?? string.Empty);
         }
 
         #endregion
@@ -457,15 +560,6 @@ namespace Connectivity.Explorer.Document
         /// updatePartNumber renames part numbers too.
         /// </summary>
         public static BOMData UpdateBOMDataRequestWrapper(PluginOperationNode node, bool updatePartNumber, List<PluginOperationNode> nodes)
-        {
-            ReqBom.UpdateBOMData request = new ReqBom.UpdateBOMData(Connection, node.FileVersion, node.NewFileName, updatePartNumber,
-                nodes.Select(other => other.FileVersion).ToList(), nodes.Select(other => other.NewFileName).ToList());
-            RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-            return request.Result;
-        }
-
-        public static BOMData UpdateBOMDataRequestWrapper(Connectivity.Explorer.Document.PluginOperationNode node,
-            bool updatePartNumber, List<Connectivity.Explorer.Document.PluginOperationNode> nodes)
         {
             ReqBom.UpdateBOMData request = new ReqBom.UpdateBOMData(Connection, node.FileVersion, node.NewFileName, updatePartNumber,
                 nodes.Select(other => other.FileVersion).ToList(), nodes.Select(other => other.NewFileName).ToList());

@@ -4,6 +4,7 @@ using Autodesk.Connectivity.WebServices;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common;
+using Connectivity.Common.Vault.Interfaces;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Services.Document;
 using File = Connectivity.Services.Document.File;
@@ -163,17 +164,9 @@ namespace Connectivity.Explorer.Document
         }
 
         public static bool CheckoutLatestFileVersionRequestWrapper(File file, Folder folder, string machineName, string localPath,
-            string comment, string downloadPath, SyncProvider syncProvider)
+            string comment, string downloadPath, IMultiSiteSyncProvider syncProvider)
         {
             return CheckoutLatestFileVersionRequestWrapper(file, folder, machineName, localPath, comment, downloadPath, syncProvider, null);
-        }
-
-        public static bool CheckoutLatestFileVersionRequestWrapper(File file, Folder folder, string machineName, string localPath,
-            string comment, string downloadPath, Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider syncProvider,
-            FileResolutionSettings resolutionSettings)
-        {
-            return CheckoutLatestFileVersionRequestWrapper(file, folder, machineName, localPath, comment, downloadPath,
-                syncProvider as SyncProvider, resolutionSettings);
         }
 
         /// <summary>
@@ -181,10 +174,10 @@ namespace Connectivity.Explorer.Document
         /// the file is also downloaded there. True when the file is checked out afterwards.
         /// </summary>
         public static bool CheckoutLatestFileVersionRequestWrapper(File file, Folder folder, string machineName, string localPath,
-            string comment, string downloadPath, SyncProvider syncProvider, FileResolutionSettings resolutionSettings)
+            string comment, string downloadPath, IMultiSiteSyncProvider syncProvider, FileResolutionSettings resolutionSettings)
         {
             ReqFile.CheckoutLatestFileVersion request = new ReqFile.CheckoutLatestFileVersion(Connection, file, folder, machineName,
-                localPath, comment, downloadPath, syncProvider, resolutionSettings);
+                localPath, comment, downloadPath, syncProvider as SyncProvider, resolutionSettings);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
         }
@@ -204,24 +197,18 @@ namespace Connectivity.Explorer.Document
             return request.Result;
         }
 
-        public static void DownloadFileVersionRequestWrapper(FileVersion fileVersion, string localPath, SyncProvider syncProvider)
+        public static void DownloadFileVersionRequestWrapper(FileVersion fileVersion, string localPath, IMultiSiteSyncProvider syncProvider)
         {
             DownloadFileVersionRequestWrapper(fileVersion, localPath, syncProvider, null);
-        }
-
-        public static void DownloadFileVersionRequestWrapper(FileVersion fileVersion, string localPath,
-            Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider syncProvider)
-        {
-            DownloadFileVersionRequestWrapper(fileVersion, localPath, syncProvider as SyncProvider, null);
         }
 
         /// <summary>
         /// Writes the version's content to localPath, creating the directory when needed.
         /// </summary>
-        public static void DownloadFileVersionRequestWrapper(FileVersion fileVersion, string localPath, SyncProvider syncProvider,
+        public static void DownloadFileVersionRequestWrapper(FileVersion fileVersion, string localPath, IMultiSiteSyncProvider syncProvider,
             FileResolutionSettings resolutionSettings)
         {
-            ReqFile.DownloadFileVersion request = new ReqFile.DownloadFileVersion(Connection, fileVersion, localPath, syncProvider, resolutionSettings);
+            ReqFile.DownloadFileVersion request = new ReqFile.DownloadFileVersion(Connection, fileVersion, localPath, syncProvider as SyncProvider, resolutionSettings);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
         }
 
@@ -266,9 +253,9 @@ namespace Connectivity.Explorer.Document
             return request.Result;
         }
 
-        public static ReqFile.ReserveFiles.ReserveFilesResult ReserveFiles(List<File> files, SyncProvider syncProvider)
+        public static ReqFile.ReserveFiles.ReserveFilesResult ReserveFiles(List<File> files, IMultiSiteSyncProvider syncProvider)
         {
-            ReqFile.ReserveFiles request = new ReqFile.ReserveFiles(Connection, files, syncProvider);
+            ReqFile.ReserveFiles request = new ReqFile.ReserveFiles(Connection, files, syncProvider as SyncProvider);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
         }

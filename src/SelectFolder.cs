@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Services.Document;
 using Connectivity.Explorer.Framework;
-using Connectivity.Request.Document.Via;
 using Connectivity.Explorer.Framework.Util;
 using Connectivity.Request.Foundation.Currency;
 

@@ -12,7 +12,6 @@ using static Autodesk.DataManagement.Client.Framework.Forms.Library; using Libra
 using Connectivity.Common;
 using Connectivity.Explorer.Framework;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Foundation.Util;
 using Connectivity.Services.Document;
 using DevPropertyDefinition = Connectivity.Request.Foundation.Currency.PropertyDefinition;
 using WebServiceFolder = Autodesk.Connectivity.WebServices.Folder;

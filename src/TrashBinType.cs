@@ -6,7 +6,6 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Application.VaultBase;
 using Connectivity.Common;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Foundation.Event.SubscriberEvent;
 using Connectivity.Request.Foundation.Requests.Links;
 using Connectivity.Services;
 using Connectivity.Services.Base.Framework;

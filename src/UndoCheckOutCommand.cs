@@ -17,11 +17,8 @@ using Connectivity.Request.Document.Request.File;
 using Connectivity.Request.Document.Request.Folder;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Requests;
-using Connectivity.Request.Foundation.Requests.Folders;
-using Connectivity.Request.Foundation.Requests.Folders.Path;
 using Connectivity.Request.Foundation.Requests.Links;
 using Connectivity.Request.Runtime;
-using Connectivity.Request.Vault.Request.File;
 using Autodesk.DataManagement.Client.Framework.Internal;
 using AcquireFilesRetrieveMode = Connectivity.Request.Document.Request.File.AcquireFilesRetrieveMode;
 

@@ -33,8 +33,6 @@ using Connectivity.Explorer.Foundation.Services;
 using Connectivity.Request.Common;
 using Connectivity.Request.Document.Request.File;
 using Connectivity.Request.Document.Request.KnowledgeVault;
-using Connectivity.Request.Document.Request.NumberScheme;
-using Connectivity.Request.Document.Services;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Currency.Context;
 using Connectivity.Request.Foundation.Requests;
@@ -43,6 +41,7 @@ using Connectivity.Request.Foundation.Services;
 using Connectivity.Request.Runtime;
 using Connectivity.Services.Document;
 using Connectivity.Services.Job;
+using ItemCOUIEnablementCache = Connectivity.Request.Vault.Request.OffLine.Cache.ItemCOUIEnablementCache;
 
 namespace Connectivity.Explorer.Document
 {

@@ -16,12 +16,8 @@ using Autodesk.DataManagement.Client.Framework.Vault.Forms.Helpers;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Models;
 using Connectivity.Request.Common;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
-using Connectivity.Request.Document.Currency.Extensions;
 using Connectivity.Request.Document.Requests;
-using Connectivity.Request.Document.Requests.IOProcess;
 using Connectivity.Request.Foundation.Requests.Links;
-using Connectivity.Request.Job.Requests;
-using Connectivity.Request.Machine.Caching;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Columns;
 

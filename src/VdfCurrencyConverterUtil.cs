@@ -5,15 +5,12 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Application.VaultBase;
 using Connectivity.Services.Document;
 using Connectivity.Request.Foundation;
-using Connectivity.Request.Document.Connectivity.Request_Document.Currency;
 using Connectivity.Request.Document.Request.ExtensionHandler.Move;
 using Connectivity.Request.Document.Request.ExtensionHandler;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
 
 using Connectivity.Common;
-using Connectivity.Request.Document.Request.ExtensionHandler.ResolveGroupMove;
-using Connectivity.Request.Foundation.DMSData;
 
 
 using VDF = Autodesk.DataManagement.Client.Framework;
@@ -21,7 +18,6 @@ using VDFV = Autodesk.DataManagement.Client.Framework.Vault;
 
 using Connectivity.Request.Foundation.Services;
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Foundation.DMC;
 
 
 

@@ -8,12 +8,8 @@ using Connectivity.Common.Vault;
 using static Connectivity.Services.Document.Folders;
 
 using Connectivity.Request.Foundation.Currency;
-using Connectivity.Request.Document.Construct;
-using Connectivity.Request.Foundation.Context;
 using Connectivity.Request.Foundation.Shared;
-using Connectivity.Request.Document.Context;
 using Connectivity.Request.Document.Request;
-using Connectivity.Request.Document.Response;
 using Connectivity.Services.Document.Common;
 using Connectivity.Services.Document;
 

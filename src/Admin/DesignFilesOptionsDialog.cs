@@ -6,7 +6,6 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Autodesk.DataManagement.Client.Framework.Forms.Controls.Utils;
 using Connectivity.Request.Document.Request.KnowledgeVault;
 using Connectivity.Explorer.Framework;
-using Connectivity.Request.Document.Common;
 using Connectivity.Common;
 using System.IO;
 using Connectivity.Application.VaultBase;

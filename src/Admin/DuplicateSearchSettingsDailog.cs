@@ -35,9 +35,6 @@ using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Document;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;
-using Connectivity.Request.Currency;
-using Connectivity.Request.Request;
-using Connectivity.Request.Runtime.Prompt;
 using Connectivity.Services.Document;
 
 namespace Connectivity.Explorer.Document.Admin

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
-using Connectivity.Request.Document.Services;
 using Connectivity.Explorer.Document.ViewModel;
 
 namespace Connectivity.Explorer.Document.Controls

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Request.Document;
 using Connectivity.Request.Document.Currency;
-using Connectivity.Request.Document.Extensions;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Services.Document;
 using Connectivity.Services.Foundation;

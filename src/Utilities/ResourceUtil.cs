@@ -23,5 +23,13 @@ namespace Connectivity.Explorer.Document.Utilities
         {
             return string.Format(CultureInfo.CurrentCulture, GetString(name), args);
         }
+    
+        /// <summary>
+        /// text between the module's single quote marks, as messages quote names.
+        /// </summary>
+        public static string SingleQuote(string text)
+        {
+            return Resource.singleQuotesString + text + Resource.singleQuotesString;
+        }
     }
 }

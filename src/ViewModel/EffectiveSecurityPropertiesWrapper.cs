@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Document;
 using Connectivity.Request.Document.Request.Acls;
-using Connectivity.Request.Document.Request.Entities;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Common;
 

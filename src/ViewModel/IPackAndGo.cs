@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Connectivity.WebServices;
 using Connectivity.Explorer.Document.Dialogs;
 using Connectivity.Request.Document.Currency;
-using Connectivity.Request.Document.Extensions;
 using Connectivity.Services.Document;
 using Autodesk.DataManagement.Client.Framework.Vault;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings;
