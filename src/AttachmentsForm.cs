@@ -180,7 +180,7 @@ namespace Connectivity.Explorer.Document
 				m_viewModel.Dependencies[m_index] = 
 					RequestWrapper.GetChildDependenciesRequestWrapper(
 					m_viewModel.GetVersionFromIndex(m_index), 
-					File.Attributes.Paging);
+					Connectivity.Services.Document.File.Attributes.Paging);
 
 		        // For the latest version, a separate copy of the freshly fetched list is kept in
 		        // LatestOrigDeps before any attach or detach edits it, so the original state stays
@@ -458,7 +458,7 @@ namespace Connectivity.Explorer.Document
                 System.Collections.Generic.List<FileVersion.Dependency> deps =
 					RequestWrapper.GetChildDependenciesRequestWrapper(
 					m_viewModel.File.FileVersion, 
-					File.Attributes.Paging);
+					Connectivity.Services.Document.File.Attributes.Paging);
 
                 FileVersion[] selectedVersions = results.GetSelectedFilesAsFileVersionArray();
                 System.Collections.Generic.Dictionary<long/*version Ids*/, FileVersion> mapVersions = 

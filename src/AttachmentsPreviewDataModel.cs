@@ -232,7 +232,7 @@ namespace Connectivity.Explorer.Document
 
                     // The cached path is checked on disk, since the file may have been removed
                     // after it was recorded.
-                    if (!File.Exists(localFileUrl))
+                    if (!System.IO.File.Exists(localFileUrl))
                     {
                         try
                         {

@@ -211,21 +211,21 @@ namespace Connectivity.Explorer.Document
 
 		#region IPropertyEditor Members
 
-        public void InitializePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, BaseEdit editor)
+        public void InitializePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, BaseEdit editor)
 		{
 		}
         /// <summary>
         /// Every object and property is refused, so the grid stays read-only.
         /// </summary>
-        public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef)
+        public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
 		{
 			return false;
 		}
-        public bool ValidatePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, object editValue, ref string errorText)
+        public bool ValidatePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object editValue, ref string errorText)
 		{
 			return false;
 		}
-        public void UpdateDisplayValue(PropertyDefinition propDef, ref object editValue)
+        public void UpdateDisplayValue(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object editValue)
 		{
 		}
 

@@ -13,7 +13,7 @@ namespace Connectivity.Explorer.Document
 	public partial class CreateFolderForm : ExplorerDialog
 	{
 		private TextBox m_textBox_Folder;
-		private Label m_label_Folder;
+		private System.Windows.Forms.Label m_label_Folder;
 		private Button m_button_Cancel;
 		private Button m_button_OK;
 		private Button m_button_Help;

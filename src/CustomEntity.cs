@@ -341,7 +341,7 @@ namespace Connectivity.Explorer.Document
             // the whole result empty.
             foreach (SearchCondition searchCondition in searchConditions)
             {
-                PropertyDefinition propDef = (searchCondition.PropertyKey == null ? null : propDefs[searchCondition.PropertyKey]);
+                Connectivity.Request.Foundation.Currency.PropertyDefinition propDef = (searchCondition.PropertyKey == null ? null : propDefs[searchCondition.PropertyKey]);
 
                 if (propDef == null && searchParameters.PropertyProvider is MultiPropertyProvider &&
                     searchCondition.PropertyKey != null && searchCondition.PropertyKey != String.Empty)

@@ -148,7 +148,7 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// Every property is reported as editable for every entity.
         /// </summary>
-        public bool IsPropertyEditableForEntity(IEntity entity, PropertyDefinition propDef)
+        public bool IsPropertyEditableForEntity(IEntity entity, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
         {
             return true;
         }
@@ -158,7 +158,7 @@ namespace Connectivity.Explorer.Document
         /// are returned in results rather than thrown. The same entity object is returned, not a
         /// refreshed copy.
         /// </summary>
-        public IEntity UpdateEntity(IEntity entity, Dictionary<PropertyDefinition, object> changes, bool syncOnly, string newIterationCommant, out List<Result> results)
+        public IEntity UpdateEntity(IEntity entity, Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, object> changes, bool syncOnly, string newIterationCommant, out List<Result> results)
         {
             results = new List<Result>();
             CustomEntity customEntity = entity as CustomEntity;

@@ -319,7 +319,7 @@ namespace Connectivity.Explorer.Document
                 return;
         
             PropertyProvider pp = ExplorerApp.PropertyManager.GetProviderCache(ExplorerObjectType );
-            List<PropertyDefinition> simpleProps = new List<PropertyDefinition>();
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> simpleProps = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
             m_quickFindManager.Options.AllowedPropDefEntityClass = "ITEM";
             // This uses m_subType directly, not the property. That is fine only because both
             // callers are wired after the constructor has fetched a non-null subtype.

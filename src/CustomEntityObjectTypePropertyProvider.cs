@@ -137,7 +137,7 @@ namespace Connectivity.Explorer.Document
         public PropertyRetrievalValues GetPropertyValues(PropertyRetrievalArguments args)
         {
             Dictionary<IEntity, CustomEntityExplorerObject> customEntityExplorerDictionary = new Dictionary<IEntity, CustomEntityExplorerObject>();
-            List<PropertyDefinition> propertyDefinitionsList = new List<PropertyDefinition>(args.Definitions);
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> propertyDefinitionsList = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>(args.Definitions);
             List<IEntity> customEntityList = new List<IEntity>();
 
             // create dictionary of custom entity/CustomEntityExplorerObject pairs
@@ -223,10 +223,10 @@ namespace Connectivity.Explorer.Document
             List<long> propertiesNeeded = new List<long>();
             // Internal definitions are not sent by id; they only get an empty per-object table
             // below.
-            List<PropertyDefinition> internalPropertiesNeeded = new List<PropertyDefinition>();
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> internalPropertiesNeeded = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
             Dictionary<long, string> profileName = new Dictionary<long, string>();
 
-            foreach (PropertyDefinition propDef in properties)
+            foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition propDef in properties)
             {
                 if (!propDef.IsInternal)
                 {
@@ -275,7 +275,7 @@ namespace Connectivity.Explorer.Document
             }
 
             // handle (largely through no-op) egregiously unusual internal property definitions
-            foreach (PropertyDefinition propDef in internalPropertiesNeeded)
+            foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition propDef in internalPropertiesNeeded)
             {
                 // Only ensures each custom entity row has a result table; no value is stored for
                 // internal properties.
@@ -298,7 +298,7 @@ namespace Connectivity.Explorer.Document
         /// Return only data tips for category and state.
         /// Normal property tips (name, value) come from somewhere else...
         /// </summary>
-        public string GetDataTip(IExplorerObject explorerObject, PropertyDefinition propDef, object currentCellValue, string strDisplayValue)
+        public string GetDataTip(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentCellValue, string strDisplayValue)
         {
             string toolTip = null;
 
@@ -316,7 +316,7 @@ namespace Connectivity.Explorer.Document
                     toolTip = string.Empty;
                     // Throws if LoadDefinitions has not run or returned no CategoryName
                     // definition.
-                    PropertyDefinition catPropDef = m_propertyList["CategoryName"];
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition catPropDef = m_propertyList["CategoryName"];
                     object cat = m_categoryToolTipCache.GetValue((explorerObject as CustomEntityExplorerObject).CustomEntity, catPropDef);
                     if (cat == null)
                         break;
@@ -324,7 +324,7 @@ namespace Connectivity.Explorer.Document
                     break;
                 case "StateGlyph":
                     toolTip = string.Empty;
-                    PropertyDefinition statePropDef = m_propertyList["State"];
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition statePropDef = m_propertyList["State"];
                     object state = m_stateToolTipCache.GetValue((explorerObject as CustomEntityExplorerObject).CustomEntity, statePropDef);
                     if (state != null)
                     {
@@ -338,7 +338,7 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// Null leaves the grid's own cell text unchanged.
         /// </summary>
-        public string GetCellTextOverride(IExplorerObject explorerObject, PropertyDefinition propDef, string strCurrentValue, object currentValue)
+        public string GetCellTextOverride(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, string strCurrentValue, object currentValue)
         {
             return null;
         }
@@ -346,7 +346,7 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// Get the images for the column headers.
         /// </summary>
-        public Image GetPropertyHeaderImage(PropertyDefinition propDef)
+        public Image GetPropertyHeaderImage(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
         {
             Image image = null;
 
@@ -383,7 +383,7 @@ namespace Connectivity.Explorer.Document
             return image;
         }
 
-        public void ModifyCellStyle(IExplorerObject explorerObject, PropertyDefinition propDef, object cellValue, AppearanceObject appearance)
+        public void ModifyCellStyle(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object cellValue, AppearanceObject appearance)
         {
             return;
         }
@@ -428,7 +428,7 @@ namespace Connectivity.Explorer.Document
             // Backendrequest to call webservice method
             if (customEntities.Count > 0)
             {
-                ClearPropertyCache request = new ClearPropertyCache(ConnectionManager.Instance.Connection, customEntities, PropertyUtils.EClearType.DynamicVirtual);
+                ClearPropertyCache request = new ClearPropertyCache(ConnectionManager.Instance.Connection, customEntities, Connectivity.Application.VaultBase.PropertyUtils.EClearType.DynamicVirtual);
                 RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             }
         }

@@ -98,7 +98,7 @@ namespace Connectivity.Explorer.Document
             {
                 // Stays null when the selection is neither a master nor an entity, in which case
                 // assigning IsDistributed throws and the catch below reports it.
-                Shortcut shortcut = null;
+                ShortcutMgr.Shortcut shortcut = null;
                 var selectionItem = context.CurrentSelectionSet.GetSingleSelection();
 
                 if (selectionItem == null) return;
@@ -106,7 +106,7 @@ namespace Connectivity.Explorer.Document
                 if (selectionItem is CustomEntityMaster)
                 {
                     // A master (the subtype node itself) becomes a shortcut with no target entity.
-                    shortcut = new Shortcut(selectionItem as IExplorerTreenode, null);
+                    shortcut = new ShortcutMgr.Shortcut(selectionItem as IExplorerTreenode, null);
                 }
                 else if (selectionItem is CustomEntityExplorerObject)
                 {
@@ -134,7 +134,7 @@ namespace Connectivity.Explorer.Document
                                                                                                       EntityClassId);
                     customEntityType = CustomEntityTypeCache.Instance.CreateCustomEntityMasterInstance(entityClass);
 
-                    shortcut = new Shortcut(customEntityType, selectionItem);
+                    shortcut = new ShortcutMgr.Shortcut(customEntityType, selectionItem);
                 }
 
                 // The same execute path serves both commands; only the admin subclass produces a

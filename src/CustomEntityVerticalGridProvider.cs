@@ -69,7 +69,7 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// Instantiates edit properties command, passing the bound objects explorer object.
         /// </summary>
-        public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<PropertyDefinition> specificProperties)
+        public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<Connectivity.Request.Foundation.Currency.PropertyDefinition> specificProperties)
         {
             // convert boundObjects
             IList<IExplorerObject> explorerObjects = new List<IExplorerObject>();
@@ -107,7 +107,7 @@ namespace Connectivity.Explorer.Document
                 CustomEntityVerticalGridBoundObject boundObject = boundObjects[0] as CustomEntityVerticalGridBoundObject;
                 if (boundObject != null)
                 {
-                    Dictionary<PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(boundObject.CustomEntity);
+                    Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(boundObject.CustomEntity);
                     boundObjects[0].Failures = failures;
                 }
             }

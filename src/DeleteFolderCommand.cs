@@ -28,7 +28,7 @@ namespace Connectivity.Explorer.Document
         /// <summary>
         /// Provides easier access to the Application.
         /// </summary>
-        internal static ApplicationClass VaultExplorerAppBase
+        internal static Connectivity.Application.VaultBase.ApplicationClass VaultExplorerAppBase
         {
             get
             {

@@ -73,7 +73,7 @@ namespace Connectivity.Explorer.Document
             {
                 Directory.CreateDirectory(info.Directory.FullName);
             }
-			m_zipstream = new ZipOutputStream(File.Create(zipfile));
+			m_zipstream = new ZipOutputStream(System.IO.File.Create(zipfile));
 		}
 
 		public void CloseZipstream()
@@ -152,7 +152,7 @@ namespace Connectivity.Explorer.Document
 
 				try
 				{
-					using (FileStream fileReader = File.OpenRead(curLocalPath))
+					using (FileStream fileReader = System.IO.File.OpenRead(curLocalPath))
 					{
 						byte[] buffer = new byte[8192];
 						int bytesRead;
@@ -173,8 +173,8 @@ namespace Connectivity.Explorer.Document
 				{
 					// Read-only downloads would make the delete fail, so the attributes are reset
 					// first; any failure to delete is ignored.
-					File.SetAttributes(curLocalPath, FileAttributes.Normal);
-					File.Delete(curLocalPath);
+					System.IO.File.SetAttributes(curLocalPath, FileAttributes.Normal);
+					System.IO.File.Delete(curLocalPath);
 				}
 				catch (Exception)
 				{
@@ -227,8 +227,8 @@ namespace Connectivity.Explorer.Document
 			{
 				try
 				{
-					File.SetAttributes(ehi.LocalPath, FileAttributes.Normal);
-					File.Delete(ehi.LocalPath);
+					System.IO.File.SetAttributes(ehi.LocalPath, FileAttributes.Normal);
+					System.IO.File.Delete(ehi.LocalPath);
 				}
 				catch (Exception)
 				{

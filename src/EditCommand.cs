@@ -111,7 +111,7 @@ namespace Connectivity.Explorer.Document
             handler.OnExecute( cmdHelper);
         }
 
-        static private ApplicationClass VaultExplorerAppBase { get { return Connectivity.Application.VaultBase.VaultExplorerAppBase.Instance; } }
+        static private Connectivity.Application.VaultBase.ApplicationClass VaultExplorerAppBase { get { return Connectivity.Application.VaultBase.VaultExplorerAppBase.Instance; } }
         static private VaultConnection VaultConnection { get { return VaultExplorerAppBase.VaultManager.Connection; } }
 
         /// <summary>

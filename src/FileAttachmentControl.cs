@@ -46,8 +46,8 @@ namespace Connectivity.Explorer.Document
         private SimpleButton m_btnDetach;
         private SimpleButton m_btnAuxFiles;
 
-        private Label m_lblAttachedFiles;
-        private Label m_lblVersion;
+        private System.Windows.Forms.Label m_lblAttachedFiles;
+        private System.Windows.Forms.Label m_lblVersion;
 
 		private DevExpress.XtraGrid.GridControl m_attachmentsGridCtrl;
 		private DevExpress.XtraGrid.Views.Grid.GridView m_attachmentsGridView;
@@ -867,7 +867,7 @@ namespace Connectivity.Explorer.Document
             m_gridDriver.Apply();
 		}
 
-        public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef)
+        public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
         {
             if (this.ReadOnly == true)
             {
@@ -908,7 +908,7 @@ namespace Connectivity.Explorer.Document
             return true;
         }
 
-        public void InitializePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, DevExpress.XtraEditors.BaseEdit editor)
+        public void InitializePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, DevExpress.XtraEditors.BaseEdit editor)
         {
             if (this.ReadOnly == true)
             {
@@ -948,7 +948,7 @@ namespace Connectivity.Explorer.Document
 
         }
 
-        public bool ValidatePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, object editValue, ref string errorText)
+        public bool ValidatePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object editValue, ref string errorText)
         {
             if (this.ReadOnly == true)
             {
@@ -1001,7 +1001,7 @@ namespace Connectivity.Explorer.Document
             return true;
         }
 
-        public void UpdateDisplayValue(PropertyDefinition propDef, ref object editValue)
+        public void UpdateDisplayValue(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object editValue)
         {
         }
 
@@ -1452,7 +1452,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="currentValue">the value of the cell</param>
         /// <returns>whether or not the cell is a navigable hot cell</returns>
 
-        public bool IsHotCell(IExplorerObject row, PropertyDefinition propDef, object currentValue)
+        public bool IsHotCell(IExplorerObject row, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentValue)
         {
             bool bIsHotCell = false;
             IHotCellHandler handler = null;
@@ -1480,7 +1480,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="currentValue">the value of the cell</param>
         /// <param name="currentToolTip">the tooltip before being modified</param>
         /// <returns>the new tooltip</returns>
-        public string GetHotCellToolTip(IExplorerObject explorerObject, PropertyDefinition propDef, object currentValue, string currentToolTip)
+        public string GetHotCellToolTip(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentValue, string currentToolTip)
         {
             string modifiedToolTip = currentToolTip;
             IHotCellHandler handler = null;
@@ -1505,7 +1505,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="propDef">the property def</param>
         /// <param name="currentValue">the value of the cell</param>
         /// <param name="shiftKeyDown">whether or not the shift key is down</param>
-        public void OnHotCellClicked(Connectivity.Explorer.Framework.IExplorerObject row, PropertyDefinition propDef, object currentValue, bool shiftKeyDown)
+        public void OnHotCellClicked(Connectivity.Explorer.Framework.IExplorerObject row, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentValue, bool shiftKeyDown)
         {
             // Exceptions from a handler do not propagate out of this method.
             try

@@ -204,7 +204,7 @@ namespace Connectivity.Explorer.Document
         /// Editability is decided per content source: a file with no content source provider has no
         /// editable properties here.
         /// </summary>
-        public bool IsPropertyEditableForEntity(IEntity entity, PropertyDefinition propDef)
+        public bool IsPropertyEditableForEntity(IEntity entity, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
         {
             FileVersion fileVersion = entity as FileVersion;
             if (fileVersion == null)
@@ -235,7 +235,7 @@ namespace Connectivity.Explorer.Document
         /// when the request is built.
         /// </summary>
         public IEntity UpdateEntity(IEntity entity,
-            Dictionary<PropertyDefinition, object> changes, bool syncOnly,
+            Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, object> changes, bool syncOnly,
             string newIterationCommant, out List<Result> results)
         {
             FileVersion fileVersion = entity as FileVersion;

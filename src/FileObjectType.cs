@@ -441,7 +441,7 @@ namespace Connectivity.Explorer.Document
             LocationContext viewContext = new LocationContext();
             viewContext.URI = URIscheme + operation.ObjectID;
 			
-			Shortcut shortcut = new Shortcut();
+			ShortcutMgr.Shortcut shortcut = new ShortcutMgr.Shortcut();
             shortcut.ViewContext = viewContext;
             shortcut.NavigationContext = rootFolderContext;
 

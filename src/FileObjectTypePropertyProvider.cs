@@ -237,7 +237,7 @@ namespace Connectivity.Explorer.Document
 			// least 1 whenever some definition was grouped, so the division 100 / passCount below
 			// does not divide by zero.
 			int passCount = (tableDefinitions.Count > 0 ? 1: 0) + (iProcDefinitions.Count > 0 ? 1 : 0) + (sqlDefinitions.Count > 0 ? 1 : 0) + (vaultStatusDefinitions.Count > 0 ? 1 : 0);
-			passCount += PropertyUtils.CalculateMimePasses(imageDefinitions.Count, args.RetrievalObjects.Length);
+			passCount += Connectivity.Application.VaultBase.PropertyUtils.CalculateMimePasses(imageDefinitions.Count, args.RetrievalObjects.Length);
 
 			int passIndex = 1;
 
@@ -283,7 +283,7 @@ namespace Connectivity.Explorer.Document
 					passIndex++;
 				}
 
-				passIndex += PropertyUtils.ProcessMimeProperties(this, imageDefinitions, worker, args.RetrievalObjects, passCount, passIndex);
+				passIndex += Connectivity.Application.VaultBase.PropertyUtils.ProcessMimeProperties(this, imageDefinitions, worker, args.RetrievalObjects, passCount, passIndex);
 
 				if (worker.CancellationPending)
 					return;
@@ -592,7 +592,7 @@ namespace Connectivity.Explorer.Document
 
 					if (null != fileVersion && null != file)
 					{
-						ApplicationClass app = VaultExplorerAppBase.Instance;
+						Connectivity.Application.VaultBase.ApplicationClass app = VaultExplorerAppBase.Instance;
 
 						long loggedInUserId = 0;
 						if (null != app.VaultManager.Connection && null != app.VaultManager.Connection.SecurityContext)

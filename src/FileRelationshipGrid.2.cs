@@ -325,7 +325,7 @@ namespace Connectivity.Explorer.Document
                     }
                 }
 
-                List<PropertyDefinition> retrievalProperties = new List<PropertyDefinition>();
+                List<Connectivity.Request.Foundation.Currency.PropertyDefinition> retrievalProperties = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
 
                 GridColumns gridColumns = new GridColumns();
                 // Copies the column list so the preview column can be appended below without
@@ -354,7 +354,7 @@ namespace Connectivity.Explorer.Document
                     {
                         // A key with no definition, or a missing provider, is skipped rather than
                         // failing the whole load.
-                        PropertyDefinition definition = customizer.PropertyProvider?.Definitions[column.PropertyKey];
+                        Connectivity.Request.Foundation.Currency.PropertyDefinition definition = customizer.PropertyProvider?.Definitions[column.PropertyKey];
                         if (!(definition == null))
                         {
                             retrievalProperties.Add(definition);
@@ -375,7 +375,7 @@ namespace Connectivity.Explorer.Document
             }
 
 
-            protected void fillProperties(PropertyRetrievalValues results, IEnumerable<PropertyDefinition> retrievalProperties, IEnumerable<DataRow> rows)
+            protected void fillProperties(PropertyRetrievalValues results, IEnumerable<Connectivity.Request.Foundation.Currency.PropertyDefinition> retrievalProperties, IEnumerable<DataRow> rows)
             {
                 // An empty result leaves the rows and columns untouched.
                 if (results.ExplorerObjects.Count() == 0)
@@ -417,7 +417,7 @@ namespace Connectivity.Explorer.Document
                     }
 
                     // add new retrieval column to the grid datasource
-                    foreach (PropertyDefinition definition in retrievalProperties)
+                    foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition definition in retrievalProperties)
                     {
                         if (!dataSource.Columns.Contains(definition.SystemName))
                         {
@@ -426,7 +426,7 @@ namespace Connectivity.Explorer.Document
                             // Columns drawn from an image list keep the string type because
                             // GetRowData turns their values into image tags; Label properties
                             // always take their managed type.
-                            if (columnMetaData == null || columnMetaData.ExplorerImageList == null || definition.DataType == PropertyDefinition.EDataType.Label)
+                            if (columnMetaData == null || columnMetaData.ExplorerImageList == null || definition.DataType == Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Label)
                             {
                                 dataType = FoundationRequestWrapper.ConvertPropertyDefinitionDataTypeToManaged(definition.DataType);
                             }
@@ -467,13 +467,13 @@ namespace Connectivity.Explorer.Document
                                     // disable event fire
                                     dataRow.BeginEdit();
 
-                                    foreach (PropertyDefinition definition in retrievalProperties)
+                                    foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition definition in retrievalProperties)
                                     {
                                         GridColumn gridColumn = gridView.Columns[definition.SystemName];
 
                                         // Label properties that map to byte[] hold images; Icon
                                         // and Image values are stored as PNG bytes.
-                                        if (definition.DataType == PropertyDefinition.EDataType.Label &&
+                                        if (definition.DataType == Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Label &&
                                             FoundationRequestWrapper.ConvertPropertyDefinitionDataTypeToManaged(definition.DataType) == typeof(byte[]))
                                         {
                                             //  convert the Icon and Image to byte[]
@@ -556,7 +556,7 @@ namespace Connectivity.Explorer.Document
             {
                 object definition = customizer.PropertyProvider?.Definitions[property_key];
 
-                PropertyDefinition propertyDefinition = definition as PropertyDefinition;
+                Connectivity.Request.Foundation.Currency.PropertyDefinition propertyDefinition = definition as Connectivity.Request.Foundation.Currency.PropertyDefinition;
 
                 ColumnMetaData columnMetaData = customizer.State.ColumnSetupInfo[property_key] as ColumnMetaData;
                 //Check if image list is available

@@ -234,7 +234,7 @@ namespace Connectivity.Explorer.Document
 						image = FrameworkImages.GetImage(FrameworkImages.ImageIds16.FileOperation);
 						break;
 					default:
-						if (customizer.PropertyProvider?.Definitions[e.Column.FieldName] is PropertyDefinition propDef)
+						if (customizer.PropertyProvider?.Definitions[e.Column.FieldName] is Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
 						{
 							image = customizer.PropertyProvider.ValueProvider.GetPropertyHeaderImage(propDef);
 						}

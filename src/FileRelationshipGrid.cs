@@ -102,7 +102,7 @@ namespace Connectivity.Explorer.Document
                 // Folder nodes carry no EntityTag and are left out. The query is lazy and runs
                 // once, at ToArray below.
                 IEnumerable<IExplorerObject> explorerObjects = m_treeList.NodesIterator.All.Where(x => x.Tag is EntityTag).Select(y => entityConverter.GetExplorerObject((y.Tag as EntityTag).Entity));
-                List<PropertyDefinition> definitions = new List<PropertyDefinition>();
+                List<Connectivity.Request.Foundation.Currency.PropertyDefinition> definitions = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
 
                 foreach (GridState.GridColumnData gridColumnData in this.customizer.State.Columns)
                 {
@@ -167,7 +167,7 @@ namespace Connectivity.Explorer.Document
             {
                 // setup property meta information
                 var ProperDefinitionresult = customizer.PropertyProvider?.Definitions[property_key];
-                PropertyDefinition definition = ProperDefinitionresult as PropertyDefinition;
+                Connectivity.Request.Foundation.Currency.PropertyDefinition definition = ProperDefinitionresult as Connectivity.Request.Foundation.Currency.PropertyDefinition;
                 {
                     GridState.ColumnMetaData metaData = this.customizer.State.ColumnSetupInfo[property_key] as GridState.ColumnMetaData;
                     if (metaData != null && metaData.ExplorerImageList != null)
@@ -635,7 +635,7 @@ namespace Connectivity.Explorer.Document
                 var definition = customizer.PropertyProvider?.Definitions[e.Column.FieldName];
                 if (definition != null)
                 {
-                    PropertyDefinition vaultdefintion = definition as PropertyDefinition;
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition vaultdefintion = definition as Connectivity.Request.Foundation.Currency.PropertyDefinition;
                     image = customizer.PropertyProvider.ValueProvider.GetPropertyHeaderImage(vaultdefintion);
                 }
 

@@ -113,7 +113,7 @@ namespace Connectivity.Explorer.Document
       get { return true; }
     }
 
-    public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<PropertyDefinition> specificProperties)
+    public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<Connectivity.Request.Foundation.Currency.PropertyDefinition> specificProperties)
     {
       //do quick conversion
       IList<IExplorerObject> feoCollection = new List<IExplorerObject>();
@@ -148,7 +148,7 @@ namespace Connectivity.Explorer.Document
         var fileVerticalGridBO = boundObjects[0] as FileVerticalGridBoundObject;
         if (fileVerticalGridBO != null && fileVerticalGridBO.FileVersion.File.RevisionInfo.IsTipVersionOfTipRevision)
         {
-          Dictionary<PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(fileVerticalGridBO.FileVersion);
+          Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(fileVerticalGridBO.FileVersion);
           boundObjects[0].Failures = failures;
         }
       }

@@ -124,7 +124,7 @@ namespace Connectivity.Explorer.Document
             }
         }
 
-        public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<PropertyDefinition> specificProperties)
+        public void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<Connectivity.Request.Foundation.Currency.PropertyDefinition> specificProperties)
         {
             IList<IExplorerObject> objects = new List<IExplorerObject>();
             foreach (VerticalGridBoundObject boundObj in boundObjects)
@@ -148,7 +148,7 @@ namespace Connectivity.Explorer.Document
                 FolderVerticalGridBoundObject folderObject = boundObjects[0] as FolderVerticalGridBoundObject;
                 if (folderObject != null)
                 {
-                    Dictionary<PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(folderObject.Folder);
+                    Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, ComplianceFailures> failures = FoundationRequestWrapper.GetPropertyComplianceFailures(folderObject.Folder);
                     boundObjects[0].Failures = failures;
                 }
             }

@@ -414,7 +414,7 @@ namespace Connectivity.Explorer.Document
             Hashtable propertyValues = new Hashtable();
 
             List<string> defKeys = new List<string>() { "File!VaultStatus" };
-            List<PropertyDefinition> propDefs = defKeys.ConvertAll((key) => fileProvider.Definitions[key]);
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> propDefs = defKeys.ConvertAll((key) => fileProvider.Definitions[key]);
             fileProvider.GetExplorerObjectProperties(selectedFiles, propDefs, propertyValues);
             // This mutable copy is what gets filtered and then checked out. The original
             // checkoutList is left untouched.

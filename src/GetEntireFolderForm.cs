@@ -21,7 +21,7 @@ namespace Connectivity.Explorer.Document
 		private Button m_helpButton;
 		private Button m_okButton;
 		private Button m_cancelButton;
-		private Label m_label1;
+		private System.Windows.Forms.Label m_label1;
 		private Container components;
 		private Folder m_initFolder;
 		private ArrayList m_fvSelectionList;

@@ -239,7 +239,7 @@ namespace Connectivity.Explorer.Document {
 
             ProgressAcquireFilesSettings progressSettings = new ProgressAcquireFilesSettings(
                 connection,
-                ((ApplicationClass)VaultExplorerAppBase.Instance).ExplorerForm.Handle,
+                ((Connectivity.Application.VaultBase.ApplicationClass)VaultExplorerAppBase.Instance).ExplorerForm.Handle,
                 Resource.openCommand,
                 true);
 

@@ -50,7 +50,7 @@ namespace Connectivity.Explorer.Document
       {
         // The system name must match the checks in GetPropertyHeaderImage and the custom property
         // handler.
-        PropertyDefinition Pinned = new PropertyDefinition(0L, null, "Pinned{Internal}", Resource.propertyPinnedName, PropertyDefinition.EDataType.Boolean);
+        Connectivity.Request.Foundation.Currency.PropertyDefinition Pinned = new Connectivity.Request.Foundation.Currency.PropertyDefinition(0L, null, "Pinned{Internal}", Resource.propertyPinnedName, Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Boolean);
         m_propertyList.Add(Pinned);
       }
 
@@ -115,14 +115,14 @@ namespace Connectivity.Explorer.Document
       }
     }
 
-    public override string GetDataTip(IExplorerObject explorerObject, PropertyDefinition propDef, object currentCellValue, string strCurrentValue)
+    public override string GetDataTip(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentCellValue, string strCurrentValue)
     {
       string dataTip = base.GetDataTip(explorerObject, propDef, currentCellValue, strCurrentValue);
 
       return dataTip;
     }
 
-    public override Image GetPropertyHeaderImage(PropertyDefinition propDef)
+    public override Image GetPropertyHeaderImage(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
     {
       Image headerImage = null;
 
@@ -140,7 +140,7 @@ namespace Connectivity.Explorer.Document
 
     #endregion
 
-    private bool PinnedFileVersionObjectTypePropertyProvider_GetFileVersionCustomPropertyEvent(FileVersion fileVersion, PropertyDefinition propDef, ref object value)
+    private bool PinnedFileVersionObjectTypePropertyProvider_GetFileVersionCustomPropertyEvent(FileVersion fileVersion, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object value)
     {
       if (m_bSupportPinning && (propDef.SystemName == "Pinned{Internal}"))
       {

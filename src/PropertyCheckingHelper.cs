@@ -25,7 +25,7 @@ namespace Connectivity.Explorer.Document
         /// Returns null, not an empty list, when either input is null or empty, so callers must
         /// test for null.
         /// </summary>
-        private static List<PropertyItem> GetPropertyItems(IList<FileVersion> fileVersions, List<PropertyDefinition> propDefs)
+        private static List<PropertyItem> GetPropertyItems(IList<FileVersion> fileVersions, List<Connectivity.Request.Foundation.Currency.PropertyDefinition> propDefs)
         {
             if (fileVersions == null
                 || fileVersions.Count == 0
@@ -185,9 +185,9 @@ namespace Connectivity.Explorer.Document
                 }
             }
 
-            List<PropertyDefinition> reqPropDefs = new List<PropertyDefinition>();
-            PropertyDefinition compFmtPropertyDef = null;
-            PropertyDefinition compWBPropertyDef = null;
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> reqPropDefs = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
+            Connectivity.Request.Foundation.Currency.PropertyDefinition compFmtPropertyDef = null;
+            Connectivity.Request.Foundation.Currency.PropertyDefinition compWBPropertyDef = null;
 
             // Without the "File Lifecycle" capability no definitions are requested, so
             // GetPropertyItems returns null and the result is empty.
@@ -246,7 +246,7 @@ namespace Connectivity.Explorer.Document
 
                 foreach (PropertyItem prop in propertyItemsFmt)
                 {
-                    PropertyDefinition.EnumeratedValue enumerated = prop.Value as PropertyDefinition.EnumeratedValue;
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition.EnumeratedValue enumerated = prop.Value as Connectivity.Request.Foundation.Currency.PropertyDefinition.EnumeratedValue;
                     if (enumerated != null)
                     {
                         RestrictionsDialog.RestrictionReasonPair restriction = null;

@@ -1007,12 +1007,12 @@ namespace Connectivity.Explorer.Document
         #region Fields
         public const string SERVICE_NAME = "Property Editing";
 
-        private Label m_titleLabel;
-        private Label m_tipLabel;
+        private System.Windows.Forms.Label m_titleLabel;
+        private System.Windows.Forms.Label m_tipLabel;
         private GridControl m_propertyEditingGridControl;
         private GridView m_propertyEditingGridView;
         private Button m_customizeViewButton;
-        private Label m_clickNextLabel;
+        private System.Windows.Forms.Label m_clickNextLabel;
 
         private WizardDialog m_wizard;
         ExplorerSelectionContainer m_fileSelectionSet = new ExplorerSelectionContainer();

@@ -340,7 +340,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         private void m_reportButton_Click(object sender, System.EventArgs e)
         {
-            SaveFileDialog reportFileDlg = new SaveFileDialog();
+            System.Windows.Forms.SaveFileDialog reportFileDlg = new System.Windows.Forms.SaveFileDialog();
             reportFileDlg.Filter = Utilities.ResourceUtil.GetString("reportSaveSheetFilesFilter");
             string reportFilePath = (reportFileDlg.ShowDialog() == DialogResult.OK) ? reportFileDlg.FileName : string.Empty;
 

@@ -49,7 +49,7 @@ namespace Connectivity.Explorer.Document
         /// Left empty on purpose, so rename and replace grid cells keep their default appearance.
         /// </summary>
         public override void ModifyCellStyle( IExplorerObject explorerObject,
-                                              PropertyDefinition propDef,
+                                              Connectivity.Request.Foundation.Currency.PropertyDefinition propDef,
                                               object cellValue,
                                               DevExpress.Utils.AppearanceObject appearance)
         {

@@ -72,7 +72,7 @@ namespace Connectivity.Explorer.Document
             #region Private Members
 
             private RenameWizardGenerateName m_owner;
-            private List<PropertyDefinition> m_properties = new List<PropertyDefinition>();
+            private List<Connectivity.Request.Foundation.Currency.PropertyDefinition> m_properties = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
             private INumberingScheme defaultScheme;
             private Dictionary<IExplorerObject, EnGridRecord> m_gridRecordList = new Dictionary<IExplorerObject, EnGridRecord>();
             private INumberingScheme m_noneNumberingScheme;
@@ -159,7 +159,7 @@ namespace Connectivity.Explorer.Document
                     ret.Add(m_properties[i]);
                 }
                 PropertyDefinitionDictionary propDef = base.LoadDefinitions();
-                foreach (PropertyDefinition p in propDef.Values)
+                foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition p in propDef.Values)
                 {
                     ret.Add(p);
                 }
@@ -196,15 +196,15 @@ namespace Connectivity.Explorer.Document
                         defaultScheme = ns;
                     }
                 }
-                PropertyDefinition propDef = new PropertyDefinition(0L, null, PropertyFullOldName, Resource.RenameColFullOldNameCaption, PropertyDefinition.EDataType.String);
+                Connectivity.Request.Foundation.Currency.PropertyDefinition propDef = new Connectivity.Request.Foundation.Currency.PropertyDefinition(0L, null, PropertyFullOldName, Resource.RenameColFullOldNameCaption, Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.String);
                 m_properties.Add(propDef);
-                propDef = new PropertyDefinition(0L, null, PropertyNewName, Resource.RenameColNewNameCaption, PropertyDefinition.EDataType.String);
+                propDef = new Connectivity.Request.Foundation.Currency.PropertyDefinition(0L, null, PropertyNewName, Resource.RenameColNewNameCaption, Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.String);
                 m_properties.Add(propDef);
-                propDef = new PropertyDefinition(0L, null, PropertyUpdatePartNumber, Resource.RenameColUpdatePartNumberCaption, PropertyDefinition.EDataType.Boolean);
+                propDef = new Connectivity.Request.Foundation.Currency.PropertyDefinition(0L, null, PropertyUpdatePartNumber, Resource.RenameColUpdatePartNumberCaption, Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Boolean);
                 m_properties.Add(propDef);
                 if (isNumberingSchemeCapabilitySupported)
                 {
-                    propDef = new PropertyDefinition(0L, null, PropertyNumberingScheme, Resource.RenameColNumberingSchemeCaption, PropertyDefinition.EDataType.Enum, false, defaultScheme, numberingSchemes.Select(t => new PropertyDefinition.EnumeratedValue(t)).ToList(), m_activeNumberingSchemes.Count > 1, PropertyDefinition.EBasicSearch.VaultWildCard);
+                    propDef = new Connectivity.Request.Foundation.Currency.PropertyDefinition(0L, null, PropertyNumberingScheme, Resource.RenameColNumberingSchemeCaption, Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Enum, false, defaultScheme, numberingSchemes.Select(t => new Connectivity.Request.Foundation.Currency.PropertyDefinition.EnumeratedValue(t)).ToList(), m_activeNumberingSchemes.Count > 1, Connectivity.Request.Foundation.Currency.PropertyDefinition.EBasicSearch.VaultWildCard);
                     m_properties.Add(propDef);
                 }
 
@@ -223,7 +223,7 @@ namespace Connectivity.Explorer.Document
                     m_owner.m_gridDriver.ForceColumnRefresh(e.PropertyName);
                 }
             }
-            public bool ValidatePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, object editValue, ref string errorText)
+            public bool ValidatePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object editValue, ref string errorText)
             {
                 // Returns true only when the record was changed. errorText is never set here.
                 bool valueChanged = false;
@@ -232,7 +232,7 @@ namespace Connectivity.Explorer.Document
                 var currentRecord = m_gridRecordList[explorerObject];
                 if (propDef.SystemName == PropertyNumberingScheme)
                 {
-                    PropertyDefinition.EnumeratedValue edEditValue = editValue as PropertyDefinition.EnumeratedValue;
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition.EnumeratedValue edEditValue = editValue as Connectivity.Request.Foundation.Currency.PropertyDefinition.EnumeratedValue;
                     INumberingScheme edNumberScheme = edEditValue?.Value as INumberingScheme;
                     if (edNumberScheme == null)
                     {
@@ -292,11 +292,11 @@ namespace Connectivity.Explorer.Document
                 return valueChanged;
             }
 
-            public void UpdateDisplayValue(PropertyDefinition propDef, ref object editValue)
+            public void UpdateDisplayValue(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object editValue)
             {
             }
 
-            public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef)
+            public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
             {
                 // NewName and NumberingScheme are always editable here. NewName's read-only state
                 // for rows with a scheme is applied in InitializePropertyEdit instead.
@@ -316,7 +316,7 @@ namespace Connectivity.Explorer.Document
                 return false;
             }
 
-            public void InitializePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, BaseEdit editor)
+            public void InitializePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, BaseEdit editor)
             {
                 if (propDef.SystemName == PropertyNumberingScheme)
                 {

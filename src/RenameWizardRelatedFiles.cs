@@ -37,7 +37,7 @@ namespace Connectivity.Explorer.Document
 		private RenameData	m_renameData;
 		private Font m_boldFont;
 
-		private Label m_nextLabel;
+		private System.Windows.Forms.Label m_nextLabel;
 
 		private String m_asterisk;
 		#endregion  // Private variables

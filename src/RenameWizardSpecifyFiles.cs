@@ -32,12 +32,12 @@ namespace Connectivity.Explorer.Document
         /// it.
         /// </summary>
         private ThemedWizardDialog m_wizard = new ThemedWizardDialog();
-        private Label m_welcomeLabel;
-        private Label m_addFilesLabel;
+        private System.Windows.Forms.Label m_welcomeLabel;
+        private System.Windows.Forms.Label m_addFilesLabel;
         private SimpleButton m_addFilesButton;
         private GridControl m_filesGridControl;
         private DevExpress.XtraGrid.Views.Grid.GridView m_filesGridView;
-        private Label m_nextLabel;
+        private System.Windows.Forms.Label m_nextLabel;
 
         private SimpleButton m_removeFilesButton;
 

@@ -47,7 +47,7 @@ namespace Connectivity.Explorer.Document
 
             private ReplaceWizardReplaceFiles m_owner;
 
-            private List<PropertyDefinition> m_properties;
+            private List<Connectivity.Request.Foundation.Currency.PropertyDefinition> m_properties;
 
             /// <summary>
             /// One record per grid row object.
@@ -109,7 +109,7 @@ namespace Connectivity.Explorer.Document
                 }
 
                 PropertyDefinitionDictionary basedefs = base.LoadDefinitions();
-                foreach (PropertyDefinition def in basedefs.Values)
+                foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition def in basedefs.Values)
                 {
                     definitions.Add(def);
                 }
@@ -121,26 +121,26 @@ namespace Connectivity.Explorer.Document
             {
                 Request.Foundation.Currency.Context.NumberSchemeContext ctx = Request.Foundation.Currency.Context.NumberSchemeContextManager.Instance.GetDefaultContext(typeof(RenameWizardGenerateName));
 
-                PropertyDefinition def = new PropertyDefinition(
+                Connectivity.Request.Foundation.Currency.PropertyDefinition def = new Connectivity.Request.Foundation.Currency.PropertyDefinition(
                     0,
                     null,
                     PropertyOldFile,
                     Resource.ReplacePropertyOldFile, 
-                    PropertyDefinition.EDataType.Text);
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Text);
                 m_properties.Add(def);
 
-                def = new PropertyDefinition(
+                def = new Connectivity.Request.Foundation.Currency.PropertyDefinition(
                     0,
                     null,
                     PropertyNewFile,
                     Resource.ReplacePropertyNewFile, 
-                    PropertyDefinition.EDataType.Text);
+                    Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType.Text);
                 m_properties.Add(def);
             }
 
             #region IPropertyEditor Members
 
-            public bool ValidatePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, object editValue, ref string errorText)
+            public bool ValidatePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object editValue, ref string errorText)
             {
                 bool validPropertyEdit = false;
                 bool validateNewFile = propDef.SystemName == PropertyNewFile;
@@ -148,11 +148,11 @@ namespace Connectivity.Explorer.Document
                 return validPropertyEdit;
             }
 
-            public void UpdateDisplayValue(PropertyDefinition propDef, ref object editValue)
+            public void UpdateDisplayValue(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object editValue)
             {
             }
 
-            public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef)
+            public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
 			{
 				// Only the new file column accepts edits.
 				if (propDef.SystemName == PropertyNewFile)
@@ -161,7 +161,7 @@ namespace Connectivity.Explorer.Document
 				}
 				return false;
 			}
-            public void InitializePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, BaseEdit editor)
+            public void InitializePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, BaseEdit editor)
             {
                 if (propDef.SystemName == PropertyNewFile)
                 {
@@ -305,7 +305,7 @@ namespace Connectivity.Explorer.Document
 
 					foreach (GridColumn col in columns)
 					{
-						PropertyDefinition propDef = Definitions[col.FieldName];
+						Connectivity.Request.Foundation.Currency.PropertyDefinition propDef = Definitions[col.FieldName];
 						if (propDef.SystemName == PropertyNewFile)
 						{
 							string path = System.Convert.ToString(e.Values[col]);
@@ -328,7 +328,7 @@ namespace Connectivity.Explorer.Document
 					EnReplaceGridRecord record = m_gridRecordList[explorerObject];
 					foreach (GridColumn col in columns)
 					{
-						PropertyDefinition propDef = Definitions[col.FieldName];
+						Connectivity.Request.Foundation.Currency.PropertyDefinition propDef = Definitions[col.FieldName];
 						if (propDef.SystemName == PropertyNewFile)
 						{
 							e.Values[col] = record.FullNewName;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Connectivity.Common;
-using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Request.Document;
 using Connectivity.Services.Document;
 using FileVersion = Connectivity.Services.Document.FileVersion;

@@ -122,15 +122,6 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// Same as the overload below, for a class read from an existing version.
-        /// </summary>
-        public static File AddFileRequestWrapper(Folder folder, string localPath, string comment,
-            FileVersion.Dependency[] dependencies, BOMData bomData, Connectivity.Proxies.Document.DocumentServiceProxy.FileClassification fileClass, bool hidden)
-        {
-            return AddFileRequestWrapper(folder, localPath, comment, dependencies, bomData, (FileClassification)(int)fileClass, hidden);
-        }
-
-        /// <summary>
         /// Uploads the local file as a new file in the folder and returns it.
         /// </summary>
         public static File AddFileRequestWrapper(Folder folder, string localPath, string comment,

@@ -224,7 +224,7 @@ namespace Connectivity.Explorer.Document
             try
             {
                 DocFolder docFolder = new DocFolder(folder);
-                Shortcut shortcut = new Shortcut(docFolder, fileVersion);
+                ShortcutMgr.Shortcut shortcut = new ShortcutMgr.Shortcut(docFolder, fileVersion);
                 
                 if (!shortcut.IsBroken)
                 {

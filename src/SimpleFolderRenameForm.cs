@@ -15,7 +15,7 @@ namespace Connectivity.Explorer.Document
 	{
 		private System.ComponentModel.Container components = null;
 
-        private Label m_NewNameLabel;
+        private System.Windows.Forms.Label m_NewNameLabel;
         private TextBox m_NewNameTextBox;
         private Button m_Ok;
         private Button m_Cancel;

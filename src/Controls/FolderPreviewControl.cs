@@ -517,7 +517,7 @@ namespace Connectivity.Explorer.Document.Controls
             public ErrorTabPageControl( string message )
             {
                 // Create a label and add it to the control
-                Label errorLabel = new Label();
+                System.Windows.Forms.Label errorLabel = new System.Windows.Forms.Label();
                 errorLabel.TextAlign = ContentAlignment.MiddleCenter;
                 errorLabel.Dock = DockStyle.Fill;
                 errorLabel.Text = message;

@@ -593,7 +593,7 @@ namespace Connectivity.Explorer.Document.Controls
 
             this.m_entityIconCache.Clear();
 
-            List<PropertyDefinition> propertyDefinitions = new List<PropertyDefinition>();
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> propertyDefinitions = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
             propertyDefinitions.Add(Framework.FoundationRequestWrapper.GetPropertyDefinition("EntityIcon"));
             
             GetPropertyValues getPropertyValueRequest = new GetPropertyValues(ConnectionManager.Instance.Connection, entityList, propertyDefinitions);

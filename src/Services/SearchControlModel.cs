@@ -40,7 +40,7 @@ namespace Connectivity.Explorer.Document.Services
         #endregion
 
         private readonly ISearchService _searchService;
-        private Dictionary<string, PropertyDefinition> _searchableProperties;
+        private Dictionary<string, Connectivity.Request.Foundation.Currency.PropertyDefinition> _searchableProperties;
 
         /// <summary>
         /// Built once per instance from the user preference folder. If that folder is null, this
@@ -82,7 +82,7 @@ namespace Connectivity.Explorer.Document.Services
                                                         l => l, StringComparer.OrdinalIgnoreCase);
 
             _propertyNameLookup = new PropertyNameLookup();
-            foreach (PropertyDefinition pf in _searchableProperties.Values)
+            foreach (Connectivity.Request.Foundation.Currency.PropertyDefinition pf in _searchableProperties.Values)
             {
                 _propertyNameLookup.AddDisplaySysNamePair(pf.DisplayName, pf.SystemName);
             }
@@ -181,7 +181,7 @@ namespace Connectivity.Explorer.Document.Services
             {
                 try
                 {
-                    ApplicationClass app = ExplorerApp.Application;
+                    Connectivity.Application.VaultBase.ApplicationClass app = ExplorerApp.Application;
                     return app.GetPreferenceLocation(EPreferenceLocationType.eUserWPrefs);
                 }
                 catch (Exception)
@@ -411,7 +411,7 @@ namespace Connectivity.Explorer.Document.Services
             // nothing is saved.
             if (searchParams == null)
             {
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 return;
             }
             // The saved search defaults to a folder; the dialog's choice overrides this on OK.
@@ -704,7 +704,7 @@ namespace Connectivity.Explorer.Document.Services
         /// <summary>
         /// Only properties tied to files or folders are offered as search options.
         /// </summary>
-        protected virtual bool CanSearchByProperty(PropertyDefinition propertyDefinition)
+        protected virtual bool CanSearchByProperty(Connectivity.Request.Foundation.Currency.PropertyDefinition propertyDefinition)
         {
             return propertyDefinition.AssociatedEntityClasses.Exists(
                 aec => (aec.EntityClass.Id == "FILE" || aec.EntityClass.Id == "FLDR"));

@@ -34,12 +34,12 @@ namespace Connectivity.Explorer.Document.ViewModel
             GetPropertyDefinition getDef = new GetPropertyDefinition(Application.VaultBase.ConnectionManager.Instance.Connection, "Thumbnail");
             // The result of this thumbnail request is never used below.
             RequestRuntimeManager.Instance.RequestExecutor.Execute(getDef);
-            PropertyDefinition thumb = getDef.Result;
+            Connectivity.Request.Foundation.Currency.PropertyDefinition thumb = getDef.Result;
 
             // gets stuff not already set, we need this in this thread
             m_provider.LoadDefinitions();
 
-            List<PropertyDefinition> defs = new List<PropertyDefinition>();
+            List<Connectivity.Request.Foundation.Currency.PropertyDefinition> defs = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
             
             defs.Add( m_provider.Definitions[ "CustomEntityName" ] );          
             defs.Add(m_provider.Definitions["State"]);

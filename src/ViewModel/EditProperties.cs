@@ -17,7 +17,7 @@ using static Connectivity.Request.Foundation.Requests.GetCategoriesAssignedToEnt
 
 namespace Connectivity.Explorer.Document.ViewModel
 {
-    using EDataType = PropertyDefinition.EDataType;
+    using EDataType = Connectivity.Request.Foundation.Currency.PropertyDefinition.EDataType;
     using IEntity = Connectivity.Request.Foundation.Currency.IEntity;
 
     /// <summary>
@@ -46,7 +46,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             SyncOnly = false;
         }
 
-        public EditProperties(List<IEntity> entities, List<PropertyDefinition> preselectedPropDefs)
+        public EditProperties(List<IEntity> entities, List<Connectivity.Request.Foundation.Currency.PropertyDefinition> preselectedPropDefs)
             : this(entities)
         {
             PreselectedPropDefs = preselectedPropDefs;
@@ -61,7 +61,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             }
         }
 
-        public List<PropertyDefinition> PreselectedPropDefs { get; private set; }
+        public List<Connectivity.Request.Foundation.Currency.PropertyDefinition> PreselectedPropDefs { get; private set; }
 
         public string CheckInComment { get; set; }
 
@@ -129,7 +129,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             m_propDefCache = availablePropDefs;
         }
 
-        public bool IsPropertyDefinitionAvailableForEditing(PropertyDefinition propDef)
+        public bool IsPropertyDefinitionAvailableForEditing(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef)
         {
             // Inactive definitions and those with an undefined data type are never offered for
             // editing.
@@ -306,7 +306,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                     }
 
                     // Convert PropertyDefinition to object
-                    var propDefs = new Dictionary<PropertyDefinition, object>();
+                    var propDefs = new Dictionary<Connectivity.Request.Foundation.Currency.PropertyDefinition, object>();
 
                     // Only properties with pending values are sent. In sync mode this map is
                     // usually empty, and the provider is called with the sync flag.
@@ -314,7 +314,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                     {
                         foreach (var propDefId in m_modifiedValues.GetValueKeys(expObj))
                         {
-                            PropertyDefinition propDef = m_propDefCache[propDefId];
+                            Connectivity.Request.Foundation.Currency.PropertyDefinition propDef = m_propDefCache[propDefId];
                             var obj = m_modifiedValues.GetValue(expObj, propDefId);
                             propDefs[propDef] = obj;
                         }
@@ -482,7 +482,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             return EntityCategory.EmptyCategory;
         }
 
-        public PropertyDefinition GetPropertyDefinition(string key)
+        public Connectivity.Request.Foundation.Currency.PropertyDefinition GetPropertyDefinition(string key)
         {
             return m_propDefCache[key];
         }
@@ -499,7 +499,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             }
         }
 
-        public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef, object currentValue, out string reason)
+        public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object currentValue, out string reason)
         {
             reason = string.Empty;
             if (propDef == null)
@@ -593,7 +593,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             return isEditable2;
         }
 
-        public bool SetPropertyValue(IExplorerObject editedObject, PropertyDefinition propDef, object value, out string errorMessage)
+        public bool SetPropertyValue(IExplorerObject editedObject, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, object value, out string errorMessage)
         {
             errorMessage = string.Empty;
 
@@ -682,7 +682,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             return valueSet;
         }
 
-        public void UpdateDisplayValue(PropertyDefinition propDef, ref object editValue)
+        public void UpdateDisplayValue(Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object editValue)
         {
             if (propDef.DataType == EDataType.DateTime && string.IsNullOrEmpty(editValue.ToString()))
             {

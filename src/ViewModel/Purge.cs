@@ -162,7 +162,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                     {
                         GetParentFolders request = new GetParentFolders(ConnectionManager.Instance.Connection, f);
                         RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-                        Folder[] resultFolders = request.Result;
+                        Connectivity.Services.Document.Folder[] resultFolders = request.Result;
                         if (resultFolders != null)
                             f.FilePath = new FilePath(f, resultFolders[0]);                        
                     }
@@ -345,9 +345,9 @@ namespace Connectivity.Explorer.Document.ViewModel
             UpdateView();
         }
 
-        public Folder GetRootFolder()
+        public Connectivity.Services.Document.Folder GetRootFolder()
         {
-            Folder folder = null;
+            Connectivity.Services.Document.Folder folder = null;
 
             DocFolder selected = ExplorerApp.Application.ExplorerForm.NavigationControl.SelectionSet.GetSingleSelection(typeof(DocFolder)) as DocFolder;
             if (selected != null)

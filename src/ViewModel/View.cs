@@ -130,7 +130,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             // 42 and "a.ipt" give "42a.ipt". An existing file is reused without downloading again.
             var localFile = viewFileVersion.VersionId + viewFileVersion.Name;
             var path = Path.Combine(tempDirectory, localFile);
-            if (!File.Exists(path))
+            if (!System.IO.File.Exists(path))
             {
                 var providerSyncronizationProvider = VaultUtils.CommandMultiSiteSyncProvider;
                 RequestWrapper.DownloadFileVersionRequestWrapper(viewFileVersion, path, providerSyncronizationProvider);
