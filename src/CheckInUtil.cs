@@ -61,7 +61,7 @@ namespace Connectivity.Explorer.Document
 		/// This field is set by the first operation-node overload, and m_filesList2 by the second.
 		/// Each is read only through its own path.
 		/// </summary>
-		private List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> m_filesList = null;
+		private List<Connectivity.Explorer.Document.PluginOperationNode> m_filesList = null;
         private List<PluginOperationNode> m_filesList2 = null;
 
 		// The entire RelationsTable is available for caching.  The RelationsTable contains pending relations to be added.
@@ -120,13 +120,13 @@ namespace Connectivity.Explorer.Document
 
 		#region Inventor Check-In
 
-		public void ExecuteCheckinUsingOperationNodes(List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> filesList,
+		public void ExecuteCheckinUsingOperationNodes(List<Connectivity.Explorer.Document.PluginOperationNode> filesList,
 			ICommonProgressReporter progressBarReporter, string comment, bool updateBOM,
 			bool breakDwfLinks)
 		{
-			Dictionary<Request.Document.Currency.ExtensionHandler.PluginOperationNode, string> comments =
-				new Dictionary<Request.Document.Currency.ExtensionHandler.PluginOperationNode, string>();
-			foreach (Request.Document.Currency.ExtensionHandler.PluginOperationNode node in filesList)
+			Dictionary<Connectivity.Explorer.Document.PluginOperationNode, string> comments =
+				new Dictionary<Connectivity.Explorer.Document.PluginOperationNode, string>();
+			foreach (Connectivity.Explorer.Document.PluginOperationNode node in filesList)
 			{
 				comments[node] = comment;
 			}
@@ -135,8 +135,8 @@ namespace Connectivity.Explorer.Document
 			ExecuteCheckinUsingOperationNodes(filesList, progressBarReporter, comments, updateBOM,breakDwfLinks);
 		}
 
-		public void ExecuteCheckinUsingOperationNodes(List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> filesList,
-			ICommonProgressReporter progressBarReporter, Dictionary<Request.Document.Currency.ExtensionHandler.PluginOperationNode, string> comments, bool updateBOM,
+		public void ExecuteCheckinUsingOperationNodes(List<Connectivity.Explorer.Document.PluginOperationNode> filesList,
+			ICommonProgressReporter progressBarReporter, Dictionary<Connectivity.Explorer.Document.PluginOperationNode, string> comments, bool updateBOM,
 			bool breakDwfLinks)
 		{
 			// Sort the operation nodes so child files are checked in before parents
@@ -150,7 +150,7 @@ namespace Connectivity.Explorer.Document
 			long cumulativeSizeTransferred = 0;
 			m_filesList = filesList;
 
-			foreach (Request.Document.Currency.ExtensionHandler.PluginOperationNode fileToCheckin in filesList)
+			foreach (Connectivity.Explorer.Document.PluginOperationNode fileToCheckin in filesList)
 			{
 				// Size errors are swallowed, so an unreadable file only leaves its bytes out of
 				// the total. It still counts in totalFileCount.
@@ -189,17 +189,17 @@ namespace Connectivity.Explorer.Document
 			string text4 = Resource.uploadProgressBarLabel3;
 			progressBarReporter.ReportProgress(0, dialogTitle, text2, text3,text4);
 
-			foreach (Request.Document.Currency.ExtensionHandler.PluginOperationNode node in filesList)
+			foreach (Connectivity.Explorer.Document.PluginOperationNode node in filesList)
 			{
 				if (node.CheckedOutByOperation && node.FullyQualifiedNewFile != null)
 				{
 					int dependencyCount = 0;
 					FileVersion.Dependency[] newDependencies = new FileVersion.Dependency[node.ChildDependencies.Count];
-					foreach (Request.Document.Currency.ExtensionHandler.PluginVersionDependency dep in node.ChildDependencies)
+					foreach (Connectivity.Explorer.Document.PluginVersionDependency dep in node.ChildDependencies)
 					{
 						// If child file was Inventor "Replaced", then the dependency should be
 						// reestablished using the node.FileVersion for the replaced version, not the OriginalFileVersion.
-						if (dep.OperationNode.OperationType == Request.Document.Currency.ExtensionHandler.PluginOperationNode.FileOperationType.Replace &&
+						if (dep.OperationNode.OperationType == Connectivity.Explorer.Document.PluginOperationNode.FileOperationType.Replace &&
 							dep.OperationNode.NewFileInVault != null)
 						{
 							// Need to make the node.FileVersion the new (replaced) version.
@@ -553,7 +553,7 @@ namespace Connectivity.Explorer.Document
 		/// <param name="keepCheckedOutState">to keep checkout state</param>
 		/// <param name="deleteLocalCopyState">to delete local copy state</param>
 		/// <returns>FileVersion[] - the array of FileVersions that have been checked-in</returns>
-		public List<FileVersion> ExecuteCheckinUsingOperationNodes(List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodes,
+		public List<FileVersion> ExecuteCheckinUsingOperationNodes(List<Connectivity.Explorer.Document.PluginOperationNode> opNodes,
 			List<Connectivity.Services.Document.BOMData> bomData, string comment, bool keepCheckedOutState, bool deleteLocalCopyState, bool allowCancel, bool breakDwfLinks)
 		{
 			// Only nodes that allow checkout are turned into items. pos still advances for every
@@ -561,7 +561,7 @@ namespace Connectivity.Explorer.Document
 			// ones.
 			List<EnhancedHierarchyItem> ehis = new List<EnhancedHierarchyItem>();
 			int pos = 0;
-			foreach (Request.Document.Currency.ExtensionHandler.PluginOperationNode pon in opNodes)
+			foreach (Connectivity.Explorer.Document.PluginOperationNode pon in opNodes)
 			{
 				if (pon.CheckoutAllowed)
 				{

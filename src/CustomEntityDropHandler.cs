@@ -8,7 +8,6 @@ using Connectivity.Common; using Connectivity.Request.Foundation.Currency;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
 using Connectivity.Explorer.Framework;
-using Connectivity.Applet.Common.CommandMenu;
 using Connectivity.Common.Vault;
 using Connectivity.Services.Document.Common;
 using static Connectivity.Services.Document.Folders;

@@ -550,7 +550,7 @@ namespace Connectivity.Explorer.Document
         /// <param name="opNodesToCheckin">The files that are going to be checked back in</param>
         /// <returns>The duplicate restrictions for the opNodesToCheckin</returns>
         public static ArrayList GetDuplicatePluginOperationNodesRestrictions(
-                    List<Request.Document.Currency.ExtensionHandler.PluginOperationNode> opNodesToCheckin)
+                    List<Connectivity.Explorer.Document.PluginOperationNode> opNodesToCheckin)
         {
             List<string> newNameCheckinPaths = new List<string>();
             List<string> oldNameCheckinPaths = new List<string>();

@@ -6,7 +6,6 @@ using DevExpress.XtraEditors;
 
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
-using Connectivity.Web.Services.Document;
 
 namespace Connectivity.Explorer.Document
 {

@@ -74,6 +74,9 @@ namespace Connectivity.Explorer.Document
             Unknown,
             Selection,
             Relationship,
+            // The names the dependency lists use: the selected file and the files related to it.
+            primaryFile = Selection,
+            childFile = Relationship,
         }
         /// <summary>
         /// Left at the default value, Unknown, until a caller sets Source.
@@ -371,6 +374,371 @@ namespace Connectivity.Explorer.Document
             }
 
             return true;
+        }
+
+        #region ArrayList forms of the helpers above, for the callers that hold ArrayLists
+
+        /// <summary>
+        /// Same as the List form: index of the item with the file's MasterId at virtualPath, or -1.
+        /// </summary>
+        public static int FindMatchingFileInList(ArrayList ehiList, string virtualPath, Connectivity.Services.Document.File @file, out EnhancedHierarchyItem match)
+        {
+            match = null;
+            for (int i = 0; i < ehiList.Count; i++)
+            {
+                match = ehiList[i] as EnhancedHierarchyItem;
+                if (match != null
+                    && match.File.MasterId == @file.MasterId
+                    && match.VirtualPath == virtualPath)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public static string GetRootVirtualPath(ArrayList ehiList)
+        {
+            if (ehiList == null)
+                return string.Empty;
+            return GetRootVirtualPath(ToList(ehiList));
+        }
+
+        /// <summary>
+        /// Same as the List form: the list is replaced (as an ArrayList) only when cloaked items
+        /// were removed, which are returned; null otherwise.
+        /// </summary>
+        public static ArrayList RemoveCloakedFilesFromList(ref ArrayList ehiList)
+        {
+            if (ehiList == null || ehiList.Count == 0)
+                return null;
+
+            List<EnhancedHierarchyItem> list = ToList(ehiList);
+            List<EnhancedHierarchyItem> removed = RemoveCloakedFilesFromList(ref list);
+            if (removed == null)
+                return null;
+
+            ehiList = new ArrayList(list);
+            return new ArrayList(removed);
+        }
+
+        public static bool AllFileVersionsAreInHiearchyList(ArrayList fvSelectionList, ArrayList ehiList)
+        {
+            if (fvSelectionList == null || ehiList == null)
+                return false;
+
+            List<FileVersion> fvList = new List<FileVersion>(fvSelectionList.Count);
+            foreach (FileVersion fv in fvSelectionList)
+                fvList.Add(fv);
+            return AllFileVersionsAreInHiearchyList(fvList, ToList(ehiList));
+        }
+
+        public static void GetEnhancedHierarchyItemSizes(ref ArrayList ehiList)
+        {
+            foreach (EnhancedHierarchyItem ehi in ehiList)
+                ehi.Size = ehi.FileVersion.FileSize;
+        }
+
+        public static bool FormLocalPathsFromVirtualPaths(ArrayList ehItems, string virtualRoot, string localRoot)
+        {
+            if (ehItems == null)
+                return false;
+
+            // Items that are not EnhancedHierarchyItem are skipped, as in the List form.
+            List<EnhancedHierarchyItem> list = new List<EnhancedHierarchyItem>(ehItems.Count);
+            foreach (object item in ehItems)
+            {
+                EnhancedHierarchyItem ehItem = item as EnhancedHierarchyItem;
+                if (ehItem != null)
+                    list.Add(ehItem);
+            }
+            return FormLocalPathsFromVirtualPaths(list, virtualRoot, localRoot);
+        }
+
+        private static List<EnhancedHierarchyItem> ToList(ArrayList ehiList)
+        {
+            List<EnhancedHierarchyItem> list = new List<EnhancedHierarchyItem>(ehiList.Count);
+            foreach (EnhancedHierarchyItem ehi in ehiList)
+                list.Add(ehi);
+            return list;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The items for the given file versions and the files related to them, as
+        /// FileGetDependencies gathers them (one item per vault path, newest version kept).
+        /// </summary>
+        public static ArrayList GetDependencyList(ArrayList fvSelectionList, FileVersion.DependencyRelationEnum relations,
+            bool getlatest, bool recurseChildren, bool recurseParents, Connectivity.Services.Document.File.Attributes fileAttribs)
+        {
+            IGetDependencies getDependencies = new FileGetDependencies(fvSelectionList);
+            return getDependencies.GetDependencyList(relations, getlatest, recurseChildren, recurseParents, fileAttribs);
+        }
+
+        /// <summary>
+        /// Same as above for one file version.
+        /// </summary>
+        public static ArrayList GetDependencyList(FileVersion fileVersion, FileVersion.DependencyRelationEnum relations,
+            bool getlatest, bool recurseChildren, bool recurseParents, Connectivity.Services.Document.File.Attributes fileAttribs)
+        {
+            ArrayList fvSelectionList = new ArrayList();
+            fvSelectionList.Add(fileVersion);
+            return GetDependencyList(fvSelectionList, relations, getlatest, recurseChildren, recurseParents, fileAttribs);
+        }
+
+        /// <summary>
+        /// One item for the latest version of every file in the folder (and, with recurse, in
+        /// all folders below it), its vault path being the folder's path and the file name.
+        /// Returns null when the user cancels through the progress reporter.
+        /// </summary>
+        public static ArrayList GetEnhancedHierarchyItemsFromFolder(Folder folder, bool recurse,
+            Connectivity.Services.Document.File.Attributes fileAttribs, Connectivity.Common.SteppedProgressReporter progressReporter)
+        {
+            ArrayList folderList = new ArrayList();
+            folderList.Add(folder);
+            if (recurse)
+            {
+                ArrayList subFolders = Folders.GetFolders(folder, true);
+                if (subFolders != null)
+                    folderList.AddRange(subFolders);
+            }
+
+            Folder[] folders = (Folder[])folderList.ToArray(typeof(Folder));
+            ArrayList[] fileVersions = Folders.GetLatestFileVersions(folders, fileAttribs);
+
+            ArrayList ehiList = new ArrayList();
+            for (int i = 0; i < folders.Length; i++)
+            {
+                if (progressReporter != null)
+                {
+                    if (progressReporter.CancellationPending)
+                        return null;
+                    progressReporter.SetStepProgress((i * 100) / folders.Length);
+                }
+                if (fileVersions == null || i >= fileVersions.Length || fileVersions[i] == null)
+                    continue;
+
+                string folderPath = folders[i].FullName.TrimEnd(Path.AltDirectorySeparatorChar);
+                foreach (FileVersion fv in fileVersions[i])
+                {
+                    EnhancedHierarchyItem ehi = new EnhancedHierarchyItem(folderPath + Path.AltDirectorySeparatorChar + fv.Name, fv);
+                    ehi.Size = fv.FileSize;
+                    ehi.Source = EnhancedHierarchyItemSource.Selection;
+                    ehiList.Add(ehi);
+                }
+            }
+            return ehiList;
+        }
+
+        /// <summary>
+        /// Files that appear in the list more than once at different vault paths (a file shared
+        /// between folders): keyed by the file's MasterId, each value the ArrayList of its items.
+        /// Files that appear at one path only are left out.
+        /// </summary>
+        public static Hashtable FindSharedFilesInList(ArrayList ehiList)
+        {
+            Hashtable byMaster = new Hashtable();
+            if (ehiList != null)
+            {
+                foreach (EnhancedHierarchyItem ehi in ehiList)
+                {
+                    if (ehi == null || ehi.FileVersion == null)
+                        continue;
+                    ArrayList group = byMaster[ehi.File.MasterId] as ArrayList;
+                    if (group == null)
+                    {
+                        group = new ArrayList();
+                        byMaster[ehi.File.MasterId] = group;
+                    }
+                    group.Add(ehi);
+                }
+            }
+
+            Hashtable shared = new Hashtable();
+            foreach (DictionaryEntry entry in byMaster)
+            {
+                ArrayList group = (ArrayList)entry.Value;
+                for (int i = 1; i < group.Count; i++)
+                {
+                    if (string.Compare(((EnhancedHierarchyItem)group[i]).VirtualPath, ((EnhancedHierarchyItem)group[0]).VirtualPath, true) != 0)
+                    {
+                        shared[entry.Key] = group;
+                        break;
+                    }
+                }
+            }
+            return shared;
+        }
+
+        /// <summary>
+        /// Sets LocalFileStatus of each item by comparing the file at its LocalPath with its
+        /// version: Absent when there is no local file, Same when the checksums match, Older or
+        /// Newer when the local file matches an earlier or a later version of the file, Newer when
+        /// it matches none (a local edit), Unknown when the file cannot be read.
+        /// </summary>
+        public static void FillInLocalFileStatus(ArrayList ehiList)
+        {
+            if (ehiList == null)
+                return;
+            foreach (EnhancedHierarchyItem ehi in ehiList)
+            {
+                if (ehi != null)
+                    ehi.LocalFileStatus = ehi.GetLocalFileState();
+            }
+        }
+
+        private LocalFileState GetLocalFileState()
+        {
+            if (m_fileVersion == null || string.IsNullOrEmpty(m_localPath))
+                return LocalFileState.Unknown;
+            try
+            {
+                if (!System.IO.File.Exists(m_localPath))
+                    return LocalFileState.Absent;
+                if (!LocalFileChecksumCache.Instance.CanCalcChecksum(m_localPath))
+                    return LocalFileState.Unknown;
+
+                int checksum = LocalFileChecksumCache.Instance.GetChecksum(m_localPath);
+                if (checksum == m_fileVersion.Checksum)
+                    return LocalFileState.Same;
+
+                List<FileVersion> versions = RequestWrapper.GetFileVersionsRequestWrapper(m_fileVersion.File, false);
+                if (versions != null)
+                {
+                    foreach (FileVersion version in versions)
+                    {
+                        if (version.Checksum == checksum)
+                            return (version.VersionNumber < m_fileVersion.VersionNumber) ? LocalFileState.Older : LocalFileState.Newer;
+                    }
+                }
+                return LocalFileState.Newer;
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                return LocalFileState.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// Creates the local folder of each item where it is missing and runs the download for
+        /// the item. Stops and returns false when a folder cannot be created (after telling the
+        /// user) or the download returns false (cancelled); folders created here that stayed empty
+        /// are then removed again. Returns true when every item was handled.
+        /// </summary>
+        public static bool DownloadDirCreationHelper(ArrayList ehiList, EnhancedHierarchyItemDownloadDelegate downloadDelegate)
+        {
+            if (ehiList == null)
+                return true;
+
+            List<string> createdDirs = new List<string>();
+            bool success = true;
+            foreach (EnhancedHierarchyItem ehi in ehiList)
+            {
+                try
+                {
+                    string dir = Path.GetDirectoryName(ehi.LocalPath);
+                    // Every missing folder from the deepest up to the first existing one is
+                    // noted, deepest first, so a cleanup can remove them in that order.
+                    for (string missing = dir; !string.IsNullOrEmpty(missing) && !Directory.Exists(missing); missing = Path.GetDirectoryName(missing))
+                    {
+                        createdDirs.Add(missing);
+                    }
+                    if (!string.IsNullOrEmpty(dir))
+                        Directory.CreateDirectory(dir);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+                {
+                    Connectivity.Common.CommonMessageBox.Show(ex);
+                    success = false;
+                    break;
+                }
+
+                if (downloadDelegate != null && !downloadDelegate(ehi))
+                {
+                    success = false;
+                    break;
+                }
+            }
+
+            if (!success)
+            {
+                foreach (string dir in createdDirs)
+                {
+                    try
+                    {
+                        if (Directory.Exists(dir) && Directory.GetFileSystemEntries(dir).Length == 0)
+                            Directory.Delete(dir);
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                    }
+                }
+            }
+            return success;
+        }
+
+        /// <summary>
+        /// Downloads the item's version to its LocalPath. Unless the settings force overwriting,
+        /// a local copy that is the same is kept, and the user is asked (with the settings' prompt
+        /// keys, answers "to all" kept in the settings) before replacing a local file checked out
+        /// to the user, a newer local file or an older one. Returns false only when the user
+        /// cancels; a failed download is reported and counts as handled.
+        /// </summary>
+        public static bool DownloadFileVersion(EnhancedHierarchyItem ehi, Connectivity.Common.DownloadSettings settings,
+            Connectivity.Proxies.Document.DocumentServiceMethods.IMultiSiteSyncProvider syncProvider)
+        {
+            FileInfo fileInfo = new FileInfo(ehi.LocalPath);
+            if (fileInfo.Exists && settings != null && !settings.ForceOverwrite)
+            {
+                if (ehi.LocalFileStatus == LocalFileState.Same || ehi.LocalFileStatus == LocalFileState.SameCheckSum)
+                    return true;
+
+                Connectivity.Common.EPromptResponse response = Connectivity.Common.EPromptResponse.Yes;
+                if (FileUtils.IsFileCheckedOutToCurrentUser(ehi.File) && !string.IsNullOrEmpty(settings.CheckedOutFilePromptKey))
+                {
+                    response = AskToReplace(settings.CheckedOutFilePromptKey, settings.CheckedOutFileResponse, fileInfo.Name);
+                    settings.CheckedOutFileResponse = response;
+                }
+                else if (ehi.LocalFileStatus == LocalFileState.Newer && !string.IsNullOrEmpty(settings.NewerFilePromptKey))
+                {
+                    response = AskToReplace(settings.NewerFilePromptKey, settings.NewerFileResponse, fileInfo.Name);
+                    settings.NewerFileResponse = response;
+                }
+                else if (ehi.LocalFileStatus == LocalFileState.Older && !string.IsNullOrEmpty(settings.OlderFilePromptKey))
+                {
+                    response = AskToReplace(settings.OlderFilePromptKey, settings.OlderFileResponse, fileInfo.Name);
+                    settings.OlderFileResponse = response;
+                }
+
+                if (response == Connectivity.Common.EPromptResponse.Cancel || response == Connectivity.Common.EPromptResponse.EscapePressed)
+                    return false;
+                if (response == Connectivity.Common.EPromptResponse.No || response == Connectivity.Common.EPromptResponse.NoToAll)
+                    return true;
+            }
+
+            try
+            {
+                if (fileInfo.Exists && (fileInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                    fileInfo.Attributes = fileInfo.Attributes & ~FileAttributes.ReadOnly;
+                ehi.FileVersion.DownloadFileVersion(Path.GetDirectoryName(ehi.LocalPath), Path.GetFileName(ehi.LocalPath), syncProvider);
+                ehi.LocalFileStatus = LocalFileState.Same;
+            }
+            catch (Exception ex)
+            {
+                Connectivity.Common.CommonMessageBox.Show(ex);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// An answer "to all" given before is reused; otherwise the prompt is shown.
+        /// </summary>
+        private static Connectivity.Common.EPromptResponse AskToReplace(string promptKey, Connectivity.Common.EPromptResponse previous, string fileName)
+        {
+            if (previous == Connectivity.Common.EPromptResponse.YesToAll || previous == Connectivity.Common.EPromptResponse.NoToAll)
+                return previous;
+            return ExplorerPromptManager.PromptManager.GetAnswer(promptKey, fileName);
         }
 
         public static EnhancedHierarchyItem SearchEhiListByFileID(List<EnhancedHierarchyItem> ehiList, long id)

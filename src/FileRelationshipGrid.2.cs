@@ -42,7 +42,6 @@ using Connectivity.Services.Job.Models;
 using static Connectivity.Explorer.Framework.PropertyProvider;
 using static Connectivity.Explorer.Framework.GridState;
 using Connectivity.Explorer.Document.Properties;
-using Connectivity.DSF.ExtendedFramework.Services;
 using Connectivity.Request.Foundation.Shared;
 using Environment = System.Environment;
 using File = System.IO.File;

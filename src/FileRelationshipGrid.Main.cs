@@ -497,18 +497,17 @@ namespace Connectivity.Explorer.Document
             /// </summary>
             public GridDataModel(IEntityRelationshipGatherer gatherer, IEntityLookAndFeelCustomizer lookAndFeel, GridDataModel previousModel)
             {
-                m_folderViewData = new VaultHierarchyTreeNode("$", "$", null, FolderType.None);
-                Dictionary<string, VaultHierarchyTreeNode> folders = new Dictionary<string, VaultHierarchyTreeNode>(StringComparer.OrdinalIgnoreCase);
-                folders["$"] = m_folderViewData;
+                IDictionary<IEntity, EntityInstance> files = gatherer.AllGatheredFiles ?? new Dictionary<IEntity, EntityInstance>();
 
-                IDictionary<IEntity, EntityInstance> files = gatherer.AllGatheredFiles;
-                if (files == null)
-                    return;
+                GetFolderViewData request = new GetFolderViewData(files.Values);
+                RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
+                m_folderViewData = request.Result;
+                CollectFiles(m_folderViewData, m_listViewData);
 
-                foreach (KeyValuePair<IEntity, EntityInstance> pair in files)
+                foreach (VaultHierarchyTreeNode node in m_listViewData)
                 {
-                    IEntity entity = pair.Key;
-                    if (entity == null || m_tags.ContainsKey(entity))
+                    IEntity entity = node.Entity;
+                    if (m_tags.ContainsKey(entity))
                         continue;
 
                     EntityTag previous = previousModel != null ? previousModel.FindTag(entity) : null;
@@ -516,40 +515,18 @@ namespace Connectivity.Explorer.Document
                     bool isChecked = previous != null ? previous.IsChecked : (lookAndFeel == null || lookAndFeel.GetInitialCheckState(entity));
                     m_tags[entity] = new EntityTag(entity, isChecked, locked);
                     m_entities.Add(entity);
-
-                    VaultHierarchyTreeNode parent = GetFolderNode(pair.Value, folders);
-                    VaultHierarchyTreeNode fileNode = new VaultHierarchyTreeNode(pair.Value, parent);
-                    parent.Children.Add(fileNode);
-                    m_listViewData.Add(fileNode);
                 }
             }
 
-            private VaultHierarchyTreeNode GetFolderNode(EntityInstance instance, Dictionary<string, VaultHierarchyTreeNode> folders)
+            private static void CollectFiles(VaultHierarchyTreeNode node, List<VaultHierarchyTreeNode> files)
             {
-                string path = "$";
-                try
+                foreach (VaultHierarchyTreeNode child in node.Children)
                 {
-                    Folder folder = instance.Folder();
-                    if (folder != null && !string.IsNullOrEmpty(folder.FullName))
-                        path = folder.FullName;
+                    if (child.IsFolder)
+                        CollectFiles(child, files);
+                    else if (child.Entity != null)
+                        files.Add(child);
                 }
-                catch (Exception)
-                {
-                }
-                return GetFolderNode(path, folders);
-            }
-
-            private VaultHierarchyTreeNode GetFolderNode(string path, Dictionary<string, VaultHierarchyTreeNode> folders)
-            {
-                VaultHierarchyTreeNode node;
-                if (folders.TryGetValue(path, out node))
-                    return node;
-                int idx = path.LastIndexOf('/');
-                VaultHierarchyTreeNode parent = GetFolderNode(idx > 0 ? path.Substring(0, idx) : "$", folders);
-                node = new VaultHierarchyTreeNode(idx >= 0 ? path.Substring(idx + 1) : path, path, parent, FolderType.None);
-                parent.Children.Add(node);
-                folders[path] = node;
-                return node;
             }
 
             public List<VaultHierarchyTreeNode> ListViewData

@@ -4,7 +4,6 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation;
 using Connectivity.Foundation;
 using Connectivity.Services.Document;
-using Connectivity.UI.Client_Shared;
 using System;
 using Autodesk.Connectivity.WebServices;
 

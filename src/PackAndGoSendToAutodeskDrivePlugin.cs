@@ -2,7 +2,6 @@ using System;
 using Connectivity.Explorer.Framework;
 using System.Windows.Forms;
 using Connectivity.Explorer.ExtensibilityObjects;
-using Connectivity.Explorer.ExtensibilityObjects.Interfaces;
 using Connectivity.Explorer.Document.ViewModel;
 
 namespace Connectivity.Explorer.Document

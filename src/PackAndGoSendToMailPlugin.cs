@@ -1,6 +1,5 @@
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using Connectivity.Application.VaultBase;
-using Connectivity.Business.Operations;
 using Connectivity.Common;
 using Connectivity.Explorer.Document.Properties;
 using Connectivity.Explorer.Document.ViewModel;

@@ -41,7 +41,16 @@ namespace Connectivity.Explorer.Document
             Replace = 8, 
             Move = 0x00000016, 
             Rename = 0x00000032,
-            Update, Checkin, Exclude, CopyDesign
+            Update, Checkin, Exclude, CopyDesign,
+            Check_Only, Delete, Add,
+            // Other names for the values above: a node left as it is, and the names the copy
+            // dialog and the operation lists use.
+            NoChange = None,
+            PLUGIN = Copy,
+            REUSE = Reuse,
+            Reuse_File = Reuse,
+            REPLACE = Replace,
+            RELOCATE = Move
         }
 
         public enum GenCopyFileName
@@ -49,7 +58,38 @@ namespace Connectivity.Explorer.Document
             UsingOrigName = 1,
             UsingFolderName = 2,
             UsingParentName = 3,
-            Custom, NameMatch, ParentFileName, SimilarFileName
+            Custom, NameMatch, ParentFileName, SimilarFileName,
+            OriginalFileName = UsingOrigName
+        }
+
+        /// <summary>
+        /// Values of IncludeInOperation: 0 leaves the file out of the check-in, 1 checks it in
+        /// fully and 2 only partially (its children are not checked out).
+        /// </summary>
+        public enum CheckInState
+        {
+            CheckInNone = 0,
+            CheckInAll = 1,
+            CheckInPartial = 2
+        }
+
+        /// <summary>
+        /// Values of IncludeInOperation: 0 leaves the file out, 1 takes it in.
+        /// </summary>
+        public enum IncludeState
+        {
+            INCLUDE_EXCLUDED = 0,
+            INCLUDE_INCLUDED = 1
+        }
+
+        /// <summary>
+        /// Marks kept per node for its new name and new folder: 0 is valid, 1 holds characters
+        /// a Windows file or folder name may not contain.
+        /// </summary>
+        public static class FolderValidationResult
+        {
+            public const int OK = 0;
+            public const int FOLDER_CONTAIN_INVALID_WINDOWS_FILENAME_CHAR = 1;
         }
 
         /// <summary>
@@ -297,6 +337,38 @@ namespace Connectivity.Explorer.Document
                 m_availableOps = m_availableOps & ~(UInt32)opType;
         }
 
+        /// <summary>
+        /// Whether the node may take the operation: it must be among the available operations and,
+        /// when checkRestrictions is set, the handler must report no restriction for it.
+        /// </summary>
+        public bool IsOperationSupported(FileOperationType opType, bool checkRestrictions, ICopyExtensionHandler handler)
+        {
+            if ((m_availableOps & (UInt32)opType) != (UInt32)opType)
+                return false;
+            if (checkRestrictions && handler != null)
+                return string.IsNullOrEmpty(handler.GetOperationStateRestriction(opType, this));
+            return true;
+        }
+
+        /// <summary>
+        /// True when the node's copy name follows a parent (it is derived from that parent) and
+        /// that parent is being copied; such a node has to be copied along with it.
+        /// </summary>
+        public bool HaveDerivedParentToBeCopied
+        {
+            get
+            {
+                if (m_copyNameType != GenCopyFileName.UsingParentName && m_copyNameType != GenCopyFileName.ParentFileName)
+                    return false;
+                foreach (PluginOperationNode parent in m_parentList)
+                {
+                    if (parent.OperationType == FileOperationType.Copy)
+                        return true;
+                }
+                return false;
+            }
+        }
+
         public bool OperationProcessed
         {
             set { m_opProcessed = value; }
@@ -400,7 +472,105 @@ namespace Connectivity.Explorer.Document
 
         }
 
-        public string LocalPath { get { return m_localPath; } }
+        public string LocalPath
+        {
+            get { return m_localPath; }
+            set { m_localPath = value; }
+        }
+
+        /// <summary>
+        /// Sets the local root to the working folder and the local path to the working folder
+        /// that holds the node's vault folder, as a download to the working folder places it.
+        /// </summary>
+        public void SetLocalRootDirToWorkingFolder(Connection connection)
+        {
+            m_localRootDir = VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(connection, "$");
+            string folderPath = (m_virtualPath != null) ? m_virtualPath.FolderPathWithoutEndDelimeter() : "$";
+            string pathname = VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(connection, folderPath);
+            if (!pathname.EndsWith(IO.Path.DirectorySeparatorChar.ToString()))
+                pathname += IO.Path.DirectorySeparatorChar;
+            m_newPathName = pathname;
+            m_localPath = pathname + m_fileVersion.Name;
+        }
+
+        /// <summary>
+        /// The unique id of the component the file is opened for, handed on with the open request.
+        /// </summary>
+        public string ComponentUniqueId
+        {
+            get { return m_componentUniqueId; }
+            set { m_componentUniqueId = value; }
+        }
+
+        /// <summary>
+        /// True when the references this file holds to its children must be rewritten, e.g.
+        /// because a child moves.
+        /// </summary>
+        public bool UpdateChildReferences
+        {
+            get { return m_updateChildReferences; }
+            set { m_updateChildReferences = value; }
+        }
+
+        /// <summary>
+        /// The vault path of the file: its virtual folder, "/" and the file version's name (the
+        /// name alone when the node has no virtual folder).
+        /// </summary>
+        public string VirtualPathPlusFileVersionName
+        {
+            get
+            {
+                if (m_virtualPath == null)
+                    return m_fileVersion.Name;
+                return m_virtualPath.FolderPathWithoutEndDelimeter() + "/" + m_fileVersion.Name;
+            }
+        }
+
+        /// <summary>
+        /// Every vault folder the file is in (a shared file is in several), the node's own
+        /// virtual path first. Read from the server the first time it is asked for.
+        /// </summary>
+        public List<VirtualFolder> VirtualPaths
+        {
+            get
+            {
+                if (m_virtualPaths == null)
+                {
+                    m_virtualPaths = new List<VirtualFolder>();
+                    if (m_virtualPath != null)
+                        m_virtualPaths.Add(m_virtualPath);
+                    var folders = RequestWrapper.GetParentFolders(m_fileVersion.File);
+                    if (folders != null)
+                    {
+                        foreach (var folder in folders)
+                        {
+                            VirtualFolder path = VirtualFolder.FromVirtualFolderPath(folder.FullName);
+                            if (!m_virtualPaths.Contains(path))
+                                m_virtualPaths.Add(path);
+                        }
+                    }
+                }
+                return m_virtualPaths;
+            }
+        }
+
+        /// <summary>
+        /// Of the file's virtual paths, makes the first one at or below the given vault folder the
+        /// node's virtual path and original virtual path; nothing changes when none is.
+        /// </summary>
+        public void SetPrimaryVirtualPath(string folderPath)
+        {
+            string root = VirtualFolder.FromVirtualFolderPath(folderPath).FolderPath;
+            VirtualFolder primary = VirtualPaths.Find(path =>
+                path.FolderPath.StartsWith(root, StringComparison.OrdinalIgnoreCase));
+            if (primary == null)
+                return;
+
+            m_virtualPaths.Remove(primary);
+            m_virtualPaths.Insert(0, primary);
+            m_virtualPath = primary;
+            m_origVirtualPath = primary;
+        }
 
         public List<PluginVersionDependency> ChildDependencies
         {
@@ -677,5 +847,8 @@ namespace Connectivity.Explorer.Document
         private bool m_checkedOutByOperation = false;
         private bool m_updatePartNumber = false;
         private string m_checkInComment = string.Empty;
+        private string m_componentUniqueId = string.Empty;
+        private bool m_updateChildReferences = false;
+        private List<VirtualFolder> m_virtualPaths = null;
     }
 }

@@ -1076,7 +1076,7 @@ namespace Connectivity.Explorer.Document
                             DownloadFile(dependent, resolveSettings);
                         }
                     }
-                    catch (Request.Vault.MultiSyncException)
+                    catch (Connectivity.Explorer.Document.MultiSyncException)
                     {
                         // A multi-site failure ends the current group and marks the run as
                         // canceled.

@@ -10,7 +10,6 @@ using Connectivity.Explorer.Fjord;
 using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Foundation.DataGrid.Gui;
 using Connectivity.Explorer.Foundation.DataGrid.Model;
-using Connectivity.Currency.Services;
 
 using Connectivity.Request.Document;
 using Connectivity.Request.Document.Currency;

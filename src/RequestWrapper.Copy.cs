@@ -19,6 +19,15 @@ namespace Connectivity.Explorer.Document
         #region Copy design
 
         /// <summary>
+        /// The operations a copy offers for each file; their values are single bits, so a node's
+        /// AvailableOperations holds one bit for each.
+        /// </summary>
+        private static readonly FileOperationType[] CopyOperations =
+        {
+            FileOperationType.Copy, FileOperationType.Reuse, FileOperationType.Ignore, FileOperationType.Replace
+        };
+
+        /// <summary>
         /// The copy handler for files of this name and class.
         /// </summary>
         public static CopyContext GetCopyContextRequestWrapper(string fileName, string fileClass)
@@ -56,7 +65,8 @@ namespace Connectivity.Explorer.Document
         public static bool IsOperationSupportedRequestWrapper(CopyContext context, PluginOperationNode node, FileOperationType operationType,
             bool checkAvailable)
         {
-            if (checkAvailable && (node.AvailableOperations & (uint)operationType) != (uint)operationType)
+            if (checkAvailable && Array.IndexOf(CopyOperations, operationType) >= 0 &&
+                (node.AvailableOperations & (uint)operationType) != (uint)operationType)
                 return false;
             ReqCopy.IsOperationSupported request = new ReqCopy.IsOperationSupported(Connection, context, node.FileVersion, operationType.ToString());
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
@@ -64,13 +74,11 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// The operations the node may take, in the order the operation type lists them.
+        /// The copy operations the node may take.
         /// </summary>
         public static FileOperationType[] GetAvailableOperationsRequestWrapper(CopyContext context, PluginOperationNode node)
         {
-            return Enum.GetValues(typeof(FileOperationType)).Cast<FileOperationType>()
-                .Where(type => type != FileOperationType.None && IsOperationSupportedRequestWrapper(context, node, type, false))
-                .ToArray();
+            return CopyOperations.Where(type => IsOperationSupportedRequestWrapper(context, node, type, false)).ToArray();
         }
 
         /// <summary>
@@ -94,10 +102,9 @@ namespace Connectivity.Explorer.Document
 
         private static void RecalculateAvailableOperations(CopyContext context, PluginOperationNode node)
         {
-            foreach (FileOperationType type in Enum.GetValues(typeof(FileOperationType)))
+            foreach (FileOperationType type in CopyOperations)
             {
-                if (type != FileOperationType.None)
-                    node.SetOperationSupported(type, IsOperationSupportedRequestWrapper(context, node, type, false));
+                node.SetOperationSupported(type, IsOperationSupportedRequestWrapper(context, node, type, false));
             }
         }
 

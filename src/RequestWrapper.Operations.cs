@@ -63,18 +63,19 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// A file that is not reused gets new references written into its parents, so parents that
-        /// are reused must be checked out. False when one of them cannot be.
+        /// A file that is copied or replaced gets new references written into its parents, so
+        /// parents that are reused must be checked out. False when one of them cannot be.
         /// </summary>
         public static bool CheckOutParentIfReuseRequestWrapper(PluginOperationNode node)
         {
-            if (node.OperationType == FileOperationType.Reuse || node.OperationType == FileOperationType.None)
+            if (node.OperationType != FileOperationType.Copy && node.OperationType != FileOperationType.Replace
+                && node.OperationType != FileOperationType.CopyDesign)
                 return true;
             foreach (PluginOperationNode parent in node.ParentDependencies)
             {
                 if (parent.OperationType != FileOperationType.Reuse || parent.CheckedOutByOperation)
                     continue;
-                if (parent.FileVersion.File.CheckedOut || parent.FileVersion.File.Cloaked || !parent.CheckoutFileForOperation())
+                if (parent.FileVersion.File.Cloaked || !parent.CheckoutFileForOperation())
                     return false;
             }
             return true;

@@ -176,18 +176,28 @@ namespace Connectivity.Explorer.Document
 
         /// <summary>
         /// Deletes the directory with everything in it, read-only files included; a missing
-        /// directory is left alone.
+        /// directory is left alone. Callers clean up temporary directories with it, so a file that
+        /// another program still holds open stays behind instead of failing the operation.
         /// </summary>
         public static void DeleteLocalDirectoryRequestWrapper(DirectoryInfo directory)
         {
             directory.Refresh();
             if (!directory.Exists)
                 return;
-            foreach (FileInfo file in directory.GetFiles("*", SearchOption.AllDirectories))
+            try
             {
-                file.Attributes = FileAttributes.Normal;
+                foreach (FileInfo file in directory.GetFiles("*", SearchOption.AllDirectories))
+                {
+                    file.Attributes = FileAttributes.Normal;
+                }
+                directory.Delete(true);
             }
-            directory.Delete(true);
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         /// <summary>

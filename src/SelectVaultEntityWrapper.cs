@@ -29,6 +29,7 @@ using System.Windows.Forms;
 using Folder = Connectivity.Services.Document.Folder;
 using File = Connectivity.Services.Document.File;
 using VaultFolder = Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.Folder;
+using ButtonConfiguration = Autodesk.DataManagement.Client.Framework.Forms.Currency.ButtonConfiguration;
 
 namespace Connectivity.Explorer.Document
 {

@@ -19,6 +19,7 @@ using Connectivity.Explorer.Framework;
 using static Connectivity.Explorer.Framework.RestrictionsDialog;
 using Connectivity.Application.VaultBase;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Currency;
+using ButtonConfiguration = Autodesk.DataManagement.Client.Framework.Forms.Currency.ButtonConfiguration;
 
 namespace Connectivity.Explorer.Document
 {

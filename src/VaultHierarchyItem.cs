@@ -135,6 +135,15 @@ namespace Connectivity.Explorer.Document
 			set { m_excluded = value; }
 		}
 
+		/// <summary>
+		/// The local path that mirrors virtualPath below virtualRoot under localRoot, e.g.
+		/// "$/A/B/x.ipt" with root "$/A" and "C:\Work" gives "C:\Work\B\x.ipt".
+		/// </summary>
+		public static string FormLocalPathFromVirtualPath(string virtualPath, string virtualRoot, string localRoot)
+		{
+			return RequestWrapper.LocalPathFromVirtualPathRequestWrapper(virtualPath, virtualRoot, localRoot);
+		}
+
 		// Find common path in terms of directory between the vhItem objects in the list.
 		// If the common path is the path of the first item itself, its parent folder is returned.
 		public static string FindCommonRootPath (List<VaultHierarchyItem> vhItems)
@@ -155,6 +164,21 @@ namespace Connectivity.Explorer.Document
 				}
 			}
 			return commonPath;
+		}
+
+		// The same for a list held as an ArrayList of VaultHierarchyItem objects.
+		public static string FindCommonRootPath (ArrayList vhItems)
+		{
+			if (vhItems == null)
+			{
+				return null;
+			}
+			List<VaultHierarchyItem> list = new List<VaultHierarchyItem>(vhItems.Count);
+			foreach (VaultHierarchyItem vhItem in vhItems)
+			{
+				list.Add(vhItem);
+			}
+			return FindCommonRootPath(list);
 		}
 
 		// Return null if not found

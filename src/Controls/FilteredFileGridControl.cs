@@ -5,7 +5,6 @@ using Connectivity.Request.Document;
 using Connectivity.Request.Document.Currency;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Services.Document;
-using Path = Connectivity.Request.Foundation.Currency.Path;
 
 namespace Connectivity.Explorer.Document.Controls
 {

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Connectivity.Explorer.Framework;
 using DevExpress.XtraVerticalGrid;
 using Autodesk.Connectivity.WebServices;
-using Connectivity.WebServices.Util;
 using Autodesk.Connectivity.WebServicesTools;
 using Autodesk.DataManagement.Client.Framework.Forms;
 
