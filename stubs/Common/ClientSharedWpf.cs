@@ -250,13 +250,3 @@ namespace Connectivity.ClientShared.Doc.Presentation.API.Controls
         public void Execute() { if (Enabled) Action?.Invoke(); }
     }
 }
-
-namespace Connectivity.ClientShared.Doc.API.Foundation
-{
-    /// <summary>The user's application preferences (the SDK's preference store).</summary>
-    public static class ApplicationPreferences
-    {
-        public static T Get<T>(string category, string name, T defaultValue) => Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Get(category, name, defaultValue);
-        public static void Set<T>(string category, string name, T value) => Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Set(category, name, value);
-    }
-}

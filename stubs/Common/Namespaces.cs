@@ -59,3 +59,5 @@ namespace Connectivity.Explorer.ProjectFiles { /// <summary>Project file helpers
     public static class ProjectFilesNamespace { } }
 namespace Connectivity.Explorer.Properties { /// <summary>Explorer property helpers.</summary>
     public static class PropertiesNamespace { } }
+namespace Connectivity.ClientShared.Doc.API.Foundation { /// <summary>Foundation of the shared document client (preferences go through the SDK's Library.ApplicationPreferences).</summary>
+    public static class DocFoundationNamespace { } }

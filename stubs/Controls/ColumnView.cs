@@ -333,9 +333,12 @@ namespace DevExpress.XtraGrid.Views.Base
                     if (!f.Handled || f.Visible) order.Add(i);
                 }
             SortRows();
+            BuildGroups();
             var handle = focusedRow != null ? order.FindIndex(i => Equals(source[i], focusedRow)) : -1;
             if (handle < 0 && order.Count > 0) handle = Math.Min(Math.Max(0, prevFocused), order.Count - 1);
-            GridControl.ShowRows(this, order.Count, handle);
+            var index = IndexOfHandle(handle);
+            if (index < 0 && DisplayCount > 0) index = 0;
+            GridControl.ShowRows(this, DisplayCount, index);
             CheckFocusChanged();
         }
 
@@ -416,18 +419,19 @@ namespace DevExpress.XtraGrid.Views.Base
         // ---- rows and values ----
         public int RowCount => order.Count;
         public int DataRowCount => order.Count;
-        public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < order.Count;
-        public bool IsDataRow(int rowHandle) => IsValidRowHandle(rowHandle);
-        public bool IsGroupRow(int rowHandle) => false;
+        bool IsData(int rowHandle) => rowHandle >= 0 && rowHandle < order.Count;
+        public bool IsValidRowHandle(int rowHandle) => IsData(rowHandle) || groups.ContainsKey(rowHandle);
+        public bool IsDataRow(int rowHandle) => IsData(rowHandle);
+        public bool IsGroupRow(int rowHandle) => groups.ContainsKey(rowHandle);
         public bool IsNewItemRow(int rowHandle) => rowHandle == GridControl.NewItemRowHandle;
-        public int GetRowLevel(int rowHandle) => 0;
-        public int GetVisibleIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? rowHandle : -1;
-        public int GetVisibleRowHandle(int visibleIndex) => IsValidRowHandle(visibleIndex) ? visibleIndex : GridControl.InvalidRowHandle;
+        public int GetRowLevel(int rowHandle) => groups.TryGetValue(rowHandle, out var g) ? g.Level : GroupLevels;
+        public int GetVisibleIndex(int rowHandle) => IndexOfHandle(rowHandle);
+        public int GetVisibleRowHandle(int visibleIndex) => visibleIndex >= 0 && visibleIndex < DisplayCount ? HandleAt(visibleIndex) : GridControl.InvalidRowHandle;
         /// <summary>The row handle of the row at a data source index.</summary>
         public int GetRowHandle(int listSourceIndex) { var h = order.IndexOf(listSourceIndex); return h >= 0 ? h : GridControl.InvalidRowHandle; }
-        public int GetDataSourceRowIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? order[rowHandle] : -1;
+        public int GetDataSourceRowIndex(int rowHandle) => IsData(rowHandle) ? order[rowHandle] : -1;
         /// <summary>The data source object of a row.</summary>
-        public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? source[order[rowHandle]] : null;
+        public object GetRow(int rowHandle) => IsData(rowHandle) ? source[order[rowHandle]] : null;
         public System.Data.DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as System.Data.DataRowView)?.Row;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
         public System.Data.DataRow GetFocusedDataRow() => GetDataRow(FocusedRowHandle);
@@ -454,8 +458,8 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             return v;
         }
-        public object GetRowCellValue(int rowHandle, GridColumn column) => IsValidRowHandle(rowHandle) && column != null ? GetListSourceValue(order[rowHandle], column) : null;
-        public object GetRowCellValue(int rowHandle, string fieldName) => IsValidRowHandle(rowHandle) ? GetListSourceValue(order[rowHandle], fieldName, Columns.ColumnByFieldName(fieldName)) : null;
+        public object GetRowCellValue(int rowHandle, GridColumn column) => IsData(rowHandle) && column != null ? GetListSourceValue(order[rowHandle], column) : null;
+        public object GetRowCellValue(int rowHandle, string fieldName) => IsData(rowHandle) ? GetListSourceValue(order[rowHandle], fieldName, Columns.ColumnByFieldName(fieldName)) : null;
         public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
         public object GetListSourceRowCellValue(int listSourceRowIndex, string fieldName) => source != null && listSourceRowIndex >= 0 && listSourceRowIndex < source.Count ? GetListSourceValue(listSourceRowIndex, fieldName) : null;
@@ -473,7 +477,7 @@ namespace DevExpress.XtraGrid.Views.Base
         /// <summary>Writes a cell (the row object's property, or the unbound store) and raises CellValueChanged.</summary>
         public void SetRowCellValue(int rowHandle, GridColumn column, object value)
         {
-            if (!IsValidRowHandle(rowHandle) || column == null) return;
+            if (!IsData(rowHandle) || column == null) return;
             var row = source[order[rowHandle]];
             var p = Prop(column.FieldName);
             if (p != null && !p.IsReadOnly)
@@ -496,7 +500,7 @@ namespace DevExpress.XtraGrid.Views.Base
         public void SetFocusedRowCellValue(GridColumn column, object value) => SetRowCellValue(FocusedRowHandle, column, value);
         public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
         internal void RaiseCellValueChanging(int rowHandle, GridColumn column, object value) => CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
-        public void DeleteRow(int rowHandle) { if (IsValidRowHandle(rowHandle) && !source.IsReadOnly && !source.IsFixedSize) { source.RemoveAt(order[rowHandle]); RefreshData(); } }
+        public void DeleteRow(int rowHandle) { if (IsData(rowHandle) && !source.IsReadOnly && !source.IsFixedSize) { source.RemoveAt(order[rowHandle]); RefreshData(); } }
         public void DeleteSelectedRows() { foreach (var i in GetSelectedRows().Where(IsValidRowHandle).Select(h => order[h]).OrderByDescending(i => i).ToList()) if (!source.IsFixedSize) source.RemoveAt(i); RefreshData(); }
         public void RefreshRow(int rowHandle) => GridControl?.InvalidateRowHandle(rowHandle);
         public void RefreshRowCell(int rowHandle, GridColumn column) => GridControl?.InvalidateRowHandle(rowHandle);
@@ -508,7 +512,16 @@ namespace DevExpress.XtraGrid.Views.Base
         public int FocusedRowHandle
         {
             get => GridControl?.MainView == this ? GridControl.CurrentRowHandle : GridControl.InvalidRowHandle;
-            set { if (GridControl?.MainView == this && IsValidRowHandle(value)) { GridControl.FocusRowHandle(value); CheckFocusChanged(); } }
+            set
+            {
+                if (GridControl?.MainView != this || !IsValidRowHandle(value)) return;
+                if (display != null && IndexOfHandle(value) < 0)
+                {
+                    for (var p = GetParentRowHandle(value); groups.ContainsKey(p); p = groups[p].Parent) expanded[groups[p].Key] = true;
+                    ShowDisplay();
+                }
+                GridControl.FocusRowHandle(value); CheckFocusChanged();
+            }
         }
         internal void CheckFocusChanged()
         {
@@ -535,8 +548,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public void MoveNext() { if (FocusedRowHandle + 1 < RowCount) FocusedRowHandle = FocusedRowHandle + 1; }
         public void MovePrev() { if (FocusedRowHandle > 0) FocusedRowHandle = FocusedRowHandle - 1; }
         public void MakeRowVisible(int rowHandle) => MakeRowVisible(rowHandle, false);
-        public void MakeRowVisible(int rowHandle, bool invalidate) => GridControl?.ScrollToRow(rowHandle);
-        public int TopRowIndex { get => GridControl?.FirstDisplayedScrollingRowIndex ?? 0; set { if (GridControl != null && IsValidRowHandle(value)) GridControl.FirstDisplayedScrollingRowIndex = value; } }
+        public void MakeRowVisible(int rowHandle, bool invalidate) => GridControl?.ScrollToHandle(rowHandle);
+        public int TopRowIndex { get => GridControl?.FirstDisplayedScrollingRowIndex ?? 0; set { if (GridControl != null && value >= 0 && value < GridControl.RowCount) GridControl.FirstDisplayedScrollingRowIndex = value; } }
 
         /// <summary>Selected row handles, ascending; in single selection, the focused row.</summary>
         public int[] GetSelectedRows()
@@ -589,7 +602,7 @@ namespace DevExpress.XtraGrid.Views.Base
             int h = Math.Max(0, FocusedRowHandle);
             foreach (var line in lines)
             {
-                if (!IsValidRowHandle(h)) break;
+                if (!IsData(h)) break;
                 var cells = line.Split('\t');
                 var values = new Dictionary<GridColumn, object>();
                 var start = Math.Max(0, cols.IndexOf(FocusedColumn));
@@ -610,8 +623,117 @@ namespace DevExpress.XtraGrid.Views.Base
         }
         internal void BestFitColumn(GridColumn c) => GridControl?.BestFit(c);
         public void BestFitColumns() { foreach (var c in VisibleColumns) BestFitColumn(c); }
-        public void ExpandAllGroups() { }
-        public void CollapseAllGroups() { }
+        public void ExpandAllGroups() { foreach (var g in groups.Values) expanded[g.Key] = true; ShowDisplay(); }
+        public void CollapseAllGroups() { foreach (var g in groups.Values) expanded[g.Key] = false; ShowDisplay(); }
+
+        // ---- grouping: group rows have negative handles, data rows keep their handles ----
+        internal class GroupRow
+        {
+            public int Handle, Level, Parent, FirstData, LastData;
+            public GridColumn Column;
+            public object Value;
+            public string Key;
+            public readonly List<int> Children = new List<int>();
+        }
+        readonly Dictionary<int, GroupRow> groups = new Dictionary<int, GroupRow>();
+        readonly Dictionary<string, bool> expanded = new Dictionary<string, bool>();
+        List<int> display;
+        Dictionary<int, int> displayIndex;
+        int GroupLevels => Columns.Count(c => c.GroupIndex >= 0);
+        internal int DisplayCount => display?.Count ?? order.Count;
+        /// <summary>Row handle shown at a grid row.</summary>
+        internal int HandleAt(int rowIndex) => display == null ? rowIndex : rowIndex >= 0 && rowIndex < display.Count ? display[rowIndex] : GridControl.InvalidRowHandle;
+        /// <summary>Grid row showing a row handle, -1 when hidden in a collapsed group.</summary>
+        internal int IndexOfHandle(int handle) => display == null ? (IsData(handle) ? handle : -1) : displayIndex.TryGetValue(handle, out var i) ? i : -1;
+        internal GroupRow GetGroup(int handle) => groups.TryGetValue(handle, out var g) ? g : null;
+
+        void BuildGroups()
+        {
+            groups.Clear();
+            var cols = Columns.Where(c => c.GroupIndex >= 0).OrderBy(c => c.GroupIndex).ToList();
+            if (cols.Count == 0 || source == null) { display = null; displayIndex = null; return; }
+            int next = -1;
+            void Build(int level, int from, int to, int parent, List<int> into, string keyPrefix)
+            {
+                if (level >= cols.Count) { for (int i = from; i < to; i++) into.Add(i); return; }
+                var c = cols[level];
+                int start = from;
+                while (start < to)
+                {
+                    var v = GetListSourceValue(order[start], c);
+                    int end = start + 1;
+                    while (end < to && SameGroup(c, v, GetListSourceValue(order[end], c), start, end)) end++;
+                    var g = new GroupRow { Handle = next--, Level = level, Parent = parent, Column = c, Value = v, FirstData = start, LastData = end - 1 };
+                    g.Key = keyPrefix + "|" + c.FieldName + "=" + Convert.ToString(v);
+                    groups[g.Handle] = g;
+                    into.Add(g.Handle);
+                    Build(level + 1, start, end, g.Handle, g.Children, g.Key);
+                    start = end;
+                }
+            }
+            var roots = new List<int>();
+            Build(0, 0, order.Count, GridControl.InvalidRowHandle, roots, "");
+            rootGroups = roots;
+            Flatten();
+        }
+        List<int> rootGroups = new List<int>();
+        bool SameGroup(GridColumn c, object v1, object v2, int i1, int i2)
+        {
+            if (CustomColumnGroupInternal != null)
+            {
+                var e = new CustomColumnSortEventArgs(c, v1, v2, source[order[i1]], source[order[i2]], order[i1], order[i2], ColumnSortOrder.Ascending);
+                CustomColumnGroupInternal(this, e);
+                if (e.Handled) return e.Result == 0;
+            }
+            return CompareValues(c, v1, v2) == 0;
+        }
+        void Flatten()
+        {
+            display = new List<int>();
+            void Add(List<int> handles)
+            {
+                foreach (var h in handles)
+                {
+                    display.Add(h);
+                    if (h < 0 && GetRowExpanded(h)) Add(groups[h].Children);
+                }
+            }
+            Add(rootGroups);
+            displayIndex = new Dictionary<int, int>();
+            for (int i = 0; i < display.Count; i++) displayIndex[display[i]] = i;
+        }
+        /// <summary>Re-shows the rows after a group was expanded or collapsed.</summary>
+        void ShowDisplay()
+        {
+            if (display == null || GridControl == null || GridControl.MainView != this) return;
+            var focus = FocusedRowHandle;
+            Flatten();
+            var idx = IndexOfHandle(focus);
+            if (idx < 0 && focus >= 0) { var g = groups.Values.Where(x => x.FirstData <= focus && focus <= x.LastData).OrderByDescending(x => x.Level).FirstOrDefault(); idx = g != null ? IndexOfHandle(g.Handle) : -1; }
+            GridControl.ShowRows(this, display.Count, idx);
+            CheckFocusChanged();
+        }
+        public bool GetRowExpanded(int rowHandle) => groups.TryGetValue(rowHandle, out var g) && (expanded.TryGetValue(g.Key, out var e) ? e : OptionsBehavior.AutoExpandAllGroups);
+        public void SetRowExpanded(int rowHandle, bool value) { if (groups.TryGetValue(rowHandle, out var g)) { expanded[g.Key] = value; ShowDisplay(); } }
+        public void SetRowExpanded(int rowHandle, bool value, bool recursive)
+        {
+            if (!groups.TryGetValue(rowHandle, out var g)) return;
+            expanded[g.Key] = value;
+            if (recursive) foreach (var c in groups.Values.Where(x => x.Key.StartsWith(g.Key + "|"))) expanded[c.Key] = value;
+            ShowDisplay();
+        }
+        public void ExpandGroupRow(int rowHandle) => SetRowExpanded(rowHandle, true);
+        public void CollapseGroupRow(int rowHandle) => SetRowExpanded(rowHandle, false);
+        public int GetChildRowCount(int rowHandle) => groups.TryGetValue(rowHandle, out var g) ? g.Children.Count : 0;
+        public int GetChildRowHandle(int rowHandle, int childIndex) => groups.TryGetValue(rowHandle, out var g) && childIndex >= 0 && childIndex < g.Children.Count ? g.Children[childIndex] : GridControl.InvalidRowHandle;
+        public int GetParentRowHandle(int rowHandle)
+        {
+            if (groups.TryGetValue(rowHandle, out var g)) return g.Parent;
+            var p = groups.Values.Where(x => x.FirstData <= rowHandle && rowHandle <= x.LastData).OrderByDescending(x => x.Level).FirstOrDefault();
+            return p?.Handle ?? GridControl.InvalidRowHandle;
+        }
+        public object GetGroupRowValue(int rowHandle) => groups.TryGetValue(rowHandle, out var g) ? g.Value : null;
+        public string GetGroupRowDisplayText(int rowHandle) => groups.TryGetValue(rowHandle, out var g) ? DisplayText(g.Column, g.Value) : "";
         public void ClearGrouping() { foreach (var c in Columns) c.UnGroup(); }
         public void ClearColumnsFilter() { ActiveFilterString = ""; ColumnFilterChanged?.Invoke(this, EventArgs.Empty); }
 

@@ -307,9 +307,12 @@ namespace DevExpress.XtraEditors
             Closed?.Invoke(this, EventArgs.Empty);
         }
         protected virtual void AcceptPopupValue(object value) => EditValue = value;
+        protected void RaisePopup() { Popup?.Invoke(this, EventArgs.Empty); OnPopupShown(); }
+        protected void RaiseCloseUp(CloseUpEventArgs e) { CloseUp?.Invoke(this, e); Closed?.Invoke(this, EventArgs.Empty); }
         /// <summary>Called after the drop-down window has opened.</summary>
         protected virtual void OnPopupShown() { }
         public void CancelPopup() => ClosePopup(PopupCloseMode.Cancel, false);
+        protected override void Dispose(bool disposing) { if (disposing && PopupForm != null) { var f = PopupForm; PopupForm = null; f.Close(); } base.Dispose(disposing); }
     }
 
     /// <summary>Drop-down list editor on a ComboBox; items come from Properties.Items.</summary>
@@ -338,7 +341,12 @@ namespace DevExpress.XtraEditors
         public event EventHandler SelectedValueChanged;
         public override void ShowPopup() { if (Inner != null) Combo.DroppedDown = true; }
         public override void ClosePopup() { if (Inner != null) Combo.DroppedDown = false; }
-        void RaisePopupEvents(bool open) { }
+        /// <summary>The list's own drop-down raises Popup when it opens and CloseUp/Closed when it closes.</summary>
+        void RaisePopupEvents(bool open)
+        {
+            if (open) RaisePopup();
+            else RaiseCloseUp(new CloseUpEventArgs(EditValue));
+        }
 
         void DrawComboItem(DrawItemEventArgs e)
         {

@@ -181,10 +181,15 @@ namespace DevExpress.XtraGrid
         }
         void ShowNothing() { building = true; try { HideEditor(); Rows.Clear(); Columns.Clear(); shown.Clear(); } finally { building = false; } }
         GridColumn ColumnAt(int col) => col >= 0 && col < shown.Count ? shown[col] : null;
-        internal int CurrentRowHandle => CurrentRowIndex >= 0 ? CurrentRowIndex : InvalidRowHandle;
+        /// <summary>Row handle shown on a grid row (group rows have negative handles).</summary>
+        int H(int row) => View?.HandleAt(row) ?? row;
+        int Idx(int handle) => View?.IndexOfHandle(handle) ?? handle;
+        bool IsGroup(int row) => H(row) < 0 && row >= 0;
+        internal int CurrentRowHandle => CurrentRowIndex >= 0 ? H(CurrentRowIndex) : InvalidRowHandle;
         internal GridColumn CurrentColumn => CurrentCell == null ? null : ColumnAt(CurrentCell.ColumnIndex);
-        internal void FocusRowHandle(int h)
+        internal void FocusRowHandle(int handle)
         {
+            var h = Idx(handle);
             if (h < 0 || h >= RowCount) return;
             SetCurrentRow(h);
             ScrollToRow(h);
@@ -195,9 +200,10 @@ namespace DevExpress.XtraGrid
             if (i < 0 || CurrentCell == null) return;
             try { CurrentCell = Rows[CurrentCell.RowIndex].Cells[i]; } catch (InvalidOperationException) { }
         }
-        internal int[] SelectedRowHandles() => SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).OrderBy(i => i).ToArray();
-        internal void SetRowSelected(int h, bool selected) { if (h >= 0 && h < RowCount) Rows[h].Selected = selected; }
+        internal int[] SelectedRowHandles() => SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).OrderBy(i => i).Select(H).ToArray();
+        internal void SetRowSelected(int handle, bool selected) { var h = Idx(handle); if (h >= 0 && h < RowCount) Rows[h].Selected = selected; }
         internal void ClearRowSelection() => ClearSelection();
+        internal void ScrollToHandle(int handle) => ScrollToRow(Idx(handle));
         internal void ScrollToRow(int h)
         {
             if (h < 0 || h >= RowCount || DisplayedRowCount(false) == 0) return;
@@ -205,7 +211,7 @@ namespace DevExpress.XtraGrid
             var shownRows = DisplayedRowCount(false);
             try { if (h < first) FirstDisplayedScrollingRowIndex = h; else if (h >= first + shownRows) FirstDisplayedScrollingRowIndex = Math.Max(0, h - shownRows + 1); } catch (InvalidOperationException) { }
         }
-        internal void InvalidateRowHandle(int h) { if (h >= 0 && h < RowCount) InvalidateRow(h); }
+        internal void InvalidateRowHandle(int handle) { var h = Idx(handle); if (h >= 0 && h < RowCount) InvalidateRow(h); }
         internal int GetColumnWidth(GridColumn c) { var i = shown.IndexOf(c); return i >= 0 && i < Columns.Count ? Columns[i].Width : c.Width; }
         internal void BestFit(GridColumn c) { var i = shown.IndexOf(c); if (i >= 0 && i < Columns.Count) { AutoResizeColumn(i, DataGridViewAutoSizeColumnMode.AllCells); c.Width = Columns[i].Width; } }
 
@@ -216,9 +222,12 @@ namespace DevExpress.XtraGrid
             var ht = HitTest(pt.X, pt.Y);
             switch (ht.Type)
             {
-                case DataGridViewHitTestType.Cell: info.HitTest = GridHitTest.RowCell; info.RowHandle = ht.RowIndex; info.Column = ColumnAt(ht.ColumnIndex); break;
+                case DataGridViewHitTestType.Cell:
+                    info.RowHandle = H(ht.RowIndex);
+                    if (info.RowHandle < 0) { info.HitTest = GridHitTest.Row; info.GroupRow = true; break; }
+                    info.HitTest = GridHitTest.RowCell; info.Column = ColumnAt(ht.ColumnIndex); break;
                 case DataGridViewHitTestType.ColumnHeader: info.HitTest = GridHitTest.Column; info.Column = ColumnAt(ht.ColumnIndex); break;
-                case DataGridViewHitTestType.RowHeader: info.HitTest = GridHitTest.RowIndicator; info.RowHandle = ht.RowIndex; break;
+                case DataGridViewHitTestType.RowHeader: info.HitTest = GridHitTest.RowIndicator; info.RowHandle = H(ht.RowIndex); info.GroupRow = info.RowHandle < 0; break;
                 case DataGridViewHitTestType.TopLeftHeader: info.HitTest = GridHitTest.ColumnPanel; break;
                 case DataGridViewHitTestType.VerticalScrollBar: info.HitTest = GridHitTest.VScrollBar; break;
                 case DataGridViewHitTestType.HorizontalScrollBar: info.HitTest = GridHitTest.HScrollBar; break;
@@ -234,7 +243,8 @@ namespace DevExpress.XtraGrid
         protected override object GetDisplayValue(int row, int col)
         {
             var c = ColumnAt(col); var v = View;
-            if (c == null || v == null) return null;
+            if (c == null || v == null || IsGroup(row)) return null;
+            row = H(row);
             var value = v.GetRowCellValue(row, c);
             if (Columns[col] is DataGridViewCheckBoxColumn)
             {
@@ -250,14 +260,14 @@ namespace DevExpress.XtraGrid
             }
             return v.DisplayText(c, value);
         }
-        protected override object GetEditValue(int row, int col) { var c = ColumnAt(col); return c == null ? null : View?.GetRowCellValue(row, c); }
-        protected override RepositoryItem GetEditorItem(int row, int col) { var c = ColumnAt(col); return c == null ? null : GView?.GetRowCellEditor(row, c, true) ?? c.ColumnEdit; }
+        protected override object GetEditValue(int row, int col) { var c = ColumnAt(col); return c == null ? null : View?.GetRowCellValue(H(row), c); }
+        protected override RepositoryItem GetEditorItem(int row, int col) { var c = ColumnAt(col); return c == null ? null : GView?.GetRowCellEditor(H(row), c, true) ?? c.ColumnEdit; }
         protected override bool CanEdit(int row, int col)
         {
             var c = ColumnAt(col); var v = View;
-            if (c == null || v == null || !v.OptionsBehavior.Editable || v.OptionsBehavior.ReadOnly || !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly) return false;
+            if (c == null || v == null || IsGroup(row) || !v.OptionsBehavior.Editable || v.OptionsBehavior.ReadOnly || !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly) return false;
             if (GetEditorItem(row, col) is RepositoryItemPictureEdit || Columns[col] is DataGridViewImageColumn) return false;
-            var row0 = v.GetRow(row);
+            var row0 = v.GetRow(H(row));
             if (row0 != null && !string.IsNullOrEmpty(c.FieldName))
             {
                 var p = ListBindingHelper.GetListItemProperties(new[] { row0 }).Find(c.FieldName, false);
@@ -266,17 +276,17 @@ namespace DevExpress.XtraGrid
             }
             return true;
         }
-        protected override bool IsCheckCell(int row, int col) => col >= 0 && col < Columns.Count && Columns[col] is DataGridViewCheckBoxColumn;
+        protected override bool IsCheckCell(int row, int col) => col >= 0 && col < Columns.Count && Columns[col] is DataGridViewCheckBoxColumn && !IsGroup(row);
         protected override bool RaiseShowingEditor(int row, int col) => View?.RaiseShowingEditor() ?? false;
         protected override void RaiseShownEditor() => View?.RaiseShownEditor();
         protected override void RaiseHiddenEditor() => View?.RaiseHiddenEditor();
-        protected override void RaiseEditorValueChanging(int row, int col, object value) => View?.RaiseCellValueChanging(row, ColumnAt(col), value);
+        protected override void RaiseEditorValueChanging(int row, int col, object value) => View?.RaiseCellValueChanging(H(row), ColumnAt(col), value);
         protected override bool RaiseValidatingEditor(int row, int col, ref object value, out string error)
         {
             if (View == null) { error = null; return true; }
             return View.RaiseValidatingEditor(ref value, out error);
         }
-        protected override void PushEditValue(int row, int col, object value) => View?.SetRowCellValue(row, ColumnAt(col), value);
+        protected override void PushEditValue(int row, int col, object value) => View?.SetRowCellValue(H(row), ColumnAt(col), value);
         protected override EditorShowMode ShowMode => View?.OptionsBehavior.EditorShowMode ?? EditorShowMode.Default;
 
         // ---- look ----
@@ -284,16 +294,17 @@ namespace DevExpress.XtraGrid
         {
             base.OnCellFormatting(e);
             var gv = GView;
-            if (gv == null || e.RowIndex < 0 || e.ColumnIndex < 0) return;
+            if (gv == null || e.RowIndex < 0 || e.ColumnIndex < 0 || IsGroup(e.RowIndex)) return;
             var c = ColumnAt(e.ColumnIndex);
+            var handle = H(e.RowIndex);
             if (gv.OptionsView.EnableAppearanceEvenRow && e.RowIndex % 2 == 0) gv.Appearance.EvenRow.ApplyTo(e.CellStyle);
             if (gv.OptionsView.EnableAppearanceOddRow && e.RowIndex % 2 == 1) gv.Appearance.OddRow.ApplyTo(e.CellStyle);
             if (!gv.OptionsSelection.EnableAppearanceFocusedRow && !gv.OptionsSelection.MultiSelect) { e.CellStyle.SelectionBackColor = e.CellStyle.BackColor; e.CellStyle.SelectionForeColor = e.CellStyle.ForeColor; }
             if (!gv.HasCellStyle) return;
             var rowLook = new AppearanceObject();
-            gv.OnRowStyle(new RowStyleEventArgs(e.RowIndex, rowLook));
+            gv.OnRowStyle(new RowStyleEventArgs(handle, rowLook));
             var look = rowLook.Clone();
-            gv.OnRowCellStyle(new RowCellStyleEventArgs(e.RowIndex, c, look));
+            gv.OnRowCellStyle(new RowCellStyleEventArgs(handle, c, look));
             look.ApplyTo(e.CellStyle);
             if (!look.BackColor.IsEmpty) e.CellStyle.SelectionBackColor = ControlPaint.Dark(look.BackColor, 0.1f);
         }
@@ -322,16 +333,18 @@ namespace DevExpress.XtraGrid
                 if (he.Handled) e.Handled = true;
                 return;
             }
+            if (e.RowIndex >= 0 && IsGroup(e.RowIndex)) { e.Handled = true; return; }
             if (e.RowIndex < 0 || !gv.HasCustomDrawCell || c == null) return;
+            var rh = H(e.RowIndex);
             var look = new AppearanceObject();
             look.ForeColor = e.CellStyle.ForeColor; look.BackColor = e.CellStyle.BackColor; look.Font = e.CellStyle.Font;
-            var value = gv.GetRowCellValue(e.RowIndex, c);
+            var value = gv.GetRowCellValue(rh, c);
             var isCheck = Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn;
             var vi = isCheck ? new DevExpress.XtraEditors.ViewInfo.CheckEditViewInfo() : new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo();
             vi.Bounds = e.CellBounds; vi.EditValue = value; vi.DisplayText = gv.DisplayText(c, value);
             if (vi is DevExpress.XtraEditors.ViewInfo.CheckEditViewInfo cvi) cvi.CheckInfo.CheckState = e.Value is CheckState cs ? cs : CheckState.Unchecked;
-            var cell = new GridCellInfo(e.RowIndex, c, e.CellBounds, vi);
-            var a = new RowCellCustomDrawEventArgs(e.Graphics, e.CellBounds, look, e.RowIndex, c, value, vi.DisplayText, cell);
+            var cell = new GridCellInfo(rh, c, e.CellBounds, vi);
+            var a = new RowCellCustomDrawEventArgs(e.Graphics, e.CellBounds, look, rh, c, value, vi.DisplayText, cell);
             var pe = e;
             a.DefaultPaint = () => pe.Paint(pe.ClipBounds, DataGridViewPaintParts.All);
             gv.OnCustomDrawCell(a);
@@ -354,6 +367,65 @@ namespace DevExpress.XtraGrid
                 TextRenderer.DrawText(e.Graphics, a.DisplayText ?? "", e.CellStyle.Font, e.CellBounds, selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
                 e.Handled = true;
             }
+        }
+
+        /// <summary>Group rows: expand button and "Column: value" across the row; CustomDrawGroupRow may draw it instead.</summary>
+        protected override void OnRowPostPaint(DataGridViewRowPostPaintEventArgs e)
+        {
+            base.OnRowPostPaint(e);
+            if (!(GView is GridView gv) || !IsGroup(e.RowIndex)) return;
+            var g = gv.GetGroup(H(e.RowIndex));
+            if (g == null) return;
+            var left = RowHeadersVisible ? RowHeadersWidth : 0;
+            var r = new Rectangle(e.RowBounds.X + left, e.RowBounds.Y, e.RowBounds.Width - left, e.RowBounds.Height);
+            var selected = (e.State & DataGridViewElementStates.Selected) != 0;
+            var button = new Rectangle(r.X + 4 + g.Level * 16, r.Y + (r.Height - 11) / 2, 11, 11);
+            var caption = g.Column.GetCaption();
+            var format = (gv.GroupFormat ?? "{0}: {1}").Replace("[#image]", "");
+            string text;
+            try { text = string.Format(format, caption, gv.DisplayText(g.Column, g.Value), ""); } catch (FormatException) { text = caption + ": " + gv.DisplayText(g.Column, g.Value); }
+            var info = new GridGroupRowInfo { RowHandle = g.Handle, GroupText = text.Trim(), ButtonBounds = button, Bounds = r, Column = g.Column, EditValue = g.Value, IsGroupRowExpanded = gv.GetRowExpanded(g.Handle), Cache = new DevExpress.Utils.Drawing.GraphicsCache(e.Graphics) };
+            info.Appearance.Assign(gv.Appearance.GroupRow);
+            void Default()
+            {
+                using (var b = new SolidBrush(selected ? DefaultCellStyle.SelectionBackColor : info.Appearance.BackColor.IsEmpty ? SystemColors.Control : info.Appearance.BackColor)) e.Graphics.FillRectangle(b, r);
+                e.Graphics.FillRectangle(SystemBrushes.Window, button);
+                e.Graphics.DrawRectangle(SystemPens.ControlDark, button);
+                var my = button.Y + button.Height / 2; var mx = button.X + button.Width / 2;
+                e.Graphics.DrawLine(SystemPens.ControlText, button.X + 2, my, button.Right - 2, my);
+                if (!info.IsGroupRowExpanded) e.Graphics.DrawLine(SystemPens.ControlText, mx, button.Y + 2, mx, button.Bottom - 2);
+                var tr = new Rectangle(button.Right + 6, r.Y, Math.Max(0, r.Right - button.Right - 6), r.Height);
+                TextRenderer.DrawText(e.Graphics, info.GroupText, info.Appearance.Font ?? new Font(Font, FontStyle.Bold), tr, selected ? DefaultCellStyle.SelectionForeColor : info.Appearance.ForeColor.IsEmpty ? SystemColors.ControlText : info.Appearance.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+            }
+            var args = new RowObjectCustomDrawEventArgs(e.Graphics, r, info.Appearance, g.Handle, info) { DefaultPaint = Default };
+            gv.OnCustomDrawGroupRow(args);
+            if (!args.Handled) Default();
+        }
+        protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnCellMouseDown(e);
+            if (e.Button == MouseButtons.Left && e.RowIndex >= 0 && IsGroup(e.RowIndex) && e.Clicks == 1 && GView is GridView gv)
+            {
+                var g = gv.GetGroup(H(e.RowIndex));
+                var cell = GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+                var x = cell.X + e.X - (RowHeadersVisible ? RowHeadersWidth : 0);
+                if (g != null && x <= 4 + g.Level * 16 + 14) gv.SetRowExpanded(g.Handle, !gv.GetRowExpanded(g.Handle));
+            }
+        }
+        protected override void OnCellDoubleClick(DataGridViewCellEventArgs e)
+        {
+            base.OnCellDoubleClick(e);
+            if (e.RowIndex >= 0 && IsGroup(e.RowIndex) && GView is GridView gv) { var h = H(e.RowIndex); gv.SetRowExpanded(h, !gv.GetRowExpanded(h)); }
+        }
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (CurrentCell != null && IsGroup(CurrentCell.RowIndex) && GView is GridView gv && (keyData == Keys.Left || keyData == Keys.Right || keyData == Keys.Enter))
+            {
+                var h = H(CurrentCell.RowIndex);
+                gv.SetRowExpanded(h, keyData == Keys.Enter ? !gv.GetRowExpanded(h) : keyData == Keys.Right);
+                return true;
+            }
+            return base.ProcessDialogKey(keyData);
         }
 
         class HeaderPainter : DevExpress.Utils.Drawing.ObjectPainter

@@ -206,6 +206,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         int rowHeight = -1;
         public int IndicatorWidth { get; set; } = -1;
         public int GroupCount => GroupedColumns.Count;
+        internal void OnCustomDrawGroupRow(RowObjectCustomDrawEventArgs e) => CustomDrawGroupRow?.Invoke(this, e);
         /// <summary>Columns with a GroupIndex, in group order.</summary>
         public List<GridColumn> GroupedColumns => Columns.Where(c => c.GroupIndex >= 0).OrderBy(c => c.GroupIndex).ToList();
 
@@ -266,9 +267,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
         public void ShowColumnsCustomization() { }
         public void HideColumnsCustomization() { }
-        public void ExpandGroupRow(int rowHandle) { }
-        public void CollapseGroupRow(int rowHandle) { }
-        public bool GetRowExpanded(int rowHandle) => true;
         public void ShowFindPanel() { }
     }
 
@@ -294,7 +292,8 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public bool InColumnPanel => HitTest == GridHitTest.Column || HitTest == GridHitTest.ColumnPanel || HitTest == GridHitTest.ColumnEdge;
         public bool InGroupPanel => HitTest == GridHitTest.GroupPanel;
         public bool InFooter => HitTest == GridHitTest.Footer;
-        public bool InGroupRow => false;
+        public bool InGroupRow => GroupRow;
+        internal bool GroupRow { get; set; }
     }
 
     /// <summary>Drawing information of a cell; for check columns ViewInfo is the check editor's.</summary>

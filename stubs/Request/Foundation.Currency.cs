@@ -144,6 +144,9 @@ namespace Connectivity.Request.Foundation.Currency
             return index;
         }
 
+        /// <summary>The image at an index (null when out of range).</summary>
+        public Image GetImageByIndex(int index) => index >= 0 && index < ImageList.Images.Count ? ImageList.Images[index] : null;
+
         /// <summary>An image of the shell's image catalogue, by its id.</summary>
         public int GetImageIndex(global::Connectivity.Explorer.Framework.FrameworkImages.ImageIds16 imageId) => GetImageIndex(global::Connectivity.Explorer.Framework.FrameworkImages.GetImageInfo(imageId));
     }
@@ -210,6 +213,7 @@ namespace Connectivity.Request.Foundation.Currency
         public bool IsInternal => SystemName != null && SystemName.EndsWith("{Internal}");
         public bool IsEditable { get; set; } = true;
         public bool IsActive { get; set; } = true;
+        public bool Active => IsActive;
         public bool IsSearchable => IsActive && !IsInternal && DataType != EDataType.Image;
         public object DefaultValue { get; set; }
         public EBasicSearch BasicSearch { get; set; }

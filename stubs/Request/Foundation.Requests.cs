@@ -141,12 +141,13 @@ namespace Connectivity.Request.Foundation.Requests
         }
 
         public GetPropertyServiceSupportedFeatures(Connection connection) { }
-        /// <summary>Categories: the store keeps folder categories. Constraints: the store keeps none.</summary>
+        /// <summary>Read from the server settings "PropertyService.SupportsCategories" (the store keeps folder categories: default true)
+        /// and "PropertyService.SupportsConstraints" (the store keeps no property constraints: default false).</summary>
         protected override Features Run()
         {
             var f = new Features();
-            f.PropertyConfig.SupportsCategories = true;
-            f.PropertyConfig.SupportsConstraints = false;
+            f.PropertyConfig.SupportsCategories = Store.GetSetting("PropertyService.SupportsCategories", "true") == "true";
+            f.PropertyConfig.SupportsConstraints = Store.GetSetting("PropertyService.SupportsConstraints", "false") == "true";
             return f;
         }
     }

@@ -484,7 +484,7 @@ namespace Connectivity.Services.Document
             }
             if (f.Latest.Id == v.Id) yield return R(Purge.Restriction.PurgeRestrictionCode.LatestFileVersion, v.Id.ToString(), null, false);
             foreach (var d in Store.ParentsOf(v.Id)) yield return R(Purge.Restriction.PurgeRestrictionCode.DirtyParentExists, d.ParentVersionId.ToString(), Store.GetVersion(d.ParentVersionId).Name, false);
-            foreach (var l in Store.Labels.Values.Where(l => l.VersionIds.Contains(v.Id))) yield return R(Purge.Restriction.PurgeRestrictionCode.LabelExists, l.Id.ToString(), l.Name, false);
+            foreach (var l in Store.Labels.Values.Where(l => l.VersionIds.Contains(v.Id))) yield return R(Purge.Restriction.PurgeRestrictionCode.FileVersionHasLabels, l.Name, l.Id.ToString(), false);
             foreach (var l in Store.LinksTo(v.MasterId)) yield return R(Purge.Restriction.PurgeRestrictionCode.LinkExists, v.Id.ToString(), l.ParentId.ToString(), true);
         }
         static ICollection<Purge.Status> PurgeByMaster(long[] ids, int keepCount, int minAge, string comment, bool unconditional) =>

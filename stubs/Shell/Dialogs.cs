@@ -383,8 +383,9 @@ namespace Connectivity.Explorer.Framework
             foreach (object o in selections ?? new ArrayList()) list.Items.Add((o as IExplorerObject)?.Name ?? o?.ToString());
             Label info = new Label { Dock = DockStyle.Top, Height = 36, Text = usesTrashBin ? "Move the selected items to the trash bin?" : "Permanently delete the selected items?" };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
-            buttons.Controls.Add(new Button { Text = "No", DialogResult = DialogResult.No });
-            buttons.Controls.Add(new Button { Text = "Yes", DialogResult = DialogResult.Yes });
+            // The plug-in deletes on OK (DeleteUtil): Yes answers OK.
+            buttons.Controls.Add(new Button { Text = "No", DialogResult = DialogResult.Cancel });
+            buttons.Controls.Add(new Button { Text = "Yes", DialogResult = DialogResult.OK });
             Controls.AddRange(new Control[] { list, info, buttons });
         }
     }
@@ -451,8 +452,8 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Edits a label's name and comment (the caller writes it to the server).</summary>
     public class EditLabelForm : Form
     {
-        private readonly TextBox m_name = new TextBox { Dock = DockStyle.Top };
-        private readonly TextBox m_comment = new TextBox { Dock = DockStyle.Fill, Multiline = true };
+        private readonly TextBox m_name = new TextBox { Dock = DockStyle.Top, Name = "m_labelNameTextBox" };
+        private readonly TextBox m_comment = new TextBox { Dock = DockStyle.Fill, Multiline = true, Name = "m_labelCommentTextBox" };
 
         public EditLabelForm(object labelOrFolder)
         {
@@ -468,6 +469,25 @@ namespace Connectivity.Explorer.Framework
             Controls.Add(m_name);
             Controls.Add(new Label { Text = "Name", Dock = DockStyle.Top });
             Controls.Add(buttons);
+            if (labelOrFolder is Connectivity.Services.Document.Label label) { LabelName = label.Name; Comment = label.Comment; }
+            FormClosing += (s, e) =>
+            {
+                if (DialogResult != DialogResult.OK) return;
+                try { Save(); }
+                catch (Exception ex) { MessageBox.Show(this, ex.Message, Text); e.Cancel = true; }
+            };
+        }
+
+        /// <summary>OK: renames the label it edits, or labels the latest versions of every file under the folder.</summary>
+        private void Save()
+        {
+            Stubs.Server.ServerStore store = Stubs.Server.ServerStore.Instance;
+            if (string.IsNullOrWhiteSpace(LabelName)) throw new ArgumentException("Enter a label name.");
+            if (Target is Connectivity.Services.Document.Label label) { store.UpdateLabel(label.Id, LabelName.Trim(), Comment); return; }
+            long folderId = (Target as Connectivity.Services.Document.Folder)?.Id ?? store.Root.Id;
+            List<long> folders = new List<long> { folderId };
+            folders.AddRange(store.DescendantFolders(folderId).Select(f => f.Id));
+            store.AddLabel(LabelName.Trim(), Comment, folders.SelectMany(id => store.FilesInFolder(id)).Select(f => f.Latest.Id).ToList());
         }
 
         public object Target { get; }

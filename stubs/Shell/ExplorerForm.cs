@@ -310,18 +310,22 @@ namespace Connectivity.Explorer.Framework
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
 
-        private void SelectPath(string path)
+        /// <summary>Selects the tree node at the path of node texts or object names (e.g. "Vault\\$\\Designs"), expanding on the way; false when a part is missing.</summary>
+        public bool SelectPath(string path)
         {
             TreeNodeCollection nodes = m_tree.Nodes;
             TreeNode found = null;
             foreach (string part in path.Split(new[] { m_tree.PathSeparator }, StringSplitOptions.None))
             {
-                found = nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == part);
+                found = nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text == part) ?? nodes.Cast<TreeNode>().FirstOrDefault(n => (n.Tag as IExplorerObject)?.Name == part);
                 if (found == null) break;
                 ExplorerTreeViewHelper.FillChildren(found);
                 nodes = found.Nodes;
             }
-            if (found != null) m_tree.SelectedNode = found;
+            if (found == null) return false;
+            if (m_tree.SelectedNode == found) ShowLocation(found.Tag as IExplorerObject);
+            else m_tree.SelectedNode = found;
+            return true;
         }
 
         /// <summary>Selects the object in the tree: by equality among loaded nodes, else by walking its parents.</summary>
@@ -405,12 +409,20 @@ namespace Connectivity.Explorer.Framework
             m_statusLabel.Text = m_list.Items.Count + " object(s)";
         }
 
-        /// <summary>The tabs registered with the tab manager for the object's type (or its base types and interfaces).</summary>
+        /// <summary>
+        /// The lower pane for the selected object: its object type's preview view when it gives one (that view builds its
+        /// own tabs), else one tab per page the plug-in registered with its tab manager for the object's types.
+        /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
             m_tabs.TabPages.Clear();
             if (obj == null) return;
-            foreach (Tuple<string, Control> tab in TabSource?.Invoke(obj) ?? new List<Tuple<string, Control>>())
+            IViewProvider preview = null;
+            try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
+            IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
+                ? new[] { Tuple.Create(obj.Name ?? "", pc) }
+                : RegisteredTabs(obj);
+            foreach (Tuple<string, Control> tab in tabs)
             {
                 TabPage tp = new TabPage(tab.Item1);
                 tab.Item2.Dock = DockStyle.Fill;
@@ -420,8 +432,58 @@ namespace Connectivity.Explorer.Framework
             }
         }
 
-        /// <summary>Gives the tab pages for an object; the start sets it to read the plug-in's tab manager.</summary>
-        public Func<IExplorerObject, IList<Tuple<string, Control>>> TabSource { get; set; }
+        /// <summary>
+        /// The tab pages a loaded plug-in's TabManager (static GetTabPages(Type)) holds for the object's type, base types
+        /// and interfaces, and those of the domain object it contains; each description (Id, ControlType, CreateInstance()) builds its control.
+        /// </summary>
+        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj)
+        {
+            IEnumerable<Type> types = TypesOf(obj.GetType());
+            if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types = types.Concat(TypesOf(obj.ContainedObject.GetType()));
+            List<Tuple<string, Control>> tabs = new List<Tuple<string, Control>>();
+            HashSet<string> seen = new HashSet<string>();
+            foreach (MethodInfo getPages in PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
+                .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
+                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null))
+                foreach (Type t in types)
+                    foreach (object d in (getPages.Invoke(null, new object[] { t }) as IEnumerable) ?? new object[0])
+                    {
+                        Type dt = d.GetType();
+                        string id = dt.GetProperty("Id")?.GetValue(d) as string ?? (dt.GetProperty("ControlType")?.GetValue(d) as Type)?.Name ?? d.ToString();
+                        if (!seen.Add(id)) continue;
+                        Control c;
+                        try { c = dt.GetMethod("CreateInstance", Type.EmptyTypes)?.Invoke(d, null) as Control; }
+                        catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
+                        if (c != null) tabs.Add(Tuple.Create(id, c));
+                    }
+            return tabs;
+        }
+
+        private static IEnumerable<Type> TypesOf(Type t)
+        {
+            for (Type b = t; b != null && b != typeof(object); b = b.BaseType) yield return b;
+            foreach (Type i in t.GetInterfaces()) yield return i;
+        }
+
+        /// <summary>Selects, as a user clicks them, the current location's entries with these names; the view gets the focus.</summary>
+        public ExplorerSelectionContainer SelectEntries(params string[] names)
+        {
+            if (m_activeView != null)
+            {
+                ArrayList contained = null;
+                try { contained = (m_tree.SelectedNode?.Tag as IExplorerTreenode)?.GetContainedObjects(); } catch (Exception) { contained = null; }
+                foreach (IExplorerObject o in (contained ?? new ArrayList()).OfType<IExplorerObject>().Where(o => names.Contains(o.Name)))
+                    m_activeView.SetSelection(o, null);
+            }
+            else
+            {
+                m_list.SelectedItems.Clear();
+                foreach (ListViewItem i in m_list.Items)
+                    i.Selected = i.Tag is IExplorerObject o && names.Contains(o.Name);
+            }
+            m_listFocused = true;
+            return ListSelection;
+        }
 
         public void UpdateMenuItem(string commandName, string toolTip, string caption, Image image)
         {
@@ -454,6 +516,42 @@ namespace Connectivity.Explorer.Framework
             plugin.LoadComplete();
             Plugins.Add(plugin);
             return plugin;
+        }
+    }
+}
+
+namespace Connectivity.Explorer.Framework
+{
+    /// <summary>The host's start up to the main window: what the program does before it shows the window and runs the message loop.</summary>
+    public static class ShellStart
+    {
+        /// <summary>
+        /// Starts the in-memory server, creates the explorer with its own object types (vault node, trash bin when the plug-in
+        /// has one, "any object"), loads the plug-in, signs in (one user, no password), creates the main window and raises ShellWindowLoaded.
+        /// </summary>
+        public static (Connectivity.Application.VaultBase.ApplicationClass App, ExplorerForm Form) Start(Type pluginType)
+        {
+            Stubs.Server.ServerStore store = Stubs.Server.ServerStore.Instance;
+
+            var app = new Connectivity.Application.VaultBase.ApplicationClass { Title = "Explorer" };
+            app.ExplorerTypeManager.Register(new Connectivity.Application.VaultBase.VaultObjectType());
+            Type trashBin = pluginType.Assembly.GetType(pluginType.Namespace + ".TrashBinType", false);
+            if (trashBin != null) app.ExplorerTypeManager.Register((IExplorerObjectType)Activator.CreateInstance(trashBin));
+            app.ExplorerTypeManager.Register(new AnyObjectType());
+
+            PluginLoader.Load(pluginType);
+            app.SignIn(store.Host, store.VaultName, store.CurrentUser?.Name);
+
+            ExplorerForm form = new ExplorerForm { Text = app.Title };
+            app.MainForm = form;
+            Type options = pluginType.Assembly.GetType(pluginType.Namespace + ".OptionsForm", false);
+            if (options != null)
+                form.AddMenuItem("Tools", "Options...", () => { using (Form f = (Form)Activator.CreateInstance(options)) f.ShowDialog(form); });
+            app.RaiseShellWindowLoaded();
+
+            foreach (string error in app.CommandConfiguration.LoadErrors) System.Diagnostics.Trace.WriteLine("Command definitions: " + error);
+            form.FormClosed += (s, e) => { app.RaiseApplicationExiting(); app.SignOut(); };
+            return (app, form);
         }
     }
 }
