@@ -58,11 +58,9 @@ namespace Connectivity.Explorer.Document
 		private int m_itemCount = 0;
 
 		/// <summary>
-		/// This field is set by the first operation-node overload, and m_filesList2 by the second.
-		/// Each is read only through its own path.
+		/// The nodes of the last operation-node check-in on this instance.
 		/// </summary>
 		private List<Connectivity.Explorer.Document.PluginOperationNode> m_filesList = null;
-        private List<PluginOperationNode> m_filesList2 = null;
 
 		// The entire RelationsTable is available for caching.  The RelationsTable contains pending relations to be added.
 		private Dictionary<long, FileVersion.Dependency> m_fIdToNewDepsTable = null;
@@ -285,157 +283,6 @@ namespace Connectivity.Explorer.Document
 		#endregion
 
         #region Inventor Check-In
-        public void ExecuteCheckinUsingOperationNodes(List<PluginOperationNode> filesList,
-            ICommonProgressReporter progressBarReporter, string comment, bool updateBOM,
-            bool breakDwfLinks)
-        {
-            Dictionary<PluginOperationNode, string> comments =
-                new Dictionary<PluginOperationNode, string>();
-            foreach (PluginOperationNode node in filesList)
-            {
-                comments[node] = comment;
-            }
-
-            // Every node gets the same comment.
-            ExecuteCheckinUsingOperationNodes(filesList, progressBarReporter, comments, updateBOM, breakDwfLinks);
-        }
-
-        public void ExecuteCheckinUsingOperationNodes(List<PluginOperationNode> filesList,
-            ICommonProgressReporter progressBarReporter, Dictionary<PluginOperationNode, string> comments, bool updateBOM,
-            bool breakDwfLinks)
-        {
-            // Sort the operation nodes so child files are checked in before parents
-            CopyUtils.SortOperationNodes(filesList);
-
-            int totalFileCount = filesList.Count;
-            int fileCountInProgress = 0;
-
-            // Need to calc the sum of file sizes since operation nodes are being used
-            long cumulativeSizeToCheckin = 0;
-            long cumulativeSizeTransferred = 0;
-            m_filesList2 = filesList;
-
-            foreach (PluginOperationNode fileToCheckin in filesList)
-            {
-                // Size errors are swallowed, so an unreadable file only leaves its bytes out of
-                // the total. It still counts in totalFileCount.
-                try
-                {
-                    // Skipped nodes are taken out of the total, so the "n of m" title counts only
-                    // files this method uploads. The upload loop below applies the same test.
-                    if (!fileToCheckin.CheckedOutByOperation || fileToCheckin.FullyQualifiedNewFile == null)
-                    {
-                        totalFileCount -= 1;
-                        continue;
-                    }
-
-                    FileInfo fi = new FileInfo(fileToCheckin.FullyQualifiedNewFile);
-                    long sizeToCheckIn = fi.Length;
-                    cumulativeSizeToCheckin += sizeToCheckIn;
-                }
-                catch
-                {
-                }
-            }
-
-            CommonProgressDlg dlg = progressBarReporter as CommonProgressDlg;
-            if (dlg != null)
-            {
-                // Cancel stays disabled for the whole upload loop and is turned back on after it.
-                dlg.AllowCancel = false;
-            }
-
-            string dialogTitle = string.Format(Resource.uploadProgressBarTitle, 0, 0, totalFileCount);
-            string text2 = string.Empty;
-            string text3 = string.Format(Resource.progressReporterTotalSizeLabel, Connectivity.Common.Utilities.GenerateProgressBarTotalSizeString(cumulativeSizeToCheckin));
-            string text4 = Resource.uploadProgressBarLabel3;
-            progressBarReporter.ReportProgress(0, dialogTitle, text2, text3, text4);
-
-            foreach (PluginOperationNode node in filesList)
-            {
-                if (node.CheckedOutByOperation && node.FullyQualifiedNewFile != null)
-                {
-                    int dependencyCount = 0;
-                    FileVersion.Dependency[] newDependencies = new FileVersion.Dependency[node.ChildDependencies.Count];
-                    foreach (PluginVersionDependency dep in node.ChildDependencies)
-                    {
-                        PluginVersionDependency updatedDep = dep;
-                        // If child file was Inventor "Replaced", then the dependency should be
-                        // reestablished using the node.FileVersion for the replaced version, not the OriginalFileVersion.
-                        if (dep.OperationNode.OperationType == PluginOperationNode.FileOperationType.Replace &&
-                            dep.OperationNode.NewFileInVault != null)
-                        {
-                            // Need to make the node.FileVersion the new (replaced) version.
-                            dep.OperationNode.FileVersion = dep.OperationNode.NewFileInVault;
-                            // A new dependency object is built so the child path points at the
-                            // replaced file's first parent folder plus its name. The original dep
-                            // keeps its old path.
-                            updatedDep = new PluginVersionDependency(dep.OperationNode, dep.ManualAdd, dep.LinkType, dep.RefId, dep.PathChanged, 
-                                dep.OperationNode.FileVersion.File.ParentFolders(ConnectionManager.Instance.Connection)[0].FullName + "/" + dep.OperationNode.FileVersion.Name);                        
-                        }
-                        newDependencies[dependencyCount++] =
-                            new FileVersion.Dependency(node.FileVersion, updatedDep.OperationNode.FileVersion, updatedDep.ManualAdd, updatedDep.LinkType, updatedDep.RefId, updatedDep.PathChanged, updatedDep.ChildPath);
-                    }
-
-                    //Remove supressed components from bom and link table and get the updated bomData
-                    // set the default excludeUpdatingBomTable flag to false since Reference Keys won't work if bomData is not sent here
-                    // cannot test vs NULL here because bomData array may have Nulls if not loaded by the user
-                    bool excludeUpdatingBomTable = false;
-
-                    // bomData stays null when updateBOM is false. In that case
-                    // excludeUpdatingBomTable tells the checkin not to touch the BOM tables.
-                    Connectivity.Services.Document.BOMData bomData = null;
-                    if (updateBOM)
-                    {
-                        // FindPhantomComponent reads m_filesList2, so that field must be set
-                        // before this call.
-                        bomData = BOMUtils.UpdateBOMData(node, FindPhantomComponent, node.UpdatePartNumber);
-                    }
-                    else
-                    {
-                        // Don't want to update the AffectedByTable when only adding a new link
-                        // for the drawing.  This check handle the issue of adding the first
-                        // link to a drawing.
-                        excludeUpdatingBomTable = true;
-                    }
-                    // Every node that gets this far must have an entry in comments, or the indexer
-                    // throws.
-                    RequestWrapper.CheckinFileVersionWithDependenciesRequestWrapper(node.FileVersion.File, comments[node],
-                        false, node.FullyQualifiedNewFile, newDependencies, node.NewFileName, bomData, false, excludeUpdatingBomTable,
-                        breakDwfLinks);
-
-                    // The node is cleared right after its upload, so a repeated run skips this
-                    // file.
-                    node.CheckedOutByOperation = false;
-                    FileInfo fi = new FileInfo(node.FullyQualifiedNewFile);
-                    long sizeToCheckIn = fi.Length;
-                    fileCountInProgress += 1;
-                    cumulativeSizeTransferred += sizeToCheckIn;
-                    int progressPerc = 100;
-                    // If the byte total is zero, the bar shows 100 instead of dividing by zero.
-                    if (cumulativeSizeToCheckin > 0)
-                    {
-                        // The percent is based on bytes: 300 KB sent of 1200 KB total gives 25.
-                        // The multiply happens in long, so large files do not overflow before the
-                        // division.
-                        progressPerc = (int)(cumulativeSizeTransferred * 100 / cumulativeSizeToCheckin);
-                    }
-                    dialogTitle = string.Format(Resource.uploadProgressBarTitle, progressPerc, fileCountInProgress, totalFileCount);
-                    text2 = string.Format(Resource.uploadProgressBarLabel, node.VirtualPath);
-                    progressBarReporter.ReportProgress(progressPerc, dialogTitle, text2, progressBarReporter.Text2, progressBarReporter.Text3);
-                    if (progressBarReporter.CancellationPending)
-                    {
-                        // The cancel clean-up will take care of freeing the File Lock, checking the file back in, deleting 
-                        // its local copy and removing it from the view.
-                        break;
-                    }
-                }
-            }
-            if (dlg != null)
-            {
-                dlg.AllowCancel = true;
-            }
-        }
 
         /// <summary>
         /// Returns the BOM component index for the node whose current or original version id equals
@@ -447,7 +294,7 @@ namespace Connectivity.Explorer.Document
             int componentIndex = -1;
             // The node list comes from the last ExecuteCheckinUsingOperationNodes call on this
             // instance.
-            foreach (PluginOperationNode node in m_filesList2)
+            foreach (PluginOperationNode node in m_filesList)
             {
                 if (node.FileVersion.Id == phantomXRef || node.OriginalFileVersion.Id == phantomXRef)
                 {
@@ -544,6 +391,26 @@ namespace Connectivity.Explorer.Document
 		#endregion
 
 		#region Inventor Check-In Using Bill of Material Data
+		/// <summary>
+		/// The same for nodes and BOM data held in ArrayLists (index for index); whether
+		/// visualization links break follows the edit-properties setting. Returns the checked-in
+		/// versions as an ArrayList.
+		/// </summary>
+		public System.Collections.ArrayList ExecuteCheckinUsingOperationNodes(System.Collections.ArrayList opNodes,
+			System.Collections.ArrayList bomData, string comment, bool keepCheckedOutState, bool deleteLocalCopyState, bool allowCancel)
+		{
+			List<Connectivity.Explorer.Document.PluginOperationNode> nodes = new List<Connectivity.Explorer.Document.PluginOperationNode>(opNodes.Count);
+			foreach (Connectivity.Explorer.Document.PluginOperationNode node in opNodes)
+				nodes.Add(node);
+			List<Connectivity.Services.Document.BOMData> bomList = new List<Connectivity.Services.Document.BOMData>(bomData.Count);
+			foreach (object bom in bomData)
+				bomList.Add(bom as Connectivity.Services.Document.BOMData);
+
+			bool breakDwfLinks = BreakLinkCmdsCache.Instance.BreakLink(CommandId.EditProperties);
+			List<FileVersion> checkedIn = ExecuteCheckinUsingOperationNodes(nodes, bomList, comment, keepCheckedOutState, deleteLocalCopyState, allowCancel, breakDwfLinks);
+			return (checkedIn == null) ? null : new System.Collections.ArrayList(checkedIn);
+		}
+
 		/// <summary>
 		/// ExecuteCheckinUsingOperationNodes executes the checkin operation on the plugin operation nodes. Using the 
 		/// specified bill of material data. This will bring up the progress bar to reflect the actual progress of

@@ -326,7 +326,7 @@ namespace Connectivity.Explorer.Document
 			
             // The model is filled in before the empty-selection check, so it holds the dialog
             // values even when the dialog stays open.
-            m_coDataModel.SelectedFiles = m_vhViewControl.GetSelectedItems();
+            m_coDataModel.SelectedFiles = new ArrayList(m_vhViewControl.GetSelectedItems());
             m_coDataModel.Comment = m_commentTextBox.Text;
             m_coDataModel.DontGetLocalCopyState = !m_getLatestCheckBox.Checked;
             m_coDataModel.CheckOutDirectory = m_directoryControl.Directory;

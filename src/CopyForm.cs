@@ -1840,7 +1840,7 @@ namespace Connectivity.Explorer.Document
             {
                 string title = Resource.copyCircularDependencies;
                 string message = string.Format(Resource.copyDesignNewFileRestrictionInfo, title);
-                List<string> restrictionFilesList = circularReference.Keys.Select(x => x.OriginalFileName).ToList();
+                List<string> restrictionFilesList = circularReference.Keys.OfType<PluginOperationNode>().Select(x => x.OriginalFileName).ToList();
 
                 CopyUtils.ShowRestriction(restrictionFilesList, title, message, true);
                 return;

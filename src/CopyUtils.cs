@@ -273,49 +273,6 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// Same behaviour as the overload above, for the other PluginStatus type. Here the dialog
-        /// is not wrapped in a using block.
-        /// </summary>
-        public static bool ShowRestrictions(List<PluginStatus> copyResults,
-            string title, string infoText, string questionText, string listText)
-        {
-            // Show the restrictions dialog
-            bool bCancelled = false;
-            System.Collections.ArrayList list = new System.Collections.ArrayList();
-            if (copyResults.Count > 0)
-            {
-                foreach (PluginStatus status in copyResults)
-                {
-                    if (!status.Success)
-                    {
-                        list.Add(new RestrictionsDialog.RestrictionReasonPair(
-                            System.IO.Path.GetFileName(status.FileName), status.Message));
-                    }
-                }
-                if (list.Count > 0)
-                {
-                    Connectivity.Explorer.Framework.RestrictionsDialog restrictionsDlg = new Connectivity.Explorer.Framework.RestrictionsDialog(list);
-                    restrictionsDlg.ItemsDisplay = true;
-
-                    if (listText != String.Empty)
-                    {
-                        restrictionsDlg.Type = RestrictionsDialog.DialogType.YesNo;
-                        restrictionsDlg.Buttons = RestrictionsDialog.ButtonConfiguration.NoButton;
-                    }
-
-                    restrictionsDlg.SetMessagesExplicit(title, infoText, questionText, listText);
-
-                    DialogResult result = restrictionsDlg.ShowDialog();
-                    if (result == System.Windows.Forms.DialogResult.Cancel || result == System.Windows.Forms.DialogResult.No)
-                    {
-                        bCancelled = true;
-                    }
-                }
-            }
-            return bCancelled;
-        }
-
-        /// <summary>
         /// Shows a dialog that gives every listed file the same restriction text. It has no
         /// question and no return value, and it is shown even when the list is empty.
         /// </summary>
@@ -905,55 +862,6 @@ namespace Connectivity.Explorer.Document
             }
         }
 
-        /// Sort the PluginOperationNodes in proper download order. Parent dependencies need
-        /// to be downloaded first followed by child dependencies. This is accomplished using
-        /// a recursive depth first traversal.
-        public static void SortOperationNodes(List<PluginOperationNode> filesList)
-        {
-            // make copy
-            List<PluginOperationNode> tempList = new List<PluginOperationNode>();
-            foreach (var opNode in filesList)
-            {
-                tempList.Add(opNode);
-            }
-
-            // clear original list. 
-            filesList.Clear();
-
-            // sort based on ChildDependencies. use original as dependency list
-            // so that nodes that came from a different dependency map are handled    
-            SortOperationNodes(tempList, filesList);
-        }
-
-        /// Sort the PluginOperationNodes in proper download order. Parent dependencies need
-        /// to be downloaded first followed by child dependencies. This is accomplished using
-        /// a recursive depth first traversal.
-        public static void SortOperationNodes(List<PluginOperationNode> depNodeList,
-            List<PluginOperationNode> filesList)
-        {
-            foreach (var dep in depNodeList)
-            {
-                AddOperationNode(dep, filesList);
-            }
-        }
-
-        /// Sort the Plugin Operation Node based on child dependency list
-        public static void AddOperationNode(PluginOperationNode depNode,
-            List<PluginOperationNode> filesList)
-        {
-            // The same Processed rule applies: set before recursion and never reset.
-            if (depNode.Processed)
-                return;
-
-            depNode.Processed = true;
-
-            // Sort the child dependency list
-            foreach (var dep in depNode.ChildDependencies)
-            {
-                AddOperationNode(dep.OperationNode, filesList);
-            }
-            filesList.Add(depNode);
-        }
     }
 
     /// <summary>

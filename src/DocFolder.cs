@@ -10,7 +10,7 @@ namespace Connectivity.Explorer.Document
 	/// Explorer tree node for a vault folder. ParentId -1 marks the vault root, which gets its own
 	/// name, icon, help topic and parent, and cannot be renamed.
 	/// </summary>
-	public class DocFolder : Connectivity.Services.Document.Folder, IExplorerTreenode, IExplorerObject, IExplorerTreeViewCommands
+	public class DocFolder : Connectivity.Services.Document.Folder, IExplorerTreenode, IExplorerObject, IExplorerTreeViewCommands, IDragDropExplorerObject
 	{
 		internal DocFolder(Connectivity.Services.Document.ServerState serverState, Connectivity.Services.Document.Folders folderService) :
 			base(serverState, folderService)
@@ -124,7 +124,7 @@ namespace Connectivity.Explorer.Document
         ArrayList /* of IExplorerObject */ IExplorerTreenode.GetContainedObjects()
         {
             // Whether hidden files are included follows the current visibility setting.
-            return this.GetLatestFileVersions(HiddenFilesVisibility.Setting);
+            return Folders.GetLatestFileVersions(this, HiddenFilesVisibility.Setting);
         }
 
         private FolderDropHandler m_dropHandler = null;
@@ -144,17 +144,55 @@ namespace Connectivity.Explorer.Document
 
         #endregion
 
+        #region IDragDropExplorerObject Members
+
+        /// <summary>
+        /// Any folder but the vault root can be dragged (to move it).
+        /// </summary>
+        bool IDragDropExplorerObject.DragSource
+        {
+            get { return this.ParentId != -1; }
+        }
+
+        /// <summary>
+        /// The same drop handler the tree node uses.
+        /// </summary>
+        IExplorerDropHandler IDragDropExplorerObject.DropHandler
+        {
+            get { return ((IExplorerTreenode)this).DropHandler; }
+        }
+
+        #endregion
+
         #region IExplorerObject Members
 
         void IExplorerObject.RefreshState()
         {
             Connectivity.Services.Document.Folder folder = Folders.GetFolder(this.Id);
-            this.RefreshStateInternal(folder);
+            this.ResetServerState(folder);
         }
 
-        object IExplorerObject.ContainedObject { get { return this; } }
+        public object ContainedObject { get { return this; } }
 
         Connectivity.Request.Foundation.Currency.ImageInfo IExplorerObject.GetImage() { return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Folder); }
+
+        /// <summary>
+        /// The image of a folder in lists and trees: the library image for a library, the vault
+        /// image for the root (ParentId -1), the folder image otherwise, the same order as
+        /// GetImageIndex.
+        /// </summary>
+        public static Connectivity.Request.Foundation.Currency.ImageInfo DetermineImageInfo(Connectivity.Services.Document.Folder folder)
+        {
+            if (folder.IsLibrary)
+            {
+                return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Library);
+            }
+            if (folder.ParentId == -1)
+            {
+                return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Vault);
+            }
+            return FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Folder);
+        }
 
         public int GetImageIndex(ImageType typeEnum)
         {

@@ -252,7 +252,7 @@ namespace Connectivity.Explorer.Document
 				return;
 			}
 
-			m_selectedFiles = m_vhViewControl.GetSelectedItems();
+			m_selectedFiles = new ArrayList(m_vhViewControl.GetSelectedItems());
 			string sDirPath = m_directoryControl.Directory;
 
 			// Free up the timer's handler so we don't get anymore notifications.

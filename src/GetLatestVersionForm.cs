@@ -325,7 +325,7 @@ namespace Connectivity.Explorer.Document
 				return;
 			}
 
-			m_getLvDataModel.SelectedFiles = m_vhViewControl.GetSelectedItems();
+			m_getLvDataModel.SelectedFiles = new ArrayList(m_vhViewControl.GetSelectedItems());
 			m_getLvDataModel.TargetDirectory = m_directoryControl.Directory;
 
 			if (m_getLvDataModel.SelectedFiles.Count == 0)

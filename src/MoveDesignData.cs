@@ -25,7 +25,6 @@ using ExtensionHandler = Connectivity.Request.Document.Currency.ExtensionHandler
 using Request = Connectivity.Request.Document.Request;
 using RequestPlugin = Connectivity.Request.Document.Request.ExtensionHandler;
 using VDF = Autodesk.DataManagement.Client.Framework;
-using IExtensibility = Connectivity.Request.Foundation.Extensibility;
 using Connectivity.Request.Foundation.Currency;
 using Connectivity.Request.Foundation.Services;
 using VDFV = Autodesk.DataManagement.Client.Framework.Vault;
@@ -100,7 +99,7 @@ namespace Connectivity.Explorer.Document
                     // above.
                     if (currentList[0].ParentDependencies.Count == 0)
                     {
-                        RequestPlugin.Move.GatherAdditionalDependencies.ResultData adr = RequestWrapper.GatherAdditionalDependenciesRequestWrapper(moveContext, currentList[0]);
+                        var adr = RequestWrapper.GatherAdditionalDependenciesRequestWrapper(moveContext, currentList[0]);
                         List<PluginOperationNode> result2 = adr.additionalDependencies;
                         restriction = adr.restriction;
                         // An empty restriction string means none. Only non-empty ones are
@@ -166,7 +165,7 @@ namespace Connectivity.Explorer.Document
                 //gather current references prior to move 
 
 
-                RequestPlugin.Move.GatherReferences.ResultData gatherReferencesResult = RequestWrapper.GatherReferencesRequestWrapper(
+                var gatherReferencesResult = RequestWrapper.GatherReferencesRequestWrapper(
                     moveContext, parentNode, m_dependenciesList, this);
 
                 List<PluginStatus> statusResults = gatherReferencesResult.references;
@@ -211,7 +210,7 @@ namespace Connectivity.Explorer.Document
 
                 // This runs only after the gather step finished with no failures. Passing 'this'
                 // routes the wrapper's progress and cancel checks through this instance.
-                RequestPlugin.Move.UpdateReferences.ResultData updateReferencesResult = RequestWrapper.UpdateReferencesRequestWrapper(
+                var updateReferencesResult = RequestWrapper.UpdateReferencesRequestWrapper(
                 moveContext, parentNode, m_dependenciesList, this);
                 projectNodeUsed = updateReferencesResult.projectNode;
                 statusResults = updateReferencesResult.statusList;

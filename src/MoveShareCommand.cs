@@ -1036,7 +1036,7 @@ namespace Connectivity.Explorer.Document
 
             // Gather a list of backward references to update that will be passed to the extension for update
             bool useRevisions = ExplorerApp.Application.Capabilities.IsCapabilitySupported("Revisions");
-            GetMoveDependencies.ResultData resultData = RequestWrapper.GetMoveDependenciesRequestWrapper(m_selectedFiles, localRootDir, m_sourceFolder, useRevisions);
+            var resultData = RequestWrapper.GetMoveDependenciesRequestWrapper(m_selectedFiles, localRootDir, m_sourceFolder, useRevisions);
             bool resultOpOde = resultData.result;
             parentToDeps = resultData.opNodeDict;
             Dictionary<MoveContext, List<File>> extHandlers = OrderFilesByExtensionHandler(parentToDeps);

@@ -1535,7 +1535,7 @@ namespace Connectivity.Explorer.Document
                         List<PluginOperationNode> parentUpdateNodes = new List<PluginOperationNode>();
                         string res = String.Empty;
 
-                        GatherAdditionalDependencies.ResultData data = RequestWrapper.GatherAdditionalDependenciesRequestWrapper(moveContext, opNodeList[parentPath.File]);
+                        var data = RequestWrapper.GatherAdditionalDependenciesRequestWrapper(moveContext, opNodeList[parentPath.File]);
                         parentUpdateNodes = data.additionalDependencies;
                         res = data.restriction;
 
@@ -2330,7 +2330,7 @@ namespace Connectivity.Explorer.Document
                     Nodes.Add(opNode);
 
                     PluginOperationNode updatedNode = null;
-                    UpdateReferences.ResultData data = RequestWrapper.UpdateReferencesRequestWrapper(moveContext, keyValue.Value, Nodes, this);
+                    var data = RequestWrapper.UpdateReferencesRequestWrapper(moveContext, keyValue.Value, Nodes, this);
                     currentStatusList = data.statusList;
                     updatedNode = data.projectNode;
 

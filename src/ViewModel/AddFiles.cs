@@ -680,7 +680,7 @@ namespace Connectivity.Explorer.Document.ViewModel
 
             #region Add/Find Folder
             // This is my parent
-            DocFolder parentFolder = FolderUtils.FindSubFolder(grandParentFolder, di.Name, false);
+            DocFolder parentFolder = FolderUtils.FindSubFolder(grandParentFolder, di.Name, false) as DocFolder;
             if (parentFolder == null)
             {
                 try
