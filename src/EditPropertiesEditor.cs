@@ -163,8 +163,9 @@ namespace Connectivity.Explorer.Document
         }
         #region IPropertyEditor Members
 
-        public bool ValidatePropertyEdit(IExplorerObject explorerObject, PropertyDefinition propDef, object editValue, ref string errorText)
+        public bool ValidatePropertyEdit(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition definition, object editValue, ref string errorText)
 		{
+            PropertyDefinition propDef = (PropertyDefinition)definition;
             string errorMessage = string.Empty;
 
             // The framework data type is mapped to a CLR type first; editValue must not be null
@@ -181,8 +182,9 @@ namespace Connectivity.Explorer.Document
 			return true;
 		}
 
-        public bool IsPropertyEditable(IExplorerObject explorerObject, PropertyDefinition propDef)
+        public bool IsPropertyEditable(IExplorerObject explorerObject, Connectivity.Request.Foundation.Currency.PropertyDefinition definition)
         {
+            PropertyDefinition propDef = (PropertyDefinition)definition;
             // This key is the file name column, which is never editable.
             if (propDef.Key == "0!84f067ca-dcfb-4864-b2bd-7a5671bf553a!nvarchar")
                 return false;

@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document
       set { m_bSupportPinning = value; }
     }
 
-    public override PropertyDefinitionDictionary InitPropertyList()
+    public override PropertyDefinitions InitPropertyList()
     {
       base.InitPropertyList();  //create default properties
 
