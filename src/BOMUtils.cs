@@ -19,6 +19,19 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         /// <param name="opNodes">A list of file operation nodes</param>
         /// <returns>A list of BOMData, each corresponding to the operation node in the same index of the opNodes.</returns>
+        public static System.Collections.ArrayList ExtractBOMFromFiles(System.Collections.ArrayList opNodes)
+        {
+            List<PluginOperationNode> nodes = new List<PluginOperationNode>(opNodes.Count);
+            foreach (PluginOperationNode opNode in opNodes)
+                nodes.Add(opNode);
+            return new System.Collections.ArrayList(ExtractBOMFromFiles(nodes));
+        }
+
+        /// <summary>
+        /// Extract BOMData from files
+        /// </summary>
+        /// <param name="opNodes">A list of file operation nodes</param>
+        /// <returns>A list of BOMData, each corresponding to the operation node in the same index of the opNodes.</returns>
         public static List<BOMData> ExtractBOMFromFiles(List<PluginOperationNode> opNodes)
         {
             // Keyed by file version id so children can be matched to nodes in the same batch; Add

@@ -260,6 +260,31 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
+        /// The same for a set of file versions (the selection list of fileSet) and the folder they
+        /// were gathered from; with loadFolder the folder is taken as selected too, as when the
+        /// user selects the folder itself. The tree updates come back as an ArrayList of
+        /// UpdateItem, or null when nothing was checked in.
+        /// </summary>
+        public static void DoCheckinOperation(IGetDependencies fileSet, Folder targetFolder, bool loadFolder, out ArrayList checkedInItems)
+        {
+            List<FileVersion> fvSelectionList = new List<FileVersion>();
+            foreach (object item in fileSet.GetSelectionList())
+            {
+                FileVersion fileVersion = item as FileVersion;
+                if (fileVersion != null)
+                    fvSelectionList.Add(fileVersion);
+            }
+
+            List<Folder> folderList = new List<Folder>();
+            if (loadFolder && targetFolder != null)
+                folderList.Add(targetFolder);
+
+            List<UpdateItem> items;
+            DoCheckinOperation(new VersionRelationshipGatherer(folderList, fvSelectionList, new List<CustomEntity>()), out items);
+            checkedInItems = (items == null) ? null : new ArrayList(items);
+        }
+
+        /// <summary>
         /// Creates a CheckInForm instance to gather user input, then issues the request to perform the action.
         /// </summary>
         /// <param name="gatherer">The gatherer that collects the files and their relationships.</param>

@@ -21,5 +21,9 @@ namespace Connectivity.Explorer.Document
         Replace,
         ChangeRevisionScheme,
         ReviseRevision,
+        // The property commands under the file command names: synchronizing properties, and
+        // updating them from an edit.
+        FILE_SYNCPROP = SynchronizeProperties,
+        FILE_UPDATERT = EditProperties,
     }
 }

@@ -13,6 +13,7 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Autodesk.Connectivity.WebServices;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Properties;
 using Connectivity.Common;
+using RestrictionGroup = Connectivity.Services.Document.RestrictionGroup;
 
 namespace Connectivity.Explorer.Document
 {

@@ -7,7 +7,7 @@ using Connectivity.Common.BatchPlot;
 using Connectivity.Common.Windows;
 using Connectivity.Explorer.Framework;
 using Connectivity.Proxies.Document;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
+using static Connectivity.Proxies.Document.DocumentServiceMethods;
 using Connectivity.Proxies.Utils;
 using Connectivity.Services.Document;
 

@@ -7,7 +7,7 @@ using Connectivity.Services.Document;
 using Connectivity.Common;
 using Connectivity.Common.Vault;
 using Connectivity.Application.VaultBase;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
+using static Connectivity.Proxies.Document.DocumentServiceMethods;
 
 namespace Connectivity.Explorer.Document
 {

@@ -55,7 +55,9 @@ namespace Connectivity.Explorer.Document
 			VaultStatusNotCheckedOutCurrentBigger,
 			VaultStatusNotCheckedOutMissingBigger,
 			VaultStatusNotCheckedOutNewBigger,
-			VaultStatusNotCheckedOutOldBigger
+			VaultStatusNotCheckedOutOldBigger,
+			// The lock shown in the header of the vault status column.
+			Image_Lock
 		}
 
 		/// <summary>
@@ -112,7 +114,8 @@ namespace Connectivity.Explorer.Document
 			new ResourceMap<ImageIds16>(ImageIds16.VaultStatusNotCheckedOutCurrentBigger, Resource.VaultStatusNotCheckedOutCurrent_Bigger_16),
 			new ResourceMap<ImageIds16>(ImageIds16.VaultStatusNotCheckedOutMissingBigger, Resource.VaultStatusNotCheckedOutMissing_Bigger_16),
 			new ResourceMap<ImageIds16>(ImageIds16.VaultStatusNotCheckedOutNewBigger, Resource.VaultStatusNotCheckedOutNew_Bigger_16),
-			new ResourceMap<ImageIds16>(ImageIds16.VaultStatusNotCheckedOutOldBigger, Resource.VaultStatusNotCheckedOutOld_Bigger_16)
+			new ResourceMap<ImageIds16>(ImageIds16.VaultStatusNotCheckedOutOldBigger, Resource.VaultStatusNotCheckedOutOld_Bigger_16),
+			new ResourceMap<ImageIds16>(ImageIds16.Image_Lock, Resource.VaultStatusLockedCurrent_16)
 		};
 
 		private static ResourceMap<ImageIds32>[] Map32 = new ResourceMap<ImageIds32>[]

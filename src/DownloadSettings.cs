@@ -303,6 +303,43 @@ namespace Connectivity.Explorer.Document
 
 		}
 
+		/// <summary>
+		/// Extensions (with or without the dot, any case) of one office application's documents:
+		/// word processing, spreadsheets, presentations.
+		/// </summary>
+		private static readonly string[][] t_officeFileTypes = new string[][]
+		{
+			new string[] { "doc", "docx", "docm", "dot", "dotx", "dotm", "rtf" },
+			new string[] { "xls", "xlsx", "xlsm", "xlsb", "xlt", "xltx", "xltm" },
+			new string[] { "ppt", "pptx", "pptm", "pot", "potx", "potm", "pps", "ppsx", "ppsm" }
+		};
+
+		/// <summary>
+		/// True when both extensions belong to the documents of the same office application,
+		/// e.g. ".doc" and ".docx", so one file may replace the other.
+		/// </summary>
+		public static bool IsSameTypeOfficeFiles(string extension1, string extension2)
+		{
+			if (string.IsNullOrEmpty(extension1) || string.IsNullOrEmpty(extension2))
+				return false;
+
+			string ext1 = extension1.TrimStart('.');
+			string ext2 = extension2.TrimStart('.');
+			foreach (string[] fileType in t_officeFileTypes)
+			{
+				bool has1 = false;
+				bool has2 = false;
+				foreach (string ext in fileType)
+				{
+					has1 |= string.Compare(ext, ext1, StringComparison.OrdinalIgnoreCase) == 0;
+					has2 |= string.Compare(ext, ext2, StringComparison.OrdinalIgnoreCase) == 0;
+				}
+				if (has1 && has2)
+					return true;
+			}
+			return false;
+		}
+
 		public static bool IsFileCheckedOutToCurrentUser(Connectivity.Services.Document.File file)
 		{
 			if (!file.CheckedOut)

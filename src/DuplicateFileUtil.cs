@@ -545,6 +545,14 @@ namespace Connectivity.Explorer.Document
         #endregion
 
         /// <summary>
+        /// The same for operation nodes held in an ArrayList.
+        /// </summary>
+        public static ArrayList GetDuplicatePluginOperationNodesRestrictions(ArrayList opNodesToCheckin)
+        {
+            return GetDuplicatePluginOperationNodesRestrictions(opNodesToCheckin.OfType<Connectivity.Explorer.Document.PluginOperationNode>().ToList());
+        }
+
+        /// <summary>
         /// Gets the plugin op nodes that will not actually get checked in but can potentially add a file to vault
         /// </summary>
         /// <param name="opNodesToCheckin">The files that are going to be checked back in</param>

@@ -161,7 +161,7 @@ namespace Connectivity.Explorer.Document
 						{
 							// Check out to a temporary directory and undo the checkout right away,
 							// so the file in the working folder is left untouched.
-							ehiFileVersion.File.CheckoutLatestFileVersion(ehiFileVersion.File.ParentFolders[0],
+							ehiFileVersion.File.CheckoutLatestFileVersion(ehiFileVersion.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection)[0],
 								System.Environment.MachineName,
 								Connectivity.Common.Utilities.GetTemporaryDirName(),Utilities.ResourceUtil.GetString("editCheckoutComment"),
 								null, VaultUtils.CommandMultiSiteSyncProvider);

@@ -41,6 +41,15 @@ namespace Connectivity.Explorer.Document
                 return m_instance;
             }
         }
+
+        /// <summary>
+        /// The name of the move-file context, under which its prompts are listed; also the
+        /// comment of the check-ins a move makes.
+        /// </summary>
+        public static string MoveFileContext
+        {
+            get { return Utilities.ResourceUtil.GetString("moveFileContext"); }
+        }
         #endregion
 
         #region Event Handlers

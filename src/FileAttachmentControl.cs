@@ -146,6 +146,22 @@ namespace Connectivity.Explorer.Document
             }
         }
 
+        /// <summary>
+        /// The context name of the grid's customizer, under which its layout is kept; setting
+        /// ServiceName sets it as well.
+        /// </summary>
+        public string Context
+        {
+            get
+            {
+                return m_gridDriver.Customizer.Context;
+            }
+            set
+            {
+                m_gridDriver.Customizer.Context = value;
+            }
+        }
+
         public Dictionary<File, bool> CurrentAttachedFiles
         {
             get

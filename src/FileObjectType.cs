@@ -286,7 +286,7 @@ namespace Connectivity.Explorer.Document
                 serverconditions[i] = new Connectivity.Services.Document.File.SearchCondition();
                 // Relies on the client SearchType values matching the server's operator codes.
                 serverconditions[i].SearchOperator = (long)(cond.Type);
-                PropertyDefinition pd = null;
+                Connectivity.Request.Foundation.Currency.PropertyDefinition pd = null;
                 if (cond.PropertyKey != null && ExplorerApp.PropertyManager != null)
                 {
                     // Find the provider cache for files

@@ -954,6 +954,30 @@ namespace Connectivity.Explorer.Document
 			return strTip;
 		}
 
+		/// <summary>
+		/// The text that describes the file's vault status (who has it checked out, how the
+		/// working folder copy compares), as the tooltip of the vault status column gives it.
+		/// </summary>
+		public string GetFileVaultStatusDescription(FileExplorerObject fileExplorerObject)
+		{
+			if (fileExplorerObject == null || fileExplorerObject.File == null)
+				return string.Empty;
+
+			PropertyDefinition statusDef = this.m_internalPropertyList["VaultStatus!569272ec-20e3-4fb1-8c29-a980eae7966a!string"];
+			if (statusDef == null)
+				return string.Empty;
+
+			IExplorerObject file = fileExplorerObject.File as IExplorerObject;
+			Hashtable results = new Hashtable();
+			GetExplorerObjectProperties(new object[] { file }, new PropertyDefinition[] { statusDef }, results);
+
+			Hashtable values = results[file] as Hashtable;
+			object statusCode = (values != null) ? values[statusDef.Key] : null;
+			if (statusCode == null)
+				return Utilities.ResourceUtil.GetString("vaultStatusUnknown");
+			return GetDataTip(file, statusDef, statusCode, statusCode.ToString());
+		}
+
 		public override Connectivity.Explorer.Framework.PropertyDefinitions InitPropertyList()
 		{
 			base.InitPropertyList();

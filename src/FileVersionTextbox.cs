@@ -245,6 +245,38 @@ namespace Connectivity.Explorer.Document
 			m_filterExpr = new System.Text.RegularExpressions.Regex( expr, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		}
 
+		/// <summary>
+		/// A filter that also names the extension (e.g. ".ipj") added to a typed file name that
+		/// does not match it.
+		/// </summary>
+		public Filter(string name, string expr, string extension) : this(name, expr)
+		{
+			m_extension = extension;
+		}
+
+		private string m_extension;
+
+		public string Name
+		{
+			get { return m_filterName; }
+		}
+
+		/// <summary>
+		/// The regular expression the file names are matched with.
+		/// </summary>
+		public string Expression
+		{
+			get { return m_filterExpr.ToString(); }
+		}
+
+		/// <summary>
+		/// The extension given with the filter, with its dot; null when none was given.
+		/// </summary>
+		public string Extention
+		{
+			get { return m_extension; }
+		}
+
 		public override string ToString()
 		{
 			return m_filterName;

@@ -593,6 +593,16 @@ namespace Connectivity.Explorer.Document
         }//GetChildDependencies
 
         /// <summary>
+        /// The version's direct child dependencies as the uses view shows them: with getLatest
+        /// each child is its latest version, with releaseBiased its latest released one; hidden
+        /// files follow the hidden-files setting. Read fresh each time, not cached.
+        /// </summary>
+        public System.Collections.Generic.List<FileVersion.Dependency> GetChildDependencies(FileVersion fileVersion, bool getLatest, bool releaseBiased)
+        {
+            return RequestWrapper.GetChildDependenciesRequestWrapper(fileVersion, false, getLatest, HiddenFilesVisibility.Setting, releaseBiased);
+        }
+
+        /// <summary>
         /// Add the tip of the depencency versions
         /// </summary>
         /// <param name="versionWrapper"></param>

@@ -11,6 +11,16 @@ namespace Connectivity.Explorer.Document
 		int NumFiles { get; set; }
 
 		/// <summary>
+		/// True once the user has asked to cancel the operation.
+		/// </summary>
+		bool CancellationPending { get; }
+
+		/// <summary>
+		/// Sets the line that tells which file is being worked on.
+		/// </summary>
+		string Status { set; }
+
+		/// <summary>
 		/// Called to increment the progress bar.
 		/// </summary>
 		void IncrementProgress();

@@ -49,6 +49,54 @@ namespace Connectivity.Explorer.Document
             commandState.Enabled = true;
         }
 
+        /// <summary>
+        /// The reason the name cannot be used for a new label, or null when it can: it is empty,
+        /// holds a character a name may not hold, or another label already has it (compared
+        /// without case). With showError the reason is also shown in a message box.
+        /// </summary>
+        public static string ValidateLabelNameAndGetErrorMessage(string labelName, bool showError)
+        {
+            string message = null;
+            string caption = null;
+            string name = (labelName == null) ? string.Empty : labelName.Trim();
+            if (name.Length == 0)
+            {
+                message = Resource.labelNameEmptyError;
+                caption = Resource.invalidLabelNameCaption;
+            }
+            else if (name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
+            {
+                message = Resource.invalidChars;
+                caption = Resource.invalidCharactersLabelNameCaption;
+            }
+            else
+            {
+                foreach (var label in RequestWrapper.GetAllLabelsRequestWrapper())
+                {
+                    if (string.Compare(label.Name, name, true) == 0)
+                    {
+                        message = Resource.labelNameError;
+                        caption = Resource.labelNameExistsCaption;
+                        break;
+                    }
+                }
+            }
+
+            if (message != null && showError)
+            {
+                Connectivity.Common.CommonMessageBox.Show(message, caption);
+            }
+            return message;
+        }
+
+        /// <summary>
+        /// True when the name can be used for a new label (see ValidateLabelNameAndGetErrorMessage).
+        /// </summary>
+        public static bool ValidateLabelName(string labelName, bool showError)
+        {
+            return ValidateLabelNameAndGetErrorMessage(labelName, showError) == null;
+        }
+
         private void labelsForm_RestoreLabelsEventHandler(Label selectedLabel)
         {
             // Runs synchronously inside the dialog, while the sync provider is still set.

@@ -7,7 +7,7 @@ using Autodesk.DataManagement.Client.Framework.Forms;
 using Connectivity.Common;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Explorer.Framework;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
+using static Connectivity.Proxies.Document.DocumentServiceMethods;
 using Connectivity.Request.Document.Currency.ExtensionHandler;
 using Connectivity.Services.Document;
 using PluginOperationNode = Connectivity.Explorer.Document.PluginOperationNode;

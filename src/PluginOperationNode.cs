@@ -41,11 +41,13 @@ namespace Connectivity.Explorer.Document
             Replace = 8, 
             Move = 0x00000016, 
             Rename = 0x00000032,
-            Update, Checkin, Exclude, CopyDesign,
+            Update, Checkin,
             Check_Only, Delete, Add,
             // Other names for the values above: a node left as it is, and the names the copy
-            // dialog and the operation lists use.
+            // dialog, its tree and the operation lists use.
             NoChange = None,
+            CopyDesign = Copy,
+            Exclude = Ignore,
             PLUGIN = Copy,
             REUSE = Reuse,
             Reuse_File = Reuse,
@@ -780,7 +782,7 @@ namespace Connectivity.Explorer.Document
                     if (m_fileVersion.File.Cloaked || m_fileVersion.File.CheckedOut)
                     {
                         Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(
-                                     string.Format(Resource.copyDesignFileAlreadyCheckedOut, OperationType.ToString(), OriginalFileName), null);
+                                     string.Format(Resource.copyDesignFileAlreadyCheckedOut, CopyUtils.OperationTypeToString(OperationType), OriginalFileName), null);
                         return false;
                     }
 

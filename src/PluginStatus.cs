@@ -85,7 +85,7 @@ namespace Connectivity.Explorer.Document
         #endregion Public Properties
 
         #region Public Enums
-        public enum PluginStatusCode { SUCCEED = 0, FAIL = 1 };
+        public enum PluginStatusCode { SUCCEED = 0, FAIL = 1, Failure = FAIL };
         #endregion Public Enums
 
         #region Private fields

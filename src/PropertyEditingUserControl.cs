@@ -1113,6 +1113,18 @@ namespace Connectivity.Explorer.Document
 
                 return customizer;
             }
+
+            /// <summary>
+            /// Columns the user has just shown have no values yet, so the grid is filled again.
+            /// </summary>
+            private void customizer_VisibleColumnsChanged(BaseDevExpressCustomizer sender,
+                ArrayList addedColumns, ArrayList removedColumns)
+            {
+                if (addedColumns != null && addedColumns.Count > 0)
+                {
+                    Apply();
+                }
+            }
         }
 
         #endregion Customized Driver Class

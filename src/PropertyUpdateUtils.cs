@@ -51,6 +51,60 @@ namespace Connectivity.Explorer.Document
 
             return bRet;
         }
+
+        // The first eight bytes of every OLE compound (structured storage) file.
+        private static readonly byte[] t_compoundFileSignature = { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 };
+
+        /// <summary>
+        /// True when the file is an OLE compound document (its header holds the compound file
+        /// signature); false for any other file and for a file that cannot be read.
+        /// </summary>
+        public static bool IsCompoundFile(string fullPath)
+        {
+            try
+            {
+                byte[] header = new byte[t_compoundFileSignature.Length];
+                using (System.IO.FileStream stream = new System.IO.FileStream(fullPath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                {
+                    if (stream.Read(header, 0, header.Length) != header.Length)
+                        return false;
+                }
+                return header.SequenceEqual(t_compoundFileSignature);
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                return false;
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("ole32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private static extern int StgOpenStorageEx(string pwcsName, Modes grfMode, STGFMT stgfmt, int grfAttrs, IntPtr pStgOptions,
+            IntPtr reserved2, ref Guid riid, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)] out object ppObjectOpen);
+
+        /// <summary>
+        /// Opens the compound document for reading and writing, alone, and returns its property
+        /// set storage; throws with the system's error when it cannot be opened. Hand it to
+        /// ReleasePropertySetStorage when done, which writes and closes the file.
+        /// </summary>
+        internal static IPropertySetStorage GetPropertySetStorage(string fullPath)
+        {
+            Guid iidPropertySetStorage = typeof(IPropertySetStorage).GUID;
+            object storage;
+            int hr = StgOpenStorageEx(fullPath, Modes.STGM_READWRITE | Modes.STGM_SHARE_EXCLUSIVE, STGFMT.STGFMT_STORAGE, 0,
+                IntPtr.Zero, IntPtr.Zero, ref iidPropertySetStorage, out storage);
+            if (hr != 0)
+                System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(hr);
+            return (IPropertySetStorage)storage;
+        }
+
+        /// <summary>
+        /// Lets go of the property set storage from GetPropertySetStorage, which closes the file.
+        /// </summary>
+        internal static void ReleasePropertySetStorage(IPropertySetStorage propSetStg)
+        {
+            if (propSetStg != null)
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(propSetStg);
+        }
     }
 
     /// <summary>

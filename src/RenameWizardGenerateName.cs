@@ -699,6 +699,18 @@ namespace Connectivity.Explorer.Document
                 customizer.PreViewLayoutChanged += customizer_PreViewLayoutChanged;
                 return customizer;
             }
+
+            /// <summary>
+            /// Columns the user has just shown have no values yet, so the grid is filled again.
+            /// </summary>
+            private void customizer_VisibleColumnsChanged(Framework.BaseDevExpressCustomizer sender, ArrayList addedColumns, ArrayList removedColumns)
+            {
+                if (addedColumns != null && addedColumns.Count > 0)
+                {
+                    Apply();
+                }
+            }
+
             private void customizer_ViewLayoutChanged(object sender, GridDevExpressCustomizer.ViewLayoutChangedEventArgs e)
             {
                 if (e.InitialSelections != null)

@@ -63,6 +63,40 @@ namespace Connectivity.Explorer.Document
 
             public IEnumerable<EnReplaceGridRecord> Records { get { return m_gridRecordList.Values; } }
 
+            #endregion
+
+            /// <summary>
+            /// The provider of the owner page's grid: its two columns (old and new file) and one
+            /// record per file to replace.
+            /// </summary>
+            public ReplaceFilesProvider(ReplaceWizardReplaceFiles owner)
+            {
+                m_owner = owner;
+                m_properties = new List<Connectivity.Request.Foundation.Currency.PropertyDefinition>();
+                m_gridRecordList = new Dictionary<IExplorerObject, EnReplaceGridRecord>();
+                m_fileByPathCache = new Dictionary<string, File>();
+                Initialize();
+                LoadRecords();
+            }
+
+            /// <summary>
+            /// Takes the rows of the files to replace from the owner's data (which keeps earlier
+            /// choices of replacement file, folder and name), one per file, keyed by the file's grid
+            /// object.
+            /// </summary>
+            private void LoadRecords()
+            {
+                m_gridRecordList.Clear();
+                if (m_owner == null || m_owner.m_replaceData == null)
+                    return;
+                foreach (EnReplaceGridRecord record in m_owner.m_replaceData.RefreshReplaceFiles())
+                {
+                    m_gridRecordList[new FileExplorerObject(record.OriginalFile)] = record;
+                }
+            }
+
+            #region Editor
+
             public override IPropertyEditor PropertyEditor
             {
                 get
@@ -82,6 +116,8 @@ namespace Connectivity.Explorer.Document
 
             public override PropertyProvider.PropertyRetrievalValues GetPropertyValues(PropertyProvider.PropertyRetrievalArguments args)
             {
+                // The rows follow the files the owner's data currently includes.
+                LoadRecords();
                 PropertyProvider.PropertyRetrievalValues values = base.GetPropertyValues(args);
 
                 foreach (KeyValuePair<IExplorerObject, EnReplaceGridRecord> pair in m_gridRecordList)

@@ -68,9 +68,28 @@ namespace Connectivity.Explorer.Document
             if (checkAvailable && Array.IndexOf(CopyOperations, operationType) >= 0 &&
                 (node.AvailableOperations & (uint)operationType) != (uint)operationType)
                 return false;
-            ReqCopy.IsOperationSupported request = new ReqCopy.IsOperationSupported(Connection, context, node.FileVersion, operationType.ToString());
+            ReqCopy.IsOperationSupported request = new ReqCopy.IsOperationSupported(Connection, context, node.FileVersion, OperationName(operationType));
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
+        }
+
+        /// <summary>
+        /// The name the handlers know an operation by; several names of the operation type share
+        /// one value, so its own ToString cannot be relied on.
+        /// </summary>
+        private static string OperationName(FileOperationType operationType)
+        {
+            switch (operationType)
+            {
+                case FileOperationType.None: return "None";
+                case FileOperationType.Copy: return "Copy";
+                case FileOperationType.Reuse: return "Reuse";
+                case FileOperationType.Ignore: return "Ignore";
+                case FileOperationType.Replace: return "Replace";
+                case FileOperationType.Move: return "Move";
+                case FileOperationType.Rename: return "Rename";
+                default: return operationType.ToString();
+            }
         }
 
         /// <summary>
@@ -209,7 +228,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public static string GetOperationStateRestrictionRequestWrapper(CopyContext context, FileOperationType operationType, PluginOperationNode node)
         {
-            ReqCopy.GetOperationStateRestriction request = new ReqCopy.GetOperationStateRestriction(Connection, context, operationType.ToString(), node.FileVersion);
+            ReqCopy.GetOperationStateRestriction request = new ReqCopy.GetOperationStateRestriction(Connection, context, OperationName(operationType), node.FileVersion);
             RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
             return request.Result;
         }
@@ -243,17 +262,17 @@ namespace Connectivity.Explorer.Document
 
         /// <summary>
         /// What a change of the node's operation means for the nodes around it: a document
-        /// resets its parents, a file with documents resets its children.
+        /// promotes the change to its parents, a file with documents demotes it to its children.
         /// </summary>
         public static PluginStateChangeAction GetStateChangeActionRequestWrapper(CopyContext context, FileOperationType operationType,
             PluginOperationNode node)
         {
             if (IsSupportingDocumentationRequestWrapper(context, node.FileVersion))
-                return PluginStateChangeAction.ResetParents;
+                return PluginStateChangeAction.PromoteDocAction;
             foreach (PluginVersionDependency child in node.ChildDependencies)
             {
                 if (IsSupportingDocumentationRequestWrapper(context, child.OperationNode.FileVersion))
-                    return PluginStateChangeAction.ResetChildren;
+                    return PluginStateChangeAction.DemoteDocAction;
             }
             return PluginStateChangeAction.None;
         }

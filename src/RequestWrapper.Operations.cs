@@ -68,8 +68,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public static bool CheckOutParentIfReuseRequestWrapper(PluginOperationNode node)
         {
-            if (node.OperationType != FileOperationType.Copy && node.OperationType != FileOperationType.Replace
-                && node.OperationType != FileOperationType.CopyDesign)
+            if (node.OperationType != FileOperationType.Copy && node.OperationType != FileOperationType.Replace)
                 return true;
             foreach (PluginOperationNode parent in node.ParentDependencies)
             {

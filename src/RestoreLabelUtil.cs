@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
+using static Connectivity.Proxies.Document.DocumentServiceMethods;
 using Connectivity.Common;
 using Connectivity.Services.Document;
 using File = Connectivity.Services.Document.File;

@@ -21,6 +21,7 @@ using Connectivity.Explorer.Framework;
 using Connectivity.Explorer.Document.ViewModel;
 using Connectivity.Request.Common.Currency;
 using Connectivity.Request.Document.Currency;
+using ExtensionHandler = Connectivity.Request.Document.Currency.ExtensionHandler;
 
 namespace Connectivity.Explorer.Document
 {

@@ -31,6 +31,12 @@ namespace Connectivity.Explorer.Document
     {
         #region Public Fields
         public UndoCheckOutCommand() : base(){}
+
+        /// <summary>
+        /// When true the command works on the folder selected in the navigation pane (its
+        /// checked-out files) instead of the current selection.
+        /// </summary>
+        public bool LoadFolder { get; set; }
         #endregion Public Fields
 
         #region Public Methods
@@ -42,6 +48,12 @@ namespace Connectivity.Explorer.Document
         public override void OnExecute(ExplorerCommandContext context)
         {
             PerformanceLoggingUtil.LogPerformanceMessage("UndoCheckOutCommand_OnExecute_Start");
+
+            // The entire-folder form takes the navigation pane's folder as the selection.
+            if (LoadFolder && context.NavSelectionSet != null && context.NavSelectionSet.Objects.Count > 0)
+            {
+                context.CurrentSelectionSet = context.NavSelectionSet;
+            }
 
             //sort through the selection set from the server and remove any duplicates of file masters
             CommandUtils.RemoveDuplicateFileMastersFromFileVersionSelectionSet(context.CurrentSelectionSet);

@@ -260,7 +260,7 @@ namespace Connectivity.Explorer.Document
 			string plural = Resource.UpdateViewRestrictionInfoPlural;
             string warning = Resource.UpdateViewRestrictionWarning;
             string restrictionList = Resource.UpdateViewRestrictionListing;
-			Connectivity.Explorer.Framework.RestrictionsDialog.RestrictionsDialog restrictionDialog = RestrictionUtil.BuildRestrictionsForm(pairs, title, details, plural, warning, restrictionList);
+			Connectivity.Explorer.Framework.RestrictionsDialog restrictionDialog = RestrictionUtil.BuildRestrictionsForm(pairs, title, details, plural, warning, restrictionList);
             // The item list is shown only when there is more than one restriction.
             restrictionDialog.ItemsDisplay = restrictions.Count > 1;
             restrictionDialog.ShowDialog();

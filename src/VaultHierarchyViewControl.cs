@@ -57,6 +57,9 @@ namespace Connectivity.Explorer.Document
         private IContainer components;
         private SteppedProgressReporter m_progressReporter;
         private Folder m_activeFolder;
+        private GetLocalPathHandler m_getLocalPathDelegate = null;
+        // Local path per item from the last RefreshLocalPaths.
+        private Dictionary<VaultHierarchyItem, string> m_localPaths = new Dictionary<VaultHierarchyItem, string>();
 
         #endregion Fields
 
@@ -143,14 +146,17 @@ namespace Connectivity.Explorer.Document
         /// A list of hierarchy items to populate this object.
         /// </summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public List<AddFilesForm.AddFilesVaultHierarchyItem> HierarchyItemList
+        public IList HierarchyItemList
         {
             set
             {
                 // Copies the typed list into an untyped ArrayList for ModelData; the file totals
-                // are recomputed right after, so the status bar matches the new list.
-                ArrayList modelList = new ArrayList(value.Count);
-                foreach (VaultHierarchyItem item in value) modelList.Add(item);
+                // are recomputed right after, so the status bar matches the new list. Null (as a
+                // designer resource gives) leaves the view empty.
+                ArrayList modelList = new ArrayList(value == null ? 0 : value.Count);
+                if (value != null)
+                    foreach (VaultHierarchyItem item in value) modelList.Add(item);
+                m_localPaths.Clear();
                 ModelData = modelList;
                 SetStatusText(GetFileTotalsLabelString());
             }
@@ -184,6 +190,17 @@ namespace Connectivity.Explorer.Document
         {
             get { return m_nodeAttributeDelegate; }
             set { m_nodeAttributeDelegate = value; }
+        }
+
+        /// <summary>
+        /// Asked by RefreshLocalPaths for the local path shown for an item (the form knows the
+        /// target directory); null shows none.
+        /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public GetLocalPathHandler GetLocalPathDelegate
+        {
+            get { return m_getLocalPathDelegate; }
+            set { m_getLocalPathDelegate = value; }
         }
 
         public bool RemoveOutOfConeLibraries
@@ -253,6 +270,37 @@ namespace Connectivity.Explorer.Document
         #endregion
 
         #region Public Methods
+
+        /// <summary>
+        /// Asks GetLocalPathDelegate again for the local path of every item (after the target
+        /// directory changed) and lets the views reload, so they show the new paths. The items'
+        /// own LocalPath is left alone.
+        /// </summary>
+        public void RefreshLocalPaths()
+        {
+            m_localPaths.Clear();
+            if (ModelData != null && m_getLocalPathDelegate != null)
+            {
+                foreach (VaultHierarchyItem item in ModelData)
+                {
+                    if (item != null)
+                        m_localPaths[item] = m_getLocalPathDelegate(this, item);
+                }
+            }
+            OnModelDataChanged();
+        }
+
+        /// <summary>
+        /// The local path shown for the item, as GetLocalPathDelegate gave it at the last
+        /// RefreshLocalPaths; an empty string before that.
+        /// </summary>
+        public string GetLocalPath(VaultHierarchyItem item)
+        {
+            string localPath;
+            if (item != null && m_localPaths.TryGetValue(item, out localPath) && localPath != null)
+                return localPath;
+            return string.Empty;
+        }
 
         public void RecalculateFileTotals()
         {

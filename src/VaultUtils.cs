@@ -8,7 +8,7 @@ using Connectivity.Common.Vault;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
 using Connectivity.Proxies;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
+using static Connectivity.Proxies.Document.DocumentServiceMethods;
 
 namespace Connectivity.Explorer.Document
 {

@@ -32,6 +32,16 @@ namespace Connectivity.Explorer.Document
         /// configured viewer (with the project file, if one is given); all other files are
         /// opened through the shell. Returns an error message, or an empty string.
         /// </summary>
+        /// <summary>
+        /// The local folder a version is downloaded to for viewing: one folder per file and
+        /// version under the user's temporary folder, so versions of the same name do not meet.
+        /// The folder is not created here.
+        /// </summary>
+        public static string GetViewerTempDir(Connectivity.Services.Document.FileVersion fv)
+        {
+            return Path.Combine(Path.GetTempPath(), "DocumentViews", fv.MasterId.ToString(), fv.VersionNumber.ToString());
+        }
+
         public static string LaunchViewer(ViewInfo viewInfo)
         {
             string retErrMsgString = string.Empty;

@@ -7,6 +7,7 @@ namespace Connectivity.Explorer.Document
      {
          Include, // default option
          Exclude,
-         Only
+         Only,
+         Standard = Include // the default option under its settings name
     }
 }

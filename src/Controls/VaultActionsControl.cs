@@ -376,6 +376,22 @@ namespace Connectivity.Explorer.Document.Controls
             }
         }
 
+        /// <summary>
+        /// The view whose button is checked: the folder, list or uses view (the uses view by
+        /// default). Null until OnLoad has run.
+        /// </summary>
+        public VaultActionTreePlugin CurrentView
+        {
+            get
+            {
+                if (m_displayFolderButton.Checked)
+                    return m_folderView;
+                if (m_displayListButton.Checked)
+                    return m_listView;
+                return m_usesView;
+            }
+        }
+
         public void LoadDefaultView(System.EventArgs e)
         {
             // The uses view is the default one.

@@ -6,6 +6,7 @@ namespace Connectivity.Explorer.Document.ViewModel
     public enum PackageEnum
     {
         Zip,
+        ZIP = Zip,
         Unzipped,
         DWF,
         DWFx

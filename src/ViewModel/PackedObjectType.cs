@@ -9,5 +9,7 @@ namespace Connectivity.Explorer.Document.ViewModel
         FileVersion,
         Item,
         Label,
+        // The latest versions of the selected files, whatever version was selected.
+        LatestFileVersion,
     }
 }

@@ -112,7 +112,7 @@ namespace Connectivity.Common
         public static Font DefaultFont => System.Drawing.SystemFonts.DefaultFont ?? Control.DefaultFont;
     }
 
-    public static class Utilities
+    public static partial class Utilities
     {
         private static readonly string[] s_visualization = { ".dwf", ".dwfx" };
 

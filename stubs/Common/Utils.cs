@@ -90,6 +90,7 @@ namespace Connectivity.Common.Utils
         }
 
         /// <summary>Whether the name ends with any of the extensions.</summary>
+        public static bool HasExtension(string fileName, params string[] extensions) => HasExtension(fileName, (IEnumerable<string>)extensions);
         public static bool HasExtension(string fileName, IEnumerable<string> extensions) =>
             extensions != null && extensions.Any(e => HasExtension(fileName, e));
 

@@ -219,6 +219,31 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public SortOrder SortOrder { get => sortOrder; set { sortOrder = value; Sorted = value != SortOrder.None; } }
         public void UnSelectAll() => ClearSelected();
+        /// <summary>The selected items (a live view of the selection).</summary>
+        public new SelectedItemCollection SelectedItems => new SelectedItemCollection(this);
+
+        public class SelectedItemCollection : IList, IEnumerable<object>
+        {
+            readonly ListBoxControl owner;
+            internal SelectedItemCollection(ListBoxControl owner) { this.owner = owner; }
+            ListBox.SelectedObjectCollection Base => ((ListBox)owner).SelectedItems;
+            public int Count => Base.Count;
+            public object this[int index] { get => Base[index]; set { } }
+            public bool Contains(object item) => Base.Contains(item);
+            public int IndexOf(object item) => Base.IndexOf(item);
+            public int Add(object item) { var i = owner.Items.IndexOf(item); if (i >= 0) owner.SetSelected(i, true); return IndexOf(item); }
+            public void Remove(object item) { var i = owner.Items.IndexOf(item); if (i >= 0) owner.SetSelected(i, false); }
+            public void Clear() => owner.ClearSelected();
+            public void Insert(int index, object item) => Add(item);
+            public void RemoveAt(int index) => Remove(this[index]);
+            public bool IsReadOnly => false;
+            public bool IsFixedSize => false;
+            public bool IsSynchronized => false;
+            public object SyncRoot => this;
+            public void CopyTo(Array array, int index) => ((ICollection)Base).CopyTo(array, index);
+            public IEnumerator<object> GetEnumerator() => Base.Cast<object>().ToList().GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        }
         public BorderStyles BorderStyle2 { get; set; }
         public bool HotTrackItems { get; set; }
         public int ItemCount => Items.Count;

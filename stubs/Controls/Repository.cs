@@ -162,7 +162,7 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemPictureEdit : RepositoryItem
     {
         public bool ShowMenu { get; set; } = true;
-        public float ZoomAccelerationFactor { get; set; } = 1;
+        public double ZoomAccelerationFactor { get; set; } = 1;
         public PictureSizeMode SizeMode { get; set; }
         public override string GetDisplayText(object value) => "";
         public override BaseEdit CreateEditor() => null;

@@ -97,6 +97,13 @@ namespace Connectivity.Request.Foundation.Currency
         };
     }
 
+    public static class AceExtensions
+    {
+        /// <summary>A copy of the list with each entry and its permissions copied (edits to the copy leave the original as it was).</summary>
+        public static List<Ace> DeepCopy(this List<Ace> aces) =>
+            aces?.Select(a => a == null ? null : new Ace { GroupUserId = a.GroupUserId, AccessPermissions = (a.AccessPermissions ?? new List<AccessPermission>()).Select(p => new AccessPermission(p.Id, p.Value)).ToList() }).ToList();
+    }
+
     /// <summary>An ACE with the user or group it names, for the security grids.</summary>
     public class AceWrapper
     {
@@ -414,6 +421,7 @@ namespace Connectivity.Request.Foundation.Currency
     public interface IEntityProperty
     {
         bool ValidateToDismiss { get; }
+        bool Visible { get; }
     }
 
     /// <summary>The children of a node of an EntityTree: header groups and plain entities.</summary>
@@ -498,11 +506,11 @@ namespace Connectivity.Request.Foundation.Currency
     public class SearchCondition
     {
         public SearchCondition() { }
-        public SearchCondition(string propertyKey, SearchType type, object value) { PropertyKey = propertyKey; Type = type; Value = value; }
-        public SearchCondition(string propertyKey, global::Connectivity.Explorer.Foundation.SearchComparer comparer, object value) : this(propertyKey, comparer?.Type ?? SearchType.Contains, value) { }
+        public SearchCondition(string propertyKey, SearchType type, string value) { PropertyKey = propertyKey; Type = type; Value = value; }
+        public SearchCondition(string propertyKey, global::Connectivity.Explorer.Foundation.SearchComparer comparer, string value) : this(propertyKey, comparer?.Type ?? SearchType.Contains, value) { }
         public string PropertyKey { get; set; }
         public SearchType Type { get; set; }
-        public object Value { get; set; }
+        public string Value { get; set; }
         public bool PromptForValue { get; set; }
         public override string ToString() => (PropertyKey ?? "*") + " " + Type + " " + Value;
     }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Stubs.Server;
 using Connectivity.Proxies.Document;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
 using WS = Autodesk.Connectivity.WebServices;
 using VConn = Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection;
 using REntity = Connectivity.Request.Foundation.Currency.IEntity;
@@ -169,7 +168,10 @@ namespace Connectivity.Services.Document
         public string ServerEntityClassId => "FLDR";
         public string PersistableId => Rec.Id.ToString();
 
-        public Folder GetParentFolder() => Rec.ParentId < 0 ? null : m_folderService.GetFolder(Rec.ParentId);
+        Folder m_parent;
+        /// <summary>Remembers the parent folder object, so GetParentFolder needs no lookup.</summary>
+        public void SetParentFolder(Folder parent) => m_parent = parent;
+        public Folder GetParentFolder() => Rec.ParentId < 0 ? null : m_parent != null && m_parent.Id == Rec.ParentId ? m_parent : m_folderService.GetFolder(Rec.ParentId);
         public Folder GetParentFolder(VConn connection) => GetParentFolder();
         public Folder GetRootFolder(VConn connection) => GetRootFolder();
         public ArrayList GetFiles(VConn connection, File.Attributes attributes) => GetFiles(attributes);
@@ -395,6 +397,7 @@ namespace Connectivity.Services.Document
             {
                 Parent = parent; Child = child; IsManulAdd = manualAdd; LinkType = linkType; RefId = refId; PathChanged = pathChanged; ChildPath = childPath;
             }
+            public Dependency(FileVersion parent, FileVersion child, bool manualAdd, string linkType) : this(parent, child, manualAdd, linkType, null, false, null) { }
             internal Dependency(DependencyRec d) : this(Wrap.Version(d.ParentVersionId), Wrap.Version(d.ChildVersionId), d.IsAttachment, d.IsAttachment ? "Attachment" : "Dependency", d.Source, false, d.Source) { }
             public FileVersion Parent { get; set; }
             public FileVersion Child { get; set; }

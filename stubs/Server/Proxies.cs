@@ -60,38 +60,45 @@ namespace Connectivity.Proxies.Document
     }
 }
 
-namespace Connectivity.Proxies.Document.DocumentServiceMethods
+namespace Connectivity.Proxies.Document
 {
-    /// <summary>Decides, per file, whether a replicated file may be fetched from another site (single site here: always yes).</summary>
-    public interface IMultiSiteSyncProvider : global::Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider { }
-    /// <summary>An explorer object that can be downloaded.</summary>
-    public interface IDownloadable
+    /// <summary>Document service calls reached with a connection (DocumentServiceMethods.Instance), and the interfaces of downloadable objects.</summary>
+    public class DocumentServiceMethods
     {
-        void Download(string directory, string filename);
-        long DownloadSize { get; }
-    }
-    /// <summary>An explorer object that can give a URL to itself.</summary>
-    public interface IUrlGenerator
-    {
-        Uri GenerateUrl(object tagData);
-        bool IsUrlAvailable(object tagData);
-    }
+        public static DocumentServiceMethods Instance { get; } = new DocumentServiceMethods();
 
-    /// <summary>Document service calls reached with a connection.</summary>
-    public static class Instance
-    {
+        /// <summary>Decides, per file, whether a replicated file may be fetched from another site.</summary>
+        public interface IMultiSiteSyncProvider : global::Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider { }
+        /// <summary>An explorer object that can be downloaded.</summary>
+        public interface IDownloadable
+        {
+            void Download(string directory, string filename);
+            long DownloadSize { get; }
+        }
+        /// <summary>An explorer object that can give a URL to itself.</summary>
+        public interface IUrlGenerator
+        {
+            Uri GenerateUrl(object tagData);
+            bool IsUrlAvailable(object tagData);
+        }
+
         static ServerStore Store => ServerStore.Instance;
-        public static global::Autodesk.Connectivity.WebServices.File GetFileById(VConn connection, long fileId) => new global::Autodesk.Connectivity.WebServices.File(Store.GetVersion(fileId));
-        public static global::Autodesk.Connectivity.WebServices.FileArray[] GetFilesByMasterIds(VConn connection, long[] masterIds) =>
+        public global::Autodesk.Connectivity.WebServices.File GetFileById(VConn connection, long fileId) => new global::Autodesk.Connectivity.WebServices.File(Store.GetVersion(fileId));
+        public global::Autodesk.Connectivity.WebServices.FileArray[] GetFilesByMasterIds(VConn connection, long[] masterIds) =>
             masterIds.Select(id => new global::Autodesk.Connectivity.WebServices.FileArray(Store.GetFile(id).Versions.Select(v => new global::Autodesk.Connectivity.WebServices.File(v)).ToArray())).ToArray();
-        public static global::Autodesk.Connectivity.WebServices.ByteArray[] GetDownloadTicketsByFileIds(VConn connection, long[] fileIds) =>
+        public global::Autodesk.Connectivity.WebServices.ByteArray[] GetDownloadTicketsByFileIds(VConn connection, long[] fileIds) =>
             fileIds.Select(id => new global::Autodesk.Connectivity.WebServices.ByteArray { VersionId = id, Bytes = BitConverter.GetBytes(id) }).ToArray();
-        /// <summary>Archiving moves the files' old versions out: here, all versions but the latest are purged.</summary>
-        public static void ArchiveFilesVersionsByMasterIds(VConn connection, long[] masterIds) { foreach (var id in masterIds) Store.PurgeVersions(id, 1); }
-        public static void RestoreArchiveCandidateFilesByMasterIds(VConn connection, long[] masterIds) { foreach (var id in masterIds) Store.GetFile(id); }
-        public static void ArchiveFolders(VConn connection, long[] folderIds) { foreach (var id in folderIds) foreach (var f in Store.FilesInFolder(id)) Store.PurgeVersions(f.MasterId, 1); }
-        public static void RestoreArchiveCandidateFolders(VConn connection, long[] folderIds) { foreach (var id in folderIds) Store.GetFolder(id); }
-        public static void PurgeAllFilesFromFolders(VConn connection, long[] folderIds)
+        /// <summary>Archiving needs an entitlement this server never has: it marks nothing and refuses (303).</summary>
+        public void ArchiveFilesVersionsByMasterIds(VConn connection, long[] masterIds) => RefuseArchive();
+        public void RestoreArchiveCandidateFilesByMasterIds(VConn connection, long[] masterIds) { foreach (var id in masterIds) { Store.GetFile(id).ArchiveStatus = 0; Store.RaiseChanged("File", id); } }
+        public void ArchiveFolders(VConn connection, long[] folderIds) => RefuseArchive();
+        public void RestoreArchiveCandidateFolders(VConn connection, long[] folderIds) { foreach (var id in folderIds) { Store.GetFolder(id).ArchiveStatus = 0; Store.RaiseChanged("Folder", id); } }
+        static void RefuseArchive()
+        {
+            if (!Store.IsEntitled("Archive")) throw ServerStore.Error(ErrorCodes.NoPermission, "Archiving is not available on this server.");
+        }
+        /// <summary>Purges all but the latest version of every file in the folders and below.</summary>
+        public void PurgeAllFilesFromFolders(VConn connection, long[] folderIds)
         {
             foreach (var id in folderIds)
                 foreach (var fid in new[] { id }.Concat(Store.DescendantFolders(id).Select(f => f.Id)))

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Stubs.Server;
 using Connectivity.Proxies.Document;
-using Connectivity.Proxies.Document.DocumentServiceMethods;
 using VConn = Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection;
 
 namespace Connectivity.Services.Document

@@ -30,7 +30,7 @@ namespace Connectivity.Explorer.Framework
         public string ForgeViewerUri { get; set; } = "about:blank";
 
         public event EventHandler ShellWindowLoaded;
-        public event EventHandler ApplicationExiting;
+        public event System.ComponentModel.CancelEventHandler ApplicationExiting;
         public event EventHandler<DataChangeEventArgs> DataChange;
         /// <summary>Raised after the main window refreshed its views.</summary>
         public event EventHandler FormRefreshed;
@@ -38,7 +38,13 @@ namespace Connectivity.Explorer.Framework
         public override Form MainForm { get => ExplorerForm ?? base.MainForm; set { base.MainForm = value; if (value is ExplorerForm ef) ExplorerForm = ef; } }
 
         public void RaiseShellWindowLoaded() => ShellWindowLoaded?.Invoke(this, EventArgs.Empty);
-        public void RaiseApplicationExiting() => ApplicationExiting?.Invoke(this, EventArgs.Empty);
+        /// <summary>Tells listeners the explorer is closing; true when one of them cancels it.</summary>
+        public bool RaiseApplicationExiting()
+        {
+            System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
+            ApplicationExiting?.Invoke(this, e);
+            return e.Cancel;
+        }
 
         /// <summary>Tells every listener what changed, then refreshes the main window.</summary>
         public void OnDataChange(ExplorerChangeList changeList)
@@ -270,7 +276,7 @@ namespace Connectivity.Application.VaultBase
         public List<string> ShareViewLog { get; } = new List<string>();
 
         public event EventHandler AppSignin;
-        public event EventHandler AppSigningOut;
+        public event System.ComponentModel.CancelEventHandler AppSigningOut;
         public event EventHandler AppSignout;
 
         /// <summary>Keeps the share-view proxy's log lines.</summary>
@@ -287,7 +293,9 @@ namespace Connectivity.Application.VaultBase
 
         public void SignOut()
         {
-            AppSigningOut?.Invoke(this, EventArgs.Empty);
+            System.ComponentModel.CancelEventArgs signingOut = new System.ComponentModel.CancelEventArgs();
+            AppSigningOut?.Invoke(this, signingOut);
+            if (signingOut.Cancel) return;
             AppSignout?.Invoke(this, EventArgs.Empty);
             Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.SignOut();
             VaultManager.Connection = null;

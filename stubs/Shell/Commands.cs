@@ -104,7 +104,7 @@ namespace Connectivity.Explorer.Framework
         public ExplorerSelectionSet() { }
         public ExplorerSelectionSet(IEnumerable objects) { if (objects != null) foreach (object o in objects) Objects.Add(o); }
 
-        public ArrayList Objects { get; } = new ArrayList();
+        public ExplorerObjectList Objects { get; } = new ExplorerObjectList();
         public Type DefaultType { get; set; }
         public object Tag { get; set; }
 
@@ -118,6 +118,12 @@ namespace Connectivity.Explorer.Framework
         }
 
         public bool IsHomogenous() => Objects.Cast<object>().Select(o => o?.GetType()).Distinct().Count() <= 1;
+    }
+
+    /// <summary>The selected objects: an ArrayList that also reads as a sequence of explorer objects.</summary>
+    public class ExplorerObjectList : ArrayList, IEnumerable<IExplorerObject>
+    {
+        IEnumerator<IExplorerObject> IEnumerable<IExplorerObject>.GetEnumerator() => this.OfType<IExplorerObject>().GetEnumerator();
     }
 
     public class ExplorerSelectionContainer : ExplorerSelectionSet, ISelectionProvider

@@ -104,7 +104,8 @@ namespace Connectivity.Explorer.Framework
             m_cancel.Click += (s, e) => { CancelButtonEvent?.Invoke(this, EventArgs.Empty); DialogResult = DialogResult.Cancel; Close(); };
             Load += (s, e) =>
             {
-                LoadPreCheck?.Invoke(this, EventArgs.Empty);
+                // A pre-check that answers false stops the wizard before it opens.
+                if (LoadPreCheck != null && !LoadPreCheck(this, EventArgs.Empty)) { DialogResult = DialogResult.Cancel; Close(); return; }
                 if (!IsDisposed && m_pageTypes.Count > 0) ShowPage(0);
             };
         }
@@ -121,7 +122,9 @@ namespace Connectivity.Explorer.Framework
         public Connectivity.Common.PopupMessageBar PopupMessageBarControl { get; }
         public Control CurrentPage => m_index >= 0 && m_pages.TryGetValue(m_index, out Control c) ? c : null;
 
-        public event EventHandler LoadPreCheck;
+        public delegate bool LoadPreCheckHandler(object sender, EventArgs e);
+        /// <summary>Asked before the wizard opens; false stops it.</summary>
+        public event LoadPreCheckHandler LoadPreCheck;
         public event EventHandler CancelButtonEvent;
 
         public void AddPage(string title, Type pageType) => m_pageTypes.Add(Tuple.Create(title, pageType));
@@ -190,7 +193,7 @@ namespace Connectivity.Explorer.Framework
     {
         public interface IRestrictionReasonPair
         {
-            object Restriction { get; }
+            string Restriction { get; }
             string Reason { get; }
         }
 
@@ -201,11 +204,12 @@ namespace Connectivity.Explorer.Framework
             public RestrictionReasonPair() { }
             public RestrictionReasonPair(object restriction, object reason)
             {
-                Restriction = restriction;
+                Restriction = restriction?.ToString();
                 Reason = reason is Exception ex ? ex.Message : reason?.ToString();
             }
-            public RestrictionReasonPair(object restriction, RestrictionForIcon icon) { Restriction = restriction; Icon = icon; }
-            public object Restriction { get; set; }
+            public RestrictionReasonPair(object restriction, RestrictionForIcon icon) { Restriction = restriction?.ToString(); Icon = icon; }
+            /// <summary>What is restricted, as shown (callers compare and key it as text).</summary>
+            public string Restriction { get; set; }
             public string Reason { get; set; }
             public RestrictionForIcon Icon { get; }
             public override string ToString() => Restriction + ": " + Reason;
@@ -213,7 +217,6 @@ namespace Connectivity.Explorer.Framework
 
         public enum DialogType { Default, Question, Error, Warning, Information, Notification, WarningQuestion, YesNo, Cant, DoWhat, Single }
         public enum ButtonConfiguration { Ok, OK, Close, YesNo, YesNoCancel, YesNoCancel_CancelDefault, OkCancel, AbortRetryIgnore, NoButton }
-        public enum SelectDialogButtonOption { None }
 
         private readonly Label m_title = new Label { Dock = DockStyle.Top, Height = 24, Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold) };
         private readonly Label m_info = new Label { Dock = DockStyle.Top, Height = 40 };

@@ -468,7 +468,12 @@ namespace Connectivity.Explorer.Framework
         /// <summary>Selects, as a user clicks them, the current location's entries with these names; the view gets the focus.</summary>
         public ExplorerSelectionContainer SelectEntries(params string[] names)
         {
-            if (m_activeView != null)
+            if (m_activeView is FolderViewControl grid)
+            {
+                // A grid view: its loaded rows, selected as a user picks them.
+                grid.GridDriver.SetSelection(grid.GridDriver.GetObjects().OfType<IExplorerObject>().Where(o => names.Contains(o.Name)).ToList(), null);
+            }
+            else if (m_activeView != null)
             {
                 ArrayList contained = null;
                 try { contained = (m_tree.SelectedNode?.Tag as IExplorerTreenode)?.GetContainedObjects(); } catch (Exception) { contained = null; }
@@ -550,7 +555,8 @@ namespace Connectivity.Explorer.Framework
             app.RaiseShellWindowLoaded();
 
             foreach (string error in app.CommandConfiguration.LoadErrors) System.Diagnostics.Trace.WriteLine("Command definitions: " + error);
-            form.FormClosed += (s, e) => { app.RaiseApplicationExiting(); app.SignOut(); };
+            form.FormClosing += (s, e) => { if (app.RaiseApplicationExiting()) e.Cancel = true; };
+            form.FormClosed += (s, e) => app.SignOut();
             return (app, form);
         }
     }

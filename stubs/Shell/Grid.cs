@@ -43,10 +43,12 @@ namespace Connectivity.Explorer.Framework
             public ColumnAlignment Alignment { get; set; }
         }
 
-        public class GridColumns : List<GridColumnData>
+        /// <summary>The grid's columns in order (an ArrayList of GridColumnData, as callers cast it).</summary>
+        public class GridColumns : ArrayList, IEnumerable<GridColumnData>
         {
-            public void Add(string propertyKey) => Add(new GridColumnData(propertyKey, 100));
-            public GridColumnData Find(string propertyKey) => this.FirstOrDefault(c => c.PropertyKey == propertyKey);
+            IEnumerator<GridColumnData> IEnumerable<GridColumnData>.GetEnumerator() => this.OfType<GridColumnData>().GetEnumerator();
+            public GridColumnData Add(string propertyKey) { GridColumnData c = new GridColumnData(propertyKey, 100); Add(c); return c; }
+            public GridColumnData Find(string propertyKey) => this.OfType<GridColumnData>().FirstOrDefault(c => c.PropertyKey == propertyKey);
         }
 
         public Hashtable ColumnSetupInfo { get; } = new Hashtable();
@@ -81,7 +83,6 @@ namespace Connectivity.Explorer.Framework
         public virtual object CreateUIElement(string propertyKey) => null;
     }
 
-    public class GridColumns : GridState.GridColumns { }
 
     public class AdvancedAnySearchGridState : GridState { }
 
@@ -537,12 +538,11 @@ namespace Connectivity.Explorer.Framework
         public PropertyDefinition(object id, string key, string displayName, object dataType)
             : base(ToLong(id), key, key, displayName, ToDataType(dataType))
         {
-            Id = id; Key = key; Name = displayName; DataType = dataType?.ToString() ?? "String";
+            Key = key; Name = displayName; DataType = dataType?.ToString() ?? "String";
         }
 
         public PropertyDefinition(object id, string key, string displayName, object dataType, string formatString) : this(id, key, displayName, dataType) { FormatString = formatString; }
 
-        public new object Id { get; }
         public string Key { get; }
         public string Name { get; }
         public new string DataType { get; }
@@ -581,7 +581,7 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Property definitions by key.</summary>
     public class PropertyDefinitions : Hashtable
     {
-        public void Add(PropertyDefinition def) => base[def.Key] = def;
+        public void Add(ReqCurrency.PropertyDefinition def) => base[(def as PropertyDefinition)?.Key ?? def.SystemName] = def;
 
         /// <summary>The definition under the key (null when missing).</summary>
         public PropertyDefinition this[string key] { get => base[key] as PropertyDefinition; set => base[key] = value; }
@@ -645,6 +645,10 @@ namespace Connectivity.Explorer.Framework
             public object GetValue(IExplorerObject obj, string key) => obj != null && m_values.TryGetValue(obj, out var d) && d.TryGetValue(key ?? "", out object v) ? v : null;
             public IDictionary<string, object> GetObjectsValues(IExplorerObject obj) => obj != null && m_values.TryGetValue(obj, out var d) ? d : new Dictionary<string, object>();
             public bool HasValues(IExplorerObject obj) => obj != null && m_values.ContainsKey(obj);
+            /// <summary>Drops every value held for the object.</summary>
+            public void RemoveValues(IExplorerObject obj) { if (obj != null) m_values.Remove(obj); }
+            /// <summary>Drops the values of these keys (property definitions) from every object.</summary>
+            public void RemoveValues(IEnumerable<string> keys) { foreach (var d in m_values.Values) foreach (string k in keys ?? new string[0]) d.Remove(k ?? ""); }
             public ICollection<string> GetValueKeys(IExplorerObject obj) => obj != null && m_values.TryGetValue(obj, out var d) ? d.Keys : (ICollection<string>)new string[0];
             public IEnumerable<IExplorerObject> Objects => m_values.Keys;
             public IEnumerable<IExplorerObject> ExplorerObjects => m_values.Keys;
@@ -654,6 +658,13 @@ namespace Connectivity.Explorer.Framework
                 if (other == null) return;
                 foreach (var o in other.m_values) foreach (var kv in o.Value) SetValue(o.Key, kv.Key, kv.Value);
             }
+
+            /// <summary>Takes the other set's values of one object over this set's.</summary>
+            public void Merge(PropertyRetrievalValues other, IExplorerObject obj)
+            {
+                if (other == null || obj == null || !other.m_values.TryGetValue(obj, out var d)) return;
+                foreach (var kv in d.ToList()) SetValue(obj, kv.Key, kv.Value);
+            }
         }
 
         public class PropertyRetrievalArguments
@@ -661,10 +672,10 @@ namespace Connectivity.Explorer.Framework
             public PropertyRetrievalArguments(IEnumerable retrievalObjects, IEnumerable definitions)
             {
                 RetrievalObjects = retrievalObjects?.Cast<object>().OfType<IExplorerObject>().ToArray() ?? new IExplorerObject[0];
-                Definitions = definitions?.Cast<object>().ToArray() ?? new object[0];
+                Definitions = definitions?.Cast<object>().OfType<ReqCurrency.PropertyDefinition>().ToArray() ?? new ReqCurrency.PropertyDefinition[0];
             }
             public IExplorerObject[] RetrievalObjects { get; }
-            public object[] Definitions { get; }
+            public ReqCurrency.PropertyDefinition[] Definitions { get; }
         }
 
         public class PropertyRetrievalIncrementalResults
@@ -721,7 +732,6 @@ namespace Connectivity.Explorer.Framework
         }
     }
 
-    public interface IPropertyDefinitionProvider { }
 
     public interface IPropertyEditor
     {

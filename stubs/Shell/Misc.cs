@@ -355,7 +355,7 @@ namespace Connectivity.Explorer.Framework
 
         public IExplorerObject Location { get; }
         public string URI { get; set; }
-        public IExplorerObject GetExplorerObject(bool byShortcutOpen) => Location;
+        public IExplorerObject GetExplorerObject(bool byShortoutOpen) => Location;
         public override string ToString() => URI;
     }
 
@@ -607,10 +607,10 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Shortcuts (favourites) to folders and objects.</summary>
     public class ShortcutMgr
     {
-        public class Shortcut
+        public class Shortcut : ShortcutNode
         {
-            public Shortcut() { }
-            public Shortcut(object container, object target)
+            public Shortcut() : base(null) { }
+            public Shortcut(object container, object target) : base(null)
             {
                 Container = container; Target = target;
                 NavigationContext = new LocationContext(container as IExplorerObject);
@@ -619,7 +619,7 @@ namespace Connectivity.Explorer.Framework
 
             public object Container { get; }
             public object Target { get; }
-            public string Name => (Target as IExplorerObject)?.Name ?? (Container as IExplorerObject)?.Name ?? Container?.ToString();
+            public new string Name => (Target as IExplorerObject)?.Name ?? (Container as IExplorerObject)?.Name ?? Container?.ToString();
             public bool IsDistributed { get; set; }
             public bool IsBroken => Container == null && Target == null;
             public LocationContext NavigationContext { get; set; }
@@ -627,21 +627,26 @@ namespace Connectivity.Explorer.Framework
             public void RefreshState() { (Container as IExplorerObject)?.RefreshState(); }
 
             /// <summary>Shows the shortcut's folder in the main window and selects its target there.</summary>
-            public void Select(SetSelectionCallback callback, bool openTarget)
+            /// <summary>Shows the shortcut's folder in the main window and selects its target there; false when neither could be shown.</summary>
+            public bool Select(SetSelectionCallback callback, bool openTarget = false)
             {
                 ExplorerForm form = ExplorerApp.Application?.ExplorerForm;
                 if (Container is IExplorerObject c) form?.NavigationControl.SetSelection(c, null);
                 IExplorerObject t = Target as IExplorerObject;
                 if (t != null) (form?.ViewControl as IExplorerControl)?.SetSelection(t, null);
-                callback?.Invoke(t != null || Container != null);
+                bool ok = t != null || Container != null;
+                callback?.Invoke(ok);
+                return ok;
             }
             public override string ToString() => Name;
         }
 
         public class ShortcutNode
         {
-            public ShortcutNode(Shortcut shortcut) { Shortcut = shortcut; }
-            public Shortcut Shortcut { get; }
+            private readonly Shortcut m_shortcut;
+            public ShortcutNode(Shortcut shortcut) { m_shortcut = shortcut; }
+            /// <summary>The shortcut the node holds (a shortcut is its own node).</summary>
+            public Shortcut Shortcut => m_shortcut ?? this as Shortcut;
             public string Name => Shortcut?.Name;
         }
 
@@ -657,7 +662,6 @@ namespace Connectivity.Explorer.Framework
         public bool RaiseFileWatcherEvent { get; set; }
         public event EventHandler Changed;
 
-        public void AddShortcutNode(Shortcut shortcut) { Root.Children.Add(new ShortcutNode(shortcut)); Changed?.Invoke(this, EventArgs.Empty); }
         public void AddShortcutNode(ShortcutNode node) { Root.Children.Add(node); Changed?.Invoke(this, EventArgs.Empty); }
         public void RemoveShortcutNode(ShortcutGroup parent, ShortcutNode node) { (parent ?? Root).Children.Remove(node); Changed?.Invoke(this, EventArgs.Empty); }
         public void UpdateShortcutNode(ShortcutGroup parent, ShortcutNode node) => Changed?.Invoke(this, EventArgs.Empty);
