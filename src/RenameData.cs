@@ -403,26 +403,26 @@ namespace Connectivity.Explorer.Document
                         }
                     }
 
-                    foreach (PluginOperationNode node in relationSet)
+                    foreach (PluginOperationNode relatedNode in relationSet)
                     {
                         // If it is DWF and the file is not checked out by other user and the file is not newly added file ...
                         // Currently everything is local. Expect one task for a image and a .idw and a .dwf
                         // Now we are supposed to clone the DWF with the new name. Note: not to withdraw it. Keep the old one.
-                        if (node.IsAutoPublishingDocumentation())
+                        if (relatedNode.IsAutoPublishingDocumentation())
                         {
-                            string fileExt = System.IO.Path.GetExtension(node.FileVersion.Name);
-                            node.NewFileName = record.FullNewName + fileExt;
+                            string fileExt = System.IO.Path.GetExtension(relatedNode.FileVersion.Name);
+                            relatedNode.NewFileName = record.FullNewName + fileExt;
 
                             // The new DWF is already existing the list. But not the DWF attached in the DWF.
                             // We have to do this right here so that the LocalPath property of the relationships (and therefore the 
                             // VirtualLocalPath) are correct.
 
-                            int iPos = node.LocalPath.LastIndexOf(node.FileVersion.File.Name);
+                            int iPos = relatedNode.LocalPath.LastIndexOf(relatedNode.FileVersion.File.Name);
                             if (iPos != -1)
                             {
                                 // The new name is record.FullNewName plus the node's own
                                 // extension, not the extension of the renamed file.
-                                RenameResult result = RenameDWFFile(node.LocalPath, node.LocalPath.Substring(0, iPos) + node.NewFileName);
+                                RenameResult result = RenameDWFFile(relatedNode.LocalPath, relatedNode.LocalPath.Substring(0, iPos) + relatedNode.NewFileName);
                                 if (result != null)
                                 {
                                     returnList.Add(result);

@@ -119,7 +119,7 @@ namespace Connectivity.Explorer.Document.Services
 
             bool result = false;
 
-            result = SearchProvider.FindEntities(searchObject, out entities);
+            result = SearchProvider.FindEntities(searchObject, ref entities);
 
             if (!result)
             {

@@ -181,7 +181,7 @@ namespace Connectivity.Explorer.Document.Services
             {
                 try
                 {
-                    Connectivity.Application.VaultBase.ApplicationClass app = ExplorerApp.Application;
+                    Connectivity.Application.VaultBase.ApplicationClass app = (Connectivity.Application.VaultBase.ApplicationClass)ExplorerApp.Application;
                     return app.GetPreferenceLocation(EPreferenceLocationType.eUserWPrefs);
                 }
                 catch (Exception)

@@ -329,8 +329,12 @@ namespace Connectivity.Services.Document
         /// <summary>The version this file is seen through; setting it moves the file to that version.</summary>
         public FileVersion FileVersion { get => Factory.Current.CreateFileVersion(m_state.Rec, m_fileService); set { if (value != null) m_state = value.ServerState; } }
         public Files FileService => m_fileService;
-        public Folder[] ParentFolders(VConn connection) => Master == null ? new Folder[0] : new[] { Wrap.Folder(Master.FolderId) };
-        public bool HasCachedParentFolders => Master != null;
+        Folder[] m_parentFolders;
+        /// <summary>The folders the file stands in (the cached ones when set).</summary>
+        public Folder[] ParentFolders(VConn connection) => m_parentFolders ?? (Master == null ? new Folder[0] : new[] { Wrap.Folder(Master.FolderId) });
+        /// <summary>Caches the given parent folders (fetched in a batch by the caller); null clears the cache.</summary>
+        public Folder[] ParentFolders(VConn connection, Folder[] folders) { m_parentFolders = folders; return ParentFolders(connection); }
+        public bool HasCachedParentFolders => m_parentFolders != null;
         FilePath m_filePath;
         public FilePath FilePath { get => m_filePath ?? (Master == null ? null : new FilePath(this, Wrap.Folder(Master.FolderId))); set => m_filePath = value; }
         public FileStatus FileStatus => Master == null ? FileStatus.Unknown : Master.Status == DocumentServiceProxy.FileStatus.NeedsUpdating ? FileStatus.NeedsUpdate : Master.Status == DocumentServiceProxy.FileStatus.UpToDate ? FileStatus.Latest : FileStatus.Unknown;

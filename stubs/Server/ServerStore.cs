@@ -179,7 +179,7 @@ namespace Stubs.Server
             var f = GetFolder(id);
             return f.ParentId < 0 || !Folders.ContainsKey(f.ParentId) ? f.Name : FolderPath(f.ParentId) + "/" + f.Name;
         }
-        public FolderRec FindFolderByPath(string path)
+        public FolderRec FindFolderByPath(string path, bool includeDeleted = false)
         {
             if (string.IsNullOrEmpty(path)) return null;
             var parts = path.Replace('\\', '/').Trim('/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
@@ -187,7 +187,7 @@ namespace Stubs.Server
             FolderRec cur = Root;
             foreach (var p in parts.Skip(1))
             {
-                cur = ChildFolders(cur.Id).FirstOrDefault(c => string.Equals(c.Name, p, StringComparison.OrdinalIgnoreCase));
+                cur = ChildFolders(cur.Id, includeDeleted).FirstOrDefault(c => string.Equals(c.Name, p, StringComparison.OrdinalIgnoreCase));
                 if (cur == null) return null;
             }
             return cur;

@@ -19,6 +19,10 @@ namespace Connectivity.Services.Document
         public Folder GetFolder(long folderId) => Wrap.Folder(folderId);
         public Folder GetFolderByPath(string folderPath) => Wrap.Folder(Store.GetFolderByPath(folderPath));
         public bool FolderPathExists(string folderPath) => Store.FindFolderByPath(folderPath) != null;
+        /// <summary>Static forms (over the default services); includeDeleted also finds folders in the trash bin.</summary>
+        public static bool FolderPathExists(string folderPath, bool includeDeleted = false) => Store.FindFolderByPath(folderPath, includeDeleted) != null;
+        public static Folder GetFolderByPath(string folderPath, bool includeDeleted = false) =>
+            Wrap.Folder(Store.FindFolderByPath(folderPath, includeDeleted) ?? throw ServerStore.Error(ErrorCodes.FolderPathNotFound, "Folder path not found: " + folderPath));
         public ArrayList GetFolders(Folder parentFolder, bool recurse) =>
             Wrap.List((recurse ? Store.DescendantFolders(parentFolder.Id) : Store.ChildFolders(parentFolder.Id)).Select(Wrap.Folder));
         /// <summary>The folder's files (as File objects on their latest versions) that pass the filter.</summary>
