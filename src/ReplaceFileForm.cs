@@ -660,7 +660,7 @@ namespace Connectivity.Explorer.Document
                 {
                     // If the file has no parent folders the loop never runs, errorMsg stays empty
                     // and the choice is accepted.
-                    Folder[] folders = fv.File.ParentFolders;
+                    Folder[] folders = fv.File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection);
                     foreach (Folder folder in folders)
                     {
                         errorMsg = ValidateReplaceFile(m_file, fv.File, folder);

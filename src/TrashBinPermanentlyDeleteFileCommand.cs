@@ -53,7 +53,7 @@ namespace Connectivity.Explorer.Document
                 if (isValidSelection)
                 {
                     IEnumerable<IExplorerObject> delObjs = context.CurrentSelectionSet.Objects;
-                    bool result = DeleteUtil.ConfirmPermanentDelete(delObjs);
+                    bool result = DeleteUtil.ConfirmPermanentDelete(context.CurrentSelectionSet.Objects);
                     if (result)
                     {
                         // Delete rethrows a service error raised on the worker, which the outer

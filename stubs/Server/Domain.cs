@@ -333,6 +333,7 @@ namespace Connectivity.Services.Document
         /// <summary>The folders the file stands in (the cached ones when set).</summary>
         public Folder[] ParentFolders(VConn connection) => m_parentFolders ?? (Master == null ? new Folder[0] : new[] { Wrap.Folder(Master.FolderId) });
         /// <summary>Caches the given parent folders (fetched in a batch by the caller); null clears the cache.</summary>
+        public Folder[] ParentFolders(VConn connection, Folder folder) => ParentFolders(connection, folder == null ? null : new[] { folder });
         public Folder[] ParentFolders(VConn connection, Folder[] folders) { m_parentFolders = folders; return ParentFolders(connection); }
         public bool HasCachedParentFolders => m_parentFolders != null;
         FilePath m_filePath;

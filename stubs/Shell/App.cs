@@ -14,7 +14,15 @@ namespace Connectivity.Explorer.Framework
     {
         private readonly List<Tuple<MethodInvoker, int>> m_delayed = new List<Tuple<MethodInvoker, int>>();
 
-        public ApplicationClass() { ExplorerApp.SetApplication(this); }
+        public ApplicationClass()
+        {
+            ExplorerApp.SetApplication(this);
+            // The host's own services, which the plug-ins look up and fill.
+            Services.Add(new CIPService());
+            Services.Add(new Connectivity.Explorer.Framework.Services.EntityToExplorerObjectService());
+            Services.Add(new VerticalGridManager());
+            Services.Add(new Connectivity.Services.Job.ImportContentSourcePropDefService());
+        }
 
         public ExplorerForm ExplorerForm { get; set; }
         public CommandConfiguration CommandConfiguration { get; } = new CommandConfiguration();

@@ -44,6 +44,7 @@ namespace Connectivity.Explorer.Framework
         private readonly ToolStripStatusLabel m_statusLabel = new ToolStripStatusLabel();
         private readonly Dictionary<string, ToolStripMenuItem> m_commandItems = new Dictionary<string, ToolStripMenuItem>();
         private IExplorerControl m_activeView;
+        private string m_selectedPath;
         private bool m_listFocused;
 
         public ExplorerForm()
@@ -79,7 +80,7 @@ namespace Connectivity.Explorer.Framework
             MainMenuStrip = m_menu;
 
             m_tree.BeforeExpand += (s, e) => ExplorerTreeViewHelper.FillChildren(e.Node);
-            m_tree.AfterSelect += (s, e) => { m_listFocused = false; ShowLocation(e.Node?.Tag as IExplorerObject); };
+            m_tree.AfterSelect += (s, e) => { m_listFocused = false; m_selectedPath = e.Node?.FullPath; ShowLocation(e.Node?.Tag as IExplorerObject); };
             m_tree.NodeMouseClick += (s, e) => { if (e.Button == MouseButtons.Right) { m_tree.SelectedNode = e.Node; m_listFocused = false; ShowContextMenu(m_tree, e.Location, TreeSelection); } };
             m_tree.Enter += (s, e) => m_listFocused = false;
             m_list.Enter += (s, e) => m_listFocused = true;
@@ -286,7 +287,8 @@ namespace Connectivity.Explorer.Framework
         /// <summary>Rebuilds the tree from every registered object type's root node, keeping the selection path.</summary>
         public void RefreshAll()
         {
-            string path = m_tree.SelectedNode?.FullPath;
+            // The path of the last selection (a cleared tree may still name its old, detached node).
+            string path = m_selectedPath;
             m_tree.BeginUpdate();
             m_tree.Nodes.Clear();
             foreach (IExplorerObjectType t in ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())

@@ -41,7 +41,8 @@ namespace Connectivity.Explorer.Framework
 
         public static List<FileVersion> RefreshFileVersionListFromSelectionSet(ExplorerSelectionSet s) => GetFileVersionList(s);
 
-        public static IEnumerable<ReqCurrency.IEntity> RefreshFileVersions(List<ReqCurrency.IEntity> entities, bool latest) => entities ?? new List<ReqCurrency.IEntity>();
+        public static List<ReqCurrency.IEntity> RefreshFileVersions(List<ReqCurrency.IEntity> entities, bool latest) =>
+            (entities ?? new List<ReqCurrency.IEntity>()).Select(e => latest && e is Connectivity.Services.Document.FileVersion v ? (ReqCurrency.IEntity)v.File.GetLatestFileVersion() : e).ToList();
 
         private static File RefreshFile(File f)
         {
