@@ -72,12 +72,12 @@ namespace Connectivity.Explorer.Document
             {
                 File file = enumerator.Current as File;
                 if (file != null)
-                    fileVersionList.Add(file.Id);
+                    fileVersionList.Add(file.MasterId);
                 else
                 {
                     FileVersion fieVer = enumerator.Current as FileVersion;
                     if (fieVer != null)
-                        fileVersionList.Add(fieVer.File.Id);
+                        fileVersionList.Add(fieVer.File.MasterId);
                 }
             }
 

@@ -120,7 +120,8 @@ namespace Connectivity.Explorer.Framework
                 NavSelectionSet = nav,
                 ViewSelectionSet = view,
                 CurrentSelectionSet = m_listFocused && view.Objects.Count > 0 ? view : nav,
-                ActiveControl = new ExplorerPanel(m_activeView, ViewControl),
+                // The panel that hosts the view: its first child is the view control (commands look there).
+                ActiveControl = new ExplorerPanel(m_activeView, m_viewHost),
             };
             ctx.DynamicContext["ActiveExplorerTreeViewNode"] = m_tree.SelectedNode;
             ctx.DynamicContext[CommandManager.CommonCommandContext] = CommandContext.Default;
@@ -401,8 +402,12 @@ namespace Connectivity.Explorer.Framework
             m_list.Items.Clear();
             ArrayList items = null;
             try { items = node?.GetContainedObjects(); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
-            foreach (object o in items ?? new ArrayList())
+            Services.EntityToExplorerObjectService converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
+            foreach (object item in items ?? new ArrayList())
             {
+                // A folder lists its files (a latest version stands for its file).
+                object entity = item is Connectivity.Services.Document.FileVersion version ? version.File : item;
+                object o = entity is Connectivity.Request.Foundation.Currency.IEntity e && converter != null ? converter.GetExplorerObject(e) ?? item : item;
                 IExplorerObject eo = o as IExplorerObject;
                 string name = eo?.Name ?? o?.ToString();
                 m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (eo?.ContainedObject ?? "").ToString() }) { Tag = o });

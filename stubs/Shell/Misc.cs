@@ -175,7 +175,17 @@ namespace Connectivity.Explorer.Framework
     {
         public static List<object> Registered { get; } = new List<object>();
         public static void RegisterFileAndFolderPropertyProviders(object fileObjectType) => Registered.Add(fileObjectType);
-        public static void RegisterFileAndFolderEntityToExplorerObjectConverter() => Registered.Add("FileAndFolderEntityToExplorerObject");
+        /// <summary>Files and file versions show as the plug-in's file and file version explorer objects; folders show as themselves.</summary>
+        public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
+        {
+            Registered.Add("FileAndFolderEntityToExplorerObject");
+            Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
+            Type fileObjectType = PluginType("FileExplorerObject"), versionObjectType = PluginType("FileVersionExplorerObject");
+            Services.EntityToExplorerObjectService service = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
+            if (fileObjectType == null || versionObjectType == null || service == null) return;
+            service.RegisterConverter("FILE", e => e is File f ? (IExplorerObject)Activator.CreateInstance(fileObjectType, f)
+                : e is FileVersion v ? (IExplorerObject)Activator.CreateInstance(versionObjectType, v) : null);
+        }
         public static void RegisterFileAndFolderVdfEntityToRequestEntityConverter() => Registered.Add("FileAndFolderVdfEntityToRequestEntity");
     }
 
@@ -916,9 +926,9 @@ namespace Connectivity.Explorer.Framework.Services
         public IExplorerObject GetExplorerObject(ReqCurrency.IEntity entity)
         {
             if (entity == null) return null;
-            if (entity is IExplorerObject eo) return eo;
             string cls = entity is File || entity is FileVersion ? "FILE" : entity is Folder ? "FLDR" : "CUSTENT";
-            foreach (var kv in m_converters) if (kv.Key == cls) { IExplorerObject r = kv.Value(entity); if (r != null) return r; }
+            if (m_converters.TryGetValue(cls, out var converter)) { IExplorerObject r = converter(entity); if (r != null) return r; }
+            if (entity is IExplorerObject eo) return eo;
             foreach (var c in m_converters.Values) { IExplorerObject r = c(entity); if (r != null) return r; }
             return null;
         }

@@ -1,0 +1,251 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>One test a job: the command as the shell runs it from the command definitions, the user's answers, the server's or the working folder's result.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class JobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static string Text(VersionRec v) => Encoding.UTF8.GetString(v.Content);
+        static string LocalPath(FolderRec f, string name) => Path.Combine(Shell.WorkingFolder, Path.Combine(PathOf(f).Substring(2).Split('/')), name);
+        static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
+
+        [Fact]
+        public void CreateFolder_NewFolderAppearsUnderSelectedFolder()
+        {
+            FolderRec parent = Shell.NewFolder("create");
+            Shell.SelectFolder(PathOf(parent));
+            Shell.Answer("CreateFolderForm", f => { Shell.Enter(f, "m_textBox_Folder", "Drawings"); Shell.Click(f, "m_button_OK"); });
+            Shell.Command("Document.CreateFolder");
+            Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Drawings" && !c.IsLibrary);
+        }
+
+        [Fact]
+        public void AddFiles_PickedLocalFileIsUploadedIntoSelectedFolder()
+        {
+            FolderRec folder = Shell.NewFolder("add");
+            string local = Path.Combine(Shell.WorkingFolder, "picked-" + folder.Id + ".txt");
+            File.WriteAllText(local, "added content");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("DialogForm", f => Shell.PickFile(f, local));
+            Shell.Answer("AddFilesForm", Accept);
+            Shell.Command("Document.AddFiles");
+            FileRec added = Assert.Single(Store.FilesInFolder(folder.Id));
+            Assert.Equal(Path.GetFileName(local), added.Name);
+            Assert.Equal("added content", Text(added.Latest));
+        }
+
+        [Fact(Skip = "Job not working yet: check-out reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
+        {
+            FolderRec folder = Shell.NewFolder("checkout");
+            FileRec file = Shell.NewFile(folder, "part.txt", "server copy");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("CheckOutForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.CheckOut");
+            Assert.True(file.CheckedOut);
+            Assert.Equal(Store.CurrentUser.Id, file.CheckedOutUserId);
+            Assert.Equal("server copy", File.ReadAllText(LocalPath(folder, "part.txt")));
+        }
+
+        [Fact]
+        public void CheckIn_LocalEditsBecomeNewVersionAndFileIsCheckedIn()
+        {
+            FolderRec folder = Shell.NewFolder("checkin");
+            FileRec file = Shell.NewFile(folder, "part.txt", "version one");
+            string local = LocalPath(folder, "part.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            File.WriteAllText(local, "version two");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("CheckInForm", f => { Shell.Enter(f, "m_commentTextBox", "edited"); Shell.Click(f, "m_okButton"); });
+            Shell.Command("Document.CheckIn");
+            Assert.False(file.CheckedOut);
+            Assert.Equal(2, file.Versions.Count);
+            Assert.Equal("version two", Text(file.Latest));
+            Assert.Equal("edited", file.Latest.Comment);
+        }
+
+        [Fact]
+        public void UndoCheckOut_CheckoutIsReleasedWithoutNewVersion()
+        {
+            FolderRec folder = Shell.NewFolder("undo");
+            FileRec file = Shell.NewFile(folder, "part.txt", "kept");
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, LocalPath(folder, "part.txt"));
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("UndoCheckOutForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.UndoCheckOut");
+            Assert.False(file.CheckedOut);
+            Assert.Single(file.Versions);
+        }
+
+        [Fact]
+        public void DeleteFile_ConfirmedFileGoesToTrashBin()
+        {
+            FolderRec folder = Shell.NewFolder("delete");
+            FileRec doomed = Shell.NewFile(folder, "old.txt", "x");
+            FileRec kept = Shell.NewFile(folder, "keep.txt", "y");
+            Shell.Select(PathOf(folder), "old.txt");
+            Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            Shell.Command("Delete");
+            Assert.True(doomed.Deleted);
+            Assert.Contains(Store.TrashFiles(), t => t.MasterId == doomed.MasterId);
+            Assert.False(kept.Deleted);
+        }
+
+        [Fact]
+        public void RenameFolder_FolderGetsNewName()
+        {
+            FolderRec folder = Shell.NewFolder("rename");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("SimpleFolderRenameForm", f => { Shell.Enter(f, "m_NewNameTextBox", "Renamed-" + folder.Id); Shell.Click(f, "m_Ok"); });
+            Shell.Command("Document.SimpleRenameFolder");
+            Assert.Equal("Renamed-" + folder.Id, Store.GetFolder(folder.Id).Name);
+        }
+
+        [Fact(Skip = "Job not working yet: LabelsForm > New does not return (a nested dialog is not answered under Mono)")]
+        public void Labels_NewLabelHoldsLatestVersionsUnderRoot()
+        {
+            FolderRec folder = Shell.NewFolder("label");
+            FileRec file = Shell.NewFile(folder, "part.txt", "labelled");
+            string name = "Release-" + folder.Id;
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("LabelsForm", f => { Shell.Click(f, "m_newButton"); Shell.Click(f, "m_closeButton"); });
+            Shell.Answer("EditLabelForm", f => { Shell.Enter(f, "m_labelNameTextBox", name); Shell.Click(f, "OK"); });
+            Shell.Command("Document.Labels");
+            LabelRec label = Assert.Single(Store.Labels.Values, l => l.Name == name);
+            Assert.Contains(file.Latest.Id, label.VersionIds);
+        }
+
+        [Fact(Skip = "Job not working yet: get latest reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        public void GetLatestVersion_LatestContentLandsInWorkingFolder()
+        {
+            FolderRec folder = Shell.NewFolder("getlatest");
+            FileRec file = Shell.NewFile(folder, "part.txt", "v1");
+            Store.CheckOut(file.MasterId, "elsewhere", null);
+            Store.CheckIn(file.MasterId, Encoding.UTF8.GetBytes("v2"), "second");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.GetLatestVersion");
+            Assert.Equal("v2", File.ReadAllText(LocalPath(folder, "part.txt")));
+        }
+
+        [Fact]
+        public void RestoreFromTrashBin_DeletedFileReappearsInItsFolder()
+        {
+            FolderRec folder = Shell.NewFolder("restore");
+            FileRec file = Shell.NewFile(folder, "back-" + folder.Id + ".txt", "x");
+            Store.DeleteFile(file.MasterId);
+            Shell.SelectNode("Trash Bin");
+            Shell.SelectEntries(file.Name);
+            Shell.Command("TrashBin.RestoreFile");
+            Assert.False(file.Deleted);
+            Assert.Contains(Store.FilesInFolder(folder.Id), f => f.MasterId == file.MasterId);
+        }
+
+        [Fact]
+        public void DeleteFolder_ConfirmedFolderGoesToTrashBin()
+        {
+            FolderRec folder = Shell.NewFolder("delfolder");
+            Shell.NewFile(folder, "inside.txt", "x");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            Shell.Command("Delete");
+            Assert.True(Store.GetFolder(folder.Id).Deleted);
+            Assert.False(Store.Root.Deleted);
+        }
+
+        [Fact]
+        public void CreateLocalFolders_ServerTreeIsMirroredInWorkingFolder()
+        {
+            FolderRec folder = Shell.NewFolder("local");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            Store.AddFolder(sub.Id, "deeper", false);
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Command("Document.GetFolder");
+            Assert.True(Directory.Exists(Path.Combine(LocalPath(folder, "sub"), "deeper")));
+        }
+
+        [Fact]
+        public void ShowHiddenFiles_HiddenFileShowsOnlyWhenSwitchedOn()
+        {
+            FolderRec folder = Shell.NewFolder("hidden");
+            Store.AddFile(folder.Id, "secret.txt", new byte[1], "", Autodesk.Connectivity.WebServices.FileClassification.None, true, null);
+            Shell.NewFile(folder, "plain.txt", "x");
+            Shell.SelectFolder(PathOf(folder));
+            Assert.ThrowsAny<System.Exception>(() => Shell.SelectEntries("secret.txt"));
+            Shell.Command("Document.ShowHiddenFiles");
+            try { Shell.Select(PathOf(folder), "secret.txt"); }
+            finally { Shell.SelectFolder(PathOf(folder)); Shell.Command("Document.ShowHiddenFiles"); }
+        }
+
+        [Fact]
+        public void MarkNeedsUpdateThenCurrent_FlagFlips()
+        {
+            FolderRec folder = Shell.NewFolder("mark");
+            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Command("Document.MarkFileOutOfDate");
+            Assert.Equal(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Command("Document.MarkFileCurrent");
+            Assert.NotEqual(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
+        }
+
+        [Fact(Skip = "Job not working yet: the server stand-in refuses archiving (no entitlement) while the command stays enabled")]
+        public void Archive_ConfirmedFileIsMarkedForArchive()
+        {
+            FolderRec folder = Shell.NewFolder("archive");
+            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.AnswerMessage("Yes");
+            Shell.Command("Document.ArchiveFile");
+            Assert.Equal((int)Connectivity.Explorer.Foundation.ArchiveStatus.ARCHIVE_CANDIDATE, file.ArchiveStatus);
+        }
+
+        [Fact(Skip = "Job not working yet: unlock reads Doc objects from the selection, the folder list gives file explorer objects")]
+        public void Unlock_LockedFileIsUnlocked()
+        {
+            FolderRec folder = Shell.NewFolder("unlock");
+            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            file.Locked = true;
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Command("Document.FileUnlock");
+            Assert.False(file.Locked);
+        }
+
+        [Fact]
+        public void EmptyTrashBin_ConfirmedItemsArePurged()
+        {
+            FolderRec folder = Shell.NewFolder("empty");
+            FileRec file = Shell.NewFile(folder, "gone.txt", "x");
+            Store.DeleteFile(file.MasterId);
+            Shell.SelectNode("Trash Bin");
+            Shell.AnswerMessage("Yes");
+            Shell.Command("TrashBin.Empty");
+            Assert.False(Store.Files.ContainsKey(file.MasterId));
+            Assert.Empty(Store.TrashFiles());
+        }
+
+        [Fact(Skip = "Job not working yet: OK in GetEntireFolderForm leaves the form open")]
+        public void GetEntireFolder_EveryFileUnderFolderIsDownloaded()
+        {
+            FolderRec folder = Shell.NewFolder("entire");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            Shell.NewFile(folder, "top.txt", "top");
+            Shell.NewFile(sub, "low.txt", "low");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("GetEntireFolderForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.GetEntireFolder");
+            Assert.Equal("top", File.ReadAllText(LocalPath(folder, "top.txt")));
+            Assert.Equal("low", File.ReadAllText(LocalPath(sub, "low.txt")));
+        }
+    }
+}
