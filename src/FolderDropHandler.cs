@@ -78,7 +78,7 @@ namespace Connectivity.Explorer.Document
             string[] localPaths = data.GetData(DataFormats.FileDrop) as string[];
             if (localPaths != null && localPaths.Length > 0)
             {
-                AddFilesCommand.DoAddFilesOperation(context, TargetFolder, localPaths, true);
+                new DropFilesAndFoldersCommand(m_targetFolder, localPaths).OnExecute(context);
             }
             else
             {

@@ -100,6 +100,7 @@ namespace Connectivity.Explorer.Document
             Framework.RefreshCommand.PreViewRefresh += RefreshCommand_PreViewRefresh;
             FolderDropHandler.RegisterDropHandler();
             FileDropHandler.RegisterDropHandler();
+            CustomEntityDropHandler.RegisterDropHandler();
             SaveSearchGroupDropHandler.RegisterDropHandler();
             SaveSearchFolderDropHandler.RegisterDropHandler();
 

@@ -48,8 +48,8 @@ namespace Connectivity.Explorer.Document.Utils
         {
             // UNC paths are returned unchanged because plain concatenation would not give a valid
             // prefixed UNC path. Already prefixed paths are kept as they are, so the prefix is
-            // never doubled.
-            if (IsUnc(path) || path.StartsWith(longPathSpecifier))
+            // never doubled. A system without drive paths ('/' separators) has no such form.
+            if (IsUnc(path) || path.StartsWith(longPathSpecifier) || Path.DirectorySeparatorChar != '\\')
                 return path;
             return longPathSpecifier + path;
         }

@@ -33,10 +33,10 @@ namespace Connectivity.Explorer.Framework
     /// location's entries on the right, the tabs registered for the selected entry below, and menus built from the
     /// command configuration (main menu entries "Menu/Item") with the context menus the plug-in registered.
     /// </summary>
-    public class ExplorerForm : DevExpress.XtraEditors.XtraForm
+    public partial class ExplorerForm : DevExpress.XtraEditors.XtraForm
     {
         private readonly MenuStrip m_menu = new MenuStrip();
-        private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly TreeView m_tree;
         private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
         private readonly TabControl m_tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Panel m_viewHost = new Panel { Dock = DockStyle.Fill };
@@ -69,7 +69,7 @@ namespace Connectivity.Explorer.Framework
                 try { main.SplitterDistance = Math.Min(260, Math.Max(50, main.Width / 4)); right.SplitterDistance = Math.Max(50, right.Height * 3 / 5); }
                 catch (InvalidOperationException) { }
             };
-            main.Panel1.Controls.Add(m_tree);
+            main.Panel1.Controls.Add(BuildNavigationPane(out m_tree));
             m_viewHost.Controls.Add(m_list);
             right.Panel1.Controls.Add(m_viewHost);
             right.Panel2.Controls.Add(m_tabs);
@@ -88,6 +88,7 @@ namespace Connectivity.Explorer.Framework
             m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
             m_list.DoubleClick += (s, e) => RunDefaultCommand();
             KeyDown += OnKeyDownShell;
+            HookNavigation();
         }
 
         public NavigationControl NavigationControl { get; }
@@ -335,6 +336,7 @@ namespace Connectivity.Explorer.Framework
         public bool SelectInTree(IExplorerObject obj)
         {
             if (obj == null) return false;
+            if (!(obj is IExplorerTreenode) && SelectInFolder(obj)) return true;
             TreeNode n = FindNode(m_tree.Nodes, obj);
             if (n == null && obj is IExplorerTreenode tn)
             {

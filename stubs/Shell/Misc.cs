@@ -355,7 +355,11 @@ namespace Connectivity.Explorer.Framework
         public bool RightClick { get; }
     }
 
-    public interface IXtraExplorerDropHandler : IExplorerDropHandler { }
+    /// <summary>A drop handler that shows its own menu over the control the host gives it.</summary>
+    public interface IXtraExplorerDropHandler : IExplorerDropHandler
+    {
+        Control HostControl { get; set; }
+    }
 
     /// <summary>Where a view shows: a folder, a custom object master, the trash bin, ...</summary>
     public class LocationContext
@@ -637,14 +641,13 @@ namespace Connectivity.Explorer.Framework
             public LocationContext ViewContext { get; set; }
             public void RefreshState() { (Container as IExplorerObject)?.RefreshState(); }
 
-            /// <summary>Shows the shortcut's folder in the main window and selects its target there.</summary>
             /// <summary>Shows the shortcut's folder in the main window and selects its target there; false when neither could be shown.</summary>
             public bool Select(SetSelectionCallback callback, bool openTarget = false)
             {
                 ExplorerForm form = ExplorerApp.Application?.ExplorerForm;
                 if (Container is IExplorerObject c) form?.NavigationControl.SetSelection(c, null);
                 IExplorerObject t = Target as IExplorerObject;
-                if (t != null) (form?.ViewControl as IExplorerControl)?.SetSelection(t, null);
+                if (t != null && !(form?.SelectInFolder(t) ?? false)) (form?.ViewControl as IExplorerControl)?.SetSelection(t, null);
                 bool ok = t != null || Container != null;
                 callback?.Invoke(ok);
                 return ok;
@@ -699,6 +702,7 @@ namespace Connectivity.Explorer.Framework
         {
             Types = types;
             Controls.Add(m_list);
+            m_list.Click += OnClick;
             ExplorerApp.ShortcutMgr.Changed += (s, e) => Reload();
             Reload();
         }
@@ -710,10 +714,29 @@ namespace Connectivity.Explorer.Framework
         public static DialogResult DisplayShortcutDeletedPrompt()
             => MessageBox.Show(ExplorerApp.Application?.ExplorerForm, "The shortcut's target no longer exists. Delete the shortcut?", "Shortcut", MessageBoxButtons.YesNo);
 
+        /// <summary>The shortcuts to objects of the control's types, shared ones marked.</summary>
         private void Reload()
         {
             m_list.Items.Clear();
-            foreach (ShortcutMgr.ShortcutNode n in ExplorerApp.ShortcutMgr.Root.Children) m_list.Items.Add(n.Name ?? "");
+            foreach (ShortcutMgr.Shortcut sc in ExplorerApp.ShortcutMgr.Root.Children.Select(n => n.Shortcut).Where(sc => sc != null && Types.Any(t => t.IsInstanceOfType(sc.Container))))
+                m_list.Items.Add(new ListItem(sc, sc.IsDistributed ? sc.Name + " (shared)" : sc.Name));
+        }
+
+        /// <summary>Clicking a shortcut shows its folder and selects its target.</summary>
+        private void OnClick(object sender, EventArgs e)
+        {
+            if (!(m_list.SelectedItem is ListItem item)) return;
+            ShortcutData data = new ShortcutData(ExplorerApp.ShortcutMgr.Root, item.Shortcut);
+            if (SelectShortcut is Action<ShortcutData> select) select(data);
+            else item.Shortcut.Select(null);
+        }
+
+        private class ListItem
+        {
+            public ListItem(ShortcutMgr.Shortcut shortcut, string text) { Shortcut = shortcut; Text = text; }
+            public ShortcutMgr.Shortcut Shortcut { get; }
+            public string Text { get; }
+            public override string ToString() => Text;
         }
     }
 

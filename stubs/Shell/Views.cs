@@ -230,17 +230,33 @@ namespace Connectivity.Explorer.Framework
         public List<ViewStyleManager.ViewStyleDefinition> ChangedViews { get; }
     }
 
-    /// <summary>The navigation bar: groups with panels (a tree, shortcuts).</summary>
+    /// <summary>The navigation bar: one page per group, its panels (a tree, shortcuts) stacked with their captions.</summary>
     public class ExplorerNavBarControl : UserControl
     {
+        private readonly TabControl m_pages = new TabControl { Dock = DockStyle.Fill, Alignment = TabAlignment.Bottom };
+
+        public ExplorerNavBarControl() { Controls.Add(m_pages); }
+
         public class Group
         {
-            public Group(string id, string caption, Func<Image> image) { Id = id; Caption = caption; Image = image; }
+            public Group(string id, string caption, Func<Image> image) { Id = id; Caption = caption; Image = image; Page = new TabPage(caption) { Name = id }; }
             public string Id { get; }
             public string Caption { get; }
             public Func<Image> Image { get; }
+            public TabPage Page { get; }
             public List<Tuple<string, Control, string>> Panels { get; } = new List<Tuple<string, Control, string>>();
-            public void AddPanel(string id, Control control, string caption, int height, int minHeight) => Panels.Add(Tuple.Create(id, control, caption));
+
+            /// <summary>A panel of all the height (int.MaxValue) fills what the fixed-height ones below it leave.</summary>
+            public void AddPanel(string id, Control control, string caption, int height, int minHeight)
+            {
+                Panels.Add(Tuple.Create(id, control, caption));
+                Panel panel = new Panel { Name = id, Dock = height == int.MaxValue ? DockStyle.Fill : DockStyle.Bottom, Height = Math.Max(height == int.MaxValue ? 0 : height, minHeight) };
+                control.Dock = DockStyle.Fill;
+                panel.Controls.Add(control);
+                if (!string.IsNullOrEmpty(caption)) panel.Controls.Add(new Label { Text = caption, Dock = DockStyle.Top, Height = 20, TextAlign = ContentAlignment.MiddleLeft });
+                Page.Controls.Add(panel);
+                if (panel.Dock == DockStyle.Fill) panel.BringToFront();
+            }
         }
 
         public List<Group> Groups { get; } = new List<Group>();
@@ -249,6 +265,7 @@ namespace Connectivity.Explorer.Framework
         {
             Group g = new Group(id, caption, image);
             Groups.Add(g);
+            m_pages.TabPages.Add(g.Page);
             return g;
         }
     }
@@ -263,7 +280,8 @@ namespace Connectivity.Explorer.Framework
             Provider = provider;
             Controls.Add(m_tree);
             m_tree.BeforeExpand += (s, e) => ExplorerTreeViewHelper.FillChildren(e.Node);
-            Load += (s, e) => RefreshControl();
+            // A tree the main window already filled keeps its nodes.
+            Load += (s, e) => { if (m_tree.Nodes.Count == 0) RefreshControl(); };
         }
 
         public ITreenodeProvider Provider { get; }

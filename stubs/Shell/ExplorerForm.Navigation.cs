@@ -1,0 +1,117 @@
+// Stand-in for the host explorer shell: the main window's navigation pane (the plug-in's navigation bar), in-place rename of tree nodes, drag and drop, and going to an object's folder.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Connectivity.Explorer.Framework
+{
+    public partial class ExplorerForm
+    {
+        private TreeNode m_commandRenameNode;
+
+        /// <summary>
+        /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar(ExplorerNavBarControl)
+        /// (its group's tree and shortcuts); the bar's first tree is the window's navigation tree. Without one the pane is a plain tree.
+        /// </summary>
+        private Control BuildNavigationPane(out TreeView tree)
+        {
+            ExplorerNavBarControl bar = new ExplorerNavBarControl { Dock = DockStyle.Fill };
+            foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod("InitializeNavBar", new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
+                init.Invoke(null, new object[] { bar });
+            tree = bar.Groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().FirstOrDefault()?.Tree;
+            if (tree != null) return bar;
+            tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+            return tree;
+        }
+
+        /// <summary>The tree's in-place rename (F2 or a second click) and dragging and dropping on the tree and the list.</summary>
+        private void HookNavigation()
+        {
+            m_tree.LabelEdit = true;
+            m_tree.KeyDown += (s, e) => { if (e.KeyCode == Keys.F2 && m_tree.SelectedNode != null) { e.Handled = true; BeginRename(m_tree.SelectedNode); } };
+            m_tree.BeforeLabelEdit += (s, e) => e.CancelEdit = e.Node != m_commandRenameNode && RenameTarget(e.Node) == null;
+            m_tree.AfterLabelEdit += OnTreeLabelEdited;
+
+            m_tree.AllowDrop = m_list.AllowDrop = true;
+            m_tree.ItemDrag += (s, e) => StartDrag(m_tree, TreeSelection.GetSingleSelection(), new ArrayList { (e.Item as TreeNode)?.Tag }, e.Button);
+            m_list.ItemDrag += (s, e) => StartDrag(m_list, m_tree.SelectedNode?.Tag as IExplorerObject, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
+            m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
+            m_list.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_list, e.X, e.Y), e);
+            m_tree.DragDrop += (s, e) => Drop(DropTargetAt(m_tree, e.X, e.Y), e.Data, e.Effect, (e.KeyState & 2) != 0);
+            m_list.DragDrop += (s, e) => Drop(DropTargetAt(m_list, e.X, e.Y), e.Data, e.Effect, (e.KeyState & 2) != 0);
+        }
+
+        private static IExplorerTreeViewCommands RenameTarget(TreeNode node)
+        {
+            int location = 0;
+            bool beginGroup = false;
+            return node?.Tag is IExplorerTreeViewCommands c && c.HasCommand(Connectivity.Proxies.Utils.TreeOperation.RENAME, ref location, ref beginGroup) ? c : null;
+        }
+
+        /// <summary>F2 on a tree node: the rename command of the command definitions edits it in place when it is enabled for the node, else the node edits as on a second click.</summary>
+        public void BeginRename(TreeNode node)
+        {
+            m_tree.SelectedNode = node;
+            m_commandRenameNode = node;
+            if (RunCommand("Document.RenameFolder") && node.IsEditing) return;
+            m_commandRenameNode = null;
+            if (RenameTarget(node) != null) node.BeginEdit();
+        }
+
+        /// <summary>A finished edit the rename command did not start goes to the node's tree commands (RENAME); the tree then shows the server's names.</summary>
+        private void OnTreeLabelEdited(object sender, NodeLabelEditEventArgs e)
+        {
+            bool byCommand = e.Node == m_commandRenameNode;
+            m_commandRenameNode = null;
+            if (e.Label == null || e.Label == e.Node.Text) return;
+            if (!byCommand) e.CancelEdit = !(RenameTarget(e.Node)?.ExecuteCommand(Connectivity.Proxies.Utils.TreeOperation.RENAME, new object[] { e.Label.Trim() }) ?? false);
+            TreeNode node = e.Node;
+            BeginInvoke((MethodInvoker)(() => { if (node.TreeView != null) m_selectedPath = node.FullPath; RefreshAll(); }));
+        }
+
+        /// <summary>Drags the selected objects that allow it, as the shell's own data format (source location, selections).</summary>
+        private void StartDrag(Control source, IExplorerObject location, IList selections, MouseButtons button)
+        {
+            ArrayList dragged = new ArrayList(selections.OfType<IDragDropExplorerObject>().Where(d => d.DragSource).ToList());
+            if (dragged.Count == 0) return;
+            DataObject data = new DataObject("VaultDataFormat", new VaultDataFormat(source == m_tree ? (IExplorerObject)dragged[0] : location, dragged, source, button == MouseButtons.Right));
+            source.DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
+        }
+
+        /// <summary>The object under the point (screen coordinates): a tree node's, a list entry's, else the location the list shows.</summary>
+        private IExplorerObject DropTargetAt(Control target, int x, int y)
+        {
+            System.Drawing.Point p = target.PointToClient(new System.Drawing.Point(x, y));
+            if (target == m_tree) return m_tree.GetNodeAt(p)?.Tag as IExplorerObject;
+            return (m_list.GetItemAt(p.X, p.Y)?.Tag ?? m_tree.SelectedNode?.Tag) as IExplorerObject;
+        }
+
+        private static IExplorerDropHandler DropHandlerOf(IExplorerObject target)
+            => (target as IDragDropExplorerObject)?.DropHandler ?? (target as IExplorerTreenode)?.DropHandler;
+
+        private static DragDropEffects CanDrop(IExplorerObject target, DragEventArgs e)
+        {
+            IExplorerDropHandler handler = DropHandlerOf(target);
+            if (handler == null) return DragDropEffects.None;
+            return handler.CanDrop(e.Data, out DragDropEffects allowed) & e.AllowedEffect;
+        }
+
+        /// <summary>Hands the dropped data to the target object's drop handler (a right-button drop asks it for its menu); false when it takes none.</summary>
+        public bool Drop(IExplorerObject target, IDataObject data, DragDropEffects effect, bool showMenu)
+        {
+            IExplorerDropHandler handler = DropHandlerOf(target);
+            if (handler == null || handler.CanDrop(data, out DragDropEffects allowed) == DragDropEffects.None) return false;
+            if (handler is IXtraExplorerDropHandler x) x.HostControl = this;
+            try { return handler.OnDrop(data, effect, new ExplorerSelectionContainer(new[] { target }), ref showMenu); }
+            catch (Exception ex) { Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(ex); return false; }
+        }
+
+        /// <summary>Go to a file (or its version): its folder is selected in the tree and the file in the folder's entries.</summary>
+        internal bool SelectInFolder(IExplorerObject obj)
+        {
+            if (!(obj.ContainedObject is Connectivity.Services.Document.File file) || !(file.ParentFolders(null).FirstOrDefault() is IExplorerTreenode folder)) return false;
+            return SelectInTree(folder) && SelectEntries(obj.Name).Objects.Count > 0;
+        }
+    }
+}
