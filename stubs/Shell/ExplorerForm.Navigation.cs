@@ -9,6 +9,7 @@ namespace Connectivity.Explorer.Framework
     public partial class ExplorerForm
     {
         private TreeNode m_commandRenameNode;
+        private DateTime m_dragEnded;
 
         /// <summary>
         /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar(ExplorerNavBarControl)
@@ -30,7 +31,8 @@ namespace Connectivity.Explorer.Framework
         {
             m_tree.LabelEdit = true;
             m_tree.KeyDown += (s, e) => { if (e.KeyCode == Keys.F2 && m_tree.SelectedNode != null) { e.Handled = true; BeginRename(m_tree.SelectedNode); } };
-            m_tree.BeforeLabelEdit += (s, e) => e.CancelEdit = e.Node != m_commandRenameNode && RenameTarget(e.Node) == null;
+            // A drag that starts on the selected node is no second click.
+            m_tree.BeforeLabelEdit += (s, e) => e.CancelEdit = e.Node != m_commandRenameNode && (RenameTarget(e.Node) == null || (DateTime.Now - m_dragEnded).TotalSeconds < 2);
             m_tree.AfterLabelEdit += OnTreeLabelEdited;
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
@@ -77,6 +79,7 @@ namespace Connectivity.Explorer.Framework
             if (dragged.Count == 0) return;
             DataObject data = new DataObject("VaultDataFormat", new VaultDataFormat(source == m_tree ? (IExplorerObject)dragged[0] : location, dragged, source, button == MouseButtons.Right));
             source.DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
+            m_dragEnded = DateTime.Now;
         }
 
         /// <summary>The object under the point (screen coordinates): a tree node's, a list entry's, else the location the list shows.</summary>
