@@ -36,7 +36,7 @@ namespace Connectivity.Explorer.Framework
             m_tree.AfterLabelEdit += OnTreeLabelEdited;
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
-            m_tree.ItemDrag += (s, e) => StartDrag(m_tree, TreeSelection.GetSingleSelection(), new ArrayList { (e.Item as TreeNode)?.Tag }, e.Button);
+            m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { (e.Item as TreeNode)?.Tag }, e.Button);
             m_list.ItemDrag += (s, e) => StartDrag(m_list, m_tree.SelectedNode?.Tag as IExplorerObject, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
             m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
             m_list.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_list, e.X, e.Y), e);
@@ -72,14 +72,9 @@ namespace Connectivity.Explorer.Framework
             BeginInvoke((MethodInvoker)(() => { if (node.TreeView != null) m_selectedPath = node.FullPath; RefreshAll(); }));
         }
 
-        /// <summary>Drags the selected objects that allow it, as the shell's own data format (source location, selections).</summary>
         private void StartDrag(Control source, IExplorerObject location, IList selections, MouseButtons button)
         {
-            ArrayList dragged = new ArrayList(selections.OfType<IDragDropExplorerObject>().Where(d => d.DragSource).ToList());
-            if (dragged.Count == 0) return;
-            DataObject data = new DataObject("VaultDataFormat", new VaultDataFormat(source == m_tree ? (IExplorerObject)dragged[0] : location, dragged, source, button == MouseButtons.Right));
-            source.DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
-            m_dragEnded = DateTime.Now;
+            if (VaultDataFormat.DoDragDrop(source, location, selections, button)) m_dragEnded = DateTime.Now;
         }
 
         /// <summary>The object under the point (screen coordinates): a tree node's, a list entry's, else the location the list shows.</summary>

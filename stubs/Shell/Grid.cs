@@ -249,7 +249,7 @@ namespace Connectivity.Explorer.Framework
         public void UnlockSelection() { }
         public void SetOverrideSelection(int rowHandle) { }
         public void ResetOverrideSelection() { }
-        public void EnableDragDrop(object target, object handler) { }
+        public virtual void EnableDragDrop(object target, object handler) { }
 
         protected void RaisePopulateComplete() => PopulateComplete?.Invoke(this, EventArgs.Empty);
         public void RequestDelete() => DeleteRequested?.Invoke(this, EventArgs.Empty);
@@ -317,6 +317,21 @@ namespace Connectivity.Explorer.Framework
                 ExplorerCommandContext ctx = ExplorerApp.Application?.ExplorerForm?.CreateContext() ?? new ExplorerCommandContext();
                 ctx.CurrentSelectionSet = new ExplorerSelectionContainer(GetSelectedObjects());
                 menu.BuildMenu(ctx).Show(GridControl, e.Location);
+            };
+        }
+
+        /// <summary>The grid takes drops (its owner handles them) and its selected rows drag from the target location in the shell's data format.</summary>
+        public override void EnableDragDrop(object target, object handler)
+        {
+            if (GridControl == null || GridControl.AllowDrop) return;
+            GridControl.AllowDrop = true;
+            Point down = Point.Empty;
+            GridControl.MouseDown += (s, e) => down = e.Location;
+            GridControl.MouseMove += (s, e) =>
+            {
+                if (e.Button == MouseButtons.None || down == Point.Empty || Math.Abs(e.X - down.X) + Math.Abs(e.Y - down.Y) < SystemInformation.DragSize.Width) return;
+                down = Point.Empty;
+                VaultDataFormat.DoDragDrop(GridControl, target as IExplorerObject, GetSelectedObjects(), e.Button);
             };
         }
 

@@ -353,6 +353,16 @@ namespace Connectivity.Explorer.Framework
         public IList Selections { get; }
         public Control SourceControl { get; }
         public bool RightClick { get; }
+
+        /// <summary>Drags the objects that allow it from the control (the tree's node is its own source, a view's is the location it shows); false when none does.</summary>
+        public static bool DoDragDrop(Control source, IExplorerObject location, IEnumerable selections, MouseButtons button)
+        {
+            ArrayList dragged = new ArrayList(selections.OfType<IDragDropExplorerObject>().Where(d => d.DragSource).ToList());
+            if (dragged.Count == 0) return false;
+            source.DoDragDrop(new DataObject("VaultDataFormat", new VaultDataFormat(location ?? (IExplorerObject)dragged[0], dragged, source, button == MouseButtons.Right)),
+                DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
+            return true;
+        }
     }
 
     /// <summary>A drop handler that shows its own menu over the control the host gives it.</summary>
