@@ -7,10 +7,11 @@ using File = Connectivity.Services.Document.File;
 namespace Connectivity.Explorer.Document
 {
     /// <summary>
-    /// A vault file as the explorer lists, selects and drops onto it. Two objects for the same
+    /// A vault file as the explorer lists, selects and drops onto it: the DocFile of the wrapped
+    /// file, so code that reads the selection as a File gets it too. Two objects for the same
     /// file master are equal, whichever version each one holds.
     /// </summary>
-    public class FileExplorerObject : IDragDropExplorerObject
+    public class FileExplorerObject : DocFile, IDragDropExplorerObject
     {
         /// <summary>
         /// Builds the drop target of a file; FileDropHandler.RegisterDropHandler sets it. While it
@@ -21,7 +22,7 @@ namespace Connectivity.Explorer.Document
         private File m_file;
         private IExplorerDropHandler m_dropHandler;
 
-        public FileExplorerObject(File file)
+        public FileExplorerObject(File file) : base(file?.ServerState, file?.FileService)
         {
             if (file == null)
                 throw new ArgumentNullException("file");
@@ -41,7 +42,7 @@ namespace Connectivity.Explorer.Document
 
         #region IExplorerObject Members
 
-        public string Name
+        public new string Name
         {
             get
             {
@@ -72,7 +73,10 @@ namespace Connectivity.Explorer.Document
         {
             File latest = RequestWrapper.GetLatestFileRequestWrapper(m_file);
             if (latest != null)
+            {
                 m_file = latest;
+                ResetServerState(latest);
+            }
         }
 
         #endregion

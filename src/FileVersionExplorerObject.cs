@@ -7,13 +7,14 @@ namespace Connectivity.Explorer.Document
 {
     /// <summary>
     /// One version of a vault file as the explorer lists and selects it (history, uses, where
-    /// used and attachment lists). Two objects for the same version are equal.
+    /// used and attachment lists): the DocFileVersion of the wrapped version, so code that reads
+    /// the selection as a FileVersion gets it too. Two objects for the same version are equal.
     /// </summary>
-    public class FileVersionExplorerObject : IExplorerObject
+    public class FileVersionExplorerObject : DocFileVersion, IExplorerObject
     {
         private FileVersion m_fileVersion;
 
-        public FileVersionExplorerObject(FileVersion fileVersion)
+        public FileVersionExplorerObject(FileVersion fileVersion) : base(fileVersion?.ServerState, fileVersion?.FileService)
         {
             if (fileVersion == null)
                 throw new ArgumentNullException("fileVersion");
@@ -27,7 +28,7 @@ namespace Connectivity.Explorer.Document
 
         #region IExplorerObject Members
 
-        public string Name
+        public new string Name
         {
             get
             {
@@ -57,7 +58,10 @@ namespace Connectivity.Explorer.Document
         {
             FileVersion match = RequestWrapper.GetFileVersionRequestWrapper(m_fileVersion.File, m_fileVersion.VersionNumber);
             if (match != null)
+            {
                 m_fileVersion = match;
+                RefreshState(match);
+            }
         }
 
         #endregion

@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("added content", Text(added.Latest));
         }
 
-        [Fact(Skip = "Job not working yet: check-out reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
         public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
         {
             FolderRec folder = Shell.NewFolder("checkout");
@@ -124,7 +124,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains(file.Latest.Id, label.VersionIds);
         }
 
-        [Fact(Skip = "Job not working yet: get latest reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
         public void GetLatestVersion_LatestContentLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("getlatest");
@@ -199,18 +199,17 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.NotEqual(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
         }
 
-        [Fact(Skip = "Job not working yet: the server stand-in refuses archiving (no entitlement) while the command stays enabled")]
-        public void Archive_ConfirmedFileIsMarkedForArchive()
+        [Fact]
+        public void Archive_IsHiddenWhileTheServerRefusesArchiving()
         {
             FolderRec folder = Shell.NewFolder("archive");
-            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            Shell.NewFile(folder, "part.txt", "x");
             Shell.Select(PathOf(folder), "part.txt");
-            Shell.AnswerMessage("Yes");
-            Shell.Command("Document.ArchiveFile");
-            Assert.Equal((int)Connectivity.Explorer.Foundation.ArchiveStatus.ARCHIVE_CANDIDATE, file.ArchiveStatus);
+            Assert.False(Shell.State("Document.ArchiveFile").Visible);
+            Assert.True(Shell.State("Document.CheckOut").Visible);
         }
 
-        [Fact(Skip = "Job not working yet: unlock reads Doc objects from the selection, the folder list gives file explorer objects")]
+        [Fact]
         public void Unlock_LockedFileIsUnlocked()
         {
             FolderRec folder = Shell.NewFolder("unlock");

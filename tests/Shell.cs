@@ -208,8 +208,22 @@ namespace Connectivity.Explorer.Document.Tests
                 ExplorerCommandContext context = Form.CreateContext();
                 ExplorerCommand handler = command.GetHandler(context.CurrentSelectionSet);
                 Assert.True(handler != null, name + " has no handler: " + string.Join("; ", config.LoadErrors.Where(e => e.StartsWith(name + ":"))));
+                Assert.True(handler.Applies(context), name + " is not offered for the selection");
                 Assert.True(handler.Run(context), name + " is disabled for the selection");
             }, seconds);
+        }
+
+        /// <summary>The state the shell gives the named command's menu item for the window's selection.</summary>
+        public static ExplorerCommand.CommandState State(string name)
+        {
+            ExplorerCommand.CommandState state = new ExplorerCommand.CommandState();
+            Run(() =>
+            {
+                ExplorerCommandContext context = Form.CreateContext();
+                ExplorerCommand handler = ExplorerApp.Application.CommandConfiguration.FindCommand(name).GetHandler(context.CurrentSelectionSet);
+                if (handler.Applies(context)) handler.OnUpdate(context, ref state);
+            });
+            return state;
         }
 
         /// <summary>A new folder under the root, made on the server, for one test's data.</summary>

@@ -21,8 +21,8 @@ namespace Connectivity.Explorer.Framework
 
         public class CommandState
         {
-            public bool Enabled { get; set; } = true;
-            public bool Visible { get; set; } = true;
+            public bool Enabled { get; set; }
+            public bool Visible { get; set; }
             public bool Checked { get; set; }
         }
 
@@ -31,7 +31,8 @@ namespace Connectivity.Explorer.Framework
         /// <summary>Disable the command for design documents in the office edition.</summary>
         public bool DisableForDesignDocInVO { get; set; }
 
-        public virtual void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { }
+        /// <summary>A state starts hidden and disabled; a command that decides nothing of its own is shown and enabled.</summary>
+        public virtual void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Visible = commandState.Enabled = true; }
         public virtual void OnExecute(ExplorerCommandContext context) { }
         public virtual bool IsSupported(ExplorerSelectionSet selectionSet) => true;
 
@@ -40,6 +41,18 @@ namespace Connectivity.Explorer.Framework
         {
             var types = GetType().GetCustomAttributes(typeof(AssociatedObjectTypeAttribute), true).Cast<AssociatedObjectTypeAttribute>().Where(a => a.Type != null).ToList();
             return obj != null && (types.Count == 0 || types.Any(a => a.Type.IsInstanceOfType(obj)));
+        }
+
+        /// <summary>
+        /// Whether the host offers the command here: the navigation selection is of a type its [NavEnvironment] attributes name,
+        /// and every selected object is of a type its [AssociatedObjectType] attributes name (no attributes = anywhere).
+        /// </summary>
+        public bool Applies(ExplorerCommandContext context)
+        {
+            var nav = GetType().GetCustomAttributes(typeof(NavEnvironmentAttribute), true).Cast<NavEnvironmentAttribute>().Where(a => a.Type != null).ToList();
+            object navObject = context.NavSelectionSet?.Objects.Count > 0 ? context.NavSelectionSet.Objects[0] : null;
+            if (nav.Count > 0 && !nav.Any(a => a.Type.IsInstanceOfType(navObject))) return false;
+            return context.CurrentSelectionSet == null || context.CurrentSelectionSet.Objects.Cast<object>().All(o => IsSupported(o as IExplorerObject));
         }
 
         /// <summary>Runs the command against the main window's current selection.</summary>
@@ -387,7 +400,7 @@ namespace Connectivity.Explorer.Framework
             foreach (var item in m_items)
             {
                 ExplorerCommand handler = item.Item2.GetHandler(context.CurrentSelectionSet);
-                if (handler == null) continue;
+                if (handler == null || !handler.Applies(context)) continue;
                 ExplorerCommand.CommandState state = new ExplorerCommand.CommandState();
                 try { handler.OnUpdate(context, ref state); } catch (Exception) { state.Enabled = false; }
                 if (!state.Visible) continue;

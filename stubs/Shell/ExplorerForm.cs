@@ -199,8 +199,8 @@ namespace Connectivity.Explorer.Framework
                 if (!(i is ToolStripMenuItem mi) || !(mi.Tag is CommandConfiguration.Command c)) continue;
                 ExplorerCommand h = c.GetHandler(ctx.CurrentSelectionSet);
                 ExplorerCommand.CommandState st = new ExplorerCommand.CommandState();
-                if (h == null) st.Enabled = false;
-                else try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
+                if (h != null && h.Applies(ctx))
+                    try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
                 mi.Visible = st.Visible;
                 mi.Enabled = st.Enabled;
                 mi.Checked = st.Checked;

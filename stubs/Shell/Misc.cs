@@ -32,8 +32,9 @@ namespace Connectivity.Explorer.Framework
 
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s) => GetEntitiesFromSelectionSet(s, false);
 
+        /// <summary>The selected files, versions, folders and custom objects as entities (folders included whatever the flag: callers expand them).</summary>
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s, bool includeFolders)
-            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null && (includeFolders || !(e is Folder))).ToList();
+            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null).ToList();
 
         /// <summary>Files as they are now on the server (the selection may hold stale copies).</summary>
         public static List<File> RefreshFileListFromSelectionSet(ExplorerSelectionSet s)
