@@ -142,7 +142,7 @@ namespace DWFGenerator.DWFLibrary.Utils
 
     public class DesignModelOption : PublishOption
     {
-        public DesignModelOption() : base("DwfOptions.Inventor", "3D designs") { }
+        public DesignModelOption() : base("DwfOptions.DesignModel", "3D designs") { }
         public bool PublishAllSheets { get; set; } = true;
         public bool Enable3DPublishing { get; set; } = true;
         public int MaxDrawingSize { get; set; } = 100;

@@ -24,9 +24,9 @@ namespace Connectivity.Request.Document
         const string SettingKey = "DesignFileList";
         static readonly (string group, string[] exts)[] s_defaults =
         {
-            ("AutoCAD", new[] { "dwg", "dwt", "dws", "dxf" }),
-            ("Inventor", new[] { "iam", "idw", "ipn", "ipt", "ide", "dwg" }),
-            ("Revit", new[] { "rvt", "rfa", "rte" }),
+            ("Drawings", new[] { "dwg", "dwt", "dws", "dxf" }),
+            ("3D Designs", new[] { "iam", "idw", "ipn", "ipt", "ide", "dwg" }),
+            ("Building Models", new[] { "rvt", "rfa", "rte" }),
             ("Solid Models", new[] { "step", "stp", "iges", "igs", "sat" })
         };
 

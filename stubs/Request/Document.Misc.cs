@@ -26,12 +26,12 @@ namespace Connectivity.Request.Document.Shared.Utils
     public static class InventorApplicationLocations
     {
         /// <summary>The viewer option meaning "always use the read-only viewer".</summary>
-        public const string AlwaysInvRo = "Always use Inventor Read-only";
+        public const string AlwaysInvRo = "Always use the read-only viewer";
 
-        /// <summary>The viewer program named by the environment variable INVENTOR_VIEWER_PATH when it exists; empty when none is installed.</summary>
+        /// <summary>The viewer program named by the environment variable DESIGN_VIEWER_PATH when it exists; empty when none is installed.</summary>
         public static string GetInventorViewerPath()
         {
-            string p = Environment.GetEnvironmentVariable("INVENTOR_VIEWER_PATH");
+            string p = Environment.GetEnvironmentVariable("DESIGN_VIEWER_PATH");
             return !string.IsNullOrEmpty(p) && File.Exists(p) ? p : string.Empty;
         }
     }

@@ -192,7 +192,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections
     /// <summary>Supplies content-source property definitions from a file the user picks in the vault.</summary>
     public class VaultImportContentSourcePropDefProvider : global::Connectivity.Request.Document.Request.File.IImportContentSourcePropDefProvider
     {
-        public string MenuItemCaption => "Import from Vault file...";
+        public string MenuItemCaption => "Import from server file...";
 
         public bool SupportsContentSourceProvider(global::Connectivity.Request.Document.Request.File.ContentSourceProvider csProvider) => true;
 

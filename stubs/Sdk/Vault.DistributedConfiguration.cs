@@ -195,7 +195,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms.Interfaces
         }
     }
 
-    /// <summary>Request: downloads the AutoCAD block attribute configuration the server holds into the local settings folder.</summary>
+    /// <summary>Request: downloads the drawings' block attribute configuration the server holds into the local settings folder.</summary>
     public class DownloadAcadBlockAttributeConfiguration : global::Connectivity.Request.Foundation.IRequest
     {
         public const string SettingKey = "AcadBlockAttributeConfiguration";

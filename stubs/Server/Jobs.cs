@@ -30,12 +30,12 @@ namespace Connectivity.Services.Job
     public class PdfCreateJob : FileCreateJob
     {
         public PdfCreateJob() : this(null, 0, "") { }
-        public PdfCreateJob(string vault, long fileVersionId, string fileName) : base("Autodesk.Vault.PDF.Create", "PDF", vault, fileVersionId, fileName) { }
+        public PdfCreateJob(string vault, long fileVersionId, string fileName) : base("PDF.Create", "PDF", vault, fileVersionId, fileName) { }
     }
     public class StepCreateJob : FileCreateJob
     {
         public StepCreateJob() : this(null, 0, "") { }
-        public StepCreateJob(string vault, long fileVersionId, string fileName) : base("Autodesk.Vault.STEP.Create", "STEP", vault, fileVersionId, fileName) { }
+        public StepCreateJob(string vault, long fileVersionId, string fileName) : base("STEP.Create", "STEP", vault, fileVersionId, fileName) { }
     }
 
     /// <summary>One job parameter.</summary>
@@ -81,7 +81,7 @@ namespace Autodesk.Connectivity.JobProcessor.Extensibility
     /// <summary>The job that makes a design visualization (DWF) file of a file version.</summary>
     public class DwfCreateJob : global::Connectivity.Services.Job.FileCreateJob
     {
-        public DwfCreateJob(string vault, long fileVersionId, string fileName) : base("Autodesk.Vault.DWF.Create", "visualization file", vault, fileVersionId, fileName) { }
+        public DwfCreateJob(string vault, long fileVersionId, string fileName) : base("DWF.Create", "visualization file", vault, fileVersionId, fileName) { }
     }
 }
 

@@ -79,7 +79,7 @@ namespace Autodesk.Connectivity.WebServices
         /// <summary>Queues a viewer-translation job; there is no job processor, so the job stays queued.</summary>
         public bool QueueSVFGenerateJob(byte[] ticket, global::Connectivity.Shared.SVFExtractor.WmParam wmParam, bool asChild, bool isCoreAssembly)
         {
-            Store.AddJob("Autodesk.Vault.SVF.Create", "Create viewer parts", 10, new Dictionary<string, string> { { "FileVersionId", BitConverter.ToInt64(ticket, 0).ToString() } });
+            Store.AddJob("SVF.Create", "Create viewer parts", 10, new Dictionary<string, string> { { "FileVersionId", BitConverter.ToInt64(ticket, 0).ToString() } });
             return true;
         }
     }

@@ -155,7 +155,7 @@ namespace Connectivity.Explorer.Framework
         {
             string host = Stubs.Server.ServerStore.Instance.Host ?? "localhost";
             string vault = Stubs.Server.ServerStore.Instance.VaultName ?? "Vault";
-            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskTC/" + vault + "/" + entityClassId + "?id=" + id).ToArray();
+            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskDM/Services/EntityDataCommandRequest.aspx?Vault=" + vault + "&ObjectId=" + id + "&ObjectType=" + entityClassId + "&Command=Select").ToArray();
         }
 
         public static void GoToUrlObject(IExplorerObject obj) => ExplorerApp.Application?.ExplorerForm?.NavigationControl.SetSelection(obj, null);

@@ -62,7 +62,7 @@ namespace Connectivity.Application.VaultBase
 
     public static class VaultConnectionManager
     {
-        public enum VaultProducts { Basic, Workgroup, Professional, Manufacturing }
+        public enum VaultProducts { Workgroup, Manufacturing }
 
         public static class ServerFacilities
         {
