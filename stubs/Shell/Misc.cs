@@ -32,8 +32,9 @@ namespace Connectivity.Explorer.Framework
 
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s) => GetEntitiesFromSelectionSet(s, false);
 
+        /// <summary>The selected files, versions, folders and custom objects as entities (folders included whatever the flag: callers expand them).</summary>
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s, bool includeFolders)
-            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null && (includeFolders || !(e is Folder))).ToList();
+            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null).ToList();
 
         /// <summary>Files as they are now on the server (the selection may hold stale copies).</summary>
         public static List<File> RefreshFileListFromSelectionSet(ExplorerSelectionSet s)
@@ -155,7 +156,7 @@ namespace Connectivity.Explorer.Framework
         {
             string host = Stubs.Server.ServerStore.Instance.Host ?? "localhost";
             string vault = Stubs.Server.ServerStore.Instance.VaultName ?? "Vault";
-            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskTC/" + vault + "/" + entityClassId + "?id=" + id).ToArray();
+            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskDM/Services/EntityDataCommandRequest.aspx?Vault=" + vault + "&ObjectId=" + id + "&ObjectType=" + entityClassId + "&Command=Select").ToArray();
         }
 
         public static void GoToUrlObject(IExplorerObject obj) => ExplorerApp.Application?.ExplorerForm?.NavigationControl.SetSelection(obj, null);
