@@ -828,7 +828,10 @@ namespace DevExpress.XtraTreeList
                     var top = ColumnHeadersVisible ? ColumnHeadersHeight : 0;
                     if (RowCount > 0) { var last = GetRowDisplayRectangle(RowCount - 1, false); if (!last.IsEmpty) top = last.Bottom; else if (DisplayedRowCount(false) > 0) top = ClientSize.Height; }
                     var r = new Rectangle(0, top, ClientSize.Width, ClientSize.Height - top);
-                    if (r.Height > 0) CustomDrawEmptyArea(this, new CustomDrawEmptyAreaEventArgs(e.Graphics, r, Appearance.Empty));
+                    // An empty-area look without its own font draws in the tree's.
+                    var look = Appearance.Empty.Clone();
+                    if (look.Font == null) look.Font = Font;
+                    if (r.Height > 0) CustomDrawEmptyArea(this, new CustomDrawEmptyAreaEventArgs(e.Graphics, r, look));
                 }
             }
             finally { inPaint = false; }
