@@ -74,6 +74,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void GetCheckout_FolderFilesAreDownloadedAndCheckedOut()
+        {
+            FolderRec folder = Shell.NewFolder("getcheckout");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            FileRec top = Shell.NewFile(folder, "top.txt", "top"), part = Shell.NewFile(sub, "part.txt", "part");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("AcquireFilesDialog", f =>
+            {
+                System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+                All(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                Accept(f);
+            });
+            Shell.Command("Document.GetCheckout");
+            Assert.True(top.CheckedOut && part.CheckedOut);
+            Assert.Equal("part", File.ReadAllText(LocalPath(sub, "part.txt")));
+        }
+
+        [Fact]
         public void UndoCheckOut_CheckoutIsReleasedWithoutNewVersion()
         {
             FolderRec folder = Shell.NewFolder("undo");
