@@ -355,7 +355,7 @@ namespace ReferenceIdsGenerator
             public void Add(string restriction, string reason) => Add(new Connectivity.Request.Common.Currency.RestrictionReasonPair(restriction, reason));
         }
 
-        /// <summary>Sets a reference id on each dependency that has none (or a failed one), reporting progress from start to end (fractions of 1).</summary>
+        /// <summary>Sets a reference id on each dependency that has none (or a failed one) and on its link on the server, reporting progress from start to end (fractions of 1).</summary>
         public static void FillReferenceData(Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection connection,
             Dictionary<Connectivity.Services.Document.FileVersion, List<Connectivity.Services.Document.FileVersion.Dependency>> associations,
             double start, double end, MigrateRefIdsThreadData data)
@@ -370,6 +370,11 @@ namespace ReferenceIdsGenerator
                     {
                         if (dep.Child == null) throw new InvalidOperationException("The referenced file is missing.");
                         dep.RefId = Guid.NewGuid().ToString("N");
+                        // The server keeps the id on the parent's link to the child's file.
+                        var store = ServerStore.Instance;
+                        var link = store.ChildrenOf(dep.Parent.Id, false).FirstOrDefault(d => store.FileOfVersion(d.ChildVersionId).MasterId == dep.Child.MasterId)
+                            ?? throw new InvalidOperationException("The reference to " + dep.Child.Name + " is missing on the server.");
+                        link.Source = dep.RefId;
                     }
                     catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException)
                     {

@@ -114,7 +114,7 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
     }
 
     /// <summary>Makes the visualization file of a design file; registered handlers derive from it, this default packs the file with the visualization generator.</summary>
-    public class UpdateViewExtensionHandler
+    public class DesignUpdateViewHandler
     {
         public virtual bool CanUpdateView(FileVersion fileVersion) => fileVersion != null && !fileVersion.IsCloaked;
 
@@ -167,21 +167,26 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
         }
     }
 
+    /// <summary>The handler of a file that is not a design file (its extension is not on the design file list): the client packs it
+    /// the same way, a job cannot (the job queue reports such files).</summary>
+    public class UpdateViewExtensionHandler : DesignUpdateViewHandler { }
+
     public class UpdateViewContext
     {
-        public UpdateViewContext(string extension, string fileClass, UpdateViewExtensionHandler handler) { Extension = extension; FileClass = fileClass; Handler = handler; }
+        public UpdateViewContext(string extension, string fileClass, DesignUpdateViewHandler handler) { Extension = extension; FileClass = fileClass; Handler = handler; }
         public string Extension { get; }
         public string FileClass { get; }
-        public UpdateViewExtensionHandler Handler { get; }
+        public DesignUpdateViewHandler Handler { get; }
         public List<FileOperationRecord> Records { get; set; } = new List<FileOperationRecord>();
     }
 
-    /// <summary>The update-view context of a file type: the registered handler, else the default one.</summary>
+    /// <summary>The update-view context of a file type: the registered handler, else the default one of design files or of other files.</summary>
     public class GetUpdateViewContext : global::Connectivity.Request.Foundation.RequestBase<UpdateViewContext>
     {
         readonly string m_ext, m_class;
         public GetUpdateViewContext(Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection connection, string fileExtension, string fileClass) { m_ext = fileExtension; m_class = fileClass; }
-        protected override UpdateViewContext Run() => new UpdateViewContext(m_ext, m_class, ExtensionHandlers.Find<UpdateViewExtensionHandler>(m_ext) ?? new UpdateViewExtensionHandler());
+        protected override UpdateViewContext Run() => new UpdateViewContext(m_ext, m_class, ExtensionHandlers.Find<DesignUpdateViewHandler>(m_ext)
+            ?? (global::Connectivity.Request.Document.DesignFileListModel.Load().CheckedExtensions.Contains(m_ext.ToLowerInvariant()) ? new DesignUpdateViewHandler() : new UpdateViewExtensionHandler()));
     }
 
     // ---------- publish ----------
@@ -190,7 +195,7 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
     public class PublishExtensionHandler
     {
         public virtual bool CanPublish(FileVersion fileVersion, global::Connectivity.Request.Document.Request.ExtensionHandler.Publish.PublishFormatType format) => fileVersion != null && !fileVersion.IsCloaked;
-        public virtual IEnumerable<RestrictionReasonPair> GetRestrictions(FileVersion fileVersion) => new UpdateViewExtensionHandler().GetRestrictions(fileVersion, false, false, 0);
+        public virtual IEnumerable<RestrictionReasonPair> GetRestrictions(FileVersion fileVersion) => new DesignUpdateViewHandler().GetRestrictions(fileVersion, false, false, 0);
         public virtual global::Connectivity.Request.Document.Currency.ExtensionHandler.CreateDwfFileResult Publish(FileVersion fileVersion, string workingFolder, global::Connectivity.Request.Document.Request.ExtensionHandler.Publish.PublishFormatType format, bool supportsRevision, bool includeHidden)
         {
             Directory.CreateDirectory(workingFolder);
@@ -272,10 +277,19 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
         public bool HasDownloadException { get; set; }
     }
 
-    /// <summary>Shows files of a type; registered handlers derive from it. The default downloads the version and opens it with the program the system associates.</summary>
+    /// <summary>Shows files of a type; registered handlers derive from it. The default downloads the version for the plug-in's viewer launch:
+    /// drawings (.dwg) the legacy way, other design files in the design viewer; any other file is shown by the host's view handler (gateway
+    /// "document.view", with the "document.viewlauncher" handler), which downloads and starts it itself.</summary>
     public class ViewExtensionHandler
     {
-        public virtual ViewFileType ViewFileType => ViewFileType.Legacy;
+        readonly ViewFileType m_type = ViewFileType.Legacy;
+        public ViewExtensionHandler() { }
+        public ViewExtensionHandler(string fileName)
+        {
+            string ext = ExtensionHandlers.ExtensionOf(fileName).ToLowerInvariant();
+            m_type = ext == "dwg" ? ViewFileType.Legacy : global::Connectivity.Request.Document.DesignFileListModel.Load().CheckedExtensions.Contains(ext) ? ViewFileType.InvRo : ViewFileType.Specialized;
+        }
+        public virtual ViewFileType ViewFileType => m_type;
         public object ViewerApplication { get; private set; }
         public virtual void SetViewerApplication(object viewer) => ViewerApplication = viewer;
 
@@ -283,6 +297,16 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
         {
             if (fileVersion == null) throw new ArgumentNullException(nameof(fileVersion));
             var info = new ViewInfo { ViewFileType = ViewFileType, TempDirectory = directory };
+            if (ViewFileType == ViewFileType.InvRo) info.ViewerPath = global::Connectivity.Request.Document.Shared.Utils.InventorApplicationLocations.GetInventorViewerPath();
+            object[] Handlers(string gateway) => global::Connectivity.Explorer.Framework.ExplorerApp.Application?.ExtHandlerManager.GetCommandHandler(gateway, fileVersion.Name, fileVersion.FileClass.ToString()) ?? new object[0];
+            object viewer = ViewFileType == ViewFileType.Specialized ? Handlers("document.view").FirstOrDefault() : null;
+            if (viewer != null)
+            {
+                // The handler implements the plug-in's view interface, which the host knows by name only.
+                info.StartProcess = false;
+                viewer.GetType().GetInterface("IViewExtensionHandler").GetMethod("View").Invoke(viewer, new[] { fileVersion, Handlers("document.viewlauncher").FirstOrDefault() });
+                return info;
+            }
             try { Directory.CreateDirectory(directory); info.FileToView = ServerStore.Instance.Download(fileVersion.Id, directory); }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is Autodesk.Connectivity.WebServices.VaultServiceErrorException)
             { info.HasDownloadException = true; info.StartProcess = false; info.Message = ex.Message; }

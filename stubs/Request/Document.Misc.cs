@@ -38,8 +38,9 @@ namespace Connectivity.Request.Document.Shared.Utils
 
     public static class FileUtils
     {
-        /// <summary>The local paths (below the working folder) and server files of the versions a design document references (children) and/or is referenced by (parents).</summary>
-        public static Dictionary<string, Autodesk.Connectivity.WebServices.File> GetAssociatedDesignDocumentPaths(Connection connection, long masterId, long versionId, bool children, bool parents)
+        /// <summary>The local paths (below the working folder) and server files of the design documents that reference this one (its parents):
+        /// the latest versions referencing any version of the file, and/or those referencing this very version.</summary>
+        public static Dictionary<string, Autodesk.Connectivity.WebServices.File> GetAssociatedDesignDocumentPaths(Connection connection, long masterId, long versionId, bool ofFile, bool ofVersion)
         {
             var store = ServerStore.Instance;
             string root = store.GetSetting("WorkingFolder", Path.Combine(Path.GetTempPath(), "WorkingFolder"));
@@ -50,8 +51,8 @@ namespace Connectivity.Request.Document.Shared.Utils
                 string local = global::Connectivity.Request.Document.Currency.VirtualFolder.FromVirtualFilePath(serverPath).FormLocalPath(root);
                 result[local] = new Autodesk.Connectivity.WebServices.File(v);
             }
-            if (children) foreach (var d in store.ChildrenOf(versionId, false)) Add(store.GetVersion(d.ChildVersionId));
-            if (parents) foreach (var d in store.ParentsOf(versionId, false)) Add(store.GetVersion(d.ParentVersionId));
+            if (ofFile) foreach (var d in store.ParentsOfFile(masterId, false)) Add(store.GetVersion(d.ParentVersionId));
+            if (ofVersion) foreach (var d in store.ParentsOf(versionId, false)) Add(store.GetVersion(d.ParentVersionId));
             return result;
         }
     }

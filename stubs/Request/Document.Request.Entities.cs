@@ -188,10 +188,7 @@ namespace Connectivity.Request.Document.Request.TrashBin
             var restored = new List<Folder>();
             foreach (Folder f in m_folders)
             {
-                Store.RestoreFolder(f.Id);
-                if (m_contents)
-                    foreach (FolderRec sub in new[] { Store.GetFolder(f.Id) }.Concat(Store.DescendantFolders(f.Id)))
-                        foreach (FileRec file in Store.FilesInFolder(sub.Id, true).Where(x => x.Deleted)) Store.RestoreFile(file.MasterId);
+                Store.RestoreFolder(f.Id, m_contents);
                 restored.Add(Wrap.Folder(f.Id));
             }
             return restored;

@@ -42,6 +42,7 @@ namespace Connectivity.Request.Document.Request.ExtensionHandler.CommandValidato
         public ValidateAddFile(Connection connection, FileClassification fileClass, string localPath, string virtualPath) { m_localPath = localPath; m_virtualPath = virtualPath; }
         protected override RequestResult Run()
         {
+            if (Directory.Exists(m_localPath)) return new RequestResult { Validate = true };
             if (!System.IO.File.Exists(m_localPath)) return new RequestResult { ShortResultMessage = "Missing", LongResultMessage = m_localPath + " does not exist." };
             string ext = Path.GetExtension(m_localPath).TrimStart('.').ToLowerInvariant();
             if (ServerStore.Instance.GetSetting("BlockExplorerDesignFileCheckin", "false") == "true" && global::Connectivity.Request.Document.DesignFileListModel.Load().CheckedExtensions.Contains(ext))

@@ -523,7 +523,7 @@ namespace Connectivity.Request.Document.Request.ExtensionHandler.View
     {
         readonly string m_name, m_class;
         public GetViewContext(Connection connection, string fileName, string fileClass) { m_name = fileName; m_class = fileClass; }
-        protected override ViewContext Run() => new ViewContext(m_name, m_class, ExtensionHandlers.Find<ViewExtensionHandler>(m_name) ?? new ViewExtensionHandler());
+        protected override ViewContext Run() => new ViewContext(m_name, m_class, ExtensionHandlers.Find<ViewExtensionHandler>(m_name) ?? new ViewExtensionHandler(m_name));
     }
 
     public class GetViewInfo : RequestBase<ViewInfo>

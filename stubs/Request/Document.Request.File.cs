@@ -347,7 +347,8 @@ namespace Connectivity.Request.Document.Request.File
     {
         readonly List<File> m_files;
         public GetDesignVisualizationAttachments(Connection connection, List<File> files) { m_files = files ?? new List<File>(); }
-        protected override List<FileVersion> Run() => m_files.Select(f => Viz.Of(f.Id)).Where(v => v != null).Select(Wrap.Version).ToList();
+        /// <summary>One entry a file: its visualization attachment, null where it has none.</summary>
+        protected override List<FileVersion> Run() => m_files.Select(f => Viz.Of(f.Id)).Select(Wrap.Version).ToList();
     }
 
     public class GetAssociatedDWFFileVersion : RequestBase<FileVersion>

@@ -467,7 +467,8 @@ namespace Connectivity.Services.Document
         public RevisionInfo RevisionInfo => new RevisionInfo { IsTipVersionOfCurrentRevision = Rec.VersionNumber == m_state.MaxCkInVerNum, IsTipVersionOfTipRevision = Rec.VersionNumber == m_state.MaxCkInVerNum };
         public LifecycleInfo LifecycleInfo => new LifecycleInfo();
         public Connectivity.Request.Foundation.Currency.LinkInfo LinkInfo { get; set; }
-        public DesignVisualizationAttachmentStatus FileAttachmentStatus => ServerStore.Instance.VizStatus.TryGetValue(Rec.Id, out var s) ? (DesignVisualizationAttachmentStatus)s : DesignVisualizationAttachmentStatus.None;
+        public DesignVisualizationAttachmentStatus FileAttachmentStatus => ServerStore.Instance.VizStatus.TryGetValue(Rec.Id, out var s) ? (DesignVisualizationAttachmentStatus)s
+            : global::Connectivity.Request.Document.Request.File.Viz.Of(Rec.Id) == null ? DesignVisualizationAttachmentStatus.Absent : DesignVisualizationAttachmentStatus.None;
         File m_file;
         /// <summary>The file of this version (its latest state unless a File was set).</summary>
         public virtual File File { get => m_file ?? Factory.Current.CreateFile(ServerStore.Instance.GetFile(m_state.MasterId), m_fileService); set => m_file = value; }

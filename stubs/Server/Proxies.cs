@@ -88,11 +88,11 @@ namespace Connectivity.Proxies.Document
             masterIds.Select(id => new global::Autodesk.Connectivity.WebServices.FileArray(Store.GetFile(id).Versions.Select(v => new global::Autodesk.Connectivity.WebServices.File(v)).ToArray())).ToArray();
         public global::Autodesk.Connectivity.WebServices.ByteArray[] GetDownloadTicketsByFileIds(VConn connection, long[] fileIds) =>
             fileIds.Select(id => new global::Autodesk.Connectivity.WebServices.ByteArray { VersionId = id, Bytes = BitConverter.GetBytes(id) }).ToArray();
-        /// <summary>Archiving needs an entitlement this server never has: it marks nothing and refuses (303).</summary>
+        /// <summary>Archiving needs an entitlement this server never has: archiving and cancelling it mark nothing and refuse (303).</summary>
         public void ArchiveFilesVersionsByMasterIds(VConn connection, long[] masterIds) => RefuseArchive();
-        public void RestoreArchiveCandidateFilesByMasterIds(VConn connection, long[] masterIds) { foreach (var id in masterIds) { Store.GetFile(id).ArchiveStatus = 0; Store.RaiseChanged("File", id); } }
+        public void RestoreArchiveCandidateFilesByMasterIds(VConn connection, long[] masterIds) { RefuseArchive(); foreach (var id in masterIds) { Store.GetFile(id).ArchiveStatus = 0; Store.RaiseChanged("File", id); } }
         public void ArchiveFolders(VConn connection, long[] folderIds) => RefuseArchive();
-        public void RestoreArchiveCandidateFolders(VConn connection, long[] folderIds) { foreach (var id in folderIds) { Store.GetFolder(id).ArchiveStatus = 0; Store.RaiseChanged("Folder", id); } }
+        public void RestoreArchiveCandidateFolders(VConn connection, long[] folderIds) { RefuseArchive(); foreach (var id in folderIds) { Store.GetFolder(id).ArchiveStatus = 0; Store.RaiseChanged("Folder", id); } }
         static void RefuseArchive()
         {
             if (!Store.IsEntitled("Archive")) throw ServerStore.Error(ErrorCodes.NoPermission, "Archiving is not available on this server.");

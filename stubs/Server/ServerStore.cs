@@ -106,6 +106,8 @@ namespace Stubs.Server
         public static readonly ServerStore Instance = new ServerStore();
         /// <summary>Environment variable (or app setting) naming a local folder loaded as initial content.</summary>
         public const string ContentSetting = "DOCSERVER_CONTENT";
+        /// <summary>The text file in the content folder's top that states which file uses which and the custom-object classes (see LoadRelations).</summary>
+        public const string RelationsFile = "_relations.txt";
 
         long m_nextId = 1;
         public readonly object Sync = new object();
@@ -152,7 +154,7 @@ namespace Stubs.Server
             Settings["EnforceUniqueFileNames"] = "false";
             string content = Environment.GetEnvironmentVariable(ContentSetting);
             try { if (string.IsNullOrEmpty(content)) content = ConfigurationManager.AppSettings[ContentSetting]; } catch { }
-            if (!string.IsNullOrEmpty(content) && Directory.Exists(content)) LoadTree(content, Root.Id);
+            if (!string.IsNullOrEmpty(content) && Directory.Exists(content)) { LoadTree(content, Root.Id); LoadRelations(Path.Combine(content, RelationsFile)); }
         }
 
         public long NewId() { lock (Sync) return m_nextId++; }
@@ -164,7 +166,33 @@ namespace Stubs.Server
         {
             foreach (string d in Directory.GetDirectories(localDir)) LoadTree(d, AddFolder(folderId, Path.GetFileName(d), false).Id);
             foreach (string f in Directory.GetFiles(localDir))
-                AddFile(folderId, Path.GetFileName(f), System.IO.File.ReadAllBytes(f), "", FileClassification.None, false, f);
+                if (folderId != Root.Id || Path.GetFileName(f) != RelationsFile) AddFile(folderId, Path.GetFileName(f), System.IO.File.ReadAllBytes(f), "", FileClassification.None, false, f);
+        }
+
+        /// <summary>Reads the relations file, one statement a line ('#' starts a comment; paths below the content folder, '/' between folders):
+        /// "A/assembly.iam uses A/part1.ipt, A/part2.ipt" makes the file's latest version use the others' (links without reference ids, as
+        /// older data has); "class Machine: M-100, M-200" makes a custom-object class with those objects. A line naming a missing file is reported and skipped.</summary>
+        public void LoadRelations(string path)
+        {
+            if (!System.IO.File.Exists(path)) return;
+            foreach (string raw in System.IO.File.ReadAllLines(path))
+            {
+                string line = raw.Split('#')[0].Trim();
+                string[] uses = line.Split(new[] { " uses " }, 2, StringSplitOptions.None);
+                string[] Items(string list) => list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
+                if (line.StartsWith("class ") && line.Contains(":"))
+                {
+                    var c = AddEntityClass(line.Substring(6, line.IndexOf(':') - 6).Trim(), null, null);
+                    foreach (string o in Items(line.Substring(line.IndexOf(':') + 1))) AddCustomEntity(c.Id, o);
+                }
+                else if (uses.Length == 2)
+                {
+                    var files = new[] { uses[0] }.Concat(Items(uses[1])).Select(p => FindFileByPath("$/" + p.Trim().Trim('/'))).ToList();
+                    if (files.Contains(null)) Console.Error.WriteLine(RelationsFile + ": no such file in \"" + line + "\"");
+                    else foreach (var child in files.Skip(1)) AddDependency(files[0].Latest.Id, child.Latest.Id, null, false);
+                }
+                else if (line.Length > 0) Console.Error.WriteLine(RelationsFile + ": not understood: " + line);
+            }
         }
 
         // ---------------- folders ----------------
@@ -253,15 +281,19 @@ namespace Stubs.Server
             f.Deleted = true; f.DeleteDate = DateTime.Now; f.DeleteUser = CurrentUser.Name;
             RaiseChanged("Folder", id);
         } }
-        public void RestoreFolder(long id)
+        /// <summary>Takes a folder (and its deleted parents) out of the trash bin; its trashed subfolders and files too when withContents.</summary>
+        public void RestoreFolder(long id, bool withContents = false)
         { lock (Sync)
         {
             var f = GetFolder(id);
             var parent = GetFolder(f.ParentId);
             if (parent.Deleted) RestoreFolder(parent.Id);
             f.Deleted = false;
-            foreach (var c in Folders.Values.Where(c => c.ParentId == id && c.Deleted).ToList()) RestoreFolder(c.Id);
-            foreach (var file in Files.Values.Where(c => c.FolderId == id && c.Deleted)) file.Deleted = false;
+            if (withContents)
+            {
+                foreach (var c in Folders.Values.Where(c => c.ParentId == id && c.Deleted).ToList()) RestoreFolder(c.Id, true);
+                foreach (var file in Files.Values.Where(c => c.FolderId == id && c.Deleted)) file.Deleted = false;
+            }
             RaiseChanged("Folder", id);
         } }
         public void PurgeFolder(long id)

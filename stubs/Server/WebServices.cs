@@ -97,7 +97,7 @@ namespace Autodesk.Connectivity.WebServices
         public long MasterId => Rec.MasterId;
         public string Name => Rec.Name;
         public int VerNum => Rec.VersionNumber;
-        public string VerName => Rec.VersionNumber.ToString();
+        public string VerName => Rec.Name;
         public int MaxCkInVerNum => Master?.Latest.VersionNumber ?? Rec.VersionNumber;
         public FileClassification FileClass => Rec.FileClass;
         public long FileSize => Rec.Content.LongLength;
