@@ -150,14 +150,14 @@ namespace Connectivity.Explorer.Document
         {
             set
             {
-                // Copies the typed list into an untyped ArrayList for ModelData; the file totals
-                // are recomputed right after, so the status bar matches the new list. Null (as a
+                // Copies the typed list into an untyped ArrayList for ModelData; the local paths
+                // and file totals are recomputed right after, so the view matches the new list. Null (as a
                 // designer resource gives) leaves the view empty.
                 ArrayList modelList = new ArrayList(value == null ? 0 : value.Count);
                 if (value != null)
                     foreach (VaultHierarchyItem item in value) modelList.Add(item);
-                m_localPaths.Clear();
                 ModelData = modelList;
+                RefreshLocalPaths();
                 SetStatusText(GetFileTotalsLabelString());
             }
         }

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs that rest on the server's and the request layer's answers: links between files, visualizations, trash bin, reference ids.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class ServerJobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+
+        /// <summary>A folder with these files (name, content), linked as the content folder's relations file says ("{0}" is the folder's path below "$").</summary>
+        static FolderRec Content(string prefix, string relations, params string[] names)
+        {
+            FolderRec folder = Shell.NewFolder(prefix);
+            foreach (string name in names) Shell.NewFile(folder, name, name + " data");
+            string file = Path.Combine(Shell.WorkingFolder, prefix + folder.Id + ".txt");
+            File.WriteAllText(file, string.Format(relations, PathOf(folder).Substring(2)));
+            Store.LoadRelations(file);
+            return folder;
+        }
+
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        [Fact]
+        public void OpenDrawing_PartOffersTheDrawingsThatUseIt()
+        {
+            FolderRec folder = Content("drawing", "{0}/part.ipt uses {0}/bolt.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/detail.dwg uses {0}/part.ipt",
+                "part.ipt", "bolt.ipt", "part.idw", "detail.dwg");
+            Shell.Select(PathOf(folder), "part.ipt");
+            string[] offered = null;
+            Shell.Answer("SelectEntityDialog", f => { offered = All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });
+            Shell.Command("Document.OpenDrawing");
+            Assert.Equal(new[] { "detail.dwg", "part.idw" }, offered.OrderBy(n => n));
+        }
+
+        [Fact]
+        public void CheckOutEntireFolder_EveryFileOfTheFolderIsCheckedOut()
+        {
+            FolderRec folder = Content("cofolder", "{0}/a.iam uses {0}/b.ipt", "a.iam", "b.ipt");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("CheckOutForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.CheckOutEntireFolder");
+            Assert.All(Store.FilesInFolder(folder.Id), f => Assert.True(f.CheckedOut, f.Name));
+        }
+
+        [Fact]
+        public void Move_TwoFilesLandInTheTargetFolder()
+        {
+            FolderRec folder = Content("move", "", "one.txt", "two.txt");
+            FolderRec target = Store.AddFolder(folder.Id, "target", false);
+            Shell.Select(PathOf(folder), "one.txt", "two.txt");
+            Shell.Answer("SelectFolderDialog", f =>
+            {
+                TreeView tree = Shell.Find<TreeView>(f, "m_treeView");
+                IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+                tree.SelectedNode = Nodes(tree.Nodes).First(n => ((Connectivity.Services.Document.Folder)n.Tag).Id == target.Id);
+                Shell.Click(f, "m_selectButton");
+            });
+            Shell.Command("Document.Move");
+            Assert.Equal(new[] { "one.txt", "two.txt" }, Store.FilesInFolder(target.Id).Select(f => f.Name));
+        }
+
+        [Fact]
+        public void QueueUpdateView_DesignFileGetsAVisualizationJob()
+        {
+            FolderRec folder = Content("queue", "", "part.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(PathOf(folder), "part.ipt");
+            Shell.Command("Document.QueueUpdateViewJob");
+            Assert.Contains(Store.Jobs, j => j.Params.Values.Contains(part.Latest.Id.ToString()));
+        }
+
+        [Fact]
+        public void VerifyView_FileWithoutVisualizationIsRefused()
+        {
+            FolderRec folder = Content("verify", "", "part.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(PathOf(folder), "part.ipt");
+            Shell.AnswerMessage("OK");
+            Shell.Command("Document.VerifyView");
+            Assert.False(Store.VizStatus.ContainsKey(part.Latest.Id));
+        }
+
+        [Fact]
+        public void RestoreFolder_FolderReturnsWithoutItsContents()
+        {
+            FolderRec folder = Content("restore", "", "inside.txt");
+            Store.DeleteFolder(folder.Id);
+            Shell.SelectNode("Trash Bin");
+            Shell.SelectEntries(folder.Name);
+            Shell.Command("TrashBin.RestoreFolder");
+            Assert.False(folder.Deleted);
+            Assert.True(Store.FilesInFolder(folder.Id, true).Single().Deleted);
+        }
+
+        [Fact]
+        public void MigrateRefIds_MissingReferenceIdIsKeptOnTheServer()
+        {
+            FolderRec folder = Content("refids", "{0}/a.iam uses {0}/b.ipt", "a.iam", "b.ipt");
+            Shell.Select(PathOf(folder), "a.iam");
+            Shell.AnswerMessage("OK");
+            Shell.Command("Document.MigrateRefIds");
+            Assert.False(string.IsNullOrEmpty(Store.ChildrenOf(Store.FilesInFolder(folder.Id)[0].Latest.Id).Single().Source));
+        }
+
+        [Fact]
+        public void UpdateView_EachFileGetsItsOwnVisualization()
+        {
+            FolderRec folder = Content("update", "", "a.ipt", "b.ipt");
+            foreach (string name in new[] { "a.ipt", "b.ipt" })
+            {
+                Shell.Select(PathOf(folder), name);
+                Shell.Command("Document.UpdateView");
+            }
+            Assert.Contains(Store.FilesInFolder(folder.Id), f => f.Name == "b.ipt.dwf");
+        }
+
+        [Fact]
+        public void DropFolder_LocalFolderAndItsFilesAreAdded()
+        {
+            FolderRec folder = Shell.NewFolder("drop");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropped-" + folder.Id)).FullName;
+            File.WriteAllText(Path.Combine(local, "note.txt"), "dropped");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("AddFilesForm", f => ((IButtonControl)f.AcceptButton).PerformClick());
+            Shell.Run(() => ((Connectivity.Explorer.Framework.IExplorerTreenode)Shell.Form.NavigationControl.SelectionSet.Objects[0]).DropHandler
+                .OnDrop(new DataObject(DataFormats.FileDrop, new[] { local }), DragDropEffects.Copy));
+            FolderRec added = Assert.Single(Store.ChildFolders(folder.Id));
+            Assert.Equal("dropped", Encoding.UTF8.GetString(Store.FilesInFolder(added.Id).Single().Latest.Content));
+        }
+    }
+}
