@@ -53,7 +53,7 @@ namespace Connectivity.Explorer.Document
 					dir.Create();
 				}
 
-				string fullTempFileName = dir.FullName + '\\' + fv.Name;
+				string fullTempFileName = Path.Combine(dir.FullName, fv.Name);
 				fi = new FileInfo(fullTempFileName);
 
 				// clear the read-only attribute if the file exists.

@@ -135,5 +135,18 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec added = Assert.Single(Store.ChildFolders(folder.Id));
             Assert.Equal("dropped", Encoding.UTF8.GetString(Store.FilesInFolder(added.Id).Single().Latest.Content));
         }
+
+        [Fact]
+        public void ViewInWindow_OtherFileIsShownByThePluginsViewHandler()
+        {
+            string name = "notes-" + System.Guid.NewGuid().ToString("N") + ".txt"; // the viewer's folder outlives the run
+            FolderRec folder = Content("view", "", name);
+            FileRec notes = Store.FilesInFolder(folder.Id)[0];
+            string viewed = Path.Combine(Path.GetTempPath(), "DocumentViews", notes.MasterId.ToString(), "1", name);
+            Shell.Select(PathOf(folder), name);
+            Shell.Answer("MessageDialog", f => Shell.Click(f, "OK")); // no program opens text files here: the launch's error
+            Shell.Command("ViewInWindow");
+            Assert.Equal(name + " data", File.ReadAllText(viewed));
+        }
     }
 }
