@@ -304,27 +304,29 @@ namespace Connectivity.Common.Windows
                     if (ServerStore.Instance.Files.TryGetValue(file.MasterId, out FileRec rec))
                         foreach (VersionRec v in Enumerable.Reverse(rec.Versions))
                             m_list.Items.Add(new ListViewItem(new[] { v.VersionNumber.ToString(), v.Name, v.CheckInDate.ToString("g"), v.Comment ?? string.Empty }) { Tag = v.Id, Checked = v.Id == file.Id });
-            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 178, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
-            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 92, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
-            buttons.Controls.Add(ok); buttons.Controls.Add(cancel);
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(6) };
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26) };
+            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26) };
+            buttons.Controls.Add(cancel); buttons.Controls.Add(ok);
             AcceptButton = ok; CancelButton = cancel;
             Controls.Add(m_list); Controls.Add(buttons);
         }
 
-        /// <summary>The ticked versions as download items; the item type is the plug-in's EnhancedHierarchyItem(string virtualPath, FileVersion).</summary>
+        /// <summary>The ticked versions as download items (the plug-in's EnhancedHierarchyItem(string virtualPath, FileVersion)), each to its place in the working folder.</summary>
         public ArrayList SelectedFiles
         {
             get
             {
                 var result = new ArrayList();
-                Type itemType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document.EnhancedHierarchyItem", false)).FirstOrDefault(t => t != null);
+                Type itemType = Connectivity.Explorer.Framework.RegisterUtil.PluginType("EnhancedHierarchyItem");
                 string folderPath = m_folder?.FullName ?? (m_file != null ? ServerStore.Instance.FolderPath(ServerStore.Instance.Files[m_file.MasterId].FolderId) : "$");
+                string localFolder = Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(folderPath);
                 foreach (ListViewItem item in m_list.CheckedItems)
                 {
                     var fv = Connectivity.Services.Document.Wrap.Version((long)item.Tag);
-                    string virtualPath = folderPath.TrimEnd('/') + "/" + fv.Name;
-                    result.Add(itemType != null ? Activator.CreateInstance(itemType, virtualPath, fv) : (object)fv);
+                    object ehi = Activator.CreateInstance(itemType, folderPath.TrimEnd('/') + "/" + fv.Name, fv);
+                    itemType.GetProperty("LocalPath").SetValue(ehi, System.IO.Path.Combine(localFolder, fv.Name));
+                    result.Add(ehi);
                 }
                 return result;
             }

@@ -152,7 +152,7 @@ namespace Connectivity.Common
         public static int CalcCRC32(byte[] bytes) { using (var m = new MemoryStream(bytes ?? new byte[0])) return CalcCRC32(m); }
     }
 
-    /// <summary>Sends files by mail: a new message in the user's mail program with the files attached (Simple MAPI), or a mailto: link where that is missing.</summary>
+    /// <summary>Sends files by mail: a new message in the user's mail program with the files attached (Simple MAPI), or a mailto: link where that is missing; without a mail program the user is told.</summary>
     public static class Mapi
     {
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -181,8 +181,13 @@ namespace Connectivity.Common
                 {
                     string body = Uri.EscapeDataString(string.Join(Environment.NewLine, list));
                     try { System.Diagnostics.Process.Start("mailto:?body=" + body); return true; }
-                    catch (System.ComponentModel.Win32Exception) { return false; }
-                    catch (InvalidOperationException) { return false; }
+                    catch (Exception start) when (start is System.ComponentModel.Win32Exception || start is InvalidOperationException)
+                    {
+                        // No mail program at all: the user is told, with the files to attach by hand.
+                        CommonMessageBox.Show("No mail program could be reached to send the files (" + start.Message + ")." + Environment.NewLine
+                            + "The files are:" + Environment.NewLine + string.Join(Environment.NewLine, list), "Send", ButtonType.OK, MessageBoxIcon.Warning);
+                        return false;
+                    }
                 }
             }
             finally

@@ -124,12 +124,16 @@ namespace Connectivity.Common
             }
         }
 
+        /// <summary>The window in front on this thread, an open dialog else the main window: the box is modal to it, so closing the box leaves that dialog open.</summary>
+        internal static Form Owner() => System.Windows.Forms.Application.OpenForms.Cast<Form>()
+            .LastOrDefault(f => f.Visible && !f.InvokeRequired && (f.Modal || f == CommonApp.Instance?.MainForm));
+
         public static DialogResult Ask(string text, string caption, MessageBoxIcon icon, List<(string, DialogResult)> buttons, int defaultIndex)
         {
             DialogResult cancel = buttons.Any(b => b.Item2 == DialogResult.Cancel) ? DialogResult.Cancel : buttons.Count == 1 ? buttons[0].Item2 : DialogResult.None;
             using (var dlg = new MessageDialog(text, caption, icon, buttons.Select(b => (b.Item1, (object)b.Item2)), defaultIndex, null, cancel))
             {
-                dlg.ShowDialog(CommonApp.Instance?.MainForm is Form f && f.Visible && !f.InvokeRequired ? f : null);
+                dlg.ShowDialog(Owner());
                 return (DialogResult)dlg.Answer;
             }
         }
@@ -233,7 +237,7 @@ namespace Connectivity.Common
             {
                 using (var dlg = new MessageDialog(text, item.Title, MessageBoxIcon.Question, buttons, def, mayRemember ? "Do not show this message again" : null, escape))
                 {
-                    dlg.ShowDialog(CommonApp.Instance?.MainForm is Form f && f.Visible && !f.InvokeRequired ? f : null);
+                    dlg.ShowDialog(MessageDialog.Owner());
                     var answer = (EPromptResponse)dlg.Answer;
                     if (dlg.Check != null && dlg.Check.Checked && answer != EPromptResponse.EscapePressed && item.CanRemember(answer))
                     {

@@ -168,7 +168,7 @@ namespace DevExpress.XtraEditors
         public GroupControl()
         {
             Appearance.Changed += (s, e) => Appearance.ApplyTo(this);
-            AppearanceCaption.Changed += (s, e) => { if (AppearanceCaption.Font != null) Font = AppearanceCaption.Font; };
+            AppearanceCaption.Changed += (s, e) => { Font = AppearanceCaption.FontOr(Font); };
         }
         public GroupStyle GroupStyle { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();

@@ -358,7 +358,7 @@ namespace DevExpress.XtraEditors
             if (!args.Handled)
             {
                 using (var b = new SolidBrush(args.Appearance.ForeColor.IsEmpty ? e.ForeColor : args.Appearance.ForeColor))
-                    e.Graphics.DrawString(GetItemText(item), args.Appearance.Font ?? e.Font, b, e.Bounds);
+                    e.Graphics.DrawString(GetItemText(item), args.Appearance.FontOr(e.Font), b, e.Bounds);
             }
             e.DrawFocusRectangle();
         }

@@ -164,10 +164,10 @@ namespace DevExpress.XtraGrid
             if (v.RowHeight > 0) { RowTemplate.Height = v.RowHeight; foreach (DataGridViewRow r in Rows) r.Height = v.RowHeight; }
             var a = v.Appearance;
             ColumnHeadersDefaultCellStyle.ForeColor = a.HeaderPanel.ForeColor.IsEmpty ? SystemColors.ControlText : a.HeaderPanel.ForeColor;
-            ColumnHeadersDefaultCellStyle.Font = a.HeaderPanel.Font ?? Font;
+            ColumnHeadersDefaultCellStyle.Font = a.HeaderPanel.FontOr(Font);
             DefaultCellStyle.ForeColor = a.Row.ForeColor.IsEmpty ? SystemColors.ControlText : a.Row.ForeColor;
             DefaultCellStyle.BackColor = a.Row.BackColor.IsEmpty ? SystemColors.Window : a.Row.BackColor;
-            DefaultCellStyle.Font = a.Row.Font ?? Font;
+            DefaultCellStyle.Font = a.Row.FontOr(Font);
             BackgroundColor = a.Empty.BackColor.IsEmpty ? SystemColors.Window : a.Empty.BackColor;
             DefaultCellStyle.SelectionBackColor = !a.SelectedRow.BackColor.IsEmpty ? a.SelectedRow.BackColor : !a.FocusedRow.BackColor.IsEmpty ? a.FocusedRow.BackColor : SystemColors.Highlight;
             DefaultCellStyle.SelectionForeColor = !a.SelectedRow.ForeColor.IsEmpty ? a.SelectedRow.ForeColor : !a.FocusedRow.ForeColor.IsEmpty ? a.FocusedRow.ForeColor : SystemColors.HighlightText;
@@ -352,7 +352,7 @@ namespace DevExpress.XtraGrid
             var selected = (e.State & DataGridViewElementStates.Selected) != 0;
             if (!look.BackColor.IsEmpty && !selected) e.CellStyle.BackColor = look.BackColor;
             if (!look.ForeColor.IsEmpty && !selected) e.CellStyle.ForeColor = look.ForeColor;
-            if (look.Font != null) e.CellStyle.Font = look.Font;
+            e.CellStyle.Font = look.FontOr(e.CellStyle.Font);
             if (isCheck && ((DevExpress.XtraEditors.ViewInfo.CheckEditViewInfo)vi).CheckInfo.State == DevExpress.Utils.Drawing.ObjectState.Disabled)
             {
                 PaintCellBackground(e, selected);
@@ -395,7 +395,7 @@ namespace DevExpress.XtraGrid
                 e.Graphics.DrawLine(SystemPens.ControlText, button.X + 2, my, button.Right - 2, my);
                 if (!info.IsGroupRowExpanded) e.Graphics.DrawLine(SystemPens.ControlText, mx, button.Y + 2, mx, button.Bottom - 2);
                 var tr = new Rectangle(button.Right + 6, r.Y, Math.Max(0, r.Right - button.Right - 6), r.Height);
-                TextRenderer.DrawText(e.Graphics, info.GroupText, info.Appearance.Font ?? new Font(Font, FontStyle.Bold), tr, selected ? DefaultCellStyle.SelectionForeColor : info.Appearance.ForeColor.IsEmpty ? SystemColors.ControlText : info.Appearance.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                TextRenderer.DrawText(e.Graphics, info.GroupText, info.Appearance.FontOr(new Font(Font, FontStyle.Bold)), tr, selected ? DefaultCellStyle.SelectionForeColor : info.Appearance.ForeColor.IsEmpty ? SystemColors.ControlText : info.Appearance.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
             }
             var args = new RowObjectCustomDrawEventArgs(e.Graphics, r, info.Appearance, g.Handle, info) { DefaultPaint = Default };
             gv.OnCustomDrawGroupRow(args);

@@ -897,7 +897,7 @@ namespace DevExpress.XtraTreeList
                 if (text != null && !(base.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn))
                 {
                     PaintCellBackground(e, selected);
-                    TextRenderer.DrawText(e.Graphics, text, look.Font ?? Font, e.CellBounds, look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
+                    TextRenderer.DrawText(e.Graphics, text, look.FontOr(Font), e.CellBounds, look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
                     if (!string.IsNullOrEmpty(e.ErrorText)) e.Paint(e.ClipBounds, DataGridViewPaintParts.ErrorIcon);
                     e.Handled = true;
                 }
@@ -929,7 +929,7 @@ namespace DevExpress.XtraTreeList
             }
             if (!l.state.IsEmpty && StateImageList is ImageList sil) { var i = StateImageIndexOf(n); if (i >= 0 && i < sil.Images.Count) g.DrawImage(sil.Images[i], l.state); }
             if (!l.select.IsEmpty && SelectImageList is ImageList il) { var i = SelectImageIndexOf(n); if (i >= 0 && i < il.Images.Count) g.DrawImage(il.Images[i], l.select); }
-            TextRenderer.DrawText(g, text ?? "", look.Font ?? Font, l.text, look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
+            TextRenderer.DrawText(g, text ?? "", look.FontOr(Font), l.text, look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
             if (!string.IsNullOrEmpty(e.ErrorText)) e.Paint(e.ClipBounds, DataGridViewPaintParts.ErrorIcon);
             e.Handled = true;
         }

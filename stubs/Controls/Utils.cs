@@ -44,7 +44,8 @@ namespace DevExpress.Utils
         public string Name { get; set; }
         public event EventHandler Changed;
         void Raise() => Changed?.Invoke(this, EventArgs.Empty);
-        public Font Font { get => font; set { font = value; Options.UseFont = value != null; Raise(); } }
+        /// <summary>The font set, else the controls' default font.</summary>
+        public Font Font { get => font ?? Control.DefaultFont; set { font = value; Options.UseFont = value != null; Raise(); } }
         public Color ForeColor { get => foreColor; set { foreColor = value; Options.UseForeColor = !value.IsEmpty; Raise(); } }
         public Color BackColor { get => backColor; set { backColor = value; Options.UseBackColor = !value.IsEmpty; Raise(); } }
         public Color BackColor2 { get => backColor2; set { backColor2 = value; Raise(); } }
@@ -66,6 +67,8 @@ namespace DevExpress.Utils
         public void Reset() { font = null; foreColor = backColor = backColor2 = borderColor = Color.Empty; Raise(); }
         public AppearanceObject Clone() { var a = new AppearanceObject(Name); a.Assign(this); return a; }
         public Font GetFont() => font ?? Control.DefaultFont;
+        /// <summary>The font set, else the owner's fallback.</summary>
+        internal Font FontOr(Font fallback) => font ?? fallback;
         public Pen GetBackPen(DevExpress.Utils.Drawing.GraphicsCache cache) => new Pen(backColor.IsEmpty ? SystemColors.Window : backColor);
         public Brush GetBackBrush(DevExpress.Utils.Drawing.GraphicsCache cache) => new SolidBrush(backColor.IsEmpty ? SystemColors.Window : backColor);
         public Brush GetForeBrush(DevExpress.Utils.Drawing.GraphicsCache cache) => new SolidBrush(foreColor.IsEmpty ? SystemColors.WindowText : foreColor);

@@ -240,7 +240,7 @@ namespace DevExpress.XtraVerticalGrid
                 e.Graphics.DrawRectangle(SystemPens.ControlDark, sw);
                 text = "     " + text;
             }
-            TextRenderer.DrawText(e.Graphics, text ?? "", look.Font ?? Font, e.CellBounds, selected ? e.CellStyle.SelectionForeColor : look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
+            TextRenderer.DrawText(e.Graphics, text ?? "", look.FontOr(Font), e.CellBounds, selected ? e.CellStyle.SelectionForeColor : look.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
             e.Handled = true;
         }
     }

@@ -22,6 +22,7 @@ namespace Connectivity.Explorer.Framework
             Services.Add(new Connectivity.Explorer.Framework.Services.EntityToExplorerObjectService());
             Services.Add(new VerticalGridManager());
             Services.Add(new Connectivity.Services.Job.ImportContentSourcePropDefService());
+            Services.Add(new CustomEntityHandler());
         }
 
         public ExplorerForm ExplorerForm { get; set; }

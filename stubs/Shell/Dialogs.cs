@@ -20,8 +20,32 @@ namespace Connectivity.Explorer.Framework
             ShowInTaskbar = false;
             PopupMessageBarControl = new Connectivity.Common.PopupMessageBar { Visible = false };
             Controls.Add(PopupMessageBarControl);
-            Load += (s, e) => { RestoreLocation(); CommonDialog_Load(s, e); };
+            Load += (s, e) => { RestoreLocation(); TakeButtonResultsAfterClick(this); m_resultSet = false; CommonDialog_Load(s, e); };
             FormClosed += (s, e) => SaveLocation();
+        }
+
+        private bool m_resultSet;
+
+        /// <summary>The dialog's result; a button's Click handler that sets it (None keeps the dialog open) overrides the button's own.</summary>
+        public new DialogResult DialogResult { get => base.DialogResult; set { m_resultSet = true; base.DialogResult = value; } }
+
+        /// <summary>
+        /// Under Mono a button's DialogResult closes a modal dialog before the button's Click handlers run, so a handler that
+        /// finds the input wrong cannot keep it open by setting None. As in .NET, the button's result is taken after its
+        /// handlers, unless one of them set DialogResult.
+        /// </summary>
+        private void TakeButtonResultsAfterClick(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button b)
+                {
+                    DialogResult result = b.DialogResult;
+                    b.DialogResult = DialogResult.None;
+                    b.Click += (s, e) => { if (!m_resultSet && result != DialogResult.None) base.DialogResult = result; m_resultSet = false; };
+                }
+                TakeButtonResultsAfterClick(c);
+            }
         }
 
         public string HelpKeyword { get; set; }
@@ -359,7 +383,8 @@ namespace Connectivity.Explorer.Framework
 
         private void AddButton(string text, DialogResult r) => m_buttons.Controls.Add(new Button { Text = text, DialogResult = r, Width = 80 });
 
-        public GenericWarningFormType Type { get; set; }
+        /// <summary>Yes/No unless set: the callers that leave it go on only on Yes.</summary>
+        public GenericWarningFormType Type { get; set; } = GenericWarningFormType.YesNo;
         public string Message { get => m_message.Text; set => m_message.Text = value; }
         public string QuestionText { get => m_question.Text; set => m_question.Text = value; }
         public string DontShowAgainText { get => m_dontShow.Text; set => m_dontShow.Text = value; }
@@ -498,8 +523,101 @@ namespace Connectivity.Explorer.Framework
         public string Comment { get => m_comment.Text; set => m_comment.Text = value; }
     }
 
-    public class DwfAttachmentsDialog : ExplorerDialog { }
-    public class WorkingFolderDialog : ExplorerDialog { }
+    /// <summary>An administration settings dialog: its fields (top down) over OK and Cancel. OK checks and saves them on the server, Cancel leaves them.</summary>
+    public abstract class ServerSettingsDialog : ExplorerDialog
+    {
+        protected ServerSettingsDialog(string title, params Control[] fields)
+        {
+            Text = title;
+            ClientSize = new Size(480, 70 + fields.Sum(f => f.Height));
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MinimizeBox = MaximizeBox = false;
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
+            Button ok = new Button { Text = "OK", Name = "m_okButton", DialogResult = DialogResult.OK }, cancel = new Button { Text = "Cancel", Name = "m_cancelButton", DialogResult = DialogResult.Cancel };
+            buttons.Controls.AddRange(new Control[] { cancel, ok });
+            AcceptButton = ok;
+            CancelButton = cancel;
+            foreach (Control f in Enumerable.Reverse(fields)) { f.Dock = DockStyle.Top; Controls.Add(f); }
+            Controls.Add(buttons);
+            FormClosing += (s, e) =>
+            {
+                if (DialogResult != DialogResult.OK) return;
+                try { Save(); }
+                catch (ArgumentException ex) { Connectivity.Common.CommonMessageBox.Show(ex.Message, Text); e.Cancel = true; }
+            };
+        }
+
+        protected static Connectivity.Services.Document.KnowledgeVaults Settings => Connectivity.Services.Document.KnowledgeVaults.Instance;
+
+        /// <summary>Throws ArgumentException (shown, the dialog stays open) on a field the server cannot take.</summary>
+        protected abstract void Save();
+
+        /// <summary>The folder typed, which must be a full local path when it is to be used.</summary>
+        protected static string LocalFolder(TextBox box, bool used, string what)
+        {
+            string path = box.Text.Trim();
+            if (used && !Connectivity.Common.Vault.CurrentWorkingFolder.ValidateDirectoryName(path)) throw new ArgumentException("Enter the full path of a local folder for the " + what + ".");
+            return path;
+        }
+    }
+
+    /// <summary>The working folder every client must use, and whether it is enforced (read back at sign-in).</summary>
+    public class WorkingFolderDialog : ServerSettingsDialog
+    {
+        private readonly CheckBox m_enforce;
+        private readonly TextBox m_folder;
+
+        public WorkingFolderDialog() : this(new CheckBox { Name = "m_enforceCheckBox", Text = "Enforce consistent working folder for all clients", Height = 30 },
+            new TextBox { Name = "m_workingFolderTextBox" }) { }
+
+        private WorkingFolderDialog(CheckBox enforce, TextBox folder) : base("Working Folder Options", enforce, new Label { Text = "Working folder:", Height = 20 }, folder)
+        {
+            m_enforce = enforce;
+            m_folder = folder;
+            m_enforce.CheckedChanged += (s, e) => m_folder.Enabled = m_enforce.Checked;
+            m_folder.Text = Settings.GetRequiredWorkingFolderLocation();
+            m_enforce.Checked = Settings.GetEnforceWorkingFolder();
+            m_folder.Enabled = m_enforce.Checked;
+        }
+
+        protected override void Save()
+        {
+            string path = LocalFolder(m_folder, m_enforce.Checked, "working folder");
+            Settings.SetRequiredWorkingFolderLocation(path);
+            Settings.SetEnforceWorkingFolder(m_enforce.Checked);
+        }
+    }
+
+    /// <summary>Whether published DWF files are also copied to a folder, which folder, and whether its vault folder structure is kept.</summary>
+    public class DwfAttachmentsDialog : ServerSettingsDialog
+    {
+        private readonly CheckBox m_enable, m_structure;
+        private readonly TextBox m_folder;
+
+        public DwfAttachmentsDialog() : this(new CheckBox { Name = "m_enableDWFAttachmentOptionsCheckBox", Text = "Copy published DWF files to a folder", Height = 30 },
+            new TextBox { Name = "m_dwfPublishFolderTextBox" }, new CheckBox { Name = "m_folderStructureCheckBox", Text = "Keep the vault folder structure", Height = 30 }) { }
+
+        private DwfAttachmentsDialog(CheckBox enable, TextBox folder, CheckBox structure)
+            : base("DWF Attachment Options", enable, new Label { Text = "Publish folder:", Height = 20 }, folder, structure)
+        {
+            m_enable = enable;
+            m_folder = folder;
+            m_structure = structure;
+            m_enable.CheckedChanged += (s, e) => m_folder.Enabled = m_structure.Enabled = m_enable.Checked;
+            m_folder.Text = Settings.GetDWFPublishFolderLocation();
+            m_structure.Checked = Settings.GetDWFPublishFolderStructure();
+            m_enable.Checked = Settings.GetEnableDWFAttachment();
+            m_folder.Enabled = m_structure.Enabled = m_enable.Checked;
+        }
+
+        protected override void Save()
+        {
+            string path = LocalFolder(m_folder, m_enable.Checked, "publish folder");
+            Settings.SetDWFPublishFolderLocation(path);
+            Settings.SetDWFPublishFolderStructure(m_structure.Checked);
+            Settings.SetEnableDWFAttachment(m_enable.Checked);
+        }
+    }
 
     /// <summary>Asks for the name of a saved search.</summary>
     public class SaveSearchDialog : Form

@@ -88,6 +88,8 @@ namespace Connectivity.Explorer.Framework
             m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
             m_list.DoubleClick += (s, e) => RunDefaultCommand();
             KeyDown += OnKeyDownShell;
+            // The options raise it when "Show Working Folder" changes: the title follows.
+            Connectivity.Common.Vault.CurrentWorkingFolder.WorkingFolderRefreshed += (s, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetTitle(m_tree.SelectedNode?.Tag as IExplorerObject))); };
         }
 
         public NavigationControl NavigationControl { get; }
@@ -393,7 +395,16 @@ namespace Connectivity.Explorer.Framework
                 FillList(location as IExplorerTreenode);
             }
             ShowTabs(location);
-            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name;
+            SetTitle(location);
+        }
+
+        /// <summary>The title names the location and, when the user's option (Explorer Options, Show Working Folder) is on, a folder's local working folder.</summary>
+        private void SetTitle(IExplorerObject location)
+        {
+            if (location == null) return;
+            bool showFolder = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Get("Explorer Options", "Show Working Folder", false);
+            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name
+                + (showFolder && location is Connectivity.Services.Document.Folder folder ? " (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder?.Retrieve(folder.FullName) + ")" : "");
         }
 
         private void FillList(IExplorerTreenode node)

@@ -88,6 +88,16 @@ namespace Connectivity.Explorer.Framework
         }
     }
 
+    /// <summary>
+    /// The host's handler of the custom object commands. No other application in this host claims a subtype, so it hands
+    /// each back (false) and the plug-in's own dialogs create and delete the objects on the server.
+    /// </summary>
+    public class CustomEntityHandler : ReqCurrency.ICustomEntityHandler
+    {
+        public bool AddCustomEntityCommand(string subtypeSystemName, ExplorerCommandContext context) => false;
+        public bool DeleteCustomEntityCommand(string subtypeSystemName, ExplorerCommandContext context) => false;
+    }
+
     /// <summary>Usage reporting: the shell keeps the records in memory only.</summary>
     public class CIPService
     {
@@ -179,7 +189,6 @@ namespace Connectivity.Explorer.Framework
         public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
         {
             Registered.Add("FileAndFolderEntityToExplorerObject");
-            Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
             Type fileObjectType = PluginType("FileExplorerObject"), versionObjectType = PluginType("FileVersionExplorerObject");
             Services.EntityToExplorerObjectService service = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
             if (fileObjectType == null || versionObjectType == null || service == null) return;
@@ -187,6 +196,8 @@ namespace Connectivity.Explorer.Framework
                 : e is FileVersion v ? (IExplorerObject)Activator.CreateInstance(versionObjectType, v) : null);
         }
         public static void RegisterFileAndFolderVdfEntityToRequestEntityConverter() => Registered.Add("FileAndFolderVdfEntityToRequestEntity");
+        /// <summary>The loaded plug-in's class of this name (Connectivity.Explorer.Document.name), or null.</summary>
+        internal static Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
     }
 
     /// <summary>The DXF export's enable switch, kept in the server's settings.</summary>
@@ -233,7 +244,11 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Copies or mails thin-client links of the selection.</summary>
     public abstract class SendUrlCommand : ExplorerCommand
     {
-        protected virtual string GenerateEntitiesThinClientURLs(ExplorerSelectionSet selectionSet) => "";
+        /// <summary>As the plug-in's Send Link commands: one link a selected entity (a version stands for its file), each followed by a blank line; "" for none.</summary>
+        protected virtual string GenerateEntitiesThinClientURLs(ExplorerSelectionSet selectionSet)
+            => string.Concat(selectionSet.Objects.Cast<object>().Select(o => (o as IExplorerObject)?.ContainedObject ?? o).OfType<ReqCurrency.IEntity>()
+                .GroupBy(e => e.ServerEntityClassId).SelectMany(g => FrameworkUtils.GenerateThinClientURLs(g.Select(e => e.EntityMasterId).Distinct().ToArray(), g.Key))
+                .Select(url => url + "\n\n"));
         public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
         public override void OnExecute(ExplorerCommandContext context)
         {
@@ -245,7 +260,12 @@ namespace Connectivity.Explorer.Framework
 
     public abstract class CopyUrlToClipboardCommand : SendUrlCommand
     {
-        public override void OnExecute(ExplorerCommandContext context) => Clipboard.SetText(GenerateEntitiesThinClientURLs(context.CurrentSelectionSet) ?? "");
+        /// <summary>Puts the selection's links on the clipboard; no links leave it as it is.</summary>
+        public override void OnExecute(ExplorerCommandContext context)
+        {
+            string urls = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
+            if (!string.IsNullOrEmpty(urls)) Clipboard.SetText(urls);
+        }
     }
 
     /// <summary>Edits the given properties of the objects in the shell's property dialog.</summary>
@@ -285,13 +305,20 @@ namespace Connectivity.Explorer.Framework
 
         public override void OnExecute(ExplorerCommandContext context)
         {
-            Folder target = TargetFolder ?? CommandUtils.GetFolderList(context?.NavSelectionSet).FirstOrDefault();
+            Folder target = TargetFolder ?? AskTarget();
             if (target == null) return;
             foreach (Folder f in FoldersToMove) Stubs.Server.ServerStore.Instance.MoveFolder(f.Id, target.Id);
             if (SwitchFolderOnCompletion && target is IExplorerObject eo) ExplorerApp.Application?.ExplorerForm?.NavigationControl.SetSelection(eo, null);
             ExplorerApp.Application?.RefreshForm();
         }
 
+        /// <summary>Asks for the target as a move does: the plug-in's folder picker from the root; null when cancelled.</summary>
+        private static Folder AskTarget()
+        {
+            Type picker = RegisterUtil.PluginType("SelectFolderDialog");
+            using (Form dialog = (Form)Activator.CreateInstance(picker, Wrap.Folder(Stubs.Server.ServerStore.Instance.Root)))
+                return dialog.ShowDialog() == DialogResult.OK ? (Folder)picker.GetProperty("SelectedFolder").GetValue(dialog) : null;
+        }
     }
 
     /// <summary>Runs a command outside a menu (with an empty context).</summary>

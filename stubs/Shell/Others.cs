@@ -188,9 +188,9 @@ namespace Connectivity.Explorer.Foundation.ExtensionMethods
 
     public static class NumberSchemeExtension
     {
-        /// <summary>A "none" numbering scheme of the context (the first scheme, as the context gives it).</summary>
+        /// <summary>A new scheme without fields of the context, for an entry such as "None" that the caller names.</summary>
         public static Connectivity.Request.Foundation.INumberingScheme CreateNumberScheme(ReqCurrency.Context.NumberSchemeContext context)
-            => context?.GetSchemes(SchemeCategory.File)?.FirstOrDefault();
+            => context?.CreateNumberScheme() ?? new Connectivity.Request.Foundation.NumberingScheme();
     }
 }
 
