@@ -310,10 +310,10 @@ namespace Connectivity.Services.Document
         public ArrayList GetFileVersionsByIDs(long[] fileVersionIds) => Wrap.List(fileVersionIds.Select(Wrap.Version));
         public BOMData GetBOMDataById(long fileVersionId) => BOMData.Of(fileVersionId);
         public ArrayList GetBOMDataByIds(long[] fileVersionIds) => Wrap.List(fileVersionIds.Select(BOMData.Of));
-        /// <summary>For each version, the paths of its related versions (children and/or parents, recursively when asked).</summary>
+        /// <summary>For each version, the paths of the version itself and of its related versions (children and/or parents, recursively when asked).</summary>
         public ArrayList[] GetPathAssociations(FileVersion[] fileVersions, FileVersion.DependencyRelationEnum relations, bool recurse, bool getLatest, File.Attributes fileAttribs) =>
-            GetDependencyAssociations(fileVersions, relations, recurse, getLatest, fileAttribs)
-                .Select(l => Wrap.List(l.Cast<FileVersion.Dependency>().Select(d => (relations & FileVersion.DependencyRelationEnum.Children) != 0 && d.Parent != null ? d.Child : d.Parent)
+            fileVersions.Zip(GetDependencyAssociations(fileVersions, relations, recurse, getLatest, fileAttribs), (fv, l) => Wrap.List(new[] { fv }
+                .Concat(l.Cast<FileVersion.Dependency>().Select(d => (relations & FileVersion.DependencyRelationEnum.Children) != 0 && d.Parent != null ? d.Child : d.Parent))
                     .Where(v => v != null).Select(v => new FileVersion.Path(v, Store.FilePath(v.MasterId))))).ToArray();
         public ArrayList[] GetDependencyAssociations(FileVersion[] fileVersions, FileVersion.DependencyRelationEnum relations, bool recurse, bool getLatest, File.Attributes fileAttribs)
         {
