@@ -167,6 +167,22 @@ namespace Connectivity.Explorer.Document
             }
             #endregion IPropertyEditor
 
+            /// <summary>
+            /// One record a file to rename, keyed by the file's grid object; a record without a
+            /// scheme is on None.
+            /// </summary>
+            internal void LoadRecords()
+            {
+                m_gridRecordList.Clear();
+                m_owner.m_renameData.GetInitilizedNewNames(m_activeNumberingSchemes);
+                foreach (KeyValuePair<Connectivity.Services.Document.File, EnGridRecord> pair in m_owner.m_renameData.FileToEnGridRecord)
+                {
+                    pair.Value.NumberingScheme = pair.Value.NumberingScheme ?? m_noneNumberingScheme;
+                    pair.Value.PropertyChanged += OnGridRecordPropertyChanged;
+                    m_gridRecordList[new FileExplorerObject(pair.Key)] = pair.Value;
+                }
+            }
+
             #region PrivateMethods
             private void Initialize() {
                 Connectivity.Request.Foundation.Currency.Context.NumberSchemeContext numberSchemeContext = Connectivity.Request.Foundation.Currency.Context.NumberSchemeContextManager.Instance.GetDefaultContext(typeof(RenameWizardGenerateName));
@@ -1053,7 +1069,7 @@ namespace Connectivity.Explorer.Document
             {
                 this.m_propetyProvider = new RenameGenerateProvider(this);
             }
-            
+            this.m_propetyProvider.LoadRecords();
             this.m_renameData.UpdateGridData(this.m_gridDriver, this.m_propetyProvider);
 
             // only enable rename of part numbers if a file supporting such an operations

@@ -217,5 +217,30 @@ namespace Connectivity.Explorer.Document.Tests
 
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
+
+        /// <summary>The grid of the shown view (or of the form) whose rows are the explorer objects.</summary>
+        public static DevExpress.XtraGrid.Views.Base.ColumnView GridOf(Control owner)
+            => All(owner).OfType<DevExpress.XtraGrid.GridControl>().Select(g => g.MainView).OfType<DevExpress.XtraGrid.Views.Base.ColumnView>().First(v => v.RowCount > 0);
+
+        /// <summary>Clicks the row of the shown view's grid whose object has this name: the grid takes the focus and the row becomes current.</summary>
+        public static void ClickRow(string name) => Run(() =>
+        {
+            DevExpress.XtraGrid.Views.Base.ColumnView view = GridOf(Form.ViewControl);
+            int row = Enumerable.Range(0, view.RowCount).First(h => (view.GetRow(h) as IExplorerObject)?.Name == name);
+            view.GridControl.Focus();
+            view.FocusedRowHandle = row;
+            view.SelectRow(row);
+        });
+
+        /// <summary>Types the text into the cell of the grid's row and column (by field), as a user edits it in place.</summary>
+        public static void TypeInCell(DevExpress.XtraGrid.Views.Base.ColumnView view, int row, string field, string text)
+        {
+            view.FocusedRowHandle = row;
+            view.FocusedColumn = view.Columns.ColumnByFieldName(field);
+            view.ShowEditor();
+            Assert.True(view.ActiveEditor != null, "The cell " + field + " cannot be edited");
+            view.ActiveEditor.EditValue = text;
+            view.CloseEditor();
+        }
     }
 }

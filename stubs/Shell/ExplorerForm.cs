@@ -33,7 +33,7 @@ namespace Connectivity.Explorer.Framework
     /// location's entries on the right, the tabs registered for the selected entry below, and menus built from the
     /// command configuration (main menu entries "Menu/Item") with the context menus the plug-in registered.
     /// </summary>
-    public class ExplorerForm : DevExpress.XtraEditors.XtraForm
+    public partial class ExplorerForm : DevExpress.XtraEditors.XtraForm
     {
         private readonly MenuStrip m_menu = new MenuStrip();
         private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
@@ -386,6 +386,10 @@ namespace Connectivity.Explorer.Framework
                 c.Dock = DockStyle.Fill;
                 m_viewHost.Controls.Add(c);
                 try { m_activeView.Activate(location); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+                // A click in the view makes its rows the selection commands get, as the list's does.
+                c.Enter -= OnViewEnter;
+                c.Enter += OnViewEnter;
+                if (SafeSelection(m_activeView) is ExplorerSelectionContainer rows) { rows.ActiveSelectionChanged -= OnViewSelectionChanged; rows.ActiveSelectionChanged += OnViewSelectionChanged; }
             }
             else
             {
@@ -395,6 +399,17 @@ namespace Connectivity.Explorer.Framework
             ShowTabs(location);
             Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name;
         }
+
+        private void OnViewEnter(object sender, EventArgs e) => m_listFocused = true;
+
+        private void OnViewSelectionChanged(object sender, EventArgs e)
+        {
+            if (!(sender is ExplorerSelectionSet rows) || m_activeView == null || !ReferenceEquals(SafeSelection(m_activeView), rows)) return;
+            m_listFocused = true;
+            ShowTabs(rows.GetSingleSelection());
+        }
+
+        private static ExplorerSelectionSet SafeSelection(IExplorerControl view) { try { return view.SelectionSet; } catch (Exception) { return null; } }
 
         private void FillList(IExplorerTreenode node)
         {

@@ -294,10 +294,73 @@ namespace Connectivity.Explorer.Framework
 
         protected override void OnObjectsChanged()
         {
-            if (GridControl != null) GridControl.DataSource = new BindingList<IExplorerObject>(m_objects.ToList());
+            if (GridControl != null)
+            {
+                ShowProviderColumns();
+                GridControl.DataSource = new BindingList<IExplorerObject>(m_objects.ToList());
+            }
             HookView();
             base.OnObjectsChanged();
         }
+
+        private PropertyProvider m_columnsProvider;
+        private bool m_providerColumns;
+        private Dictionary<string, ReqCurrency.PropertyDefinition> m_columnDefs = new Dictionary<string, ReqCurrency.PropertyDefinition>();
+        private PropertyProvider.PropertyRetrievalValues m_values = new PropertyProvider.PropertyRetrievalValues();
+
+        /// <summary>
+        /// With a property provider (SetContext) the grid shows its columns: those of the provider's grid state (after Reset),
+        /// else the state's defaults, else every definition; the cells hold the provider's values and an edit goes to its editor.
+        /// </summary>
+        private void ShowProviderColumns()
+        {
+            if (Provider == null || !(GridControl.MainView is DevExpress.XtraGrid.Views.Base.ColumnView view)) return;
+            if (m_columnsProvider != Provider)
+            {
+                m_columnsProvider = Provider;
+                ReqCurrency.PropertyDefinitionDictionary defs = Safe(() => Provider.LoadDefinitions()) ?? new ReqCurrency.PropertyDefinitionDictionary();
+                GridState state = Customizer.State;
+                if (state.GetType() == typeof(GridState) && Safe(() => Activator.CreateInstance(Provider.GetPersistentGridStateType(ContextName))) is GridState own) Customizer.State = state = own;
+                try { if (state.IsNewInstance()) state.Reset(); state.OnGridAttached(Customizer); } catch (Exception) { }
+                List<string> keys = state.Columns.OfType<GridState.GridColumnData>().Select(c => c.PropertyKey).ToList();
+                if (keys.Count == 0) keys = state.DefaultColumns.Where(c => c != null).Select(c => c.PropertyKey).ToList();
+                if (keys.Count == 0) keys = defs.Keys.ToList();
+                // Columns the provider can fill: its definitions and the members of its object type.
+                keys = keys.Where(k => k != null && (defs.ContainsKey(k) || Provider.ObjectType?.GetProperty(k) != null)).Distinct().ToList();
+                if (!(m_providerColumns = keys.Count > 0)) return;
+                m_columnDefs = keys.Where(defs.ContainsKey).ToDictionary(k => k, k => defs[k]);
+                view.OptionsBehavior.AutoPopulateColumns = false;
+                view.Columns.Clear();
+                foreach (string key in keys)
+                {
+                    defs.TryGetValue(key, out ReqCurrency.PropertyDefinition def);
+                    var column = new DevExpress.XtraGrid.Columns.GridColumn { FieldName = key, Caption = def?.DisplayName ?? key, UnboundType = DevExpress.Data.UnboundColumnType.Object };
+                    column.OptionsColumn.AllowEdit = (state.ColumnSetupInfo[key] as GridState.ColumnMetaData)?.Editable == true;
+                    column.ColumnEdit = Safe(() => state.CreateUIElement(key)) as DevExpress.XtraEditors.Repository.RepositoryItem;
+                    view.Columns.Add(column);
+                    column.Visible = true;
+                }
+                view.CustomUnboundColumnData -= OnProviderCell;
+                view.CustomUnboundColumnData += OnProviderCell;
+            }
+            if (m_providerColumns) m_values = Safe(() => Provider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(m_objects, m_columnDefs.Values))) ?? new PropertyProvider.PropertyRetrievalValues();
+        }
+
+        /// <summary>A cell of a provider's column: its value (or the row's own member of that name); an edit is validated by the provider's editor, then the row's values are read again.</summary>
+        private void OnProviderCell(object sender, DevExpress.XtraGrid.Views.Base.CustomColumnDataEventArgs e)
+        {
+            if (!(e.Row is IExplorerObject row)) return;
+            string key = e.Column.FieldName;
+            if (e.IsSetData && m_columnDefs.TryGetValue(key, out ReqCurrency.PropertyDefinition def) && Provider?.PropertyEditor != null)
+            {
+                string error = null;
+                Provider.PropertyEditor.ValidatePropertyEdit(row, def, e.Value, ref error);
+                m_values.Merge(Safe(() => Provider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(new[] { row }, m_columnDefs.Values))), row);
+            }
+            if (e.IsGetData) e.Value = m_values.HasValues(row) && m_values.GetObjectsValues(row).ContainsKey(key) ? m_values.GetValue(row, key) : row.GetType().GetProperty(key)?.GetValue(row);
+        }
+
+        private static T Safe<T>(Func<T> get) where T : class { try { return get(); } catch (Exception) { return null; } }
 
         /// <summary>Follows the grid's selection, runs the default command on double-click and shows the row's context menu on right-click.</summary>
         private void HookView()
@@ -452,12 +515,20 @@ namespace Connectivity.Explorer.Framework
 
         public string ObjectTypeName { get; set; }
 
+        /// <summary>Shows the count now and again each time the grid is filled.</summary>
         public void Activate()
         {
-            if (m_statusBar is ToolStripItem item) item.Text = (m_driver?.GetObjects().Count ?? 0) + " " + ObjectTypeName;
+            if (m_driver != null) { m_driver.PopulateComplete -= OnPopulated; m_driver.PopulateComplete += OnPopulated; }
+            OnPopulated(this, EventArgs.Empty);
         }
 
-        public void Deactivate() { if (m_statusBar is ToolStripItem item) item.Text = ""; }
+        private void OnPopulated(object sender, EventArgs e) { if (m_statusBar is ToolStripItem item) item.Text = (m_driver?.GetObjects().Count ?? 0) + " " + ObjectTypeName; }
+
+        public void Deactivate()
+        {
+            if (m_driver != null) m_driver.PopulateComplete -= OnPopulated;
+            if (m_statusBar is ToolStripItem item) item.Text = "";
+        }
     }
 
     public class SearchEventArgs : EventArgs
@@ -727,7 +798,18 @@ namespace Connectivity.Explorer.Framework
         public override PropertyRetrievalValues GetPropertyValues(PropertyRetrievalArguments args)
         {
             PropertyRetrievalValues all = new PropertyRetrievalValues();
-            foreach (PropertyProvider p in Providers) all.Merge(p.GetPropertyValues(args));
+            foreach (PropertyProvider p in Providers) try { all.Merge(p.GetPropertyValues(args)); } catch (Exception) { }
+            return all;
+        }
+
+        /// <summary>The set definitions, else those of every provider (the first of a key wins).</summary>
+        public override ReqCurrency.PropertyDefinitionDictionary LoadDefinitions()
+        {
+            if (Definitions != null) return Definitions;
+            ReqCurrency.PropertyDefinitionDictionary all = new ReqCurrency.PropertyDefinitionDictionary();
+            foreach (PropertyProvider p in Providers)
+                try { foreach (var kv in p.LoadDefinitions() ?? new ReqCurrency.PropertyDefinitionDictionary()) if (!all.ContainsKey(kv.Key)) all[kv.Key] = kv.Value; }
+                catch (Exception) { }
             return all;
         }
     }

@@ -116,6 +116,7 @@ namespace Connectivity.Explorer.Framework
         {
             EnsureDriver();
             if (m_propertyProvider == null) m_propertyProvider = CreatePropertyProvider();
+            if (m_gridDriver.Provider == null) m_gridDriver.SetContext(m_propertyProvider);
             m_pagerController.LoadFirstPage(m_propertyProvider, null, clear);
         }
 

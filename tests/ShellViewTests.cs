@@ -1,0 +1,51 @@
+using System.Linq;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs that go through the shell's views: the grids the plug-in fills, the selection in them, the tabs of the selection.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class ShellViewTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+
+        [Fact]
+        public void TrashBin_ClickedRowOfItsGridIsRestored()
+        {
+            FolderRec folder = Shell.NewFolder("trashgrid");
+            FileRec file = Shell.NewFile(folder, "listed-" + folder.Id + ".txt", "x");
+            Store.DeleteFile(file.MasterId);
+            Shell.SelectNode("Trash Bin");
+            Shell.Run(() =>
+            {
+                var view = Shell.GridOf(Shell.Form.ViewControl);
+                int row = Enumerable.Range(0, view.RowCount).First(h => view.GetRowCellDisplayText(h, "Name") == file.Name);
+                Assert.Equal(Store.CurrentUser.Name, view.GetRowCellDisplayText(row, "DeletedBy"));
+            });
+            Shell.ClickRow(file.Name);
+            Shell.Command("TrashBin.RestoreFile");
+            Assert.False(file.Deleted);
+        }
+
+        [Fact]
+        public void RenameWizard_NameTypedInTheNamesGridIsGivenToTheFile()
+        {
+            FolderRec folder = Shell.NewFolder("renamegrid");
+            FileRec file = Shell.NewFile(folder, "old.txt", "x");
+            Shell.Select(PathOf(folder), "old.txt");
+            Shell.Answer("ThemedWizardDialog", f =>
+            {
+                for (int i = 0; i < 3 && f.GetType().GetProperty("CurrentPage").GetValue(f).GetType().Name != "RenameWizardGenerateName"; i++) Shell.Click(f, "Next >");
+                Shell.TypeInCell(Shell.GridOf(f), 0, "NewName", "fresh");
+                Shell.Click(f, "Next >");
+            });
+            // The results page renames; its only button left closes the wizard.
+            Shell.Answer("ThemedWizardDialog", f => Shell.Click(f, Resource.renameOKButtonLabel));
+            Shell.Command("Document.Rename");
+            Assert.Equal("fresh.txt", Store.GetFile(file.MasterId).Name);
+        }
+    }
+}
