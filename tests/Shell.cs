@@ -165,7 +165,7 @@ namespace Connectivity.Explorer.Document.Tests
             ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
         }
 
-        static IEnumerable<Control> All(Control c)
+        public static IEnumerable<Control> All(Control c)
         {
             foreach (Control child in c.Controls) { yield return child; foreach (Control g in All(child)) yield return g; }
         }

@@ -11,6 +11,7 @@ namespace Connectivity.Explorer.Document.Tests
     {
         static ServerStore Store => Shell.Store;
         static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static TabPage Tab(string text) => Shell.All(Shell.Form).OfType<TabControl>().SelectMany(t => t.TabPages.Cast<TabPage>()).FirstOrDefault(t => t.Text == text);
 
         [Fact]
         public void TrashBin_ClickedRowOfItsGridIsRestored()
@@ -46,6 +47,25 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("ThemedWizardDialog", f => Shell.Click(f, Resource.renameOKButtonLabel));
             Shell.Command("Document.Rename");
             Assert.Equal("fresh.txt", Store.GetFile(file.MasterId).Name);
+        }
+
+        [Fact]
+        public void Tabs_FileShowsItsPropertiesAndSecurity_FolderItsSecurity()
+        {
+            FolderRec folder = Shell.NewFolder("tabs");
+            Shell.NewFile(folder, "shown.txt", "x");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Run(() => Assert.NotNull(Tab(Resource.FileProperty_SecurityTabPage)));
+            Shell.SelectEntries("shown.txt");
+            Shell.Run(() =>
+            {
+                Assert.NotNull(Tab(Resource.FileProperty_SecurityTabPage));
+                TabPage general = Tab(Resource.FileProperty_GeneralTabPage);
+                ((TabControl)general.Parent).SelectedTab = general;
+                ListView values = Shell.All(general).OfType<ListView>().Single();
+                Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "shown.txt");
+                Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == PathOf(folder));
+            });
         }
     }
 }

@@ -433,7 +433,8 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// The lower pane for the selected object: its object type's preview view when it gives one (that view builds its
-        /// own tabs), else one tab per page the plug-in registered with its tab manager for the object's types.
+        /// own tabs), else one tab per page the plug-in registered with its tab manager for the object's types; then the
+        /// properties tabs the object makes a model for.
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
@@ -442,8 +443,8 @@ namespace Connectivity.Explorer.Framework
             IViewProvider preview = null;
             try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
-                ? new[] { Tuple.Create(obj.Name ?? "", pc) }
-                : RegisteredTabs(obj);
+                ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
+                : RegisteredTabs(obj, true);
             foreach (Tuple<string, Control> tab in tabs)
             {
                 TabPage tp = new TabPage(tab.Item1);
@@ -456,17 +457,19 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// The tab pages a loaded plug-in's TabManager (static GetTabPages(Type)) holds for the object's type, base types
-        /// and interfaces, and those of the domain object it contains; each description (Id, ControlType, CreateInstance()) builds its control.
+        /// and interfaces, and those of the domain object it contains (ownTypes), and the pages registered under other
+        /// interfaces that the object makes a model for; each description (Id, ControlType, CreateInstance()) builds its control.
         /// </summary>
-        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj)
+        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj, bool ownTypes)
         {
-            IEnumerable<Type> types = TypesOf(obj.GetType());
-            if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types = types.Concat(TypesOf(obj.ContainedObject.GetType()));
+            List<Type> types = TypesOf(obj.GetType()).ToList();
+            if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types.AddRange(TypesOf(obj.ContainedObject.GetType()));
             List<Tuple<string, Control>> tabs = new List<Tuple<string, Control>>();
             HashSet<string> seen = new HashSet<string>();
-            foreach (MethodInfo getPages in PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
+            List<MethodInfo> getters = PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
                 .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
-                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null))
+                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null).ToList();
+            foreach (MethodInfo getPages in ownTypes ? getters : new List<MethodInfo>())
                 foreach (Type t in types)
                     foreach (object d in (getPages.Invoke(null, new object[] { t }) as IEnumerable) ?? new object[0])
                     {
@@ -478,7 +481,53 @@ namespace Connectivity.Explorer.Framework
                         catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
                         if (c != null) tabs.Add(Tuple.Create(id, c));
                     }
+            foreach (MethodInfo getPages in getters)
+                foreach (Type key in PageKeys.Value.Except(types))
+                    foreach (object d in (getPages.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0])
+                        if (PropertyTab(key, d, obj) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
             return tabs;
+        }
+
+        /// <summary>The interfaces a plug-in may register tab pages under (a properties tab's interface), from the plug-ins and the shell.</summary>
+        private static readonly Lazy<List<Type>> PageKeys = new Lazy<List<Type>>(() => PluginLoader.Plugins.Select(p => p.GetType().Assembly).Concat(new[] { typeof(ExplorerForm).Assembly }).Distinct()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); } }).Where(t => t.IsInterface).ToList());
+
+        /// <summary>
+        /// A tab registered under an interface: its control when its InitializeControl takes a model the selected object makes
+        /// (a constructor taking the object, its domain object and its type's property provider) and the tab says it shows.
+        /// </summary>
+        private static Tuple<string, Control> PropertyTab(Type key, object description, IExplorerObject obj)
+        {
+            Type dt = description.GetType();
+            Type controlType = dt.GetProperty("ControlType")?.GetValue(description) as Type;
+            MethodInfo init = controlType?.GetMethods().FirstOrDefault(m => m.Name == "InitializeControl" && m.GetParameters().Length == 1);
+            object model = init == null ? null : ModelFor(init.GetParameters()[0].ParameterType, obj);
+            if (model == null) return null;
+            Control c;
+            try
+            {
+                c = (Control)dt.GetMethod("CreateInstance", Type.EmptyTypes).Invoke(description, null);
+                init.Invoke(c, new[] { model });
+                object shows = key.GetProperty("Visible")?.GetValue(c) ?? controlType.GetProperty("Visible", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.GetValue(c)
+                    ?? controlType.GetMethod("IsVisible", Type.EmptyTypes)?.Invoke(c, null);
+                if (shows is bool b && !b) { c.Dispose(); return null; }
+            }
+            catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
+            return Tuple.Create(controlType.GetProperty("Label")?.GetValue(c) as string ?? dt.GetProperty("Id")?.GetValue(description) as string ?? controlType.Name, c);
+        }
+
+        private static object ModelFor(Type modelType, IExplorerObject obj)
+        {
+            object[] known = { obj, obj.ContainedObject, ExplorerApp.PropertyManager?.GetProviderCache(obj.GetType()) };
+            foreach (System.Reflection.ConstructorInfo ctor in modelType.GetConstructors())
+            {
+                ParameterInfo[] ps = ctor.GetParameters();
+                object[] args = ps.Select(p => known.FirstOrDefault(k => k != null && p.ParameterType.IsInstanceOfType(k))).ToArray();
+                // Each argument found; only the property provider may be missing.
+                if (ps.Length > 0 && args[0] != null && ps.Select((p, i) => args[i] != null || typeof(PropertyProvider).IsAssignableFrom(p.ParameterType)).All(x => x))
+                    try { return ctor.Invoke(args); } catch (Exception) { return null; }
+            }
+            return null;
         }
 
         private static IEnumerable<Type> TypesOf(Type t)
