@@ -219,20 +219,20 @@ namespace Connectivity.Explorer.Document
             public SteppedProgressReporter ProgressReporter { get; set; }
 
             /// <summary>
-            /// The item of the selected node and the items below it.
+            /// The ticked items of the whole tree.
             /// </summary>
             public List<VaultHierarchyItem> GetSelectedItems()
             {
                 List<VaultHierarchyItem> items = new List<VaultHierarchyItem>();
-                if (m_treeView.SelectedNode != null)
-                    Collect(m_treeView.SelectedNode, items);
+                foreach (TreeNode node in m_treeView.Nodes)
+                    Collect(node, items);
                 return items;
             }
 
             private static void Collect(TreeNode node, List<VaultHierarchyItem> items)
             {
                 VaultHierarchyItem item = node.Tag as VaultHierarchyItem;
-                if (item != null)
+                if (item != null && item.Checked)
                     items.Add(item);
                 foreach (TreeNode child in node.Nodes)
                     Collect(child, items);

@@ -150,16 +150,7 @@ namespace Connectivity.Explorer.Document
         {
             if (m_viewableVersion == null)
                 return;
-            try
-            {
-                string message = new ViewModel.View(m_viewableVersion).ViewFileVersion();
-                if (!string.IsNullOrEmpty(message))
-                    MessageBox.Show(this, message, Label, MessageBoxButtons.OK, MessageBoxIcon.Information);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, Label, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            new ViewCommand(new ViewModel.View(m_viewableVersion)).ViewFileVersion();
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Connectivity.Explorer.Document
                 // Without a single selected folder the command stops before any form is shown.
                 if (null == topFolder) { return; }
 
-                if (topFolder == Folders.GetRootFolder())
+                if (topFolder.Id == Folders.GetRootFolder().Id)
                 {
                     AddFilesWarningForm warningForm = new AddFilesWarningForm();
                     warningForm.Message = ResourceUtil.GetString("getRootFolderWarning");

@@ -38,7 +38,10 @@ namespace Connectivity.Explorer.Document
 
             string firstName = fileVersions[0].Name;
             PackAndGoContext packAndGoContext = new PackAndGoContext(firstName, ExtensionHandlers.Find<Connectivity.Request.Document.Currency.ExtensionHandler.IPackAndGoExtensionHandler>(firstName));
-            return new PackAndGoFileVersionImpl(fileVersions, packAndGoContext, true);
+            PackAndGoFileVersionImpl viewModel = new PackAndGoFileVersionImpl(fileVersions, packAndGoContext, true);
+            // The first file's folder: a single selected file keeps its vault path in the package.
+            viewModel.ContextPath = fileVersions[0].File.ParentFolders(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection).First().FullName + Path.AltDirectorySeparatorChar;
+            return viewModel;
         }
 
         public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState)

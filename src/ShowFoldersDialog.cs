@@ -142,7 +142,7 @@ namespace Connectivity.Explorer.Document
                 // The message names only the first version, even when several were passed.
                 Library.ShowError(string.Format(Resource.fileNotFoundOnServer, m_fileVersions[0].Name), null);
                 this.DialogResult = System.Windows.Forms.DialogResult.Abort;
-                this.Dispose();
+                return;
             }
 
             // Iterate through the list and create a couple of treenodes for folders that contains the file
@@ -164,7 +164,7 @@ namespace Connectivity.Explorer.Document
                             { 
                                 NavigateToItem(parentFolder, new FileExplorerObject(file));
                                 this.DialogResult = System.Windows.Forms.DialogResult.Abort;
-                                this.Dispose();
+                                return;
                             }
 
                             // This folder contains the file, so create tree node for it.

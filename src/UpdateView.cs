@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -292,14 +292,12 @@ namespace Connectivity.Explorer.Document
 
         override public void OnExecute(ExplorerCommandContext context)
         {
-            // The selected version is looked up only when none was given. It is then kept for
-            // later runs of the same instance.
-            if( m_specifiedFileVersion == null )
-                m_specifiedFileVersion = CommandUtils.GetSingleSelectedFileVersion( context, true );
+            // The selected version is looked up on each run when none was given.
+            FileVersion fileVersion = m_specifiedFileVersion ?? CommandUtils.GetSingleSelectedFileVersion( context, true );
 
             // Only statuses other than Absent, Current and Verified reach
             // MarkVisualizationVerified; the others show an error.
-            m_status = m_specifiedFileVersion.FileAttachmentStatus;
+            m_status = fileVersion.FileAttachmentStatus;
             if (m_status == DesignVisualizationAttachmentStatus.Absent)
             {
                 Library.ShowError(Resource.cannotVerifyFileWithNoVisualizationFile);
@@ -313,10 +311,10 @@ namespace Connectivity.Explorer.Document
                 Library.ShowError(Resource.cannotVerifyFileWithVerifiedVisualizationFile);
             }
             else
-                MarkVisualizationVerified(m_specifiedFileVersion);
+                MarkVisualizationVerified(fileVersion);
 
             // The refresh runs whether or not the status was changed.
-            Connectivity.Common.Utilities.ForceFileRefresh(context, new FileExplorerObject(m_specifiedFileVersion.File));
+            Connectivity.Common.Utilities.ForceFileRefresh(context, new FileExplorerObject(fileVersion.File));
         }
 
         /// <summary>

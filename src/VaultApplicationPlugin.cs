@@ -100,6 +100,7 @@ namespace Connectivity.Explorer.Document
             Framework.RefreshCommand.PreViewRefresh += RefreshCommand_PreViewRefresh;
             FolderDropHandler.RegisterDropHandler();
             FileDropHandler.RegisterDropHandler();
+            CustomEntityDropHandler.RegisterDropHandler();
             SaveSearchGroupDropHandler.RegisterDropHandler();
             SaveSearchFolderDropHandler.RegisterDropHandler();
 
@@ -268,8 +269,19 @@ namespace Connectivity.Explorer.Document
             {
                 ArrayList tabs = new ArrayList();
 
+                // The pages take their extra controls before any page is made: file naming on the
+                // file settings page, the export and job queue options on the visualization page,
+                // shared views on the collaboration page, the vault-wide settings on the server page.
+                Admin.FileAdminPage.AddControlTypes(new List<Type> { typeof(Admin.FileNamingControl) });
+                Admin.VisualizationAdminTab.AddControlTypes(new List<Type> { typeof(Admin.PdfOptionsControl), typeof(Admin.DxfOptionsControl), typeof(Admin.StepOptionsControl), typeof(Admin.JobQueueOptionsControl) });
+                Admin.CollaborationAdminPage.AddControlTypes(new List<Type> { typeof(Admin.SharedViewsManagementControl) });
+                Admin.IntegrationsAdminPage.AddControlTypes(new List<Type> { typeof(Admin.GlobalPropertiesControl), typeof(Admin.DuplicateSearchConfigrationControl), typeof(Admin.Controls.TrashBinManagementControl), typeof(Admin.ReportManagementControl) });
+
                 tabs.Add(typeof(Admin.FileAdminPage));
                 tabs.Add(typeof(Admin.VisualizationAdminTab));
+                tabs.Add(typeof(Admin.CollaborationAdminPage));
+                tabs.Add(typeof(Admin.ClientConfigurationAdminPage));
+                tabs.Add(typeof(Admin.IntegrationsAdminPage));
 
                 return tabs;
             }

@@ -217,5 +217,17 @@ namespace Connectivity.Explorer.Document.Tests
 
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
+
+        /// <summary>In a folder dialog (Mono draws it as a form), picks the folder and clicks OK.</summary>
+        public static void PickFolder(Form dialogForm, string path)
+        {
+            const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            FieldInfo owner = null;
+            for (System.Type t = dialogForm.GetType(); t != null && owner == null; t = t.BaseType) owner = t.GetField("owner", Any);
+            FolderBrowserDialog dialog = owner?.GetValue(dialogForm) as FolderBrowserDialog;
+            Assert.True(dialog != null, dialogForm.GetType().Name + " is not a folder dialog");
+            typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
+            ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
+        }
     }
 }

@@ -21,6 +21,8 @@ namespace Connectivity.Explorer.Document.ViewModel
             m_label = label;
             // The label path is empty, so label packages don't rely on a folder context.
             this.ContextPath = String.Empty;
+            // No relationship options: the labelled files alone are packed.
+            CurrentRelationshipConfig = new RelationshipConfiguration();
             IsRevisionSupported = isRevisionSupported;
         }
 

@@ -12,6 +12,9 @@ namespace Connectivity.Explorer.Admin
     /// <summary>A page of the Administration dialog.</summary>
     public class AdminTab : UserControl
     {
+        /// <summary>A page scrolls when its controls and extensions pass the dialog's height.</summary>
+        public AdminTab() { AutoScroll = true; }
+
         public virtual string Label => GetType().Name;
         public virtual string HelpKeyword => null;
         public virtual AdminToolRightsTypeEnum AdminTabType => AdminToolRightsTypeEnum.Server;

@@ -1,0 +1,195 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Autodesk.Connectivity.WebServices;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs reached through the plug-in's own registrations: admin pages, Pack and Go, links, show folders, verify, view tab, get entire folder, label restore.</summary>
+    public class PluginJobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static string LocalPath(FolderRec f, string name) => Path.Combine(Shell.WorkingFolder, Path.Combine(PathOf(f).Substring(2).Split('/')), name);
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        [Fact]
+        public void AdminExportOptions_CreatePdfSwitchedOnQueuesPdfJob()
+        {
+            FolderRec folder = Shell.NewFolder("pdf");
+            Shell.NewFile(folder, "sheet.dwg", "drawing");
+            Shell.Answer("Form", f =>
+            {
+                Control pdf = All(f).Single(c => c.GetType().Name == "PdfOptionsControl");
+                Field<DevExpress.XtraEditors.CheckEdit>(pdf, "m_enableCreatePDFCheckBox").Checked = true;
+                Shell.Click(f, "Close");
+            });
+            Shell.Run(() => Shell.Form.ShowAdministration());
+            int jobs = Store.Jobs.Count;
+            Shell.Select(PathOf(folder), "sheet.dwg");
+            Shell.Command("Document.CreatePDF");
+            Assert.Equal(jobs + 1, Store.Jobs.Count);
+        }
+
+        [Fact]
+        public void AdminOtherSettings_SharedViewsSwitchIsSaved()
+        {
+            Shell.Answer("Form", f =>
+            {
+                Assert.Contains(All(f), c => c.GetType().Name == "GlobalPropertiesControl");
+                Control shared = All(f).Single(c => c.GetType().Name == "SharedViewsManagementControl");
+                Field<DevExpress.XtraEditors.CheckEdit>(shared, "m_enableSharedViewsCheckBox").Checked = true;
+                Shell.Click(f, "Close");
+            });
+            Shell.Run(() => Shell.Form.ShowAdministration());
+            Assert.Equal("True", Store.GetSetting("SharedViewsEnabled"));
+        }
+
+        [Fact]
+        public void PackAndGo_ZipHoldsFileAndTheFileItUses()
+        {
+            FolderRec folder = Shell.NewFolder("pack");
+            FileRec assembly = Shell.NewFile(folder, "top.iam", "assembly");
+            FileRec part = Shell.NewFile(folder, "leaf.ipt", "part");
+            Store.AddDependency(assembly.Latest.Id, part.Latest.Id, "", false);
+            string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "package-" + folder.Id)).FullName;
+            Shell.Select(PathOf(folder), "top.iam");
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
+            Shell.Command("Document.PackAndGo");
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip")))
+            {
+                string[] names = zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name.Replace('\\', '/')).ToArray();
+                Assert.Contains(names, n => n.EndsWith(folder.Name + "/top.iam"));
+                Assert.Contains(names, n => n.EndsWith(folder.Name + "/leaf.ipt"));
+            }
+        }
+
+        [Fact]
+        public void Links_FileDroppedOnCustomObjectIsLinkedToIt()
+        {
+            FolderRec folder = Shell.NewFolder("link");
+            FileRec file = Shell.NewFile(folder, "spec.txt", "linked");
+            EntityClassRec cls = Store.AddEntityClass("Task-" + folder.Id, "Task", "Tasks");
+            CustomEntityRec task = Store.AddCustomEntity(cls.Id, "Review");
+            Shell.Select(PathOf(folder), "spec.txt");
+            Shell.Run(() =>
+            {
+                IExplorerObject source = Shell.Form.CreateContext().CurrentSelectionSet.Objects.Cast<IExplorerObject>().Single();
+                IExplorerDropHandler target = new CustomEntityExplorerObject(Connectivity.Services.Document.Wrap.CustomEntity(task)).DropHandler;
+                DataObject data = new DataObject("VaultDataFormat", new VaultDataFormat(source, new System.Collections.ArrayList { source }, null, false));
+                target.OnDrop(data, target.CanDrop(data, out _));
+            });
+            Assert.Contains(Store.LinksFrom(task.Id), l => l.ToId == file.MasterId);
+        }
+
+        [Fact]
+        public void ShowFolders_SingleFolderIsSelectedAndDialogCloses()
+        {
+            FolderRec folder = Shell.NewFolder("show");
+            Shell.NewFile(folder, "only.txt", "here");
+            Shell.Select(PathOf(folder), "only.txt");
+            Shell.Command("Document.ShowFolders");
+            Shell.Run(() => Assert.True(Shell.Form.Enabled));
+        }
+
+        [Fact]
+        public void VerifyView_EachRunMarksItsOwnSelection()
+        {
+            FolderRec folder = Shell.NewFolder("verify");
+            FileRec first = Shell.NewFile(folder, "first.txt", "1");
+            FileRec second = Shell.NewFile(folder, "second.txt", "2");
+            Store.VizStatus[first.Latest.Id] = Store.VizStatus[second.Latest.Id] = (int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.OutOfDate;
+            Shell.Select(PathOf(folder), "first.txt");
+            Shell.Command("Document.VerifyView");
+            Shell.Select(PathOf(folder), "second.txt");
+            Shell.Command("Document.VerifyView");
+            Assert.Equal((int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.Verified, Store.VizStatus[second.Latest.Id]);
+        }
+
+        [Fact]
+        public void ViewTab_ViewButtonLaunchesTheViewer()
+        {
+            FolderRec folder = Shell.NewFolder("viewtab");
+            Shell.NewFile(folder, "plan.dwg", "drawing");
+            Shell.Select(PathOf(folder), "plan.dwg");
+            // Nothing opens a drawing on this machine: the launch ends in the viewer's error.
+            Shell.Answer("*MessageBox*", f => Shell.Click(f, "OK"));
+            Shell.Run(() =>
+            {
+                FileViewTabControl tab = All(Shell.Form).OfType<FileViewTabControl>().Single();
+                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                All(tab).OfType<Button>().Single().PerformClick();
+            });
+        }
+
+        [Fact]
+        public void GetEntireFolder_OnlyTickedFilesAreDownloaded()
+        {
+            FolderRec folder = Shell.NewFolder("ticked");
+            Shell.NewFile(folder, "keep.txt", "keep");
+            Shell.NewFile(folder, "skip.txt", "skip");
+            Shell.SelectFolder(PathOf(folder));
+            // The tree fills after the form shows: the user unticks the file once it is listed.
+            Shell.Answer("GetEntireFolderForm", f =>
+            {
+                Timer timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    TreeNode skip = All(f).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).FirstOrDefault(n => n.Text == "skip.txt");
+                    if (skip == null) return;
+                    timer.Dispose();
+                    skip.Checked = false;
+                    Shell.Click(f, "m_okButton");
+                };
+                timer.Start();
+            });
+            Shell.Command("Document.GetEntireFolder");
+            Assert.Equal("keep", System.IO.File.ReadAllText(LocalPath(folder, "keep.txt")));
+            Assert.False(System.IO.File.Exists(LocalPath(folder, "skip.txt")));
+        }
+
+        [Fact]
+        public void GetEntireFolder_RootAsksFirstAndNoStops()
+        {
+            Shell.SelectFolder("$");
+            Shell.Answer("AddFilesWarningForm", f => Shell.Click(f, "m_noButton"));
+            Shell.Command("Document.GetEntireFolder");
+        }
+
+        [Fact]
+        public void RestoreLabel_LabelledFirstVersionComesBackAsLatest()
+        {
+            FolderRec folder = Shell.NewFolder("restore");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a one");
+            FileRec b = Shell.NewFile(folder, "b.txt", "b one");
+            LabelRec label = Store.AddLabel("Baseline-" + folder.Id, "", new[] { a.Latest.Id, b.Latest.Id });
+            foreach (FileRec f in new[] { a, b })
+            {
+                Store.CheckOut(f.MasterId, "elsewhere", null);
+                Store.CheckIn(f.MasterId, Encoding.UTF8.GetBytes("two"), "second");
+            }
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("LabelsForm", f =>
+            {
+                var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(f, "m_gridView");
+                grid.FocusedRowHandle = Enumerable.Range(0, grid.RowCount).Single(i => ((Connectivity.Services.Document.Label)grid.GetRow(i)).Id == label.Id);
+                // Clicked after the answer returns, so the confirmation it asks is answered too.
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
+            });
+            Shell.AnswerMessage("Yes");
+            Shell.Command("Document.Labels");
+            Assert.Equal("a one", Encoding.UTF8.GetString(a.Latest.Content));
+            Assert.Equal("b one", Encoding.UTF8.GetString(b.Latest.Content));
+            Assert.Equal(3, b.Versions.Count);
+        }
+
+        static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+    }
+}
