@@ -178,8 +178,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.SelectFolder(PathOf(folder));
             Shell.Answer("LabelsForm", f =>
             {
-                var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(f, "m_gridView");
-                grid.FocusedRowHandle = Enumerable.Range(0, grid.RowCount).Single(i => ((Connectivity.Services.Document.Label)grid.GetRow(i)).Id == label.Id);
+                Focus(f, label);
                 // Clicked after the answer returns, so the confirmation it asks is answered too.
                 f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
             });
@@ -188,6 +187,35 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("a one", Encoding.UTF8.GetString(a.Latest.Content));
             Assert.Equal("b one", Encoding.UTF8.GetString(b.Latest.Content));
             Assert.Equal(3, b.Versions.Count);
+        }
+
+        [Fact]
+        public void PackAndGoLabel_ZipHoldsTheLabelledVersions()
+        {
+            FolderRec folder = Shell.NewFolder("packlabel");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a one");
+            LabelRec label = Store.AddLabel("Pack-" + folder.Id, "", new[] { a.Latest.Id });
+            Store.CheckOut(a.MasterId, "elsewhere", null);
+            Store.CheckIn(a.MasterId, Encoding.UTF8.GetBytes("two"), "second");
+            string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "labelpack-" + folder.Id)).FullName;
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("LabelsForm", f =>
+            {
+                Focus(f, label);
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_PackAndGoButton"); Shell.Click(f, "m_closeButton"); }));
+            });
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
+            Shell.Command("Document.Labels");
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, label.Name + ".zip")))
+            using (StreamReader entry = new StreamReader(zip.GetInputStream(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Single(e => e.Name.EndsWith("a.txt")))))
+                Assert.Equal("a one", entry.ReadToEnd());
+        }
+
+        /// <summary>Clicks the label's row in the Labels dialog.</summary>
+        static void Focus(Form labelsForm, LabelRec label)
+        {
+            var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(labelsForm, "m_gridView");
+            grid.FocusedRowHandle = Enumerable.Range(0, grid.RowCount).Single(i => ((Connectivity.Services.Document.Label)grid.GetRow(i)).Id == label.Id);
         }
 
         static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
