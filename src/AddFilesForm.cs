@@ -219,7 +219,7 @@ namespace Connectivity.Explorer.Document
             public SteppedProgressReporter ProgressReporter { get; set; }
 
             /// <summary>
-            /// The items whose nodes are checked.
+            /// The ticked items of the whole tree.
             /// </summary>
             public List<VaultHierarchyItem> GetSelectedItems()
             {
@@ -232,7 +232,7 @@ namespace Connectivity.Explorer.Document
             private static void Collect(TreeNode node, List<VaultHierarchyItem> items)
             {
                 VaultHierarchyItem item = node.Tag as VaultHierarchyItem;
-                if (item != null && node.Checked)
+                if (item != null && item.Checked)
                     items.Add(item);
                 foreach (TreeNode child in node.Nodes)
                     Collect(child, items);
