@@ -106,9 +106,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings
             public EntityRegularExpressionFilter(string displayName, string expression, string entityClassId) : base(displayName)
             {
                 Expression = expression; EntityClassId = entityClassId;
-                var parts = (expression ?? "*").Split(new[] { ';', ',', '|' }, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(p => "^" + Regex.Escape(p.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$");
-                m_regex = new Regex(string.Join("|", parts.DefaultIfEmpty(".*")), RegexOptions.IgnoreCase);
+                m_regex = new Regex(expression ?? ".*", RegexOptions.IgnoreCase);
             }
             public string Expression { get; }
             public string EntityClassId { get; }
