@@ -168,6 +168,8 @@ namespace DevExpress.XtraGrid
             DefaultCellStyle.ForeColor = a.Row.ForeColor.IsEmpty ? SystemColors.ControlText : a.Row.ForeColor;
             DefaultCellStyle.BackColor = a.Row.BackColor.IsEmpty ? SystemColors.Window : a.Row.BackColor;
             DefaultCellStyle.Font = a.Row.Font ?? Font;
+            // Rows grow to hold the row font (a larger appearance font otherwise leaves the cells blank).
+            if (v.RowHeight <= 0 && RowTemplate.Height < DefaultCellStyle.Font.Height + 6) { RowTemplate.Height = DefaultCellStyle.Font.Height + 6; foreach (DataGridViewRow r in Rows) r.Height = RowTemplate.Height; }
             BackgroundColor = a.Empty.BackColor.IsEmpty ? SystemColors.Window : a.Empty.BackColor;
             DefaultCellStyle.SelectionBackColor = !a.SelectedRow.BackColor.IsEmpty ? a.SelectedRow.BackColor : !a.FocusedRow.BackColor.IsEmpty ? a.FocusedRow.BackColor : SystemColors.Highlight;
             DefaultCellStyle.SelectionForeColor = !a.SelectedRow.ForeColor.IsEmpty ? a.SelectedRow.ForeColor : !a.FocusedRow.ForeColor.IsEmpty ? a.FocusedRow.ForeColor : SystemColors.HighlightText;
