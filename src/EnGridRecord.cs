@@ -24,6 +24,9 @@ namespace Connectivity.Explorer.Document
     /// </summary>
     public class EnGridRecord : INotifyPropertyChanged
     {
+        /// <summary>The names page's grid columns, by their index.</summary>
+        public enum ColumnOrders { OLD_NAME, NEW_NAME, UPDATE_NUM }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         string m_oldName = string.Empty;

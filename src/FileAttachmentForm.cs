@@ -38,7 +38,7 @@ namespace Connectivity.Explorer.Document
 			// resources applied, rather than being overwritten by it.
 			this.Text += " " + m_baseObject.Name;
 
-			m_fileAttachmentControl.SetParameters(mode, context, supportPinning, 
+			m_fileAttachmentControl.SetParameters(mode, supportPinning, 
 				supportSlider, supportAuxFiles);
 		}
 
@@ -61,7 +61,7 @@ namespace Connectivity.Explorer.Document
 		{
 			// The list of file/version-and-pin entries is turned into a hashtable, which is the
 			// form the control's SetFiles takes.
-			Hashtable filesHash = Connectivity.Common.Utilities.TransformArrayListFVPtoHashFVP(fileNumbersAndPins);
+			var filesHash = Connectivity.Common.Utilities.TransformArrayListFVPtoHashFVP(fileNumbersAndPins);
 			m_fileAttachmentControl.SetFiles(filesHash);
 		}
 
@@ -72,7 +72,7 @@ namespace Connectivity.Explorer.Document
 
 		public ArrayList GetFiles()
 		{
-			return m_fileAttachmentControl.GetFiles();
+			return new ArrayList(m_fileAttachmentControl.GetFiles());
 		}
 		#endregion
 

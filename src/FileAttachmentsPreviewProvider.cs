@@ -177,18 +177,17 @@ namespace Connectivity.Explorer.Document
                 {
                     if (m_folderViewData.CurrentSelectedFileVersion == null)
                     {
-                        m_folderViewData.CurrentSelectedFileVersion = new FileVersionExplorerObject(
-                            m_folderViewData.CurrentSelectedFile.File.FileVersion);
+                        m_folderViewData.CurrentSelectedFileVersion = m_folderViewData.CurrentSelectedFile.FileVersion;
                     }
 
-                    GetGridDataForFileVersion(m_folderViewData.CurrentSelectedFileVersion, true, false);
+                    GetGridDataForFileVersion(new FileVersionExplorerObject(m_folderViewData.CurrentSelectedFileVersion), true, false);
                 }
                 else
                 {
-                    SortedList<int, FileVersionExplorerObject> versions = this.FolderViewData.GetFileVersions(m_folderViewData.CurrentSelectedFile.File);
+                    System.Collections.SortedList versions = this.FolderViewData.GetFileVersions(m_folderViewData.CurrentSelectedFile);
                     // The sorted list is indexed by version number, so an unknown number throws
                     // KeyNotFoundException.
-                    FileVersionExplorerObject fv = versions[version];
+                    FileVersionExplorerObject fv = new FileVersionExplorerObject((Connectivity.Services.Document.FileVersion)versions[version]);
                     GetGridDataForFileVersion(fv, false, false);
                 }
 
@@ -233,7 +232,7 @@ namespace Connectivity.Explorer.Document
             // Always reports that the slider includes the current version.
             includeCurrentSliderVersion = true;
 
-            SortedList<int, FileVersionExplorerObject>  versions =   this.FolderViewData.GetFileVersions(m_folderViewData.CurrentSelectedFile.File);
+            System.Collections.SortedList  versions =   this.FolderViewData.GetFileVersions(m_folderViewData.CurrentSelectedFile);
             versionLabels = new string[versions.Count];
             int count = 0;
             // Labels follow the ascending version-number order of the sorted list, e.g. keys 1, 2,

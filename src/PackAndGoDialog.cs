@@ -44,8 +44,9 @@ namespace Connectivity.Explorer.Document
 		public PackAndGoExtHandler()
 		{
 			// initialize with the last setting chosen by the user
-			m_relation = PackAndGoSettings.DependencyRelationSetting;
-			m_dwfFilter = PackAndGoSettings.DwfFilterSetting;
+			ViewModel.RelationshipOptions options = PackAndGoSettings.DefaultDependencyRelationSetting.RelationshipOptions;
+			m_relation = (FileVersion.DependencyRelationEnum)(((options & ViewModel.RelationshipOptions.IncludeDependents) != 0 ? 1 : 0) | ((options & ViewModel.RelationshipOptions.IncludeParents) != 0 ? 2 : 0));
+			m_dwfFilter = (DwfFilterEnum)PackAndGoSettings.DefaultVisualizationFilterSetting;
 		}
 
 		#region IPackAndGoExtensionHandler Implementation
@@ -501,67 +502,5 @@ namespace Connectivity.Explorer.Document
 			return newList;
 		}		
 		#endregion Public methods
-	}
-
-	/// <summary>
-	/// Provides encapsulation for the all the Pack And Go settings stored in PreferenceManager.
-	/// </summary>
-	public class PackAndGoSettings
-	{
-		#region Constants
-		private const string CATEGORY = "PackAndGo Settings";
-		private const string DEPENDENCY_RELATIONS_PROPERTY = "Dependency Relations";
-		private const string DWF_FILTER_PROPERTY = "Dwf Filter";
-
-		#endregion
-
-		#region Properties
-		private static GlobalPreferences GlobalPreferences
-		{
-			get { return ExplorerApp.GlobalPreferences; }
-		}
-		/// <summary>
-		/// This is static property that persists the dependency relation setting to
-		/// the PreferenceManager.
-		/// </summary>
-		public static Connectivity.Services.Document.FileVersion.DependencyRelationEnum 
-			DependencyRelationSetting
-		{
-			get
-			{
-				// Stored as an int. When nothing is saved yet, the relation is NONE.
-				return (Connectivity.Services.Document.FileVersion.DependencyRelationEnum)
-				GlobalPreferences.Get(CATEGORY,
-					DEPENDENCY_RELATIONS_PROPERTY, 
-					(int)Connectivity.Services.Document.FileVersion.DependencyRelationEnum.NONE);
-			}
-			set
-			{
-				GlobalPreferences.Set(CATEGORY,	DEPENDENCY_RELATIONS_PROPERTY, 
-					(int)value);
-			}
-		}
-
-		/// <summary>
-		/// This is static property that persists the Dwf filter setting to
-		/// the PreferenceManager.
-		/// </summary>
-		public static DwfFilterEnum DwfFilterSetting
-		{
-			get
-			{
-				// When nothing is saved yet the filter is Include, which FilterList passes through
-				// unchanged.
-				return (DwfFilterEnum)GlobalPreferences.Get(CATEGORY,
-					DWF_FILTER_PROPERTY, 
-					(int)DwfFilterEnum.Include);
-			}
-			set
-			{
-				GlobalPreferences.Set(CATEGORY,	DWF_FILTER_PROPERTY, 
-					(int)value);
-			}
-		}
-		#endregion
 	}
 }

@@ -51,7 +51,7 @@ namespace Connectivity.Explorer.Document
         {
             List<Connectivity.Explorer.Document.PluginOperationNode> opNodes;
             List<Connectivity.Explorer.Document.PluginOperationNode> filteredOpNodes;
-            List<EntityInstance> projectFiles;
+            List<Connectivity.Explorer.Document.PluginOperationNode> projectFiles;
 
             // The revisions capability is checked again on every gather rather than cached.
             m_iPackAndGoViewModel.GetDependents(GetLatest, ReleasedBiased, ExplorerApp.Application.Capabilities.IsCapabilitySupported("Revisions"), relationshipConfiguration, out opNodes, out filteredOpNodes, out projectFiles);

@@ -140,7 +140,7 @@ namespace Connectivity.Explorer.Document
 
     #endregion
 
-    private bool PinnedFileVersionObjectTypePropertyProvider_GetFileVersionCustomPropertyEvent(FileVersion fileVersion, Connectivity.Request.Foundation.Currency.PropertyDefinition propDef, ref object value)
+    private bool PinnedFileVersionObjectTypePropertyProvider_GetFileVersionCustomPropertyEvent(FileVersion fileVersion, Connectivity.Explorer.Framework.PropertyDefinition propDef, System.Collections.Hashtable explorerProperties)
     {
       if (m_bSupportPinning && (propDef.SystemName == "Pinned{Internal}"))
       {
@@ -148,7 +148,7 @@ namespace Connectivity.Explorer.Document
         // as handled.
         if (m_pinnedFiles.ContainsKey(fileVersion.File))
         {
-          value = m_pinnedFiles[fileVersion.File];
+          explorerProperties[propDef.Key] = m_pinnedFiles[fileVersion.File];
         }
         // Returning true stops other property lookup for the Pinned column.
         return true;

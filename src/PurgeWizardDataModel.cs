@@ -163,7 +163,7 @@ namespace Connectivity.Explorer.Document
                 long fileMasterId = fileoid.MasterId;
                 foreach (PurgeRestriction purgeRestriction in m_purgeRestrictionList)
                 {
-					if (purgeRestriction.FileMasterId == fileMasterId && purgeRestriction.Code == 7)
+					if (purgeRestriction.FileMasterId == fileMasterId && (int)purgeRestriction.Code == 7)
                     {
 						versionsAllowed++;
 						// Only one code-7 match counts per file, so the total cannot exceed the
@@ -393,8 +393,8 @@ namespace Connectivity.Explorer.Document
 
         public bool VersionsExceptLatestToggle
         {
-            get { return SelectionCriterion.VersionsExceptLatest; }
-            set { SelectionCriterion.VersionsExceptLatest = value; }
+            get { return SelectionCriterion.VersionsExceptLatestToggle; }
+            set { SelectionCriterion.VersionsExceptLatestToggle = value; }
         }
 
         public int VersionsOlderThanDays
@@ -405,8 +405,8 @@ namespace Connectivity.Explorer.Document
 
         public bool VersionsOlderThanDaysToggle
         {
-            get { return SelectionCriterion.VersionsOlderThan; }
-            set { SelectionCriterion.VersionsOlderThan = value; }
+            get { return SelectionCriterion.VersionsOlderThanToggle; }
+            set { SelectionCriterion.VersionsOlderThanToggle = value; }
         }
 
         public string ExcludeCommentsLike
@@ -417,8 +417,8 @@ namespace Connectivity.Explorer.Document
 
         public bool ExcludeCommentsLikeToggle
         {
-            get { return SelectionCriterion.VersionsWithCommentLike; }
-            set { SelectionCriterion.VersionsWithCommentLike = value; }
+            get { return SelectionCriterion.VersionsWithCommentLikeToggle; }
+            set { SelectionCriterion.VersionsWithCommentLikeToggle = value; }
         }
 
         public bool PurgeVersions
@@ -466,119 +466,14 @@ namespace Connectivity.Explorer.Document
 		private bool m_ignorePurgeRestrictions;
 
         private bool m_bPurgeVersions;
+        // The purge options, kept in the preferences by the view model's selection criterion.
+        private static readonly ViewModel.SelectionCriterion SelectionCriterion = new ViewModel.SelectionCriterion();
         private int  m_versionsExceptLatest = SelectionCriterion.VersionsExceptLatestValue;
-        private bool m_versionsExceptLatestToggle = SelectionCriterion.VersionsExceptLatest;
+        private bool m_versionsExceptLatestToggle = SelectionCriterion.VersionsExceptLatestToggle;
         private int  m_versionsOlderThanDays = SelectionCriterion.VersionsOlderThanValue;
-        private bool m_versionsOlderThanDaysToggle = SelectionCriterion.VersionsOlderThan;
+        private bool m_versionsOlderThanDaysToggle = SelectionCriterion.VersionsOlderThanToggle;
         private string m_excludeCommentsLike = SelectionCriterion.VersionsWithCommentLikeValue;
-        private bool   m_excludeCommentsLikeToggle = SelectionCriterion.VersionsWithCommentLike;
+        private bool   m_excludeCommentsLikeToggle = SelectionCriterion.VersionsWithCommentLikeToggle;
         #endregion
-    }
-
-    /// <summary>
-    /// Static wrappers over global preferences, all under one category. Defaults when unset: except
-    /// latest on with 5, older than on with 60 days, comment exclusion off with an empty pattern.
-    /// </summary>
-    public class SelectionCriterion
-    {   
-        private static GlobalPreferences GlobalPreferences
-        {
-            get
-            {
-                return ExplorerApp.GlobalPreferences;
-            }
-        }
-
-        /// <summary>
-        /// These strings are the stored preference keys; renaming one loses the values users have
-        /// already saved.
-        /// </summary>
-        private const string CATEGORY = "Purge File Selection Options";
-        private const string VERSIONS_EXCEPT_LATEST = "Versions except latest";
-        private const string VERSIONS_EXCEPT_LATEST_VALUE = "Versions except latest value";
-        private const string VERSIONS_OLDER_THAN  = "Versions older than";
-        private const string VERSIONS_OLDER_THAN_VALUE  = "Versions older than value";
-        private const string EXCLUDE_VERSIONS_WITH_COMMENT_LIKE = "Exclude versions with comment like";
-        private const string EXCLUDE_VERSIONS_WITH_COMMENT_LIKE_VALUE = "Exclude versions with comment like value";
-
-        public static bool VersionsExceptLatest
-        {
-            get 
-            { 
-                 return GlobalPreferences.Get( CATEGORY, VERSIONS_EXCEPT_LATEST, true ); 
-            }
-        
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, VERSIONS_EXCEPT_LATEST, value ); 
-            }
-        }
-
-        public static int VersionsExceptLatestValue
-        {
-            get 
-            { 
-                return GlobalPreferences.Get( CATEGORY, VERSIONS_EXCEPT_LATEST_VALUE, 5 ); 
-            }
-
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, VERSIONS_EXCEPT_LATEST_VALUE, value ); 
-            }
-        }
-
-        public static bool VersionsOlderThan
-        {
-            get
-            { 
-                return GlobalPreferences.Get( CATEGORY, VERSIONS_OLDER_THAN, true ); 
-            }
-
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, VERSIONS_OLDER_THAN, value ); 
-            }
-			
-        }
-
-        public static int VersionsOlderThanValue
-        {
-            get
-            { 
-                return GlobalPreferences.Get( CATEGORY, VERSIONS_OLDER_THAN_VALUE, 60 ); 
-            }
-
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, VERSIONS_OLDER_THAN_VALUE, value ); 
-            }
-        }
-
-
-        public static bool VersionsWithCommentLike
-        {
-            get
-            { 
-                return GlobalPreferences.Get( CATEGORY, EXCLUDE_VERSIONS_WITH_COMMENT_LIKE, false ); 
-            }
-
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, EXCLUDE_VERSIONS_WITH_COMMENT_LIKE, value ); 
-            }
-        }
-
-        public static string VersionsWithCommentLikeValue
-        {
-            get
-            { 
-                return GlobalPreferences.Get( CATEGORY, EXCLUDE_VERSIONS_WITH_COMMENT_LIKE_VALUE, String.Empty ); 
-            }
-
-            set
-            { 
-                GlobalPreferences.Set( CATEGORY, EXCLUDE_VERSIONS_WITH_COMMENT_LIKE_VALUE, value ); 
-            }
-        }    
     }
 }

@@ -77,6 +77,11 @@ namespace Connectivity.Explorer.Document
         {
             get { return m_fileToEnGridRecord; }
         }
+
+        /// <summary>
+        /// The file naming descriptions that the names page gave the new names.
+        /// </summary>
+        public ArrayList CurrentFileNamingDescrs { get; } = new ArrayList();
         #endregion Properties
 
         #region Constructors

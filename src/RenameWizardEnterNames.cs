@@ -594,7 +594,7 @@ namespace Connectivity.Explorer.Document
 		{
 			m_enGridControl.BeginUpdate();
 
-			m_gridRecordList = m_renameData.RefreshNewNames();
+			m_gridRecordList = new ArrayList(m_renameData.RefreshNewNames());
 			m_enGridControl.DataSource = m_gridRecordList;
 
 			if (m_controller != null)
@@ -778,8 +778,7 @@ namespace Connectivity.Explorer.Document
 		private void ShowFindAndReplace(int dialogType, string searchText, bool matchCase, bool searchDirDown)
 		{
 			RenameFindAndReplace renameFindAndReplace = new RenameFindAndReplace(
-				m_enGridControl,
-				m_gridRecordList,
+				new RenameWizardGenerateName.GenerateNameGridDriver(null, m_enGridControl, typeof(RenameWizardEnterNames).Name),
 				(dialogType==(int)RenameFindAndReplace.DialogTypes.DLG_REPLACE),
 				searchText,
 				matchCase,
