@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("added content", Text(added.Latest));
         }
 
-        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
+        [Fact]
         public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
         {
             FolderRec folder = Shell.NewFolder("checkout");
@@ -142,7 +142,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains(file.Latest.Id, label.VersionIds);
         }
 
-        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
+        [Fact]
         public void GetLatestVersion_LatestContentLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("getlatest");
