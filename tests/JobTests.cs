@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("added content", Text(added.Latest));
         }
 
-        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
+        [Fact]
         public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
         {
             FolderRec folder = Shell.NewFolder("checkout");
@@ -71,6 +71,24 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(2, file.Versions.Count);
             Assert.Equal("version two", Text(file.Latest));
             Assert.Equal("edited", file.Latest.Comment);
+        }
+
+        [Fact]
+        public void GetCheckout_FolderFilesAreDownloadedAndCheckedOut()
+        {
+            FolderRec folder = Shell.NewFolder("getcheckout");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            FileRec top = Shell.NewFile(folder, "top.txt", "top"), part = Shell.NewFile(sub, "part.txt", "part");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("AcquireFilesDialog", f =>
+            {
+                System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+                All(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                Accept(f);
+            });
+            Shell.Command("Document.GetCheckout");
+            Assert.True(top.CheckedOut && part.CheckedOut);
+            Assert.Equal("part", File.ReadAllText(LocalPath(sub, "part.txt")));
         }
 
         [Fact]
@@ -124,7 +142,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains(file.Latest.Id, label.VersionIds);
         }
 
-        [Fact(Skip = "Job not working yet: the server's GetPathAssociations leaves out the selected versions' own paths: items lost from selection set")]
+        [Fact]
         public void GetLatestVersion_LatestContentLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("getlatest");
