@@ -394,7 +394,9 @@ namespace Connectivity.Explorer.Framework
             {
                 if (e.Button == MouseButtons.None || down == Point.Empty || Math.Abs(e.X - down.X) + Math.Abs(e.Y - down.Y) < SystemInformation.DragSize.Width) return;
                 down = Point.Empty;
-                VaultDataFormat.DoDragDrop(GridControl, target as IExplorerObject, GetSelectedObjects(), e.Button);
+                // The rows selected in the grid (a row selected as the grid filled raised no selection change).
+                IList rows = GridControl.MainView is DevExpress.XtraGrid.Views.Base.ColumnView view ? view.GetSelectedRows().Select(h => view.GetRow(h)).ToList() : GetSelectedObjects();
+                VaultDataFormat.DoDragDrop(GridControl, target as IExplorerObject, rows, e.Button);
             };
         }
 
