@@ -12,15 +12,20 @@ namespace Connectivity.Explorer.Framework
         private DateTime m_dragEnded;
 
         /// <summary>
-        /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar(ExplorerNavBarControl)
-        /// (its group's tree and shortcuts); the bar's first tree is the window's navigation tree. Without one the pane is a plain tree.
+        /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar and AddCustomEntitiesToNavBar
+        /// (ExplorerNavBarControl): groups of a tree and shortcuts. The bar's first tree is the window's navigation tree; a node picked
+        /// in another group's tree is selected there. Without a bar the pane is a plain tree.
         /// </summary>
         private Control BuildNavigationPane(out TreeView tree)
         {
             ExplorerNavBarControl bar = new ExplorerNavBarControl { Dock = DockStyle.Fill };
-            foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod("InitializeNavBar", new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
-                init.Invoke(null, new object[] { bar });
-            tree = bar.Groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().FirstOrDefault()?.Tree;
+            foreach (string name in new[] { "InitializeNavBar", "AddCustomEntitiesToNavBar" })
+                foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod(name, new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
+                    try { init.Invoke(null, new object[] { bar }); }
+                    catch (System.Reflection.TargetInvocationException ex) { System.Diagnostics.Trace.WriteLine(name + ": " + ex.InnerException?.Message); }
+            TreeView[] trees = bar.Groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree).ToArray();
+            foreach (TreeView other in trees.Skip(1)) other.AfterSelect += (s, e) => SelectInTree(e.Node?.Tag as IExplorerObject);
+            tree = trees.FirstOrDefault();
             if (tree != null) return bar;
             tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
             return tree;
