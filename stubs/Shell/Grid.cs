@@ -223,7 +223,8 @@ namespace Connectivity.Explorer.Framework
         public void ClearObjects() { m_objects.Clear(); m_selected.Clear(); OnObjectsChanged(); }
 
         public void SetContext(PropertyProvider provider) => SetContext(provider, null, false);
-        public void SetContext(PropertyProvider provider, object data, bool populate) { Provider = provider; }
+        /// <summary>A new context: the provider's grid starts empty, the caller then adds its objects.</summary>
+        public void SetContext(PropertyProvider provider, object data, bool populate) { Provider = provider; m_objects.Clear(); m_selected.Clear(); }
 
         public void SetSelection(IEnumerable<IExplorerObject> objects, object callback)
         {
