@@ -362,7 +362,7 @@ namespace Connectivity.Explorer.Framework
 
         private static T Safe<T>(Func<T> get) where T : class { try { return get(); } catch (Exception) { return null; } }
 
-        /// <summary>Follows the grid's selection, runs the default command on double-click and shows the row's context menu on right-click.</summary>
+        /// <summary>Follows the grid's selection, asks its owner to delete the rows on the Delete key, runs the default command on double-click and shows the row's context menu on right-click.</summary>
         private void HookView()
         {
             if (!(GridControl?.MainView is DevExpress.XtraGrid.Views.Base.ColumnView view) || view == m_hookedView) return;
@@ -370,6 +370,7 @@ namespace Connectivity.Explorer.Framework
             void Sync() => Select(view.GetSelectedRows().Select(h => view.GetRow(h)).Where(o => o != null).ToList());
             view.SelectionChanged += (s, e) => Sync();
             view.FocusedRowChanged += (s, e) => Sync();
+            GridControl.KeyDown += (s, e) => { if (e.KeyCode == Keys.Delete) RequestDelete(); };
             view.DoubleClick += (s, e) => { if (ExecuteDefaultCommandOnDblClk || EnableExplorerObjectMenus) ExplorerApp.Application?.ExplorerForm?.RunDefaultCommand(); };
             view.MouseUp += (s, e) =>
             {
