@@ -65,7 +65,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Run(() =>
             {
                 node = (TreeNode)Form.CreateContext().DynamicContext["ActiveExplorerTreeViewNode"];
-                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node.TreeView, new object[] { new KeyEventArgs(Keys.F2) });
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { new KeyEventArgs(Keys.F2) });
             });
             Shell.Run(() =>
             {

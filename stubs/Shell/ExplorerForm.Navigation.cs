@@ -35,7 +35,8 @@ namespace Connectivity.Explorer.Framework
         private void HookNavigation()
         {
             m_tree.LabelEdit = true;
-            m_tree.KeyDown += (s, e) => { if (e.KeyCode == Keys.F2 && m_tree.SelectedNode != null) { e.Handled = true; BeginRename(m_tree.SelectedNode); } };
+            // F2 renames the tree's node unless the entries' view has the focus (a tab page may take it after a click in the tree).
+            KeyDown += (s, e) => { if (e.KeyCode == Keys.F2 && m_tree.SelectedNode != null && !m_viewHost.ContainsFocus) { e.Handled = true; BeginRename(m_tree.SelectedNode); } };
             // A drag that starts on the selected node is no second click.
             m_tree.BeforeLabelEdit += (s, e) => e.CancelEdit = e.Node != m_commandRenameNode && (RenameTarget(e.Node) == null || (DateTime.Now - m_dragEnded).TotalSeconds < 2);
             m_tree.AfterLabelEdit += OnTreeLabelEdited;
