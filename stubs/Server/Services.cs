@@ -466,9 +466,12 @@ namespace Connectivity.Services.Document
     public class PurgeServer<T> where T : Purge.Restriction, new()
     {
         static ServerStore Store => ServerStore.Instance;
-        /// <summary>Versions that would go, and why some of them must stay (labels, parents, the latest version).</summary>
-        public T[] GetFilePurgeRestrictionsByMasterIds(long[] fileMasterIds, int keepCount, int minAge, string exclude) =>
-            fileMasterIds.SelectMany(id => Candidates(id, keepCount, minAge, exclude)).SelectMany(RestrictionsOf).ToArray();
+        /// <summary>Versions that would go, and why some of them must stay (labels, parents); a file with nothing to purge reports only its latest version's safeguard, which tells the client so.</summary>
+        public T[] GetFilePurgeRestrictionsByMasterIds(long[] fileMasterIds, int keepCount, int minAge, string exclude) => fileMasterIds.SelectMany(id =>
+        {
+            var versions = Candidates(id, keepCount, minAge, exclude).ToList();
+            return versions.Count > 0 ? versions.SelectMany(RestrictionsOf) : RestrictionsOf(Store.GetFile(id).Latest).Take(1);
+        }).ToArray();
         public T[] GetFilePurgeRestrictionsByIterationIds(long[] fileVersionIds) => fileVersionIds.Select(Store.GetVersion).SelectMany(RestrictionsOf).ToArray();
         public ICollection<Purge.Status> PurgeFilesByMasterIds(long[] fileMasterIds, int keepCount, int minAge, string comment) => PurgeByMaster(fileMasterIds, keepCount, minAge, comment, false);
         public ICollection<Purge.Status> PurgeFilesByMasterIdsUnconditional(long[] fileMasterIds, int keepCount, int minAge, string comment) => PurgeByMaster(fileMasterIds, keepCount, minAge, comment, true);

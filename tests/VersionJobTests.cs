@@ -1,0 +1,103 @@
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs on a file's versions and its lock: purge (files, folders), unlock, and copy design's state.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class VersionJobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+
+        /// <summary>A file checked in three times ("v1", "v2", "v3"), the second with the comment "keep".</summary>
+        static FileRec ThreeVersions(FolderRec folder, string name)
+        {
+            FileRec file = Shell.NewFile(folder, name, "v1");
+            foreach (string text in new[] { "v2", "v3" })
+            {
+                Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
+                Store.CheckIn(file.MasterId, Encoding.UTF8.GetBytes(text), text == "v2" ? "keep" : "");
+            }
+            return file;
+        }
+
+        static string[] Texts(FileRec file) => file.Versions.Select(v => Encoding.UTF8.GetString(v.Content)).ToArray();
+
+        /// <summary>Purge wizard: on past the files page, then these version rules (all but the latest one, older than the given days when not null, sparing comments with "keep").</summary>
+        static void PurgeRules(Form wizard, int? olderThanDays)
+        {
+            Shell.Click(wizard, "Next >");
+            Shell.Find<CheckEdit>(wizard, "m_purgeUnControlledCheckBox").Checked = true;
+            Shell.Find<SpinEdit>(wizard, "m_exceptLatestUpDown").Value = 1;
+            Shell.Find<CheckEdit>(wizard, "m_olderThanCheckBox").Checked = olderThanDays != null;
+            Shell.Find<Control>(wizard, "m_olderThanComboBox").Text = olderThanDays.ToString();
+            Shell.Find<CheckEdit>(wizard, "m_excludeCommentsCheckBox").Checked = true;
+            Shell.Find<Control>(wizard, "m_excludeCommentsTextBox").Text = "keep";
+        }
+
+        [Fact]
+        public void Purge_OldVersionsOfTheSelectedFilesAreRemovedOnTheServer()
+        {
+            FolderRec folder = Shell.NewFolder("purge");
+            FileRec a = ThreeVersions(folder, "a.txt"), b = ThreeVersions(folder, "b.txt");
+            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            // The restrictions page purges on Next; the results page's only button closes the wizard.
+            Shell.Answer("ThemedWizardDialog", f => { PurgeRules(f, null); Shell.Click(f, "Next >"); Shell.Click(f, "Next >"); });
+            Shell.Answer("ThemedWizardDialog", f => Shell.Click(f, Resource.simpleWizardCancelButtonClose));
+            Shell.Command("Document.Purge");
+            Assert.Equal(new[] { "v2", "v3" }, Texts(a));
+            Assert.Equal(new[] { "v2", "v3" }, Texts(b));
+        }
+
+        [Fact]
+        public void Purge_RulesThatLeaveNothingToPurgeKeepTheWizardOnItsPageAndEveryVersion()
+        {
+            FolderRec folder = Shell.NewFolder("purgenone");
+            FileRec file = ThreeVersions(folder, "young.txt");
+            Shell.Select(PathOf(folder), "young.txt");
+            // Next is clicked after the answer returns, so the error it shows is answered like any dialog.
+            Shell.Answer("ThemedWizardDialog", f => { PurgeRules(f, 180); f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "Next >"); Shell.Click(f, "Cancel"); })); });
+            Shell.AnswerMessage("OK");
+            Shell.Command("Document.Purge");
+            Assert.Equal(new[] { "v1", "v2", "v3" }, Texts(file));
+        }
+
+        [Fact]
+        public void PurgeFolder_AllButTheLatestVersionOfItsFilesGo()
+        {
+            FolderRec folder = Shell.NewFolder("purgefolder");
+            FileRec file = ThreeVersions(folder, "old.txt");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.AnswerMessage("Yes");
+            Shell.Command("Document.PurgeFolder");
+            Assert.Equal(new[] { "v3" }, Texts(file));
+        }
+
+        [Fact]
+        public void Unlock_SelectedLockedFilesAreUnlocked()
+        {
+            FolderRec folder = Shell.NewFolder("unlock");
+            FileRec a = Shell.NewFile(folder, "a.txt", "x"), b = Shell.NewFile(folder, "b.txt", "y");
+            a.Locked = b.Locked = true;
+            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Command("Document.FileUnlock");
+            Assert.False(a.Locked || b.Locked);
+        }
+
+        /// <summary>Copy design needs its own application installed beside the explorer: without it the command stays greyed.</summary>
+        [Fact]
+        public void CopyDesign_StaysGreyedWithoutTheInstalledCopyDesignApplication()
+        {
+            FolderRec folder = Shell.NewFolder("copydesign");
+            Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(PathOf(folder), "part.txt");
+            var state = Shell.State("Document.Copy");
+            Assert.True(state.Visible && !state.Enabled);
+        }
+    }
+}
