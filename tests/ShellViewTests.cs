@@ -67,5 +67,31 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == PathOf(folder));
             });
         }
+
+        [Fact]
+        public void EditProperties_ValueTypedFromThePropertiesPanelReachesTheServer()
+        {
+            FolderRec folder = Shell.NewFolder("editprops");
+            FileRec file = Shell.NewFile(folder, "plate.txt", "x");
+            Shell.Select(PathOf(folder), "plate.txt");
+            Shell.Answer("Form", f =>
+            {
+                DataGridView grid = Shell.Find<DataGridView>(f, "m_propertyGrid");
+                grid.CurrentCell = grid.Rows[0].Cells["Title"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Plate";
+                Assert.True(grid.EndEdit());
+                Shell.Click(f, "m_okButton");
+            });
+            Shell.Answer("Form", f =>
+            {
+                DataGridView results = Shell.Find<DataGridView>(f, "m_resultsGrid");
+                Assert.Equal(true, results.Rows[0].Cells["Success"].Value);
+                Shell.Click(f, "Close");
+            });
+            Shell.Run(() => Shell.Click(Tab("Properties"), "m_editPropertiesButton"));
+            long title = Store.PropDefs.Values.First(p => p.SysName == "Title").Id;
+            Assert.Equal("Plate", Store.GetProperty(Store.GetFile(file.MasterId).Latest.Id, title));
+        }
     }
 }

@@ -445,6 +445,7 @@ namespace Connectivity.Explorer.Framework
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
                 ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
                 : RegisteredTabs(obj, true);
+            if (PropertiesPanel(obj) is Tuple<string, Control> panel) tabs = new[] { panel }.Concat(tabs);
             foreach (Tuple<string, Control> tab in tabs)
             {
                 TabPage tp = new TabPage(tab.Item1);
@@ -453,6 +454,33 @@ namespace Connectivity.Explorer.Framework
                 m_tabs.TabPages.Add(tp);
                 if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception) { } }
             }
+        }
+
+        /// <summary>The properties panel: the values its properties provider loads for the object, and Edit Properties where the provider allows it.</summary>
+        private Tuple<string, Control> PropertiesPanel(IExplorerObject obj)
+        {
+            IVerticalGridProvider provider = Connectivity.Common.CommonApp.Instance?.Services.Get<IVerticalGridProvider, Type>(obj.GetType());
+            List<VerticalGridBoundObject> bound = new List<VerticalGridBoundObject>();
+            try { if (provider?.GetBoundObject(obj) is VerticalGridBoundObject b) { bound.Add(b); provider.BulkLoadPropertyValues(bound, new List<string>(), 100); } }
+            catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+            if (bound.Count == 0) return null;
+            ListView values = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, Name = "m_propertiesList" };
+            values.Columns.Add("Property", 220);
+            values.Columns.Add("Value", 400);
+            foreach (Connectivity.Request.Foundation.Currency.PropertyValue v in bound[0].PropertyValues)
+                values.Items.Add(new ListViewItem(new[] { v.PropertyDefinition?.DisplayName, Convert.ToString(v.Value) }));
+            // A label taking clicks: it takes no focus, so the tab it sits on can go with the refresh (a focused control there fails under Mono).
+            Label edit = new Label { Text = "Edit Properties...", Name = "m_editPropertiesButton", Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleCenter, BorderStyle = BorderStyle.Fixed3D, Enabled = provider.CanEditProperties(bound) };
+            edit.Click += (s, e) =>
+            {
+                try { provider.EditProperties(bound, null); }
+                catch (Exception ex) { MessageBox.Show(this, (ex.InnerException ?? ex).Message, edit.Text, MessageBoxButtons.OK, MessageBoxIcon.Error); }
+                RefreshAll();
+            };
+            Panel panel = new Panel();
+            panel.Controls.Add(values);
+            panel.Controls.Add(edit);
+            return Tuple.Create("Properties", (Control)panel);
         }
 
         /// <summary>

@@ -248,7 +248,11 @@ namespace Connectivity.Explorer.Framework
         public override void OnExecute(ExplorerCommandContext context) => Clipboard.SetText(GenerateEntitiesThinClientURLs(context.CurrentSelectionSet) ?? "");
     }
 
-    /// <summary>Edits the given properties of the objects in the shell's property dialog.</summary>
+    /// <summary>
+    /// Edits properties of the objects as the host's edit dialog does: the plug-in's edit-properties view model (its
+    /// ViewModel.EditProperties) reserves them, takes the values typed in a grid of objects by properties (the given ones,
+    /// else the active properties of their classes), saves them through each class's edit provider, and the results list.
+    /// </summary>
     public class EditPropertiesCommand
     {
         public EditPropertiesCommand(IList<IExplorerObject> objects, List<ReqCurrency.PropertyDefinition> properties) { Objects = objects; Properties = properties; }
@@ -257,15 +261,70 @@ namespace Connectivity.Explorer.Framework
 
         public void Execute()
         {
-            IEditPropertiesHandler h = Connectivity.Common.CommonApp.Instance?.Services.Get<IEditPropertiesHandler>();
-            h?.Edit(Objects, Properties);
-        }
-    }
+            List<ReqCurrency.IEntity> entities = Objects.Select(o => o.ContainedObject as ReqCurrency.IEntity).Where(e => e != null).ToList();
+            Type modelType = Objects.FirstOrDefault()?.GetType().Assembly.GetType("Connectivity.Explorer.Document.ViewModel.EditProperties", false);
+            if (entities.Count == 0 || modelType == null) return;
+            object model = Activator.CreateInstance(modelType, entities, Properties);
+            object Call(string method, params object[] args) => modelType.GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(model, args);
+            List<IExplorerObject> rows = (List<IExplorerObject>)Call("Initialize", new object[] { null });
+            List<ReqCurrency.PropertyDefinition> defs = Properties ?? entities.Select(e => e.EntityClassId).Distinct().SelectMany(c =>
+            {
+                var request = new Connectivity.Request.Foundation.Requests.GetPropertyDefinitions(null, c) { FilterByActive = true, OmitInternalPropdefs = true };
+                Connectivity.Common.RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
+                return request.Result.Values;
+            }).Where(d => !d.IsSystem).GroupBy(d => d.SystemName).Select(g => g.First()).ToList();
+            Call("SetAvailablePropertyDefinitions", new ReqCurrency.PropertyDefinitionDictionary(defs));
 
-    /// <summary>What edits properties when EditPropertiesCommand runs (the plug-in's editor registers itself).</summary>
-    public interface IEditPropertiesHandler
-    {
-        void Edit(IList<IExplorerObject> objects, List<ReqCurrency.PropertyDefinition> properties);
+            using (Form form = new Form { Text = "Edit Properties", Size = new Size(760, 420), StartPosition = FormStartPosition.CenterParent })
+            {
+                DataGridView grid = new DataGridView { Dock = DockStyle.Fill, Name = "m_propertyGrid", AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false };
+                grid.Columns.Add("Name", "Name");
+                grid.Columns[0].ReadOnly = true;
+                foreach (ReqCurrency.PropertyDefinition d in defs) grid.Columns.Add(d.SystemName, d.DisplayName ?? d.SystemName);
+                foreach (IExplorerObject row in rows)
+                {
+                    DataGridViewRow r = grid.Rows[grid.Rows.Add()];
+                    r.Tag = row;
+                    r.Cells[0].Value = row.Name;
+                    for (int i = 0; i < defs.Count; i++)
+                    {
+                        r.Cells[i + 1].Value = Connectivity.Request.Foundation.StoreEntities.GetValue(row.ContainedObject as ReqCurrency.IEntity, defs[i]);
+                        object[] editable = { row, defs[i], r.Cells[i + 1].Value, null };
+                        r.Cells[i + 1].ReadOnly = !(bool)Call("IsPropertyEditable", editable);
+                        r.Cells[i + 1].ToolTipText = editable[3] as string;
+                    }
+                }
+                // A typed value goes to the view model, which refuses what its property's type can't hold.
+                grid.CellValidating += (s, e) =>
+                {
+                    if (e.ColumnIndex < 1 || grid.Rows[e.RowIndex].Cells[e.ColumnIndex].ReadOnly || Equals(e.FormattedValue, Convert.ToString(grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value))) return;
+                    object[] set = { grid.Rows[e.RowIndex].Tag, defs[e.ColumnIndex - 1], e.FormattedValue, null };
+                    if ((bool)Call("SetPropertyValue", set)) return;
+                    e.Cancel = true;
+                    MessageBox.Show(form, set[3] as string, form.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                };
+                FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
+                Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel }, ok = new Button { Text = "OK", Name = "m_okButton" };
+                buttons.Controls.AddRange(new Control[] { cancel, ok });
+                form.Controls.Add(grid);
+                form.Controls.Add(buttons);
+                form.CancelButton = cancel;
+                // OK saves, then the same window lists the results, one row per property written or refused.
+                ok.Click += (s, e) =>
+                {
+                    if (!grid.EndEdit()) return;
+                    Call("SaveChanges", new object[] { null });
+                    grid.Columns.Clear();
+                    grid.Name = "m_resultsGrid";
+                    grid.ReadOnly = true;
+                    grid.DataSource = ((IEnumerable)modelType.GetProperty("Results").GetValue(model)).Cast<object>().ToList();
+                    ok.Visible = false;
+                    cancel.Text = "Close";
+                    cancel.DialogResult = DialogResult.OK;
+                };
+                if (form.ShowDialog() == DialogResult.Cancel) Call("RevertChanges");
+            }
+        }
     }
 
     /// <summary>Moves folders into a target folder on the server.</summary>
@@ -766,7 +825,14 @@ namespace Connectivity.Explorer.Framework
         }
     }
 
-    public interface IVerticalGridProvider { }
+    /// <summary>Gives the properties panel the bound object of a selected object, loads its values, and edits them.</summary>
+    public interface IVerticalGridProvider
+    {
+        VerticalGridBoundObject GetBoundObject(object explorerObject);
+        void BulkLoadPropertyValues(IList<VerticalGridBoundObject> boundObjects, List<string> propertiesToIgnore, int maxObjectsPerRequest);
+        bool CanEditProperties(IList<VerticalGridBoundObject> boundObjects);
+        void EditProperties(IList<VerticalGridBoundObject> boundObjects, List<ReqCurrency.PropertyDefinition> specificProperties);
+    }
 
     /// <summary>Converts request-layer entities to explorer objects, by entity class id.</summary>
     public class EntityToExplorerObjectServiceBase { }
