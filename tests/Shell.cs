@@ -208,8 +208,22 @@ namespace Connectivity.Explorer.Document.Tests
                 ExplorerCommandContext context = Form.CreateContext();
                 ExplorerCommand handler = command.GetHandler(context.CurrentSelectionSet);
                 Assert.True(handler != null, name + " has no handler: " + string.Join("; ", config.LoadErrors.Where(e => e.StartsWith(name + ":"))));
+                Assert.True(handler.Applies(context), name + " is not offered for the selection");
                 Assert.True(handler.Run(context), name + " is disabled for the selection");
             }, seconds);
+        }
+
+        /// <summary>The state the shell gives the named command's menu item for the window's selection.</summary>
+        public static ExplorerCommand.CommandState State(string name)
+        {
+            ExplorerCommand.CommandState state = new ExplorerCommand.CommandState();
+            Run(() =>
+            {
+                ExplorerCommandContext context = Form.CreateContext();
+                ExplorerCommand handler = ExplorerApp.Application.CommandConfiguration.FindCommand(name).GetHandler(context.CurrentSelectionSet);
+                if (handler.Applies(context)) handler.OnUpdate(context, ref state);
+            });
+            return state;
         }
 
         /// <summary>A new folder under the root, made on the server, for one test's data.</summary>
@@ -241,6 +255,18 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.True(view.ActiveEditor != null, "The cell " + field + " cannot be edited");
             view.ActiveEditor.EditValue = text;
             view.CloseEditor();
+        }
+
+        /// <summary>In a folder dialog (Mono draws it as a form), picks the folder and clicks OK.</summary>
+        public static void PickFolder(Form dialogForm, string path)
+        {
+            const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            FieldInfo owner = null;
+            for (System.Type t = dialogForm.GetType(); t != null && owner == null; t = t.BaseType) owner = t.GetField("owner", Any);
+            FolderBrowserDialog dialog = owner?.GetValue(dialogForm) as FolderBrowserDialog;
+            Assert.True(dialog != null, dialogForm.GetType().Name + " is not a folder dialog");
+            typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
+            ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
         }
     }
 }

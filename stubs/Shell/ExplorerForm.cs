@@ -36,7 +36,7 @@ namespace Connectivity.Explorer.Framework
     public partial class ExplorerForm : DevExpress.XtraEditors.XtraForm
     {
         private readonly MenuStrip m_menu = new MenuStrip();
-        private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly TreeView m_tree;
         private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
         private readonly TabControl m_tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Panel m_viewHost = new Panel { Dock = DockStyle.Fill };
@@ -69,7 +69,7 @@ namespace Connectivity.Explorer.Framework
                 try { main.SplitterDistance = Math.Min(260, Math.Max(50, main.Width / 4)); right.SplitterDistance = Math.Max(50, right.Height * 3 / 5); }
                 catch (InvalidOperationException) { }
             };
-            main.Panel1.Controls.Add(m_tree);
+            main.Panel1.Controls.Add(BuildNavigationPane(out m_tree));
             m_viewHost.Controls.Add(m_list);
             right.Panel1.Controls.Add(m_viewHost);
             right.Panel2.Controls.Add(m_tabs);
@@ -88,6 +88,9 @@ namespace Connectivity.Explorer.Framework
             m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
             m_list.DoubleClick += (s, e) => RunDefaultCommand();
             KeyDown += OnKeyDownShell;
+            // The options raise it when "Show Working Folder" changes: the title follows.
+            Connectivity.Common.Vault.CurrentWorkingFolder.WorkingFolderRefreshed += (s, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetTitle(m_tree.SelectedNode?.Tag as IExplorerObject))); };
+            HookNavigation();
         }
 
         public NavigationControl NavigationControl { get; }
@@ -199,8 +202,8 @@ namespace Connectivity.Explorer.Framework
                 if (!(i is ToolStripMenuItem mi) || !(mi.Tag is CommandConfiguration.Command c)) continue;
                 ExplorerCommand h = c.GetHandler(ctx.CurrentSelectionSet);
                 ExplorerCommand.CommandState st = new ExplorerCommand.CommandState();
-                if (h == null) st.Enabled = false;
-                else try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
+                if (h != null && h.Applies(ctx))
+                    try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
                 mi.Visible = st.Visible;
                 mi.Enabled = st.Enabled;
                 mi.Checked = st.Checked;
@@ -335,6 +338,7 @@ namespace Connectivity.Explorer.Framework
         public bool SelectInTree(IExplorerObject obj)
         {
             if (obj == null) return false;
+            if (!(obj is IExplorerTreenode) && SelectInFolder(obj)) return true;
             TreeNode n = FindNode(m_tree.Nodes, obj);
             if (n == null && obj is IExplorerTreenode tn)
             {
@@ -397,7 +401,16 @@ namespace Connectivity.Explorer.Framework
                 FillList(location as IExplorerTreenode);
             }
             ShowTabs(location);
-            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name;
+            SetTitle(location);
+        }
+
+        /// <summary>The title names the location and, when the user's option (Explorer Options, Show Working Folder) is on, a folder's local working folder.</summary>
+        private void SetTitle(IExplorerObject location)
+        {
+            if (location == null) return;
+            bool showFolder = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Get("Explorer Options", "Show Working Folder", false);
+            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name
+                + (showFolder && location is Connectivity.Services.Document.Folder folder ? " (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder?.Retrieve(folder.FullName) + ")" : "");
         }
 
         private void OnViewEnter(object sender, EventArgs e) => m_listFocused = true;

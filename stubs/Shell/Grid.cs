@@ -223,7 +223,8 @@ namespace Connectivity.Explorer.Framework
         public void ClearObjects() { m_objects.Clear(); m_selected.Clear(); OnObjectsChanged(); }
 
         public void SetContext(PropertyProvider provider) => SetContext(provider, null, false);
-        public void SetContext(PropertyProvider provider, object data, bool populate) { Provider = provider; }
+        /// <summary>A new context: the provider's grid starts empty, the caller then adds its objects.</summary>
+        public void SetContext(PropertyProvider provider, object data, bool populate) { Provider = provider; m_objects.Clear(); m_selected.Clear(); }
 
         public void SetSelection(IEnumerable<IExplorerObject> objects, object callback)
         {
@@ -249,7 +250,7 @@ namespace Connectivity.Explorer.Framework
         public void UnlockSelection() { }
         public void SetOverrideSelection(int rowHandle) { }
         public void ResetOverrideSelection() { }
-        public void EnableDragDrop(object target, object handler) { }
+        public virtual void EnableDragDrop(object target, object handler) { }
 
         protected void RaisePopulateComplete() => PopulateComplete?.Invoke(this, EventArgs.Empty);
         public void RequestDelete() => DeleteRequested?.Invoke(this, EventArgs.Empty);
@@ -362,7 +363,7 @@ namespace Connectivity.Explorer.Framework
 
         private static T Safe<T>(Func<T> get) where T : class { try { return get(); } catch (Exception) { return null; } }
 
-        /// <summary>Follows the grid's selection, runs the default command on double-click and shows the row's context menu on right-click.</summary>
+        /// <summary>Follows the grid's selection, asks its owner to delete the rows on the Delete key, runs the default command on double-click and shows the row's context menu on right-click.</summary>
         private void HookView()
         {
             if (!(GridControl?.MainView is DevExpress.XtraGrid.Views.Base.ColumnView view) || view == m_hookedView) return;
@@ -370,6 +371,7 @@ namespace Connectivity.Explorer.Framework
             void Sync() => Select(view.GetSelectedRows().Select(h => view.GetRow(h)).Where(o => o != null).ToList());
             view.SelectionChanged += (s, e) => Sync();
             view.FocusedRowChanged += (s, e) => Sync();
+            GridControl.KeyDown += (s, e) => { if (e.KeyCode == Keys.Delete) RequestDelete(); };
             view.DoubleClick += (s, e) => { if (ExecuteDefaultCommandOnDblClk || EnableExplorerObjectMenus) ExplorerApp.Application?.ExplorerForm?.RunDefaultCommand(); };
             view.MouseUp += (s, e) =>
             {
@@ -380,6 +382,21 @@ namespace Connectivity.Explorer.Framework
                 ExplorerCommandContext ctx = ExplorerApp.Application?.ExplorerForm?.CreateContext() ?? new ExplorerCommandContext();
                 ctx.CurrentSelectionSet = new ExplorerSelectionContainer(GetSelectedObjects());
                 menu.BuildMenu(ctx).Show(GridControl, e.Location);
+            };
+        }
+
+        /// <summary>The grid takes drops (its owner handles them) and its selected rows drag from the target location in the shell's data format.</summary>
+        public override void EnableDragDrop(object target, object handler)
+        {
+            if (GridControl == null || GridControl.AllowDrop) return;
+            GridControl.AllowDrop = true;
+            Point down = Point.Empty;
+            GridControl.MouseDown += (s, e) => down = e.Location;
+            GridControl.MouseMove += (s, e) =>
+            {
+                if (e.Button == MouseButtons.None || down == Point.Empty || Math.Abs(e.X - down.X) + Math.Abs(e.Y - down.Y) < SystemInformation.DragSize.Width) return;
+                down = Point.Empty;
+                VaultDataFormat.DoDragDrop(GridControl, target as IExplorerObject, GetSelectedObjects(), e.Button);
             };
         }
 

@@ -32,8 +32,9 @@ namespace Connectivity.Explorer.Framework
 
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s) => GetEntitiesFromSelectionSet(s, false);
 
+        /// <summary>The selected files, versions, folders and custom objects as entities (folders included whatever the flag: callers expand them).</summary>
         public static List<ReqCurrency.IEntity> GetEntitiesFromSelectionSet(ExplorerSelectionSet s, bool includeFolders)
-            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null && (includeFolders || !(e is Folder))).ToList();
+            => Objs(s).Select(o => (o as ReqCurrency.IEntity) ?? (Contained(o) as ReqCurrency.IEntity)).Where(e => e != null).ToList();
 
         /// <summary>Files as they are now on the server (the selection may hold stale copies).</summary>
         public static List<File> RefreshFileListFromSelectionSet(ExplorerSelectionSet s)
@@ -86,6 +87,16 @@ namespace Connectivity.Explorer.Framework
                 if (master >= 0 && !seen.Add(master)) s.Objects.Remove(o);
             }
         }
+    }
+
+    /// <summary>
+    /// The host's handler of the custom object commands. No other application in this host claims a subtype, so it hands
+    /// each back (false) and the plug-in's own dialogs create and delete the objects on the server.
+    /// </summary>
+    public class CustomEntityHandler : ReqCurrency.ICustomEntityHandler
+    {
+        public bool AddCustomEntityCommand(string subtypeSystemName, ExplorerCommandContext context) => false;
+        public bool DeleteCustomEntityCommand(string subtypeSystemName, ExplorerCommandContext context) => false;
     }
 
     /// <summary>Usage reporting: the shell keeps the records in memory only.</summary>
@@ -155,7 +166,7 @@ namespace Connectivity.Explorer.Framework
         {
             string host = Stubs.Server.ServerStore.Instance.Host ?? "localhost";
             string vault = Stubs.Server.ServerStore.Instance.VaultName ?? "Vault";
-            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskTC/" + vault + "/" + entityClassId + "?id=" + id).ToArray();
+            return (ids ?? new long[0]).Select(id => "http://" + host + "/AutodeskDM/Services/EntityDataCommandRequest.aspx?Vault=" + vault + "&ObjectId=" + id + "&ObjectType=" + entityClassId + "&Command=Select").ToArray();
         }
 
         public static void GoToUrlObject(IExplorerObject obj) => ExplorerApp.Application?.ExplorerForm?.NavigationControl.SetSelection(obj, null);
@@ -179,7 +190,6 @@ namespace Connectivity.Explorer.Framework
         public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
         {
             Registered.Add("FileAndFolderEntityToExplorerObject");
-            Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
             Type fileObjectType = PluginType("FileExplorerObject"), versionObjectType = PluginType("FileVersionExplorerObject");
             Services.EntityToExplorerObjectService service = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
             if (fileObjectType == null || versionObjectType == null || service == null) return;
@@ -187,6 +197,8 @@ namespace Connectivity.Explorer.Framework
                 : e is FileVersion v ? (IExplorerObject)Activator.CreateInstance(versionObjectType, v) : null);
         }
         public static void RegisterFileAndFolderVdfEntityToRequestEntityConverter() => Registered.Add("FileAndFolderVdfEntityToRequestEntity");
+        /// <summary>The loaded plug-in's class of this name (Connectivity.Explorer.Document.name), or null.</summary>
+        internal static Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
     }
 
     /// <summary>The DXF export's enable switch, kept in the server's settings.</summary>
@@ -233,7 +245,11 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Copies or mails thin-client links of the selection.</summary>
     public abstract class SendUrlCommand : ExplorerCommand
     {
-        protected virtual string GenerateEntitiesThinClientURLs(ExplorerSelectionSet selectionSet) => "";
+        /// <summary>As the plug-in's Send Link commands: one link a selected entity (a version stands for its file), each followed by a blank line; "" for none.</summary>
+        protected virtual string GenerateEntitiesThinClientURLs(ExplorerSelectionSet selectionSet)
+            => string.Concat(selectionSet.Objects.Cast<object>().Select(o => (o as IExplorerObject)?.ContainedObject ?? o).OfType<ReqCurrency.IEntity>()
+                .GroupBy(e => e.ServerEntityClassId).SelectMany(g => FrameworkUtils.GenerateThinClientURLs(g.Select(e => e.EntityMasterId).Distinct().ToArray(), g.Key))
+                .Select(url => url + "\n\n"));
         public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
         public override void OnExecute(ExplorerCommandContext context)
         {
@@ -245,7 +261,12 @@ namespace Connectivity.Explorer.Framework
 
     public abstract class CopyUrlToClipboardCommand : SendUrlCommand
     {
-        public override void OnExecute(ExplorerCommandContext context) => Clipboard.SetText(GenerateEntitiesThinClientURLs(context.CurrentSelectionSet) ?? "");
+        /// <summary>Puts the selection's links on the clipboard; no links leave it as it is.</summary>
+        public override void OnExecute(ExplorerCommandContext context)
+        {
+            string urls = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
+            if (!string.IsNullOrEmpty(urls)) Clipboard.SetText(urls);
+        }
     }
 
     /// <summary>
@@ -344,13 +365,20 @@ namespace Connectivity.Explorer.Framework
 
         public override void OnExecute(ExplorerCommandContext context)
         {
-            Folder target = TargetFolder ?? CommandUtils.GetFolderList(context?.NavSelectionSet).FirstOrDefault();
+            Folder target = TargetFolder ?? AskTarget();
             if (target == null) return;
             foreach (Folder f in FoldersToMove) Stubs.Server.ServerStore.Instance.MoveFolder(f.Id, target.Id);
             if (SwitchFolderOnCompletion && target is IExplorerObject eo) ExplorerApp.Application?.ExplorerForm?.NavigationControl.SetSelection(eo, null);
             ExplorerApp.Application?.RefreshForm();
         }
 
+        /// <summary>Asks for the target as a move does: the plug-in's folder picker from the root; null when cancelled.</summary>
+        private static Folder AskTarget()
+        {
+            Type picker = RegisterUtil.PluginType("SelectFolderDialog");
+            using (Form dialog = (Form)Activator.CreateInstance(picker, Wrap.Folder(Stubs.Server.ServerStore.Instance.Root)))
+                return dialog.ShowDialog() == DialogResult.OK ? (Folder)picker.GetProperty("SelectedFolder").GetValue(dialog) : null;
+        }
     }
 
     /// <summary>Runs a command outside a menu (with an empty context).</summary>
@@ -412,9 +440,23 @@ namespace Connectivity.Explorer.Framework
         public IList Selections { get; }
         public Control SourceControl { get; }
         public bool RightClick { get; }
+
+        /// <summary>Drags the objects that allow it from the control (the tree's node is its own source, a view's is the location it shows); false when none does.</summary>
+        public static bool DoDragDrop(Control source, IExplorerObject location, IEnumerable selections, MouseButtons button)
+        {
+            ArrayList dragged = new ArrayList(selections.OfType<IDragDropExplorerObject>().Where(d => d.DragSource).ToList());
+            if (dragged.Count == 0) return false;
+            source.DoDragDrop(new DataObject("VaultDataFormat", new VaultDataFormat(location ?? (IExplorerObject)dragged[0], dragged, source, button == MouseButtons.Right)),
+                DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link);
+            return true;
+        }
     }
 
-    public interface IXtraExplorerDropHandler : IExplorerDropHandler { }
+    /// <summary>A drop handler that shows its own menu over the control the host gives it.</summary>
+    public interface IXtraExplorerDropHandler : IExplorerDropHandler
+    {
+        Control HostControl { get; set; }
+    }
 
     /// <summary>Where a view shows: a folder, a custom object master, the trash bin, ...</summary>
     public class LocationContext
@@ -696,14 +738,13 @@ namespace Connectivity.Explorer.Framework
             public LocationContext ViewContext { get; set; }
             public void RefreshState() { (Container as IExplorerObject)?.RefreshState(); }
 
-            /// <summary>Shows the shortcut's folder in the main window and selects its target there.</summary>
             /// <summary>Shows the shortcut's folder in the main window and selects its target there; false when neither could be shown.</summary>
             public bool Select(SetSelectionCallback callback, bool openTarget = false)
             {
                 ExplorerForm form = ExplorerApp.Application?.ExplorerForm;
                 if (Container is IExplorerObject c) form?.NavigationControl.SetSelection(c, null);
                 IExplorerObject t = Target as IExplorerObject;
-                if (t != null) (form?.ViewControl as IExplorerControl)?.SetSelection(t, null);
+                if (t != null && !(form?.SelectInFolder(t) ?? false)) (form?.ViewControl as IExplorerControl)?.SetSelection(t, null);
                 bool ok = t != null || Container != null;
                 callback?.Invoke(ok);
                 return ok;
@@ -758,6 +799,7 @@ namespace Connectivity.Explorer.Framework
         {
             Types = types;
             Controls.Add(m_list);
+            m_list.Click += OnClick;
             ExplorerApp.ShortcutMgr.Changed += (s, e) => Reload();
             Reload();
         }
@@ -769,10 +811,29 @@ namespace Connectivity.Explorer.Framework
         public static DialogResult DisplayShortcutDeletedPrompt()
             => MessageBox.Show(ExplorerApp.Application?.ExplorerForm, "The shortcut's target no longer exists. Delete the shortcut?", "Shortcut", MessageBoxButtons.YesNo);
 
+        /// <summary>The shortcuts to objects of the control's types, shared ones marked.</summary>
         private void Reload()
         {
             m_list.Items.Clear();
-            foreach (ShortcutMgr.ShortcutNode n in ExplorerApp.ShortcutMgr.Root.Children) m_list.Items.Add(n.Name ?? "");
+            foreach (ShortcutMgr.Shortcut sc in ExplorerApp.ShortcutMgr.Root.Children.Select(n => n.Shortcut).Where(sc => sc != null && Types.Any(t => t.IsInstanceOfType(sc.Container))))
+                m_list.Items.Add(new ListItem(sc, sc.IsDistributed ? sc.Name + " (shared)" : sc.Name));
+        }
+
+        /// <summary>Clicking a shortcut shows its folder and selects its target.</summary>
+        private void OnClick(object sender, EventArgs e)
+        {
+            if (!(m_list.SelectedItem is ListItem item)) return;
+            ShortcutData data = new ShortcutData(ExplorerApp.ShortcutMgr.Root, item.Shortcut);
+            if (SelectShortcut is Action<ShortcutData> select) select(data);
+            else item.Shortcut.Select(null);
+        }
+
+        private class ListItem
+        {
+            public ListItem(ShortcutMgr.Shortcut shortcut, string text) { Shortcut = shortcut; Text = text; }
+            public ShortcutMgr.Shortcut Shortcut { get; }
+            public string Text { get; }
+            public override string ToString() => Text;
         }
     }
 
