@@ -452,13 +452,16 @@ namespace Connectivity.Explorer.Framework
         public void ShowTabs(IExplorerObject obj)
         {
             m_tabs.TabPages.Clear();
+            // Several entries selected: the properties panel of them all.
+            if (obj == null && ListSelection.Objects.Count > 1 && PropertiesPanel(ListSelection.Objects.OfType<IExplorerObject>().ToList()) is Tuple<string, Control> several)
+                m_tabs.TabPages.Add(new TabPage(several.Item1) { Controls = { several.Item2 } });
             if (obj == null) return;
             IViewProvider preview = null;
             try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
                 ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
                 : RegisteredTabs(obj, true);
-            if (PropertiesPanel(obj) is Tuple<string, Control> panel) tabs = new[] { panel }.Concat(tabs);
+            if (PropertiesPanel(new List<IExplorerObject> { obj }) is Tuple<string, Control> panel) tabs = new[] { panel }.Concat(tabs);
             foreach (Tuple<string, Control> tab in tabs)
             {
                 TabPage tp = new TabPage(tab.Item1);
@@ -469,19 +472,23 @@ namespace Connectivity.Explorer.Framework
             }
         }
 
-        /// <summary>The properties panel: the values its properties provider loads for the object, and Edit Properties where the provider allows it.</summary>
-        private Tuple<string, Control> PropertiesPanel(IExplorerObject obj)
+        /// <summary>
+        /// The properties panel: the values the objects' properties provider loads for them (several values of a property
+        /// joined), and Edit Properties where the provider allows it.
+        /// </summary>
+        private Tuple<string, Control> PropertiesPanel(List<IExplorerObject> objects)
         {
-            IVerticalGridProvider provider = Connectivity.Common.CommonApp.Instance?.Services.Get<IVerticalGridProvider, Type>(obj.GetType());
+            IVerticalGridProvider provider = Connectivity.Common.CommonApp.Instance?.Services.Get<IVerticalGridProvider, Type>(objects[0].GetType());
+            if (provider == null || objects.Any(o => o.GetType() != objects[0].GetType())) return null;
             List<VerticalGridBoundObject> bound = new List<VerticalGridBoundObject>();
-            try { if (provider?.GetBoundObject(obj) is VerticalGridBoundObject b) { bound.Add(b); provider.BulkLoadPropertyValues(bound, new List<string>(), 100); } }
+            try { bound.AddRange(objects.Select(provider.GetBoundObject).Where(b => b != null)); provider.BulkLoadPropertyValues(bound, new List<string>(), 100); }
             catch (Exception ex) { m_statusLabel.Text = ex.Message; }
             if (bound.Count == 0) return null;
             ListView values = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, Name = "m_propertiesList" };
             values.Columns.Add("Property", 220);
             values.Columns.Add("Value", 400);
-            foreach (Connectivity.Request.Foundation.Currency.PropertyValue v in bound[0].PropertyValues)
-                values.Items.Add(new ListViewItem(new[] { v.PropertyDefinition?.DisplayName, Convert.ToString(v.Value) }));
+            foreach (var property in bound.SelectMany(b => b.PropertyValues).GroupBy(v => v.PropertyDefinition?.DisplayName))
+                values.Items.Add(new ListViewItem(new[] { property.Key, string.Join("; ", property.Select(v => Convert.ToString(v.Value)).Distinct()) }));
             // A label taking clicks: it takes no focus, so the tab it sits on can go with the refresh (a focused control there fails under Mono).
             Label edit = new Label { Text = "Edit Properties...", Name = "m_editPropertiesButton", Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleCenter, BorderStyle = BorderStyle.Fixed3D, Enabled = provider.CanEditProperties(bound) };
             edit.Click += (s, e) =>
@@ -490,7 +497,7 @@ namespace Connectivity.Explorer.Framework
                 catch (Exception ex) { MessageBox.Show(this, (ex.InnerException ?? ex).Message, edit.Text, MessageBoxButtons.OK, MessageBoxIcon.Error); }
                 RefreshAll();
             };
-            Panel panel = new Panel();
+            Panel panel = new Panel { Dock = DockStyle.Fill };
             panel.Controls.Add(values);
             panel.Controls.Add(edit);
             return Tuple.Create("Properties", (Control)panel);
