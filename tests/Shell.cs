@@ -165,7 +165,7 @@ namespace Connectivity.Explorer.Document.Tests
             ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
         }
 
-        static IEnumerable<Control> All(Control c)
+        public static IEnumerable<Control> All(Control c)
         {
             foreach (Control child in c.Controls) { yield return child; foreach (Control g in All(child)) yield return g; }
         }
@@ -208,8 +208,22 @@ namespace Connectivity.Explorer.Document.Tests
                 ExplorerCommandContext context = Form.CreateContext();
                 ExplorerCommand handler = command.GetHandler(context.CurrentSelectionSet);
                 Assert.True(handler != null, name + " has no handler: " + string.Join("; ", config.LoadErrors.Where(e => e.StartsWith(name + ":"))));
+                Assert.True(handler.Applies(context), name + " is not offered for the selection");
                 Assert.True(handler.Run(context), name + " is disabled for the selection");
             }, seconds);
+        }
+
+        /// <summary>The state the shell gives the named command's menu item for the window's selection.</summary>
+        public static ExplorerCommand.CommandState State(string name)
+        {
+            ExplorerCommand.CommandState state = new ExplorerCommand.CommandState();
+            Run(() =>
+            {
+                ExplorerCommandContext context = Form.CreateContext();
+                ExplorerCommand handler = ExplorerApp.Application.CommandConfiguration.FindCommand(name).GetHandler(context.CurrentSelectionSet);
+                if (handler.Applies(context)) handler.OnUpdate(context, ref state);
+            });
+            return state;
         }
 
         /// <summary>A new folder under the root, made on the server, for one test's data.</summary>
@@ -217,5 +231,42 @@ namespace Connectivity.Explorer.Document.Tests
 
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
+
+        /// <summary>The grid of the shown view (or of the form) whose rows are the explorer objects.</summary>
+        public static DevExpress.XtraGrid.Views.Base.ColumnView GridOf(Control owner)
+            => All(owner).OfType<DevExpress.XtraGrid.GridControl>().Select(g => g.MainView).OfType<DevExpress.XtraGrid.Views.Base.ColumnView>().First(v => v.RowCount > 0);
+
+        /// <summary>Clicks the row of the shown view's grid whose object has this name: the grid takes the focus and the row becomes current.</summary>
+        public static void ClickRow(string name) => Run(() =>
+        {
+            DevExpress.XtraGrid.Views.Base.ColumnView view = GridOf(Form.ViewControl);
+            int row = Enumerable.Range(0, view.RowCount).First(h => (view.GetRow(h) as IExplorerObject)?.Name == name);
+            view.GridControl.Focus();
+            view.FocusedRowHandle = row;
+            view.SelectRow(row);
+        });
+
+        /// <summary>Types the text into the cell of the grid's row and column (by field), as a user edits it in place.</summary>
+        public static void TypeInCell(DevExpress.XtraGrid.Views.Base.ColumnView view, int row, string field, string text)
+        {
+            view.FocusedRowHandle = row;
+            view.FocusedColumn = view.Columns.ColumnByFieldName(field);
+            view.ShowEditor();
+            Assert.True(view.ActiveEditor != null, "The cell " + field + " cannot be edited");
+            view.ActiveEditor.EditValue = text;
+            view.CloseEditor();
+        }
+
+        /// <summary>In a folder dialog (Mono draws it as a form), picks the folder and clicks OK.</summary>
+        public static void PickFolder(Form dialogForm, string path)
+        {
+            const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+            FieldInfo owner = null;
+            for (System.Type t = dialogForm.GetType(); t != null && owner == null; t = t.BaseType) owner = t.GetField("owner", Any);
+            FolderBrowserDialog dialog = owner?.GetValue(dialogForm) as FolderBrowserDialog;
+            Assert.True(dialog != null, dialogForm.GetType().Name + " is not a folder dialog");
+            typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
+            ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
+        }
     }
 }
