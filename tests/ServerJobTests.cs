@@ -26,8 +26,6 @@ namespace Connectivity.Explorer.Document.Tests
             return folder;
         }
 
-        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-
         [Fact]
         public void OpenDrawing_PartOffersTheDrawingsThatUseIt()
         {
@@ -35,7 +33,7 @@ namespace Connectivity.Explorer.Document.Tests
                 "part.ipt", "bolt.ipt", "part.idw", "detail.dwg");
             Shell.Select(PathOf(folder), "part.ipt");
             string[] offered = null;
-            Shell.Answer("SelectEntityDialog", f => { offered = All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });
+            Shell.Answer("SelectEntityDialog", f => { offered = Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });
             Shell.Command("Document.OpenDrawing");
             Assert.Equal(new[] { "detail.dwg", "part.idw" }, offered.OrderBy(n => n));
         }
