@@ -29,8 +29,8 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void OpenDrawing_PartOffersTheDrawingsThatUseIt()
         {
-            FolderRec folder = Content("drawing", "{0}/part.ipt uses {0}/bolt.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/detail.dwg uses {0}/part.ipt",
-                "part.ipt", "bolt.ipt", "part.idw", "detail.dwg");
+            FolderRec folder = Content("drawing", "{0}/part.ipt uses {0}/bolt.ipt\n{0}/asm.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/detail.dwg uses {0}/part.ipt",
+                "part.ipt", "bolt.ipt", "asm.iam", "part.idw", "detail.dwg");
             Shell.Select(PathOf(folder), "part.ipt");
             string[] offered = null;
             Shell.Answer("SelectEntityDialog", f => { offered = Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });

@@ -38,8 +38,8 @@ namespace Connectivity.Request.Document.Shared.Utils
 
     public static class FileUtils
     {
-        /// <summary>The local paths (below the working folder) and server files of the design documents that reference this one (its parents):
-        /// the latest versions referencing any version of the file, and/or those referencing this very version.</summary>
+        /// <summary>The local paths (below the working folder) and server files of the design documents (drawings and other documents, as classified
+        /// or by their extension) that reference this one: the latest versions referencing any version of the file, and/or those referencing this very version.</summary>
         public static Dictionary<string, Autodesk.Connectivity.WebServices.File> GetAssociatedDesignDocumentPaths(Connection connection, long masterId, long versionId, bool ofFile, bool ofVersion)
         {
             var store = ServerStore.Instance;
@@ -47,6 +47,8 @@ namespace Connectivity.Request.Document.Shared.Utils
             var result = new Dictionary<string, Autodesk.Connectivity.WebServices.File>(StringComparer.OrdinalIgnoreCase);
             void Add(VersionRec v)
             {
+                if (v.FileClass != Autodesk.Connectivity.WebServices.FileClassification.DesignDocument
+                    && !global::Connectivity.Request.Document.Request.ExtensionHandler.Copy.IsSupportingDocumentation.Documents.Contains(Path.GetExtension(v.Name).ToLowerInvariant())) return;
                 string serverPath = store.FilePath(v.MasterId);
                 string local = global::Connectivity.Request.Document.Currency.VirtualFolder.FromVirtualFilePath(serverPath).FormLocalPath(root);
                 result[local] = new Autodesk.Connectivity.WebServices.File(v);

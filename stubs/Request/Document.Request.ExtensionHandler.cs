@@ -378,10 +378,10 @@ namespace Connectivity.Request.Document.Request.ExtensionHandler.Copy
     /// <summary>Drawings and documents (dwg, idw, dxf, pdf) that reference the copied files are their supporting documentation.</summary>
     public class IsSupportingDocumentation : RequestBase<bool>
     {
-        static readonly string[] s_docs = { ".idw", ".dwg", ".dxf", ".pdf" };
+        internal static readonly string[] Documents = { ".idw", ".dwg", ".dxf", ".pdf" };
         readonly FileVersion m_fv;
         public IsSupportingDocumentation(Connection connection, CopyContext context, FileVersion fileVersion) { m_fv = fileVersion; }
-        protected override bool Run() => m_fv != null && s_docs.Contains(Path.GetExtension(m_fv.Name).ToLowerInvariant()) && Store.ChildrenOf(m_fv.Id, false).Count > 0;
+        protected override bool Run() => m_fv != null && Documents.Contains(Path.GetExtension(m_fv.Name).ToLowerInvariant()) && Store.ChildrenOf(m_fv.Id, false).Count > 0;
     }
 
     public class IsDocumentationAvailable : RequestBase<bool> { readonly CopyContext m_ctx; public IsDocumentationAvailable(Connection connection, CopyContext context) { m_ctx = context; } protected override bool Run() => m_ctx?.DocumentationAvailable ?? false; }
