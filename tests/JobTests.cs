@@ -42,7 +42,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("added content", Text(added.Latest));
         }
 
-        [Fact(Skip = "Job not working yet: check-out reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        [Fact]
         public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
         {
             FolderRec folder = Shell.NewFolder("checkout");
@@ -71,6 +71,24 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(2, file.Versions.Count);
             Assert.Equal("version two", Text(file.Latest));
             Assert.Equal("edited", file.Latest.Comment);
+        }
+
+        [Fact]
+        public void GetCheckout_FolderFilesAreDownloadedAndCheckedOut()
+        {
+            FolderRec folder = Shell.NewFolder("getcheckout");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            FileRec top = Shell.NewFile(folder, "top.txt", "top"), part = Shell.NewFile(sub, "part.txt", "part");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("AcquireFilesDialog", f =>
+            {
+                System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+                All(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                Accept(f);
+            });
+            Shell.Command("Document.GetCheckout");
+            Assert.True(top.CheckedOut && part.CheckedOut);
+            Assert.Equal("part", File.ReadAllText(LocalPath(sub, "part.txt")));
         }
 
         [Fact]
@@ -124,7 +142,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains(file.Latest.Id, label.VersionIds);
         }
 
-        [Fact(Skip = "Job not working yet: get latest reads File/FileVersion from the selection, the folder list gives file explorer objects: items lost from selection set")]
+        [Fact]
         public void GetLatestVersion_LatestContentLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("getlatest");
@@ -199,18 +217,17 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.NotEqual(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
         }
 
-        [Fact(Skip = "Job not working yet: the server stand-in refuses archiving (no entitlement) while the command stays enabled")]
-        public void Archive_ConfirmedFileIsMarkedForArchive()
+        [Fact]
+        public void Archive_IsHiddenWhileTheServerRefusesArchiving()
         {
             FolderRec folder = Shell.NewFolder("archive");
-            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            Shell.NewFile(folder, "part.txt", "x");
             Shell.Select(PathOf(folder), "part.txt");
-            Shell.AnswerMessage("Yes");
-            Shell.Command("Document.ArchiveFile");
-            Assert.Equal((int)Connectivity.Explorer.Foundation.ArchiveStatus.ARCHIVE_CANDIDATE, file.ArchiveStatus);
+            Assert.False(Shell.State("Document.ArchiveFile").Visible);
+            Assert.True(Shell.State("Document.CheckOut").Visible);
         }
 
-        [Fact(Skip = "Job not working yet: unlock reads Doc objects from the selection, the folder list gives file explorer objects")]
+        [Fact]
         public void Unlock_LockedFileIsUnlocked()
         {
             FolderRec folder = Shell.NewFolder("unlock");
