@@ -128,14 +128,15 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("Renamed-" + folder.Id, Store.GetFolder(folder.Id).Name);
         }
 
-        [Fact(Skip = "Job not working yet: LabelsForm > New does not return (a nested dialog is not answered under Mono)")]
+        [Fact]
         public void Labels_NewLabelHoldsLatestVersionsUnderRoot()
         {
             FolderRec folder = Shell.NewFolder("label");
             FileRec file = Shell.NewFile(folder, "part.txt", "labelled");
             string name = "Release-" + folder.Id;
             Shell.SelectFolder(PathOf(folder));
-            Shell.Answer("LabelsForm", f => { Shell.Click(f, "m_newButton"); Shell.Click(f, "m_closeButton"); });
+            // Clicked after the answer returns, so the nested label dialog is answered too.
+            Shell.Answer("LabelsForm", f => f.BeginInvoke((System.Windows.Forms.MethodInvoker)(() => { Shell.Click(f, "m_newButton"); Shell.Click(f, "m_closeButton"); })));
             Shell.Answer("EditLabelForm", f => { Shell.Enter(f, "m_labelNameTextBox", name); Shell.Click(f, "OK"); });
             Shell.Command("Document.Labels");
             LabelRec label = Assert.Single(Store.Labels.Values, l => l.Name == name);
