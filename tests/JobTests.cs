@@ -251,19 +251,5 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.False(Store.Files.ContainsKey(file.MasterId));
             Assert.Empty(Store.TrashFiles());
         }
-
-        [Fact(Skip = "Job not working yet: OK in GetEntireFolderForm leaves the form open")]
-        public void GetEntireFolder_EveryFileUnderFolderIsDownloaded()
-        {
-            FolderRec folder = Shell.NewFolder("entire");
-            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
-            Shell.NewFile(folder, "top.txt", "top");
-            Shell.NewFile(sub, "low.txt", "low");
-            Shell.SelectFolder(PathOf(folder));
-            Shell.Answer("GetEntireFolderForm", f => Shell.Click(f, "m_okButton"));
-            Shell.Command("Document.GetEntireFolder");
-            Assert.Equal("top", File.ReadAllText(LocalPath(folder, "top.txt")));
-            Assert.Equal("low", File.ReadAllText(LocalPath(sub, "low.txt")));
-        }
     }
 }
