@@ -217,5 +217,16 @@ namespace Connectivity.Explorer.Document.Tests
 
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
+
+        /// <summary>Every text the form shows.</summary>
+        public static string TextOf(Control c) => string.Join(" | ", Texts(c));
+
+        /// <summary>Signs out and in again, as a user does to see what the administrator changed on the server.</summary>
+        public static void SignInAgain() => Run(() =>
+        {
+            var app = (Connectivity.Application.VaultBase.VaultExplorerAppBase)ExplorerApp.Application;
+            app.SignOut();
+            app.SignIn(Store.Host, Store.VaultName, Store.CurrentUser?.Name);
+        });
     }
 }

@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs that run through the host's dialogs and commands: answered as a user would, the server's or the window's result read back.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class DialogTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
+        static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
+
+        /// <summary>Tools &gt; Administration: Define in the named part of a page, then Close.</summary>
+        static void Define(string part)
+        {
+            // The answer returns before the nested dialog opens, so the shell answers that one too.
+            Shell.Answer("Form", admin => admin.BeginInvoke((MethodInvoker)(() =>
+            {
+                Control page = Shell.Find<Control>(admin, part);
+                for (Control c = page; c != null; c = c.Parent) if (c is TabPage tab) ((TabControl)tab.Parent).SelectedTab = tab;
+                Shell.Click(page, "m_defineButton");
+                admin.Close();
+            })));
+            Shell.Run(() => Shell.Form.ShowAdministration());
+        }
+
+        [Fact]
+        public void AdminDwfAttachments_DefinedSettingsAreSaved()
+        {
+            Shell.Answer("DwfAttachmentsDialog", f =>
+            {
+                Check(Shell.Find<CheckBox>(f, "m_enableDWFAttachmentOptionsCheckBox"));
+                Shell.Enter(f, "m_dwfPublishFolderTextBox", Shell.WorkingFolder);
+                Check(Shell.Find<CheckBox>(f, "m_folderStructureCheckBox"));
+                Shell.Click(f, "OK");
+            });
+            Define("m_dwfAttachmentsControl");
+            var settings = Connectivity.Services.Document.KnowledgeVaults.Instance;
+            Assert.True(settings.GetEnableDWFAttachment());
+            Assert.Equal(Shell.WorkingFolder, settings.GetDWFPublishFolderLocation());
+            Assert.True(settings.GetDWFPublishFolderStructure());
+        }
+
+        [Fact]
+        public void AdminWorkingFolder_DefinedFolderIsEnforcedAtSignIn()
+        {
+            // The tests' own working folder, so the others still find their files where they look.
+            Shell.Answer("WorkingFolderDialog", f =>
+            {
+                Check(Shell.Find<CheckBox>(f, "m_enforceCheckBox"));
+                Shell.Enter(f, "m_workingFolderTextBox", Shell.WorkingFolder);
+                Shell.Click(f, "OK");
+            });
+            Define("workingFolderControl1");
+            try
+            {
+                Shell.SignInAgain();
+                var folders = Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder;
+                Assert.True(folders.IsEnforced);
+                Assert.Equal(Shell.WorkingFolder, folders.Retrieve("$"));
+            }
+            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); }
+        }
+
+        [Fact]
+        public void CopyLink_SelectedFilesLinksGoToClipboard()
+        {
+            FolderRec folder = Shell.NewFolder("link");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a"), b = Shell.NewFile(folder, "b.txt", "b");
+            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Command("Document.FileCopyUrlToClipboard");
+            string text = null;
+            Shell.Run(() => text = Clipboard.GetText());
+            Assert.Equal(string.Join("\n\n", FrameworkUtils.GenerateThinClientURLs(new[] { a.MasterId, b.MasterId }, "FILE")) + "\n\n", text);
+        }
+
+        [Fact]
+        public void MoveFolder_AskedTargetGetsTheFolder()
+        {
+            FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("SelectFolderDialog", f =>
+            {
+                TreeView tree = Shell.Find<TreeView>(f, "m_treeView");
+                tree.Nodes[0].Expand();
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == target.Name);
+                Shell.Click(f, "m_selectButton");
+            });
+            Shell.Command("Document.Move");
+            Assert.Equal(target.Id, Store.GetFolder(folder.Id).ParentId);
+        }
+
+        [Fact]
+        public void NewFolder_EmptyNameIsRefusedAndTheDialogStaysForOne()
+        {
+            FolderRec parent = Shell.NewFolder("noname");
+            Shell.SelectFolder(PathOf(parent));
+            // OK with no name shows a message; the dialog stays, then takes a name (each click a user's own message).
+            Shell.Answer("CreateFolderForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(f, "m_button_OK");
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Enter(f, "m_textBox_Folder", "Named"); Shell.Click(f, "m_button_OK"); }));
+            })));
+            Shell.Answer("MessageDialog", f => Shell.Click(f, "OK"));
+            Shell.Command("Document.CreateFolder");
+            Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Named");
+        }
+
+        [Fact]
+        public void SendToMail_WithoutMailProgramUserIsToldWhereTheFilesAre()
+        {
+            FolderRec folder = Shell.NewFolder("mail");
+            Shell.NewFile(folder, "part.txt", "mailed");
+            Shell.Select(PathOf(folder), "part.txt");
+            string told = null;
+            Shell.Answer("MessageDialog", f => { told = Shell.TextOf(f); Shell.Click(f, "OK"); });
+            Shell.Command("Document.SendTo");
+            string sent = told.Split('\n', '|').Select(line => line.Trim()).SingleOrDefault(line => line.EndsWith("part.txt"));
+            Assert.True(sent != null, told);
+            Assert.Equal("mailed", File.ReadAllText(sent));
+        }
+    }
+}
