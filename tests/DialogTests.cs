@@ -69,6 +69,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckIn_DialogDrawsItsFilesThenChecksIn()
+        {
+            FolderRec folder = Shell.NewFolder("drawn");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            File.WriteAllText(local, "two");
+            Shell.Select(PathOf(folder), "part.txt");
+            // Drawn as a user sees it before OK (the file grid draws its empty area with the appearance's font).
+            Shell.Answer("CheckInForm", f => { f.Refresh(); Shell.Click(f, "m_okButton"); });
+            Shell.Command("Document.CheckIn");
+            Assert.Equal("two", System.Text.Encoding.UTF8.GetString(file.Latest.Content));
+        }
+
+        [Fact]
         public void CopyLink_SelectedFilesLinksGoToClipboard()
         {
             FolderRec folder = Shell.NewFolder("link");
@@ -110,6 +126,25 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("MessageDialog", f => Shell.Click(f, "OK"));
             Shell.Command("Document.CreateFolder");
             Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Named");
+        }
+
+        [Fact]
+        public void Options_WorkingFolderShowsInTitleBar()
+        {
+            FolderRec folder = Shell.NewFolder("title");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() => { Check(Shell.Find<Control>(f, "m_wflInTitleCheckBox")); Accept(f); })));
+            // Saving asks about the design application's viewer, which this machine lacks.
+            Shell.AnswerMessage("OK");
+            ToolStripMenuItem tools = (ToolStripMenuItem)Shell.Form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Tools");
+            try
+            {
+                Shell.Run(() => tools.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Options...").PerformClick());
+                string title = null;
+                Shell.Run(() => title = Shell.Form.Text);
+                Assert.EndsWith(" (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)) + ")", title);
+            }
+            finally { ShowWorkingFolderInTitleBar.Setting = false; }
         }
 
         [Fact]
