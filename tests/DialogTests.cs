@@ -97,6 +97,30 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CustomObjects_NewOneIsRenamedThenDeleted()
+        {
+            string kind = "Bolt" + Store.NewId();
+            long classId = Store.AddEntityClass(kind, kind, kind + "s").Id;
+            // The host builds the class's node at sign-in.
+            Shell.SignInAgain();
+            Shell.SelectNode(kind + "s");
+            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M6"; Accept(f); });
+            Shell.Command("CustomEntity.New");
+            CustomEntityRec made = Assert.Single(Store.CustomEntities.Values, e => e.ClassId == classId);
+            Assert.Equal("M6", made.Name);
+            Shell.SelectNode(kind + "s");
+            Shell.SelectEntries("M6");
+            Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Accept(f); });
+            Shell.Command("CustomEntity.Rename");
+            Assert.Equal("M8", made.Name);
+            Shell.SelectNode(kind + "s");
+            Shell.SelectEntries("M8");
+            Shell.AnswerMessage("Yes");
+            Shell.Command("CustomEntity.Delete");
+            Assert.DoesNotContain(Store.CustomEntities.Values, e => e.ClassId == classId);
+        }
+
+        [Fact]
         public void MoveFolder_AskedTargetGetsTheFolder()
         {
             FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");
