@@ -33,10 +33,10 @@ namespace Connectivity.Explorer.Framework
     /// location's entries on the right, the tabs registered for the selected entry below, and menus built from the
     /// command configuration (main menu entries "Menu/Item") with the context menus the plug-in registered.
     /// </summary>
-    public class ExplorerForm : DevExpress.XtraEditors.XtraForm
+    public partial class ExplorerForm : DevExpress.XtraEditors.XtraForm
     {
         private readonly MenuStrip m_menu = new MenuStrip();
-        private readonly TreeView m_tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
+        private readonly TreeView m_tree;
         private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
         private readonly TabControl m_tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly Panel m_viewHost = new Panel { Dock = DockStyle.Fill };
@@ -69,7 +69,7 @@ namespace Connectivity.Explorer.Framework
                 try { main.SplitterDistance = Math.Min(260, Math.Max(50, main.Width / 4)); right.SplitterDistance = Math.Max(50, right.Height * 3 / 5); }
                 catch (InvalidOperationException) { }
             };
-            main.Panel1.Controls.Add(m_tree);
+            main.Panel1.Controls.Add(BuildNavigationPane(out m_tree));
             m_viewHost.Controls.Add(m_list);
             right.Panel1.Controls.Add(m_viewHost);
             right.Panel2.Controls.Add(m_tabs);
@@ -90,6 +90,7 @@ namespace Connectivity.Explorer.Framework
             KeyDown += OnKeyDownShell;
             // The options raise it when "Show Working Folder" changes: the title follows.
             Connectivity.Common.Vault.CurrentWorkingFolder.WorkingFolderRefreshed += (s, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetTitle(m_tree.SelectedNode?.Tag as IExplorerObject))); };
+            HookNavigation();
         }
 
         public NavigationControl NavigationControl { get; }
@@ -201,8 +202,8 @@ namespace Connectivity.Explorer.Framework
                 if (!(i is ToolStripMenuItem mi) || !(mi.Tag is CommandConfiguration.Command c)) continue;
                 ExplorerCommand h = c.GetHandler(ctx.CurrentSelectionSet);
                 ExplorerCommand.CommandState st = new ExplorerCommand.CommandState();
-                if (h == null) st.Enabled = false;
-                else try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
+                if (h != null && h.Applies(ctx))
+                    try { h.OnUpdate(ctx, ref st); } catch (Exception) { st.Enabled = false; }
                 mi.Visible = st.Visible;
                 mi.Enabled = st.Enabled;
                 mi.Checked = st.Checked;
@@ -337,6 +338,7 @@ namespace Connectivity.Explorer.Framework
         public bool SelectInTree(IExplorerObject obj)
         {
             if (obj == null) return false;
+            if (!(obj is IExplorerTreenode) && SelectInFolder(obj)) return true;
             TreeNode n = FindNode(m_tree.Nodes, obj);
             if (n == null && obj is IExplorerTreenode tn)
             {
@@ -388,6 +390,10 @@ namespace Connectivity.Explorer.Framework
                 c.Dock = DockStyle.Fill;
                 m_viewHost.Controls.Add(c);
                 try { m_activeView.Activate(location); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+                // A click in the view makes its rows the selection commands get, as the list's does.
+                c.Enter -= OnViewEnter;
+                c.Enter += OnViewEnter;
+                if (SafeSelection(m_activeView) is ExplorerSelectionContainer rows) { rows.ActiveSelectionChanged -= OnViewSelectionChanged; rows.ActiveSelectionChanged += OnViewSelectionChanged; }
             }
             else
             {
@@ -406,6 +412,17 @@ namespace Connectivity.Explorer.Framework
             Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name
                 + (showFolder && location is Connectivity.Services.Document.Folder folder ? " (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder?.Retrieve(folder.FullName) + ")" : "");
         }
+
+        private void OnViewEnter(object sender, EventArgs e) => m_listFocused = true;
+
+        private void OnViewSelectionChanged(object sender, EventArgs e)
+        {
+            if (!(sender is ExplorerSelectionSet rows) || m_activeView == null || !ReferenceEquals(SafeSelection(m_activeView), rows)) return;
+            m_listFocused = true;
+            ShowTabs(rows.GetSingleSelection());
+        }
+
+        private static ExplorerSelectionSet SafeSelection(IExplorerControl view) { try { return view.SelectionSet; } catch (Exception) { return null; } }
 
         private void FillList(IExplorerTreenode node)
         {
@@ -429,7 +446,8 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// The lower pane for the selected object: its object type's preview view when it gives one (that view builds its
-        /// own tabs), else one tab per page the plug-in registered with its tab manager for the object's types.
+        /// own tabs), else one tab per page the plug-in registered with its tab manager for the object's types; then the
+        /// properties tabs the object makes a model for.
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
@@ -438,8 +456,8 @@ namespace Connectivity.Explorer.Framework
             IViewProvider preview = null;
             try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
-                ? new[] { Tuple.Create(obj.Name ?? "", pc) }
-                : RegisteredTabs(obj);
+                ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
+                : RegisteredTabs(obj, true);
             foreach (Tuple<string, Control> tab in tabs)
             {
                 TabPage tp = new TabPage(tab.Item1);
@@ -452,17 +470,19 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// The tab pages a loaded plug-in's TabManager (static GetTabPages(Type)) holds for the object's type, base types
-        /// and interfaces, and those of the domain object it contains; each description (Id, ControlType, CreateInstance()) builds its control.
+        /// and interfaces, and those of the domain object it contains (ownTypes), and the pages registered under other
+        /// interfaces that the object makes a model for; each description (Id, ControlType, CreateInstance()) builds its control.
         /// </summary>
-        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj)
+        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj, bool ownTypes)
         {
-            IEnumerable<Type> types = TypesOf(obj.GetType());
-            if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types = types.Concat(TypesOf(obj.ContainedObject.GetType()));
+            List<Type> types = TypesOf(obj.GetType()).ToList();
+            if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types.AddRange(TypesOf(obj.ContainedObject.GetType()));
             List<Tuple<string, Control>> tabs = new List<Tuple<string, Control>>();
             HashSet<string> seen = new HashSet<string>();
-            foreach (MethodInfo getPages in PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
+            List<MethodInfo> getters = PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
                 .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
-                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null))
+                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null).ToList();
+            foreach (MethodInfo getPages in ownTypes ? getters : new List<MethodInfo>())
                 foreach (Type t in types)
                     foreach (object d in (getPages.Invoke(null, new object[] { t }) as IEnumerable) ?? new object[0])
                     {
@@ -474,7 +494,53 @@ namespace Connectivity.Explorer.Framework
                         catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
                         if (c != null) tabs.Add(Tuple.Create(id, c));
                     }
+            foreach (MethodInfo getPages in getters)
+                foreach (Type key in PageKeys.Value.Except(types))
+                    foreach (object d in (getPages.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0])
+                        if (PropertyTab(key, d, obj) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
             return tabs;
+        }
+
+        /// <summary>The interfaces a plug-in may register tab pages under (a properties tab's interface), from the plug-ins and the shell.</summary>
+        private static readonly Lazy<List<Type>> PageKeys = new Lazy<List<Type>>(() => PluginLoader.Plugins.Select(p => p.GetType().Assembly).Concat(new[] { typeof(ExplorerForm).Assembly }).Distinct()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(t => t != null).ToArray(); } }).Where(t => t.IsInterface).ToList());
+
+        /// <summary>
+        /// A tab registered under an interface: its control when its InitializeControl takes a model the selected object makes
+        /// (a constructor taking the object, its domain object and its type's property provider) and the tab says it shows.
+        /// </summary>
+        private static Tuple<string, Control> PropertyTab(Type key, object description, IExplorerObject obj)
+        {
+            Type dt = description.GetType();
+            Type controlType = dt.GetProperty("ControlType")?.GetValue(description) as Type;
+            MethodInfo init = controlType?.GetMethods().FirstOrDefault(m => m.Name == "InitializeControl" && m.GetParameters().Length == 1);
+            object model = init == null ? null : ModelFor(init.GetParameters()[0].ParameterType, obj);
+            if (model == null) return null;
+            Control c;
+            try
+            {
+                c = (Control)dt.GetMethod("CreateInstance", Type.EmptyTypes).Invoke(description, null);
+                init.Invoke(c, new[] { model });
+                object shows = key.GetProperty("Visible")?.GetValue(c) ?? controlType.GetProperty("Visible", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.GetValue(c)
+                    ?? controlType.GetMethod("IsVisible", Type.EmptyTypes)?.Invoke(c, null);
+                if (shows is bool b && !b) { c.Dispose(); return null; }
+            }
+            catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
+            return Tuple.Create(controlType.GetProperty("Label")?.GetValue(c) as string ?? dt.GetProperty("Id")?.GetValue(description) as string ?? controlType.Name, c);
+        }
+
+        private static object ModelFor(Type modelType, IExplorerObject obj)
+        {
+            object[] known = { obj, obj.ContainedObject, ExplorerApp.PropertyManager?.GetProviderCache(obj.GetType()) };
+            foreach (System.Reflection.ConstructorInfo ctor in modelType.GetConstructors())
+            {
+                ParameterInfo[] ps = ctor.GetParameters();
+                object[] args = ps.Select(p => known.FirstOrDefault(k => k != null && p.ParameterType.IsInstanceOfType(k))).ToArray();
+                // Each argument found; only the property provider may be missing.
+                if (ps.Length > 0 && args[0] != null && ps.Select((p, i) => args[i] != null || typeof(PropertyProvider).IsAssignableFrom(p.ParameterType)).All(x => x))
+                    try { return ctor.Invoke(args); } catch (Exception) { return null; }
+            }
+            return null;
         }
 
         private static IEnumerable<Type> TypesOf(Type t)
