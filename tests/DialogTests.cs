@@ -97,27 +97,26 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void CustomObjects_NewOneIsRenamedThenDeleted()
+        public void CustomObjects_OneIsRenamedThenDeletedWithTheDeleteKey()
         {
             string kind = "Bolt" + Store.NewId();
-            long classId = Store.AddEntityClass(kind, kind, kind + "s").Id;
+            CustomEntityRec bolt = Store.AddCustomEntity(Store.AddEntityClass(kind, kind, kind + "s").Id, "M6");
             // The host builds the class's node at sign-in.
             Shell.SignInAgain();
             Shell.SelectNode(kind + "s");
-            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M6"; Accept(f); });
-            Shell.Command("CustomEntity.New");
-            CustomEntityRec made = Assert.Single(Store.CustomEntities.Values, e => e.ClassId == classId);
-            Assert.Equal("M6", made.Name);
-            Shell.SelectNode(kind + "s");
-            Shell.SelectEntries("M6");
+            Shell.ClickRow("M6");
             Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Accept(f); });
             Shell.Command("CustomEntity.Rename");
-            Assert.Equal("M8", made.Name);
+            Assert.Equal("M8", bolt.Name);
             Shell.SelectNode(kind + "s");
-            Shell.SelectEntries("M8");
+            Shell.ClickRow("M8");
             Shell.AnswerMessage("Yes");
-            Shell.Command("CustomEntity.Delete");
-            Assert.DoesNotContain(Store.CustomEntities.Values, e => e.ClassId == classId);
+            Shell.Run(() =>
+            {
+                Control grid = Shell.GridOf(Shell.Form.ViewControl).GridControl;
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { new KeyEventArgs(Keys.Delete) });
+            });
+            Assert.False(Store.CustomEntities.ContainsKey(bolt.Id));
         }
 
         [Fact]

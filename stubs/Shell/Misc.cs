@@ -250,7 +250,7 @@ namespace Connectivity.Explorer.Framework
             => string.Concat(selectionSet.Objects.Cast<object>().Select(o => (o as IExplorerObject)?.ContainedObject ?? o).OfType<ReqCurrency.IEntity>()
                 .GroupBy(e => e.ServerEntityClassId).SelectMany(g => FrameworkUtils.GenerateThinClientURLs(g.Select(e => e.EntityMasterId).Distinct().ToArray(), g.Key))
                 .Select(url => url + "\n\n"));
-        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
+        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Visible = true; commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
         public override void OnExecute(ExplorerCommandContext context)
         {
             string body = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
@@ -302,7 +302,7 @@ namespace Connectivity.Explorer.Framework
         public List<Folder> FoldersToMove { get; }
         public bool SwitchFolderOnCompletion { get; set; }
 
-        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) => commandState.Enabled = FoldersToMove.Count > 0;
+        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Visible = true; commandState.Enabled = FoldersToMove.Count > 0; }
 
         public override void OnExecute(ExplorerCommandContext context)
         {
