@@ -120,6 +120,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void GetPreviousVersion_TickedOlderVersionLandsInWorkingFolder()
+        {
+            FolderRec folder = Shell.NewFolder("previous");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            Store.CheckOut(file.MasterId, "elsewhere", null);
+            Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("GetPreviousVersionForm", f =>
+            {
+                foreach (ListViewItem version in Shell.All(f).OfType<ListView>().Single().Items) version.Checked = version.Text == "1";
+                Accept(f);
+            });
+            Shell.Command("Document.GetPreviousVersion");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            Assert.Equal("one", File.ReadAllText(local));
+        }
+
+        [Fact]
         public void MoveFolder_AskedTargetGetsTheFolder()
         {
             FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");
