@@ -154,6 +154,23 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RenameWizard_NumberingDialogOpensOnTheNamesPage()
+        {
+            FolderRec folder = Shell.NewFolder("numbering");
+            Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(PathOf(folder), "part.txt");
+            // On to the names page (the related-files page shows only when there are some), Numbering..., then Cancel.
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                while (w.Controls.Find("m_numberingSchemeBtn", true).Length == 0) Shell.Click(w, "Next >");
+                Shell.Click(w, "m_numberingSchemeBtn");
+                Shell.Click(w, "Cancel");
+            })));
+            Shell.Answer("NumberingSchemeForm", f => Shell.Click(f, "m_closeBtn"));
+            Shell.Command("Document.Rename");
+        }
+
+        [Fact]
         public void NewFolder_EmptyNameIsRefusedAndTheDialogStaysForOne()
         {
             FolderRec parent = Shell.NewFolder("noname");
