@@ -120,6 +120,25 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DropFiles_WarningAnsweredYesGoesOnWithTheAdd()
+        {
+            FolderRec target = Shell.NewFolder("drop");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropped-" + target.Id)).FullName;
+            File.WriteAllText(Path.Combine(local, "gone.txt"), "moved away");
+            Shell.SelectFolder(PathOf(target));
+            // The file goes away before OK: the add warns, and on Yes it goes on to upload it and tells that it is missing.
+            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => { File.Delete(Path.Combine(local, "gone.txt")); Accept(f); })));
+            Shell.Answer("GenericWarningForm", f => Shell.Click(f, "Yes"));
+            Shell.AnswerMessage("OK");
+            Shell.Run(() =>
+            {
+                IExplorerDropHandler drop = ((IExplorerTreenode)Shell.Form.CreateContext().NavSelectionSet.Objects[0]).DropHandler;
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "gone.txt") });
+                drop.OnDrop(data, drop.CanDrop(data, out _));
+            });
+        }
+
+        [Fact]
         public void GetPreviousVersion_TickedOlderVersionLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("previous");
@@ -191,7 +210,13 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("title");
             Shell.SelectFolder(PathOf(folder));
-            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() => { Check(Shell.Find<Control>(f, "m_wflInTitleCheckBox")); Accept(f); })));
+            // (No project file: one another test set may be gone, and OK would wait for a valid one.)
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                Check(Shell.Find<Control>(f, "m_wflInTitleCheckBox"));
+                Accept(f);
+            })));
             // Saving asks about the design application's viewer, which this machine lacks.
             Shell.AnswerMessage("OK");
             ToolStripMenuItem tools = (ToolStripMenuItem)Shell.Form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Tools");
