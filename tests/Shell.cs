@@ -268,5 +268,16 @@ namespace Connectivity.Explorer.Document.Tests
             typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
             ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
         }
+
+        /// <summary>Every text the form shows.</summary>
+        public static string TextOf(Control c) => string.Join(" | ", Texts(c));
+
+        /// <summary>Signs out and in again, as a user does to see what the administrator changed on the server.</summary>
+        public static void SignInAgain() => Run(() =>
+        {
+            var app = (Connectivity.Application.VaultBase.VaultExplorerAppBase)ExplorerApp.Application;
+            app.SignOut();
+            app.SignIn(Store.Host, Store.VaultName, Store.CurrentUser?.Name);
+        });
     }
 }
