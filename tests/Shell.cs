@@ -217,5 +217,28 @@ namespace Connectivity.Explorer.Document.Tests
 
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
+
+        /// <summary>Clicks the grid cell showing this text, as a user picks a row by what it reads.</summary>
+        public static void PickCell(Control owner, string text)
+        {
+            DataGridViewCell cell = All(owner).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()).SelectMany(r => r.Cells.Cast<DataGridViewCell>())
+                .FirstOrDefault(c => c.Visible && Equals(c.FormattedValue, text));
+            Assert.True(cell != null, owner.GetType().Name + " shows no cell reading " + text);
+            cell.DataGridView.CurrentCell = cell;
+        }
+
+        /// <summary>Clicks the named button as a user can: the window fits a 1024x768 screen and the button lies inside every parent.</summary>
+        public static void ClickInView(Form form, string name)
+        {
+            Assert.True(form.Width <= 1024 && form.Height <= 768, form.GetType().Name + " is " + form.Size + ", larger than the screen");
+            Control b = Find<Control>(form, name);
+            for (Control c = b; c != form; c = c.Parent)
+                Assert.True(c.Visible && c.Width > 0 && c.Height > 0 && c.Parent.ClientRectangle.Contains(c.Bounds), name + " is out of view: " + c.Name + " " + c.Bounds + " in " + c.Parent.Name + " " + c.Parent.ClientSize);
+            Click(form, name);
+        }
+
+        /// <summary>Clicks an item of the main window's menu (Tools &gt; Options...).</summary>
+        public static void Menu(string top, string item)
+            => Run(() => Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == top).DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == item).PerformClick());
     }
 }
