@@ -66,11 +66,13 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void Options_ShowHiddenFilesIsSavedWithOkInView()
         {
-            bool before = HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden;
+            Connectivity.Services.Document.File.Attributes setting = HiddenFilesVisibility.Setting;
+            bool before = setting == Connectivity.Services.Document.File.Attributes.Hidden;
             Shell.Answer("OptionsForm", f => { Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_showHiddenFilesCheckBox").Checked = !before; f.BeginInvoke((MethodInvoker)(() => Shell.ClickInView(f, "m_okButton"))); });
             Shell.AnswerMessage("OK");
             Shell.Menu("Tools", "Options...");
-            Assert.Equal(!before, HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden);
+            try { Assert.Equal(!before, HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden); }
+            finally { HiddenFilesVisibility.Setting = setting; }
         }
     }
 }
