@@ -74,5 +74,23 @@ namespace Connectivity.Explorer.Document.Tests
             try { Assert.Equal(!before, HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden); }
             finally { HiddenFilesVisibility.Setting = setting; }
         }
+
+        [Fact]
+        public void AdminFileOptions_CheckInBlockAndDesignFileTypesSavedWithButtonsInView()
+        {
+            Shell.Answer("Form", f =>
+            {
+                Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_disabledCheckinCheckBox").Checked = true;
+                f.BeginInvoke((MethodInvoker)(() => { Shell.ClickInView(f, "m_defineFileTypesButton"); Shell.Click(f, "Close"); }));
+            });
+            Shell.Answer("DesignFilesOptionsDialog", d => Shell.ClickInView(d, "m_buttonOK"));
+            try
+            {
+                Shell.Menu("Tools", "Administration...");
+                Assert.Equal("true", Store.GetSetting("BlockExplorerDesignFileCheckin"));
+                Assert.NotNull(Store.GetSetting("DesignFileList"));
+            }
+            finally { Store.SetSetting("BlockExplorerDesignFileCheckin", "false"); }
+        }
     }
 }
