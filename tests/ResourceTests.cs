@@ -68,7 +68,14 @@ namespace Connectivity.Explorer.Document.Tests
         {
             Connectivity.Services.Document.File.Attributes setting = HiddenFilesVisibility.Setting;
             bool before = setting == Connectivity.Services.Document.File.Attributes.Hidden;
-            Shell.Answer("OptionsForm", f => { Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_showHiddenFilesCheckBox").Checked = !before; f.BeginInvoke((MethodInvoker)(() => Shell.ClickInView(f, "m_okButton"))); });
+            Shell.Answer("OptionsForm", f =>
+            {
+                Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_showHiddenFilesCheckBox").Checked = !before;
+                // A project file left by another job may no longer be on the server: the user clears the field.
+                Control project = Shell.Find<Control>(f, "m_textBox_ProjectFilePath");
+                if (project.Enabled) project.Text = "";
+                f.BeginInvoke((MethodInvoker)(() => Shell.ClickInView(f, "m_okButton")));
+            });
             Shell.AnswerMessage("OK");
             Shell.Menu("Tools", "Options...");
             try { Assert.Equal(!before, HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden); }
