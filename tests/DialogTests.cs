@@ -97,13 +97,16 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void CustomObjects_OneIsRenamedThenDeletedWithTheDeleteKey()
+        public void CustomObjects_OneIsAddedAnotherRenamedThenDeletedWithTheDeleteKey()
         {
             string kind = "Bolt" + Store.NewId();
             CustomEntityRec bolt = Store.AddCustomEntity(Store.AddEntityClass(kind, kind, kind + "s").Id, "M6");
             // The host builds the class's node at sign-in.
             Shell.SignInAgain();
             Shell.SelectNode(kind + "s");
+            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Accept(f); });
+            Shell.Command("CustomEntity.New");
+            Assert.Contains(Store.CustomEntities.Values, c => c.Name == "M10" && c.ClassId == bolt.ClassId);
             Shell.ClickRow("M6");
             Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Accept(f); });
             Shell.Command("CustomEntity.Rename");

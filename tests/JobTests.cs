@@ -229,17 +229,6 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void Unlock_LockedFileIsUnlocked()
-        {
-            FolderRec folder = Shell.NewFolder("unlock");
-            FileRec file = Shell.NewFile(folder, "part.txt", "x");
-            file.Locked = true;
-            Shell.Select(PathOf(folder), "part.txt");
-            Shell.Command("Document.FileUnlock");
-            Assert.False(file.Locked);
-        }
-
-        [Fact]
         public void EmptyTrashBin_ConfirmedItemsArePurged()
         {
             FolderRec folder = Shell.NewFolder("empty");

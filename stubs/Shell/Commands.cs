@@ -45,14 +45,32 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// Whether the host offers the command here: the navigation selection is of a type its [NavEnvironment] attributes name,
-        /// and every selected object is of a type its [AssociatedObjectType] attributes name (no attributes = anywhere).
+        /// and every selected object is of a type its [AssociatedObjectType] attributes name (no attributes = anywhere); a selected
+        /// node of the navigation tree also passes for the objects its view lists (a custom object class for its custom objects).
         /// </summary>
         public bool Applies(ExplorerCommandContext context)
         {
             var nav = GetType().GetCustomAttributes(typeof(NavEnvironmentAttribute), true).Cast<NavEnvironmentAttribute>().Where(a => a.Type != null).ToList();
             object navObject = context.NavSelectionSet?.Objects.Count > 0 ? context.NavSelectionSet.Objects[0] : null;
             if (nav.Count > 0 && !nav.Any(a => a.Type.IsInstanceOfType(navObject))) return false;
-            return context.CurrentSelectionSet == null || context.CurrentSelectionSet.Objects.Cast<object>().All(o => IsSupported(o as IExplorerObject));
+            return context.CurrentSelectionSet == null || context.CurrentSelectionSet.Objects.Cast<object>().All(o => IsSupported(o as IExplorerObject)
+                || ReferenceEquals(context.CurrentSelectionSet, context.NavSelectionSet) && o is IExplorerTreenode node && ListedObjects(context, node).Any(IsSupported));
+        }
+
+        /// <summary>The explorer objects a tree node's view lists, read once a context.</summary>
+        private static List<IExplorerObject> ListedObjects(ExplorerCommandContext context, IExplorerTreenode node)
+        {
+            if (context.DynamicContext["ListedObjects"] is List<IExplorerObject> listed) return listed;
+            Services.EntityToExplorerObjectService converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
+            listed = new List<IExplorerObject>();
+            try
+            {
+                foreach (object o in node.GetContainedObjects() ?? new ArrayList())
+                    if ((o as IExplorerObject ?? converter?.GetExplorerObject(o as Connectivity.Request.Foundation.Currency.IEntity)) is IExplorerObject eo) listed.Add(eo);
+            }
+            catch (Exception) { }
+            context.DynamicContext["ListedObjects"] = listed;
+            return listed;
         }
 
         /// <summary>Runs the command against the main window's current selection.</summary>
