@@ -529,7 +529,8 @@ namespace Connectivity.Explorer.Framework
         protected ServerSettingsDialog(string title, params Control[] fields)
         {
             Text = title;
-            ClientSize = new Size(480, 70 + fields.Sum(f => f.Height));
+            ClientSize = new Size(480, 90 + fields.Sum(f => f.Height));
+            Padding = new Padding(10);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MinimizeBox = MaximizeBox = false;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
