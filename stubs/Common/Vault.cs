@@ -278,13 +278,13 @@ namespace Connectivity.Common.Vault.Interfaces.ShareView
     {
         public static IShareViewProxy CreateInstance(IntPtr ownerWindow) => new OfflineShareViewProxy();
 
-        /// <summary>No cloud service is reachable from this client: not entitled, nothing is uploaded.</summary>
+        /// <summary>Sign-in is a plain stand-in (the one user is signed in); the entitlement check refuses, so nothing is uploaded.</summary>
         private class OfflineShareViewProxy : IShareViewProxy
         {
             public event EventHandler<string> OnLog;
             public bool UseEntitlementCheck => true;
             public bool? ReadyToExecute => false;
-            public bool SSOLogin() { OnLog?.Invoke(this, "Sign-in to the shared views service is not available."); return false; }
+            public bool SSOLogin() { OnLog?.Invoke(this, "Signed in to the shared views service."); return true; }
             public ServiceEntitlement GetServiceEntitlement() => ServiceEntitlement.NotEntitled;
             public IUploadFileResponse UploadFile(string filePath)
             {

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs behind Tools &gt; Administration: the server-wide settings its pages save, and sharing a view once shared views are on.</summary>
+    public class AdminJobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>Opens Tools &gt; Administration, does the action on the page control of this type, then closes it.
+        /// The action runs after the answer returns, so the dialogs it opens are answered too.</summary>
+        static void OnAdminControl(string controlType, System.Action<Form, Control> action)
+        {
+            System.Exception error = null;
+            Control control = null;
+            Shell.Answer("Form", f =>
+            {
+                // The user clicks the tab of the page that holds the control.
+                control = Shell.All(f).Single(c => c.GetType().Name == controlType);
+                TabPage page = (TabPage)Enumerable.Range(0, 9).Aggregate(control, (c, i) => c is TabPage ? c : c.Parent);
+                ((TabControl)page.Parent).SelectedTab = page;
+                f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    try { action(f, control); }
+                    catch (System.Exception ex) { error = ex; }
+                    Shell.Click(f, "Close");
+                }));
+            });
+            Shell.Run(() => Shell.Form.ShowAdministration());
+            Assert.Null(error);
+        }
+
+        static void Tick(Control owner, string box, bool on) => Field<DevExpress.XtraEditors.CheckEdit>(owner, box).Checked = on;
+
+        [Fact]
+        public void ShareView_SignedInButNotEntitledStopsAtTheSharedViewsPanel()
+        {
+            FolderRec folder = Shell.NewFolder("share");
+            Shell.NewFile(folder, "plan.dwg", "drawing");
+            OnAdminControl("SharedViewsManagementControl", (f, c) => Tick(c, "m_enableSharedViewsCheckBox", true));
+            DockPanelUtils.HidePanel(Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId);
+            Shell.Select(Store.FolderPath(folder.Id), "plan.dwg");
+            // The entitlement check refuses: no name dialog, nothing uploaded, the panel shows the refusal.
+            Shell.Command("Document.ShareView");
+            Assert.True(DockPanelUtils.IsPanelVisible(Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId));
+        }
+
+        [Fact]
+        public void AdminTrashBin_SwitchOffAndOnIsSaved()
+        {
+            Shell.AnswerMessage("OK");
+            OnAdminControl("TrashBinManagementControl", (f, c) => Tick(c, "m_enableTrashBinCheckBox", false));
+            Assert.Equal("false", Store.GetSetting("TrashBinEnabled").ToLowerInvariant());
+            OnAdminControl("TrashBinManagementControl", (f, c) => Tick(c, "m_enableTrashBinCheckBox", true));
+            Assert.Equal("true", Store.GetSetting("TrashBinEnabled").ToLowerInvariant());
+        }
+
+        [Fact]
+        public void AdminGlobalProperties_DateOnlyMappingIsSaved()
+        {
+            OnAdminControl("GlobalPropertiesControl", (f, c) => Tick(c, "m_dateOnlyCheckBox", true));
+            Assert.Equal("1", Store.GetSetting("Vault.Autodesk.EDM.UpdateProperties.DateMappingOption"));
+        }
+
+        [Fact]
+        public void AdminFileNaming_PickedSchemeBecomesDefault()
+        {
+            var files = Connectivity.Services.Document.Files.Instance;
+            string name = "Drawings-" + Store.NewId();
+            files.AddFileNamingScheme(new Connectivity.Services.Document.FileNamingScheme { Name = "Parts-" + Store.NewId(), Prefix = "P" });
+            long picked = files.AddFileNamingScheme(new Connectivity.Services.Document.FileNamingScheme { Name = name, Prefix = "D" }).Id;
+            files.SetDefaultFileNamingScheme(-1);
+            Shell.Answer("FileNamingSchemeDialog", d =>
+            {
+                Shell.PickCell(d, name);
+                Shell.Click(d, "m_defaultButton");
+                Shell.Click(d, "m_closeButton");
+            });
+            OnAdminControl("FileNamingControl", (f, c) => Shell.Click(c, "m_defineButton"));
+            Assert.Equal(new[] { picked }, files.GetAllFileNamingSchemes().Cast<Connectivity.Services.Document.FileNamingScheme>().Where(s => s.IsDefault).Select(s => s.Id));
+        }
+    }
+}
