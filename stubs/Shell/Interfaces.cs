@@ -106,14 +106,16 @@ namespace Connectivity.Explorer.Framework
 
         public void SetInitialSearchProvider(object provider) => InitialSearchProvider = provider;
 
-        /// <summary>Lists the latest versions of the files whose name contains the text.</summary>
+        /// <summary>Lists the files whose name contains the text, as the explorer objects the plug-in converts them to.</summary>
         public void Search(string text)
         {
             m_list.Items.Clear();
             var store = Stubs.Server.ServerStore.Instance;
+            var converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
             foreach (Stubs.Server.FileRec f in store.Files.Values.Where(f => !f.Deleted && (f.Name ?? "").IndexOf(text ?? "", StringComparison.OrdinalIgnoreCase) >= 0).ToList())
             {
-                object obj = Connectivity.Services.Document.Wrap.File(f);
+                var file = Connectivity.Services.Document.Wrap.File(f);
+                object obj = (object)converter?.GetExplorerObject(file) ?? file;
                 m_list.Items.Add(new ListViewItem(new[] { f.Name, store.FolderPath(f.FolderId) }) { Tag = obj });
             }
         }
