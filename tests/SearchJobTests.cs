@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Connectivity.Explorer.Document.Tests
 {
-    /// <summary>Jobs reached through searches: the entity picker's search.</summary>
+    /// <summary>Jobs the host starts: the entity picker's search, a synchronize-properties run.</summary>
     public class SearchJobTests
     {
         static ServerStore Store => Shell.Store;
@@ -48,6 +48,24 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             DependencyRec attached = Assert.Single(Store.ChildrenOf(part.Latest.Id, true));
             Assert.Equal(spec.MasterId, Store.GetVersion(attached.ChildVersionId).MasterId);
+        }
+
+        [Fact]
+        public void SynchronizeProperties_DrawingsRevisionTableIsRefreshedAndCheckedIn()
+        {
+            FolderRec folder = Shell.NewFolder("sync");
+            FileRec sheet = Shell.NewFile(folder, "sheet.idw", "sheet");
+            sheet.Latest.Props[Store.FindPropDef("Revision").Id] = "A";
+            Shell.Select(Store.FolderPath(folder.Id), "sheet.idw");
+            int results = 0;
+            Shell.Answer("Form", f => { results = First<DataGridView>(f).Rows.Count; Shell.Click(f, "Close"); });
+            Shell.MenuItem("Actions", "Synchronize Properties");
+            Assert.Equal(1, results);
+            Assert.False(sheet.CheckedOut);
+            Assert.Equal(2, sheet.Versions.Count);
+            string[] lines = System.Text.Encoding.UTF8.GetString(sheet.Latest.Content).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            Assert.Equal(new[] { "sheet", "[Revision Table]", "REV\tDESCRIPTION\tDATE\tAPPROVED" }, lines.Take(3));
+            Assert.StartsWith("1\t", lines[3]);
         }
     }
 }

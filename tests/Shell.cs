@@ -268,5 +268,14 @@ namespace Connectivity.Explorer.Document.Tests
             typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
             ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
         }
+
+        /// <summary>Clicks the main menu's item (an item the host itself offers, such as Actions &gt; Synchronize Properties).</summary>
+        public static void MenuItem(string menu, string item, int seconds = 30) => Run(() =>
+        {
+            ToolStripMenuItem top = Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == menu);
+            ToolStripItem found = top.DropDownItems.Cast<ToolStripItem>().FirstOrDefault(i => i.Text == item);
+            Assert.True(found != null, menu + " has no item " + item);
+            found.PerformClick();
+        }, seconds);
     }
 }

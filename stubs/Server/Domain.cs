@@ -464,7 +464,9 @@ namespace Connectivity.Services.Document
         public int Checksum => m_state.Cksum;
         public bool OnSite => true;
         public CategoryInfo CategoryInfo => new CategoryInfo();
-        public RevisionInfo RevisionInfo => new RevisionInfo { IsTipVersionOfCurrentRevision = Rec.VersionNumber == m_state.MaxCkInVerNum, IsTipVersionOfTipRevision = Rec.VersionNumber == m_state.MaxCkInVerNum };
+        /// <summary>The revision label is the version's Revision property (empty: no revision).</summary>
+        public RevisionInfo RevisionInfo => new RevisionInfo { RevisionLabel = Convert.ToString(ServerStore.Instance.GetProperty(Rec.Id, ServerStore.Instance.FindPropDef("Revision")?.Id ?? 0)),
+            IsTipVersionOfCurrentRevision = Rec.VersionNumber == m_state.MaxCkInVerNum, IsTipVersionOfTipRevision = Rec.VersionNumber == m_state.MaxCkInVerNum };
         public LifecycleInfo LifecycleInfo => new LifecycleInfo();
         public Connectivity.Request.Foundation.Currency.LinkInfo LinkInfo { get; set; }
         public DesignVisualizationAttachmentStatus FileAttachmentStatus => ServerStore.Instance.VizStatus.TryGetValue(Rec.Id, out var s) ? (DesignVisualizationAttachmentStatus)s

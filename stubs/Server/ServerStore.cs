@@ -171,14 +171,14 @@ namespace Stubs.Server
 
         /// <summary>Reads the relations file, one statement a line ('#' starts a comment; paths below the content folder, '/' between folders):
         /// "A/assembly.iam uses A/part1.ipt, A/part2.ipt" makes the file's latest version use the others' (links without reference ids, as
-        /// older data has); "class Machine: M-100, M-200" makes a custom-object class with those objects. A line naming a missing file is reported and skipped.</summary>
+        /// older data has); "class Machine: M-100, M-200" makes a custom-object class with those objects; "A/drawing.idw revision B" gives the file that revision. A line naming a missing file is reported and skipped.</summary>
         public void LoadRelations(string path)
         {
             if (!System.IO.File.Exists(path)) return;
             foreach (string raw in System.IO.File.ReadAllLines(path))
             {
                 string line = raw.Split('#')[0].Trim();
-                string[] uses = line.Split(new[] { " uses " }, 2, StringSplitOptions.None);
+                string[] uses = line.Split(new[] { " uses " }, 2, StringSplitOptions.None), revision = line.Split(new[] { " revision " }, 2, StringSplitOptions.None);
                 string[] Items(string list) => list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x.Length > 0).ToArray();
                 if (line.StartsWith("class ") && line.Contains(":"))
                 {
@@ -190,6 +190,12 @@ namespace Stubs.Server
                     var files = new[] { uses[0] }.Concat(Items(uses[1])).Select(p => FindFileByPath("$/" + p.Trim().Trim('/'))).ToList();
                     if (files.Contains(null)) Console.Error.WriteLine(RelationsFile + ": no such file in \"" + line + "\"");
                     else foreach (var child in files.Skip(1)) AddDependency(files[0].Latest.Id, child.Latest.Id, null, false);
+                }
+                else if (revision.Length == 2)
+                {
+                    FileRec revised = FindFileByPath("$/" + revision[0].Trim().Trim('/'));
+                    if (revised == null) Console.Error.WriteLine(RelationsFile + ": no such file in \"" + line + "\"");
+                    else revised.Latest.Props[FindPropDef("Revision").Id] = revision[1].Trim();
                 }
                 else if (line.Length > 0) Console.Error.WriteLine(RelationsFile + ": not understood: " + line);
             }

@@ -671,6 +671,16 @@ namespace Connectivity.Explorer.Framework
             Type options = pluginType.Assembly.GetType(pluginType.Namespace + ".OptionsForm", false);
             if (options != null)
                 form.AddMenuItem("Tools", "Options...", () => { using (Form f = (Form)Activator.CreateInstance(options)) f.ShowDialog(form); });
+            // Synchronize Properties: a sync-only run of the edit-properties view model over the selection.
+            if (app.Capabilities.IsCapabilitySupported(Connectivity.Explorer.Foundation.Capabilities.SyncProperties))
+                form.AddMenuItem("Actions", "Synchronize Properties", () =>
+                {
+                    new EditPropertiesCommand(form.CreateContext().CurrentSelectionSet.Objects.OfType<IExplorerObject>().ToList(), null) { SyncOnly = true }.Execute();
+                    app.RefreshForm();
+                });
+            // The drawing application's handler that updates revision tables.
+            Connectivity.Request.Document.Currency.ExtensionHandler.ExtensionHandlers.Register(typeof(Connectivity.Request.Document.Currency.ExtensionHandler.IUpdateRevisionBlockExtensionHandler),
+                new Connectivity.Request.Document.Currency.ExtensionHandler.DrawingRevisionTableHandler(), 0, "dwg", "idw");
             app.RaiseShellWindowLoaded();
 
             foreach (string error in app.CommandConfiguration.LoadErrors) System.Diagnostics.Trace.WriteLine("Command definitions: " + error);

@@ -279,6 +279,8 @@ namespace Connectivity.Explorer.Framework
         public EditPropertiesCommand(IList<IExplorerObject> objects, List<ReqCurrency.PropertyDefinition> properties) { Objects = objects; Properties = properties; }
         public IList<IExplorerObject> Objects { get; }
         public List<ReqCurrency.PropertyDefinition> Properties { get; }
+        /// <summary>A synchronize-properties run: nothing is typed or reserved, the properties are synchronized and the results list.</summary>
+        public bool SyncOnly { get; set; }
 
         public void Execute()
         {
@@ -287,7 +289,22 @@ namespace Connectivity.Explorer.Framework
             if (entities.Count == 0 || modelType == null) return;
             object model = Activator.CreateInstance(modelType, entities, Properties);
             object Call(string method, params object[] args) => modelType.GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(model, args);
+            List<object> Results() => ((IEnumerable)modelType.GetProperty("Results").GetValue(model)).Cast<object>().ToList();
+            modelType.GetProperty("SyncOnly").SetValue(model, SyncOnly);
             List<IExplorerObject> rows = (List<IExplorerObject>)Call("Initialize", new object[] { null });
+            if (SyncOnly)
+            {
+                Call("SaveChanges", new object[] { null });
+                using (Form results = new Form { Text = (string)modelType.GetProperty("ResultsCaption").GetValue(model), Size = new Size(760, 420), StartPosition = FormStartPosition.CenterParent })
+                {
+                    Button close = new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+                    results.Controls.Add(new DataGridView { Dock = DockStyle.Fill, Name = "m_resultsGrid", ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false, DataSource = Results() });
+                    results.Controls.Add(close);
+                    results.CancelButton = close;
+                    results.ShowDialog();
+                }
+                return;
+            }
             List<ReqCurrency.PropertyDefinition> defs = Properties ?? entities.Select(e => e.EntityClassId).Distinct().SelectMany(c =>
             {
                 var request = new Connectivity.Request.Foundation.Requests.GetPropertyDefinitions(null, c) { FilterByActive = true, OmitInternalPropdefs = true };
@@ -338,7 +355,7 @@ namespace Connectivity.Explorer.Framework
                     grid.Columns.Clear();
                     grid.Name = "m_resultsGrid";
                     grid.ReadOnly = true;
-                    grid.DataSource = ((IEnumerable)modelType.GetProperty("Results").GetValue(model)).Cast<object>().ToList();
+                    grid.DataSource = Results();
                     ok.Visible = false;
                     cancel.Text = "Close";
                     cancel.DialogResult = DialogResult.OK;
