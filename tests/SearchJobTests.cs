@@ -1,11 +1,12 @@
 using System.Linq;
 using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
 using Stubs.Server;
 using Xunit;
 
 namespace Connectivity.Explorer.Document.Tests
 {
-    /// <summary>Jobs the host starts: the entity picker's search, a synchronize-properties run.</summary>
+    /// <summary>Jobs the host starts: the entity picker's searches, saved searches, a synchronize-properties run.</summary>
     public class SearchJobTests
     {
         static ServerStore Store => Shell.Store;
@@ -48,6 +49,41 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             DependencyRec attached = Assert.Single(Store.ChildrenOf(part.Latest.Id, true));
             Assert.Equal(spec.MasterId, Store.GetVersion(attached.ChildVersionId).MasterId);
+        }
+
+        [Fact]
+        public void SavedSearch_MadeInThePickerIsDroppedIntoTheSharedSearches()
+        {
+            FolderRec folder = Shell.NewFolder("saved");
+            Shell.NewFile(folder, "part.txt", "part");
+            Shell.NewFile(folder, "spec.txt", "spec");
+            string name = "spec search " + folder.Id;
+            bool saved = false;
+            System.Exception error = null;
+            Shell.Select(Store.FolderPath(folder.Id), "part.txt");
+            Shell.Answer("SaveSearchDialog", f => { ((SaveSearchDialog)f).DisplayName = name; saved = true; Shell.Click(f, "OK"); });
+            // The sidebar's search runs in the background: Save Search is clicked until the finished search can be saved.
+            Shell.Answer("SelectEntityDialog", d => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Shell.Enter(d, "m_searchText", "spec");
+                    Shell.Click(d, "m_searchButton");
+                    for (int i = 0; i < 100 && !saved; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(50); Shell.Click(d, "m_saveSearchButton"); }
+                }
+                catch (System.Exception ex) { error = ex; }
+                d.Close();
+            })));
+            Shell.Answer("AttachmentsForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_buttonAttach"); Shell.Click(f, "m_buttonCancel"); })));
+            Shell.Command("Document.Attachments");
+            Assert.Null(error);
+            SaveSearchFolderGroup mine = ExplorerApp.Instance.SaveSearchMgrLocal.Root, shared = ExplorerApp.Instance.SaveSearchMgrRemote.Root;
+            SaveSearchObject search = Assert.Single(mine.Searches, s => s.DisplayName == name);
+            // The saved search shows in the navigation tree, under the user's saved searches.
+            Shell.SelectNode(((Connectivity.Application.VaultBase.VaultExplorerAppBase)ExplorerApp.Application).ActiveVault.Name + "/" + mine.Name + "/" + name);
+            Shell.Run(() => Assert.True(Shell.Form.Drop(shared, new DataObject("VaultDataFormat", new VaultDataFormat(search, new System.Collections.ArrayList { search }, null, false)), DragDropEffects.Move, false)));
+            Assert.DoesNotContain(search, mine.Searches);
+            Assert.Contains(search, shared.Searches);
         }
 
         [Fact]

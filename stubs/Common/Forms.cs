@@ -136,7 +136,10 @@ namespace Connectivity.ClientShared.Doc.Presentation.API.Dialogs
 
 namespace Connectivity.ClientShared.Doc.Presentation.API
 {
-    /// <summary>The sidebar of the select dialogs: hosts the view model it is given (shortcuts, saved searches, search box).</summary>
+    /// <summary>
+    /// The sidebar of the select dialogs: hosts the view model it is given, drawn with plain controls: the search box with its Search and
+    /// Save Search buttons. (The saved searches pane is left out: running a saved search needs the WPF dispatcher, which Mono lacks.)
+    /// </summary>
     public class SelectDialogSidebarControl : UserControl
     {
         private object m_context;
@@ -145,7 +148,18 @@ namespace Connectivity.ClientShared.Doc.Presentation.API
         public object CustomDataContext
         {
             get { return m_context; }
-            set { m_context = value; CustomDataContextChanged?.Invoke(this, EventArgs.Empty); }
+            set { m_context = value; Build(value as WPF.ViewModel.SelectDialogSideBarControlViewModel); CustomDataContextChanged?.Invoke(this, EventArgs.Empty); }
+        }
+
+        private void Build(WPF.ViewModel.SelectDialogSideBarControlViewModel model)
+        {
+            Controls.Clear();
+            if (model?.Search == null) return;
+            TextBox text = new TextBox { Name = "m_searchText", Dock = DockStyle.Top };
+            Button search = new Button { Name = "m_searchButton", Text = "Search", Dock = DockStyle.Top }, save = new Button { Name = "m_saveSearchButton", Text = "Save Search", Dock = DockStyle.Top };
+            search.Click += (s, e) => { model.Search.SearchText = text.Text; model.Search.Search(); };
+            save.Click += (s, e) => model.Search.SaveSearch();
+            Controls.AddRange(new Control[] { save, search, text });
         }
     }
 }

@@ -351,9 +351,10 @@ namespace Connectivity.Application.VaultBase
         public Connectivity.Request.Foundation.Currency.ImageInfo GetImage() => FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Vault);
         public void RefreshState() { }
         public IExplorerTreenode GetParent() => null;
-        public ArrayList GetChildren() => new ArrayList { RootFolder };
+        /// <summary>The root folder, then the user's and the shared saved searches.</summary>
+        public ArrayList GetChildren() => new ArrayList(new[] { RootFolder, ExplorerApp.Instance?.SaveSearchMgrLocal.Root, ExplorerApp.Instance?.SaveSearchMgrRemote.Root }.Where(o => o != null).ToList());
         public ArrayList GetChildHierarchy() => GetChildren();
-        public ArrayList GetContainedObjects() => new ArrayList { RootFolder };
+        public ArrayList GetContainedObjects() => GetChildren();
         public object RootFolder => Connectivity.Services.Document.Wrap.Folder(Stubs.Server.ServerStore.Instance.Root);
         public override string ToString() => Name;
     }

@@ -579,8 +579,8 @@ namespace Connectivity.Explorer.Framework
 
     public enum SaveType { App, User }
 
-    /// <summary>A saved search (a leaf node of the saved-search tree).</summary>
-    public class SaveSearchObject : IExplorerTreenode
+    /// <summary>A saved search (a leaf node of the saved-search tree, dragged to move it).</summary>
+    public class SaveSearchObject : IExplorerTreenode, IDragDropExplorerObject
     {
         public SaveSearchFolderGroup Parent { get; set; }
         string IExplorerTreenode.DisplayName => DisplayName;
@@ -588,6 +588,7 @@ namespace Connectivity.Explorer.Framework
         public bool HasChildren => false;
         public bool SortChildren => false;
         public IExplorerDropHandler DropHandler => null;
+        public bool DragSource => true;
         public IExplorerTreenode GetParent() => Parent;
         public ArrayList GetChildren() => new ArrayList();
         public ArrayList GetChildHierarchy() => new ArrayList();
@@ -611,7 +612,7 @@ namespace Connectivity.Explorer.Framework
     public class SaveSearchObjectLocal : SaveSearchObject { }
     public class SaveSearchObjectRemote : SaveSearchObject { }
 
-    /// <summary>A group (folder) of saved searches.</summary>
+    /// <summary>A group (folder) of saved searches: its groups and searches are its nodes; the plug-in gives its drop handler.</summary>
     public class SaveSearchFolderGroup : IExplorerTreenode
     {
         public static Func<SaveSearchFolderGroup, IExplorerDropHandler> GetDropHandler;
@@ -625,15 +626,16 @@ namespace Connectivity.Explorer.Framework
         public string DisplayName => Name;
         public string HelpContext => "SavedSearch";
         public object ContainedObject => this;
-        public bool HasChildren => Groups.Count > 0;
+        public bool HasChildren => Groups.Count + Searches.Count > 0;
         public bool SortChildren => true;
         public IExplorerDropHandler DropHandler => GetDropHandler?.Invoke(this);
         public ReqCurrency.ImageInfo GetImage() => FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Folder);
         public void RefreshState() { }
         public IExplorerTreenode GetParent() => Parent;
-        public ArrayList GetChildren() => new ArrayList(Groups);
-        public ArrayList GetChildHierarchy() => new ArrayList(Groups);
+        public ArrayList GetChildren() => new ArrayList(Groups.Cast<object>().Concat(Searches).ToList());
+        public ArrayList GetChildHierarchy() => GetChildren();
         public ArrayList GetContainedObjects() => new ArrayList(Searches);
+        public override string ToString() => Name;
     }
 
     public class SaveSearchFolder : SaveSearchFolderGroup
@@ -643,10 +645,12 @@ namespace Connectivity.Explorer.Framework
         public static IExplorerTreenode CreateSearchNode(Type explorerObjectType) => new SaveSearchFolder("Saved Searches", explorerObjectType);
     }
 
-    /// <summary>Saved searches: a tree of groups and searches.</summary>
+    /// <summary>Saved searches: a tree of groups and searches (the user's own, or those shared with all users), kept in memory.</summary>
     public class SaveSearchManager
     {
-        public SaveSearchFolderGroup Root { get; } = new SaveSearchFolderGroup("Saved Searches", null);
+        public SaveSearchManager() : this("Shared Saved Searches") { }
+        protected SaveSearchManager(string rootName) { Root = new SaveSearchFolderGroup(rootName, null); }
+        public SaveSearchFolderGroup Root { get; }
         public static bool IsActiveUserAdministrator => true;
 
         public static string GetSavedSearhCntxtName(string subTypeName) => "SavedSearch " + subTypeName;
@@ -702,6 +706,7 @@ namespace Connectivity.Explorer.Framework
 
     public class SaveSearchManagerLocal : SaveSearchManager
     {
+        public SaveSearchManagerLocal() : base("My Saved Searches") { }
         public void Load(bool refresh) => Load();
     }
 
