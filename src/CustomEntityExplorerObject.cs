@@ -47,7 +47,7 @@ namespace Connectivity.Explorer.Document
                 if (m_subtype == null)
                 {
                     GetCustomEntitySubtypeByEntityClassId request = new GetCustomEntitySubtypeByEntityClassId(
-                        ConnectionManager.Instance.Connection, m_customEntity.ServerEntityClassId);
+                        ConnectionManager.Instance.Connection, m_customEntity.EntityClassId);
                     RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
                     m_subtype = request.Result;
                 }
@@ -84,7 +84,7 @@ namespace Connectivity.Explorer.Document
         {
             // Keyed by the entity class, so all entities of a class share one 16x16 icon.
             CustomEntitySubtype subtype = Subtype;
-            return new ImageInfo(m_customEntity.ServerEntityClassId, subtype != null ? subtype.GetImage(16, 16) : null);
+            return new ImageInfo(m_customEntity.EntityClassId, subtype != null ? subtype.GetImage(16, 16) : null);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Connectivity.Explorer.Document
         {
             if (customEntity == null)
                 return null;
-            Entry entry = Find(customEntity.ServerEntityClassId);
+            Entry entry = Find(customEntity.EntityClassId);
             if (entry == null || entry.ExplorerObjectType == null)
                 return new CustomEntityExplorerObject(customEntity);
             return (CustomEntityExplorerObject)Activator.CreateInstance(entry.ExplorerObjectType, customEntity);

@@ -268,5 +268,13 @@ namespace Connectivity.Explorer.Document.Tests
             typeof(FolderBrowserDialog).GetField("selectedPath", Any).SetValue(dialog, path);
             ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
         }
+
+        /// <summary>Signs out and in again as the start does (what the server's configuration gives is registered anew).</summary>
+        public static void SignInAgain() => Run(() =>
+        {
+            var app = (Connectivity.Application.VaultBase.ApplicationClass)ExplorerApp.Application;
+            app.SignOut();
+            app.SignIn(Store.Host, Store.VaultName, Store.CurrentUser?.Name);
+        });
     }
 }

@@ -61,7 +61,7 @@ namespace Connectivity.Request.Foundation
                         if (!Store.CustomEntities.TryGetValue(entity.EntityIterationId, out CustomEntityRec c)) return null;
                         switch (def.SystemName)
                         {
-                            case "Name": return c.Name;
+                            case "Name": case "CustomEntityName": return c.Name;
                             case "Number": return c.Number;
                             case "CreateDate": return c.CreateDate;
                             case "CreateUserName": return c.CreateUser;

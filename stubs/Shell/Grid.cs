@@ -792,7 +792,29 @@ namespace Connectivity.Explorer.Framework
         public IPropertyValueProvider ValueProvider { get => m_valueProvider ?? this; set => m_valueProvider = value; }
         /// <summary>The editor the grid asks before a cell is edited.</summary>
         public virtual IPropertyEditor PropertyEditor { get; set; }
-        public virtual ReqCurrency.PropertyDefinitionDictionary Definitions { get; set; }
+        private ReqCurrency.PropertyDefinitionDictionary m_definitions;
+        private bool m_loadingDefinitions;
+        /// <summary>The definitions set, else those the plug-in's definition provider loads (its LoadDefinitions, which may ask for these), kept once loaded.</summary>
+        public virtual ReqCurrency.PropertyDefinitionDictionary Definitions
+        {
+            get
+            {
+                if (m_definitions == null && !m_loadingDefinitions)
+                    try { m_loadingDefinitions = true; m_definitions = LoadedDefinitions(); } finally { m_loadingDefinitions = false; }
+                return m_definitions;
+            }
+            set => m_definitions = value;
+        }
+
+        private ReqCurrency.PropertyDefinitionDictionary LoadedDefinitions()
+        {
+            int Depth(Type t) { int d = 0; for (; t != null; t = t.BaseType) d++; return d; }
+            System.Reflection.MethodInfo load = DefinitionProvider.GetType().GetMethods()
+                .Where(m => m.Name == "LoadDefinitions" && m.GetParameters().Length == 0 && m.DeclaringType.Assembly != typeof(PropertyProvider).Assembly)
+                .OrderByDescending(m => Depth(m.DeclaringType)).FirstOrDefault();
+            object defs = load?.Invoke(DefinitionProvider, null);
+            return defs as ReqCurrency.PropertyDefinitionDictionary ?? (defs is PropertyDefinitions list ? (ReqCurrency.PropertyDefinitionDictionary)list : null);
+        }
 
         public virtual ReqCurrency.PropertyDefinitionDictionary LoadDefinitions() => Definitions;
         public virtual PropertyRetrievalValues GetPropertyValues(PropertyRetrievalArguments args) => new PropertyRetrievalValues();

@@ -1,0 +1,32 @@
+using System.Linq;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs on custom objects as the shell shows them: the rows of a class's grid and the tabs of the selected one.</summary>
+    public class CustomObjectTests
+    {
+        static ServerStore Store => Shell.Store;
+
+        [Fact]
+        public void Tabs_SelectedCustomObjectShowsItsGeneralTabWithItsName()
+        {
+            long id = Store.NewId();
+            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
+            Store.AddCustomEntity(pumps.Id, "P-1");
+            Store.AddCustomEntity(pumps.Id, "P-2");
+            // A class the administrator added shows from the next sign-in.
+            Shell.SignInAgain();
+            Shell.SelectNode(pumps.PluralName);
+            Shell.ClickRow("P-2");
+            Shell.Run(() =>
+            {
+                TabPage general = Shell.All(Shell.Form).OfType<TabPage>().FirstOrDefault(t => t.Text == Resource.CustomEntityProperty_GeneralTabPage);
+                Assert.True(general != null, "No general tab: " + string.Join(", ", Shell.All(Shell.Form).OfType<TabPage>().Select(t => t.Text)));
+                Assert.Contains(Shell.All(general), c => c is Label && c.Text == "P-2");
+            });
+        }
+    }
+}
