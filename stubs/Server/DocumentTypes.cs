@@ -83,15 +83,10 @@ namespace Connectivity.Services.Document
         public bool IsCloaked => false;
         public bool Locked => false;
         public Connectivity.Request.Foundation.Currency.LinkInfo LinkInfo { get; set; }
-        /// <summary>Reports this entity as changed to a change list (anything with an OnUpdate(object[, bool]) or Add(object) method).</summary>
+        /// <summary>Reports this entity as changed to a command's change list, as the explorer object the shell makes of it.</summary>
         public void AddToUpdateList(object changeList, bool refresh)
-        {
-            var t = changeList?.GetType();
-            var m = t?.GetMethod("OnUpdate", new[] { typeof(object), typeof(bool) });
-            if (m != null) { m.Invoke(changeList, new object[] { this, refresh }); return; }
-            m = t?.GetMethod("OnUpdate", new[] { typeof(object) }) ?? t?.GetMethod("Add", new[] { typeof(object) });
-            m?.Invoke(changeList, new object[] { this });
-        }
+            => (changeList as global::Connectivity.Explorer.Framework.ExplorerChangeList)?.OnUpdate(global::Connectivity.Common.CommonApp.Instance?.Services
+                .Get<global::Connectivity.Explorer.Framework.Services.EntityToExplorerObjectService>()?.GetExplorerObject(this), refresh);
         public object Clone() => MemberwiseClone();
         public override bool Equals(object obj) => obj is CustomEntity c && c.Id == Id;
         public override int GetHashCode() => Id.GetHashCode();

@@ -371,6 +371,8 @@ namespace Connectivity.Explorer.Framework
             void Sync() => Select(view.GetSelectedRows().Select(h => view.GetRow(h)).Where(o => o != null).ToList());
             view.SelectionChanged += (s, e) => Sync();
             view.FocusedRowChanged += (s, e) => Sync();
+            // A click on the row the grid selected as it filled (which raised no selection change) selects it too.
+            view.Click += (s, e) => { if (!view.GetSelectedRows().Select(h => view.GetRow(h)).SequenceEqual(m_selected)) Sync(); };
             GridControl.KeyDown += (s, e) => { if (e.KeyCode == Keys.Delete) RequestDelete(); };
             view.DoubleClick += (s, e) => { if (ExecuteDefaultCommandOnDblClk || EnableExplorerObjectMenus) ExplorerApp.Application?.ExplorerForm?.RunDefaultCommand(); };
             view.MouseUp += (s, e) =>

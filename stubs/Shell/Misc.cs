@@ -283,7 +283,7 @@ namespace Connectivity.Explorer.Framework
         public void Execute()
         {
             List<ReqCurrency.IEntity> entities = Objects.Select(o => o.ContainedObject as ReqCurrency.IEntity).Where(e => e != null).ToList();
-            Type modelType = Objects.FirstOrDefault()?.GetType().Assembly.GetType("Connectivity.Explorer.Document.ViewModel.EditProperties", false);
+            Type modelType = RegisterUtil.PluginType("ViewModel.EditProperties");
             if (entities.Count == 0 || modelType == null) return;
             object model = Activator.CreateInstance(modelType, entities, Properties);
             object Call(string method, params object[] args) => modelType.GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(model, args);
