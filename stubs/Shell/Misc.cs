@@ -250,7 +250,7 @@ namespace Connectivity.Explorer.Framework
             => string.Concat(selectionSet.Objects.Cast<object>().Select(o => (o as IExplorerObject)?.ContainedObject ?? o).OfType<ReqCurrency.IEntity>()
                 .GroupBy(e => e.ServerEntityClassId).SelectMany(g => FrameworkUtils.GenerateThinClientURLs(g.Select(e => e.EntityMasterId).Distinct().ToArray(), g.Key))
                 .Select(url => url + "\n\n"));
-        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
+        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Visible = true; commandState.Enabled = context.CurrentSelectionSet.Objects.Count > 0; }
         public override void OnExecute(ExplorerCommandContext context)
         {
             string body = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
@@ -285,7 +285,7 @@ namespace Connectivity.Explorer.Framework
         public void Execute()
         {
             List<ReqCurrency.IEntity> entities = Objects.Select(o => o.ContainedObject as ReqCurrency.IEntity).Where(e => e != null).ToList();
-            Type modelType = Objects.FirstOrDefault()?.GetType().Assembly.GetType("Connectivity.Explorer.Document.ViewModel.EditProperties", false);
+            Type modelType = RegisterUtil.PluginType("ViewModel.EditProperties");
             if (entities.Count == 0 || modelType == null) return;
             object model = Activator.CreateInstance(modelType, entities, Properties);
             object Call(string method, params object[] args) => modelType.GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(model, args);
@@ -378,7 +378,7 @@ namespace Connectivity.Explorer.Framework
         public List<Folder> FoldersToMove { get; }
         public bool SwitchFolderOnCompletion { get; set; }
 
-        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) => commandState.Enabled = FoldersToMove.Count > 0;
+        public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState) { commandState.Visible = true; commandState.Enabled = FoldersToMove.Count > 0; }
 
         public override void OnExecute(ExplorerCommandContext context)
         {

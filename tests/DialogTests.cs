@@ -1,0 +1,250 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Jobs that run through the host's dialogs and commands: answered as a user would, the server's or the window's result read back.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class DialogTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
+        static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
+
+        /// <summary>Tools &gt; Administration: Define in the named part of a page, then Close.</summary>
+        static void Define(string part)
+        {
+            // The answer returns before the nested dialog opens, so the shell answers that one too.
+            Shell.Answer("Form", admin => admin.BeginInvoke((MethodInvoker)(() =>
+            {
+                Control page = Shell.Find<Control>(admin, part);
+                for (Control c = page; c != null; c = c.Parent) if (c is TabPage tab) ((TabControl)tab.Parent).SelectedTab = tab;
+                Shell.Click(page, "m_defineButton");
+                admin.Close();
+            })));
+            Shell.Run(() => Shell.Form.ShowAdministration());
+        }
+
+        [Fact]
+        public void AdminDwfAttachments_DefinedSettingsAreSaved()
+        {
+            Shell.Answer("DwfAttachmentsDialog", f =>
+            {
+                Check(Shell.Find<CheckBox>(f, "m_enableDWFAttachmentOptionsCheckBox"));
+                Shell.Enter(f, "m_dwfPublishFolderTextBox", Shell.WorkingFolder);
+                Check(Shell.Find<CheckBox>(f, "m_folderStructureCheckBox"));
+                Shell.Click(f, "OK");
+            });
+            Define("m_dwfAttachmentsControl");
+            var settings = Connectivity.Services.Document.KnowledgeVaults.Instance;
+            Assert.True(settings.GetEnableDWFAttachment());
+            Assert.Equal(Shell.WorkingFolder, settings.GetDWFPublishFolderLocation());
+            Assert.True(settings.GetDWFPublishFolderStructure());
+        }
+
+        [Fact]
+        public void AdminWorkingFolder_DefinedFolderIsEnforcedAtSignIn()
+        {
+            // The tests' own working folder, so the others still find their files where they look.
+            Shell.Answer("WorkingFolderDialog", f =>
+            {
+                Check(Shell.Find<CheckBox>(f, "m_enforceCheckBox"));
+                Shell.Enter(f, "m_workingFolderTextBox", Shell.WorkingFolder);
+                Shell.Click(f, "OK");
+            });
+            Define("workingFolderControl1");
+            try
+            {
+                Shell.SignInAgain();
+                var folders = Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder;
+                Assert.True(folders.IsEnforced);
+                Assert.Equal(Shell.WorkingFolder, folders.Retrieve("$"));
+            }
+            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); }
+        }
+
+        [Fact]
+        public void CheckIn_DialogDrawsItsFilesThenChecksIn()
+        {
+            FolderRec folder = Shell.NewFolder("drawn");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            File.WriteAllText(local, "two");
+            Shell.Select(PathOf(folder), "part.txt");
+            // Drawn as a user sees it before OK (the file grid draws its empty area with the appearance's font).
+            Shell.Answer("CheckInForm", f => { f.Refresh(); Shell.Click(f, "m_okButton"); });
+            Shell.Command("Document.CheckIn");
+            Assert.Equal("two", System.Text.Encoding.UTF8.GetString(file.Latest.Content));
+        }
+
+        [Fact]
+        public void CopyLink_SelectedFilesLinksGoToClipboard()
+        {
+            FolderRec folder = Shell.NewFolder("link");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a"), b = Shell.NewFile(folder, "b.txt", "b");
+            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Command("Document.FileCopyUrlToClipboard");
+            string text = null;
+            Shell.Run(() => text = Clipboard.GetText());
+            Assert.Equal(string.Join("\n\n", FrameworkUtils.GenerateThinClientURLs(new[] { a.MasterId, b.MasterId }, "FILE")) + "\n\n", text);
+        }
+
+        [Fact]
+        public void CustomObjects_OneIsAddedAnotherRenamedThenDeletedWithTheDeleteKey()
+        {
+            string kind = "Bolt" + Store.NewId();
+            CustomEntityRec bolt = Store.AddCustomEntity(Store.AddEntityClass(kind, kind, kind + "s").Id, "M6");
+            // The host builds the class's node at sign-in.
+            Shell.SignInAgain();
+            Shell.SelectNode(kind + "s");
+            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Accept(f); });
+            Shell.Command("CustomEntity.New");
+            Assert.Contains(Store.CustomEntities.Values, c => c.Name == "M10" && c.ClassId == bolt.ClassId);
+            Shell.ClickRow("M6");
+            Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Accept(f); });
+            Shell.Command("CustomEntity.Rename");
+            Assert.Equal("M8", bolt.Name);
+            Shell.SelectNode(kind + "s");
+            Shell.ClickRow("M8");
+            Shell.AnswerMessage("Yes");
+            Shell.Run(() =>
+            {
+                Control grid = Shell.GridOf(Shell.Form.ViewControl).GridControl;
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { new KeyEventArgs(Keys.Delete) });
+            });
+            Assert.False(Store.CustomEntities.ContainsKey(bolt.Id));
+        }
+
+        [Fact]
+        public void DropFiles_WarningAnsweredYesGoesOnWithTheAdd()
+        {
+            FolderRec target = Shell.NewFolder("drop");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropped-" + target.Id)).FullName;
+            File.WriteAllText(Path.Combine(local, "gone.txt"), "moved away");
+            Shell.SelectFolder(PathOf(target));
+            // The file goes away before OK: the add warns, and on Yes it goes on to upload it and tells that it is missing.
+            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => { File.Delete(Path.Combine(local, "gone.txt")); Accept(f); })));
+            Shell.Answer("GenericWarningForm", f => Shell.Click(f, "Yes"));
+            Shell.AnswerMessage("OK");
+            Shell.Run(() =>
+            {
+                IExplorerDropHandler drop = ((IExplorerTreenode)Shell.Form.CreateContext().NavSelectionSet.Objects[0]).DropHandler;
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(local, "gone.txt") });
+                drop.OnDrop(data, drop.CanDrop(data, out _));
+            });
+        }
+
+        [Fact]
+        public void GetPreviousVersion_TickedOlderVersionLandsInWorkingFolder()
+        {
+            FolderRec folder = Shell.NewFolder("previous");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            Store.CheckOut(file.MasterId, "elsewhere", null);
+            Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
+            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Answer("GetPreviousVersionForm", f =>
+            {
+                foreach (ListViewItem version in Shell.All(f).OfType<ListView>().Single().Items) version.Checked = version.Text == "1";
+                Accept(f);
+            });
+            Shell.Command("Document.GetPreviousVersion");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            Assert.Equal("one", File.ReadAllText(local));
+        }
+
+        [Fact]
+        public void MoveFolder_AskedTargetGetsTheFolder()
+        {
+            FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("SelectFolderDialog", f =>
+            {
+                TreeView tree = Shell.Find<TreeView>(f, "m_treeView");
+                tree.Nodes[0].Expand();
+                tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == target.Name);
+                Shell.Click(f, "m_selectButton");
+            });
+            Shell.Command("Document.Move");
+            Assert.Equal(target.Id, Store.GetFolder(folder.Id).ParentId);
+        }
+
+        [Fact]
+        public void RenameWizard_NumberingDialogOpensOnTheNamesPage()
+        {
+            FolderRec folder = Shell.NewFolder("numbering");
+            Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(PathOf(folder), "part.txt");
+            // On to the names page (the related-files page shows only when there are some), Numbering..., then Cancel.
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                while (w.Controls.Find("m_numberingSchemeBtn", true).Length == 0) Shell.Click(w, "Next >");
+                Shell.Click(w, "m_numberingSchemeBtn");
+                Shell.Click(w, "Cancel");
+            })));
+            Shell.Answer("NumberingSchemeForm", f => Shell.Click(f, "m_closeBtn"));
+            Shell.Command("Document.Rename");
+        }
+
+        [Fact]
+        public void NewFolder_EmptyNameIsRefusedAndTheDialogStaysForOne()
+        {
+            FolderRec parent = Shell.NewFolder("noname");
+            Shell.SelectFolder(PathOf(parent));
+            // OK with no name shows a message; the dialog stays, then takes a name (each click a user's own message).
+            Shell.Answer("CreateFolderForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(f, "m_button_OK");
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Enter(f, "m_textBox_Folder", "Named"); Shell.Click(f, "m_button_OK"); }));
+            })));
+            Shell.Answer("MessageDialog", f => Shell.Click(f, "OK"));
+            Shell.Command("Document.CreateFolder");
+            Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Named");
+        }
+
+        [Fact]
+        public void Options_WorkingFolderShowsInTitleBar()
+        {
+            FolderRec folder = Shell.NewFolder("title");
+            Shell.SelectFolder(PathOf(folder));
+            // (No project file: one another test set may be gone, and OK would wait for a valid one.)
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                Check(Shell.Find<Control>(f, "m_wflInTitleCheckBox"));
+                Accept(f);
+            })));
+            // Saving asks about the design application's viewer, which this machine lacks.
+            Shell.AnswerMessage("OK");
+            ToolStripMenuItem tools = (ToolStripMenuItem)Shell.Form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Tools");
+            try
+            {
+                Shell.Run(() => tools.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Options...").PerformClick());
+                string title = null;
+                Shell.Run(() => title = Shell.Form.Text);
+                Assert.EndsWith(" (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)) + ")", title);
+            }
+            finally { ShowWorkingFolderInTitleBar.Setting = false; }
+        }
+
+        [Fact]
+        public void SendToMail_WithoutMailProgramUserIsToldWhereTheFilesAre()
+        {
+            FolderRec folder = Shell.NewFolder("mail");
+            Shell.NewFile(folder, "part.txt", "mailed");
+            Shell.Select(PathOf(folder), "part.txt");
+            string told = null;
+            Shell.Answer("MessageDialog", f => { told = Shell.TextOf(f); Shell.Click(f, "OK"); });
+            Shell.Command("Document.SendTo");
+            string sent = told.Split('\n', '|').Select(line => line.Trim()).SingleOrDefault(line => line.EndsWith("part.txt"));
+            Assert.True(sent != null, told);
+            Assert.Equal("mailed", File.ReadAllText(sent));
+        }
+    }
+}
