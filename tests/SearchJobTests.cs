@@ -11,9 +11,6 @@ namespace Connectivity.Explorer.Document.Tests
     {
         static ServerStore Store => Shell.Store;
 
-        static T First<T>(Control owner) where T : Control
-            => owner.Controls.OfType<T>().FirstOrDefault() ?? owner.Controls.Cast<Control>().Select(First<T>).FirstOrDefault(c => c != null);
-
         [Fact]
         public void Attach_FileFoundBySearchInAnotherFolderIsAttached()
         {
@@ -23,9 +20,9 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Select(Store.FolderPath(folder.Id), "part.txt");
             Shell.Answer("AdvancedSearchForm", f =>
             {
-                First<TextBox>(f).Text = "spec-" + other.Id;
+                Shell.All(f).OfType<TextBox>().First().Text = "spec-" + other.Id;
                 Shell.Click(f, "Find Now");
-                First<ListView>(f).Items.Cast<ListViewItem>().Single().Selected = true;
+                Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Single().Selected = true;
                 Shell.Click(f, "OK");
             });
             System.Exception error = null;
@@ -35,7 +32,7 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Click(d, "Search...");
-                    foreach (ListViewItem item in First<ListView>(d).Items) item.Selected = item.Text == spec.Name;
+                    foreach (ListViewItem item in Shell.All(d).OfType<ListView>().First().Items) item.Selected = item.Text == spec.Name;
                     ((IButtonControl)d.AcceptButton).PerformClick();
                 }
                 catch (System.Exception ex) { error = ex; d.Close(); }
@@ -94,7 +91,7 @@ namespace Connectivity.Explorer.Document.Tests
             sheet.Latest.Props[Store.FindPropDef("Revision").Id] = "A";
             Shell.Select(Store.FolderPath(folder.Id), "sheet.idw");
             int results = 0;
-            Shell.Answer("Form", f => { results = First<DataGridView>(f).Rows.Count; Shell.Click(f, "Close"); });
+            Shell.Answer("Form", f => { results = Shell.All(f).OfType<DataGridView>().First().Rows.Count; Shell.Click(f, "Close"); });
             Shell.MenuItem("Actions", "Synchronize Properties");
             Assert.Equal(1, results);
             Assert.False(sheet.CheckedOut);
