@@ -186,6 +186,8 @@ namespace DevExpress.XtraTreeList
         void EnsureRows()
         {
             if (locks > 0 || building) return;
+            // A column shared with another tree (its TreeList is the other one) tells only that tree when it is shown.
+            if (rowsDirty && !shown.SequenceEqual(VisibleColumns)) columnsDirty = true;
             if (!columnsDirty && !rowsDirty) return;
             building = true;
             try
