@@ -90,7 +90,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_disabledCheckinCheckBox").Checked = true;
                 f.BeginInvoke((MethodInvoker)(() => { Shell.ClickInView(f, "m_defineFileTypesButton"); Shell.Click(f, "Close"); }));
             });
-            Shell.Answer("DesignFilesOptionsDialog", d => Shell.ClickInView(d, "m_buttonOK"));
+            Shell.Answer("DesignFilesOptionsDialog", d => { Shell.PickCell(d, "dwg"); Shell.ClickInView(d, "m_buttonOK"); });
             try
             {
                 Shell.Menu("Tools", "Administration...");
