@@ -34,7 +34,8 @@ namespace DevExpress.XtraTreeList
         public bool ShowHorzLines { get => showHorz; set { showHorz = value; Changed?.Invoke(); } }
         public bool ShowVertLines { get => showVert; set { showVert = value; Changed?.Invoke(); } }
         public bool AutoWidth { get => autoWidth; set { autoWidth = value; Changed?.Invoke(); } }
-        public bool ShowCheckBoxes { get => showCheckBoxes; set { showCheckBoxes = value; Changed?.Invoke(); } }
+        /// <summary>Check boxes show when switched on or when a check box style is chosen.</summary>
+        public bool ShowCheckBoxes { get => showCheckBoxes || checkBoxStyle != DefaultNodeCheckBoxStyle.Default; set { showCheckBoxes = value; Changed?.Invoke(); } }
         public bool ShowButtons { get => showButtons; set { showButtons = value; Changed?.Invoke(); } }
         public bool ShowRoot { get; set; } = true;
         public bool ShowIndentAsRowStyle { get; set; }
@@ -44,7 +45,8 @@ namespace DevExpress.XtraTreeList
         public bool ShowFocusedFrame { get; set; } = true;
         public bool EnableAppearanceEvenRow { get; set; }
         public bool EnableAppearanceOddRow { get; set; }
-        public DefaultNodeCheckBoxStyle CheckBoxStyle { get; set; }
+        DefaultNodeCheckBoxStyle checkBoxStyle;
+        public DefaultNodeCheckBoxStyle CheckBoxStyle { get => checkBoxStyle; set { checkBoxStyle = value; Changed?.Invoke(); } }
         public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
         public ShowButtonModeEnum ShowButtonMode { get; set; }
     }
