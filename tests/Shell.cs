@@ -292,6 +292,15 @@ namespace Connectivity.Explorer.Document.Tests
             ((Button)typeof(FolderBrowserDialog).GetField("okButton", Any).GetValue(dialog)).PerformClick();
         }
 
+        /// <summary>Clicks the main menu's item (an item the host itself offers, such as Actions &gt; Synchronize Properties).</summary>
+        public static void MenuItem(string menu, string item, int seconds = 30) => Run(() =>
+        {
+            ToolStripMenuItem top = Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == menu);
+            ToolStripItem found = top.DropDownItems.Cast<ToolStripItem>().FirstOrDefault(i => i.Text == item);
+            Assert.True(found != null, menu + " has no item " + item);
+            found.PerformClick();
+        }, seconds);
+
         /// <summary>Every text the form shows.</summary>
         public static string TextOf(Control c) => string.Join(" | ", Texts(c));
 
