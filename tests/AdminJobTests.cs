@@ -86,5 +86,22 @@ namespace Connectivity.Explorer.Document.Tests
             OnAdminControl("FileNamingControl", (f, c) => Shell.Click(c, "m_defineButton"));
             Assert.Equal(new[] { picked }, files.GetAllFileNamingSchemes().Cast<Connectivity.Services.Document.FileNamingScheme>().Where(s => s.IsDefault).Select(s => s.Id));
         }
+
+        [Fact]
+        public void AdminDataCard_AddedPropertyIsSavedOnOk()
+        {
+            var cards = Connectivity.ClientShared.Doc.API.DataCardOptionsManager.Instance;
+            // No layout is stored yet: the user takes the default one.
+            Shell.AnswerMessage("Yes");
+            Shell.Answer("DataCardAdminDialog", d =>
+            {
+                ListBox available = Shell.Find<ListBox>(d, "m_propertiesListBox");
+                available.SelectedIndex = available.FindStringExact("Author");
+                Shell.Click(d, "m_addButton");
+                Shell.Click(d, "m_okButton");
+            });
+            OnAdminControl("GlobalPropertiesControl", (f, c) => Shell.Click(c, "m_dataCardAdminButton"));
+            Assert.Contains("Author", cards.GetCardsLayoutLibrary(null, false).Cards[0].Tabs.SelectMany(t => t.Properties));
+        }
     }
 }

@@ -58,6 +58,9 @@ namespace DevExpress.XtraEditors
         public ToolTipController ToolTipController { get; set; }
         public string ToolTip { get; set; }
         protected override void OnCreateControl() { base.OnCreateControl(); if (ImageOptions.Location != ImageLocation.Default) ImageLocation = ImageOptions.Location; }
+        /// <summary>Raised before the Click handlers (the dialog hands them the button's result).</summary>
+        internal event EventHandler Clicking;
+        protected override void OnClick(EventArgs e) { Clicking?.Invoke(this, e); base.OnClick(e); }
     }
 
     /// <summary>Button that stays pressed; buttons with the same GroupIndex (>0) in one parent are exclusive.</summary>

@@ -27,7 +27,10 @@ namespace Connectivity.Explorer.Framework
         private bool m_resultSet;
 
         /// <summary>The dialog's result; a button's Click handler that sets it (None keeps the dialog open) overrides the button's own.</summary>
-        public new DialogResult DialogResult { get => base.DialogResult; set { m_resultSet = true; base.DialogResult = value; } }
+        public new DialogResult DialogResult { get => m_clicked != DialogResult.None && !m_resultSet ? m_clicked : base.DialogResult; set { m_resultSet = true; base.DialogResult = value; } }
+
+        /// <summary>The result of the button whose Click handlers run: as in .NET, they read it as the dialog's result.</summary>
+        private DialogResult m_clicked;
 
         /// <summary>
         /// Under Mono a button's DialogResult closes a modal dialog before the button's Click handlers run, so a handler that
@@ -42,7 +45,8 @@ namespace Connectivity.Explorer.Framework
                 {
                     DialogResult result = b.DialogResult;
                     b.DialogResult = DialogResult.None;
-                    b.Click += (s, e) => { if (!m_resultSet && result != DialogResult.None) base.DialogResult = result; m_resultSet = false; };
+                    if (b is DevExpress.XtraEditors.SimpleButton sb) sb.Clicking += (s, e) => m_clicked = result;
+                    b.Click += (s, e) => { m_clicked = DialogResult.None; if (!m_resultSet && result != DialogResult.None) base.DialogResult = result; m_resultSet = false; };
                 }
                 TakeButtonResultsAfterClick(c);
             }
