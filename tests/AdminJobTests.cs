@@ -103,5 +103,22 @@ namespace Connectivity.Explorer.Document.Tests
             OnAdminControl("GlobalPropertiesControl", (f, c) => Shell.Click(c, "m_dataCardAdminButton"));
             Assert.Contains("Author", cards.GetCardsLayoutLibrary(null, false).Cards[0].Tabs.SelectMany(t => t.Properties));
         }
+
+        [Fact]
+        public void AdminReports_ChartColorIsSaved()
+        {
+            Shell.Answer("ColorAssignmentDialog", d => d.BeginInvoke((MethodInvoker)(() =>
+            {
+                // Add asks for the colour; the new row's chart name is typed in place.
+                Shell.Click(d, "Add");
+                DataGridView grid = Shell.All(d).OfType<DataGridView>().Single();
+                grid.EditingControl.Text = "Status";
+                grid.EndEdit();
+                Shell.Click(d, Resource.Ok);
+            })));
+            Shell.Answer("DialogForm", f => Shell.Click(f, "OK"));
+            OnAdminControl("ReportManagementControl", (f, c) => Shell.Click(c, "m_commandsButton"));
+            Assert.StartsWith("Status||", Store.GetSetting("ReportChartColorAssignments"));
+        }
     }
 }
