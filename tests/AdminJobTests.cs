@@ -120,5 +120,19 @@ namespace Connectivity.Explorer.Document.Tests
             OnAdminControl("ReportManagementControl", (f, c) => Shell.Click(c, "m_commandsButton"));
             Assert.StartsWith("Status||", Store.GetSetting("ReportChartColorAssignments"));
         }
+
+        [Fact]
+        public void AdminClientConfiguration_PublishedLocalSettingsReachTheServer()
+        {
+            Shell.Answer("ManageDistributedConfigurationsDialog", d =>
+            {
+                Shell.Click(d, "Publish local settings");
+                Shell.Click(d, "Close");
+            });
+            OnAdminControl("ManageDistribOptionsControl", (f, c) => Shell.Click(c, "m_manageDistribOptionsButton"));
+            var client = new VaultClientDistributedConfigurationConnector();
+            Assert.NotEmpty(client.GetLocalItems());
+            Assert.All(client.GetLocalItems(), i => Assert.Equal(i.Value ?? "", Store.GetSetting("DC." + client.GroupId + "." + i.Key)));
+        }
     }
 }
