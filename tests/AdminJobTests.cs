@@ -132,7 +132,9 @@ namespace Connectivity.Explorer.Document.Tests
             OnAdminControl("ManageDistribOptionsControl", (f, c) => Shell.Click(c, "m_manageDistribOptionsButton"));
             var client = new VaultClientDistributedConfigurationConnector();
             Assert.NotEmpty(client.GetLocalItems());
-            Assert.All(client.GetLocalItems(), i => Assert.Equal(i.Value ?? "", Store.GetSetting("DC." + client.GroupId + "." + i.Key)));
+            try { Assert.All(client.GetLocalItems(), i => Assert.Equal(i.Value ?? "", Store.GetSetting("DC." + client.GroupId + "." + i.Key))); }
+            // Withdrawn again, so later sign-ins in other tests are not asked to take the server's values.
+            finally { foreach (var i in client.GetLocalItems()) Store.SetSetting("DC." + client.GroupId + "." + i.Key, null); }
         }
     }
 }

@@ -116,7 +116,8 @@ namespace DevExpress.XtraTab
         public event EventHandler CloseButtonClick;
         internal void Quiet(Action a) { var was = quiet; quiet = true; try { a(); } finally { quiet = was; current = SelectedTabPage; } }
 
-        public XtraTabPage SelectedTabPage { get => SelectedTab as XtraTabPage; set { if (value != null) SelectedTab = value; } }
+        // Mono shows a page only when the selected index changes: a page put in place of the selected one is shown here.
+        public XtraTabPage SelectedTabPage { get => SelectedTab as XtraTabPage; set { if (value != null) { SelectedTab = value; value.Show(); } } }
         public int SelectedTabPageIndex { get => SelectedIndex; set => SelectedIndex = value; }
         public void BeginUpdate() => SuspendLayout();
         public void EndUpdate() { ResumeLayout(); Invalidate(); }
