@@ -40,8 +40,8 @@ namespace Connectivity.Explorer.Document
             m_requireCheckBox = new CheckBox { Text = GetText("uniqueFileNamesRequire", "Require unique file names"), Location = new Point(12, 12), AutoSize = true };
             m_foldersCheckBox = new CheckBox { Text = GetText("uniqueFileNamesExcludeFolders", "Exclude these folders:"), Location = new Point(12, 42), AutoSize = true };
             m_foldersList = new ListBox { Location = new Point(30, 66), Size = new Size(320, 120) };
-            m_addFolderButton = new Button { Text = DocImages.GetImage(DocImages.ImageIds16.Create) == null ? "+" : string.Empty, Image = DocImages.GetImage(DocImages.ImageIds16.Create), Location = new Point(360, 66), Size = new Size(30, 26) };
-            m_removeFolderButton = new Button { Text = DocImages.GetImage(DocImages.ImageIds16.Delete) == null ? "-" : string.Empty, Image = DocImages.GetImage(DocImages.ImageIds16.Delete), Location = new Point(360, 96), Size = new Size(30, 26) };
+            m_addFolderButton = new Button { Text = "+", Image = DocImages.GetImage(DocImages.ImageIds16.Create), Location = new Point(360, 66), Size = new Size(30, 26) };
+            m_removeFolderButton = new Button { Text = "-", Image = DocImages.GetImage(DocImages.ImageIds16.Delete), Location = new Point(360, 96), Size = new Size(30, 26) };
             m_extensionsCheckBox = new CheckBox { Text = GetText("uniqueFileNamesExcludeExtensions", "Exclude these file extensions (separated by ;):"), Location = new Point(12, 200), AutoSize = true };
             m_extensionsTextBox = new TextBox { Location = new Point(30, 224), Size = new Size(400, 22) };
             m_okButton = new Button { Text = Resource.Ok, Location = new Point(292, 322), DialogResult = DialogResult.OK };

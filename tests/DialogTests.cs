@@ -14,10 +14,10 @@ namespace Connectivity.Explorer.Document.Tests
         static ServerStore Store => Shell.Store;
         static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
-        static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
+        internal static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
 
         /// <summary>Tools &gt; Administration: Define in the named part of a page, then Close.</summary>
-        static void Define(string part)
+        internal static void Define(string part)
         {
             // The answer returns before the nested dialog opens, so the shell answers that one too.
             Shell.Answer("Form", admin => admin.BeginInvoke((MethodInvoker)(() =>

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Connectivity.ClientShared.Doc.API.BASE;
+using Connectivity.ClientShared.Doc.API.PDF;
+using Connectivity.Services.Document;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Define and Edit dialogs of Tools &gt; Administration: OK keeps what the user set on the server, Cancel leaves it.</summary>
+    public class AdminDialogTests
+    {
+        static CheckBox Box(Form f, string text) => Shell.All(f).OfType<CheckBox>().Single(c => c.Text.StartsWith(text));
+
+        [Fact]
+        public void AdminUniqueFileNames_OkSavesTheRuleCancelLeavesIt()
+        {
+            var server = KnowledgeVaultServices.Instance;
+            var connection = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.Connection;
+            try
+            {
+                Shell.Answer("UniqueFileNamesOptionsDialog", f =>
+                {
+                    Box(f, "Require").Checked = true;
+                    Box(f, "Exclude these file extensions").Checked = true;
+                    Shell.All(f).OfType<TextBox>().Single().Text = "dwg; .txt";
+                    ((IButtonControl)f.AcceptButton).PerformClick();
+                });
+                DialogTests.Define("optionsControl1");
+                Shell.Answer("UniqueFileNamesOptionsDialog", f => { Box(f, "Require").Checked = false; ((IButtonControl)f.CancelButton).PerformClick(); });
+                DialogTests.Define("optionsControl1");
+                Assert.True(server.GetUniqueFileNameRequired(connection));
+                Assert.True(server.GetUniqueFileNameExcludedExtsAllowed(connection));
+                Assert.Equal(new[] { ".dwg", ".txt" }, server.GetUniqueFileNameExcludedExts(connection).OrderBy(e => e));
+            }
+            finally { server.SetUniqueFileNameRequired(connection, false); }
+        }
+
+        [Fact]
+        public void AdminPdfAttachments_OkSavesThePublishFolder()
+        {
+            Shell.Answer("PdfAttachmentsDialog", f =>
+            {
+                DialogTests.Check(Shell.Find<Control>(f, "m_duplicateStructure"));
+                Shell.Find<Admin.DirectoryControl>(f, "m_publisherFolderLocationDirectoryControl").Directory = Shell.WorkingFolder;
+                Shell.Click(f, "m_buttonOK");
+            });
+            DialogTests.Define("PdfOptionsControl");
+            PdfOptionsManager.Instance.Reset(null, false);
+            var saved = (Dictionary<string, object>)PdfOptionsManager.Instance.PublishOptions.OptionByCategory(OptionCategory.Publish).NameValueMap;
+            Assert.Equal(Shell.WorkingFolder, saved["Publish_Folder_Location"]);
+            Assert.True((bool)saved["Publish_Folder_Structure"]);
+        }
+
+        [Fact]
+        public void AdminFileNaming_EditedSchemeIsSaved()
+        {
+            var files = Connectivity.Services.Document.Files.Instance;
+            string name = "Edited-" + Shell.Store.NewId();
+            long id = files.AddFileNamingScheme(new FileNamingScheme { Name = name, Prefix = "E" }).Id;
+            Shell.Answer("FileNamingSchemeDialog", d => d.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.PickCell(d, name);
+                Shell.Click(d, "m_editButton");
+                Shell.Click(d, "m_closeButton");
+            })));
+            Shell.Answer("EditFileNamingSchemeDialog", e => { Shell.Enter(e, "m_prefixTextEdit", "DRW-"); Shell.Click(e, "m_okButton"); });
+            DialogTests.Define("FileNamingControl");
+            Assert.Equal("DRW-", files.GetAllFileNamingSchemes().Cast<FileNamingScheme>().Single(s => s.Id == id).Prefix);
+        }
+    }
+}
