@@ -20,21 +20,33 @@ namespace Connectivity.Explorer.Document.Tests
             var connection = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.Connection;
             try
             {
-                Shell.Answer("UniqueFileNamesOptionsDialog", f =>
+                var excluded = Shell.NewFolder("excluded");
+                Shell.Answer("UniqueFileNamesOptionsDialog", f => f.BeginInvoke((MethodInvoker)(() =>
                 {
                     Box(f, "Require").Checked = true;
+                    Box(f, "Exclude these folders").Checked = true;
                     Box(f, "Exclude these file extensions").Checked = true;
                     Shell.All(f).OfType<TextBox>().Single().Text = "dwg; .txt";
+                    // "+" opens the folder picker; the user picks the folder there and clicks OK.
+                    f.BeginInvoke((MethodInvoker)(() =>
+                    {
+                        Form picker = System.Windows.Forms.Application.OpenForms.Cast<Form>().Last();
+                        TreeView tree = Shell.All(picker).OfType<TreeView>().Single();
+                        tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == excluded.Name);
+                        ((IButtonControl)picker.AcceptButton).PerformClick();
+                    }));
+                    Shell.Click(f, "+");
                     ((IButtonControl)f.AcceptButton).PerformClick();
-                });
+                })));
                 DialogTests.Define("optionsControl1");
                 Shell.Answer("UniqueFileNamesOptionsDialog", f => { Box(f, "Require").Checked = false; ((IButtonControl)f.CancelButton).PerformClick(); });
                 DialogTests.Define("optionsControl1");
                 Assert.True(server.GetUniqueFileNameRequired(connection));
+                Assert.Equal(new[] { excluded.Id }, server.GetUniqueFileNameExcludedFolders(connection));
                 Assert.True(server.GetUniqueFileNameExcludedExtsAllowed(connection));
                 Assert.Equal(new[] { ".dwg", ".txt" }, server.GetUniqueFileNameExcludedExts(connection).OrderBy(e => e));
             }
-            finally { server.SetUniqueFileNameRequired(connection, false); }
+            finally { server.SetUniqueFileNameRequired(connection, false); server.SetUniqueFileNameExcludedFolders(connection, null); }
         }
 
         [Fact]

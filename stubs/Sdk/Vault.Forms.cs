@@ -483,7 +483,10 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
                 FillFolderNode(connection, rootNode);
                 if ((settings?.InitialLevelsOfTreeExpansion ?? 1) > 0) rootNode.Expand();
                 tree.SelectedNode = rootNode;
-                if (form.ShowDialog() != DialogResult.OK || !(tree.SelectedNode?.Tag is Folder chosen)) return null;
+                // Mono forgets the tree's selection when the form closes: it is read while the form is still open.
+                Folder chosen = null;
+                form.FormClosing += (s, e) => chosen = tree.SelectedNode?.Tag as Folder;
+                if (form.ShowDialog() != DialogResult.OK || chosen == null) return null;
                 return new SelectVaultFolderResults(chosen);
             }
         }
