@@ -66,6 +66,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminPdfOptions_OkSavesTheResolutionCancelLeavesIt()
+        {
+            // The user picks the General page and types a resolution in the grid.
+            System.Action<Form, int, string> answer = (f, dpi, button) =>
+            {
+                Shell.Find<ComboBox>(f, "m_pages").SelectedIndex = Shell.Find<ComboBox>(f, "m_pages").Items.Cast<object>().ToList().FindIndex(o => o.ToString() == "General");
+                object general = Shell.All(f).OfType<PropertyGrid>().Single().SelectedObject;
+                System.ComponentModel.TypeDescriptor.GetProperties(general)["Resolution"].SetValue(general, dpi);
+                Shell.ClickInView(f, button);
+            };
+            Shell.Answer("PdfOptionsForm", f => answer(f, 600, "m_okButton"));
+            DialogTests.Define("PdfOptionsControl", "m_publishOptionsButton");
+            Shell.Answer("PdfOptionsForm", f => answer(f, 150, "m_cancelButton"));
+            DialogTests.Define("PdfOptionsControl", "m_publishOptionsButton");
+            Assert.Equal(600, ((PdfGeneralOption)PdfOptionsManager.Instance.RetrieveOptions().OptionByCategory(OptionCategory.General)).Resolution);
+        }
+
+        [Fact]
         public void AdminFileNaming_EditedSchemeIsSaved()
         {
             var files = Connectivity.Services.Document.Files.Instance;

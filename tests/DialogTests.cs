@@ -16,15 +16,15 @@ namespace Connectivity.Explorer.Document.Tests
         static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
         internal static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
 
-        /// <summary>Tools &gt; Administration: Define in the named part of a page, then Close.</summary>
-        internal static void Define(string part)
+        /// <summary>Tools &gt; Administration: Define (or the named button) in the named part of a page, then Close.</summary>
+        internal static void Define(string part, string button = "m_defineButton")
         {
             // The answer returns before the nested dialog opens, so the shell answers that one too.
             Shell.Answer("Form", admin => admin.BeginInvoke((MethodInvoker)(() =>
             {
                 Control page = Shell.Find<Control>(admin, part);
                 for (Control c = page; c != null; c = c.Parent) if (c is TabPage tab) ((TabControl)tab.Parent).SelectedTab = tab;
-                Shell.Click(page, "m_defineButton");
+                Shell.Click(page, button);
                 admin.Close();
             })));
             Shell.Run(() => Shell.Form.ShowAdministration());

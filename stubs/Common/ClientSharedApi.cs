@@ -181,6 +181,8 @@ namespace Connectivity.ClientShared.Doc.API.BASE
         protected BasePublishOption(OptionCategory category) { Category = category; }
 
         [Browsable(false)] public OptionCategory Category { get; }
+        /// <summary>The option page's name in the options dialog's page list.</summary>
+        public override string ToString() => Category.ToString();
 
         [Browsable(false)]
         public IEnumerable<Property> Properties =>

@@ -28,7 +28,7 @@ namespace Connectivity.ClientShared.Doc.Presentation.API.Dialogs
     public class OptionsGridForm : Form
     {
         private readonly PropertyGrid m_grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = true };
-        private readonly ComboBox m_pages = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox m_pages = new ComboBox { Name = "m_pages", Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly List<object> m_options;
         private readonly Dictionary<object, Dictionary<System.Reflection.PropertyInfo, object>> m_saved = new Dictionary<object, Dictionary<System.Reflection.PropertyInfo, object>>();
         protected readonly Panel Buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
@@ -42,8 +42,10 @@ namespace Connectivity.ClientShared.Doc.Presentation.API.Dialogs
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = MaximizeBox = false; ShowInTaskbar = false;
             ClientSize = new Size(460, 420);
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26), Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Location = new Point(ClientSize.Width - 178, 7) };
-            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26), Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Location = new Point(ClientSize.Width - 92, 7) };
+            // The bottom-right anchors count from the panel's width when the buttons are added: the form's.
+            Buttons.Width = ClientSize.Width;
+            var ok = new Button { Name = "m_okButton", Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26), Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Location = new Point(ClientSize.Width - 178, 7) };
+            var cancel = new Button { Name = "m_cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26), Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Location = new Point(ClientSize.Width - 92, 7) };
             Buttons.Controls.Add(ok); Buttons.Controls.Add(cancel);
             AcceptButton = ok; CancelButton = cancel;
             Controls.Add(m_grid); Controls.Add(Buttons);
@@ -109,7 +111,7 @@ namespace Connectivity.ClientShared.Doc.Presentation.API.Dialogs
             ClientSize = new Size(480, 360);
             m_grid.Columns.Add("Header", "Column"); m_grid.Columns.Add("Property", "Property");
             foreach (var kv in manager.ColumnMap) m_grid.Rows.Add(kv.Key, kv.Value);
-            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40, Width = ClientSize.Width };
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 178, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 92, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
             buttons.Controls.Add(ok); buttons.Controls.Add(cancel);
@@ -288,7 +290,7 @@ namespace Connectivity.Common.Windows
             StartPosition = FormStartPosition.CenterParent; ShowInTaskbar = false; MinimizeBox = MaximizeBox = false;
             ClientSize = new Size(420, 400);
             var grid = new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = customizer, ToolbarVisible = false };
-            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40, Width = ClientSize.Width };
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 178, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26), Location = new Point(ClientSize.Width - 92, 7), Anchor = AnchorStyles.Right | AnchorStyles.Bottom };
             buttons.Controls.Add(ok); buttons.Controls.Add(cancel);
