@@ -11,11 +11,21 @@ namespace Connectivity.Explorer.Document.Tests
     /// <summary>Define and Edit dialogs of Tools &gt; Administration: OK keeps what the user set on the server, Cancel leaves it.</summary>
     public class AdminDialogTests
     {
+        /// <summary>The folder picker the next click opens: the user picks the root's subfolder of this name and clicks OK.</summary>
+        static void PickFolderAfter(Form owner, string name) => owner.BeginInvoke((MethodInvoker)(() =>
+        {
+            Form picker = System.Windows.Forms.Application.OpenForms.Cast<Form>().Last();
+            TreeView tree = Shell.All(picker).OfType<TreeView>().Single();
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == name);
+            ((IButtonControl)picker.AcceptButton).PerformClick();
+        }));
+
         static CheckBox Box(Form f, string text) => Shell.All(f).OfType<CheckBox>().Single(c => c.Text.StartsWith(text));
 
         [Fact]
         public void AdminUniqueFileNames_OkSavesTheRuleCancelLeavesIt()
         {
+            Assert.NotNull(Shell.Form); // started and signed in: the connection exists
             var server = KnowledgeVaultServices.Instance;
             var connection = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.Connection;
             try
@@ -27,14 +37,7 @@ namespace Connectivity.Explorer.Document.Tests
                     Box(f, "Exclude these folders").Checked = true;
                     Box(f, "Exclude these file extensions").Checked = true;
                     Shell.All(f).OfType<TextBox>().Single().Text = "dwg; .txt";
-                    // "+" opens the folder picker; the user picks the folder there and clicks OK.
-                    f.BeginInvoke((MethodInvoker)(() =>
-                    {
-                        Form picker = System.Windows.Forms.Application.OpenForms.Cast<Form>().Last();
-                        TreeView tree = Shell.All(picker).OfType<TreeView>().Single();
-                        tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == excluded.Name);
-                        ((IButtonControl)picker.AcceptButton).PerformClick();
-                    }));
+                    PickFolderAfter(f, excluded.Name);
                     Shell.Click(f, "+");
                     ((IButtonControl)f.AcceptButton).PerformClick();
                 })));
@@ -81,6 +84,29 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("PdfOptionsForm", f => answer(f, 150, "m_cancelButton"));
             DialogTests.Define("PdfOptionsControl", "m_publishOptionsButton");
             Assert.Equal(600, ((PdfGeneralOption)PdfOptionsManager.Instance.RetrieveOptions().OptionByCategory(OptionCategory.General)).Resolution);
+        }
+
+        [Fact]
+        public void AdminDuplicateSearch_OkSavesTheFolders()
+        {
+            Assert.NotNull(Shell.Form); // started and signed in: the connection exists
+            var analytics = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.Connection.WebServiceManager.AnalyticsService;
+            var searched = Shell.NewFolder("searched");
+            try
+            {
+                Shell.Answer("DuplicateSearchSettingsDailog", f => f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    DialogTests.Check(Shell.Find<Control>(f, "m_checkBoxEnableDuplicateSearch"));
+                    PickFolderAfter(f, searched.Name);
+                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addFolderButton").PerformClick();
+                    Shell.Click(f, "m_buttonOK");
+                })));
+                DialogTests.Define("DuplicateSearchConfigrationControl", "m_duplicateSearchOptionsButton1");
+                var saved = analytics.GetDuplicateSearchConfiguration();
+                Assert.True(saved.Enabled);
+                Assert.Equal(new[] { searched.Id }, saved.DuplicateSearchFolderConfigurationArray.Select(c => c.FolderId));
+            }
+            finally { analytics.SetDuplicateSearchConfiguration(new Autodesk.Connectivity.WebServices.DuplicateSearchConfiguration { Enabled = false }); }
         }
 
         [Fact]
