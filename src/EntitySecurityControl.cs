@@ -97,7 +97,7 @@ namespace Connectivity.Explorer.Document
         private void ShowCurrentList()
         {
             bool isOverride = m_viewModel.OverrideMode;
-            List<Ace> acl = isOverride ? m_viewModel.CachedOverrideACL : m_viewModel.CachedACL;
+            List<Ace> acl = isOverride ? m_viewModel.CachedOverrideACL ?? m_viewModel.OverrideACL : m_viewModel.ACL;
             m_userAndGroupControl.DataSource = acl ?? new List<Ace>();
             m_userAndGroupControl.Populate();
             m_userAndGroupControl.SetGridEnable(m_viewModel.GetCanEditAcl(isOverride), true);
@@ -112,7 +112,7 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// The grid's list after the change becomes the cached list of the mode shown.
+        /// The grid's list after the change becomes the override list to commit, or the entity's own list.
         /// </summary>
         private void OnAceListChanged(object sender, AceListChangedEventArgs args)
         {
@@ -122,7 +122,7 @@ namespace Connectivity.Explorer.Document
             if (m_viewModel.OverrideMode)
                 m_viewModel.SetCachedOverrideACL(aces);
             else
-                m_viewModel.SetCachedACL(aces);
+                m_viewModel.SetACL(aces);
         }
     }
 }

@@ -466,10 +466,62 @@ namespace Connectivity.Explorer.Framework
         public FilePropertiesForm(object fileProperties) : base(fileProperties, "File Properties") { }
     }
 
+    /// <summary>
+    /// A folder's properties and the plug-in's tabs that take them (security). OK has each tab say whether the dialog may
+    /// close, asks how a security change reaches the sub-folders (the plug-in's PropagateForm), then has each tab commit.
+    /// </summary>
     public class FolderPropertiesForm : PropertiesFormBase
     {
-        public FolderPropertiesForm(object folderProperties) : base(folderProperties, "Folder Properties") { }
-        public bool IsPermissionChanged() => Changed;
+        private readonly List<Control> m_pages;
+        private bool m_permissionChanged;
+
+        public FolderPropertiesForm(object folderProperties) : base(folderProperties, "Folder Properties")
+        {
+            List<Tuple<string, Control>> pages = ExplorerForm.PropertyPages(folderProperties);
+            m_pages = pages.Select(p => p.Item2).ToList();
+            TabControl tabs = new TabControl { Dock = DockStyle.Fill, Name = "m_tabs" };
+            Controls.Remove(Grid);
+            tabs.TabPages.Add(new TabPage("General"));
+            tabs.TabPages[0].Controls.Add(Grid);
+            foreach (Tuple<string, Control> p in pages)
+            {
+                TabPage page = new TabPage(p.Item1);
+                p.Item2.Dock = DockStyle.Fill;
+                page.Controls.Add(p.Item2);
+                tabs.TabPages.Add(page);
+            }
+            Controls.Add(tabs);
+            tabs.BringToFront();
+            FormClosing += (s, e) => { if (DialogResult == DialogResult.OK) e.Cancel = !Commit(); };
+        }
+
+        /// <summary>The tab's interface property of this name, or calls its interface method (tabs implement the plug-in's interface).</summary>
+        private static object Call(Control page, string member, params object[] args)
+        {
+            foreach (Type i in page.GetType().GetInterfaces())
+            {
+                if (args.Length == 0 && i.GetProperty(member) != null) return i.GetProperty(member).GetValue(page);
+                if (args.Length > 0 && i.GetMethod(member) != null) return i.GetMethod(member).Invoke(page, args);
+            }
+            return null;
+        }
+
+        private bool Commit()
+        {
+            if (m_pages.Any(p => Call(p, "ValidateToDismiss") is false)) return false;
+            object security = Model.GetType().GetProperty("EntitySecurityProperties")?.GetValue(Model);
+            m_permissionChanged = security?.GetType().GetProperty("Modified")?.GetValue(security) is true;
+            if (m_permissionChanged && Model.GetType().GetProperty("InitFolderNumberOfChildren")?.GetValue(Model) is int n && n > 0)
+                using (Form propagate = (Form)Activator.CreateInstance(Model.GetType().Assembly.GetType("Connectivity.Explorer.Document.PropagateForm", true)))
+                {
+                    if (propagate.ShowDialog(this) != DialogResult.OK) return false;
+                    security.GetType().GetMethod("SetPropagationType")?.Invoke(security, new[] { propagate.GetType().GetProperty("PropagatePermissionsType").GetValue(propagate) });
+                }
+            foreach (Control p in m_pages) Call(p, "UpdateInformation", true);
+            return true;
+        }
+
+        public bool IsPermissionChanged() => m_permissionChanged;
     }
 
     public class CustomEntityPropertiesForm : PropertiesFormBase

@@ -479,9 +479,7 @@ namespace Connectivity.Explorer.Framework
             if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types.AddRange(TypesOf(obj.ContainedObject.GetType()));
             List<Tuple<string, Control>> tabs = new List<Tuple<string, Control>>();
             HashSet<string> seen = new HashSet<string>();
-            List<MethodInfo> getters = PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
-                .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
-                .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null).ToList();
+            List<MethodInfo> getters = TabGetters();
             foreach (MethodInfo getPages in ownTypes ? getters : new List<MethodInfo>())
                 foreach (Type t in types)
                     foreach (object d in (getPages.Invoke(null, new object[] { t }) as IEnumerable) ?? new object[0])
@@ -497,9 +495,18 @@ namespace Connectivity.Explorer.Framework
             foreach (MethodInfo getPages in getters)
                 foreach (Type key in PageKeys.Value.Except(types))
                     foreach (object d in (getPages.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0])
-                        if (PropertyTab(key, d, obj) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
+                        if (PropertyTab(key, d, t => ModelFor(t, obj)) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
             return tabs;
         }
+
+        private static List<MethodInfo> TabGetters() => PluginLoader.Plugins.Select(p => p.GetType().Assembly).Distinct()
+            .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
+            .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null).ToList();
+
+        /// <summary>The tabs registered under an interface whose InitializeControl takes this model: a properties dialog's own tabs.</summary>
+        public static List<Tuple<string, Control>> PropertyPages(object model) => TabGetters()
+            .SelectMany(g => PageKeys.Value.SelectMany(key => ((g.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0]).Cast<object>()
+                .Select(d => PropertyTab(key, d, t => t.IsInstanceOfType(model) ? model : null)))).Where(t => t != null).ToList();
 
         /// <summary>The interfaces a plug-in may register tab pages under (a properties tab's interface), from the plug-ins and the shell.</summary>
         private static readonly Lazy<List<Type>> PageKeys = new Lazy<List<Type>>(() => PluginLoader.Plugins.Select(p => p.GetType().Assembly).Concat(new[] { typeof(ExplorerForm).Assembly }).Distinct()
@@ -509,12 +516,12 @@ namespace Connectivity.Explorer.Framework
         /// A tab registered under an interface: its control when its InitializeControl takes a model the selected object makes
         /// (a constructor taking the object, its domain object and its type's property provider) and the tab says it shows.
         /// </summary>
-        private static Tuple<string, Control> PropertyTab(Type key, object description, IExplorerObject obj)
+        private static Tuple<string, Control> PropertyTab(Type key, object description, Func<Type, object> modelFor)
         {
             Type dt = description.GetType();
             Type controlType = dt.GetProperty("ControlType")?.GetValue(description) as Type;
             MethodInfo init = controlType?.GetMethods().FirstOrDefault(m => m.Name == "InitializeControl" && m.GetParameters().Length == 1);
-            object model = init == null ? null : ModelFor(init.GetParameters()[0].ParameterType, obj);
+            object model = init == null ? null : modelFor(init.GetParameters()[0].ParameterType);
             if (model == null) return null;
             Control c;
             try

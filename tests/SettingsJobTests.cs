@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Connectivity.Application.VaultBase;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>Settings jobs: working folder, project file, properties and ACL propagation, relationship settings, handler choice.</summary>
+    public class SettingsJobTests
+    {
+        static ServerStore Store => Shell.Store;
+        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+
+        [Fact]
+        public void SetWorkingFolder_RootIsMappedThereAndGetDownloadsThere()
+        {
+            FolderRec folder = Shell.NewFolder("workfolder");
+            Shell.NewFile(folder, "part.txt", "mapped");
+            string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "explorer-wf-" + folder.Id)).FullName;
+            Shell.SelectFolder(PathOf(folder));
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
+            Shell.Command("Document.SetWorkingFolder");
+            try
+            {
+                Shell.Select(PathOf(folder), "part.txt");
+                Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
+                Shell.Command("Document.GetLatestVersion");
+                Assert.Equal("mapped", File.ReadAllText(Path.Combine(target, folder.Name, "part.txt")));
+            }
+            finally
+            {
+                Shell.SelectFolder(PathOf(folder));
+                Shell.Answer("DialogForm", f => Shell.PickFolder(f, Shell.WorkingFolder));
+                Shell.Command("Document.SetWorkingFolder");
+            }
+        }
+
+        [Fact]
+        public void SetDesignProjectFile_SelectedProjectFileIsSavedAsUsers()
+        {
+            FolderRec folder = Shell.NewFolder("project");
+            Shell.NewFile(folder, "site.ipj", "project");
+            Shell.Select(PathOf(folder), "site.ipj");
+            Shell.Command("Document.SetInventorProjectFile");
+            var connection = ConnectionManager.Instance.Connection;
+            string storage = Connectivity.Common.Vault.VaultPreferences.GetUserProjectStorageFilePath(Connectivity.Common.Vault.VaultPreferences.StorageAppType.Inventor,
+                Connectivity.Common.Vault.VaultPreferences.StorageServerType.ServerAndVault, connection.Server, connection.Vault);
+            Assert.Equal(PathOf(folder) + "/site.ipj", File.ReadAllLines(storage).First());
+        }
+            [Fact]
+        public void RelationshipSettings_ChildrenLeftOutStayOutOfNextCheckIn()
+        {
+            FolderRec folder = Shell.NewFolder("relations");
+            FileRec top = Shell.NewFile(folder, "top.iam", "assembly"), leaf = Shell.NewFile(folder, "leaf.ipt", "part");
+            Store.AddDependency(top.Latest.Id, leaf.Latest.Id, "", false);
+            foreach (FileRec f in new[] { top, leaf })
+            {
+                string local = Path.Combine(Shell.WorkingFolder, folder.Name, f.Name);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                File.WriteAllText(local, "edited");
+                Store.CheckOut(f.MasterId, System.Environment.MachineName, local);
+            }
+            Shell.Select(PathOf(folder), "top.iam");
+            System.Exception error = null;
+            // The settings dialog opens over the check-in dialog: the clicks run after this answer returns, so it gets its answer.
+            Shell.Answer("CheckInForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings).PerformClick();
+                    Shell.Click(f, "m_cancelButton");
+                }
+                catch (System.Exception ex) { error = ex; f.Close(); }
+            })));
+            Shell.Answer("RelationshipSettingsDialog", d => { Shell.Find<DevExpress.XtraEditors.CheckEdit>(d, "m_includeDependentsCheckBox").Checked = false; Shell.Click(d, "m_okButton"); });
+            Shell.Command("Document.CheckIn");
+            Assert.Null(error);
+            Assert.True(top.CheckedOut && leaf.CheckedOut);
+            try
+            {
+                Shell.Answer("CheckInForm", f => Shell.Click(f, "m_okButton"));
+                Shell.Command("Document.CheckIn");
+                Assert.False(top.CheckedOut);
+                Assert.True(leaf.CheckedOut);
+            }
+            finally { Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Remove("CheckIn Dialog RelationshipOptions", "IncludeDependents"); }
+        }
+            [Fact]
+        public void FolderProperties_AddedUserIsPropagatedToSubFolders()
+        {
+            FolderRec folder = Shell.NewFolder("acl");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            Store.SetAcl(sub.Id, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true } });
+            Shell.SelectFolder(PathOf(folder));
+            System.Exception error = null;
+            Shell.Answer("FolderPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Shell.Find<TabControl>(f, "m_tabs").SelectedIndex = 1;
+                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.Click(f, "OK");
+                }
+                catch (System.Exception ex) { error = ex; f.Close(); }
+            })));
+            Shell.Answer("AddUsersForm", f =>
+            {
+                CheckedListBox list = Shell.All(f).OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.Cast<Connectivity.Explorer.User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !(o is Connectivity.Explorer.User.GroupAccessObject)), true);
+                Shell.Click(f, "OK");
+            });
+            Shell.Answer("PropagateForm", f => { Shell.Click(f, "m_replaceButton"); Shell.Click(f, "m_OK"); });
+            Shell.Command("Document.Properties");
+            Assert.Null(error);
+            Assert.Contains(Store.GetAcl(sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
+        }
+    }
+}
