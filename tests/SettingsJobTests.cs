@@ -117,5 +117,38 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Contains(Store.GetAcl(sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
         }
+            /// <summary>An add-in's editor, registered beside the plug-in's own.</summary>
+        class OtherEditor : IEditExtensionHandler
+        {
+            public string Edited;
+            public string GetEditorName() => "Other editor";
+            public void OnExecute(EditCommandHelper helper) => Edited = helper.EditFileVersion.Name;
+        }
+
+        [Fact]
+        public void ChooseHandler_ChosenEditorIsRememberedForTheFileType()
+        {
+            FolderRec folder = Shell.NewFolder("handler");
+            Shell.NewFile(folder, "sketch.xyz", "x");
+            Shell.Select(PathOf(folder), "sketch.xyz");
+            OtherEditor other = new OtherEditor();
+            Connectivity.Explorer.Framework.ExtHandlerManager handlers = Connectivity.Explorer.Framework.ExplorerApp.Application.ExtHandlerManager;
+            handlers.AddCommandHandler("document.edit", other);
+            try
+            {
+                Shell.Answer("ExtHandlerSelectionForm", f =>
+                {
+                    Shell.All(f).OfType<RadioButton>().Single(r => r.Text == "Other editor").Checked = true;
+                    Shell.Find<CheckBox>(f, "m_dontShowAgainCheckBox1").Checked = true;
+                    Shell.Click(f, "m_btnOk");
+                });
+                Shell.Command("Document.Edit");
+                Assert.Equal("sketch.xyz", other.Edited);
+                other.Edited = null;
+                Shell.Command("Document.Edit");
+                Assert.Equal("sketch.xyz", other.Edited);
+            }
+            finally { ((Dictionary<string, List<object>>)typeof(Connectivity.Explorer.Framework.ExtHandlerManager).GetField("m_handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handlers))["document.edit"].Remove(other); }
+        }
     }
 }

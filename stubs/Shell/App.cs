@@ -169,7 +169,7 @@ namespace Connectivity.Explorer.Framework
         public IList<object> Controls => m_controls.ToList();
     }
 
-    /// <summary>Extension handlers by gateway id; none are installed, so the plug-in's defaults run.</summary>
+    /// <summary>Extension handlers by gateway id: the plug-in's defaults, and those of add-ins registered beside them.</summary>
     public class ExtHandlerManager
     {
         private readonly Dictionary<string, List<object>> m_handlers = new Dictionary<string, List<object>>();
@@ -180,9 +180,27 @@ namespace Connectivity.Explorer.Framework
             list.Add(handler);
         }
 
-        /// <summary>The handlers registered for the gateway (the file name and class filters are not narrowed further: the default handlers take every file).</summary>
+        /// <summary>
+        /// The handlers registered for the gateway (the file name and class filters are not narrowed further: the default handlers
+        /// take every file). Where several edit or view a file, the plug-in's handler selection dialog picks one by its name: a
+        /// choice it remembers for the file type (its preference category and name) is taken without asking; Cancel gives none.
+        /// </summary>
         public object[] GetCommandHandler(string gatewayId, params object[] filters)
-            => m_handlers.TryGetValue(gatewayId ?? "", out var list) ? list.ToArray() : new object[0];
+        {
+            if (!m_handlers.TryGetValue(gatewayId ?? "", out var list)) return new object[0];
+            string mode = gatewayId == "document.edit" ? "Edit" : gatewayId == "document.view" ? "View" : null;
+            Type formType = PluginLoader.Plugins.Select(p => p.GetType().Assembly.GetType("Connectivity.Explorer.Document.ExtHandlerSelectionForm")).FirstOrDefault(t => t != null);
+            if (list.Count < 2 || mode == null || formType == null) return list.ToArray();
+            string[] names = list.Select(h => h.GetType().GetMethod("GetEditorName", Type.EmptyTypes)?.Invoke(h, null) as string ?? h.GetType().Name).ToArray();
+            object formMode = Enum.Parse(formType.Assembly.GetType(formType.FullName + "Mode", true), mode);
+            using (Form form = (Form)Activator.CreateInstance(formType, formMode, names, System.IO.Path.GetExtension(filters.OfType<string>().FirstOrDefault() ?? "")))
+            {
+                string Text(string property) => formType.GetProperty(property).GetValue(form) as string;
+                int chosen = Array.IndexOf(names, ExplorerApp.GlobalPreferences.Get(Text("PreferenceCategory"), Text("PreferenceName"), (string)null));
+                if (chosen < 0 && form.ShowDialog(ExplorerApp.Application?.ExplorerForm) != DialogResult.OK) return new object[0];
+                return new[] { list[chosen < 0 ? (int)formType.GetMethod("GetSelectedRadioButtonLocation").Invoke(form, null) : chosen] };
+            }
+        }
     }
 
     /// <summary>Property providers by explorer object type.</summary>
