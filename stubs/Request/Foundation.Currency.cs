@@ -110,6 +110,8 @@ namespace Connectivity.Request.Foundation.Currency
         public AceWrapper(Ace ace, global::Connectivity.Explorer.User.IAccessObject groupUser) { AceValue = ace; GroupUserValue = groupUser; }
         public Ace AceValue { get; set; }
         public global::Connectivity.Explorer.User.IAccessObject GroupUserValue { get; set; }
+        /// <summary>The user's or group's name (the security grid's Name column).</summary>
+        public string Name => GroupUserValue?.Name;
 
         /// <summary>The permissions a newly added user or group starts with: read allowed, modify and delete not set.</summary>
         public static List<AccessPermission> GetDefaultAccessPermission() => new List<AccessPermission> { new AccessPermission(1, true) };
