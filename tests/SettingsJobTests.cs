@@ -13,6 +13,7 @@ namespace Connectivity.Explorer.Document.Tests
     {
         static ServerStore Store => Shell.Store;
         static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+        static void ClickTool(Control owner, System.Func<ToolStripButton, bool> which) => Shell.All(owner).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(which).PerformClick();
 
         [Fact]
         public void SetWorkingFolder_RootIsMappedThereAndGetDownloadsThere()
@@ -50,7 +51,8 @@ namespace Connectivity.Explorer.Document.Tests
                 Connectivity.Common.Vault.VaultPreferences.StorageServerType.ServerAndVault, connection.Server, connection.Vault);
             Assert.Equal(PathOf(folder) + "/site.ipj", File.ReadAllLines(storage).First());
         }
-            [Fact]
+
+        [Fact]
         public void RelationshipSettings_ChildrenLeftOutStayOutOfNextCheckIn()
         {
             FolderRec folder = Shell.NewFolder("relations");
@@ -70,7 +72,7 @@ namespace Connectivity.Explorer.Document.Tests
             {
                 try
                 {
-                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings).PerformClick();
+                    ClickTool(f, b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings);
                     Shell.Click(f, "m_cancelButton");
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }
@@ -88,7 +90,8 @@ namespace Connectivity.Explorer.Document.Tests
             }
             finally { Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Remove("CheckIn Dialog RelationshipOptions", "IncludeDependents"); }
         }
-            [Fact]
+
+        [Fact]
         public void FolderProperties_AddedUserIsPropagatedToSubFolders()
         {
             FolderRec folder = Shell.NewFolder("acl");
@@ -101,7 +104,7 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Find<TabControl>(f, "m_tabs").SelectedIndex = 1;
-                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    ClickTool(f, b => b.Name == "m_addButton");
                     Shell.Click(f, "OK");
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }
@@ -117,7 +120,8 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Contains(Store.GetAcl(sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
         }
-            /// <summary>An add-in's editor, registered beside the plug-in's own.</summary>
+
+        /// <summary>An add-in's editor, registered beside the plug-in's own.</summary>
         class OtherEditor : IEditExtensionHandler
         {
             public string Edited;
