@@ -65,7 +65,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.True(folders.IsEnforced);
                 Assert.Equal(Shell.WorkingFolder, folders.Retrieve("$"));
             }
-            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); }
+            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); Shell.SignInAgain(); }
         }
 
         [Fact]

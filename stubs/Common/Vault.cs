@@ -79,10 +79,10 @@ namespace Connectivity.Common.Vault
             catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is System.Security.SecurityException || ex is PathTooLongException) { return false; }
         }
 
-        /// <summary>Fixes the root working folder to the server's location and drops the other mappings.</summary>
+        /// <summary>Fixes the root working folder to the server's location and drops the other mappings; none (at sign-out) lifts it.</summary>
         public void Enforce(object connection, string localRoot)
         {
-            if (string.IsNullOrEmpty(localRoot)) return;
+            if (string.IsNullOrEmpty(localRoot)) { lock (m_map) m_enforced = null; return; }
             lock (m_map) { m_map.Clear(); m_enforced = localRoot.TrimEnd('\\', '/'); }
             RaiseWorkingFolderRefreshed();
         }

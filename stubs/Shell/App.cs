@@ -325,6 +325,8 @@ namespace Connectivity.Application.VaultBase
             if (signingOut.Cancel) return;
             AppSignout?.Invoke(this, EventArgs.Empty);
             Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.SignOut();
+            // The server's enforced working folder holds for the session; the next sign-in reads it again.
+            CurrentWorkingFolder?.Enforce(null, null);
             VaultManager.Connection = null;
             ActiveVault = null;
         }
