@@ -279,6 +279,8 @@ namespace Connectivity.Explorer.Framework
         public EditPropertiesCommand(IList<IExplorerObject> objects, List<ReqCurrency.PropertyDefinition> properties) { Objects = objects; Properties = properties; }
         public IList<IExplorerObject> Objects { get; }
         public List<ReqCurrency.PropertyDefinition> Properties { get; }
+        /// <summary>A synchronize-properties run: nothing is typed or reserved, the properties are synchronized and the results list.</summary>
+        public bool SyncOnly { get; set; }
 
         public void Execute()
         {
@@ -287,7 +289,22 @@ namespace Connectivity.Explorer.Framework
             if (entities.Count == 0 || modelType == null) return;
             object model = Activator.CreateInstance(modelType, entities, Properties);
             object Call(string method, params object[] args) => modelType.GetMethods().First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(model, args);
+            List<object> Results() => ((IEnumerable)modelType.GetProperty("Results").GetValue(model)).Cast<object>().ToList();
+            modelType.GetProperty("SyncOnly").SetValue(model, SyncOnly);
             List<IExplorerObject> rows = (List<IExplorerObject>)Call("Initialize", new object[] { null });
+            if (SyncOnly)
+            {
+                Call("SaveChanges", new object[] { null });
+                using (Form results = new Form { Text = (string)modelType.GetProperty("ResultsCaption").GetValue(model), Size = new Size(760, 420), StartPosition = FormStartPosition.CenterParent })
+                {
+                    Button close = new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+                    results.Controls.Add(new DataGridView { Dock = DockStyle.Fill, Name = "m_resultsGrid", ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false, DataSource = Results() });
+                    results.Controls.Add(close);
+                    results.CancelButton = close;
+                    results.ShowDialog();
+                }
+                return;
+            }
             List<ReqCurrency.PropertyDefinition> defs = Properties ?? entities.Select(e => e.EntityClassId).Distinct().SelectMany(c =>
             {
                 var request = new Connectivity.Request.Foundation.Requests.GetPropertyDefinitions(null, c) { FilterByActive = true, OmitInternalPropdefs = true };
@@ -338,7 +355,7 @@ namespace Connectivity.Explorer.Framework
                     grid.Columns.Clear();
                     grid.Name = "m_resultsGrid";
                     grid.ReadOnly = true;
-                    grid.DataSource = ((IEnumerable)modelType.GetProperty("Results").GetValue(model)).Cast<object>().ToList();
+                    grid.DataSource = Results();
                     ok.Visible = false;
                     cancel.Text = "Close";
                     cancel.DialogResult = DialogResult.OK;
@@ -562,8 +579,8 @@ namespace Connectivity.Explorer.Framework
 
     public enum SaveType { App, User }
 
-    /// <summary>A saved search (a leaf node of the saved-search tree).</summary>
-    public class SaveSearchObject : IExplorerTreenode
+    /// <summary>A saved search (a leaf node of the saved-search tree, dragged to move it).</summary>
+    public class SaveSearchObject : IExplorerTreenode, IDragDropExplorerObject
     {
         public SaveSearchFolderGroup Parent { get; set; }
         string IExplorerTreenode.DisplayName => DisplayName;
@@ -571,6 +588,7 @@ namespace Connectivity.Explorer.Framework
         public bool HasChildren => false;
         public bool SortChildren => false;
         public IExplorerDropHandler DropHandler => null;
+        public bool DragSource => true;
         public IExplorerTreenode GetParent() => Parent;
         public ArrayList GetChildren() => new ArrayList();
         public ArrayList GetChildHierarchy() => new ArrayList();
@@ -594,7 +612,7 @@ namespace Connectivity.Explorer.Framework
     public class SaveSearchObjectLocal : SaveSearchObject { }
     public class SaveSearchObjectRemote : SaveSearchObject { }
 
-    /// <summary>A group (folder) of saved searches.</summary>
+    /// <summary>A group (folder) of saved searches: its groups and searches are its nodes; the plug-in gives its drop handler.</summary>
     public class SaveSearchFolderGroup : IExplorerTreenode
     {
         public static Func<SaveSearchFolderGroup, IExplorerDropHandler> GetDropHandler;
@@ -608,15 +626,16 @@ namespace Connectivity.Explorer.Framework
         public string DisplayName => Name;
         public string HelpContext => "SavedSearch";
         public object ContainedObject => this;
-        public bool HasChildren => Groups.Count > 0;
+        public bool HasChildren => Groups.Count + Searches.Count > 0;
         public bool SortChildren => true;
         public IExplorerDropHandler DropHandler => GetDropHandler?.Invoke(this);
         public ReqCurrency.ImageInfo GetImage() => FrameworkImages.GetImageInfo(FrameworkImages.ImageIds16.Folder);
         public void RefreshState() { }
         public IExplorerTreenode GetParent() => Parent;
-        public ArrayList GetChildren() => new ArrayList(Groups);
-        public ArrayList GetChildHierarchy() => new ArrayList(Groups);
+        public ArrayList GetChildren() => new ArrayList(Groups.Cast<object>().Concat(Searches).ToList());
+        public ArrayList GetChildHierarchy() => GetChildren();
         public ArrayList GetContainedObjects() => new ArrayList(Searches);
+        public override string ToString() => Name;
     }
 
     public class SaveSearchFolder : SaveSearchFolderGroup
@@ -626,10 +645,12 @@ namespace Connectivity.Explorer.Framework
         public static IExplorerTreenode CreateSearchNode(Type explorerObjectType) => new SaveSearchFolder("Saved Searches", explorerObjectType);
     }
 
-    /// <summary>Saved searches: a tree of groups and searches.</summary>
+    /// <summary>Saved searches: a tree of groups and searches (the user's own, or those shared with all users), kept in memory.</summary>
     public class SaveSearchManager
     {
-        public SaveSearchFolderGroup Root { get; } = new SaveSearchFolderGroup("Saved Searches", null);
+        public SaveSearchManager() : this("Shared Saved Searches") { }
+        protected SaveSearchManager(string rootName) { Root = new SaveSearchFolderGroup(rootName, null); }
+        public SaveSearchFolderGroup Root { get; }
         public static bool IsActiveUserAdministrator => true;
 
         public static string GetSavedSearhCntxtName(string subTypeName) => "SavedSearch " + subTypeName;
@@ -685,6 +706,7 @@ namespace Connectivity.Explorer.Framework
 
     public class SaveSearchManagerLocal : SaveSearchManager
     {
+        public SaveSearchManagerLocal() : base("My Saved Searches") { }
         public void Load(bool refresh) => Load();
     }
 
