@@ -11,5 +11,15 @@ namespace Connectivity.Explorer.Document
         protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)
         {
         }
+
+        /// <summary>
+        /// A transparent strip shows its parent: the system renderer would clear it with the
+        /// transparent colour, which Mono draws black.
+        /// </summary>
+        protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
+        {
+            if (e.BackColor.A == 255)
+                base.OnRenderToolStripBackground(e);
+        }
     }
 }

@@ -83,6 +83,7 @@ namespace Connectivity.Explorer.Document
 
                 m_userAndGroupControl.InitializeControl();
                 m_userAndGroupControl.OnACEListChanged += OnAceListChanged;
+                m_userAndGroupControl.SetupButton("Copy", m_viewModel.SupportsCopy, false);
                 ShowCurrentList();
             }
             finally
@@ -100,7 +101,11 @@ namespace Connectivity.Explorer.Document
             List<Ace> acl = isOverride ? m_viewModel.CachedOverrideACL ?? m_viewModel.OverrideACL : m_viewModel.ACL;
             m_userAndGroupControl.DataSource = acl ?? new List<Ace>();
             m_userAndGroupControl.Populate();
-            m_userAndGroupControl.SetGridEnable(m_viewModel.GetCanEditAcl(isOverride), true);
+            bool canEdit = m_viewModel.GetCanEditAcl(isOverride);
+            m_userAndGroupControl.SetGridEnable(canEdit, true);
+            // Add and Remove change the list only where it can be edited; Remove takes the grid's selected rows.
+            m_userAndGroupControl.SetupButton("Add", true, canEdit);
+            m_userAndGroupControl.SetupButton("Remove", true, canEdit);
         }
 
         private void OnOverrideCheckedChanged(object sender, EventArgs e)

@@ -431,7 +431,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public int GetRowHandle(int listSourceIndex) { var h = order.IndexOf(listSourceIndex); return h >= 0 ? h : GridControl.InvalidRowHandle; }
         public int GetDataSourceRowIndex(int rowHandle) => IsData(rowHandle) ? order[rowHandle] : -1;
         /// <summary>The data source object of a row.</summary>
-        public object GetRow(int rowHandle) => IsData(rowHandle) ? source[order[rowHandle]] : null;
+        /// <summary>The row's list item; null for a row the list no longer holds (removed before the rows were rebuilt).</summary>
+        public object GetRow(int rowHandle) => IsData(rowHandle) && order[rowHandle] < source.Count ? source[order[rowHandle]] : null;
         public System.Data.DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as System.Data.DataRowView)?.Row;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
         public System.Data.DataRow GetFocusedDataRow() => GetDataRow(FocusedRowHandle);

@@ -112,6 +112,18 @@ namespace Connectivity.Request.Foundation.Currency
         public global::Connectivity.Explorer.User.IAccessObject GroupUserValue { get; set; }
         /// <summary>The user's or group's name (the security grid's Name column).</summary>
         public string Name => GroupUserValue?.Name;
+        /// <summary>The entry's read, modify and delete rights (the grid's columns): "Allow", "Deny", or null when not set; another value unsets it.</summary>
+        public string Read { get => Right(1); set => SetRight(1, value); }
+        public string Modify { get => Right(2); set => SetRight(2, value); }
+        public string Delete { get => Right(3); set => SetRight(3, value); }
+
+        string Right(long id) => AceValue?.AccessPermissions.LastOrDefault(p => p.Id == id) is AccessPermission p ? (p.Value ? "Allow" : "Deny") : null;
+
+        void SetRight(long id, string value)
+        {
+            AceValue.AccessPermissions.RemoveAll(p => p.Id == id);
+            if (value == "Allow" || value == "Deny") AceValue.AccessPermissions.Add(new AccessPermission(id, value == "Allow"));
+        }
 
         /// <summary>The permissions a newly added user or group starts with: read allowed, modify and delete not set.</summary>
         public static List<AccessPermission> GetDefaultAccessPermission() => new List<AccessPermission> { new AccessPermission(1, true) };

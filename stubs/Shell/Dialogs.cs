@@ -461,7 +461,8 @@ namespace Connectivity.Explorer.Framework
         public bool Changed { get; private set; }
     }
 
-    public class FilePropertiesForm : PropertiesFormBase
+    /// <summary>A file's properties and the plug-in's tabs that take them (general, security), committed as the folder's are.</summary>
+    public class FilePropertiesForm : FolderPropertiesForm
     {
         public FilePropertiesForm(object fileProperties) : base(fileProperties, "File Properties") { }
     }
@@ -475,7 +476,9 @@ namespace Connectivity.Explorer.Framework
         private readonly List<Control> m_pages;
         private bool m_permissionChanged;
 
-        public FolderPropertiesForm(object folderProperties) : base(folderProperties, "Folder Properties")
+        public FolderPropertiesForm(object folderProperties) : this(folderProperties, "Folder Properties") { }
+
+        protected FolderPropertiesForm(object folderProperties, string title) : base(folderProperties, title)
         {
             List<Tuple<string, Control>> pages = ExplorerForm.PropertyPages(folderProperties);
             m_pages = pages.Select(p => p.Item2).ToList();

@@ -53,8 +53,13 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Something that holds a selection (a selection container).</summary>
     public interface ISelectionProvider { }
     public interface IEntityImageProvider { }
-    /// <summary>Marks explorer objects that show file properties (the File.Properties/File.Security tabs are registered for it).</summary>
-    public interface IFileProperty { }
+    /// <summary>A tab of the file properties dialog (File.Properties, File.Security): the dialog asks whether it shows and may close, and has it commit on OK.</summary>
+    public interface IFileProperty
+    {
+        bool Visible { get; }
+        bool ValidateToDismiss { get; }
+        void UpdateInformation(ref bool isOk);
+    }
     public interface IHistoryPanelProviderService { }
 
     [Flags] public enum EViewOptions { None = 0, Details = 1, LargeIcon = 2, SmallIcon = 4, Icon = 8, SelectedByDefault = 16, FileView = 32, FolderView = 64, TeamView = 128, TeamFolderView = 256 }
