@@ -112,6 +112,9 @@ namespace Connectivity.Request.Foundation.Currency
         public global::Connectivity.Explorer.User.IAccessObject GroupUserValue { get; set; }
         /// <summary>The user's or group's name (the security grid's Name column).</summary>
         public string Name => GroupUserValue?.Name;
+        /// <summary>The grid's icon: one for a group, another for a user.</summary>
+        public Image ImageToUse => m_image ?? (m_image = global::Connectivity.Explorer.Framework.FrameworkImages.MakeImage(GroupUserValue?.IsGroup == true ? "Group" : "User", 16));
+        Image m_image;
         /// <summary>The entry's read, modify and delete rights (the grid's columns): "Allow", "Deny", or null when not set; another value unsets it.</summary>
         public string Read { get => Right(1); set => SetRight(1, value); }
         public string Modify { get => Right(2); set => SetRight(2, value); }

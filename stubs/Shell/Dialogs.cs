@@ -484,8 +484,8 @@ namespace Connectivity.Explorer.Framework
             m_pages = pages.Select(p => p.Item2).ToList();
             TabControl tabs = new TabControl { Dock = DockStyle.Fill, Name = "m_tabs" };
             Controls.Remove(Grid);
-            tabs.TabPages.Add(new TabPage("General"));
-            tabs.TabPages[0].Controls.Add(Grid);
+            // The properties' own grid, unless the plug-in gives its own general tab (a file's).
+            if (!pages.Any(p => p.Item1 == "General")) { tabs.TabPages.Add(new TabPage("General")); tabs.TabPages[0].Controls.Add(Grid); }
             foreach (Tuple<string, Control> p in pages)
             {
                 TabPage page = new TabPage(p.Item1);
