@@ -228,7 +228,8 @@ namespace Connectivity.Explorer.Document
 					}
 					// Every node that gets this far must have an entry in comments, or the indexer
 					// throws. The single-comment overload fills one for each node.
-					RequestWrapper.CheckinFileVersionWithDependenciesRequestWrapper(node.FileVersion.File, comments[node],
+					// The node takes the version checked in, so the parents checked in after it use that version.
+					node.FileVersion = RequestWrapper.CheckinFileVersionWithDependenciesRequestWrapper(node.FileVersion.File, comments[node],
 						false, node.FullyQualifiedNewFile, newDependencies, node.NewFileName, bomData, false, excludeUpdatingBomTable,
 						breakDwfLinks);
 

@@ -22,8 +22,8 @@ namespace Connectivity.Explorer.Document
         public delegate bool FilterParentDelegate(FileVersion.Dependency dependency);
 
         /// <summary>
-        /// Whether the parent's own extension handler lets it take part; applied to every parent
-        /// the helper gathers.
+        /// Whether the parent's own extension handler filters it out (true leaves it out); applied
+        /// to every parent the helper gathers.
         /// </summary>
         public delegate bool FilterParentBasedOnParentExtensionHandlerDelegate(FileVersion.Dependency dependency);
 
@@ -133,7 +133,7 @@ namespace Connectivity.Explorer.Document
                         continue;
                     if (filter != null && !filter(dependency))
                         continue;
-                    if (FilterParentBasedOnParentExtensionHandler != null && !FilterParentBasedOnParentExtensionHandler(dependency))
+                    if (FilterParentBasedOnParentExtensionHandler != null && FilterParentBasedOnParentExtensionHandler(dependency))
                         continue;
 
                     PluginOperationNode parent = BuildNode(dependency.Parent);

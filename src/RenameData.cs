@@ -114,7 +114,7 @@ namespace Connectivity.Explorer.Document
             FileVersion parent = fvd.Parent;
             IRenameExtensionHandler ext_renameup = this.GetRenameInterface(parent.File, string.Empty);
 
-            // A parent whose file type has no rename handler is always kept.
+            // A parent whose file type has no rename handler is left out (true filters it out).
             return ext_renameup == null || ext_renameup.FilterParent(fvd);
         }
 

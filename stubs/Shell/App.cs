@@ -169,7 +169,7 @@ namespace Connectivity.Explorer.Framework
         public IList<object> Controls => m_controls.ToList();
     }
 
-    /// <summary>Extension handlers by gateway id; none are installed, so the plug-in's defaults run.</summary>
+    /// <summary>Extension handlers by gateway id; none are installed, so the plug-in's defaults run. A handler registered by its type is made anew for each lookup.</summary>
     public class ExtHandlerManager
     {
         private readonly Dictionary<string, List<object>> m_handlers = new Dictionary<string, List<object>>();
@@ -182,7 +182,7 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>The handlers registered for the gateway (the file name and class filters are not narrowed further: the default handlers take every file).</summary>
         public object[] GetCommandHandler(string gatewayId, params object[] filters)
-            => m_handlers.TryGetValue(gatewayId ?? "", out var list) ? list.ToArray() : new object[0];
+            => m_handlers.TryGetValue(gatewayId ?? "", out var list) ? list.Select(h => h is Type t ? Activator.CreateInstance(t, true) : h).ToArray() : new object[0];
     }
 
     /// <summary>Property providers by explorer object type.</summary>

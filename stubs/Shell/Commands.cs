@@ -316,7 +316,7 @@ namespace Connectivity.Explorer.Framework
                 {
                     Type t = pluginAssembly.GetType(e.GetAttribute("Class"), false);
                     if (t == null) { LoadErrors.Add(e.GetAttribute("Gateway") + ": no class " + e.GetAttribute("Class")); continue; }
-                    ExplorerApp.Application?.ExtHandlerManager.AddCommandHandler(e.GetAttribute("Gateway"), Activator.CreateInstance(t, true));
+                    ExplorerApp.Application?.ExtHandlerManager.AddCommandHandler(e.GetAttribute("Gateway"), t);
                 }
                 catch (Exception ex) { LoadErrors.Add(e.GetAttribute("Gateway") + ": " + (ex.InnerException ?? ex).Message); }
             }

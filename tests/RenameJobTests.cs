@@ -1,0 +1,38 @@
+using System.Linq;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    /// <summary>The rename wizard on files that others use.</summary>
+    [TestCaseOrderer("Connectivity.Explorer.Document.Tests.ByName", "Connectivity.Explorer.Document.Tests")]
+    public class RenameJobTests
+    {
+        static ServerStore Store => Shell.Store;
+
+        [Fact]
+        public void RenameWizard_UsedFileIsRenamedAndItsParentUsesTheRenamedVersion()
+        {
+            FolderRec folder = Shell.NewFolder("renameused");
+            FileRec parent = Shell.NewFile(folder, "asm.iam", "a"), child = Shell.NewFile(folder, "part.ipt", "p");
+            Store.AddDependency(parent.Latest.Id, child.Latest.Id, "ref1", false);
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            string pages = "";
+            // Pages that show dialogs of their own are driven from the message loop, so those dialogs get answered.
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                pages = w.GetType().GetProperty("CurrentPage").GetValue(w).GetType().Name;
+                Shell.Click(w, "Next >");
+                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "bolt" + folder.Id);
+                Shell.Click(w, "Next >");
+                Shell.Click(w, Resource.renameOKButtonLabel);
+            })));
+            Shell.Command("Document.Rename");
+            Assert.Equal("RenameWizardRelatedFiles", pages);
+            Assert.Equal("bolt" + folder.Id + ".ipt", Store.GetFile(child.MasterId).Name);
+            Assert.Equal(Store.GetFile(child.MasterId).Latest.Id, Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Single().ChildVersionId);
+        }
+    }
+}
