@@ -179,6 +179,8 @@ namespace Connectivity.Explorer.Framework
             }
             m_host.Controls.Clear();
             m_host.Controls.Add(page);
+            // A page that passed itself over on loading (NextPage or PreviousPage) has shown another one.
+            if (m_index != index) return;
             m_title.Text = m_pageTypes[index].Item1;
             BackButtonStyle.Enabled = index > 0;
             NextButtonStyle.Text = index == m_pageTypes.Count - 1 ? "Finish" : "Next >";
