@@ -169,7 +169,7 @@ namespace Connectivity.Explorer.Framework
         public IList<object> Controls => m_controls.ToList();
     }
 
-    /// <summary>Extension handlers by gateway id: the plug-in's defaults, and those of add-ins registered beside them.</summary>
+    /// <summary>Extension handlers by gateway id: the plug-in's defaults, and those of add-ins registered beside them. A handler registered by its type is made anew for each lookup.</summary>
     public class ExtHandlerManager
     {
         private readonly Dictionary<string, List<object>> m_handlers = new Dictionary<string, List<object>>();
@@ -187,7 +187,8 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         public object[] GetCommandHandler(string gatewayId, params object[] filters)
         {
-            if (!m_handlers.TryGetValue(gatewayId ?? "", out var list)) return new object[0];
+            if (!m_handlers.TryGetValue(gatewayId ?? "", out var registered)) return new object[0];
+            List<object> list = registered.Select(h => h is Type t ? Activator.CreateInstance(t, true) : h).ToList();
             string mode = gatewayId == "document.edit" ? "Edit" : gatewayId == "document.view" ? "View" : null;
             Type formType = PluginLoader.Plugins.Select(p => p.GetType().Assembly.GetType("Connectivity.Explorer.Document.ExtHandlerSelectionForm")).FirstOrDefault(t => t != null);
             if (list.Count < 2 || mode == null || formType == null) return list.ToArray();
