@@ -83,6 +83,7 @@ namespace Connectivity.Explorer.Document
 
                 m_userAndGroupControl.InitializeControl();
                 m_userAndGroupControl.OnACEListChanged += OnAceListChanged;
+                m_userAndGroupControl.SetupButton("Copy", m_viewModel.SupportsCopy, false);
                 ShowCurrentList();
             }
             finally
@@ -97,10 +98,14 @@ namespace Connectivity.Explorer.Document
         private void ShowCurrentList()
         {
             bool isOverride = m_viewModel.OverrideMode;
-            List<Ace> acl = isOverride ? m_viewModel.CachedOverrideACL : m_viewModel.CachedACL;
+            List<Ace> acl = isOverride ? m_viewModel.CachedOverrideACL ?? m_viewModel.OverrideACL : m_viewModel.ACL;
             m_userAndGroupControl.DataSource = acl ?? new List<Ace>();
             m_userAndGroupControl.Populate();
-            m_userAndGroupControl.SetGridEnable(m_viewModel.GetCanEditAcl(isOverride), true);
+            bool canEdit = m_viewModel.GetCanEditAcl(isOverride);
+            m_userAndGroupControl.SetGridEnable(canEdit, true);
+            // Add and Remove change the list only where it can be edited; Remove takes the grid's selected rows.
+            m_userAndGroupControl.SetupButton("Add", true, canEdit);
+            m_userAndGroupControl.SetupButton("Remove", true, canEdit);
         }
 
         private void OnOverrideCheckedChanged(object sender, EventArgs e)
@@ -112,7 +117,7 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// The grid's list after the change becomes the cached list of the mode shown.
+        /// The grid's list after the change becomes the override list to commit, or the entity's own list.
         /// </summary>
         private void OnAceListChanged(object sender, AceListChangedEventArgs args)
         {
@@ -122,7 +127,7 @@ namespace Connectivity.Explorer.Document
             if (m_viewModel.OverrideMode)
                 m_viewModel.SetCachedOverrideACL(aces);
             else
-                m_viewModel.SetCachedACL(aces);
+                m_viewModel.SetACL(aces);
         }
     }
 }

@@ -14,17 +14,17 @@ namespace Connectivity.Explorer.Document.Tests
         static ServerStore Store => Shell.Store;
         static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
-        static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
+        internal static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
 
-        /// <summary>Tools &gt; Administration: Define in the named part of a page, then Close.</summary>
-        static void Define(string part)
+        /// <summary>Tools &gt; Administration: Define (or the named button) in the named part of a page, then Close.</summary>
+        internal static void Define(string part, string button = "m_defineButton")
         {
             // The answer returns before the nested dialog opens, so the shell answers that one too.
             Shell.Answer("Form", admin => admin.BeginInvoke((MethodInvoker)(() =>
             {
                 Control page = Shell.Find<Control>(admin, part);
                 for (Control c = page; c != null; c = c.Parent) if (c is TabPage tab) ((TabControl)tab.Parent).SelectedTab = tab;
-                Shell.Click(page, "m_defineButton");
+                Shell.Click(page, button);
                 admin.Close();
             })));
             Shell.Run(() => Shell.Form.ShowAdministration());
@@ -65,7 +65,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.True(folders.IsEnforced);
                 Assert.Equal(Shell.WorkingFolder, folders.Retrieve("$"));
             }
-            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); }
+            finally { Connectivity.Services.Document.KnowledgeVaults.Instance.SetEnforceWorkingFolder(false); Shell.SignInAgain(); }
         }
 
         [Fact]
