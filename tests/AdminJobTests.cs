@@ -16,7 +16,7 @@ namespace Connectivity.Explorer.Document.Tests
 
         /// <summary>Opens Tools &gt; Administration, does the action on the page control of this type, then closes it.
         /// The action runs after the answer returns, so the dialogs it opens are answered too.</summary>
-        static void OnAdminControl(string controlType, System.Action<Form, Control> action)
+        internal static void OnAdminControl(string controlType, System.Action<Form, Control> action)
         {
             System.Exception error = null;
             Control control = null;

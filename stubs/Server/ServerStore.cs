@@ -89,6 +89,7 @@ namespace Stubs.Server
         public string SysName, DispName, DataType = "String", EntityClass = "FILE";
         public bool IsSystem, Active = true, Basic;
         public object DefaultValue;
+        public PropDefRec Copy() => (PropDefRec)MemberwiseClone();
     }
 
     public class LabelRec { public long Id; public string Name, Comment, CreateUser; public DateTime CreateDate; public List<long> VersionIds = new List<long>(); }

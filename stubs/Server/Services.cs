@@ -230,9 +230,16 @@ namespace Connectivity.Services.Document
         public ArrayList GetAllPropertyDefinitions() => Wrap.List(Store.PropDefs.Values.Where(p => p.EntityClass == "FILE").Select(p => new File.Property.Definition(p)));
         public ArrayList GetAllPropertyDefinitionsExtended() => GetAllPropertyDefinitions();
         public void UpdatePropertyDisplayNames(ArrayList propDefs) { foreach (File.Property.Definition d in propDefs) if (Store.PropDefs.ContainsKey(d.Id)) Store.PropDefs[d.Id].DispName = d.DisplayName; Store.RaiseChanged("PropertyDefinition", 0); }
-        public void VoidPropertyDefinitions(ArrayList propDefs) { foreach (File.Property.Definition d in propDefs) d.State = File.Property.Definition.StateEnum.Voided; }
-        public void UnvoidPropertyDefinitions(ArrayList propDefs) { foreach (File.Property.Definition d in propDefs) d.State = File.Property.Definition.StateEnum.InUse; }
-        public ArrayList GetAllPropertyGroups() => new ArrayList(File.Property.Group.All);
+        public void VoidPropertyDefinitions(ArrayList propDefs) { foreach (File.Property.Definition d in propDefs) Store.PropDefs[d.Id].Active = false; Store.RaiseChanged("PropertyDefinition", 0); }
+        public void UnvoidPropertyDefinitions(ArrayList propDefs) { foreach (File.Property.Definition d in propDefs) Store.PropDefs[d.Id].Active = true; Store.RaiseChanged("PropertyDefinition", 0); }
+        /// <summary>The groups, then a default group of the file definitions in none, as copies: the caller's edits reach the server only through the update calls.</summary>
+        public ArrayList GetAllPropertyGroups()
+        {
+            File.Property.Group rest = new File.Property.Group { IsDefaultGroup = true, IsNewGroup = false };
+            foreach (PropDefRec p in Store.PropDefs.Values.Where(p => p.EntityClass == "FILE" && !File.Property.Group.All.Any(g => g.Children.OfType<File.Property.Definition>().Any(d => d.Id == p.Id))))
+                rest.AddChild(new File.Property.Definition(p.Copy()));
+            return new ArrayList(File.Property.Group.All.Append(rest).ToList());
+        }
         public void AddPropertyGroups(ArrayList propGroups) { foreach (File.Property.Group g in propGroups) { g.IsNewGroup = false; if (!File.Property.Group.All.Contains(g)) File.Property.Group.All.Add(g); } }
         public void UpdatePropertyGroups(ArrayList propGroups) { foreach (File.Property.Group g in propGroups) { int i = File.Property.Group.All.FindIndex(x => x.Id == g.Id); if (i >= 0) File.Property.Group.All[i] = g; else File.Property.Group.All.Add(g); } }
         public void DeletePropertyGroups(ArrayList propGroups) { foreach (File.Property.Group g in propGroups) File.Property.Group.All.RemoveAll(x => x.Id == g.Id); }

@@ -213,7 +213,15 @@ namespace Connectivity.Explorer.Foundation.ViewModel
 
 namespace Connectivity.Explorer.Foundation.Admin
 {
-    public class PropertyManagementDialog : Form { }
+    /// <summary>The shell's property manager: shows the loaded plug-in's property management form over its file property controller.</summary>
+    public class PropertyManagementDialog : Form
+    {
+        public new DialogResult ShowDialog()
+        {
+            using (Form form = (Form)Activator.CreateInstance(Connectivity.Explorer.Framework.RegisterUtil.PluginType("PropertyManagementForm"), Activator.CreateInstance(Connectivity.Explorer.Framework.RegisterUtil.PluginType("DocumentPropertyManagementController"))))
+                return form.ShowDialog();
+        }
+    }
 }
 
 namespace Connectivity.Explorer.User
