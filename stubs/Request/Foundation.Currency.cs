@@ -275,6 +275,16 @@ namespace Connectivity.Request.Foundation.Currency
         public PropertyDefinitionDictionary() { }
         public PropertyDefinitionDictionary(IEnumerable<PropertyDefinition> defs) { foreach (var d in defs) Add(d); }
         public void Add(PropertyDefinition def) => this[def.SystemName] = def;
+        /// <summary>
+        /// The definition under the key, else the one whose bang-separated key ("CheckInDate!system!DateTime") has the key as its
+        /// system name: the first part, or "File!" and the first part for a client-computed file property (id 0, "File!VaultStatus").
+        /// </summary>
+        public new PropertyDefinition this[string key]
+        {
+            get => TryGetValue(key, out PropertyDefinition def) ? def : Values.FirstOrDefault(d => d.SystemName != null && d.SystemName.Contains("!")
+                && (d.Id == 0 ? "File!" : "") + d.SystemName.Split('!')[0] == key) ?? base[key];
+            set => base[key] = value;
+        }
     }
 
     /// <summary>One property value of one entity, by ids.</summary>
