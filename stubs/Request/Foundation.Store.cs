@@ -13,6 +13,9 @@ namespace Connectivity.Request.Foundation
     {
         static ServerStore Store => ServerStore.Instance;
 
+        /// <summary>The file properties that folders have too (one definition for both).</summary>
+        static readonly string[] FolderSharedProps = { "Name", "CreateDate", "Category" };
+
         /// <summary>The store's entity-class name of a request entity class id (file versions are "FILE").</summary>
         public static string StoreClass(string entityClassId)
         {
@@ -23,7 +26,7 @@ namespace Connectivity.Request.Foundation
         public static IEnumerable<PropDefRec> PropDefRecs(string entityClassId)
         {
             string cls = StoreClass(entityClassId);
-            return Store.PropDefs.Values.Where(p => cls == null || p.EntityClass == cls).OrderBy(p => p.Id);
+            return Store.PropDefs.Values.Where(p => cls == null || p.EntityClass == cls || cls == "FLDR" && p.EntityClass == "FILE" && FolderSharedProps.Contains(p.SysName)).OrderBy(p => p.Id);
         }
 
         public static PropDefRec RecOf(PropertyDefinition def)

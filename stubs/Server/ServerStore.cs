@@ -149,9 +149,8 @@ namespace Stubs.Server
             Folders[Root.Id] = Root;
             foreach (var p in new[] { "Name", "Version", "Comment", "CheckedOutBy", "CheckInDate", "CreateDate", "FileSize", "State", "Revision", "Title", "Description", "Author", "Category" })
                 AddPropDef(p, p, p.EndsWith("Date") ? "DateTime" : p == "Version" || p == "FileSize" ? "Numeric" : "String", p != "Title" && p != "Description" && p != "Author");
-            // A folder's system properties (those the server reads from its folder record).
-            foreach (var p in new[] { "Name", "Path", "CreateDate", "CreateUserName", "Category" })
-                AddPropDef(p, p, p == "CreateDate" ? "DateTime" : "String", true, "FLDR");
+            // A folder's own system properties; it shares Name, CreateDate and Category with files.
+            foreach (var p in new[] { "Path", "CreateUserName" }) AddPropDef(p, p, "String", true, "FLDR");
             // A custom object's system properties (its name under the key the plug-in reads).
             foreach (var p in new[] { "CustomEntityName", "Number", "State", "CreateDate", "CreateUserName" })
                 AddPropDef(p, p == "CustomEntityName" ? "Name" : p, p == "CreateDate" ? "DateTime" : "String", true, "CUSTENT");

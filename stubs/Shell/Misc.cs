@@ -185,17 +185,16 @@ namespace Connectivity.Explorer.Framework
     public static class RegisterUtil
     {
         public static List<object> Registered { get; } = new List<object>();
-        /// <summary>The file and file version property providers, named and searched by the plug-in's file object type, go to the PropertyManager.</summary>
+        /// <summary>The plug-in's file property provider, named and searched by its file object type, goes to the PropertyManager.</summary>
         public static void RegisterFileAndFolderPropertyProviders(object fileObjectType)
         {
             Registered.Add(fileObjectType);
             string name = fileObjectType?.GetType().GetProperty("SearchTypeName")?.GetValue(fileObjectType) as string;
-            foreach (string provider in new[] { "FileObjectTypePropertyProvider", "FileVersionObjectTypePropertyProvider" })
-                if (PluginType(provider) is Type t && Activator.CreateInstance(t, name) is PropertyProvider p)
-                {
-                    p.SearchProvider = fileObjectType as ISearchProvider;
-                    ExplorerApp.PropertyManager.AddProvider(p);
-                }
+            if (PluginType("FileObjectTypePropertyProvider") is Type t && Activator.CreateInstance(t, name) is PropertyProvider p)
+            {
+                p.SearchProvider = fileObjectType as ISearchProvider;
+                ExplorerApp.PropertyManager.AddProvider(p);
+            }
         }
         /// <summary>Files and file versions show as the plug-in's file and file version explorer objects; folders show as themselves.</summary>
         public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
