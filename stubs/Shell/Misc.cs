@@ -185,7 +185,17 @@ namespace Connectivity.Explorer.Framework
     public static class RegisterUtil
     {
         public static List<object> Registered { get; } = new List<object>();
-        public static void RegisterFileAndFolderPropertyProviders(object fileObjectType) => Registered.Add(fileObjectType);
+        /// <summary>The plug-in's file property provider, named and searched by its file object type, goes to the PropertyManager.</summary>
+        public static void RegisterFileAndFolderPropertyProviders(object fileObjectType)
+        {
+            Registered.Add(fileObjectType);
+            string name = fileObjectType?.GetType().GetProperty("SearchTypeName")?.GetValue(fileObjectType) as string;
+            if (PluginType("FileObjectTypePropertyProvider") is Type t && Activator.CreateInstance(t, name) is PropertyProvider p)
+            {
+                p.SearchProvider = fileObjectType as ISearchProvider;
+                ExplorerApp.PropertyManager.AddProvider(p);
+            }
+        }
         /// <summary>Files and file versions show as the plug-in's file and file version explorer objects; folders show as themselves.</summary>
         public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
         {
