@@ -79,9 +79,9 @@ namespace Connectivity.Explorer.Document
             Dictionary<string, object> values = definitions == null ? null : SafeRead(() => m_viewModel.GetProperties(definitions));
             if (definitions == null || values == null)
                 return;
-            // Values come keyed by their property; each shows under that key.
+            // Values come keyed by their property; each shows under its property's display name.
             foreach (KeyValuePair<string, object> value in values)
-                AddRow(value.Key, value.Value == null ? string.Empty : value.Value.ToString());
+                AddRow(definitions.Find(d => d != null && d.Moniker == value.Key)?.DisplayName ?? value.Key, value.Value == null ? string.Empty : value.Value.ToString());
         }
 
         private void AddRow(string name, string value)
