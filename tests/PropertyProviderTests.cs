@@ -27,7 +27,7 @@ namespace Connectivity.Explorer.Document.Tests
                 f.Close();
             })));
             Shell.Command("Document.Properties");
-            Shell.Run(() => Assert.Contains("CheckInDate!system!DateTime=" + checkIn, general));
+            Shell.Run(() => Assert.Contains("CheckInDate=" + checkIn, general));
         }
 
         static ServerStore Store => Shell.Store;
