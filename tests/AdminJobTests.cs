@@ -12,7 +12,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class AdminJobTests
     {
         static ServerStore Store => Shell.Store;
-        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         /// <summary>Opens Tools &gt; Administration, does the action on the page control of this type, then closes it.
         /// The action runs after the answer returns, so the dialogs it opens are answered too.</summary>
@@ -37,7 +36,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
         }
 
-        static void Tick(Control owner, string box, bool on) => Field<DevExpress.XtraEditors.CheckEdit>(owner, box).Checked = on;
+        static void Tick(Control owner, string box, bool on) => Shell.Field<DevExpress.XtraEditors.CheckEdit>(owner, box).Checked = on;
 
         [Fact]
         public void ShareView_SignedInButNotEntitledStopsAtTheSharedViewsPanel()

@@ -12,8 +12,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class DialogTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
-        static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
         internal static void Check(Control c) => c.GetType().GetProperty("Checked").SetValue(c, true);
 
         /// <summary>Tools &gt; Administration: Define (or the named button) in the named part of a page, then Close.</summary>
@@ -73,11 +71,11 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("drawn");
             FileRec file = Shell.NewFile(folder, "part.txt", "one");
-            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(Shell.PathOf(folder)), "part.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(local));
             Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
             File.WriteAllText(local, "two");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             // Drawn as a user sees it before OK (the file grid draws its empty area with the appearance's font).
             Shell.Answer("CheckInForm", f => { f.Refresh(); Shell.Click(f, "m_okButton"); });
             Shell.Command("Document.CheckIn");
@@ -89,7 +87,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("link");
             FileRec a = Shell.NewFile(folder, "a.txt", "a"), b = Shell.NewFile(folder, "b.txt", "b");
-            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
             Shell.Command("Document.FileCopyUrlToClipboard");
             string text = null;
             Shell.Run(() => text = Clipboard.GetText());
@@ -104,11 +102,11 @@ namespace Connectivity.Explorer.Document.Tests
             // The host builds the class's node at sign-in.
             Shell.SignInAgain();
             Shell.SelectNode(kind + "s");
-            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Accept(f); });
+            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Shell.Accept(f); });
             Shell.Command("CustomEntity.New");
             Assert.Contains(Store.CustomEntities.Values, c => c.Name == "M10" && c.ClassId == bolt.ClassId);
             Shell.ClickRow("M6");
-            Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Accept(f); });
+            Shell.Answer("RenameCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M8"; Shell.Accept(f); });
             Shell.Command("CustomEntity.Rename");
             Assert.Equal("M8", bolt.Name);
             Shell.SelectNode(kind + "s");
@@ -128,9 +126,9 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec target = Shell.NewFolder("drop");
             string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropped-" + target.Id)).FullName;
             File.WriteAllText(Path.Combine(local, "gone.txt"), "moved away");
-            Shell.SelectFolder(PathOf(target));
+            Shell.SelectFolder(Shell.PathOf(target));
             // The file goes away before OK: the add warns, and on Yes it goes on to upload it and tells that it is missing.
-            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => { File.Delete(Path.Combine(local, "gone.txt")); Accept(f); })));
+            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => { File.Delete(Path.Combine(local, "gone.txt")); Shell.Accept(f); })));
             Shell.Answer("GenericWarningForm", f => Shell.Click(f, "Yes"));
             Shell.AnswerMessage("OK");
             Shell.Run(() =>
@@ -148,14 +146,14 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec file = Shell.NewFile(folder, "part.txt", "one");
             Store.CheckOut(file.MasterId, "elsewhere", null);
             Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Answer("GetPreviousVersionForm", f =>
             {
                 foreach (ListViewItem version in Shell.All(f).OfType<ListView>().Single().Items) version.Checked = version.Text == "1";
-                Accept(f);
+                Shell.Accept(f);
             });
             Shell.Command("Document.GetPreviousVersion");
-            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)), "part.txt");
+            string local = Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(Shell.PathOf(folder)), "part.txt");
             Assert.Equal("one", File.ReadAllText(local));
         }
 
@@ -163,7 +161,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void MoveFolder_AskedTargetGetsTheFolder()
         {
             FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("SelectFolderDialog", f =>
             {
                 TreeView tree = Shell.Find<TreeView>(f, "m_treeView");
@@ -180,7 +178,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("numbering");
             Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             // On to the names page (the related-files page shows only when there are some), Numbering..., then Cancel.
             Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
             {
@@ -196,7 +194,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void NewFolder_EmptyNameIsRefusedAndTheDialogStaysForOne()
         {
             FolderRec parent = Shell.NewFolder("noname");
-            Shell.SelectFolder(PathOf(parent));
+            Shell.SelectFolder(Shell.PathOf(parent));
             // OK with no name shows a message; the dialog stays, then takes a name (each click a user's own message).
             Shell.Answer("CreateFolderForm", f => f.BeginInvoke((MethodInvoker)(() =>
             {
@@ -212,13 +210,13 @@ namespace Connectivity.Explorer.Document.Tests
         public void Options_WorkingFolderShowsInTitleBar()
         {
             FolderRec folder = Shell.NewFolder("title");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             // (No project file: one another test set may be gone, and OK would wait for a valid one.)
             Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
             {
                 Shell.Enter(f, "m_textBox_ProjectFilePath", "");
                 Check(Shell.Find<Control>(f, "m_wflInTitleCheckBox"));
-                Accept(f);
+                Shell.Accept(f);
             })));
             // Saving asks about the design application's viewer, which this machine lacks.
             Shell.AnswerMessage("OK");
@@ -228,7 +226,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Run(() => tools.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Options...").PerformClick());
                 string title = null;
                 Shell.Run(() => title = Shell.Form.Text);
-                Assert.EndsWith(" (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(PathOf(folder)) + ")", title);
+                Assert.EndsWith(" (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(Shell.PathOf(folder)) + ")", title);
             }
             finally { ShowWorkingFolderInTitleBar.Setting = false; }
         }
@@ -238,7 +236,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("mail");
             Shell.NewFile(folder, "part.txt", "mailed");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             string told = null;
             Shell.Answer("MessageDialog", f => { told = Shell.TextOf(f); Shell.Click(f, "OK"); });
             Shell.Command("Document.SendTo");

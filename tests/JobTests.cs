@@ -12,16 +12,13 @@ namespace Connectivity.Explorer.Document.Tests
     public class JobTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static string Text(VersionRec v) => Encoding.UTF8.GetString(v.Content);
-        static string LocalPath(FolderRec f, string name) => Path.Combine(Shell.WorkingFolder, Path.Combine(PathOf(f).Substring(2).Split('/')), name);
-        static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
 
         [Fact]
         public void CreateFolder_NewFolderAppearsUnderSelectedFolder()
         {
             FolderRec parent = Shell.NewFolder("create");
-            Shell.SelectFolder(PathOf(parent));
+            Shell.SelectFolder(Shell.PathOf(parent));
             Shell.Answer("CreateFolderForm", f => { Shell.Enter(f, "m_textBox_Folder", "Drawings"); Shell.Click(f, "m_button_OK"); });
             Shell.Command("Document.CreateFolder");
             Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Drawings" && !c.IsLibrary);
@@ -33,9 +30,9 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("add");
             string local = Path.Combine(Shell.WorkingFolder, "picked-" + folder.Id + ".txt");
             File.WriteAllText(local, "added content");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("DialogForm", f => Shell.PickFile(f, local));
-            Shell.Answer("AddFilesForm", Accept);
+            Shell.Answer("AddFilesForm", Shell.Accept);
             Shell.Command("Document.AddFiles");
             FileRec added = Assert.Single(Store.FilesInFolder(folder.Id));
             Assert.Equal(Path.GetFileName(local), added.Name);
@@ -47,12 +44,12 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("checkout");
             FileRec file = Shell.NewFile(folder, "part.txt", "server copy");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Answer("CheckOutForm", f => Shell.Click(f, "m_okButton"));
             Shell.Command("Document.CheckOut");
             Assert.True(file.CheckedOut);
             Assert.Equal(Store.CurrentUser.Id, file.CheckedOutUserId);
-            Assert.Equal("server copy", File.ReadAllText(LocalPath(folder, "part.txt")));
+            Assert.Equal("server copy", File.ReadAllText(Shell.LocalPath(folder, "part.txt")));
         }
 
         [Fact]
@@ -60,11 +57,11 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("checkin");
             FileRec file = Shell.NewFile(folder, "part.txt", "version one");
-            string local = LocalPath(folder, "part.txt");
+            string local = Shell.LocalPath(folder, "part.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(local));
             Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
             File.WriteAllText(local, "version two");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Answer("CheckInForm", f => { Shell.Enter(f, "m_commentTextBox", "edited"); Shell.Click(f, "m_okButton"); });
             Shell.Command("Document.CheckIn");
             Assert.False(file.CheckedOut);
@@ -79,16 +76,15 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("getcheckout");
             FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
             FileRec top = Shell.NewFile(folder, "top.txt", "top"), part = Shell.NewFile(sub, "part.txt", "part");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("AcquireFilesDialog", f =>
             {
-                System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-                All(f).OfType<ComboBox>().Single().SelectedIndex = 1;
-                Accept(f);
+                Shell.All(f).OfType<ComboBox>().Single().SelectedIndex = 1;
+                Shell.Accept(f);
             });
             Shell.Command("Document.GetCheckout");
             Assert.True(top.CheckedOut && part.CheckedOut);
-            Assert.Equal("part", File.ReadAllText(LocalPath(sub, "part.txt")));
+            Assert.Equal("part", File.ReadAllText(Shell.LocalPath(sub, "part.txt")));
         }
 
         [Fact]
@@ -96,8 +92,8 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("undo");
             FileRec file = Shell.NewFile(folder, "part.txt", "kept");
-            Store.CheckOut(file.MasterId, System.Environment.MachineName, LocalPath(folder, "part.txt"));
-            Shell.Select(PathOf(folder), "part.txt");
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, Shell.LocalPath(folder, "part.txt"));
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Answer("UndoCheckOutForm", f => Shell.Click(f, "m_okButton"));
             Shell.Command("Document.UndoCheckOut");
             Assert.False(file.CheckedOut);
@@ -110,7 +106,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("delete");
             FileRec doomed = Shell.NewFile(folder, "old.txt", "x");
             FileRec kept = Shell.NewFile(folder, "keep.txt", "y");
-            Shell.Select(PathOf(folder), "old.txt");
+            Shell.Select(Shell.PathOf(folder), "old.txt");
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
             Shell.Command("Delete");
             Assert.True(doomed.Deleted);
@@ -122,7 +118,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void RenameFolder_FolderGetsNewName()
         {
             FolderRec folder = Shell.NewFolder("rename");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("SimpleFolderRenameForm", f => { Shell.Enter(f, "m_NewNameTextBox", "Renamed-" + folder.Id); Shell.Click(f, "m_Ok"); });
             Shell.Command("Document.SimpleRenameFolder");
             Assert.Equal("Renamed-" + folder.Id, Store.GetFolder(folder.Id).Name);
@@ -134,7 +130,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("label");
             FileRec file = Shell.NewFile(folder, "part.txt", "labelled");
             string name = "Release-" + folder.Id;
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             // Clicked after the answer returns, so the nested label dialog is answered too.
             Shell.Answer("LabelsForm", f => f.BeginInvoke((System.Windows.Forms.MethodInvoker)(() => { Shell.Click(f, "m_newButton"); Shell.Click(f, "m_closeButton"); })));
             Shell.Answer("EditLabelForm", f => { Shell.Enter(f, "m_labelNameTextBox", name); Shell.Click(f, "OK"); });
@@ -150,10 +146,10 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec file = Shell.NewFile(folder, "part.txt", "v1");
             Store.CheckOut(file.MasterId, "elsewhere", null);
             Store.CheckIn(file.MasterId, Encoding.UTF8.GetBytes("v2"), "second");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
             Shell.Command("Document.GetLatestVersion");
-            Assert.Equal("v2", File.ReadAllText(LocalPath(folder, "part.txt")));
+            Assert.Equal("v2", File.ReadAllText(Shell.LocalPath(folder, "part.txt")));
         }
 
         [Fact]
@@ -174,7 +170,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("delfolder");
             Shell.NewFile(folder, "inside.txt", "x");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
             Shell.Command("Delete");
             Assert.True(Store.GetFolder(folder.Id).Deleted);
@@ -187,9 +183,9 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("local");
             FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
             Store.AddFolder(sub.Id, "deeper", false);
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Command("Document.GetFolder");
-            Assert.True(Directory.Exists(Path.Combine(LocalPath(folder, "sub"), "deeper")));
+            Assert.True(Directory.Exists(Path.Combine(Shell.LocalPath(folder, "sub"), "deeper")));
         }
 
         [Fact]
@@ -198,11 +194,11 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("hidden");
             Store.AddFile(folder.Id, "secret.txt", new byte[1], "", Autodesk.Connectivity.WebServices.FileClassification.None, true, null);
             Shell.NewFile(folder, "plain.txt", "x");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Assert.ThrowsAny<System.Exception>(() => Shell.SelectEntries("secret.txt"));
             Shell.Command("Document.ShowHiddenFiles");
-            try { Shell.Select(PathOf(folder), "secret.txt"); }
-            finally { Shell.SelectFolder(PathOf(folder)); Shell.Command("Document.ShowHiddenFiles"); }
+            try { Shell.Select(Shell.PathOf(folder), "secret.txt"); }
+            finally { Shell.SelectFolder(Shell.PathOf(folder)); Shell.Command("Document.ShowHiddenFiles"); }
         }
 
         [Fact]
@@ -210,10 +206,10 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("mark");
             FileRec file = Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Command("Document.MarkFileOutOfDate");
             Assert.Equal(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Command("Document.MarkFileCurrent");
             Assert.NotEqual(Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating, file.Status);
         }
@@ -223,7 +219,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("archive");
             Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Assert.False(Shell.State("Document.ArchiveFile").Visible);
             Assert.True(Shell.State("Document.CheckOut").Visible);
         }

@@ -14,7 +14,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class NavigationTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static ExplorerForm Form => Shell.Form;
         static IExplorerObject TreeSelected => Form.TreeSelection.GetSingleSelection();
         static readonly MethodInfo OnClick = typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -25,9 +24,9 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("shortcut");
             Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Shell.Command("Document.CreateShortcut");
-            Shell.SelectFolder(PathOf(Shell.NewFolder("elsewhere")));
+            Shell.SelectFolder(Shell.PathOf(Shell.NewFolder("elsewhere")));
             Shell.Run(() =>
             {
                 ListBox shortcuts = Form.Controls.Find("VaultExplorerShortcutPanel", true).Single().Controls.OfType<ExplorerShortcutControl>().Single().Controls.OfType<ListBox>().Single();
@@ -44,7 +43,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("goto");
             FileRec file = Shell.NewFile(folder, "found.txt", "x");
-            Shell.SelectFolder(PathOf(Shell.NewFolder("search")));
+            Shell.SelectFolder(Shell.PathOf(Shell.NewFolder("search")));
             // As from a search result: the file is the selection while another folder is shown.
             Shell.Run(() =>
             {
@@ -60,7 +59,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void RenameFolderInPlace_EditedTreeNodeRenamesTheFolder()
         {
             FolderRec folder = Shell.NewFolder("inplace");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             TreeNode node = null;
             Shell.Run(() =>
             {
@@ -82,7 +81,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("drop");
             string local = Path.Combine(Shell.WorkingFolder, "dropped-" + folder.Id + ".txt");
             File.WriteAllText(local, "dropped content");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("AddFilesForm", f => ((IButtonControl)f.AcceptButton).PerformClick());
             Shell.Run(() => Assert.True(Form.Drop(TreeSelected, new DataObject(DataFormats.FileDrop, new[] { local }), DragDropEffects.Copy, false)));
             FileRec added = Assert.Single(Store.FilesInFolder(folder.Id));
@@ -94,10 +93,10 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec source = Shell.NewFolder("dragfrom"), target = Shell.NewFolder("dragto");
             FileRec file = Shell.NewFile(source, "moved.txt", "x");
-            Shell.SelectFolder(PathOf(target));
+            Shell.SelectFolder(Shell.PathOf(target));
             IExplorerObject targetFolder = null;
             Shell.Run(() => targetFolder = TreeSelected);
-            Shell.Select(PathOf(source), "moved.txt");
+            Shell.Select(Shell.PathOf(source), "moved.txt");
             Shell.Run(() =>
             {
                 VaultDataFormat dragged = new VaultDataFormat(TreeSelected, Form.ListSelection.Objects, Form.ViewControl, false);

@@ -15,10 +15,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class PluginJobTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
-        static string LocalPath(FolderRec f, string name) => Path.Combine(Shell.WorkingFolder, Path.Combine(PathOf(f).Substring(2).Split('/')), name);
-        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
-        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         [Fact]
         public void AdminExportOptions_CreatePdfSwitchedOnQueuesPdfJob()
@@ -27,13 +23,13 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.NewFile(folder, "sheet.dwg", "drawing");
             Shell.Answer("Form", f =>
             {
-                Control pdf = All(f).Single(c => c.GetType().Name == "PdfOptionsControl");
-                Field<DevExpress.XtraEditors.CheckEdit>(pdf, "m_enableCreatePDFCheckBox").Checked = true;
+                Control pdf = Shell.All(f).Single(c => c.GetType().Name == "PdfOptionsControl");
+                Shell.Field<DevExpress.XtraEditors.CheckEdit>(pdf, "m_enableCreatePDFCheckBox").Checked = true;
                 Shell.Click(f, "Close");
             });
             Shell.Run(() => Shell.Form.ShowAdministration());
             int jobs = Store.Jobs.Count;
-            Shell.Select(PathOf(folder), "sheet.dwg");
+            Shell.Select(Shell.PathOf(folder), "sheet.dwg");
             Shell.Command("Document.CreatePDF");
             Assert.Equal(jobs + 1, Store.Jobs.Count);
         }
@@ -43,9 +39,9 @@ namespace Connectivity.Explorer.Document.Tests
         {
             Shell.Answer("Form", f =>
             {
-                Assert.Contains(All(f), c => c.GetType().Name == "GlobalPropertiesControl");
-                Control shared = All(f).Single(c => c.GetType().Name == "SharedViewsManagementControl");
-                Field<DevExpress.XtraEditors.CheckEdit>(shared, "m_enableSharedViewsCheckBox").Checked = true;
+                Assert.Contains(Shell.All(f), c => c.GetType().Name == "GlobalPropertiesControl");
+                Control shared = Shell.All(f).Single(c => c.GetType().Name == "SharedViewsManagementControl");
+                Shell.Field<DevExpress.XtraEditors.CheckEdit>(shared, "m_enableSharedViewsCheckBox").Checked = true;
                 Shell.Click(f, "Close");
             });
             Shell.Run(() => Shell.Form.ShowAdministration());
@@ -60,7 +56,7 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec part = Shell.NewFile(folder, "leaf.ipt", "part");
             Store.AddDependency(assembly.Latest.Id, part.Latest.Id, "", false);
             string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "package-" + folder.Id)).FullName;
-            Shell.Select(PathOf(folder), "top.iam");
+            Shell.Select(Shell.PathOf(folder), "top.iam");
             Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
             Shell.Command("Document.PackAndGo");
             using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip")))
@@ -78,7 +74,7 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec file = Shell.NewFile(folder, "spec.txt", "linked");
             EntityClassRec cls = Store.AddEntityClass("Task-" + folder.Id, "Task", "Tasks");
             CustomEntityRec task = Store.AddCustomEntity(cls.Id, "Review");
-            Shell.Select(PathOf(folder), "spec.txt");
+            Shell.Select(Shell.PathOf(folder), "spec.txt");
             Shell.Run(() =>
             {
                 IExplorerObject source = Shell.Form.CreateContext().CurrentSelectionSet.Objects.Cast<IExplorerObject>().Single();
@@ -94,7 +90,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("show");
             Shell.NewFile(folder, "only.txt", "here");
-            Shell.Select(PathOf(folder), "only.txt");
+            Shell.Select(Shell.PathOf(folder), "only.txt");
             Shell.Command("Document.ShowFolders");
             Shell.Run(() => Assert.True(Shell.Form.Enabled));
         }
@@ -106,9 +102,9 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec first = Shell.NewFile(folder, "first.txt", "1");
             FileRec second = Shell.NewFile(folder, "second.txt", "2");
             Store.VizStatus[first.Latest.Id] = Store.VizStatus[second.Latest.Id] = (int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.OutOfDate;
-            Shell.Select(PathOf(folder), "first.txt");
+            Shell.Select(Shell.PathOf(folder), "first.txt");
             Shell.Command("Document.VerifyView");
-            Shell.Select(PathOf(folder), "second.txt");
+            Shell.Select(Shell.PathOf(folder), "second.txt");
             Shell.Command("Document.VerifyView");
             Assert.Equal((int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.Verified, Store.VizStatus[second.Latest.Id]);
         }
@@ -118,14 +114,14 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("viewtab");
             Shell.NewFile(folder, "plan.dwg", "drawing");
-            Shell.Select(PathOf(folder), "plan.dwg");
+            Shell.Select(Shell.PathOf(folder), "plan.dwg");
             // Nothing opens a drawing on this machine: the launch ends in the viewer's error.
             Shell.Answer("*MessageBox*", f => Shell.Click(f, "OK"));
             Shell.Run(() =>
             {
-                FileViewTabControl tab = All(Shell.Form).OfType<FileViewTabControl>().Single();
+                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
                 ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
-                All(tab).OfType<Button>().Single().PerformClick();
+                Shell.All(tab).OfType<Button>().Single().PerformClick();
             });
         }
 
@@ -135,14 +131,14 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("ticked");
             Shell.NewFile(folder, "keep.txt", "keep");
             Shell.NewFile(folder, "skip.txt", "skip");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             // The tree fills after the form shows: the user unticks the file once it is listed.
             Shell.Answer("GetEntireFolderForm", f =>
             {
                 Timer timer = new Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
-                    TreeNode skip = All(f).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).FirstOrDefault(n => n.Text == "skip.txt");
+                    TreeNode skip = Shell.All(f).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).FirstOrDefault(n => n.Text == "skip.txt");
                     if (skip == null) return;
                     timer.Dispose();
                     skip.Checked = false;
@@ -151,8 +147,8 @@ namespace Connectivity.Explorer.Document.Tests
                 timer.Start();
             });
             Shell.Command("Document.GetEntireFolder");
-            Assert.Equal("keep", System.IO.File.ReadAllText(LocalPath(folder, "keep.txt")));
-            Assert.False(System.IO.File.Exists(LocalPath(folder, "skip.txt")));
+            Assert.Equal("keep", System.IO.File.ReadAllText(Shell.LocalPath(folder, "keep.txt")));
+            Assert.False(System.IO.File.Exists(Shell.LocalPath(folder, "skip.txt")));
         }
 
         [Fact]
@@ -175,7 +171,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Store.CheckOut(f.MasterId, "elsewhere", null);
                 Store.CheckIn(f.MasterId, Encoding.UTF8.GetBytes("two"), "second");
             }
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("LabelsForm", f =>
             {
                 Focus(f, label);
@@ -198,7 +194,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckOut(a.MasterId, "elsewhere", null);
             Store.CheckIn(a.MasterId, Encoding.UTF8.GetBytes("two"), "second");
             string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "labelpack-" + folder.Id)).FullName;
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("LabelsForm", f =>
             {
                 Focus(f, label);
@@ -214,7 +210,7 @@ namespace Connectivity.Explorer.Document.Tests
         /// <summary>Clicks the label's row in the Labels dialog.</summary>
         static void Focus(Form labelsForm, LabelRec label)
         {
-            var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(labelsForm, "m_gridView");
+            var grid = Shell.Field<DevExpress.XtraGrid.Views.Grid.GridView>(labelsForm, "m_gridView");
             grid.FocusedRowHandle = Enumerable.Range(0, grid.RowCount).Single(i => ((Connectivity.Services.Document.Label)grid.GetRow(i)).Id == label.Id);
         }
 

@@ -10,21 +10,15 @@ namespace Connectivity.Explorer.Document.Tests
     public class ResourceTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
 
         /// <summary>The tab page of the main window with this title, and its control.</summary>
         static Control Tab(string title)
         {
             TabPage page = null;
-            Shell.Run(() => page = All(Shell.Form).OfType<TabControl>()
+            Shell.Run(() => page = Shell.All(Shell.Form).OfType<TabControl>()
                 .SelectMany(t => t.TabPages.Cast<TabPage>()).FirstOrDefault(p => p.Text == title));
             Assert.True(page != null, "No tab " + title);
             return page.Controls.Cast<Control>().Single();
-        }
-
-        static System.Collections.Generic.IEnumerable<Control> All(Control c)
-        {
-            foreach (Control child in c.Controls) { yield return child; foreach (Control g in All(child)) yield return g; }
         }
 
         [Fact]
@@ -34,7 +28,7 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec file = Shell.NewFile(folder, "part.txt", "one");
             Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
             Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             Assert.Equal("2", Shell.Find<Label>(Tab("File.Versions"), "m_labelNumVersionsValue").Text);
             Assert.Equal("0", Shell.Find<Label>(Tab("File.Uses"), "m_labelDirectChildrenValue").Text);
             Assert.Equal("0", Shell.Find<Label>(Tab("File.WhereUsed"), "m_labelDirectParentsValue").Text);
@@ -54,7 +48,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("labels");
             LabelRec kept = Store.AddLabel("Kept-" + folder.Id, "", new long[0]);
             LabelRec doomed = Store.AddLabel("Doomed-" + folder.Id, "", new long[0]);
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             // Clicks that open a message box run after the answer returns, so the message box gets its own answer.
             Shell.Answer("LabelsForm", f => { Shell.PickCell(f, doomed.Name); f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_deleteButton"); Shell.Click(f, "m_closeButton"); })); });
             Shell.AnswerMessage("Yes");

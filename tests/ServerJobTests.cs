@@ -13,7 +13,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class ServerJobTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
 
         /// <summary>A folder with these files (name, content), linked as the content folder's relations file says ("{0}" is the folder's path below "$").</summary>
         static FolderRec Content(string prefix, string relations, params string[] names)
@@ -21,7 +20,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder(prefix);
             foreach (string name in names) Shell.NewFile(folder, name, name + " data");
             string file = Path.Combine(Shell.WorkingFolder, prefix + folder.Id + ".txt");
-            File.WriteAllText(file, string.Format(relations, PathOf(folder).Substring(2)));
+            File.WriteAllText(file, string.Format(relations, Shell.PathOf(folder).Substring(2)));
             Store.LoadRelations(file);
             return folder;
         }
@@ -31,7 +30,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Content("drawing", "{0}/part.ipt uses {0}/bolt.ipt\n{0}/asm.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/detail.dwg uses {0}/part.ipt",
                 "part.ipt", "bolt.ipt", "asm.iam", "part.idw", "detail.dwg");
-            Shell.Select(PathOf(folder), "part.ipt");
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
             string[] offered = null;
             Shell.Answer("SelectEntityDialog", f => { offered = Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });
             Shell.Command("Document.OpenDrawing");
@@ -42,7 +41,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void CheckOutEntireFolder_EveryFileOfTheFolderIsCheckedOut()
         {
             FolderRec folder = Content("cofolder", "{0}/a.iam uses {0}/b.ipt", "a.iam", "b.ipt");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("CheckOutForm", f => Shell.Click(f, "m_okButton"));
             Shell.Command("Document.CheckOutEntireFolder");
             Assert.All(Store.FilesInFolder(folder.Id), f => Assert.True(f.CheckedOut, f.Name));
@@ -53,7 +52,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Content("move", "", "one.txt", "two.txt");
             FolderRec target = Store.AddFolder(folder.Id, "target", false);
-            Shell.Select(PathOf(folder), "one.txt", "two.txt");
+            Shell.Select(Shell.PathOf(folder), "one.txt", "two.txt");
             Shell.Answer("SelectFolderDialog", f =>
             {
                 TreeView tree = Shell.Find<TreeView>(f, "m_treeView");
@@ -70,7 +69,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Content("queue", "", "part.ipt");
             FileRec part = Store.FilesInFolder(folder.Id)[0];
-            Shell.Select(PathOf(folder), "part.ipt");
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
             Shell.Command("Document.QueueUpdateViewJob");
             Assert.Contains(Store.Jobs, j => j.Params.Values.Contains(part.Latest.Id.ToString()));
         }
@@ -80,7 +79,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Content("verify", "", "part.ipt");
             FileRec part = Store.FilesInFolder(folder.Id)[0];
-            Shell.Select(PathOf(folder), "part.ipt");
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
             Shell.AnswerMessage("OK");
             Shell.Command("Document.VerifyView");
             Assert.False(Store.VizStatus.ContainsKey(part.Latest.Id));
@@ -102,7 +101,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void MigrateRefIds_MissingReferenceIdIsKeptOnTheServer()
         {
             FolderRec folder = Content("refids", "{0}/a.iam uses {0}/b.ipt", "a.iam", "b.ipt");
-            Shell.Select(PathOf(folder), "a.iam");
+            Shell.Select(Shell.PathOf(folder), "a.iam");
             Shell.AnswerMessage("OK");
             Shell.Command("Document.MigrateRefIds");
             Assert.False(string.IsNullOrEmpty(Store.ChildrenOf(Store.FilesInFolder(folder.Id)[0].Latest.Id).Single().Source));
@@ -114,7 +113,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Content("update", "", "a.ipt", "b.ipt");
             foreach (string name in new[] { "a.ipt", "b.ipt" })
             {
-                Shell.Select(PathOf(folder), name);
+                Shell.Select(Shell.PathOf(folder), name);
                 Shell.Command("Document.UpdateView");
             }
             Assert.Contains(Store.FilesInFolder(folder.Id), f => f.Name == "b.ipt.dwf");
@@ -126,7 +125,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("drop");
             string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropped-" + folder.Id)).FullName;
             File.WriteAllText(Path.Combine(local, "note.txt"), "dropped");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("AddFilesForm", f => ((IButtonControl)f.AcceptButton).PerformClick());
             Shell.Run(() => ((Connectivity.Explorer.Framework.IExplorerTreenode)Shell.Form.NavigationControl.SelectionSet.Objects[0]).DropHandler
                 .OnDrop(new DataObject(DataFormats.FileDrop, new[] { local }), DragDropEffects.Copy));
@@ -141,7 +140,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Content("view", "", name);
             FileRec notes = Store.FilesInFolder(folder.Id)[0];
             string viewed = Path.Combine(Path.GetTempPath(), "DocumentViews", notes.MasterId.ToString(), "1", name);
-            Shell.Select(PathOf(folder), name);
+            Shell.Select(Shell.PathOf(folder), name);
             Shell.Answer("MessageDialog", f => Shell.Click(f, "OK")); // no program opens text files here: the launch's error
             Shell.Command("ViewInWindow");
             Assert.Equal(name + " data", File.ReadAllText(viewed));

@@ -12,7 +12,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class SettingsJobTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static void ClickTool(Control owner, System.Func<ToolStripButton, bool> which) => Shell.All(owner).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(which).PerformClick();
 
         [Fact]
@@ -21,19 +20,19 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("workfolder");
             Shell.NewFile(folder, "part.txt", "mapped");
             string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "explorer-wf-" + folder.Id)).FullName;
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
             Shell.Command("Document.SetWorkingFolder");
             try
             {
-                Shell.Select(PathOf(folder), "part.txt");
+                Shell.Select(Shell.PathOf(folder), "part.txt");
                 Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
                 Shell.Command("Document.GetLatestVersion");
                 Assert.Equal("mapped", File.ReadAllText(Path.Combine(target, folder.Name, "part.txt")));
             }
             finally
             {
-                Shell.SelectFolder(PathOf(folder));
+                Shell.SelectFolder(Shell.PathOf(folder));
                 Shell.Answer("DialogForm", f => Shell.PickFolder(f, Shell.WorkingFolder));
                 Shell.Command("Document.SetWorkingFolder");
             }
@@ -44,12 +43,12 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("project");
             Shell.NewFile(folder, "site.ipj", "project");
-            Shell.Select(PathOf(folder), "site.ipj");
+            Shell.Select(Shell.PathOf(folder), "site.ipj");
             Shell.Command("Document.SetInventorProjectFile");
             var connection = ConnectionManager.Instance.Connection;
             string storage = Connectivity.Common.Vault.VaultPreferences.GetUserProjectStorageFilePath(Connectivity.Common.Vault.VaultPreferences.StorageAppType.Inventor,
                 Connectivity.Common.Vault.VaultPreferences.StorageServerType.ServerAndVault, connection.Server, connection.Vault);
-            Assert.Equal(PathOf(folder) + "/site.ipj", File.ReadAllLines(storage).First());
+            Assert.Equal(Shell.PathOf(folder) + "/site.ipj", File.ReadAllLines(storage).First());
         }
 
         [Fact]
@@ -65,7 +64,7 @@ namespace Connectivity.Explorer.Document.Tests
                 File.WriteAllText(local, "edited");
                 Store.CheckOut(f.MasterId, System.Environment.MachineName, local);
             }
-            Shell.Select(PathOf(folder), "top.iam");
+            Shell.Select(Shell.PathOf(folder), "top.iam");
             System.Exception error = null;
             // The settings dialog opens over the check-in dialog: the clicks run after this answer returns, so it gets its answer.
             Shell.Answer("CheckInForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
@@ -97,7 +96,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("acl");
             FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
             Store.SetAcl(sub.Id, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true } });
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             System.Exception error = null;
             Shell.Answer("FolderPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
             {
@@ -134,7 +133,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("handler");
             Shell.NewFile(folder, "sketch.xyz", "x");
-            Shell.Select(PathOf(folder), "sketch.xyz");
+            Shell.Select(Shell.PathOf(folder), "sketch.xyz");
             OtherEditor other = new OtherEditor();
             Connectivity.Explorer.Framework.ExtHandlerManager handlers = Connectivity.Explorer.Framework.ExplorerApp.Application.ExtHandlerManager;
             handlers.AddCommandHandler("document.edit", other);

@@ -165,6 +165,18 @@ namespace Connectivity.Explorer.Document.Tests
             ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
         }
 
+        /// <summary>The server path of the folder ("$/A/B").</summary>
+        public static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
+
+        /// <summary>Where the file of that server folder lands in the working folder.</summary>
+        public static string LocalPath(FolderRec f, string name) => Path.Combine(WorkingFolder, Path.Combine(PathOf(f).Substring(2).Split('/')), name);
+
+        /// <summary>Clicks the form's accept button.</summary>
+        public static void Accept(Form f) => ((IButtonControl)f.AcceptButton).PerformClick();
+
+        /// <summary>The object's private field of that name.</summary>
+        public static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
         public static IEnumerable<Control> All(Control c)
         {
             foreach (Control child in c.Controls) { yield return child; foreach (Control g in All(child)) yield return g; }

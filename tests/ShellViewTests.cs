@@ -10,7 +10,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class ShellViewTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
         static TabPage Tab(string text) => Shell.All(Shell.Form).OfType<TabControl>().SelectMany(t => t.TabPages.Cast<TabPage>()).FirstOrDefault(t => t.Text == text);
 
         [Fact]
@@ -36,7 +35,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("renamegrid");
             FileRec file = Shell.NewFile(folder, "old.txt", "x");
-            Shell.Select(PathOf(folder), "old.txt");
+            Shell.Select(Shell.PathOf(folder), "old.txt");
             Shell.Answer("ThemedWizardDialog", f =>
             {
                 for (int i = 0; i < 3 && f.GetType().GetProperty("CurrentPage").GetValue(f).GetType().Name != "RenameWizardGenerateName"; i++) Shell.Click(f, "Next >");
@@ -54,7 +53,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("tabs");
             Shell.NewFile(folder, "shown.txt", "x");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.Run(() => Assert.NotNull(Tab(Resource.FileProperty_SecurityTabPage)));
             Shell.SelectEntries("shown.txt");
             Shell.Run(() =>
@@ -64,7 +63,7 @@ namespace Connectivity.Explorer.Document.Tests
                 ((TabControl)general.Parent).SelectedTab = general;
                 ListView values = Shell.All(general).OfType<ListView>().Single();
                 Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "shown.txt");
-                Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == PathOf(folder));
+                Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == Shell.PathOf(folder));
             });
         }
 
@@ -73,7 +72,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("editprops");
             FileRec file = Shell.NewFile(folder, "plate.txt", "x");
-            Shell.Select(PathOf(folder), "plate.txt");
+            Shell.Select(Shell.PathOf(folder), "plate.txt");
             Shell.Answer("Form", f =>
             {
                 DataGridView grid = Shell.Find<DataGridView>(f, "m_propertyGrid");

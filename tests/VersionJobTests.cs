@@ -12,7 +12,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class VersionJobTests
     {
         static ServerStore Store => Shell.Store;
-        static string PathOf(FolderRec f) => Store.FolderPath(f.Id);
 
         /// <summary>A file checked in three times ("v1", "v2", "v3"), the second with the comment "keep".</summary>
         static FileRec ThreeVersions(FolderRec folder, string name)
@@ -45,7 +44,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("purge");
             FileRec a = ThreeVersions(folder, "a.txt"), b = ThreeVersions(folder, "b.txt");
-            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
             // The restrictions page purges on Next; the results page's only button closes the wizard.
             Shell.Answer("ThemedWizardDialog", f => { PurgeRules(f, null); Shell.Click(f, "Next >"); Shell.Click(f, "Next >"); });
             Shell.Answer("ThemedWizardDialog", f => Shell.Click(f, Resource.simpleWizardCancelButtonClose));
@@ -59,7 +58,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("purgenone");
             FileRec file = ThreeVersions(folder, "young.txt");
-            Shell.Select(PathOf(folder), "young.txt");
+            Shell.Select(Shell.PathOf(folder), "young.txt");
             // Next is clicked after the answer returns, so the error it shows is answered like any dialog.
             Shell.Answer("ThemedWizardDialog", f => { PurgeRules(f, 180); f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "Next >"); Shell.Click(f, "Cancel"); })); });
             Shell.AnswerMessage("OK");
@@ -72,7 +71,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("purgefolder");
             FileRec file = ThreeVersions(folder, "old.txt");
-            Shell.SelectFolder(PathOf(folder));
+            Shell.SelectFolder(Shell.PathOf(folder));
             Shell.AnswerMessage("Yes");
             Shell.Command("Document.PurgeFolder");
             Assert.Equal(new[] { "v3" }, Texts(file));
@@ -84,7 +83,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("unlock");
             FileRec a = Shell.NewFile(folder, "a.txt", "x"), b = Shell.NewFile(folder, "b.txt", "y");
             a.Locked = b.Locked = true;
-            Shell.Select(PathOf(folder), "a.txt", "b.txt");
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
             Shell.Command("Document.FileUnlock");
             Assert.False(a.Locked || b.Locked);
         }
@@ -95,7 +94,7 @@ namespace Connectivity.Explorer.Document.Tests
         {
             FolderRec folder = Shell.NewFolder("copydesign");
             Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(PathOf(folder), "part.txt");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
             var state = Shell.State("Document.Copy");
             Assert.True(state.Visible && !state.Enabled);
         }
