@@ -110,19 +110,23 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void ViewTab_ViewButtonLaunchesTheViewer()
+        public void ViewTab_ViewButtonOpensTheVersionInTheViewer()
         {
             FolderRec folder = Shell.NewFolder("viewtab");
-            Shell.NewFile(folder, "plan.dwg", "drawing");
-            Shell.Select(Shell.PathOf(folder), "plan.dwg");
-            // Nothing opens a drawing on this machine: the launch ends in the viewer's error.
-            Shell.Answer("*MessageBox*", f => Shell.Click(f, "OK"));
-            Shell.Run(() =>
+            Shell.NewFile(folder, "part.ipt", "part");
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            // The design viewer's stand-in (README's start names it): a failed launch would show its error.
+            System.Environment.SetEnvironmentVariable("DESIGN_VIEWER_PATH", Path.GetFullPath(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/design-viewer.sh")));
+            try
             {
-                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
-                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
-                Shell.All(tab).OfType<Button>().Single().PerformClick();
-            });
+                Shell.Run(() =>
+                {
+                    FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
+                    ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                    Shell.All(tab).OfType<Button>().Single().PerformClick();
+                });
+            }
+            finally { System.Environment.SetEnvironmentVariable("DESIGN_VIEWER_PATH", null); }
         }
 
         [Fact]
