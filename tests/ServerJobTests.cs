@@ -26,15 +26,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void OpenDrawing_PartOffersTheDrawingsThatUseIt()
+        public void OpenDrawing_PartOffersTheDrawingsThatUseItAndOpensTheChosenOne()
         {
             FolderRec folder = Content("drawing", "{0}/part.ipt uses {0}/bolt.ipt\n{0}/asm.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/detail.dwg uses {0}/part.ipt",
                 "part.ipt", "bolt.ipt", "asm.iam", "part.idw", "detail.dwg");
             Shell.Select(Shell.PathOf(folder), "part.ipt");
             string[] offered = null;
-            Shell.Answer("SelectEntityDialog", f => { offered = Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Cancel"); });
-            Shell.Command("Document.OpenDrawing");
+            Shell.Answer("SelectEntityDialog", f =>
+            {
+                ListViewItem[] items = Shell.All(f).OfType<ListView>().First().Items.Cast<ListViewItem>().ToArray();
+                offered = items.Select(i => i.Text).ToArray();
+                foreach (ListViewItem item in items) item.Selected = item.Text == "part.idw";
+                Shell.Accept(f);
+            });
+            Shell.AnswerMessage("No");
+            // The opener's stand-in takes the drawing; a failed open would show its error.
+            Shell.WithOpener(() => Shell.Command("Document.OpenDrawing"));
             Assert.Equal(new[] { "detail.dwg", "part.idw" }, offered.OrderBy(n => n));
+            Assert.Equal("part.idw data", File.ReadAllText(Shell.LocalPath(folder, "part.idw")));
         }
 
         [Fact]

@@ -83,6 +83,15 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.True(unanswered.Count == 0, "Expected dialog(s) never shown: " + string.Join(", ", unanswered));
         }
 
+        /// <summary>Runs the action with the desktop opener's stand-in (stubs/opener) first on PATH, as README's start puts it.</summary>
+        public static void WithOpener(Action action)
+        {
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/opener")) + ":" + path);
+            try { action(); }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+        }
+
         /// <summary>The next dialog of this form type (its class name) gets this answer.</summary>
         public static void Answer(string formType, Action<Form> answer) { lock (s_answers) s_answers.Add(Tuple.Create(formType, answer)); }
 

@@ -152,6 +152,12 @@ namespace Connectivity.Common
         public static int CalcCRC32(byte[] bytes) { using (var m = new MemoryStream(bytes ?? new byte[0])) return CalcCRC32(m); }
     }
 
+    /// <summary>The desktop's opener as Linux desktops start it: `xdg-open target` (found on PATH), not waited on; a missing opener throws as Process.Start does.</summary>
+    public static class DesktopOpener
+    {
+        public static void Open(string target) => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + target.Replace("\"", "\\\"") + "\"") { UseShellExecute = false })?.Dispose();
+    }
+
     /// <summary>Sends files by mail: a new message in the user's mail program with the files attached (Simple MAPI), or a mailto: link where that is missing; without a mail program the user is told.</summary>
     public static class Mapi
     {
@@ -180,7 +186,7 @@ namespace Connectivity.Common
                 catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
                 {
                     string body = Uri.EscapeDataString(string.Join(Environment.NewLine, list));
-                    try { System.Diagnostics.Process.Start("mailto:?body=" + body); return true; }
+                    try { DesktopOpener.Open("mailto:?body=" + body); return true; }
                     catch (Exception start) when (start is System.ComponentModel.Win32Exception || start is InvalidOperationException)
                     {
                         // No mail program at all: the user is told, with the files to attach by hand.

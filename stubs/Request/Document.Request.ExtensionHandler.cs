@@ -508,7 +508,7 @@ namespace Connectivity.Request.Document.Request.ExtensionHandler.Open
         {
             var r = new OpenResultData { LocalPath = m_localPath, ProjectFilePath = m_projectPath, EditAbility = m_edit };
             if (string.IsNullOrEmpty(m_localPath) || !System.IO.File.Exists(m_localPath)) { r.ErrorMessage = m_localPath + " does not exist."; return r; }
-            try { Process.Start(new ProcessStartInfo(m_localPath) { UseShellExecute = true }); r.Success = true; }
+            try { Connectivity.Common.DesktopOpener.Open(m_localPath); r.Success = true; }
             catch (Exception ex) { r.ErrorMessage = ex.Message; }
             return r;
         }

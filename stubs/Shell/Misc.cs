@@ -264,7 +264,7 @@ namespace Connectivity.Explorer.Framework
         public override void OnExecute(ExplorerCommandContext context)
         {
             string body = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
-            try { System.Diagnostics.Process.Start("mailto:?body=" + Uri.EscapeDataString(body ?? "")); }
+            try { Connectivity.Common.DesktopOpener.Open("mailto:?body=" + Uri.EscapeDataString(body ?? "")); }
             catch (Exception) { Clipboard.SetText(body ?? ""); }
         }
     }
