@@ -484,7 +484,16 @@ namespace DevExpress.XtraGrid
         /// <summary>Whether a form or user control holds the grid (data binding can start).</summary>
         internal bool HasBindingContext { get { for (Control c = Parent; c != null; c = c.Parent) if (c is ContainerControl) return true; return false; } }
         protected override void OnParentChanged(EventArgs e) { base.OnParentChanged(e); if (HasBindingContext) View?.OnGridShown(); }
-        protected override void OnMouseDown(MouseEventArgs e) { var a = MouseArgs(e); base.OnMouseDown(a); mainView?.RaiseMouseDown(a); }
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            var a = MouseArgs(e);
+            // A right press on a selected row keeps the selection (the context menu acts on every selected row).
+            var row = HitTest(e.X, e.Y).RowIndex;
+            var keep = e.Button == MouseButtons.Right && row >= 0 && Rows[row].Selected ? SelectedRows.Cast<DataGridViewRow>().ToList() : null;
+            base.OnMouseDown(a);
+            if (keep != null) foreach (var r in keep) r.Selected = true;
+            mainView?.RaiseMouseDown(a);
+        }
         protected override void OnMouseUp(MouseEventArgs e)
         {
             var a = MouseArgs(e);

@@ -87,6 +87,7 @@ namespace Connectivity.Explorer.Framework
             m_list.SelectedIndexChanged += (s, e) => { m_listFocused = true; ShowTabs(ListSelection.GetSingleSelection()); };
             m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
             m_list.DoubleClick += (s, e) => RunDefaultCommand();
+            m_tabs.SelectedIndexChanged += (s, e) => { if (!m_rebuildingTabs) m_tabChoice = m_tabs.SelectedIndex; };
             KeyDown += OnKeyDownShell;
             // The options raise it when "Show Working Folder" changes: the title follows.
             Connectivity.Common.Vault.CurrentWorkingFolder.WorkingFolderRefreshed += (s, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetTitle(m_tree.SelectedNode?.Tag as IExplorerObject))); };
@@ -451,7 +452,28 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
+            // The rebuild keeps the chosen tab where it can and gives focus back (Mono paints a cleared control's old index and throws).
+            int selected = m_tabChoice;
+            Control focused = FocusedIn(this);
+            m_rebuildingTabs = true;
+            if (m_tabs.TabCount > 0) m_tabs.SelectedIndex = 0;
             m_tabs.TabPages.Clear();
+            try { AddTabs(obj); }
+            finally
+            {
+                if (selected > 0 && m_tabs.TabCount > 0) m_tabs.SelectedIndex = Math.Min(selected, m_tabs.TabCount - 1);
+                m_rebuildingTabs = false;
+                if (focused != null && !focused.IsDisposed && !m_tabs.Contains(focused) && !focused.Focused && focused.CanFocus) focused.Focus();
+            }
+        }
+
+        private int m_tabChoice;
+        private bool m_rebuildingTabs;
+
+        private static Control FocusedIn(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(FocusedIn).FirstOrDefault(f => f != null);
+
+        private void AddTabs(IExplorerObject obj)
+        {
             // Several entries selected: the properties panel of them all.
             if (obj == null && ListSelection.Objects.Count > 1 && PropertiesPanel(ListSelection.Objects.OfType<IExplorerObject>().ToList()) is Tuple<string, Control> several)
                 m_tabs.TabPages.Add(new TabPage(several.Item1) { Controls = { several.Item2 } });
