@@ -275,7 +275,8 @@ namespace Connectivity.Explorer.Framework
 
         public ArrayList Restrictions { get; set; }
         public DialogType Type { get; set; }
-        public ButtonConfiguration Buttons { get; set; } = ButtonConfiguration.Ok;
+        /// <summary>Yes and No unless the caller asks for others (callers that leave it stop on No or Cancel, or go on with Yes).</summary>
+        public ButtonConfiguration Buttons { get; set; } = ButtonConfiguration.YesNo;
         public bool ItemsDisplay { get; set; } = true;
         public bool ShowDetails { get; set; }
         public bool ShowRestrictionTableLabel { get; set; } = true;
@@ -304,6 +305,12 @@ namespace Connectivity.Explorer.Framework
         private void Fill()
         {
             m_list.Visible = ItemsDisplay;
+            // The list hidden for a single restriction: its reason goes in the text.
+            if (!ItemsDisplay && Restrictions.Count == 1 && Restrictions[0] is IRestrictionReasonPair single)
+            {
+                m_info.Text += Environment.NewLine + single.Restriction + ": " + single.Reason;
+                m_info.Height = 80;
+            }
             m_override.Visible = HasOverride;
             foreach (object o in Restrictions)
             {

@@ -304,8 +304,9 @@ namespace Connectivity.Explorer.Framework
             }
             m_tree.EndUpdate();
             // Selecting a node shows its location (AfterSelect).
-            if (path != null) SelectPath(path);
-            if (m_tree.SelectedNode == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
+            // A location gone (a deleted folder): its nearest remaining parent.
+            while (path != null && !SelectPath(path)) path = path.Contains(m_tree.PathSeparator) ? path.Substring(0, path.LastIndexOf(m_tree.PathSeparator)) : null;
+            if (m_tree.SelectedNode?.TreeView == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
             if (m_tree.SelectedNode == null) ShowLocation(null);
         }
 
@@ -313,9 +314,13 @@ namespace Connectivity.Explorer.Framework
         public void OnDataChange(ExplorerChangeList changes)
         {
             if (changes == null || changes.IsEmpty) return;
-            if (changes.Additions.Count + changes.Removals.Count > 0) RefreshAll();
+            // Added or removed objects, or a tree node to refresh (the trash bin after a restore), change the tree.
+            if (changes.Additions.Count + changes.Removals.Count > 0 || changes.Updates.Cast<ExplorerChangeList.UpdateContext>().Any(u => u.Refresh && u.Object is IExplorerTreenode)) RefreshAll();
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
+
+        /// <summary>Shows the selected location again (its rows re-read).</summary>
+        public void RefreshView() => ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
 
         /// <summary>Selects the tree node at the path of node texts or object names (e.g. "Vault\\$\\Designs"), expanding on the way; false when a part is missing.</summary>
         public bool SelectPath(string path)

@@ -75,7 +75,11 @@ namespace Connectivity.Explorer.Framework
         }
 
         /// <summary>Drops the cached data of every folder view so they reload.</summary>
-        public static void ClearData() { foreach (FolderViewControl v in s_instances.ToList()) { v.m_folderViewData.Clear(); v.m_gridDriver?.ClearObjects(); } }
+        public static void ClearData()
+        {
+            foreach (FolderViewControl v in s_instances.ToList()) { v.m_folderViewData.Clear(); v.m_gridDriver?.ClearObjects(); }
+            ExplorerApp.Application?.ExplorerForm?.RefreshView();
+        }
 
         public void Activate(IExplorerObject activator)
         {
