@@ -39,6 +39,15 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void Shortcuts_FolderSelectedInTheTreeGetsAShortcut()
+        {
+            FolderRec folder = Shell.NewFolder("folderShortcut");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Command("Document.CreateShortcut");
+            Shell.Run(() => Assert.Contains(ExplorerApp.ShortcutMgr.Root.Children, s => s.Name == folder.Name));
+        }
+
+        [Fact]
         public void GoToFolder_FileFoundElsewhereShowsItsFolderWithTheFileSelected()
         {
             FolderRec folder = Shell.NewFolder("goto");

@@ -46,13 +46,16 @@ namespace Connectivity.Explorer.Framework
         /// <summary>
         /// Whether the host offers the command here: the navigation selection is of a type its [NavEnvironment] attributes name,
         /// and every selected object is of a type its [AssociatedObjectType] attributes name (no attributes = anywhere); a selected
-        /// node of the navigation tree also passes for the objects its view lists (a custom object class for its custom objects).
+        /// node of the navigation tree also passes for the objects its view lists (a custom object class for its custom objects),
+        /// and for a command that uses the navigation containment.
         /// </summary>
         public bool Applies(ExplorerCommandContext context)
         {
             var nav = GetType().GetCustomAttributes(typeof(NavEnvironmentAttribute), true).Cast<NavEnvironmentAttribute>().Where(a => a.Type != null).ToList();
             object navObject = context.NavSelectionSet?.Objects.Count > 0 ? context.NavSelectionSet.Objects[0] : null;
             if (nav.Count > 0 && !nav.Any(a => a.Type.IsInstanceOfType(navObject))) return false;
+            // A command using the navigation containment takes the selected tree node as its selection (its OnUpdate decides).
+            if (UsesNavContainment && navObject != null && context.CurrentSelectionSet?.Objects.Count == 1 && Equals(context.CurrentSelectionSet.Objects[0], navObject)) return true;
             return context.CurrentSelectionSet == null || context.CurrentSelectionSet.Objects.Cast<object>().All(o => IsSupported(o as IExplorerObject)
                 || ReferenceEquals(context.CurrentSelectionSet, context.NavSelectionSet) && o is IExplorerTreenode node && ListedObjects(context, node).Any(IsSupported));
         }
