@@ -317,11 +317,10 @@ namespace Connectivity.Explorer.Document.Tests
         public static string TextOf(Control c) => string.Join(" | ", Texts(c));
 
         /// <summary>Signs out and in again, as a user does to see what the administrator changed on the server.</summary>
-        public static void SignInAgain() => Run(() =>
+        public static void SignInAgain()
         {
-            var app = (Connectivity.Application.VaultBase.VaultExplorerAppBase)ExplorerApp.Application;
-            app.SignOut();
-            app.SignIn(Store.Host, Store.VaultName, Store.CurrentUser?.Name);
-        });
+            MenuItem("File", "Sign Out");
+            MenuItem("File", "Sign In");
+        }
     }
 }

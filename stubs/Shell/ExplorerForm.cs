@@ -296,7 +296,9 @@ namespace Connectivity.Explorer.Framework
             string path = m_selectedPath;
             m_tree.BeginUpdate();
             m_tree.Nodes.Clear();
-            foreach (IExplorerObjectType t in ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())
+            // Signed out (File > Sign Out): no roots until the next sign-in.
+            bool signedOut = ExplorerApp.Application is Connectivity.Application.VaultBase.VaultExplorerAppBase vault && vault.ActiveVault == null;
+            foreach (IExplorerObjectType t in signedOut ? new IExplorerObjectType[0] : ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())
             {
                 IExplorerTreenode root;
                 try { root = t.TreenodeProvider?.GetRootnode(); } catch (Exception) { root = null; }
@@ -385,7 +387,7 @@ namespace Connectivity.Explorer.Framework
             m_activeView?.Deactivate();
             m_activeView = null;
             m_viewHost.Controls.Clear();
-            if (location == null) { m_viewHost.Controls.Add(m_list); return; }
+            if (location == null) { m_list.Items.Clear(); m_viewHost.Controls.Add(m_list); ShowTabs(null); return; }
 
             IExplorerObjectType type = ExplorerApp.Application.ExplorerTypeManager[location.GetType()];
             IViewProvider vp = null;
@@ -705,6 +707,9 @@ namespace Connectivity.Explorer.Framework
             Type options = pluginType.Assembly.GetType(pluginType.Namespace + ".OptionsForm", false);
             if (options != null)
                 form.AddMenuItem("Tools", "Options...", () => { using (Form f = (Form)Activator.CreateInstance(options)) f.ShowDialog(form); });
+            // File > Sign Out / Sign In during the session (the server keeps its state); the tree is built again.
+            form.AddMenuItem("File", "Sign Out", () => { if (app.ActiveVault != null) app.SignOut(); app.RefreshForm(); });
+            form.AddMenuItem("File", "Sign In", () => { if (app.ActiveVault == null) app.SignIn(store.Host, store.VaultName, store.CurrentUser?.Name); app.RefreshForm(); });
             // Synchronize Properties: a sync-only run of the edit-properties view model over the selection.
             if (app.Capabilities.IsCapabilitySupported(Connectivity.Explorer.Foundation.Capabilities.SyncProperties))
                 form.AddMenuItem("Actions", "Synchronize Properties", () =>
@@ -719,7 +724,7 @@ namespace Connectivity.Explorer.Framework
 
             foreach (string error in app.CommandConfiguration.LoadErrors) System.Diagnostics.Trace.WriteLine("Command definitions: " + error);
             form.FormClosing += (s, e) => { if (app.RaiseApplicationExiting()) e.Cancel = true; };
-            form.FormClosed += (s, e) => app.SignOut();
+            form.FormClosed += (s, e) => { if (app.ActiveVault != null) app.SignOut(); };
             return (app, form);
         }
     }
