@@ -58,7 +58,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.SelectEntries("shown.txt");
             Shell.Run(() =>
             {
-                Assert.NotNull(Tab(Resource.FileProperty_SecurityTabPage));
+                Assert.False(Tab(Resource.FileProperty_SecurityTabPage).Controls[0].Enabled, "The pane's security tab takes edits it never commits");
                 TabPage general = Tab(Resource.FileProperty_GeneralTabPage);
                 ((TabControl)general.Parent).SelectedTab = general;
                 ListView values = Shell.All(general).OfType<ListView>().Single();

@@ -559,7 +559,12 @@ namespace Connectivity.Explorer.Framework
             foreach (MethodInfo getPages in getters)
                 foreach (Type key in PageKeys.Value.Except(types))
                     foreach (object d in (getPages.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0])
-                        if (PropertyTab(key, d, t => ModelFor(t, obj)) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
+                        if (PropertyTab(key, d, t => ModelFor(t, obj)) is Tuple<string, Control> tab && seen.Add(tab.Item1))
+                        {
+                            // Shown read-only here: only the Properties dialog commits a properties tab's edits.
+                            tab.Item2.Enabled = false;
+                            tabs.Add(tab);
+                        }
             return tabs;
         }
 
