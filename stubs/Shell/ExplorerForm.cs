@@ -87,6 +87,7 @@ namespace Connectivity.Explorer.Framework
             m_list.SelectedIndexChanged += (s, e) => { m_listFocused = true; ShowTabs(ListSelection.GetSingleSelection()); };
             m_list.MouseClick += (s, e) => { if (e.Button == MouseButtons.Right && m_list.SelectedItems.Count > 0) ShowContextMenu(m_list, e.Location, ListSelection); };
             m_list.DoubleClick += (s, e) => RunDefaultCommand();
+            m_tabs.SelectedIndexChanged += (s, e) => { if (!m_rebuildingTabs) m_tabChoice = m_tabs.SelectedIndex; };
             KeyDown += OnKeyDownShell;
             // The options raise it when "Show Working Folder" changes: the title follows.
             Connectivity.Common.Vault.CurrentWorkingFolder.WorkingFolderRefreshed += (s, e) => { if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetTitle(m_tree.SelectedNode?.Tag as IExplorerObject))); };
@@ -295,7 +296,9 @@ namespace Connectivity.Explorer.Framework
             string path = m_selectedPath;
             m_tree.BeginUpdate();
             m_tree.Nodes.Clear();
-            foreach (IExplorerObjectType t in ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())
+            // Signed out (File > Sign Out): no roots until the next sign-in.
+            bool signedOut = ExplorerApp.Application is Connectivity.Application.VaultBase.VaultExplorerAppBase vault && vault.ActiveVault == null;
+            foreach (IExplorerObjectType t in signedOut ? new IExplorerObjectType[0] : ExplorerApp.Application.ExplorerTypeManager.GetRegisteredTypes())
             {
                 IExplorerTreenode root;
                 try { root = t.TreenodeProvider?.GetRootnode(); } catch (Exception) { root = null; }
@@ -303,8 +306,9 @@ namespace Connectivity.Explorer.Framework
             }
             m_tree.EndUpdate();
             // Selecting a node shows its location (AfterSelect).
-            if (path != null) SelectPath(path);
-            if (m_tree.SelectedNode == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
+            // A location gone (a deleted folder): its nearest remaining parent.
+            while (path != null && !SelectPath(path)) path = path.Contains(m_tree.PathSeparator) ? path.Substring(0, path.LastIndexOf(m_tree.PathSeparator)) : null;
+            if (m_tree.SelectedNode?.TreeView == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
             if (m_tree.SelectedNode == null) ShowLocation(null);
         }
 
@@ -312,9 +316,13 @@ namespace Connectivity.Explorer.Framework
         public void OnDataChange(ExplorerChangeList changes)
         {
             if (changes == null || changes.IsEmpty) return;
-            if (changes.Additions.Count + changes.Removals.Count > 0) RefreshAll();
+            // Added or removed objects, or a tree node to refresh (the trash bin after a restore), change the tree.
+            if (changes.Additions.Count + changes.Removals.Count > 0 || changes.Updates.Cast<ExplorerChangeList.UpdateContext>().Any(u => u.Refresh && u.Object is IExplorerTreenode)) RefreshAll();
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
+
+        /// <summary>Shows the selected location again (its rows re-read).</summary>
+        public void RefreshView() => ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
 
         /// <summary>Selects the tree node at the path of node texts or object names (e.g. "Vault\\$\\Designs"), expanding on the way; false when a part is missing.</summary>
         public bool SelectPath(string path)
@@ -379,7 +387,7 @@ namespace Connectivity.Explorer.Framework
             m_activeView?.Deactivate();
             m_activeView = null;
             m_viewHost.Controls.Clear();
-            if (location == null) { m_viewHost.Controls.Add(m_list); return; }
+            if (location == null) { m_list.Items.Clear(); m_viewHost.Controls.Add(m_list); ShowTabs(null); return; }
 
             IExplorerObjectType type = ExplorerApp.Application.ExplorerTypeManager[location.GetType()];
             IViewProvider vp = null;
@@ -451,7 +459,28 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
+            // The rebuild keeps the chosen tab where it can and gives focus back (Mono paints a cleared control's old index and throws).
+            int selected = m_tabChoice;
+            Control focused = FocusedIn(this);
+            m_rebuildingTabs = true;
+            if (m_tabs.TabCount > 0) m_tabs.SelectedIndex = 0;
             m_tabs.TabPages.Clear();
+            try { AddTabs(obj); }
+            finally
+            {
+                if (selected > 0 && m_tabs.TabCount > 0) m_tabs.SelectedIndex = Math.Min(selected, m_tabs.TabCount - 1);
+                m_rebuildingTabs = false;
+                if (focused != null && !focused.IsDisposed && !m_tabs.Contains(focused) && !focused.Focused && focused.CanFocus) focused.Focus();
+            }
+        }
+
+        private int m_tabChoice;
+        private bool m_rebuildingTabs;
+
+        private static Control FocusedIn(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(FocusedIn).FirstOrDefault(f => f != null);
+
+        private void AddTabs(IExplorerObject obj)
+        {
             // Several entries selected: the properties panel of them all.
             if (obj == null && ListSelection.Objects.Count > 1 && PropertiesPanel(ListSelection.Objects.OfType<IExplorerObject>().ToList()) is Tuple<string, Control> several)
                 m_tabs.TabPages.Add(new TabPage(several.Item1) { Controls = { several.Item2 } });
@@ -530,7 +559,12 @@ namespace Connectivity.Explorer.Framework
             foreach (MethodInfo getPages in getters)
                 foreach (Type key in PageKeys.Value.Except(types))
                     foreach (object d in (getPages.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0])
-                        if (PropertyTab(key, d, t => ModelFor(t, obj)) is Tuple<string, Control> tab && seen.Add(tab.Item1)) tabs.Add(tab);
+                        if (PropertyTab(key, d, t => ModelFor(t, obj)) is Tuple<string, Control> tab && seen.Add(tab.Item1))
+                        {
+                            // Shown read-only here: only the Properties dialog commits a properties tab's edits.
+                            tab.Item2.Enabled = false;
+                            tabs.Add(tab);
+                        }
             return tabs;
         }
 
@@ -678,6 +712,9 @@ namespace Connectivity.Explorer.Framework
             Type options = pluginType.Assembly.GetType(pluginType.Namespace + ".OptionsForm", false);
             if (options != null)
                 form.AddMenuItem("Tools", "Options...", () => { using (Form f = (Form)Activator.CreateInstance(options)) f.ShowDialog(form); });
+            // File > Sign Out / Sign In during the session (the server keeps its state); the tree is built again.
+            form.AddMenuItem("File", "Sign Out", () => { if (app.ActiveVault != null) app.SignOut(); app.RefreshForm(); });
+            form.AddMenuItem("File", "Sign In", () => { if (app.ActiveVault == null) app.SignIn(store.Host, store.VaultName, store.CurrentUser?.Name); app.RefreshForm(); });
             // Synchronize Properties: a sync-only run of the edit-properties view model over the selection.
             if (app.Capabilities.IsCapabilitySupported(Connectivity.Explorer.Foundation.Capabilities.SyncProperties))
                 form.AddMenuItem("Actions", "Synchronize Properties", () =>
@@ -692,7 +729,7 @@ namespace Connectivity.Explorer.Framework
 
             foreach (string error in app.CommandConfiguration.LoadErrors) System.Diagnostics.Trace.WriteLine("Command definitions: " + error);
             form.FormClosing += (s, e) => { if (app.RaiseApplicationExiting()) e.Cancel = true; };
-            form.FormClosed += (s, e) => app.SignOut();
+            form.FormClosed += (s, e) => { if (app.ActiveVault != null) app.SignOut(); };
             return (app, form);
         }
     }
