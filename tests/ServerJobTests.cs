@@ -48,6 +48,18 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void UndoCheckOutEntireFolder_FilesOfSubfoldersAreReleased()
+        {
+            FolderRec folder = Content("undofolder", "", "a.txt");
+            FileRec sub = Shell.NewFile(Store.AddFolder(folder.Id, "sub", false), "b.txt", "b");
+            foreach (FileRec f in new[] { Store.FilesInFolder(folder.Id)[0], sub }) Store.CheckOut(f.MasterId, System.Environment.MachineName, null);
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Answer("UndoCheckOutForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Command("Document.UndoCheckOutEntireFolder");
+            Assert.False(Store.FilesInFolder(folder.Id)[0].CheckedOut || sub.CheckedOut);
+        }
+
+        [Fact]
         public void Move_TwoFilesLandInTheTargetFolder()
         {
             FolderRec folder = Content("move", "", "one.txt", "two.txt");
@@ -117,6 +129,21 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Command("Document.UpdateView");
             }
             Assert.Contains(Store.FilesInFolder(folder.Id), f => f.Name == "b.ipt.dwf");
+        }
+
+        [Fact]
+        public void UpdateView_LaterVersionGetsTheNewVisualizationVersion()
+        {
+            FolderRec folder = Content("updatelater", "", "a.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
+            Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second");
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            FileRec viz = Store.FilesInFolder(folder.Id, true).Single(f => f.Name == "a.ipt.dwf");
+            Assert.Equal(viz.Latest.Id, Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId);
         }
 
         [Fact]

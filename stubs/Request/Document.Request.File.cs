@@ -56,7 +56,7 @@ namespace Connectivity.Request.Document.Request.File
                 if (!seenP.Add(id)) return;
                 foreach (DependencyRec d in Store.ParentsOf(id))
                 {
-                    if (!Wanted(parentType, d)) continue;
+                    if (!Wanted(parentType, d) || (getLatest && Store.FileOfVersion(d.ParentVersionId).Latest.Id != d.ParentVersionId)) continue;
                     list.Add(new EntityRelationship(new EntityInstance(Wrap.Version(d.ParentVersionId)), new EntityInstance(Wrap.Version(id)), RelationType.FileParentChild, d.Source));
                     if (recurseParents) Parents(d.ParentVersionId);
                 }
@@ -511,7 +511,7 @@ namespace Connectivity.Request.Document.Request.File
         public bool FilesLostFromSourceData { get; set; }
     }
 
-    /// <summary>The latest versions of the selected files that are checked out to the current user.</summary>
+    /// <summary>The latest versions of the selected files (and of the files below the selected folders) that are checked out to the current user.</summary>
     public class GetCheckinVersionsFromEntities : RequestBase<VersionsFromEntitiesResult>
     {
         readonly List<IEntity> m_entities; readonly bool m_hidden;
@@ -519,9 +519,18 @@ namespace Connectivity.Request.Document.Request.File
         protected override VersionsFromEntitiesResult Run()
         {
             var r = new VersionsFromEntitiesResult();
-            foreach (IEntity e in m_entities.Where(e => e.EntityClassId == "FILE"))
+            // A folder stands for the files below it, its subfolders included.
+            var files = new List<FileRec>();
+            foreach (IEntity e in m_entities)
             {
-                if (!Store.Files.TryGetValue(e.EntityMasterId, out FileRec f) || f.Deleted) { r.FilesLostFromSourceData = true; continue; }
+                if (e.EntityClassId == "FLDR" && Store.FindFolder(e.EntityIterationId) is FolderRec d)
+                    files.AddRange(new[] { d }.Concat(Store.DescendantFolders(d.Id)).SelectMany(c => Store.FilesInFolder(c.Id)));
+                else if (e.EntityClassId != "FILE") continue;
+                else if (!Store.Files.TryGetValue(e.EntityMasterId, out FileRec f) || f.Deleted) r.FilesLostFromSourceData = true;
+                else files.Add(f);
+            }
+            foreach (FileRec f in files.Distinct())
+            {
                 if (f.Latest.Hidden && !m_hidden) continue;
                 if (f.CheckedOut && f.CheckedOutUserId == Store.CurrentUser.Id) r.FileVersions.Add(Wrap.Version(f.Latest));
             }

@@ -196,7 +196,7 @@ namespace Connectivity.Services.Document
         public void MoveFile(File file, Folder sourceFolder, Folder destinationFolder) => Store.MoveFile(file.MasterId, destinationFolder.Id);
         /// <summary>Sharing puts a copy of the file's latest version into the destination folder.</summary>
         public void ShareFile(File file, Folder destinationFolder) => Store.CopyFile(Store.GetFile(file.MasterId).Latest.Id, destinationFolder.Id, file.Name);
-        /// <summary>Checks in a new version from a local file, with the given dependencies (their parents are replaced by the new version).</summary>
+        /// <summary>Checks in a new version from a local file, with the given dependencies (their parents are replaced by the new version); the file is left at the new version.</summary>
         public FileVersion CheckinFileWithDependencies(File file, string comment, bool keepCheckedOut, string fullPathFileName, FileVersion.Dependency[] fileVersionDependencies,
             string newName, BOMData bomData, bool copyBOMForward)
         {
@@ -209,7 +209,9 @@ namespace Connectivity.Services.Document
             else
                 foreach (var d in Store.ChildrenOf(old.Id)) Store.AddDependency(v.Id, d.ChildVersionId, d.Source, d.IsAttachment);
             if (bomData != null) bomData.SaveFor(v.Id); else if (copyBOMForward) BOMData.Of(old.Id)?.SaveFor(v.Id);
-            return Wrap.Version(v);
+            var fv = Wrap.Version(v);
+            file.FileVersion = fv;
+            return fv;
         }
         internal static void AddRelations(long versionId, long[] dependIds, string[] dependSources, long[] attachIds, string[] attachSources)
         {
