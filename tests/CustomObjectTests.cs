@@ -28,5 +28,19 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Contains(Shell.All(general), c => c is Label && c.Text == "P-2");
             });
         }
+
+        [Fact]
+        public void NewCustomObject_ExistingNameIsRefused()
+        {
+            long id = Store.NewId();
+            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            Store.AddCustomEntity(valves.Id, "V-1");
+            Shell.SignInAgain();
+            Shell.SelectNode(valves.PluralName);
+            Shell.Answer("AddCustomEntityForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.All(f).OfType<TextBox>().Single().Text = "v-1"; Shell.Accept(f); f.Close(); })));
+            Shell.AnswerMessage("OK");
+            Shell.Command("CustomEntity.New");
+            Assert.Single(Store.CustomEntities.Values, e => e.ClassId == valves.Id);
+        }
     }
 }

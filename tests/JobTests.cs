@@ -150,6 +150,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
             Shell.Command("Document.GetLatestVersion");
             Assert.Equal("v2", File.ReadAllText(Shell.LocalPath(folder, "part.txt")));
+            Assert.True(new FileInfo(Shell.LocalPath(folder, "part.txt")).IsReadOnly);
         }
 
         [Fact]

@@ -110,6 +110,35 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DeleteFolder_PartUsedFromOutsideStaysWithoutOverride()
+        {
+            FolderRec folder = Content("delused", "{0}/a.iam uses {0}/parts/b.ipt", "a.iam");
+            FolderRec parts = Store.AddFolder(folder.Id, "parts", false);
+            Shell.NewFile(parts, "b.ipt", "b");
+            Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
+            Shell.SelectFolder(Shell.PathOf(parts));
+            Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "OK"));
+            Shell.AnswerMessage("OK");
+            Shell.Command("Delete");
+            Assert.False(parts.Deleted);
+        }
+
+        [Fact]
+        public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefused()
+        {
+            FolderRec folder = Shell.NewFolder("restoretwin");
+            FolderRec old = Store.AddFolder(folder.Id, "twin", false);
+            Store.DeleteFolder(old.Id);
+            Store.AddFolder(folder.Id, "twin", false);
+            Shell.SelectNode("Trash Bin");
+            Shell.SelectEntries(old.Name);
+            Shell.AnswerMessage("OK");
+            Shell.Command("TrashBin.RestoreFolder");
+            Assert.True(old.Deleted);
+        }
+
+        [Fact]
         public void MigrateRefIds_MissingReferenceIdIsKeptOnTheServer()
         {
             FolderRec folder = Content("refids", "{0}/a.iam uses {0}/b.ipt", "a.iam", "b.ipt");

@@ -51,6 +51,9 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.Purge");
             Assert.Equal(new[] { "v2", "v3" }, Texts(a));
             Assert.Equal(new[] { "v2", "v3" }, Texts(b));
+            // The next version after a purge follows the highest number left.
+            Store.CheckOut(a.MasterId, System.Environment.MachineName, null);
+            Assert.Equal(4, Store.CheckIn(a.MasterId, Encoding.UTF8.GetBytes("v4"), "").VersionNumber);
         }
 
         [Fact]

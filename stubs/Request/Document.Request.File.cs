@@ -450,7 +450,7 @@ namespace Connectivity.Request.Document.Request.File
             bool isFolder = Directory.Exists(m_localPath) || string.IsNullOrEmpty(Path.GetExtension(m_localPath));
             string dir = isFolder ? m_localPath : Path.GetDirectoryName(m_localPath);
             Directory.CreateDirectory(dir);
-            Store.Download(m_fv.Id, dir, isFolder ? null : Path.GetFileName(m_localPath));
+            Store.DownloadForGet(m_fv.Id, dir, isFolder ? null : Path.GetFileName(m_localPath));
         }
     }
 

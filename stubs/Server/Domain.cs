@@ -486,7 +486,7 @@ namespace Connectivity.Services.Document
         public ArrayList GetChildDependencies(VConn connection, bool dependencies, bool attachments, File.Attributes attributes) => GetChildDependencies(dependencies, attachments, attributes);
         public ArrayList GetParentDependencies(VConn connection, bool dependencies, bool attachments, File.Attributes attributes) => GetParentDependencies(dependencies, attachments, attributes);
         public void DownloadFileVersion(string directory, global::Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider syncProvider) => ServerStore.Instance.DownloadTo(Rec.Id, directory);
-        public void DownloadFileVersion(string directory, string fileName, global::Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider syncProvider) => ServerStore.Instance.Download(Rec.Id, directory, fileName);
+        public void DownloadFileVersion(string directory, string fileName, global::Connectivity.Common.Vault.Interfaces.IMultiSiteSyncProvider syncProvider) => ServerStore.Instance.DownloadForGet(Rec.Id, directory, fileName);
         public ArrayList GetChildDependencies(File.Attributes attributes) => GetChildDependencies(true, true, attributes);
         public ArrayList GetChildDependencies(bool dependencies, bool attachments, File.Attributes attributes) =>
             Wrap.List(ServerStore.Instance.ChildrenOf(Rec.Id).Where(d => (d.IsAttachment ? attachments : dependencies) && Wrap.Passes(ServerStore.Instance.GetVersion(d.ChildVersionId), attributes)).Select(d => new Dependency(d)));

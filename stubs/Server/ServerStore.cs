@@ -16,6 +16,7 @@ namespace Stubs.Server
         public const int EntityNotFound = 1003;
         public const int DuplicateFileName = 1008;
         public const int DuplicateFolderName = 1011;
+        public const int DuplicateCustomEntityName = 1012;
         public const int FileCheckedOutByOther = 1013;
         public const int FolderNotEmpty = 1014;
         public const int FileNotCheckedOut = 1015;
@@ -300,6 +301,7 @@ namespace Stubs.Server
             var f = GetFolder(id);
             var parent = GetFolder(f.ParentId);
             if (parent.Deleted) RestoreFolder(parent.Id);
+            if (NameTakenInFolder(parent.Id, f.Name, f.Id)) throw Error(ErrorCodes.DuplicateFolderName, "A folder or file named " + f.Name + " already exists.");
             f.Deleted = false;
             if (withContents)
             {
@@ -344,7 +346,7 @@ namespace Stubs.Server
             var now = DateTime.Now;
             var v = new VersionRec
             {
-                Id = NewId(), MasterId = file.MasterId, VersionNumber = file.Versions.Count + 1, Name = name, Content = content ?? new byte[0],
+                Id = NewId(), MasterId = file.MasterId, VersionNumber = file.Versions.Count == 0 ? 1 : file.Versions.Max(x => x.VersionNumber) + 1, Name = name, Content = content ?? new byte[0],
                 Comment = comment ?? "", CreateUser = CurrentUser.Name, CreateDate = now, CheckInDate = now, ModDate = now, FileClass = cls, Hidden = hidden, LocalPath = localPath
             };
             if (file.Versions.Count > 0) foreach (var kv in file.Latest.Props) v.Props[kv.Key] = kv.Value;
@@ -404,6 +406,14 @@ namespace Stubs.Server
             string path = Path.Combine(directory, fileName ?? v.Name);
             if (System.IO.File.Exists(path)) System.IO.File.SetAttributes(path, FileAttributes.Normal);
             System.IO.File.WriteAllBytes(path, v.Content);
+            return path;
+        }
+        /// <summary>Downloads as a get does: the local copy is read-only unless the file is checked out to the user.</summary>
+        public string DownloadForGet(long versionId, string directory, string fileName = null)
+        {
+            string path = Download(versionId, directory, fileName);
+            FileRec f = FileOfVersion(versionId);
+            new FileInfo(path).IsReadOnly = !(f.CheckedOut && f.CheckedOutUserId == CurrentUser.Id);
             return path;
         }
         /// <summary>Writes a version's bytes to a local path that is either a folder or the full path of the file.</summary>
@@ -590,6 +600,8 @@ namespace Stubs.Server
         public CustomEntityRec AddCustomEntity(long classId, string name)
         {
             if (!EntityClasses.ContainsKey(classId)) throw Error(ErrorCodes.EntityNotFound, "Entity class " + classId + " not found.");
+            if (CustomEntities.Values.Any(c => c.ClassId == classId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                throw Error(ErrorCodes.DuplicateCustomEntityName, "An object named " + name + " already exists.");
             var e = new CustomEntityRec { Id = NewId(), ClassId = classId, Name = name, Number = name, CreateDate = DateTime.Now, CreateUser = CurrentUser.Name };
             CustomEntities[e.Id] = e; RaiseChanged("CustomEntity", e.Id); return e;
         }

@@ -36,10 +36,10 @@ namespace Connectivity.Services.Document
         public void MoveFolder(Folder childFolder, Folder newParentFolder) => Store.MoveFolder(childFolder.Id, newParentFolder.Id);
         public bool UpdateFolderUNCPath(Folder current, string uncPath) { Store.GetFolder(current.Id).UncPath = uncPath; Store.RaiseChanged("Folder", current.Id); return true; }
         public bool IsFactoryFolder(Folder folder) => false;
-        /// <summary>Deletes into the trash bin; refuses when a file below is checked out by another user.</summary>
+        /// <summary>Deletes into the trash bin; refuses when a delete restriction stands (a file below checked out by another user, used from outside, labeled).</summary>
         public void DeleteFolder(Folder current)
         {
-            var r = DeleteRestrictionsOf(current.Id).FirstOrDefault(x => !x.CanOverride);
+            var r = DeleteRestrictionsOf(current.Id).FirstOrDefault();
             if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, r.File + ": " + r.Info);
             Store.DeleteFolder(current.Id, true);
         }
