@@ -158,6 +158,27 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void GetPreviousVersion_TheVersionTickedLastIsTheOneFetched()
+        {
+            FolderRec folder = Shell.NewFolder("previouspick");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            foreach (string text in new[] { "two", "three" })
+            {
+                Store.CheckOut(file.MasterId, "elsewhere", null);
+                Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes(text), text);
+            }
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            Shell.Answer("GetPreviousVersionForm", f =>
+            {
+                // The user ticks version 1, then changes to version 2.
+                foreach (string pick in new[] { "1", "2" }) Shell.All(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(v => v.Text == pick).Checked = true;
+                Shell.Accept(f);
+            });
+            Shell.Command("Document.GetPreviousVersion");
+            Assert.Equal("two", File.ReadAllText(Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(Shell.PathOf(folder)), "part.txt")));
+        }
+
+        [Fact]
         public void MoveFolder_AskedTargetGetsTheFolder()
         {
             FolderRec folder = Shell.NewFolder("moving"), target = Shell.NewFolder("target");

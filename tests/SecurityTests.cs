@@ -18,7 +18,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("security");
             FileRec file = Shell.NewFile(folder, "part.txt", "x");
             // The file's override list (the server keeps it under the negated master id).
-            Store.SetAcl(-file.MasterId, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true, Read = true, Write = false, Delete = true } });
+            Store.SetAcl(-file.MasterId, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true, Read = true, Write = false, Delete = null } });
             Shell.Select(Store.FolderPath(folder.Id), "part.txt");
             string[] shown = null;
             Exception error = null;
@@ -43,8 +43,8 @@ namespace Connectivity.Explorer.Document.Tests
             });
             Shell.Command("Document.Properties");
             Assert.Null(error);
-            Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);
-            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read);
+            Assert.Equal(new[] { "Allow", "Deny", "" }, shown); // delete not set
+            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read == true && a.Write == null);
         }
     }
 }

@@ -301,7 +301,7 @@ namespace Connectivity.Common.Windows
         public object Customizer { get; }
     }
 
-    /// <summary>Lists the versions of a file; the versions ticked are handed back as download items (the plug-in's EnhancedHierarchyItem).</summary>
+    /// <summary>Lists the versions of a file; the one version ticked (ticking one unticks the others) is handed back as a download item (the plug-in's EnhancedHierarchyItem).</summary>
     public class GetPreviousVersionForm : Form
     {
         private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, CheckBoxes = true, FullRowSelect = true };
@@ -320,6 +320,7 @@ namespace Connectivity.Common.Windows
                     if (ServerStore.Instance.Files.TryGetValue(file.MasterId, out FileRec rec))
                         foreach (VersionRec v in Enumerable.Reverse(rec.Versions))
                             m_list.Items.Add(new ListViewItem(new[] { v.VersionNumber.ToString(), v.Name, v.CheckInDate.ToString("g"), v.Comment ?? string.Empty }) { Tag = v.Id, Checked = v.Id == file.Id });
+            m_list.ItemChecked += (s, e) => { if (e.Item.Checked) foreach (ListViewItem other in m_list.CheckedItems.Cast<ListViewItem>().Where(i => i != e.Item).ToList()) other.Checked = false; };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(6) };
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(80, 26) };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(80, 26) };
@@ -328,7 +329,7 @@ namespace Connectivity.Common.Windows
             Controls.Add(m_list); Controls.Add(buttons);
         }
 
-        /// <summary>The ticked versions as download items (the plug-in's EnhancedHierarchyItem(string virtualPath, FileVersion)), each to its place in the working folder.</summary>
+        /// <summary>The ticked version as a download item (the plug-in's EnhancedHierarchyItem(string virtualPath, FileVersion)), each to its place in the working folder.</summary>
         public ArrayList SelectedFiles
         {
             get

@@ -86,14 +86,17 @@ namespace Connectivity.Request.Foundation.Currency
         internal static Ace FromRec(AceRec r) => new Ace
         {
             GroupUserId = r.UserGroupId,
-            AccessPermissions = new List<AccessPermission> { new AccessPermission(1, r.Read), new AccessPermission(2, r.Write), new AccessPermission(3, r.Delete) }
+            AccessPermissions = new[] { r.Read, r.Write, r.Delete }.Select((v, i) => v == null ? null : new AccessPermission(i + 1, v.Value)).Where(p => p != null).ToList()
         };
+
+        /// <summary>The right's value; null when the entry does not set it.</summary>
+        bool? Value(long permissionId) => AccessPermissions.FirstOrDefault(p => p.Id == permissionId)?.Value;
 
         internal AceRec ToRec() => new AceRec
         {
             UserGroupId = GroupUserId,
             IsGroup = ServerStore.Instance.Groups.ContainsKey(GroupUserId),
-            Read = Has(1), Write = Has(2), Delete = Has(3)
+            Read = Value(1), Write = Value(2), Delete = Value(3)
         };
     }
 

@@ -550,7 +550,7 @@ namespace Connectivity.Services.Document
         public Acl[] GetACLsByEntityIds(long[] entityIds) => entityIds.Select(id => new Acl(id, Store.GetAcl(id))).ToArray();
         /// <summary>An ACL that leaves nobody with rights is refused.</summary>
         public Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric[] GetACLUpdateRestrictions(long entityId, Acl acl) =>
-            acl != null && acl.Entries.Count > 0 && !acl.Entries.Any(e => e.Read)
+            acl != null && acl.Entries.Count > 0 && !acl.Entries.Any(e => e.Read == true)
                 ? new[] { new Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric(entityId, ErrorCodes.NoPermission, "Nobody would have access.") }
                 : new Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric[0];
     }
