@@ -36,10 +36,10 @@ namespace Connectivity.Services.Document
         public void MoveFolder(Folder childFolder, Folder newParentFolder) => Store.MoveFolder(childFolder.Id, newParentFolder.Id);
         public bool UpdateFolderUNCPath(Folder current, string uncPath) { Store.GetFolder(current.Id).UncPath = uncPath; Store.RaiseChanged("Folder", current.Id); return true; }
         public bool IsFactoryFolder(Folder folder) => false;
-        /// <summary>Deletes into the trash bin; refuses when a file below is checked out by another user.</summary>
+        /// <summary>Deletes into the trash bin; refuses when a delete restriction stands (a file below checked out by another user, used from outside, labeled).</summary>
         public void DeleteFolder(Folder current)
         {
-            var r = DeleteRestrictionsOf(current.Id).FirstOrDefault(x => !x.CanOverride);
+            var r = DeleteRestrictionsOf(current.Id).FirstOrDefault();
             if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, r.File + ": " + r.Info);
             Store.DeleteFolder(current.Id, true);
         }
@@ -196,7 +196,7 @@ namespace Connectivity.Services.Document
         public void MoveFile(File file, Folder sourceFolder, Folder destinationFolder) => Store.MoveFile(file.MasterId, destinationFolder.Id);
         /// <summary>Sharing puts a copy of the file's latest version into the destination folder.</summary>
         public void ShareFile(File file, Folder destinationFolder) => Store.CopyFile(Store.GetFile(file.MasterId).Latest.Id, destinationFolder.Id, file.Name);
-        /// <summary>Checks in a new version from a local file, with the given dependencies (their parents are replaced by the new version).</summary>
+        /// <summary>Checks in a new version from a local file, with the given dependencies (their parents are replaced by the new version); the file is left at the new version.</summary>
         public FileVersion CheckinFileWithDependencies(File file, string comment, bool keepCheckedOut, string fullPathFileName, FileVersion.Dependency[] fileVersionDependencies,
             string newName, BOMData bomData, bool copyBOMForward)
         {
@@ -209,7 +209,9 @@ namespace Connectivity.Services.Document
             else
                 foreach (var d in Store.ChildrenOf(old.Id)) Store.AddDependency(v.Id, d.ChildVersionId, d.Source, d.IsAttachment);
             if (bomData != null) bomData.SaveFor(v.Id); else if (copyBOMForward) BOMData.Of(old.Id)?.SaveFor(v.Id);
-            return Wrap.Version(v);
+            var fv = Wrap.Version(v);
+            file.FileVersion = fv;
+            return fv;
         }
         internal static void AddRelations(long versionId, long[] dependIds, string[] dependSources, long[] attachIds, string[] attachSources)
         {
@@ -548,7 +550,7 @@ namespace Connectivity.Services.Document
         public Acl[] GetACLsByEntityIds(long[] entityIds) => entityIds.Select(id => new Acl(id, Store.GetAcl(id))).ToArray();
         /// <summary>An ACL that leaves nobody with rights is refused.</summary>
         public Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric[] GetACLUpdateRestrictions(long entityId, Acl acl) =>
-            acl != null && acl.Entries.Count > 0 && !acl.Entries.Any(e => e.Read)
+            acl != null && acl.Entries.Count > 0 && !acl.Entries.Any(e => e.Read == true)
                 ? new[] { new Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric(entityId, ErrorCodes.NoPermission, "Nobody would have access.") }
                 : new Connectivity.Proxies.Security.SecurityServiceProxy.SecRestric[0];
     }
