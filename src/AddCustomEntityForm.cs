@@ -26,9 +26,9 @@ namespace Connectivity.Explorer.Document
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(380, 110);
 
-            Label nameLabel = new Label { Text = Resource.newCustomEntityCaption, Location = new Point(12, 14), AutoSize = true };
+            Label nameLabel = new Label { Text = Resource.IDS_GENERALTEB_PROPERTY_NAME, Location = new Point(12, 14), AutoSize = true };
             m_nameTextBox = new TextBox { Location = new Point(12, 36), Size = new Size(356, 22) };
-            Button ok = new Button { Text = Resource.Ok, Location = new Point(212, 72), DialogResult = DialogResult.OK };
+            Button ok = new Button { Text = Resource.Ok, Location = new Point(212, 72) };
             Button cancel = new Button { Text = Resource.cancelButton, Location = new Point(293, 72), DialogResult = DialogResult.Cancel };
             ok.Click += OnOk;
 
@@ -43,18 +43,16 @@ namespace Connectivity.Explorer.Document
             if (name.Length == 0)
             {
                 MessageBox.Show(this, Resource.addCustomEntityInvalidName, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                DialogResult = DialogResult.None;
                 return;
             }
             try
             {
-                if (m_viewModel.CreateCustomEntity(name) == null)
-                    DialogResult = DialogResult.None;
+                if (m_viewModel.CreateCustomEntity(name) != null)
+                    DialogResult = DialogResult.OK;
             }
             catch (Exception ex)
             {
                 Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(ex, null);
-                DialogResult = DialogResult.None;
             }
         }
     }

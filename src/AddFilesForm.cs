@@ -522,7 +522,8 @@ namespace Connectivity.Explorer.Document
         private void ShowRestrictions(ArrayList restrictions)
         {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
-            text.AppendLine(restrictions.Count == 1 ? Resource.addFilesRestrictionInfo : Resource.addFilesRestrictionInfoPlural);
+            RestrictionsDialog.IRestrictionReasonPair first = restrictions[0] as RestrictionsDialog.IRestrictionReasonPair;
+            text.AppendLine(restrictions.Count == 1 ? string.Format(Resource.addFilesRestrictionInfo, first != null ? first.Restriction : restrictions[0]) : Resource.addFilesRestrictionInfoPlural);
             text.AppendLine();
             foreach (object entry in restrictions)
             {

@@ -277,7 +277,19 @@ namespace Connectivity.Explorer.Document
 
 		private ArrayList LockPreCheck(ExplorerCommandContext context)
 		{
-			return null; 
+			// Master ids of the selected files (a version stands for its file) that are not locked yet.
+			ArrayList masteridArray = new ArrayList();
+			if (context.CurrentSelectionSet == null || context.CurrentSelectionSet == context.NavSelectionSet)
+				return masteridArray;
+			foreach (object obj in context.CurrentSelectionSet.Objects)
+			{
+				FILES.File file = obj as FILES.File;
+				if (file == null && obj is FILES.FileVersion)
+					file = ((FILES.FileVersion)obj).File;
+				if (file != null && !file.Locked && !masteridArray.Contains(file.MasterId))
+					masteridArray.Add(file.MasterId);
+			}
+			return masteridArray;
 		}
 
 

@@ -34,9 +34,9 @@ namespace Connectivity.Explorer.Document
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(380, 110);
 
-            Label nameLabel = new Label { Text = Resource.newCustomEntityCaption, Location = new Point(12, 14), AutoSize = true };
+            Label nameLabel = new Label { Text = Resource.IDS_GENERALTEB_PROPERTY_NAME, Location = new Point(12, 14), AutoSize = true };
             m_nameTextBox = new TextBox { Location = new Point(12, 36), Size = new Size(356, 22), Text = item.CustomEntity.Name };
-            Button ok = new Button { Text = Resource.Ok, Location = new Point(212, 72), DialogResult = DialogResult.OK };
+            Button ok = new Button { Text = Resource.Ok, Location = new Point(212, 72) };
             Button cancel = new Button { Text = Resource.cancelButton, Location = new Point(293, 72), DialogResult = DialogResult.Cancel };
             ok.Click += OnOk;
 
@@ -57,15 +57,17 @@ namespace Connectivity.Explorer.Document
             if (name.Length == 0)
             {
                 MessageBox.Show(this, Resource.addCustomEntityInvalidName, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                DialogResult = DialogResult.None;
                 return;
             }
             if (name == m_item.CustomEntity.Name)
+            {
+                DialogResult = DialogResult.OK;
                 return;
+            }
 
             try
             {
-                PropertyDefinition nameDefinition = new PropertyDefinition(0, "Name", "Name", Resource.newCustomEntityCaption, PropertyDefinition.EDataType.String);
+                PropertyDefinition nameDefinition = new PropertyDefinition(0, "Name", "Name", Resource.IDS_GENERALTEB_PROPERTY_NAME, PropertyDefinition.EDataType.String);
                 UpdateCustomEntityProperties request = new UpdateCustomEntityProperties(ConnectionManager.Instance.Connection, m_item.CustomEntity,
                     new Dictionary<PropertyDefinition, object> { { nameDefinition, name } });
                 RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
@@ -81,11 +83,11 @@ namespace Connectivity.Explorer.Document
                 List<CustomEntity> refreshed = RequestWrapper.FindCustomEntitiesByPersistableIds(new List<string> { m_item.CustomEntity.PersistableId });
                 if (refreshed != null && refreshed.Count > 0 && refreshed[0] != null)
                     NewEntity = refreshed[0];
+                DialogResult = DialogResult.OK;
             }
             catch (Exception ex)
             {
                 Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(ex, null);
-                DialogResult = DialogResult.None;
             }
         }
     }

@@ -102,7 +102,13 @@ namespace Connectivity.Explorer.Document.Tests
             // The host builds the class's node at sign-in.
             Shell.SignInAgain();
             Shell.SelectNode(kind + "s");
-            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Shell.Accept(f); });
+            // An empty name is warned about and the dialog stays open for the next try.
+            Shell.Answer("AddCustomEntityForm", f => f.BeginInvoke((MethodInvoker)(() => Shell.Accept(f))));
+            Shell.Answer("*MessageBox*", m =>
+            {
+                Shell.Click(m, "OK");
+                Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M10"; Shell.Accept(f); });
+            });
             Shell.Command("CustomEntity.New");
             Assert.Contains(Store.CustomEntities.Values, c => c.Name == "M10" && c.ClassId == bolt.ClassId);
             Shell.ClickRow("M6");

@@ -88,6 +88,16 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.False(a.Locked || b.Locked);
         }
 
+        [Fact]
+        public void Lock_SelectedFilesAreLocked()
+        {
+            FolderRec folder = Shell.NewFolder("lock");
+            FileRec a = Shell.NewFile(folder, "a.txt", "x"), b = Shell.NewFile(folder, "b.txt", "y");
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
+            Shell.Command("Document.FileLock");
+            Assert.True(a.Locked && b.Locked);
+        }
+
         /// <summary>Copy design needs its own application installed beside the explorer: without it the command stays greyed.</summary>
         [Fact]
         public void CopyDesign_StaysGreyedWithoutTheInstalledCopyDesignApplication()
