@@ -244,11 +244,17 @@ namespace Connectivity.Explorer.Document
 
         /// <summary>
         /// The local path that mirrors the vault path below virtualRoot under localRoot; a vault
-        /// path outside virtualRoot keeps its whole relative form.
+        /// path outside virtualRoot goes to its place in the working folder.
         /// </summary>
         public static string LocalPathFromVirtualPathRequestWrapper(string virtualPath, string virtualRoot, string localRoot)
         {
-            string relative = RelativeTo(virtualPath, virtualRoot).TrimStart('$');
+            string relative = RelativeTo(virtualPath, virtualRoot);
+            int cut = relative.LastIndexOf('/');
+            if (!string.IsNullOrEmpty(virtualRoot) && relative.StartsWith("$/") && cut > 0)
+            {
+                return Path.Combine(Connectivity.Application.VaultBase.VaultExplorerAppBase.Instance.CurrentWorkingFolder.Retrieve(relative.Substring(0, cut)), relative.Substring(cut + 1));
+            }
+            relative = relative.TrimStart('$');
             string[] parts = relative.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
             string result = localRoot ?? string.Empty;
             foreach (string part in parts)

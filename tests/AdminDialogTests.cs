@@ -110,6 +110,23 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminJobQueueCount_OutOfRangeIsNotSavedInRangeIs()
+        {
+            int before = JobQueueOptionsCache.Instance.JobQueueMaximumDisplay, afterBadOk = 0;
+            Shell.Answer("JobQueueCountDialog", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_maxCount", "250");
+                Shell.Click(f, "m_okButton");
+                afterBadOk = JobQueueOptionsCache.Instance.JobQueueMaximumDisplay;
+                Shell.Enter(f, "m_maxCount", "2500");
+                Shell.Click(f, "m_okButton");
+            })));
+            DialogTests.Define("JobQueueOptionsControl", "m_configButton");
+            Assert.Equal(before, afterBadOk);
+            Assert.Equal(2500, JobQueueOptionsCache.Instance.JobQueueMaximumDisplay);
+        }
+
+        [Fact]
         public void AdminFileNaming_EditedSchemeIsSaved()
         {
             var files = Connectivity.Services.Document.Files.Instance;

@@ -146,10 +146,15 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec file = Shell.NewFile(folder, "part.txt", "v1");
             Store.CheckOut(file.MasterId, "elsewhere", null);
             Store.CheckIn(file.MasterId, Encoding.UTF8.GetBytes("v2"), "second");
+            // A child in another folder lands at its own working-folder place.
+            FolderRec other = Shell.NewFolder("getlatest-child");
+            Store.AddDependency(file.Latest.Id, Shell.NewFile(other, "child.txt", "c").Latest.Id, null, false);
             Shell.Select(Shell.PathOf(folder), "part.txt");
-            Shell.Answer("GetLatestVersionForm", f => Shell.Click(f, "m_okButton"));
+            Shell.Answer("GetLatestVersionForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_settingsButton"); Shell.Click(f, "m_okButton"); })));
+            Shell.Answer("RelationshipSettingsForm", f => { ((RelationshipSettingsForm)f).Relations = Connectivity.Services.Document.FileVersion.DependencyRelationEnum.Dependency; Shell.Click(f, "m_okButton"); });
             Shell.Command("Document.GetLatestVersion");
             Assert.Equal("v2", File.ReadAllText(Shell.LocalPath(folder, "part.txt")));
+            Assert.Equal("c", File.ReadAllText(Shell.LocalPath(other, "child.txt")));
         }
 
         [Fact]

@@ -47,7 +47,9 @@ namespace Connectivity.Explorer.Document.Admin.Dialogs
         private void m_okButton_Click(object sender, System.EventArgs e)
         {
             // The OK button carries DialogResult.OK. Resetting it to None keeps the dialog open
-            // while the error provider holds a message.
+            // while the error provider holds a message. The value is checked here as well, since
+            // the click may come before the editor's Validating.
+            m_maxCount_Validating(m_maxCount, new System.ComponentModel.CancelEventArgs());
             if (m_errorProvider.GetError(m_maxCount).Length > 0)
             {
                 DialogResult = DialogResult.None;
