@@ -933,6 +933,17 @@ namespace Connectivity.Explorer.Document
                     }
                 }
             }
+            // The kept nodes' children are pointed at the node kept for each child file as well.
+            foreach (PluginOperationNode node in checkedOutFiles.Values)
+            {
+                for (int i = 0; i < node.ChildDependencies.Count; i++)
+                {
+                    PluginVersionDependency dep = node.ChildDependencies[i];
+                    PluginOperationNode kept;
+                    if (checkedOutFiles.TryGetValue(dep.OperationNode.FileVersion.File, out kept) && kept != dep.OperationNode)
+                        node.ChildDependencies[i] = new PluginVersionDependency(kept, dep.ManualAdd, dep.LinkType, dep.RefId, dep.PathChanged, dep.ChildPath);
+                }
+            }
         }
 
         #endregion

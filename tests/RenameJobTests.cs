@@ -34,5 +34,27 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("bolt" + folder.Id + ".ipt", Store.GetFile(child.MasterId).Name);
             Assert.Equal(Store.GetFile(child.MasterId).Latest.Id, Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Single().ChildVersionId);
         }
+
+        [Fact]
+        public void RenameWizard_TwoRenamedChildrenOfOneParentAreBothUsedByItsNewVersion()
+        {
+            FolderRec folder = Shell.NewFolder("renametwo");
+            FileRec parent = Shell.NewFile(folder, "asm.iam", "a"), one = Shell.NewFile(folder, "p1.ipt", "1"), two = Shell.NewFile(folder, "p2.ipt", "2");
+            Store.AddDependency(parent.Latest.Id, one.Latest.Id, "ref1", false);
+            Store.AddDependency(parent.Latest.Id, two.Latest.Id, "ref2", false);
+            Shell.Select(Store.FolderPath(folder.Id), "p1.ipt", "p2.ipt");
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                Shell.Click(w, "Next >");
+                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "n1-" + folder.Id);
+                Shell.TypeInCell(Shell.GridOf(w), 1, "NewName", "n2-" + folder.Id);
+                Shell.Click(w, "Next >");
+                Shell.Click(w, Resource.renameOKButtonLabel);
+            })));
+            Shell.Command("Document.Rename");
+            var used = Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Select(d => d.ChildVersionId).OrderBy(i => i);
+            Assert.Equal(new[] { Store.GetFile(one.MasterId).Latest.Id, Store.GetFile(two.MasterId).Latest.Id }.OrderBy(i => i), used);
+        }
     }
 }
