@@ -120,7 +120,7 @@ namespace Connectivity.Explorer.Document
         public ExplorerSelectionSet SelectionSet
         {
             // Valid only once CreateTabPages has selected an active page.
-            get { return ActiveTabControl.SelectionSet; }
+            get { return ActiveTabControl?.SelectionSet; }
         }
 
         public Connectivity.Explorer.Framework.ISelectionProvider SelectionProvider
@@ -425,7 +425,16 @@ namespace Connectivity.Explorer.Document
             // Each tab is activated at most once per entity.
             if (IsPopulated(m_activePageDesc) == false)
             {
-                ActiveTabControl.Activate(m_selectedCustomEntity);
+                // The custom object's properties pages (not explorer controls) get its view model.
+                if (ActiveTabControl != null)
+                    ActiveTabControl.Activate(m_selectedCustomEntity);
+                else if (m_selectedCustomEntity != null)
+                {
+                    var provider = new CustomEntityObjectTypePropertyProvider(FoundationRequestWrapper.GetEntityClass(m_selectedCustomEntity.CustomEntity.EntityClassId), typeof(CustomEntityExplorerObject));
+                    var viewModel = new Connectivity.Explorer.Document.ViewModel.CustomEntityProperties(m_selectedCustomEntity, provider);
+                    (m_tabDescriptionToControlMap[m_activePageDesc] as CustomEntityGeneralTabControl)?.InitializeControl(viewModel);
+                    (m_tabDescriptionToControlMap[m_activePageDesc] as CustomEntitySecurityControl)?.InitializeControl(viewModel);
+                }
                 m_controlPopulated[m_activePageDesc] = true;
             }
 
@@ -456,10 +465,10 @@ namespace Connectivity.Explorer.Document
                 m_controlPopulated[item] = false;
             }
 
-            // Every tab control must implement IExplorerControl, or this cast throws.
-            foreach (IExplorerControl item in m_tabDescriptionToControlMap.Values)
+            // Pages that are explorer controls are deactivated; properties pages have nothing to drop.
+            foreach (TabPageControl item in m_tabDescriptionToControlMap.Values)
             {
-                item.Deactivate();
+                (item as IExplorerControl)?.Deactivate();
             }
         }
 

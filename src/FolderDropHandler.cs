@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Connectivity.Explorer.Framework;
 using Connectivity.Services.Document;
-using File = Connectivity.Services.Document.File;
+using Connectivity.Request.Foundation.Currency;
 
 namespace Connectivity.Explorer.Document
 {
     /// <summary>
     /// Drop target for a vault folder. Windows files and folders dropped on it are added to the
-    /// vault under it through the add-files dialog; vault files and folders dragged onto it are
-    /// moved into it.
+    /// vault under it through the add-files dialog; vault folders, files and links dragged onto it
+    /// are moved into it, other entities (and any with the link effect) are linked into it.
     /// </summary>
     public class FolderDropHandler : IExplorerDropHandler
     {
@@ -52,12 +52,25 @@ namespace Connectivity.Explorer.Document
             }
 
             VaultDataFormat format = data.GetData("VaultDataFormat") as VaultDataFormat;
-            if (format != null && format.Selections != null && CanMoveAll(format.Selections))
+            if (format == null || format.Selections == null || format.Selections.Count == 0)
+                return DragDropEffects.None;
+
+            // Folders, files and links move; any entity links. A folder never goes into itself or below itself.
+            allAvailableEffects = DragDropEffects.Move | DragDropEffects.Link;
+            foreach (object selection in format.Selections)
             {
-                allAvailableEffects = DragDropEffects.Move;
-                return DragDropEffects.Move;
+                IEntity entity = EntityOf(selection);
+                DocFolder folder = selection as DocFolder;
+                if (entity == null)
+                    allAvailableEffects &= ~DragDropEffects.Link;
+                if ((entity == null || entity.LinkInfo == null) && folder == null && !(selection is FileExplorerObject))
+                    allAvailableEffects &= ~DragDropEffects.Move;
+                if (folder != null && folder.Folder != null && (TargetFolder.FullName + "/").StartsWith(folder.Folder.FullName + "/", StringComparison.OrdinalIgnoreCase))
+                    allAvailableEffects = DragDropEffects.None;
             }
-            return DragDropEffects.None;
+            if ((allAvailableEffects & DragDropEffects.Move) == DragDropEffects.Move && (Control.ModifierKeys & Keys.Alt) != Keys.Alt)
+                return DragDropEffects.Move;
+            return allAvailableEffects & DragDropEffects.Link;
         }
 
         public bool OnDrop(IDataObject data, DragDropEffects dropEffect)
@@ -66,6 +79,10 @@ namespace Connectivity.Explorer.Document
             return OnDrop(data, dropEffect, null, ref showMenu);
         }
 
+        /// <summary>
+        /// Local files go to the add dialog; a move goes to MoveObjectsCommand and a link to
+        /// CreateLinkCommand.
+        /// </summary>
         public bool OnDrop(IDataObject data, DragDropEffects dropEffect, ExplorerSelectionContainer container, ref bool showmenu)
         {
             showmenu = false;
@@ -73,88 +90,52 @@ namespace Connectivity.Explorer.Document
             if (CanDrop(data, out allowed) == DragDropEffects.None)
                 return false;
 
-            ExplorerCommandContext context = new ExplorerCommandContext(false);
-
             string[] localPaths = data.GetData(DataFormats.FileDrop) as string[];
             if (localPaths != null && localPaths.Length > 0)
             {
+                ExplorerCommandContext context = new ExplorerCommandContext(false);
                 new DropFilesAndFoldersCommand(m_targetFolder, localPaths).OnExecute(context);
-            }
-            else
-            {
-                VaultDataFormat format = data.GetData("VaultDataFormat") as VaultDataFormat;
-                MoveIntoTarget(format.Selections, context);
+                ExplorerApp.Instance.OnDataChange(context.ChangeList);
+                return true;
             }
 
-            ExplorerApp.Instance.OnDataChange(context.ChangeList);
+            IList selections = ((VaultDataFormat)data.GetData("VaultDataFormat")).Selections;
+            if ((dropEffect & allowed & DragDropEffects.Move) == DragDropEffects.Move)
+            {
+                List<DocFolder> folders = new List<DocFolder>();
+                List<FileExplorerObject> files = new List<FileExplorerObject>();
+                List<IEntity> links = new List<IEntity>();
+                foreach (object selection in selections)
+                {
+                    IEntity entity = EntityOf(selection);
+                    if (entity != null && entity.LinkInfo != null)
+                        links.Add(entity);
+                    else if (selection is DocFolder)
+                        folders.Add((DocFolder)selection);
+                    else
+                        files.Add((FileExplorerObject)selection);
+                }
+                new MoveObjectsCommand(TargetFolder, folders, files, links, false).Execute();
+            }
+            else if ((allowed & DragDropEffects.Link) == DragDropEffects.Link)
+            {
+                List<IEntity> entities = new List<IEntity>();
+                foreach (object selection in selections)
+                    entities.Add(EntityOf(selection));
+                new CreateLinkCommand(TargetFolder, entities).Execute();
+            }
             return true;
         }
 
         #endregion IExplorerDropHandler Members
 
-        /// <summary>
-        /// Only files and folders move, and a folder never into itself or below itself.
-        /// </summary>
-        private bool CanMoveAll(IList selections)
+        private static IEntity EntityOf(object selection)
         {
-            if (selections.Count == 0)
-                return false;
-            foreach (object selection in selections)
-            {
-                FileExplorerObject file = selection as FileExplorerObject;
-                if (file != null)
-                {
-                    if (file.File.Cloaked || file.File.CheckedOut)
-                        return false;
-                    continue;
-                }
-                DocFolder folder = selection as DocFolder;
-                if (folder == null || folder.Folder == null)
-                    return false;
-                string source = folder.Folder.FullName + "/";
-                if (folder.Folder.Id == TargetFolder.Id || (TargetFolder.FullName + "/").StartsWith(source, StringComparison.OrdinalIgnoreCase))
-                    return false;
-            }
-            return true;
-        }
-
-        private void MoveIntoTarget(IList selections, ExplorerCommandContext context)
-        {
-            List<File> files = new List<File>();
-            foreach (object selection in selections)
-            {
-                FileExplorerObject fileObject = selection as FileExplorerObject;
-                if (fileObject != null)
-                {
-                    files.Add(fileObject.File);
-                    continue;
-                }
-
-                DocFolder folder = selection as DocFolder;
-                if (folder != null)
-                {
-                    Folder parent = RequestWrapper.GetParentFolderRequestWrapper(folder.Folder);
-                    RequestWrapper.MoveFolderRequestWrapper(folder.Folder, TargetFolder);
-                    if (parent != null)
-                        context.ChangeList.OnRemoval(folder, new DocFolder(parent));
-                    context.ChangeList.OnAddition(folder, m_targetFolder);
-                }
-            }
-
-            if (files.Count == 0)
-                return;
-
-            // A file is moved out of the first folder it sits in.
-            List<List<Folder>> parents = RequestWrapper.GetParentFoldersByFilesRequestWrapper(files);
-            for (int i = 0; i < files.Count; i++)
-            {
-                Folder source = (parents != null && i < parents.Count && parents[i].Count > 0) ? parents[i][0] : null;
-                if (source == null || source.Id == TargetFolder.Id)
-                    continue;
-                RequestWrapper.MoveFileRequestWrapper(files[i], source, TargetFolder);
-                context.ChangeList.OnRemoval(new FileExplorerObject(files[i]), new DocFolder(source));
-                context.ChangeList.OnAddition(new FileExplorerObject(files[i]), m_targetFolder);
-            }
+            DocFolder folder = selection as DocFolder;
+            if (folder != null)
+                return folder.Folder;
+            IExplorerObject obj = selection as IExplorerObject;
+            return obj == null ? null : obj.ContainedObject as IEntity;
         }
     }
 }

@@ -71,8 +71,13 @@ namespace Connectivity.Explorer.Document
             TabManager.AddPage(typeof(IFolderProperty), new TabPageDescription("Folder.Security", typeof(FolderSecurityControl)));
             TabManager.AddPage(typeof(ICustomEntityProperty), new TabPageDescription("CustomEntity.General", typeof(CustomEntityGeneralTabControl)));
             TabManager.AddPage(typeof(ICustomEntityProperty), new TabPageDescription("CustomEntity.Security", typeof(CustomEntitySecurityControl)));
+            // The folder and custom-object preview panes ask for their pages by the entity type.
+            TabManager.AddPage(typeof(Connectivity.Services.Document.Folder), new TabPageDescription("Folder.Security", typeof(FolderSecurityControl)));
+            TabManager.AddPage(typeof(Connectivity.Services.Document.CustomEntity), new TabPageDescription("CustomEntity.General", typeof(CustomEntityGeneralTabControl)));
+            TabManager.AddPage(typeof(Connectivity.Services.Document.CustomEntity), new TabPageDescription("CustomEntity.Security", typeof(CustomEntitySecurityControl)));
             TabManager.AddHost(new TabHost<Connectivity.Services.Document.File>(FILE_TAB_HOST_NAME));
             TabManager.AddHost(new TabHost<Connectivity.Services.Document.Folder>(FOLDER_TAB_HOST_NAME));
+            TabManager.AddHost(new TabHost<Connectivity.Services.Document.CustomEntity>("Custom Entity"));
         }
 
         #endregion

@@ -97,6 +97,7 @@ namespace Connectivity.Explorer.Document.Tests
             IExplorerObject targetFolder = null;
             Shell.Run(() => targetFolder = TreeSelected);
             Shell.Select(Shell.PathOf(source), "moved.txt");
+            Shell.AnswerMessage("OK");
             Shell.Run(() =>
             {
                 VaultDataFormat dragged = new VaultDataFormat(TreeSelected, Form.ListSelection.Objects, Form.ViewControl, false);
@@ -104,6 +105,21 @@ namespace Connectivity.Explorer.Document.Tests
             });
             Assert.Empty(Store.FilesInFolder(source.Id));
             Assert.Equal(file.MasterId, Assert.Single(Store.FilesInFolder(target.Id)).MasterId);
+        }
+
+        [Fact]
+        public void DragCustomObjectOntoFolder_ItIsLinkedThere()
+        {
+            FolderRec target = Shell.NewFolder("linkto");
+            CustomEntityRec pump = Store.AddCustomEntity(Store.AddEntityClass("Pump-" + target.Id, "Pump", "Pumps").Id, "P-7");
+            Shell.SelectFolder(Shell.PathOf(target));
+            Shell.Run(() =>
+            {
+                IExplorerObject dragged = new CustomEntityExplorerObject(Connectivity.Services.Document.Wrap.CustomEntity(pump));
+                DataObject data = new DataObject("VaultDataFormat", new VaultDataFormat(dragged, new System.Collections.ArrayList { dragged }, null, false));
+                Assert.True(Form.Drop(TreeSelected, data, DragDropEffects.Move | DragDropEffects.Link, false));
+            });
+            Assert.Contains(Store.LinksFrom(target.Id), l => l.ToId == pump.Id);
         }
     }
 }

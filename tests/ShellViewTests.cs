@@ -13,6 +13,20 @@ namespace Connectivity.Explorer.Document.Tests
         static TabPage Tab(string text) => Shell.All(Shell.Form).OfType<TabControl>().SelectMany(t => t.TabPages.Cast<TabPage>()).FirstOrDefault(t => t.Text == text);
 
         [Fact]
+        public void FolderPreview_TheFolderTabShowsItsSecurityPage()
+        {
+            FolderRec folder = Shell.NewFolder("preview");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Run(() =>
+            {
+                TabPage preview = Tab(folder.Name);
+                Assert.NotNull(preview);
+                ((TabControl)preview.Parent).SelectedTab = preview;
+                Assert.Contains(Shell.All(preview), c => c is FolderSecurityControl && Shell.All(c).Any(g => g.Text == "Administrators" || g is DataGridView));
+            });
+        }
+
+        [Fact]
         public void TrashBin_ClickedRowOfItsGridIsRestored()
         {
             FolderRec folder = Shell.NewFolder("trashgrid");

@@ -220,7 +220,11 @@ namespace Connectivity.Explorer.Document.Controls
             // the next folder repopulates it.
             if( !IsPopulated( m_activePageDesc ) )
             {
-                ActiveExplorerControl.Activate( m_activeFolder );
+                // A folder properties page (not an explorer control) gets the folder's view model.
+                if( ActiveExplorerControl != null )
+                    ActiveExplorerControl.Activate( m_activeFolder );
+                else if( m_activeFolder != null && m_tabDescriptionToControlMap[m_activePageDesc] is FolderSecurityControl )
+                    ( (FolderSecurityControl)m_tabDescriptionToControlMap[m_activePageDesc] ).InitializeControl( new ViewModel.FolderProperties( m_activeFolder.Folder ) );
                 m_controlPopulated[m_activePageDesc] = true;
             }
         }
@@ -393,10 +397,10 @@ namespace Connectivity.Explorer.Document.Controls
                 m_controlPopulated[description] = false;
             }
 
-            // Every tab control must implement IExplorerControl, since the loop casts each one.
-            foreach( IExplorerControl control in m_tabDescriptionToControlMap.Values )
+            // Pages that are explorer controls are deactivated; properties pages have nothing to drop.
+            foreach( TabPageControl control in m_tabDescriptionToControlMap.Values )
             {
-                control.Deactivate();
+                ( control as IExplorerControl )?.Deactivate();
             }
         }
 

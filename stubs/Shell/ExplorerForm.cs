@@ -451,6 +451,9 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
+            // The views shown for the previous selection are deactivated first, as the host does.
+            foreach (TabPage shown in m_tabs.TabPages)
+                foreach (IExplorerControl view in shown.Controls.OfType<IExplorerControl>()) { try { view.Deactivate(); } catch (Exception) { } }
             m_tabs.TabPages.Clear();
             // Several entries selected: the properties panel of them all.
             if (obj == null && ListSelection.Objects.Count > 1 && PropertiesPanel(ListSelection.Objects.OfType<IExplorerObject>().ToList()) is Tuple<string, Control> several)
