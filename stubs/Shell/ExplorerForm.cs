@@ -459,6 +459,9 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         public void ShowTabs(IExplorerObject obj)
         {
+            // The views shown for the previous selection are deactivated first, as the host does.
+            foreach (TabPage shown in m_tabs.TabPages)
+                foreach (IExplorerControl view in shown.Controls.OfType<IExplorerControl>()) { try { view.Deactivate(); } catch (Exception) { } }
             // The rebuild keeps the chosen tab where it can and gives focus back (Mono paints a cleared control's old index and throws).
             int selected = m_tabChoice;
             Control focused = FocusedIn(this);
