@@ -35,6 +35,26 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void FileTabs_VersionsTabComparesTheLocalCopyAndListsOneVersionARevisionUntilAllAreAsked()
+        {
+            FolderRec folder = Shell.NewFolder("history");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
+            Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
+            foreach (VersionRec version in file.Versions)
+                version.Props[Store.FindPropDef("Revision").Id] = "A";
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Shell.LocalPath(folder, "part.txt")));
+            System.IO.File.WriteAllText(Shell.LocalPath(folder, "part.txt"), "one");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            Control tab = Tab("File.Versions");
+            ListView list = Shell.All(tab).OfType<ListView>().Single();
+            Assert.Equal("Local file: Same as version 1", Shell.Find<Label>(tab, "m_secondeLocalSameAslabel").Text);
+            Assert.Equal(new[] { "2" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+            Shell.Run(() => Shell.Find<CheckBox>(tab, "m_showAllVersionsCheckBox").Checked = true);
+            Assert.Equal(new[] { "2", "1" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+        }
+
+        [Fact]
         public void FolderPreview_SelectedRootFolderShowsItsTabs()
         {
             Shell.SelectNode(((Connectivity.Application.VaultBase.VaultExplorerAppBase)Connectivity.Explorer.Framework.ExplorerApp.Application).ActiveVault.Name);
