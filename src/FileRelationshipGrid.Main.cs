@@ -488,7 +488,7 @@ namespace Connectivity.Explorer.Document
         private class GridDataModel
         {
             private readonly Dictionary<IEntity, EntityTag> m_tags = new Dictionary<IEntity, EntityTag>();
-            private readonly List<VaultHierarchyTreeNode> m_listViewData = new List<VaultHierarchyTreeNode>();
+            private readonly List<VaultHierarchyTreeNode> m_listViewData;
             private readonly VaultHierarchyTreeNode m_folderViewData;
             private readonly List<IEntity> m_entities = new List<IEntity>();
 
@@ -497,12 +497,9 @@ namespace Connectivity.Explorer.Document
             /// </summary>
             public GridDataModel(IEntityRelationshipGatherer gatherer, IEntityLookAndFeelCustomizer lookAndFeel, GridDataModel previousModel)
             {
-                IDictionary<IEntity, EntityInstance> files = gatherer.AllGatheredFiles ?? new Dictionary<IEntity, EntityInstance>();
-
-                GetFolderViewData request = new GetFolderViewData(files.Values);
-                RequestRuntimeManager.Instance.RequestExecutor.Execute(request);
-                m_folderViewData = request.Result;
-                CollectFiles(m_folderViewData, m_listViewData);
+                ViewModel.FileViewDataComposer composer = new ViewModel.FileViewDataComposer(gatherer);
+                m_folderViewData = composer.GetFolderViewData();
+                m_listViewData = composer.GetListViewData();
 
                 foreach (VaultHierarchyTreeNode node in m_listViewData)
                 {
@@ -515,17 +512,6 @@ namespace Connectivity.Explorer.Document
                     bool isChecked = previous != null ? previous.IsChecked : (lookAndFeel == null || lookAndFeel.GetInitialCheckState(entity));
                     m_tags[entity] = new EntityTag(entity, isChecked, locked);
                     m_entities.Add(entity);
-                }
-            }
-
-            private static void CollectFiles(VaultHierarchyTreeNode node, List<VaultHierarchyTreeNode> files)
-            {
-                foreach (VaultHierarchyTreeNode child in node.Children)
-                {
-                    if (child.IsFolder)
-                        CollectFiles(child, files);
-                    else if (child.Entity != null)
-                        files.Add(child);
                 }
             }
 
