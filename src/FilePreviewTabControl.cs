@@ -16,6 +16,9 @@ namespace Connectivity.Explorer.Document
         protected readonly ListView m_listView;
         private IExplorerObject m_activeObject;
         private readonly ExplorerSelectionSet m_selectionSet = new ExplorerSelectionSet();
+        private Controls.VersionSliderControl m_versionSlider;
+        private List<FileVersion> m_sliderVersions;
+        private FileVersion m_sliderVersion;
 
         protected FilePreviewTabControl()
         {
@@ -36,12 +39,49 @@ namespace Connectivity.Explorer.Document
         {
             get
             {
+                if (m_sliderVersion != null)
+                    return m_sliderVersion;
                 FileVersionExplorerObject fveo = m_activeObject as FileVersionExplorerObject;
                 if (fveo != null)
                     return fveo.FileVersion;
                 FileExplorerObject feo = m_activeObject as FileExplorerObject;
                 return feo != null ? feo.File.FileVersion : null;
             }
+        }
+
+        /// <summary>
+        /// A version slider above the tab: it lists the file's versions, labelled by the first
+        /// registered version slider provider, and the tab shows the version picked on it.
+        /// </summary>
+        protected void AddVersionSlider()
+        {
+            m_versionSlider = new Controls.VersionSliderControl();
+            m_versionSlider.Dock = DockStyle.Top;
+            m_versionSlider.SelectedVersionChanged += OnSelectedVersionChanged;
+            Controls.Add(m_versionSlider);
+        }
+
+        private void FillVersionSlider()
+        {
+            m_sliderVersion = null;
+            FileVersion fileVersion = ActiveFileVersion;
+            m_sliderVersions = fileVersion == null ? new List<FileVersion>()
+                : RequestWrapper.GetFileVersionsRequestWrapper(fileVersion.File, false) ?? new List<FileVersion>();
+            m_sliderVersions.Sort((a, b) => a.VersionNumber.CompareTo(b.VersionNumber));
+            IVersionSliderProviderService sliders = Common.CommonApp.Instance.Services.Get<IVersionSliderProviderService>();
+            IVersionSliderProvider provider = sliders != null && sliders.Filters.Count > 0 ? sliders.Filters[0] : new VaultVersionSliderProvider();
+            m_versionSlider.VersionLabels = provider.LabelsForSlider(m_sliderVersions.ConvertAll(v => new FileVersionExplorerObject(v))).ToArray();
+            m_versionSlider.Versions = m_sliderVersions.Count;
+            m_versionSlider.DisableNotification = true;
+            if (fileVersion != null)
+                m_versionSlider.CurrentVersion = fileVersion.VersionNumber;
+            m_versionSlider.DisableNotification = false;
+        }
+
+        private void OnSelectedVersionChanged(object sender, int versionNum)
+        {
+            m_sliderVersion = m_sliderVersions == null ? null : m_sliderVersions.Find(v => v.VersionNumber == versionNum);
+            Refill();
         }
 
         protected void AddColumns(params string[] captions)
@@ -104,6 +144,8 @@ namespace Connectivity.Explorer.Document
             m_selectionSet.Objects.Clear();
             try
             {
+                if (m_versionSlider != null)
+                    FillVersionSlider();
                 Refill();
             }
             catch (Exception ex)
@@ -116,6 +158,7 @@ namespace Connectivity.Explorer.Document
         public void Deactivate()
         {
             m_activeObject = null;
+            m_sliderVersion = null;
             m_selectionSet.Objects.Clear();
             ClearTab();
         }

@@ -16,6 +16,7 @@ namespace Connectivity.Explorer.Document
             m_infoControl = new PreviewPaneUsesInfoControl();
             m_infoControl.Dock = DockStyle.Top;
             Controls.Add(m_infoControl);
+            AddVersionSlider();
             AddColumns(Resource.IDS_GENERALTEB_PROPERTY_NAME, "#", Utilities.ResourceUtil.GetString("versionDateColumn"));
         }
 

@@ -17,6 +17,7 @@ namespace Connectivity.Explorer.Document
             m_infoControl.Dock = DockStyle.Top;
             m_infoControl.AddIncludeParentVersionsCheckChanged((s, e) => Refill());
             Controls.Add(m_infoControl);
+            AddVersionSlider();
             AddColumns(Resource.IDS_GENERALTEB_PROPERTY_NAME, "#", Utilities.ResourceUtil.GetString("versionDateColumn"));
         }
 

@@ -55,6 +55,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void FileTabs_UsesTabShowsTheVersionPickedOnItsSlider()
+        {
+            FolderRec folder = Shell.NewFolder("slider");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a"), b = Shell.NewFile(folder, "b.txt", "b");
+            FileRec parent = Shell.NewFile(folder, "parent.txt", "one");
+            Store.AddDependency(parent.Latest.Id, a.Latest.Id, "", false);
+            Store.CheckOut(parent.MasterId, System.Environment.MachineName, null);
+            Store.CheckIn(parent.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
+            Store.AddDependency(parent.Latest.Id, b.Latest.Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "parent.txt");
+            Control tab = Tab("File.Uses");
+            ListView list = Shell.All(tab).OfType<ListView>().Single();
+            Assert.Contains("b.txt", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Shell.Run(() => Shell.Find<ComboBox>(tab, "m_comboBoxVersionNum").SelectedIndex = 1);
+            Assert.Equal(new[] { "a.txt" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+        }
+
+        [Fact]
         public void FolderPreview_SelectedRootFolderShowsItsTabs()
         {
             Shell.SelectNode(((Connectivity.Application.VaultBase.VaultExplorerAppBase)Connectivity.Explorer.Framework.ExplorerApp.Application).ActiveVault.Name);
