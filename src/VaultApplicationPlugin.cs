@@ -69,6 +69,7 @@ namespace Connectivity.Explorer.Document
             TabManager.AddPage(typeof(IFileProperty), new TabPageDescription("File.Properties", typeof(FileGeneralTabControl)));
             TabManager.AddPage(typeof(IFileProperty), new TabPageDescription("File.Security", typeof(FileSecurityControl)));
             TabManager.AddPage(typeof(IFolderProperty), new TabPageDescription("Folder.Security", typeof(FolderSecurityControl)));
+            TabManager.AddPage(typeof(Connectivity.Request.Foundation.Currency.IEntityProperty), new TabPageDescription("Entity.EffectiveSecurity", typeof(EntityEffectiveSecurityControl)));
             TabManager.AddPage(typeof(ICustomEntityProperty), new TabPageDescription("CustomEntity.General", typeof(CustomEntityGeneralTabControl)));
             TabManager.AddPage(typeof(ICustomEntityProperty), new TabPageDescription("CustomEntity.Security", typeof(CustomEntitySecurityControl)));
             TabManager.AddHost(new TabHost<Connectivity.Services.Document.File>(FILE_TAB_HOST_NAME));

@@ -27,10 +27,10 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
-                    tabs.SelectedIndex = tabs.TabPages.Count - 1;
-                    DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(f);
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is FileSecurityControl);
+                    DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tabs.SelectedTab);
                     shown = new[] { "Read", "Modify", "Delete" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
-                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.All(tabs.SelectedTab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
                     Shell.Click(f, "OK");
                 }
                 catch (Exception ex) { error = ex; f.Close(); }
@@ -45,6 +45,39 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);
             Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read);
+        }
+
+        [Fact]
+        public void FileSecurity_EffectiveTabShowsTheRightsAnAddedUserHasThroughTheFilesList()
+        {
+            FolderRec folder = Shell.NewFolder("effective");
+            FileRec file = Shell.NewFile(folder, "part.txt", "x");
+            Store.SetAcl(-file.MasterId, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true, Read = true, Write = false, Delete = true } });
+            Shell.Select(Store.FolderPath(folder.Id), "part.txt");
+            string[] shown = null;
+            Exception error = null;
+            Shell.Answer("FilePropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Control tab = Shell.All(f).OfType<EntityEffectiveSecurityControl>().Single();
+                    Shell.Find<TabControl>(f, "m_tabs").SelectedTab = (TabPage)tab.Parent;
+                    Shell.All(tab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tab);
+                    shown = new[] { "Read", "Modify", "Delete" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
+                }
+                catch (Exception ex) { error = ex; }
+                f.Close();
+            })));
+            Shell.Answer("AddUsersForm", f =>
+            {
+                CheckedListBox list = Shell.All(f).OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.Cast<User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !o.IsGroup), true);
+                Shell.Click(f, "OK");
+            });
+            Shell.Command("Document.Properties");
+            Assert.Null(error);
+            Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Find<TabControl>(f, "m_tabs").SelectedIndex = 1;
-                    ClickTool(f, b => b.Name == "m_addButton");
+                    ClickTool(Shell.Find<TabControl>(f, "m_tabs").SelectedTab, b => b.Name == "m_addButton");
                     Shell.Click(f, "OK");
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }

@@ -538,10 +538,11 @@ namespace Connectivity.Explorer.Framework
             .SelectMany(a => a.GetTypes().Where(t => t.Name == "TabManager"))
             .Select(t => t.GetMethod("GetTabPages", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Type) }, null)).Where(m => m != null).ToList();
 
-        /// <summary>The tabs registered under an interface whose InitializeControl takes this model: a properties dialog's own tabs.</summary>
-        public static List<Tuple<string, Control>> PropertyPages(object model) => TabGetters()
+        /// <summary>The tabs registered under an interface whose InitializeControl takes this model (or its security properties): a properties dialog's own tabs.</summary>
+        public static List<Tuple<string, Control>> PropertyPages(object model) => new[] { model, model.GetType().GetProperty("EntitySecurityProperties")?.GetValue(model) }
+            .Where(m => m != null).SelectMany(m => TabGetters()
             .SelectMany(g => PageKeys.Value.SelectMany(key => ((g.Invoke(null, new object[] { key }) as IEnumerable) ?? new object[0]).Cast<object>()
-                .Select(d => PropertyTab(key, d, t => t.IsInstanceOfType(model) ? model : null)))).Where(t => t != null).ToList();
+                .Select(d => PropertyTab(key, d, t => t.IsInstanceOfType(m) ? m : null))))).Where(t => t != null).ToList();
 
         /// <summary>The interfaces a plug-in may register tab pages under (a properties tab's interface), from the plug-ins and the shell.</summary>
         private static readonly Lazy<List<Type>> PageKeys = new Lazy<List<Type>>(() => PluginLoader.Plugins.Select(p => p.GetType().Assembly).Concat(new[] { typeof(ExplorerForm).Assembly }).Distinct()
