@@ -110,6 +110,32 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void ViewTab_MarkupOfADwfIsSavedIntoTheVault()
+        {
+            FolderRec folder = Shell.NewFolder("markup");
+            string name = "sheet" + folder.Id;
+            Shell.NewFile(folder, name + ".dwf", "drawing");
+            Shell.Select(Shell.PathOf(folder), name + ".dwf");
+            Shell.Answer("SelectEntityDialog", d =>
+            {
+                TextBox box = Shell.All(d).OfType<TextBox>().Single(t => t.Text.EndsWith(name));
+                box.Text = name + "-markup";
+                box.Parent.Controls.OfType<Button>().First().PerformClick();
+            });
+            Shell.Run(() =>
+            {
+                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
+                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                Connectivity.EDMDwfWrapper.DwfWrapperControl viewer = Shell.All(tab).OfType<Connectivity.EDMDwfWrapper.DwfWrapperControl>().Single();
+                Assert.EndsWith(name + ".dwf", viewer.SourceFile);
+                ToolStripItemCollection tools = Shell.All(viewer).OfType<Label>().Single().ContextMenuStrip.Items;
+                tools[0].PerformClick();
+                tools[1].PerformClick();
+            });
+            Assert.Contains(Store.Files.Values, f => f.Name == name + "-markup.dwf");
+        }
+
+        [Fact]
         public void ViewTab_ViewButtonLaunchesTheViewer()
         {
             FolderRec folder = Shell.NewFolder("viewtab");
@@ -121,7 +147,7 @@ namespace Connectivity.Explorer.Document.Tests
             {
                 FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
                 ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
-                Shell.All(tab).OfType<Button>().Single().PerformClick();
+                Shell.Find<Button>(tab, "m_viewButton").PerformClick();
             });
         }
 

@@ -191,7 +191,13 @@ namespace Connectivity.EDMDwfWrapper
             set { m_sourceFile = value; m_label.Text = string.IsNullOrEmpty(value) ? string.Empty : File.Exists(value) ? Path.GetFileName(value) : value; }
         }
 
-        public void CreateViewer(bool enableEdit) { EditEnabled = enableEdit; }
+        /// <summary>With editing, the viewer's menu marks the drawing up (it then has changes) and saves it.</summary>
+        public void CreateViewer(bool enableEdit)
+        {
+            EditEnabled = enableEdit;
+            if (enableEdit)
+                m_label.ContextMenuStrip = new ContextMenuStrip { Items = { new ToolStripMenuItem("Markup", null, (s, e) => Dirty = true), new ToolStripMenuItem("Save", null, (s, e) => Save(false, "")) } };
+        }
 
         /// <summary>Saves the file shown (to target, or in place when target is empty).</summary>
         public bool Save(bool prompt, string target)
