@@ -1,81 +1,33 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using static Connectivity.Proxies.Document.DocumentServiceMethods;
-using Connectivity.Common;
-using Connectivity.Services.Document;
-using File = Connectivity.Services.Document.File;
+using System.Collections;
+using Connectivity.Explorer.Framework;
 
 namespace Connectivity.Explorer.Document
 {
     /// <summary>
-    /// Brings the files of a label back to the versions the label holds: each file whose latest
-    /// version is another one gets the labeled content, with the labeled version's dependencies,
-    /// checked in as its new latest version.
+    /// Restores a label's files through RestoreFilesWorkflow; when files block the restore, they
+    /// are listed in a restrictions dialog and nothing is restored. Each restored version keeps the
+    /// children of the labelled version; a failed check-in shows its error.
     /// </summary>
-    public class RestoreLabelUtil
+    public class RestoreLabelUtil : RestoreFilesWorkflow
     {
-        /// <summary>
-        /// Restores every file of filePaths and returns the versions made. Nothing is changed when
-        /// a file that needs restoring is checked out by someone other than userId; the exception
-        /// names those files.
-        /// </summary>
-        public List<FileVersion> Restore(List<FilePath> filePaths, string comment, long userId)
+        public RestoreLabelUtil()
         {
-            List<FileVersion> restored = new List<FileVersion>();
-            if (filePaths == null || filePaths.Count == 0)
-                return restored;
-
-            // Files whose latest version is not the labeled one.
-            List<KeyValuePair<FilePath, FileVersion>> toRestore = new List<KeyValuePair<FilePath, FileVersion>>();
-            List<string> restricted = new List<string>();
-            foreach (FilePath filePath in filePaths)
+            RestoreErrorHandler = ShowRestrictions;
+            GetCheckInWorkflowHandler = () => new CheckInWorkflow
             {
-                FileVersion labeled = filePath.File.FileVersion;
-                FileVersion latest = RequestWrapper.GetLatestFileVersionRequestWrapper(filePath.File, true);
-                if (latest == null || labeled == null || latest.Id == labeled.Id)
-                    continue;
+                ProcessEstablishOrderOfCheckInGetChildDepencenciesHandler = ehi => RequestWrapper.GetChildDependenciesRequestWrapper(ehi.FileVersion),
+                CheckInErrorHandler = ex => Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(ex, null)
+            };
+        }
 
-                File latestFile = latest.File;
-                if (latestFile.CheckedOut && latestFile.CheckedOutUserId != userId)
-                    restricted.Add(filePath.FullName);
-                else
-                    toRestore.Add(new KeyValuePair<FilePath, FileVersion>(filePath, labeled));
-            }
-
-            if (restricted.Count > 0)
-                throw new Exception(Resource.labelRestoreCheckedoutRestrictionReason + Environment.NewLine + string.Join(Environment.NewLine, restricted));
-
-            DirectoryInfo workDir = RequestWrapper.GetTemporaryDirectoryRequestWrapper(Guid.NewGuid().ToString());
-            IMultiSiteSyncProvider syncProvider = new MultiSiteSyncProvider(EPromptResponse.No_to_All);
-            try
+        private static void ShowRestrictions(ArrayList restrictions)
+        {
+            using (RestrictionsDialog dialog = new RestrictionsDialog(restrictions))
             {
-                foreach (KeyValuePair<FilePath, FileVersion> pair in toRestore)
-                {
-                    FilePath filePath = pair.Key;
-                    FileVersion labeled = pair.Value;
-                    File file = RequestWrapper.GetLatestFileVersionRequestWrapper(filePath.File, true).File;
-
-                    string localPath = Path.Combine(workDir.FullName, labeled.Id.ToString() + "_" + labeled.Name);
-                    RequestWrapper.DownloadFileVersionRequestWrapper(labeled, localPath, syncProvider);
-
-                    if (!file.CheckedOut)
-                        RequestWrapper.CheckoutLatestFileVersionRequestWrapper(file, filePath.Folder, Environment.MachineName, localPath,
-                            Resource.labelRestoreCheckoutComment, null, syncProvider);
-
-                    List<FileVersion.Dependency> dependencies = RequestWrapper.GetChildDependenciesRequestWrapper(labeled) ?? new List<FileVersion.Dependency>();
-                    FileVersion newVersion = RequestWrapper.CheckinFileVersionWithDependenciesRequestWrapper(file, comment, false, localPath,
-                        dependencies.ToArray(), null, false, false, false);
-                    if (newVersion != null)
-                        restored.Add(newVersion);
-                }
+                string info = restrictions.Count == 1 ? Resource.labelRestoreRestrictionMessage : Resource.labelRestoreRestrictionMessagePlural;
+                dialog.SetMessagesExplicit(Resource.labelRestoreRestrictionCaption, info, Resource.labelRestoreRestrictionWarning, Resource.labelRestoreRestrictionListing);
+                dialog.ShowDialog();
             }
-            finally
-            {
-                try { workDir.Delete(true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
-            }
-            return restored;
         }
     }
 }

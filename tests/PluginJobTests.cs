@@ -186,6 +186,30 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RestoreLabel_CheckedOutFileBlocksTheRestore()
+        {
+            FolderRec folder = Shell.NewFolder("restoreco");
+            FileRec a = Shell.NewFile(folder, "a.txt", "a one");
+            LabelRec label = Store.AddLabel("Blocked-" + folder.Id, "", new[] { a.Latest.Id });
+            Store.CheckOut(a.MasterId, "elsewhere", null);
+            Store.CheckIn(a.MasterId, Encoding.UTF8.GetBytes("two"), "second");
+            Store.CheckOut(a.MasterId, "elsewhere", null);
+            string listed = null;
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Answer("LabelsForm", f =>
+            {
+                Focus(f, label);
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
+            });
+            Shell.AnswerMessage("Yes");
+            Shell.Answer("RestrictionsDialog", f => { listed = Shell.All(f).OfType<ListView>().Single().Items[0].Text; f.Close(); });
+            Shell.Command("Document.Labels");
+            Assert.EndsWith("/a.txt", listed);
+            Assert.Equal("two", Encoding.UTF8.GetString(a.Latest.Content));
+            Assert.Equal(2, a.Versions.Count);
+        }
+
+        [Fact]
         public void PackAndGoLabel_ZipHoldsTheLabelledVersions()
         {
             FolderRec folder = Shell.NewFolder("packlabel");
