@@ -317,7 +317,7 @@ namespace Connectivity.Explorer.Document
                 foreach (EntityClass item in request.Result)
                     relationshipConfig.EntityClassesToRetrieveLinksFor.Add(item);
                 // Saved user preferences for this key override the defaults built above.
-                relationshipConfig = RelationshipOptionsPreferences.Get("CheckIn Dialog RelationshipOptions", relationshipConfig, false);
+                relationshipConfig = RelationshipOptionsPreferences.Get(RelationshipOptionsPerferenceCategory.CheckInDialog, relationshipConfig, false);
             }
 
             CheckIn viewModel

@@ -267,7 +267,7 @@ namespace Connectivity.Explorer.Document
         {
             // The current relationship configuration is saved under this key each time the options
             // change.
-            RelationshipOptionsPreferences.Set("CheckIn Dialog RelationshipOptions", m_fileRelationshipGrid.CurrentRelationshipConfiguration, false);
+            RelationshipOptionsPreferences.Set(RelationshipOptionsPerferenceCategory.CheckInDialog, m_fileRelationshipGrid.CurrentRelationshipConfiguration, false);
         }
 
         void m_fileRelationshipGrid_FileCollectionChanged(object sender, FileRelationshipGrid.EntityCollectionChangedEventArgs args)

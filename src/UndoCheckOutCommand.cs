@@ -179,7 +179,7 @@ namespace Connectivity.Explorer.Document
                 // The key string must stay the same, or saved user choices for this dialog are no
                 // longer found.
                 relationshipConfiguration =
-                    RelationshipOptionsPreferences.Get("UndoCheckOut Dialog RelationshipOptions",
+                    RelationshipOptionsPreferences.Get(RelationshipOptionsPerferenceCategory.UndoCheckOutDialog,
                     relationshipConfiguration, false);
             }
 

@@ -320,7 +320,7 @@ namespace Connectivity.Explorer.Document
         {
             // This key must match the one the dialog's saved relationship options are read back
             // from. Renaming it drops the user's stored options.
-            RelationshipOptionsPreferences.Set("UndoCheckOut Dialog RelationshipOptions",
+            RelationshipOptionsPreferences.Set(RelationshipOptionsPerferenceCategory.UndoCheckOutDialog,
                                                 m_fileRelationshipGrid.CurrentRelationshipConfiguration, false);
         }
 
