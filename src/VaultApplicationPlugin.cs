@@ -331,7 +331,7 @@ namespace Connectivity.Explorer.Document
             {
                 // Only the first default file menu is changed. The "openCommand" setting maps to
                 // "FileOpen", and any other value maps to "ViewInWindow".
-                menuList[0].SetDefaultCommand((DefaultDouble_clickForFiles.Setting == "openCommand") ? "FileOpen" : "ViewInWindow");
+                menuList[0].SetDefaultCommand((DefaultDouble_clickForFiles.Setting == "openCommand") ? DocumentCommands.FileOpen : DocumentCommands.ViewInWindow);
             }
         }
 

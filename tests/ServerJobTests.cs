@@ -142,7 +142,7 @@ namespace Connectivity.Explorer.Document.Tests
             string viewed = Path.Combine(Path.GetTempPath(), "DocumentViews", notes.MasterId.ToString(), "1", name);
             Shell.Select(Shell.PathOf(folder), name);
             Shell.Answer("MessageDialog", f => Shell.Click(f, "OK")); // no program opens text files here: the launch's error
-            Shell.Command("ViewInWindow");
+            Shell.Command(DocumentCommands.ViewInWindow);
             Assert.Equal(name + " data", File.ReadAllText(viewed));
         }
     }
