@@ -232,6 +232,30 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void Options_DoubleClickOnAFileViewsItInAWindow()
+        {
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                Shell.Find<DevExpress.XtraEditors.ComboBoxEdit>(f, "m_openTypesComboBox").SelectedItem = Resource.viewInWindowCommand;
+                Shell.Accept(f);
+            })));
+            Shell.AnswerMessage("OK");
+            ExplorerContextMenu fileMenu = null;
+            try
+            {
+                Shell.MenuItem("Tools", "Options...");
+                Shell.Run(() => fileMenu = Connectivity.Common.CommonApp.Instance.ContextManager.GetDefaultConfiguration<ExplorerContextMenu>(typeof(FileExplorerObject)).First());
+                Assert.Equal(DocumentCommands.ViewInWindow, fileMenu.DefaultCommand);
+            }
+            finally
+            {
+                DefaultDouble_clickForFiles.Setting = OptionsForm.m_openCmdResId;
+                fileMenu?.SetDefaultCommand(DocumentCommands.FileOpen);
+            }
+        }
+
+        [Fact]
         public void SendToMail_WithoutMailProgramUserIsToldWhereTheFilesAre()
         {
             FolderRec folder = Shell.NewFolder("mail");
