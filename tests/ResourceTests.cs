@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Stubs.Server;
 using Xunit;
@@ -92,6 +95,17 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.NotNull(Store.GetSetting("DesignFileList"));
             }
             finally { Store.SetSetting("BlockExplorerDesignFileCheckin", "false"); }
+        }
+
+        /// <summary>A text named for its role (a title, message, info, label...) says something other than its own name.</summary>
+        [Fact]
+        public void Texts_NamedForTheirRoleAreNotTheirNameInWords()
+        {
+            Regex role = new Regex(@"(title|message|msg|info|error|caption|text|label|tooltip|warning|listing|prompt|hint|question)\d*(plural)?$", RegexOptions.IgnoreCase);
+            string Words(string s) => Regex.Replace(Regex.Replace(Regex.Replace(s, @"\{\d+\}", ""), "([a-z0-9])([A-Z])", "$1 $2"), "[^A-Za-z0-9]+", " ").Trim().ToLowerInvariant();
+            var named = Connectivity.Explorer.Document.Resource.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, true).Cast<DictionaryEntry>()
+                .Where(e => e.Value is string text && role.IsMatch((string)e.Key) && Words((string)e.Key) == Words(text)).Select(e => (string)e.Key);
+            Assert.Empty(named);
         }
     }
 }
