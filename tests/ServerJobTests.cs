@@ -127,7 +127,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
             Shell.SelectFolder(Shell.PathOf(parts));
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
-            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "OK"));
+            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "Yes"));
             Shell.AnswerMessage("OK");
             Shell.Command("Delete");
             Assert.False(parts.Deleted);
