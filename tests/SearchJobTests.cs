@@ -98,7 +98,7 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(2, sheet.Versions.Count);
             string[] lines = System.Text.Encoding.UTF8.GetString(sheet.Latest.Content).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
             Assert.Equal(new[] { "sheet", "[Revision Table]", "REV\tDESCRIPTION\tDATE\tAPPROVED" }, lines.Take(3));
-            Assert.StartsWith("1\t", lines[3]);
+            Assert.StartsWith("A\t", lines[3]);
         }
     }
 }

@@ -98,6 +98,23 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void VerifyView_VisualizationOfAnEarlierVersionIsMarkedVerified()
+        {
+            FolderRec folder = Content("verifyold", "", "part.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            Shell.Command("Document.UpdateView");
+            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
+            // A later check-in carries the visualization forward, as the plug-in's check-in does.
+            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
+            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
+            Assert.True(VerifyViewCommand.CanMarkVisualizationVerified(Connectivity.Services.Document.Wrap.Version(part.Latest)), "The visualization of the earlier version is not out of date");
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            Shell.Command("Document.VerifyView");
+            Assert.Equal((int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.Verified, Store.VizStatus[part.Latest.Id]);
+        }
+
+        [Fact]
         public void RestoreFolder_FolderReturnsWithoutItsContents()
         {
             FolderRec folder = Content("restore", "", "inside.txt");

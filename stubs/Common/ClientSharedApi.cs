@@ -371,7 +371,7 @@ namespace Connectivity.ClientShared.Doc.API.RevisionBlock
         private const string Key = "RevisionBlock.Columns";
         public static OptionsManager Instance { get; } = new OptionsManager();
 
-        /// <summary>Column header to version property (Revision/Version, Comment, Date, User or a property system name).</summary>
+        /// <summary>Column header to version property (Version, Comment, Date, User or a property system name such as Revision).</summary>
         public Dictionary<string, string> ColumnMap { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public string IdColumn { get; set; } = "REV";
         public int MaxRows { get; set; } = 10;
@@ -380,7 +380,7 @@ namespace Connectivity.ClientShared.Doc.API.RevisionBlock
         {
             ColumnMap.Clear();
             string text = Connectivity.ClientShared.Doc.API.OptionStore.Read(Key);
-            if (string.IsNullOrEmpty(text)) { ColumnMap["REV"] = "Version"; ColumnMap["DESCRIPTION"] = "Comment"; ColumnMap["DATE"] = "Date"; ColumnMap["APPROVED"] = "User"; return; }
+            if (string.IsNullOrEmpty(text)) { ColumnMap["REV"] = "Revision"; ColumnMap["DESCRIPTION"] = "Comment"; ColumnMap["DATE"] = "Date"; ColumnMap["APPROVED"] = "User"; return; }
             XElement root = XElement.Parse(text);
             IdColumn = (string)root.Attribute("Id") ?? IdColumn;
             MaxRows = (int?)root.Attribute("MaxRows") ?? MaxRows;
@@ -433,7 +433,7 @@ namespace Connectivity.ClientShared.Doc.API.RevisionBlock
         {
             switch ((property ?? string.Empty).ToLowerInvariant())
             {
-                case "version": case "revision": return v.VersionNumber.ToString(CultureInfo.InvariantCulture);
+                case "version": return v.VersionNumber.ToString(CultureInfo.InvariantCulture);
                 case "comment": return v.Comment ?? string.Empty;
                 case "date": return v.CheckInDate.ToShortDateString();
                 case "user": return v.CreateUser ?? string.Empty;

@@ -469,8 +469,10 @@ namespace Connectivity.Services.Document
             IsTipVersionOfCurrentRevision = Rec.VersionNumber == m_state.MaxCkInVerNum, IsTipVersionOfTipRevision = Rec.VersionNumber == m_state.MaxCkInVerNum };
         public LifecycleInfo LifecycleInfo => new LifecycleInfo();
         public Connectivity.Request.Foundation.Currency.LinkInfo LinkInfo { get; set; }
+        /// <summary>The status set on the version, else: no visualization (absent), one made from an earlier version (out of date), or one made from this version (current).</summary>
         public DesignVisualizationAttachmentStatus FileAttachmentStatus => ServerStore.Instance.VizStatus.TryGetValue(Rec.Id, out var s) ? (DesignVisualizationAttachmentStatus)s
-            : global::Connectivity.Request.Document.Request.File.Viz.Of(Rec.Id) == null ? DesignVisualizationAttachmentStatus.Absent : DesignVisualizationAttachmentStatus.None;
+            : global::Connectivity.Request.Document.Request.File.Viz.Of(Rec.Id) is VersionRec viz ? (viz.Id < Rec.Id ? DesignVisualizationAttachmentStatus.OutOfDate : DesignVisualizationAttachmentStatus.Current)
+            : DesignVisualizationAttachmentStatus.Absent;
         File m_file;
         /// <summary>The file of this version (its latest state unless a File was set).</summary>
         public virtual File File { get => m_file ?? Factory.Current.CreateFile(ServerStore.Instance.GetFile(m_state.MasterId), m_fileService); set => m_file = value; }
