@@ -171,15 +171,7 @@ namespace Connectivity.Explorer.Document.Tests
                 Store.CheckOut(f.MasterId, "elsewhere", null);
                 Store.CheckIn(f.MasterId, Encoding.UTF8.GetBytes("two"), "second");
             }
-            Shell.SelectFolder(Shell.PathOf(folder));
-            Shell.Answer("LabelsForm", f =>
-            {
-                Focus(f, label);
-                // Clicked after the answer returns, so the confirmation it asks is answered too.
-                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
-            });
-            Shell.AnswerMessage("Yes");
-            Shell.Command("Document.Labels");
+            RestoreFromLabelsDialog(folder, label);
             Assert.Equal("a one", Encoding.UTF8.GetString(a.Latest.Content));
             Assert.Equal("b one", Encoding.UTF8.GetString(b.Latest.Content));
             Assert.Equal(3, b.Versions.Count);
@@ -195,15 +187,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckIn(a.MasterId, Encoding.UTF8.GetBytes("two"), "second");
             Store.CheckOut(a.MasterId, "elsewhere", null);
             string listed = null;
-            Shell.SelectFolder(Shell.PathOf(folder));
-            Shell.Answer("LabelsForm", f =>
-            {
-                Focus(f, label);
-                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
-            });
-            Shell.AnswerMessage("Yes");
-            Shell.Answer("RestrictionsDialog", f => { listed = Shell.All(f).OfType<ListView>().Single().Items[0].Text; f.Close(); });
-            Shell.Command("Document.Labels");
+            RestoreFromLabelsDialog(folder, label, f => { listed = Shell.All(f).OfType<ListView>().Single().Items[0].Text; f.Close(); });
             Assert.EndsWith("/a.txt", listed);
             Assert.Equal("two", Encoding.UTF8.GetString(a.Latest.Content));
             Assert.Equal(2, a.Versions.Count);
@@ -229,6 +213,22 @@ namespace Connectivity.Explorer.Document.Tests
             using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, label.Name + ".zip")))
             using (StreamReader entry = new StreamReader(zip.GetInputStream(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Single(e => e.Name.EndsWith("a.txt")))))
                 Assert.Equal("a one", entry.ReadToEnd());
+        }
+
+        /// <summary>Restores the label from the folder's Labels dialog, answering its warning with Yes (and the restrictions dialog, when given).</summary>
+        static void RestoreFromLabelsDialog(FolderRec folder, LabelRec label, System.Action<Form> restrictions = null)
+        {
+            Shell.SelectFolder(Shell.PathOf(folder));
+            if (restrictions != null)
+                Shell.Answer("RestrictionsDialog", restrictions);
+            Shell.Answer("LabelsForm", f =>
+            {
+                Focus(f, label);
+                // Clicked after the answer returns, so the confirmation it asks is answered too.
+                f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_RestoreBttn"); Shell.Click(f, "m_closeButton"); }));
+            });
+            Shell.AnswerMessage("Yes");
+            Shell.Command("Document.Labels");
         }
 
         /// <summary>Clicks the label's row in the Labels dialog.</summary>
