@@ -34,6 +34,9 @@ namespace Connectivity.Explorer.Document.Tests
         static ExplorerForm Start()
         {
             Environment.SetEnvironmentVariable("WORKING_FOLDER", WorkingFolder);
+            // The user's settings and data folders are the run's own, so no run reads what an earlier one kept.
+            foreach (string xdg in new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME" })
+                Environment.SetEnvironmentVariable(xdg, Directory.CreateDirectory(Path.Combine(WorkingFolder + "-home", xdg)).FullName);
             ExplorerForm started = null;
             Exception error = null;
             ManualResetEventSlim ready = new ManualResetEventSlim();
