@@ -174,7 +174,7 @@ public class CheckIn
 					break;
 				default:
 					if (string.IsNullOrEmpty(item.LocalPath) || !File.Exists(item.LocalPath))
-						reason = Resource.checkInFileNotFoundMessage;
+						reason = string.Format(Resource.checkInFileNotFoundMessage, item.LocalPath);
 					break;
 			}
 			if (reason != null)
