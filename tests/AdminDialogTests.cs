@@ -53,6 +53,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminPublishDxf_BoxOnThePageIsTheDxfOptionsSwitch()
+        {
+            var dxf = Connectivity.ClientShared.Doc.API.DXF.DxfOptionsManager.Instance;
+            Shell.Answer("Form", admin =>
+            {
+                Control box = Shell.Find<Control>(admin, "m_enableCreateDXFCheckBox");
+                box.GetType().GetProperty("Checked").SetValue(box, !dxf.IsCreateEnabled);
+                admin.Close();
+            });
+            bool before = dxf.IsCreateEnabled;
+            Shell.Run(() => Shell.Form.ShowAdministration());
+            dxf.Reset(null, false);
+            Assert.NotEqual(before, dxf.IsCreateEnabled);
+        }
+
+        [Fact]
         public void AdminPdfAttachments_OkSavesThePublishFolder()
         {
             Shell.Answer("PdfAttachmentsDialog", f =>

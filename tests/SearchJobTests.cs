@@ -58,7 +58,12 @@ namespace Connectivity.Explorer.Document.Tests
             bool saved = false;
             System.Exception error = null;
             Shell.Select(Store.FolderPath(folder.Id), "part.txt");
-            Shell.Answer("SaveSearchDialog", f => { ((SaveSearchDialog)f).DisplayName = name; saved = true; Shell.Click(f, "OK"); });
+            Shell.Answer("SaveSearchDialog", f =>
+            {
+                ((SaveSearchDialog)f).DisplayName = " ";
+                Assert.False(Shell.All(f).OfType<Button>().Single(b => b.Text == "OK").Enabled, "A search without a name can be saved");
+                ((SaveSearchDialog)f).DisplayName = name; saved = true; Shell.Click(f, "OK");
+            });
             // The sidebar's search runs in the background: Save Search is clicked until the finished search can be saved.
             Shell.Answer("SelectEntityDialog", d => Shell.Form.BeginInvoke((MethodInvoker)(() =>
             {

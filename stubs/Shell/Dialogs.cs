@@ -702,7 +702,11 @@ namespace Connectivity.Explorer.Framework
             m_admin.Visible = allowAdmin;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
             buttons.Controls.Add(new Button { Text = "Cancel", DialogResult = DialogResult.Cancel });
-            buttons.Controls.Add(new Button { Text = "OK", DialogResult = DialogResult.OK });
+            // A search needs a name: OK is offered once one is typed.
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Enabled = false };
+            m_name.TextChanged += (s, e) => ok.Enabled = m_name.Text.Trim().Length > 0;
+            buttons.Controls.Add(ok);
+            AcceptButton = ok;
             Controls.Add(m_admin);
             Controls.Add(m_name);
             Controls.Add(buttons);

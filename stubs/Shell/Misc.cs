@@ -211,14 +211,17 @@ namespace Connectivity.Explorer.Framework
         internal static Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
     }
 
-    /// <summary>The DXF export's enable switch, kept in the server's settings.</summary>
-    public class DxfAdministrationCache
+    /// <summary>The DXF export's enable switch: the DXF options' Create_Enabled.</summary>
+    public class DxfAdministrationCache : BaseAdministrationCache
     {
         public static DxfAdministrationCache Instance { get; } = new DxfAdministrationCache();
-        private const string Key = "DxfCreateEnabled";
-        public void Initialize() { }
-        public bool IsCreateEnabled(bool refresh) => Stubs.Server.ServerStore.Instance.GetSetting(Key, "False") == "True";
-        public bool UpdateCreateEnabledOption(bool enabled) { Stubs.Server.ServerStore.Instance.SetSetting(Key, enabled.ToString()); return true; }
+
+        /// <summary>Reads the DXF options manager, as the PDF and STEP caches read theirs.</summary>
+        protected override void Reload()
+        {
+            m_publishOptionsMgr = Connectivity.ClientShared.Doc.API.DXF.DxfOptionsManager.Instance;
+            base.Reload();
+        }
     }
 
     /// <summary>Base of the export commands (PDF, DXF, STEP): enabled when the export is on and the selected files have a supported extension.</summary>
@@ -264,8 +267,10 @@ namespace Connectivity.Explorer.Framework
         public override void OnExecute(ExplorerCommandContext context)
         {
             string body = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
-            try { System.Diagnostics.Process.Start("mailto:?body=" + Uri.EscapeDataString(body ?? "")); }
-            catch (Exception) { Clipboard.SetText(body ?? ""); }
+            // No links (a class node selected): nothing to send, as the copy command beside it.
+            if (string.IsNullOrEmpty(body)) return;
+            try { System.Diagnostics.Process.Start("mailto:?body=" + Uri.EscapeDataString(body)); }
+            catch (Exception) { Clipboard.SetText(body); }
         }
     }
 
