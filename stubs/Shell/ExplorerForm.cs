@@ -486,7 +486,8 @@ namespace Connectivity.Explorer.Framework
                 m_tabs.TabPages.Add(new TabPage(several.Item1) { Controls = { several.Item2 } });
             if (obj == null) return;
             IViewProvider preview = null;
-            try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
+            try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); }
+            catch (Exception ex) { preview = null; m_statusLabel.Text = (ex.InnerException ?? ex).Message; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
                 ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
                 : RegisteredTabs(obj, true);
@@ -497,7 +498,10 @@ namespace Connectivity.Explorer.Framework
                 tab.Item2.Dock = DockStyle.Fill;
                 tp.Controls.Add(tab.Item2);
                 m_tabs.TabPages.Add(tp);
-                if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception) { } }
+                // A tab that fails to show its object says why (in the tab and the status bar).
+                if (tab.Item2 is IExplorerControl ec)
+                    try { ec.Activate(obj); }
+                    catch (Exception ex) { m_statusLabel.Text = (ex.InnerException ?? ex).Message; tp.Controls.Add(new Label { Text = m_statusLabel.Text, Dock = DockStyle.Top, ForeColor = Color.DarkRed }); }
             }
         }
 
