@@ -498,10 +498,8 @@ namespace Connectivity.Explorer.Framework
                 tab.Item2.Dock = DockStyle.Fill;
                 tp.Controls.Add(tab.Item2);
                 m_tabs.TabPages.Add(tp);
-                // A tab that fails to show its object says why (in the tab and the status bar).
-                if (tab.Item2 is IExplorerControl ec)
-                    try { ec.Activate(obj); }
-                    catch (Exception ex) { m_statusLabel.Text = (ex.InnerException ?? ex).Message; tp.Controls.Add(new Label { Text = m_statusLabel.Text, Dock = DockStyle.Top, ForeColor = Color.DarkRed }); }
+                // A tab that fails to show its object says why in the status bar.
+                if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception ex) { m_statusLabel.Text = (ex.InnerException ?? ex).Message; } }
             }
         }
 
