@@ -28,5 +28,30 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Contains(Shell.All(general), c => c is Label && c.Text == "P-2");
             });
         }
+
+        [Fact]
+        public void Link_FileDroppedOnACustomObjectIsListedThereAsALink()
+        {
+            long id = Store.NewId();
+            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-1");
+            FolderRec folder = Shell.NewFolder("linked");
+            FileRec file = Shell.NewFile(folder, "sheet.txt", "x");
+            Shell.SignInAgain();
+            Shell.SelectNode(valves.PluralName + "/V-1");
+            Connectivity.Explorer.Framework.IExplorerObject target = null;
+            Shell.Run(() => target = Shell.Form.TreeSelection.GetSingleSelection());
+            Shell.Select(Shell.PathOf(folder), "sheet.txt");
+            Shell.Run(() =>
+            {
+                var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(Shell.Form.TreeSelection.GetSingleSelection(), Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, false);
+                Assert.True(Shell.Form.Drop(target, new DataObject("VaultDataFormat", dragged), DragDropEffects.Link, false));
+            });
+            Assert.Equal(file.MasterId, Assert.Single(Store.LinksFrom(valve.Id)).ToId);
+            // The custom object's view lists the link, as the move code reads it.
+            Shell.SelectNode(valves.PluralName + "/V-1");
+            Shell.SelectEntries("sheet.txt");
+            Shell.Run(() => Assert.NotNull(((Connectivity.Request.Foundation.Currency.IEntity)((Connectivity.Explorer.Framework.IExplorerObject)Shell.Form.ListSelection.Objects[0]).ContainedObject).LinkInfo));
+        }
     }
 }

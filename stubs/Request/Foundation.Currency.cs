@@ -402,11 +402,13 @@ namespace Connectivity.Request.Foundation.Currency
         public string Name => DisplayName;
         public object ContainedObject => EntityClass;
         public string HelpContext => "CustomObjects";
-        public bool HasChildren => false;
+        public bool HasChildren => GetContainedObjects().Count > 0;
         public bool SortChildren => true;
         public virtual global::Connectivity.Explorer.Framework.IExplorerDropHandler DropHandler => null;
         public global::Connectivity.Explorer.Framework.IExplorerTreenode GetParent() => null;
-        public System.Collections.ArrayList GetChildren() => new System.Collections.ArrayList();
+        /// <summary>Its custom entities, each a node that takes drops through the plug-in's handler.</summary>
+        public System.Collections.ArrayList GetChildren()
+            => new System.Collections.ArrayList(GetContainedObjects().OfType<global::Connectivity.Services.Document.CustomEntity>().Select(c => new CustomEntityNode(this, c)).ToList());
         public System.Collections.ArrayList GetChildHierarchy() => new System.Collections.ArrayList { this };
         /// <summary>The custom entities of the class, read from the server.</summary>
         public System.Collections.ArrayList GetContainedObjects()
@@ -422,6 +424,45 @@ namespace Connectivity.Request.Foundation.Currency
         public override string ToString() => DisplayName;
         public override bool Equals(object obj) => obj is CustomEntityMaster m && m.EntityClass?.Id == EntityClass?.Id;
         public override int GetHashCode() => (EntityClass?.Id ?? "").GetHashCode();
+    }
+
+    /// <summary>
+    /// A custom entity as a node under its class: named, dropped on and dragged as the plug-in's explorer object of it (whose drop
+    /// handler the plug-in registers here), listing the entity's links (each its target with its LinkInfo).
+    /// </summary>
+    public class CustomEntityNode : global::Connectivity.Explorer.Framework.IExplorerTreenode, global::Connectivity.Explorer.Framework.IDragDropExplorerObject
+    {
+        readonly CustomEntityMaster m_master;
+        public CustomEntityNode(CustomEntityMaster master, global::Connectivity.Services.Document.CustomEntity entity)
+        {
+            m_master = master;
+            Entity = entity;
+            Object = global::Connectivity.Common.CommonApp.Instance?.Services.Get<global::Connectivity.Explorer.Framework.Services.EntityToExplorerObjectService>()?.GetExplorerObject(entity);
+            // The plug-in's custom entity drop handler, registered once (the plug-in itself never asks for it).
+            if (Object != null && Object.GetType().GetField("GetDropHandler")?.GetValue(null) == null)
+                Object.GetType().Assembly.GetType(Object.GetType().Namespace + ".CustomEntityDropHandler", false)?.GetMethod("RegisterDropHandler")?.Invoke(null, null);
+        }
+        public global::Connectivity.Services.Document.CustomEntity Entity { get; }
+        /// <summary>The plug-in's explorer object of the entity.</summary>
+        public global::Connectivity.Explorer.Framework.IExplorerObject Object { get; }
+        public string Name => Object?.Name ?? Entity.Name;
+        public string DisplayName => Name;
+        public object ContainedObject => Entity;
+        public string HelpContext => m_master.HelpContext;
+        public bool HasChildren => false;
+        public bool SortChildren => true;
+        public bool DragSource => (Object as global::Connectivity.Explorer.Framework.IDragDropExplorerObject)?.DragSource ?? false;
+        public global::Connectivity.Explorer.Framework.IExplorerDropHandler DropHandler => (Object as global::Connectivity.Explorer.Framework.IDragDropExplorerObject)?.DropHandler;
+        public global::Connectivity.Explorer.Framework.IExplorerTreenode GetParent() => m_master;
+        public System.Collections.ArrayList GetChildren() => new System.Collections.ArrayList();
+        public System.Collections.ArrayList GetChildHierarchy() => new System.Collections.ArrayList { m_master, this };
+        public System.Collections.ArrayList GetContainedObjects()
+            => new System.Collections.ArrayList(ServerStore.Instance.LinksFrom(Entity.Id).Select(l => global::Connectivity.Request.Document.Request.Links.LinkStore.Target(l, Entity)).Where(e => e != null).ToList());
+        public ImageInfo GetImage() => Object?.GetImage();
+        public void RefreshState() => Object?.RefreshState();
+        public override string ToString() => Name;
+        public override bool Equals(object obj) => obj is CustomEntityNode n && n.Entity.Id == Entity.Id;
+        public override int GetHashCode() => Entity.Id.GetHashCode();
     }
 
     /// <summary>Handles add/delete of custom entities for an application that registers it in the services.</summary>

@@ -438,15 +438,20 @@ namespace Connectivity.Explorer.Framework
             m_list.Items.Clear();
             ArrayList items = null;
             try { items = node?.GetContainedObjects(); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+            // A folder's links too: each its target with its LinkInfo, as the plug-in's drop and move code reads them.
+            if (items != null && node is Connectivity.Services.Document.Folder linking)
+                items.AddRange(Stubs.Server.ServerStore.Instance.LinksFrom(linking.Id).Select(l => Connectivity.Request.Document.Request.Links.LinkStore.Target(l, linking)).Where(t => t != null).ToList());
             Services.EntityToExplorerObjectService converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
             foreach (object item in items ?? new ArrayList())
             {
                 // A folder lists its files (a latest version stands for its file).
                 object entity = item is Connectivity.Services.Document.FileVersion version ? version.File : item;
+                if (item is Connectivity.Services.Document.FileVersion linked && linked.LinkInfo != null) ((Connectivity.Services.Document.File)entity).LinkInfo = linked.LinkInfo;
                 object o = entity is Connectivity.Request.Foundation.Currency.IEntity e && converter != null ? converter.GetExplorerObject(e) ?? item : item;
                 IExplorerObject eo = o as IExplorerObject;
                 string name = eo?.Name ?? o?.ToString();
-                m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (eo?.ContainedObject ?? "").ToString() }) { Tag = o });
+                bool isLink = (entity as Connectivity.Request.Foundation.Currency.IEntity)?.LinkInfo != null;
+                m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (isLink ? "Link: " : "") + (eo?.ContainedObject ?? "").ToString() }) { Tag = o });
             }
             m_list.EndUpdate();
             m_statusLabel.Text = m_list.Items.Count + " object(s)";
