@@ -49,6 +49,7 @@ namespace Connectivity.Explorer.Document.Tests
             // The entitlement check refuses: no name dialog, nothing uploaded, the panel shows the refusal.
             Shell.Command("Document.ShareView");
             Assert.True(DockPanelUtils.IsPanelVisible(Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId));
+            Shell.Run(() => Assert.Contains("not entitled", Shell.Form.Controls.Find(Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId, false).Single().Text));
         }
 
         [Fact]

@@ -321,6 +321,15 @@ namespace Connectivity.Explorer.Framework
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
 
+        /// <summary>A docked panel: a strip along the window's bottom with its text (shown again, it is replaced).</summary>
+        public void ShowDockPanel(string id, string text)
+        {
+            HideDockPanel(id);
+            Controls.Add(new Label { Name = id, Text = text, Dock = DockStyle.Bottom, Height = 28, BorderStyle = BorderStyle.FixedSingle, TextAlign = ContentAlignment.MiddleLeft });
+        }
+
+        public void HideDockPanel(string id) { foreach (Control c in Controls.Find(id, false)) { Controls.Remove(c); c.Dispose(); } }
+
         /// <summary>Shows the selected location again (its rows re-read).</summary>
         public void RefreshView() => ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
 

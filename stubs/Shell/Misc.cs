@@ -136,13 +136,22 @@ namespace Connectivity.Explorer.Framework
         public static void LogPerformanceMessage(string message) => System.Diagnostics.Trace.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + message);
     }
 
-    /// <summary>Docked panels by id (the shell has none docked; it remembers which are shown).</summary>
+    /// <summary>Docked panels by id: a shown one is a strip along the main window's bottom; the shared views panel tells the shared views service's answer.</summary>
     public static class DockPanelUtils
     {
         private static readonly HashSet<string> s_visible = new HashSet<string>();
         public static bool IsPanelVisible(string id) => id != null && s_visible.Contains(id);
-        public static void ShowPanel(string id) { if (id != null) s_visible.Add(id); }
-        public static void HidePanel(string id) { if (id != null) s_visible.Remove(id); }
+        public static void ShowPanel(string id)
+        {
+            if (id == null) return;
+            s_visible.Add(id);
+            var proxy = Connectivity.Common.CommonApp.Instance?.Services.Get<Connectivity.Common.Vault.Interfaces.ShareView.IShareViewProxy>()
+                ?? Connectivity.Common.Vault.Interfaces.ShareView.ShareViewProxyFactory.CreateInstance(IntPtr.Zero);
+            var answer = id == Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId ? proxy.GetServiceEntitlement() : (Connectivity.Common.Vault.Interfaces.ShareView.ServiceEntitlement?)null;
+            ExplorerApp.Application?.ExplorerForm?.ShowDockPanel(id, answer == null ? id : "Shared Views: " + (answer == Connectivity.Common.Vault.Interfaces.ShareView.ServiceEntitlement.NotEntitled
+                ? "you are not entitled to share views; nothing is uploaded." : "the shared views service answered " + answer + "."));
+        }
+        public static void HidePanel(string id) { if (id != null) { s_visible.Remove(id); ExplorerApp.Application?.ExplorerForm?.HideDockPanel(id); } }
     }
 
     public static class FrameworkUtils
