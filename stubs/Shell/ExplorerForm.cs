@@ -321,6 +321,15 @@ namespace Connectivity.Explorer.Framework
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
 
+        /// <summary>A docked panel: a strip along the window's bottom with its text (shown again, it is replaced).</summary>
+        public void ShowDockPanel(string id, string text)
+        {
+            HideDockPanel(id);
+            Controls.Add(new Label { Name = id, Text = text, Dock = DockStyle.Bottom, Height = 28, BorderStyle = BorderStyle.FixedSingle, TextAlign = ContentAlignment.MiddleLeft });
+        }
+
+        public void HideDockPanel(string id) { foreach (Control c in Controls.Find(id, false)) { Controls.Remove(c); c.Dispose(); } }
+
         /// <summary>Shows the selected location again (its rows re-read).</summary>
         public void RefreshView() => ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
 
@@ -438,15 +447,20 @@ namespace Connectivity.Explorer.Framework
             m_list.Items.Clear();
             ArrayList items = null;
             try { items = node?.GetContainedObjects(); } catch (Exception ex) { m_statusLabel.Text = ex.Message; }
+            // A folder's links too: each its target with its LinkInfo, as the plug-in's drop and move code reads them.
+            if (items != null && node is Connectivity.Services.Document.Folder linking)
+                items.AddRange(Stubs.Server.ServerStore.Instance.LinksFrom(linking.Id).Select(l => Connectivity.Request.Document.Request.Links.LinkStore.Target(l, linking)).Where(t => t != null).ToList());
             Services.EntityToExplorerObjectService converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
             foreach (object item in items ?? new ArrayList())
             {
                 // A folder lists its files (a latest version stands for its file).
                 object entity = item is Connectivity.Services.Document.FileVersion version ? version.File : item;
+                if (item is Connectivity.Services.Document.FileVersion linked && linked.LinkInfo != null) ((Connectivity.Services.Document.File)entity).LinkInfo = linked.LinkInfo;
                 object o = entity is Connectivity.Request.Foundation.Currency.IEntity e && converter != null ? converter.GetExplorerObject(e) ?? item : item;
                 IExplorerObject eo = o as IExplorerObject;
                 string name = eo?.Name ?? o?.ToString();
-                m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (eo?.ContainedObject ?? "").ToString() }) { Tag = o });
+                bool isLink = (entity as Connectivity.Request.Foundation.Currency.IEntity)?.LinkInfo != null;
+                m_list.Items.Add(new ListViewItem(new[] { name, o?.GetType().Name, (isLink ? "Link: " : "") + (eo?.ContainedObject ?? "").ToString() }) { Tag = o });
             }
             m_list.EndUpdate();
             m_statusLabel.Text = m_list.Items.Count + " object(s)";
@@ -489,7 +503,8 @@ namespace Connectivity.Explorer.Framework
                 m_tabs.TabPages.Add(new TabPage(several.Item1) { Controls = { several.Item2 } });
             if (obj == null) return;
             IViewProvider preview = null;
-            try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); } catch (Exception) { preview = null; }
+            try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); }
+            catch (Exception ex) { preview = null; m_statusLabel.Text = (ex.InnerException ?? ex).Message; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
                 ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
                 : RegisteredTabs(obj, true);
@@ -500,7 +515,8 @@ namespace Connectivity.Explorer.Framework
                 tab.Item2.Dock = DockStyle.Fill;
                 tp.Controls.Add(tab.Item2);
                 m_tabs.TabPages.Add(tp);
-                if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception) { } }
+                // A tab that fails to show its object says why in the status bar.
+                if (tab.Item2 is IExplorerControl ec) { try { ec.Activate(obj); } catch (Exception ex) { m_statusLabel.Text = (ex.InnerException ?? ex).Message; } }
             }
         }
 

@@ -136,13 +136,22 @@ namespace Connectivity.Explorer.Framework
         public static void LogPerformanceMessage(string message) => System.Diagnostics.Trace.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + message);
     }
 
-    /// <summary>Docked panels by id (the shell has none docked; it remembers which are shown).</summary>
+    /// <summary>Docked panels by id: a shown one is a strip along the main window's bottom; the shared views panel tells the shared views service's answer.</summary>
     public static class DockPanelUtils
     {
         private static readonly HashSet<string> s_visible = new HashSet<string>();
         public static bool IsPanelVisible(string id) => id != null && s_visible.Contains(id);
-        public static void ShowPanel(string id) { if (id != null) s_visible.Add(id); }
-        public static void HidePanel(string id) { if (id != null) s_visible.Remove(id); }
+        public static void ShowPanel(string id)
+        {
+            if (id == null) return;
+            s_visible.Add(id);
+            var proxy = Connectivity.Common.CommonApp.Instance?.Services.Get<Connectivity.Common.Vault.Interfaces.ShareView.IShareViewProxy>()
+                ?? Connectivity.Common.Vault.Interfaces.ShareView.ShareViewProxyFactory.CreateInstance(IntPtr.Zero);
+            var answer = id == Connectivity.Common.SharedViewsVisibilityCommand.DockPanelId ? proxy.GetServiceEntitlement() : (Connectivity.Common.Vault.Interfaces.ShareView.ServiceEntitlement?)null;
+            ExplorerApp.Application?.ExplorerForm?.ShowDockPanel(id, answer == null ? id : "Shared Views: " + (answer == Connectivity.Common.Vault.Interfaces.ShareView.ServiceEntitlement.NotEntitled
+                ? "you are not entitled to share views; nothing is uploaded." : "the shared views service answered " + answer + "."));
+        }
+        public static void HidePanel(string id) { if (id != null) { s_visible.Remove(id); ExplorerApp.Application?.ExplorerForm?.HideDockPanel(id); } }
     }
 
     public static class FrameworkUtils
@@ -211,14 +220,17 @@ namespace Connectivity.Explorer.Framework
         internal static Type PluginType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Connectivity.Explorer.Document." + name, false)).FirstOrDefault(t => t != null);
     }
 
-    /// <summary>The DXF export's enable switch, kept in the server's settings.</summary>
-    public class DxfAdministrationCache
+    /// <summary>The DXF export's enable switch: the DXF options' Create_Enabled.</summary>
+    public class DxfAdministrationCache : BaseAdministrationCache
     {
         public static DxfAdministrationCache Instance { get; } = new DxfAdministrationCache();
-        private const string Key = "DxfCreateEnabled";
-        public void Initialize() { }
-        public bool IsCreateEnabled(bool refresh) => Stubs.Server.ServerStore.Instance.GetSetting(Key, "False") == "True";
-        public bool UpdateCreateEnabledOption(bool enabled) { Stubs.Server.ServerStore.Instance.SetSetting(Key, enabled.ToString()); return true; }
+
+        /// <summary>Reads the DXF options manager, as the PDF and STEP caches read theirs.</summary>
+        protected override void Reload()
+        {
+            m_publishOptionsMgr = Connectivity.ClientShared.Doc.API.DXF.DxfOptionsManager.Instance;
+            base.Reload();
+        }
     }
 
     /// <summary>Base of the export commands (PDF, DXF, STEP): enabled when the export is on and the selected files have a supported extension.</summary>
@@ -264,8 +276,10 @@ namespace Connectivity.Explorer.Framework
         public override void OnExecute(ExplorerCommandContext context)
         {
             string body = GenerateEntitiesThinClientURLs(context.CurrentSelectionSet);
-            try { Connectivity.Common.DesktopOpener.Open("mailto:?body=" + Uri.EscapeDataString(body ?? "")); }
-            catch (Exception) { Clipboard.SetText(body ?? ""); }
+            // No links (a class node selected): nothing to send, as the copy command beside it.
+            if (string.IsNullOrEmpty(body)) return;
+            try { Connectivity.Common.DesktopOpener.Open("mailto:?body=" + Uri.EscapeDataString(body)); }
+            catch (Exception) { Clipboard.SetText(body); }
         }
     }
 
