@@ -207,6 +207,19 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void ViewInWindow_AssemblyIsShownWithThePartsItUses()
+        {
+            FolderRec folder = Content("viewasm", "{0}/asm.iam uses {0}/part.ipt\n{0}/part.ipt uses {0}/bolt.ipt", "asm.iam", "part.ipt", "bolt.ipt");
+            FileRec asm = Store.FilesInFolder(folder.Id).Single(f => f.Name == "asm.iam");
+            string viewed = Path.Combine(Path.GetTempPath(), "Viewer", asm.Latest.Id.ToString());
+            if (Directory.Exists(viewed)) Directory.Delete(viewed, true); // left by an earlier run
+            Shell.Select(Shell.PathOf(folder), "asm.iam");
+            Shell.AnswerMessage("OK"); // no design viewer is installed here
+            Shell.Command("ViewInWindow");
+            Assert.Equal("bolt.ipt data", File.ReadAllText(Path.Combine(viewed, "bolt.ipt")));
+        }
+
+        [Fact]
         public void ViewInWindow_OtherFileIsShownByThePluginsViewHandler()
         {
             string name = "notes-" + System.Guid.NewGuid().ToString("N") + ".txt"; // the viewer's folder outlives the run

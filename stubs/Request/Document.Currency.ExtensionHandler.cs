@@ -277,7 +277,7 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
         public bool HasDownloadException { get; set; }
     }
 
-    /// <summary>Shows files of a type; registered handlers derive from it. The default downloads the version for the plug-in's viewer launch:
+    /// <summary>Shows files of a type; registered handlers derive from it. The default downloads the version with what it uses and its project file for the plug-in's viewer launch:
     /// drawings (.dwg) the legacy way, other design files in the design viewer; any other file is shown by the host's view handler (gateway
     /// "document.view", with the "document.viewlauncher" handler), which downloads and starts it itself.</summary>
     public class ViewExtensionHandler
@@ -307,7 +307,22 @@ namespace Connectivity.Request.Document.Currency.ExtensionHandler
                 viewer.GetType().GetInterface("IViewExtensionHandler").GetMethod("View").Invoke(viewer, new[] { fileVersion, Handlers("document.viewlauncher").FirstOrDefault() });
                 return info;
             }
-            try { Directory.CreateDirectory(directory); info.FileToView = ServerStore.Instance.Download(fileVersion.Id, directory); }
+            try
+            {
+                ServerStore store = ServerStore.Instance;
+                Directory.CreateDirectory(directory);
+                info.FileToView = store.Download(fileVersion.Id, directory);
+                // What an assembly or drawing uses (all levels) lands beside it, as Edit gets it, so the viewer resolves its references.
+                var seen = new HashSet<long> { fileVersion.Id };
+                var pending = new Queue<long>(seen);
+                while (pending.Count > 0)
+                    foreach (DependencyRec d in store.ChildrenOf(pending.Dequeue(), false).Where(d => seen.Add(d.ChildVersionId)))
+                    { store.Download(d.ChildVersionId, directory); pending.Enqueue(d.ChildVersionId); }
+                info.Arguments["WORKSPACE"] = directory;
+                info.Arguments["XREFPATH"] = directory;
+                VersionRec project = HandlerStore.ProjectFiles(store.FileOfVersion(fileVersion.Id).FolderId).FirstOrDefault();
+                if (project != null) info.Arguments["ProjectFile"] = store.Download(project.Id, directory);
+            }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is Autodesk.Connectivity.WebServices.VaultServiceErrorException)
             { info.HasDownloadException = true; info.StartProcess = false; info.Message = ex.Message; }
             return info;
