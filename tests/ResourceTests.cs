@@ -84,12 +84,24 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_disabledCheckinCheckBox").Checked = true;
                 f.BeginInvoke((MethodInvoker)(() => { Shell.ClickInView(f, "m_defineFileTypesButton"); Shell.Click(f, "Close"); }));
             });
-            Shell.Answer("DesignFilesOptionsDialog", d => { Shell.PickCell(d, "dwg"); Shell.ClickInView(d, "m_buttonOK"); });
+            // A type the user adds shows in the tree at once, without its "*." prefix.
+            bool shown = false;
+            Shell.Answer("DesignFilesOptionsDialog", d =>
+            {
+                Shell.Enter(d, "fileExtensionToolStripTextBox", "Step2");
+                Shell.Find<ToolStrip>(d, "m_fileExtensionToolStrip").Items["m_addFileExtensionButton"].PerformClick();
+                d.BeginInvoke((MethodInvoker)(() =>
+                {
+                    shown = Shell.All(d).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()).Any(r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.FormattedValue, "step2")));
+                    Shell.ClickInView(d, "m_buttonOK");
+                }));
+            });
             try
             {
                 Shell.Menu("Tools", "Administration...");
                 Assert.Equal("true", Store.GetSetting("BlockExplorerDesignFileCheckin"));
-                Assert.NotNull(Store.GetSetting("DesignFileList"));
+                Assert.True(shown, "The added type is not listed");
+                Assert.Contains("|step2:1", Store.GetSetting("DesignFileList"));
             }
             finally { Store.SetSetting("BlockExplorerDesignFileCheckin", "false"); }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the client request layer: the list of design file types (Connectivity.Request.Document.DesignFileListModel), kept in the server setting "DesignFileList".
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using Connectivity.Request.Foundation;
 using Stubs.Server;
@@ -30,9 +31,10 @@ namespace Connectivity.Request.Document
             ("Solid Models", new[] { "step", "stp", "iges", "igs", "sat" })
         };
 
-        readonly List<DesignFileGroup> m_groups = new List<DesignFileGroup>();
+        /// <summary>The groups; a tree bound to them hears of every change (ListChanged).</summary>
+        readonly BindingList<DesignFileGroup> m_groups = new BindingList<DesignFileGroup>();
 
-        public List<DesignFileGroup> GetAllGroups() => m_groups;
+        public BindingList<DesignFileGroup> GetAllGroups() => m_groups;
         public DesignFileGroup UserDefined => m_groups.First(g => g.Name == Resource.userDefinedGroupName);
 
         /// <summary>The checked extensions (without dot, lower case).</summary>
@@ -42,11 +44,12 @@ namespace Connectivity.Request.Document
         {
             foreach (string e in extensions ?? new string[0])
             {
-                string ext = e.Trim().TrimStart('.').ToLowerInvariant();
+                string ext = e.Trim().TrimStart('*', '.').ToLowerInvariant();
                 if (ext.Length == 0 || UserDefined.Providers.Any(p => p.Name == ext)) continue;
                 UserDefined.Providers.Add(new DesignFileGroup(ext, true));
             }
             UserDefined.Providers.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
+            m_groups.ResetBindings();
         }
 
         /// <summary>Removes user-defined extensions by name.</summary>
@@ -54,6 +57,7 @@ namespace Connectivity.Request.Document
         {
             var set = new HashSet<string>((names ?? new string[0]).Where(n => n != null), StringComparer.OrdinalIgnoreCase);
             UserDefined.Providers.RemoveAll(p => set.Contains(p.Name));
+            m_groups.ResetBindings();
         }
 
         public void ResetToDefaults()
