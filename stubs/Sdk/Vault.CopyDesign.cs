@@ -186,12 +186,16 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
             }
         }
 
-        /// <summary>Copies the checked files to their new names and folders, then links the copies to the copied dependencies.</summary>
+        /// <summary>The copy made of each original version (kept across presses of Copy).</summary>
+        readonly Dictionary<long, long> m_copies = new Dictionary<long, long>();
+
+        /// <summary>Copies the checked files to their new names and folders (a copied row is unticked, so Copy again retries only the failed ones),
+        /// then links the copies to the copies of their dependencies in place of the originals.</summary>
         void DoCopy()
         {
             var store = ServerStore.Instance;
             var result = new CopyDesignResult();
-            var newVersionOf = new Dictionary<long, long>();
+            var newVersionOf = m_copies;
             for (int i = 0; i < m_files.Count; i++)
             {
                 var row = m_grid.Rows[i];
@@ -202,13 +206,17 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
                     var folder = store.GetFolderByPath(Convert.ToString(row.Cells["Folder"].Value));
                     var copy = store.CopyFile(file.EntityIterationId, folder.Id, Convert.ToString(row.Cells["NewName"].Value));
                     newVersionOf[file.EntityIterationId] = copy.Latest.Id;
+                    row.Cells["Copy"].Value = false;
                     result.OriginalDefinitionToUploadedEntity[file] = new FileIteration(Conn, new WS.File(copy.Latest));
                 }
                 catch (Exception ex) { result.Errors.Add(file.EntityName + ": " + ex.Message); }
             }
             foreach (var pair in newVersionOf)
-                foreach (var d in store.ChildrenOf(pair.Key))
-                    store.AddDependency(pair.Value, newVersionOf.TryGetValue(d.ChildVersionId, out var nc) ? nc : d.ChildVersionId, d.Source, d.IsAttachment);
+                foreach (var d in store.ChildrenOf(pair.Key).Where(d => newVersionOf.ContainsKey(d.ChildVersionId)))
+                {
+                    store.RemoveDependency(pair.Value, d.ChildVersionId, d.IsAttachment);
+                    store.AddDependency(pair.Value, newVersionOf[d.ChildVersionId], d.Source, d.IsAttachment);
+                }
             if (result.Errors.Count > 0) Framework.Forms.Library.ShowError(string.Join(Environment.NewLine, result.Errors), Text);
             m_settings.CopyEndAction?.Invoke(result);
             if (result.Errors.Count == 0) Close();
