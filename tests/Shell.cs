@@ -34,6 +34,8 @@ namespace Connectivity.Explorer.Document.Tests
         static ExplorerForm Start()
         {
             Environment.SetEnvironmentVariable("WORKING_FOLDER", WorkingFolder);
+            // The user's settings folder (kept preferences) is the run's own, so no earlier run's choices apply.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(WorkingFolder + "-settings").FullName);
             ExplorerForm started = null;
             Exception error = null;
             ManualResetEventSlim ready = new ManualResetEventSlim();

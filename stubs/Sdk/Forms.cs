@@ -1,4 +1,4 @@
-// Stand-in for the client SDK's forms layer: message boxes, prompts and session preferences on Windows Forms.
+// Stand-in for the client SDK's forms layer: message boxes, prompts and the user's preferences on Windows Forms.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,7 +16,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms
     {
         static readonly ApplicationPreferencesService s_preferences = new ApplicationPreferencesService();
 
-        /// <summary>The preferences set during this session.</summary>
+        /// <summary>The user's preferences (kept between sessions).</summary>
         public static IApplicationPreferencesService ApplicationPreferences => s_preferences;
 
         /// <summary>Application-wide look settings the dialogs read.</summary>
@@ -115,11 +115,32 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.Services
         void Remove(string category, string name);
     }
 
-    /// <summary>Preferences held for the session.</summary>
+    /// <summary>The user's preferences, kept as text in a file in the user's settings folder: read at start, written on each change.</summary>
     public class ApplicationPreferencesService : IApplicationPreferencesService
     {
         readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         static string Key(string category, string name) => (category ?? string.Empty) + "\u0001" + (name ?? string.Empty);
+        static string FilePath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DocumentClient", "Preferences.xml");
+
+        public ApplicationPreferencesService()
+        {
+            try
+            {
+                if (System.IO.File.Exists(FilePath))
+                    foreach (var e in System.Xml.Linq.XElement.Load(FilePath).Elements("Preference"))
+                        m_values[Key((string)e.Attribute("Category"), (string)e.Attribute("Name"))] = e.Value;
+            }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException || ex is System.Xml.XmlException) { }
+        }
+
+        void Save()
+        {
+            var root = new System.Xml.Linq.XElement("Preferences", m_values.Where(kv => kv.Value != null).Select(kv => new System.Xml.Linq.XElement("Preference",
+                new System.Xml.Linq.XAttribute("Category", kv.Key.Split('\u0001')[0]), new System.Xml.Linq.XAttribute("Name", kv.Key.Split('\u0001')[1]),
+                Text(kv.Value))));
+            try { System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(FilePath)); root.Save(FilePath); }
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException) { }
+        }
 
         public T Get<T>(string category, string name, T defaultValue)
         {
@@ -141,9 +162,18 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.Services
             lock (m_values) return m_values.TryGetValue(Key(category, name), out object v) && v != null ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         }
 
-        public void Set<T>(string category, string name, T value) { lock (m_values) m_values[Key(category, name)] = value; }
+        public void Set<T>(string category, string name, T value)
+        {
+            lock (m_values)
+            {
+                bool same = m_values.TryGetValue(Key(category, name), out object old) && Text(old) == Text(value);
+                m_values[Key(category, name)] = value;
+                if (!same) Save();
+            }
+        }
+        static string Text(object value) => Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 
-        public void Remove(string category, string name) { lock (m_values) m_values.Remove(Key(category, name)); }
+        public void Remove(string category, string name) { lock (m_values) { m_values.Remove(Key(category, name)); Save(); } }
     }
 
     /// <summary>A file acquisition handed to the hosting application (the code only names it in an alias).</summary>
