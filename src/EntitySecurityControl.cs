@@ -83,6 +83,8 @@ namespace Connectivity.Explorer.Document
 
                 m_userAndGroupControl.InitializeControl();
                 m_userAndGroupControl.OnACEListChanged += OnAceListChanged;
+                // A permission changed in the grid is handed on as an add or remove is.
+                m_userAndGroupControl.OnPermissionChanged += (s, args) => OnAceListChanged(s, null);
                 m_userAndGroupControl.SetupButton("Copy", m_viewModel.SupportsCopy, false);
                 ShowCurrentList();
             }

@@ -31,6 +31,12 @@ namespace Connectivity.Explorer.Document.Tests
                     DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(f);
                     shown = new[] { "Read", "Modify", "Delete" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
                     Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    // The added user is given Modify in the grid before OK.
+                    int row = Enumerable.Range(0, view.RowCount).Single(r => view.GetRowCellDisplayText(r, "Name") == Store.CurrentUser.Name);
+                    ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Modify = "Allow";
+                    // As the grid's permission editor reports a picked value.
+                    UserAndGroupControl grid = Shell.All(f).OfType<UserAndGroupControl>().Single(c => c.Visible);
+                    typeof(UserAndGroupControl).GetMethod("OnRepositoryItemComboBox_EditValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { null, EventArgs.Empty });
                     Shell.Click(f, "OK");
                 }
                 catch (Exception ex) { error = ex; f.Close(); }
@@ -44,7 +50,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.Properties");
             Assert.Null(error);
             Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);
-            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read);
+            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read && a.Write);
         }
     }
 }
