@@ -127,6 +127,27 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminDesignFileTypes_RemoveIsOfferedForAnAddedExtension()
+        {
+            bool removeEnabled = false;
+            Shell.Store.SetSetting("DesignFileList", Connectivity.Request.Document.Resource.userDefinedGroupName + "|1|xyz:1");
+            Shell.Answer("DesignFilesOptionsDialog", d =>
+            {
+                Shell.PickCell(d, "xyz");
+                removeEnabled = Shell.Field<ToolStripButton>(d, "m_removeFileExtensionButton").Enabled;
+                Shell.ClickInView(d, "m_buttonCancel");
+            });
+            Shell.Answer("Form", f =>
+            {
+                Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_disabledCheckinCheckBox").Checked = true;
+                f.BeginInvoke((MethodInvoker)(() => { Shell.ClickInView(f, "m_defineFileTypesButton"); f.Close(); }));
+            });
+            try { Shell.Menu("Tools", "Administration..."); }
+            finally { Shell.Store.SetSetting("BlockExplorerDesignFileCheckin", "false"); Shell.Store.SetSetting("DesignFileList", ""); }
+            Assert.True(removeEnabled);
+        }
+
+        [Fact]
         public void AdminFileNaming_EditedSchemeIsSaved()
         {
             var files = Connectivity.Services.Document.Files.Instance;

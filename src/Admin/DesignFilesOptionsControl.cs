@@ -257,7 +257,11 @@ namespace Connectivity.Explorer.Document.Admin
             }
 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsRemoveButtonEnabled"));
+            // Bindings under Mono take a change only from the property's own Changed event.
+            IsRemoveButtonEnabledChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        public event EventHandler IsRemoveButtonEnabledChanged;
 
         void LoadTree()
         {
