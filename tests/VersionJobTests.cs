@@ -98,15 +98,18 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.True(a.Locked && b.Locked);
         }
 
-        /// <summary>Copy design needs its own application installed beside the explorer: without it the command stays greyed.</summary>
+        /// <summary>Copy design needs its component recorded as installed (README's install step): then it copies a design with its dependents.</summary>
         [Fact]
-        public void CopyDesign_StaysGreyedWithoutTheInstalledCopyDesignApplication()
+        public void CopyDesign_RecordedComponentCopiesTheDesignWithItsDependents()
         {
             FolderRec folder = Shell.NewFolder("copydesign");
-            Shell.NewFile(folder, "part.txt", "x");
-            Shell.Select(Shell.PathOf(folder), "part.txt");
-            var state = Shell.State("Document.Copy");
-            Assert.True(state.Visible && !state.Enabled);
+            FileRec parent = Shell.NewFile(folder, "asm.iam", "a"), child = Shell.NewFile(folder, "part.ipt", "p");
+            Store.AddDependency(parent.Latest.Id, child.Latest.Id, "ref1", false);
+            Shell.Select(Shell.PathOf(folder), "asm.iam");
+            Shell.Command("Document.Copy");
+            // The copy design dialog stays open beside the explorer (modeless).
+            Shell.Run(() => Shell.Click(System.Windows.Forms.Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "CopyDesignDialog"), "Copy"));
+            Assert.Equal(new[] { "Copy of asm.iam", "Copy of part.ipt", "asm.iam", "part.ipt" }.OrderBy(n => n), Store.FilesInFolder(folder.Id).Select(f => f.Name).OrderBy(n => n));
         }
     }
 }
