@@ -16,8 +16,8 @@ namespace Connectivity.Explorer.Document
 {
     /// <summary>
     /// Pack and Go: packs the selected files with the files they use (as the relationship
-    /// settings say) into one package and hands it to a destination (a folder, mail, ...). The
-    /// files keep their vault folder structure inside the package.
+    /// settings say) into one package of the type the user picks and hands it to the destination
+    /// picked (a folder, mail, ...). The files keep their vault folder structure inside the package.
     /// </summary>
     [AssociatedObjectType(Type = typeof(FileExplorerObject))]
     [AssociatedObjectType(Type = typeof(FileVersionExplorerObject))]
@@ -44,6 +44,14 @@ namespace Connectivity.Explorer.Document
             return viewModel;
         }
 
+        /// <summary>
+        /// The extension handler of what is packed, where it has its own (a label's); none for files.
+        /// </summary>
+        protected virtual IPackAndGoExtensionHandler GetHandler()
+        {
+            return null;
+        }
+
         public override void OnUpdate(ExplorerCommandContext context, ref CommandState commandState)
         {
             commandState.Visible = true;
@@ -62,7 +70,16 @@ namespace Connectivity.Explorer.Document
                     Library.ShowError(Resource.noFilesSelectedForPackAndGo, Resource.labelPackAndGoErrorCaption);
                     return;
                 }
-                Pack(viewModel, GetDestination());
+                IPackAndGoSendToPlugin destination = GetDestination();
+                IPackAndGoSendToService service = CommonApp.Instance.Services.Get<IPackAndGoSendToService>();
+                List<IPackAndGoSendToPlugin> destinations = service != null && service.AllPlugin != null && service.AllPlugin.Count > 0 ? service.AllPlugin : new List<IPackAndGoSendToPlugin> { destination };
+                using (PackAndGoForm form = new PackAndGoForm(viewModel, GetHandler(), destinations, destination))
+                {
+                    if (form.ShowDialog() != DialogResult.OK)
+                        return;
+                    destination = form.Destination;
+                }
+                Pack(viewModel, destination);
             }
             catch (Exception ex)
             {

@@ -21,5 +21,10 @@ namespace Connectivity.Explorer.Document
         {
             return new PackAndGoLabelImpl(SelectedLabel, false);
         }
+
+        protected override IPackAndGoExtensionHandler GetHandler()
+        {
+            return new PackAndGoLabelsHandler { Context = SelectedLabel };
+        }
     }
 }

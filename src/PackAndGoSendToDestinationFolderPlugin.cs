@@ -55,9 +55,10 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public bool Configure(PackageEnum packageType, string defaultPackageName)
         {
+            string extension = packageType == PackageEnum.Unzipped ? string.Empty : packageType == PackageEnum.DWF ? ".dwf" : packageType == PackageEnum.DWFx ? ".dwfx" : ".zip";
             using (FolderBrowserDialog dlg = new FolderBrowserDialog())
             {
-                dlg.Description = Resource.downloadDestinationLabel;
+                dlg.Description = string.Format(Resource.downloadDestinationLabel, defaultPackageName + extension);
                 dlg.ShowNewFolderButton = true;
                 if (Directory.Exists(m_destinationFolder))
                     dlg.SelectedPath = m_destinationFolder;
@@ -72,7 +73,6 @@ namespace Connectivity.Explorer.Document
                 return true;
             }
 
-            string extension = packageType == PackageEnum.DWF ? ".dwf" : packageType == PackageEnum.DWFx ? ".dwfx" : ".zip";
             m_localPath = Path.Combine(m_destinationFolder, defaultPackageName + extension);
 
             if (File.Exists(m_localPath))

@@ -57,6 +57,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.AddDependency(assembly.Latest.Id, part.Latest.Id, "", false);
             string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "package-" + folder.Id)).FullName;
             Shell.Select(Shell.PathOf(folder), "top.iam");
+            Shell.Answer("PackAndGoForm", Shell.Accept);
             Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
             Shell.Command("Document.PackAndGo");
             using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip")))
@@ -200,11 +201,11 @@ namespace Connectivity.Explorer.Document.Tests
                 Focus(f, label);
                 f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_PackAndGoButton"); Shell.Click(f, "m_closeButton"); }));
             });
+            // The user picks an unzipped package: the labelled version lands below the folder picked.
+            Shell.Answer("PackAndGoForm", f => { Shell.Find<ComboBox>(f, "m_packageTypeComboBox").SelectedItem = ViewModel.PackageEnum.Unzipped; Shell.Accept(f); });
             Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
             Shell.Command("Document.Labels");
-            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, label.Name + ".zip")))
-            using (StreamReader entry = new StreamReader(zip.GetInputStream(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Single(e => e.Name.EndsWith("a.txt")))))
-                Assert.Equal("a one", entry.ReadToEnd());
+            Assert.Equal("a one", System.IO.File.ReadAllText(Path.Combine(target, folder.Name, "a.txt")));
         }
 
         /// <summary>Clicks the label's row in the Labels dialog.</summary>
