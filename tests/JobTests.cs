@@ -40,6 +40,28 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AddFiles_FileAlreadyInTheFolderIsNamedInTheWarning()
+        {
+            FolderRec folder = Shell.NewFolder("adddup");
+            Shell.NewFile(folder, "dup.txt", "server copy");
+            string local = Path.Combine(Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dup-" + folder.Id)).FullName, "dup.txt");
+            File.WriteAllText(local, "local copy");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            string message = null;
+            Shell.Answer("DialogForm", f => Shell.PickFile(f, local));
+            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => Shell.Accept(f))));
+            Shell.Answer("*MessageBox*", m =>
+            {
+                message = m.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(m) as string;
+                Shell.Click(m, "OK");
+                // Nothing is left to add: the dialog stays open and the user cancels it.
+                Shell.Answer("AddFilesForm", f => ((IButtonControl)f.CancelButton).PerformClick());
+            });
+            Shell.Command("Document.AddFiles");
+            Assert.StartsWith(string.Format(Resource.addFilesRestrictionInfo, "dup.txt"), message);
+        }
+
+        [Fact]
         public void CheckOut_FileBecomesCheckedOutToUserWithLocalCopy()
         {
             FolderRec folder = Shell.NewFolder("checkout");
