@@ -379,7 +379,7 @@ namespace Connectivity.Explorer.Document
                 throw new ArgumentNullException("viewModel");
             m_viewModel = viewModel;
 
-            Text = Resource.addFilesDialogTitle;
+            Text = string.Format(Resource.addFilesDialogTitle, viewModel.AddFolder == null ? "" : viewModel.AddFolder.FullName);
             TopMost = topmost;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;

@@ -75,7 +75,7 @@ namespace Connectivity.Explorer.Document
                 UpdateCustomEntityProperties.PropertyResult failed = request.Result == null ? null : request.Result.FirstOrDefault(r => !r.Success);
                 if (failed != null)
                 {
-                    MessageBox.Show(this, failed.Info ?? Resource.customEntityPropertyUpdateExceptionMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(this, string.Format(Resource.customEntityPropertyUpdateExceptionMessage, failed.Info), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     DialogResult = DialogResult.None;
                     return;
                 }
