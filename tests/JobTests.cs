@@ -175,6 +175,8 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Delete");
             Assert.True(Store.GetFolder(folder.Id).Deleted);
             Assert.False(Store.Root.Deleted);
+            // The window shows the parent, no longer the deleted folder's files.
+            Shell.Run(() => Assert.Equal(Store.Root.Id, ((DocFolder)Shell.Form.TreeSelection.GetSingleSelection()).Id));
         }
 
         [Fact]
@@ -197,7 +199,8 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.SelectFolder(Shell.PathOf(folder));
             Assert.ThrowsAny<System.Exception>(() => Shell.SelectEntries("secret.txt"));
             Shell.Command("Document.ShowHiddenFiles");
-            try { Shell.Select(Shell.PathOf(folder), "secret.txt"); }
+            // The list follows the switch without a refresh.
+            try { Shell.SelectEntries("secret.txt"); }
             finally { Shell.SelectFolder(Shell.PathOf(folder)); Shell.Command("Document.ShowHiddenFiles"); }
         }
 
