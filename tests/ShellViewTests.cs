@@ -31,6 +31,29 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void TrashBin_RightPressOnASelectedRowKeepsBothRowsForRestore()
+        {
+            FolderRec folder = Shell.NewFolder("trashtwo");
+            FileRec one = Shell.NewFile(folder, "one-" + folder.Id + ".txt", "x"), two = Shell.NewFile(folder, "two-" + folder.Id + ".txt", "x");
+            Store.DeleteFile(one.MasterId);
+            Store.DeleteFile(two.MasterId);
+            Shell.SelectNode("Trash Bin");
+            Shell.ClickRow(one.Name);
+            Shell.Run(() =>
+            {
+                var view = Shell.GridOf(Shell.Form.ViewControl);
+                view.SelectRow(Enumerable.Range(0, view.RowCount).First(h => view.GetRowCellDisplayText(h, "Name") == two.Name));
+                DataGridView grid = (DataGridView)view.GridControl;
+                System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(1, grid.SelectedRows[0].Index, false);
+                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
+            });
+            Shell.Command("TrashBin.RestoreFile");
+            Assert.False(one.Deleted);
+            Assert.False(two.Deleted);
+        }
+
+        [Fact]
         public void RenameWizard_NameTypedInTheNamesGridIsGivenToTheFile()
         {
             FolderRec folder = Shell.NewFolder("renamegrid");

@@ -484,7 +484,9 @@ namespace Connectivity.Explorer.Framework
             {
                 if (selected > 0 && m_tabs.TabCount > 0) m_tabs.SelectedIndex = Math.Min(selected, m_tabs.TabCount - 1);
                 m_rebuildingTabs = false;
+                bool listFocused = m_listFocused;
                 if (focused != null && !focused.IsDisposed && !m_tabs.Contains(focused) && !focused.Focused && focused.CanFocus) focused.Focus();
+                m_listFocused = listFocused;
             }
         }
 
