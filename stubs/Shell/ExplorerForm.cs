@@ -508,8 +508,8 @@ namespace Connectivity.Explorer.Framework
             try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); }
             catch (Exception ex) { preview = null; m_statusLabel.Text = (ex.InnerException ?? ex).Message; }
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
-                ? new[] { Tuple.Create(obj.Name ?? "", pc) }.Concat(RegisteredTabs(obj, false))
-                : RegisteredTabs(obj, true);
+                ? new[] { Tuple.Create(obj.Name ?? "", pc) }
+                : RegisteredTabs(obj);
             if (PropertiesPanel(new List<IExplorerObject> { obj }) is Tuple<string, Control> panel) tabs = new[] { panel }.Concat(tabs);
             foreach (Tuple<string, Control> tab in tabs)
             {
@@ -555,17 +555,17 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>
         /// The tab pages a loaded plug-in's TabManager (static GetTabPages(Type)) holds for the object's type, base types
-        /// and interfaces, and those of the domain object it contains (ownTypes), and the pages registered under other
+        /// and interfaces, and those of the domain object it contains, and the pages registered under other
         /// interfaces that the object makes a model for; each description (Id, ControlType, CreateInstance()) builds its control.
         /// </summary>
-        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj, bool ownTypes)
+        private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj)
         {
             List<Type> types = TypesOf(obj.GetType()).ToList();
             if (obj.ContainedObject != null && !ReferenceEquals(obj.ContainedObject, obj)) types.AddRange(TypesOf(obj.ContainedObject.GetType()));
             List<Tuple<string, Control>> tabs = new List<Tuple<string, Control>>();
             HashSet<string> seen = new HashSet<string>();
             List<MethodInfo> getters = TabGetters();
-            foreach (MethodInfo getPages in ownTypes ? getters : new List<MethodInfo>())
+            foreach (MethodInfo getPages in getters)
                 foreach (Type t in types)
                     foreach (object d in (getPages.Invoke(null, new object[] { t }) as IEnumerable) ?? new object[0])
                     {
