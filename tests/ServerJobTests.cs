@@ -135,7 +135,8 @@ namespace Connectivity.Explorer.Document.Tests
             Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
             Shell.SelectFolder(Shell.PathOf(parts));
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
-            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "OK"));
+            // Go on without the override (the dialog offers OK, or Yes and No).
+            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, Shell.All(f).OfType<Button>().Any(b => b.Text == "Yes") ? "Yes" : "OK"));
             Shell.AnswerMessage("OK");
             Shell.Command("Delete");
             Assert.False(parts.Deleted);
