@@ -144,6 +144,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
             Shell.SelectFolder(Shell.PathOf(parts));
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            // Go on without the override.
             Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "Yes"));
             Shell.AnswerMessage("OK");
             Shell.Command("Delete");
