@@ -163,14 +163,14 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.NewFile(folder, "keep.txt", "keep");
             Shell.NewFile(folder, "skip.txt", "skip");
             Shell.SelectFolder(Shell.PathOf(folder));
-            // The tree fills after the form shows: the user unticks the file once it is listed.
+            // The tree fills after the form shows: the user unticks the file once it is listed and OK is offered.
             Shell.Answer("GetEntireFolderForm", f =>
             {
                 Timer timer = new Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
                     TreeNode skip = Shell.All(f).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).FirstOrDefault(n => n.Text == "skip.txt");
-                    if (skip == null) return;
+                    if (skip == null || !Shell.Find<Button>(f, "m_okButton").Enabled) return;
                     timer.Dispose();
                     skip.Checked = false;
                     Shell.Click(f, "m_okButton");

@@ -72,10 +72,11 @@ namespace Connectivity.Explorer.Document.Tests
             form.BeginInvoke((MethodInvoker)(() => { try { action(); } catch (Exception ex) { error = ex; } finally { done.Set(); } }));
             if (!done.Wait(seconds * 1000))
             {
-                form.BeginInvoke((MethodInvoker)(() => { foreach (Form f in WinApp.OpenForms.Cast<Form>().Where(f => f != form).ToList()) f.Close(); }));
+                string open = "";
+                form.BeginInvoke((MethodInvoker)(() => { foreach (Form f in WinApp.OpenForms.Cast<Form>().Where(f => f != form).ToList()) { open += " " + f.GetType().Name; f.Close(); } }));
                 done.Wait(5000);
                 lock (s_answers) s_answers.Clear();
-                throw new TimeoutException("The command did not finish in " + seconds + " s; open dialogs were closed.");
+                throw new TimeoutException("The command did not finish in " + seconds + " s; open dialogs were closed:" + open);
             }
             string[] unexpected;
             lock (s_unexpected) unexpected = s_unexpected.ToArray();
