@@ -113,6 +113,9 @@ namespace Connectivity.Explorer.Document.Tests
             // The copy design dialog stays open beside the explorer (modeless).
             Shell.Run(() => Shell.Click(System.Windows.Forms.Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "CopyDesignDialog"), "Copy"));
             Assert.Equal(new[] { "Copy of asm.iam", "Copy of part.ipt", "asm.iam", "part.ipt" }.OrderBy(n => n), Store.FilesInFolder(folder.Id).Select(f => f.Name).OrderBy(n => n));
+            // The copied assembly uses the copied part only.
+            FileRec copy = Store.FilesInFolder(folder.Id).Single(f => f.Name == "Copy of asm.iam"), partCopy = Store.FilesInFolder(folder.Id).Single(f => f.Name == "Copy of part.ipt");
+            Assert.Equal(new[] { partCopy.Latest.Id }, Store.ChildrenOf(copy.Latest.Id, false).Select(d => d.ChildVersionId));
         }
     }
 }
