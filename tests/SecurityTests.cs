@@ -41,12 +41,7 @@ namespace Connectivity.Explorer.Document.Tests
                 }
                 catch (Exception ex) { error = ex; f.Close(); }
             })));
-            Shell.Answer("AddUsersForm", f =>
-            {
-                CheckedListBox list = Shell.All(f).OfType<CheckedListBox>().Single();
-                list.SetItemChecked(list.Items.Cast<User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !o.IsGroup), true);
-                Shell.Click(f, "OK");
-            });
+            Shell.AnswerAddUsersWithCurrentUser();
             Shell.Command("Document.Properties");
             Assert.Null(error);
             Assert.Equal(new[] { "Allow", "Deny", "" }, shown); // delete not set
@@ -75,12 +70,7 @@ namespace Connectivity.Explorer.Document.Tests
                 catch (Exception ex) { error = ex; }
                 f.Close();
             })));
-            Shell.Answer("AddUsersForm", f =>
-            {
-                CheckedListBox list = Shell.All(f).OfType<CheckedListBox>().Single();
-                list.SetItemChecked(list.Items.Cast<User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !o.IsGroup), true);
-                Shell.Click(f, "OK");
-            });
+            Shell.AnswerAddUsersWithCurrentUser();
             Shell.Command("Document.Properties");
             Assert.Null(error);
             Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);

@@ -108,12 +108,7 @@ namespace Connectivity.Explorer.Document.Tests
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }
             })));
-            Shell.Answer("AddUsersForm", f =>
-            {
-                CheckedListBox list = Shell.All(f).OfType<CheckedListBox>().Single();
-                list.SetItemChecked(list.Items.Cast<Connectivity.Explorer.User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !(o is Connectivity.Explorer.User.GroupAccessObject)), true);
-                Shell.Click(f, "OK");
-            });
+            Shell.AnswerAddUsersWithCurrentUser();
             Shell.Answer("PropagateForm", f => { Shell.Click(f, "m_replaceButton"); Shell.Click(f, "m_OK"); });
             Shell.Command("Document.Properties");
             Assert.Null(error);

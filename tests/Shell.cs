@@ -102,6 +102,14 @@ namespace Connectivity.Explorer.Document.Tests
         /// <summary>The next message box gets the button with this text (Yes, OK, ...).</summary>
         public static void AnswerMessage(string button) => Answer("*MessageBox*", f => Click(f, button));
 
+        /// <summary>The next Add Users dialog gets the signed-in user ticked, then OK.</summary>
+        public static void AnswerAddUsersWithCurrentUser() => Answer("AddUsersForm", f =>
+        {
+            CheckedListBox list = All(f).OfType<CheckedListBox>().Single();
+            list.SetItemChecked(list.Items.Cast<Connectivity.Explorer.User.IAccessObject>().ToList().FindIndex(o => o.Id == Store.CurrentUser.Id && !o.IsGroup), true);
+            Click(f, "OK");
+        });
+
         static void AnswerDialogs(ExplorerForm main)
         {
             foreach (Form f in WinApp.OpenForms.Cast<Form>().ToList())
