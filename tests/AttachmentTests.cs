@@ -44,6 +44,9 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Click(f, "m_buttonAttach");
+                    // The file version provider names the grid's columns and fills them: neither attached file has attachments of its own.
+                    Assert.All(Shell.Find<DataGridView>(f, "m_gridAttachments").Rows.Cast<DataGridViewRow>(), r => Assert.Equal(Utilities.ResourceUtil.GetString("gridNoAttachmentsToolTip"),
+                        r.Cells.Cast<DataGridViewCell>().Single(c => c.OwningColumn.HeaderText == Utilities.ResourceUtil.GetString("propertyAttachmentsName")).FormattedValue));
                     SelectRow(f, "spec.txt");
                     Shell.Click(f, "m_buttonDetach");
                     Shell.Click(f, "m_buttonOK");

@@ -224,7 +224,7 @@ namespace Connectivity.Services.Document
                 public string OriginalDisplayName => Rec.SysName;
                 public string ColumnName => Rec.SysName;
                 public string PropertyIdentifier => Rec.SysName;
-                public string PropertySetId => Rec.IsSystem ? "System" : "User";
+                public string PropertySetId => Rec.SetId ?? (Rec.IsSystem ? "System" : "User");
                 public string DataType => Rec.DataType;
                 public bool IsDefaultProperty => Rec.IsSystem;
                 public StateEnum State { get => Rec.Active ? StateEnum.InUse : StateEnum.Voided; set => Rec.Active = value == StateEnum.InUse; }

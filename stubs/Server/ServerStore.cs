@@ -88,6 +88,8 @@ namespace Stubs.Server
     {
         public long Id;
         public string SysName, DispName, DataType = "String", EntityClass = "FILE";
+        /// <summary>The property set of a system property the client knows by its set (else the system or user set).</summary>
+        public string SetId;
         public bool IsSystem, Active = true, Basic;
         public object DefaultValue;
         public PropDefRec Copy() => (PropDefRec)MemberwiseClone();
@@ -152,6 +154,8 @@ namespace Stubs.Server
             Folders[Root.Id] = Root;
             foreach (var p in new[] { "Name", "Version", "Comment", "CheckedOutBy", "CheckInDate", "CreateDate", "FileSize", "State", "Revision", "Title", "Description", "Author", "Category" })
                 AddPropDef(p, p, p.EndsWith("Date") ? "DateTime" : p == "Version" || p == "FileSize" ? "Numeric" : "String", p != "Title" && p != "Description" && p != "Author");
+            // A version's number of attachments, property 0 of the set the client reads it from.
+            AddPropDef("0", "AttachmentCount", "int", true).SetId = "e5fe04ec-9ff6-49c8-a8e2-dd06bbdfcec4";
             // A folder's own system properties; it shares Name, CreateDate and Category with files.
             foreach (var p in new[] { "Path", "CreateUserName" }) AddPropDef(p, p, "String", true, "FLDR");
             // A custom object's system properties (its name under the key the plug-in reads).
@@ -550,6 +554,7 @@ namespace Stubs.Server
                 case "CheckInDate": return v.CheckInDate;
                 case "CreateDate": return v.CreateDate;
                 case "FileSize": return (long)v.Content.Length;
+                case "0" when d.SetId != null: return ChildrenOf(versionId, true).Count;
                 case "CheckedOutBy": var f = GetFile(v.MasterId); return f.CheckedOut && Users.TryGetValue(f.CheckedOutUserId, out var u) ? u.Name : "";
             }
             return v.Props.TryGetValue(propDefId, out var val) ? val : d?.DefaultValue;

@@ -344,7 +344,7 @@ namespace Connectivity.Explorer.Framework
                 view.CustomUnboundColumnData -= OnProviderCell;
                 view.CustomUnboundColumnData += OnProviderCell;
             }
-            if (m_providerColumns) m_values = Safe(() => Provider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(m_objects, m_columnDefs.Values))) ?? new PropertyProvider.PropertyRetrievalValues();
+            if (m_providerColumns) m_values = Safe(() => Provider.ValueProvider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(m_objects, m_columnDefs.Values))) ?? new PropertyProvider.PropertyRetrievalValues();
         }
 
         /// <summary>A cell of a provider's column: its value (or the row's own member of that name); an edit is validated by the provider's editor, then the row's values are read again.</summary>
@@ -352,11 +352,11 @@ namespace Connectivity.Explorer.Framework
         {
             if (!(e.Row is IExplorerObject row)) return;
             string key = e.Column.FieldName;
-            if (e.IsSetData && m_columnDefs.TryGetValue(key, out ReqCurrency.PropertyDefinition def) && Provider?.PropertyEditor != null)
+            if (e.IsSetData && m_columnDefs.TryGetValue(key, out ReqCurrency.PropertyDefinition def) && Provider?.ValueProvider.PropertyEditor != null)
             {
                 string error = null;
-                Provider.PropertyEditor.ValidatePropertyEdit(row, def, e.Value, ref error);
-                m_values.Merge(Safe(() => Provider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(new[] { row }, m_columnDefs.Values))), row);
+                Provider.ValueProvider.PropertyEditor.ValidatePropertyEdit(row, def, e.Value, ref error);
+                m_values.Merge(Safe(() => Provider.ValueProvider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(new[] { row }, m_columnDefs.Values))), row);
             }
             if (e.IsGetData) e.Value = m_values.HasValues(row) && m_values.GetObjectsValues(row).ContainsKey(key) ? m_values.GetValue(row, key) : row.GetType().GetProperty(key)?.GetValue(row);
         }

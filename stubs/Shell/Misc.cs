@@ -194,7 +194,8 @@ namespace Connectivity.Explorer.Framework
     public static class RegisterUtil
     {
         public static List<object> Registered { get; } = new List<object>();
-        /// <summary>The plug-in's file property provider, named and searched by its file object type, goes to the PropertyManager.</summary>
+        /// <summary>The plug-in's file property provider, named and searched by its file object type, and its file version provider
+        /// (searched by none, so search-any lists the file properties once) go to the PropertyManager.</summary>
         public static void RegisterFileAndFolderPropertyProviders(object fileObjectType)
         {
             Registered.Add(fileObjectType);
@@ -204,6 +205,7 @@ namespace Connectivity.Explorer.Framework
                 p.SearchProvider = fileObjectType as ISearchProvider;
                 ExplorerApp.PropertyManager.AddProvider(p);
             }
+            if (PluginType("FileVersionObjectTypePropertyProvider") is Type vt) ExplorerApp.PropertyManager.AddProvider(Activator.CreateInstance(vt, name) as PropertyProvider);
         }
         /// <summary>Files and file versions show as the plug-in's file and file version explorer objects; folders show as themselves.</summary>
         public static void RegisterFileAndFolderEntityToExplorerObjectConverter()
