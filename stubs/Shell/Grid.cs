@@ -337,6 +337,7 @@ namespace Connectivity.Explorer.Framework
                     defs.TryGetValue(key, out ReqCurrency.PropertyDefinition def);
                     var column = new DevExpress.XtraGrid.Columns.GridColumn { FieldName = key, Caption = def?.DisplayName ?? key, UnboundType = DevExpress.Data.UnboundColumnType.Object };
                     column.OptionsColumn.AllowEdit = (state.ColumnSetupInfo[key] as GridState.ColumnMetaData)?.Editable == true;
+                    column.DisplayFormat.FormatString = (def as PropertyDefinition)?.FormatString ?? "";
                     column.ColumnEdit = Safe(() => state.CreateUIElement(key)) as DevExpress.XtraEditors.Repository.RepositoryItem;
                     view.Columns.Add(column);
                     column.Visible = true;
