@@ -144,11 +144,14 @@ namespace Connectivity.Explorer.Document.Tests
             Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
             Shell.SelectFolder(Shell.PathOf(parts));
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
-            // Go on without the override.
-            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "Yes"));
-            Shell.AnswerMessage("OK");
+            // The list gives the file and why; go on without the override: the server's refusal says who uses it.
+            string[] row = null, refusal = null;
+            Shell.Answer("RestrictionsDialog", f => { row = Shell.All(f).OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Yes"); });
+            Shell.Answer("*MessageBox*", f => { refusal = new[] { Shell.TextOf(f), Shell.Field<string>(f, "msgbox_text") }; Shell.Click(f, "OK"); });
             Shell.Command("Delete");
             Assert.False(parts.Deleted);
+            Assert.Equal(new[] { "b.ipt", "A file outside the folder uses a file in it: a.iam." }, row);
+            Assert.Contains("b.ipt is used by a.iam.", string.Join(" ", refusal));
         }
 
         [Fact]

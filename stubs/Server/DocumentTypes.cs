@@ -165,8 +165,9 @@ namespace Connectivity.Services.Document
         public void AddRestriction(object code, string info) => m_restrictions.Add(new KeyValuePair<object, string>(code, info));
         public IList<KeyValuePair<object, string>> Restrictions => m_restrictions;
         protected abstract string GetRestrictionMessage(object code);
-        /// <summary>One message per restriction: the reason's message, followed by its detail.</summary>
-        public IEnumerable<string> GetMessages() => m_restrictions.Select(r => string.IsNullOrEmpty(r.Value) ? GetRestrictionMessage(r.Key) : GetRestrictionMessage(r.Key) + " " + r.Value);
+        /// <summary>One message per reason: the reason's message, followed by its restrictions' details ("Other files use this file: A.iam, B.idw.").</summary>
+        public IEnumerable<string> GetMessages() => m_restrictions.GroupBy(r => r.Key).Select(g => g.All(r => string.IsNullOrEmpty(r.Value)) ? GetRestrictionMessage(g.Key)
+            : GetRestrictionMessage(g.Key).TrimEnd('.') + ": " + string.Join(", ", g.Select(r => r.Value).Where(v => !string.IsNullOrEmpty(v)).Distinct()) + ".");
         public override string ToString() => m_restricted?.ToString();
     }
 

@@ -40,14 +40,16 @@ namespace Connectivity.Services.Document
         public void DeleteFolder(Folder current)
         {
             var r = DeleteRestrictionsOf(current.Id).FirstOrDefault();
-            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, r.File + ": " + r.Info);
+            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, r.File + (r.Code == Folder.DeleteRestriction.Reason.FILE_CHECKED_OUT ? " is checked out by "
+                : r.Code == Folder.DeleteRestriction.Reason.FILE_IS_ATTACHED ? " is attached to " : r.Code == Folder.DeleteRestriction.Reason.FILE_IS_LABELED ? " is in the label " : " is used by ") + r.Info + ".");
             Store.DeleteFolder(current.Id, true);
         }
         public void DeleteFolderUnconditional(Folder current) => Store.DeleteFolder(current.Id, true);
         public void DeleteFile(Folder folder, File current)
         {
             var r = Files.DeleteRestrictionsOf(current.MasterId).FirstOrDefault();
-            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, current.Name + ": " + r.Info);
+            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, current.Name + (r.Code == File.DeleteRestriction.Reason.OtherCheckOut ? " is checked out by "
+                : r.Code == File.DeleteRestriction.Reason.AttachmentDependants ? " is attached to " : r.Code == File.DeleteRestriction.Reason.Label ? " is in the label " : " is used by ") + r.Info + ".");
             Store.DeleteFile(current.MasterId);
         }
         public void DeleteFileUnconditional(Folder folder, File current) => Store.DeleteFile(current.MasterId);
@@ -73,15 +75,15 @@ namespace Connectivity.Services.Document
             foreach (var f in Store.Files.Values.Where(f => ids.Contains(f.FolderId) && !f.Deleted))
             {
                 if (f.CheckedOut && f.CheckedOutUserId != Store.CurrentUser.Id)
-                    list.Add(new Folder.DeleteRestriction(Folder.DeleteRestriction.Reason.FILE_CHECKED_OUT, f.Name, "Checked out by another user", false));
+                    list.Add(new Folder.DeleteRestriction(Folder.DeleteRestriction.Reason.FILE_CHECKED_OUT, f.Name, Store.Users[f.CheckedOutUserId].Name, false));
                 foreach (var d in Store.ParentsOfFile(f.MasterId))
                 {
                     var parent = Store.FileOfVersion(d.ParentVersionId);
                     if (ids.Contains(parent.FolderId) || parent.Deleted) continue;
                     list.Add(new Folder.DeleteRestriction(d.IsAttachment ? Folder.DeleteRestriction.Reason.FILE_IS_ATTACHED : Folder.DeleteRestriction.Reason.FILE_HAS_DEPENDENTS, f.Name, parent.Name, true));
                 }
-                if (Store.Labels.Values.Any(l => f.Versions.Any(v => l.VersionIds.Contains(v.Id))))
-                    list.Add(new Folder.DeleteRestriction(Folder.DeleteRestriction.Reason.FILE_IS_LABELED, f.Name, "Labeled", true));
+                foreach (var l in Store.Labels.Values.Where(l => f.Versions.Any(v => l.VersionIds.Contains(v.Id))))
+                    list.Add(new Folder.DeleteRestriction(Folder.DeleteRestriction.Reason.FILE_IS_LABELED, f.Name, l.Name, true));
             }
             return list;
         }
@@ -164,7 +166,7 @@ namespace Connectivity.Services.Document
         {
             var f = Store.GetFile(masterId);
             var list = new List<File.DeleteRestriction>();
-            if (f.CheckedOut && f.CheckedOutUserId != Store.CurrentUser.Id) list.Add(new File.DeleteRestriction(File.DeleteRestriction.Reason.OtherCheckOut, f.Name));
+            if (f.CheckedOut && f.CheckedOutUserId != Store.CurrentUser.Id) list.Add(new File.DeleteRestriction(File.DeleteRestriction.Reason.OtherCheckOut, Store.Users[f.CheckedOutUserId].Name));
             foreach (var d in Store.ParentsOfFile(masterId))
             {
                 var p = Store.FileOfVersion(d.ParentVersionId);

@@ -302,21 +302,22 @@ namespace Connectivity.Explorer.Framework
             if (!string.IsNullOrEmpty(second)) m_list.Columns[1].Text = second;
         }
 
+        static string NameOf(object o) => ((o as IRestrictionReasonPair)?.Restriction ?? o)?.ToString() ?? "";
+        /// <summary>A pair's reason, or a restriction group's messages (the plug-in's commands hand groups).</summary>
+        static string ReasonOf(object o) => o is Connectivity.Services.Document.RestrictionGroup g ? string.Join(" ", g.GetMessages()) : (o as IRestrictionReasonPair)?.Reason ?? "";
+
         private void Fill()
         {
             m_list.Visible = ItemsDisplay;
             // The list hidden for a single restriction: its reason goes in the text.
-            if (!ItemsDisplay && Restrictions.Count == 1 && Restrictions[0] is IRestrictionReasonPair single)
+            if (!ItemsDisplay && Restrictions.Count == 1 && (Restrictions[0] is IRestrictionReasonPair || Restrictions[0] is Connectivity.Services.Document.RestrictionGroup))
             {
-                m_info.Text += Environment.NewLine + single.Restriction + ": " + single.Reason;
+                m_info.Text += Environment.NewLine + NameOf(Restrictions[0]) + ": " + ReasonOf(Restrictions[0]);
                 m_info.Height = 80;
             }
             m_override.Visible = HasOverride;
             foreach (object o in Restrictions)
-            {
-                IRestrictionReasonPair p = o as IRestrictionReasonPair;
-                m_list.Items.Add(new ListViewItem(new[] { (p != null ? p.Restriction : o)?.ToString() ?? "", p?.Reason ?? "" }));
-            }
+                m_list.Items.Add(new ListViewItem(new[] { NameOf(o), ReasonOf(o) }));
             void Add(string text, DialogResult r) { Button b = new Button { Text = text, DialogResult = r, Width = 80 }; m_buttons.Controls.Add(b); }
             switch (Buttons)
             {
