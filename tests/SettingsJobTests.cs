@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Connectivity.Application.VaultBase;
+using Connectivity.Explorer.Framework;
 using Stubs.Server;
 using Xunit;
 
@@ -147,6 +148,38 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Equal("sketch.xyz", other.Edited);
             }
             finally { ((Dictionary<string, List<object>>)typeof(Connectivity.Explorer.Framework.ExtHandlerManager).GetField("m_handlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handlers))["document.edit"].Remove(other); }
+        }
+
+        [Fact]
+        public void Options_LargeIconsThemeAndShortcutsAreKeptForTheNextStart()
+        {
+            FolderRec folder = Shell.NewFolder("kept");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Command("Document.CreateShortcut");
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_largeIconsCheckBox").Checked = true;
+                Shell.Find<DevExpress.XtraEditors.ComboBoxEdit>(f, "m_skinsComboBox").SelectedIndex = 1;
+                Shell.Accept(f);
+            })));
+            Shell.AnswerMessage("OK");
+            try
+            {
+                Shell.MenuItem("Tools", "Options...");
+                // What the next start reads: the user's settings folder, and the shortcuts loaded again.
+                string kept = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "DocumentClient");
+                Assert.True(new Connectivity.Common.GlobalPreferences(Path.Combine(kept, "GlobalPreferences.txt")).Get("Explorer Options", "Use Large Icons", false));
+                Assert.Equal(Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.DarkTheme,
+                    (Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme)new Autodesk.DataManagement.Client.Framework.Forms.Services.ApplicationPreferencesService().Get("Explorer Options", "CurrentSkin", 0));
+                Shell.Run(() => { ExplorerApp.ShortcutMgr.Reset(SaveType.App); ExplorerApp.ShortcutMgr.Load(); });
+                Assert.Contains(ExplorerApp.ShortcutMgr.Root.Children, s => s.Name == folder.Name);
+            }
+            finally
+            {
+                UseLargeStatusIcons.Setting = false;
+                Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme));
+            }
         }
     }
 }

@@ -31,7 +31,8 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
         /// <summary>The theme the application starts with.</summary>
         public static Theme InitTheme => Theme.LightTheme;
 
-        public Theme CurrentTheme { get; private set; } = InitTheme;
+        /// <summary>The theme the user chose last, kept with the preferences the options dialog shares ("Explorer Options", "CurrentSkin").</summary>
+        public Theme CurrentTheme { get; private set; } = (Theme)Library.ApplicationPreferences.Get("Explorer Options", "CurrentSkin", (int)InitTheme);
 
         /// <summary>True for the default (light) theme.</summary>
         public bool IsDefault => CurrentTheme == Theme.LightTheme;
@@ -43,6 +44,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
         public void SetUpMainFormTheme(Form mainForm, Theme theme)
         {
             CurrentTheme = theme;
+            Library.ApplicationPreferences.Set("Explorer Options", "CurrentSkin", (int)theme);
             if (mainForm != null) ApplyThemeToForm(mainForm);
             OnApplyTheme?.Invoke(this, EventArgs.Empty);
         }

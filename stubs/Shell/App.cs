@@ -109,7 +109,8 @@ namespace Connectivity.Explorer.Framework
         public static ImageManager ImageManager { get; } = new ImageManager();
         public static ViewStyleManager ViewStyleManager { get; } = new ViewStyleManager();
         public static ShortcutMgr ShortcutMgr { get; } = new ShortcutMgr();
-        public static GlobalPreferences GlobalPreferences { get; } = new GlobalPreferences();
+        /// <summary>The user's explorer preferences, kept in the user's settings folder beside the preferences file.</summary>
+        public static GlobalPreferences GlobalPreferences { get; } = new GlobalPreferences(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DocumentClient", "GlobalPreferences.txt"));
 
         /// <summary>The office edition flag: this shell is the full edition.</summary>
         public static bool IsVaultOffice => false;

@@ -728,9 +728,12 @@ namespace Connectivity.Explorer.Framework
 
             PluginLoader.Load(pluginType);
             app.SignIn(store.Host, store.VaultName, store.CurrentUser?.Name);
+            ExplorerApp.ShortcutMgr.Load();
 
             ExplorerForm form = new ExplorerForm { Text = app.Title };
             app.MainForm = form;
+            // The window takes the theme the user chose last (Tools > Options).
+            form.Load += (s, e) => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.ApplyThemeToForm(form);
             Type options = pluginType.Assembly.GetType(pluginType.Namespace + ".OptionsForm", false);
             if (options != null)
                 form.AddMenuItem("Tools", "Options...", () => { using (Form f = (Form)Activator.CreateInstance(options)) f.ShowDialog(form); });

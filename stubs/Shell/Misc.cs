@@ -821,11 +821,71 @@ namespace Connectivity.Explorer.Framework
         public bool RaiseFileWatcherEvent { get; set; }
         public event EventHandler Changed;
 
-        public void AddShortcutNode(ShortcutNode node) { Root.Children.Add(node); Changed?.Invoke(this, EventArgs.Empty); }
-        public void RemoveShortcutNode(ShortcutGroup parent, ShortcutNode node) { (parent ?? Root).Children.Remove(node); Changed?.Invoke(this, EventArgs.Empty); }
-        public void UpdateShortcutNode(ShortcutGroup parent, ShortcutNode node) => Changed?.Invoke(this, EventArgs.Empty);
-        public void Load() { }
+        public void AddShortcutNode(ShortcutNode node) { Root.Children.Add(node); Save(); Changed?.Invoke(this, EventArgs.Empty); }
+        public void RemoveShortcutNode(ShortcutGroup parent, ShortcutNode node) { (parent ?? Root).Children.Remove(node); Save(); Changed?.Invoke(this, EventArgs.Empty); }
+        public void UpdateShortcutNode(ShortcutGroup parent, ShortcutNode node) { Save(); Changed?.Invoke(this, EventArgs.Empty); }
         public void Reset(SaveType type) => Root.Children.Clear();
+
+        /// <summary>The personal shortcuts are kept in the user's settings folder beside the preferences file; the shared ones the server keeps.</summary>
+        static string FilePath => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DocumentClient", "Shortcuts.txt");
+        const string SharedSetting = "Explorer.SharedShortcuts";
+        static Stubs.Server.ServerStore Store => Stubs.Server.ServerStore.Instance;
+
+        /// <summary>Reads the kept shortcuts again (those whose folder, file or object is gone are left out).</summary>
+        public void Load()
+        {
+            Root.Children.Clear();
+            string personal = System.IO.File.Exists(FilePath) ? System.IO.File.ReadAllText(FilePath) : "";
+            foreach (var (text, shared) in new[] { (personal, false), (Store.GetSetting(SharedSetting, ""), true) })
+                foreach (string[] line in text.Split('\n').Select(l => l.Split('\t')).Where(l => l.Length == 2))
+                {
+                    object container = Resolve(line[0]), target = Resolve(line[1]);
+                    if (container != null && (target != null || line[1] == "")) Root.Children.Add(new Shortcut(container, target) { IsDistributed = shared });
+                }
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+
+        void Save()
+        {
+            string Lines(bool shared) => string.Join("\n", Root.Children.Select(n => n.Shortcut).Where(sc => sc != null && sc.IsDistributed == shared).Select(sc => Ref(sc.Container) + "\t" + Ref(sc.Target)));
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(FilePath));
+            System.IO.File.WriteAllText(FilePath, Lines(false));
+            Store.SetSetting(SharedSetting, Lines(true));
+        }
+
+        /// <summary>A shortcut's folder, file or custom object (or its class) as kind and server path.</summary>
+        static string Ref(object o)
+        {
+            switch ((o as IExplorerObject)?.ContainedObject ?? o)
+            {
+                case File f: return "file:" + Store.FilePath(f.MasterId);
+                case Folder d: return "folder:" + Store.FolderPath(d.Id);
+                case CustomEntity c: return "object:" + Store.EntityClasses[c.Rec.ClassId].Name + "/" + c.Name;
+                case Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.EntityClass ec: return "class:" + ec.Id;
+                default: return "";
+            }
+        }
+
+        /// <summary>The explorer object a kept reference names now, as the plug-in shows it; null when it is gone.</summary>
+        static object Resolve(string text)
+        {
+            string kind = text.Split(':')[0], path = text.Substring(kind.Length + (text.Length > kind.Length ? 1 : 0));
+            Services.EntityToExplorerObjectService converter = Connectivity.Common.CommonApp.Instance?.Services.Get<Services.EntityToExplorerObjectService>();
+            switch (kind)
+            {
+                case "folder": return Store.FindFolderByPath(path) is Stubs.Server.FolderRec d ? Wrap.Folder(d) : null;
+                case "file": return Store.FindFileByPath(path) is Stubs.Server.FileRec f ? converter?.GetExplorerObject(Wrap.File(f)) : null;
+                case "object":
+                    Stubs.Server.CustomEntityRec c = Store.CustomEntities.Values.FirstOrDefault(e => Store.EntityClasses[e.ClassId].Name + "/" + e.Name == path);
+                    return c == null ? null : converter?.GetExplorerObject(Wrap.CustomEntity(c));
+                case "class":
+                    // The class's node as the plug-in makes it (its cache knows the node type registered for the class).
+                    var entityClass = Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection?.ConfigurationManager.GetEntityClass(path);
+                    object cache = RegisterUtil.PluginType("CustomEntityTypeCache")?.GetProperty("Instance").GetValue(null);
+                    return entityClass == null ? null : cache?.GetType().GetMethod("CreateCustomEntityMasterInstance").Invoke(cache, new object[] { entityClass });
+                default: return null;
+            }
+        }
     }
 
     public class ShortcutData
