@@ -291,5 +291,33 @@ namespace Connectivity.Explorer.Document.Tests
             // Without the mail library the mailto: link goes to the opener's stand-in; had it failed, the user would be told.
             Shell.WithOpener(() => Shell.Command("Document.SendTo"));
         }
+
+        [Fact]
+        public void OptionsPreview_EachPreviewerIsSwitchedOnItsOwn()
+        {
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                Shell.Click(f, "m_documentPreviewButton");
+                Shell.Accept(f);
+            })));
+            string[] boxes = null;
+            Shell.Answer("DocumentPreviewerOptions", d =>
+            {
+                boxes = Shell.All(d).OfType<CheckBox>().Select(b => b.Text).ToArray();
+                Shell.All(d).OfType<CheckBox>().Single(b => b.Text == Resource.msgPreviewHandlerTitle).Checked = true;
+                Shell.Click(d, "OK");
+            });
+            Shell.AnswerMessage("OK");
+            var preferences = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences;
+            try
+            {
+                Shell.MenuItem("Tools", "Options...");
+                Assert.Superset(new System.Collections.Generic.HashSet<string> { Resource.dwfPreviewHandlerTitle, Resource.msgPreviewHandlerTitle, Resource.zipPreviewHandlerTitle }, new System.Collections.Generic.HashSet<string>(boxes));
+                Assert.True(preferences.Get("Display Previewer Options", "MSG", false));
+                Assert.False(preferences.Get("Display Previewer Options", "ZIP", true));
+            }
+            finally { preferences.Remove("Display Previewer Options", "MSG"); }
+        }
     }
 }

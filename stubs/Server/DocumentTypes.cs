@@ -364,18 +364,26 @@ namespace Connectivity.Services.Document
     }
 
 
-    /// <summary>The document previewer options dialog.</summary>
+    /// <summary>The document previewer options dialog: a box for each previewer the plug-in installed (its FilePreviewerManager), ticked when it is on.</summary>
     public class DocumentPreviewerOptions : System.Windows.Forms.Form
     {
-        readonly System.Windows.Forms.CheckBox m_enabled = new System.Windows.Forms.CheckBox { Text = "Show document preview", Checked = true, Dock = System.Windows.Forms.DockStyle.Top };
+        readonly System.Windows.Forms.FlowLayoutPanel m_boxes = new System.Windows.Forms.FlowLayoutPanel { Dock = System.Windows.Forms.DockStyle.Fill, FlowDirection = System.Windows.Forms.FlowDirection.TopDown, AutoScroll = true };
         public DocumentPreviewerOptions()
         {
             Text = "Document Previewer Options";
             var ok = new System.Windows.Forms.Button { Text = "OK", DialogResult = System.Windows.Forms.DialogResult.OK, Dock = System.Windows.Forms.DockStyle.Bottom };
-            Controls.Add(m_enabled); Controls.Add(ok); AcceptButton = ok;
-            Width = 320; Height = 140;
-            bool initial = m_enabled.Checked;
-            m_enabled.CheckedChanged += (s, e) => HasChanged = m_enabled.Checked != initial;
+            Controls.Add(m_boxes); Controls.Add(ok); AcceptButton = ok;
+            object manager = global::Connectivity.Explorer.Framework.RegisterUtil.PluginType("FilePreviewerManager")?.GetProperty("Instance").GetValue(null);
+            foreach (object previewer in manager?.GetType().GetProperty("InstalledPreviewers").GetValue(manager) as IEnumerable ?? new object[0])
+            {
+                var box = new System.Windows.Forms.CheckBox { Text = (string)previewer.GetType().GetProperty("Title").GetValue(previewer), AutoSize = true, Tag = previewer,
+                    Checked = (bool)previewer.GetType().GetProperty("Checked").GetValue(previewer) };
+                box.CheckedChanged += (s, e) => HasChanged = m_boxes.Controls.Cast<System.Windows.Forms.CheckBox>().Any(b => b.Checked != (bool)b.Tag.GetType().GetProperty("Checked").GetValue(b.Tag));
+                m_boxes.Controls.Add(box);
+            }
+            // OK sets each previewer's working state; the options dialog saves it on its own OK.
+            ok.Click += (s, e) => { foreach (System.Windows.Forms.CheckBox b in m_boxes.Controls) b.Tag.GetType().GetProperty("Checked").SetValue(b.Tag, b.Checked); };
+            Width = 320; Height = 110 + 26 * m_boxes.Controls.Count;
         }
         public bool HasChanged { get; private set; }
     }
