@@ -203,6 +203,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void UpdateView_VersionCarryingTheEarlierViewGetsANewOne()
+        {
+            FolderRec folder = Content("updatecarry", "", "a.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            // A check-in that keeps the view link, as the plug-in's check-in does without the visualization option.
+            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
+            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
+            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            Assert.True(Store.Versions.ContainsKey(Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId));
+        }
+
+        [Fact]
         public void DropFolder_LocalFolderAndItsFilesAreAdded()
         {
             FolderRec folder = Shell.NewFolder("drop");

@@ -474,8 +474,8 @@ namespace Connectivity.Services.Document
             : global::Connectivity.Request.Document.Request.File.Viz.Of(Rec.Id) is VersionRec viz ? (viz.Id < Rec.Id ? DesignVisualizationAttachmentStatus.OutOfDate : DesignVisualizationAttachmentStatus.Current)
             : DesignVisualizationAttachmentStatus.Absent;
         File m_file;
-        /// <summary>The file of this version (its latest state unless a File was set).</summary>
-        public virtual File File { get => m_file ?? Factory.Current.CreateFile(ServerStore.Instance.GetFile(m_state.MasterId), m_fileService); set => m_file = value; }
+        /// <summary>The file of this version (its latest state unless a File was set; once the file is deleted, as this version holds it).</summary>
+        public virtual File File { get => m_file ?? Factory.Current.CreateFile(ServerStore.Instance.Files.TryGetValue(m_state.MasterId, out var f) ? f.Latest : m_state.Rec, m_fileService); set => m_file = value; }
         public Files FileService => m_fileService;
 
         public BOMData BOMData(VConn connection) => Document.BOMData.Of(Rec.Id);
