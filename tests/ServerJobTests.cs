@@ -152,17 +152,35 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefused()
+        public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefusedAndTheOtherReturns()
         {
             FolderRec folder = Shell.NewFolder("restoretwin");
-            FolderRec old = Store.AddFolder(folder.Id, "twin", false);
+            FolderRec old = Store.AddFolder(folder.Id, "twin", false), keep = Store.AddFolder(folder.Id, "keep-" + folder.Id, false);
             Store.DeleteFolder(old.Id);
             Store.AddFolder(folder.Id, "twin", false);
+            Store.DeleteFolder(keep.Id);
             Shell.SelectNode("Trash Bin");
-            Shell.SelectEntries(old.Name);
+            Shell.SelectEntries(old.Name, keep.Name);
             Shell.AnswerMessage("OK");
             Shell.Command("TrashBin.RestoreFolder");
             Assert.True(old.Deleted);
+            Assert.False(keep.Deleted);
+        }
+
+        [Fact]
+        public void RestoreFile_TakenNameIsRefusedAndTheOtherReturns()
+        {
+            FolderRec folder = Shell.NewFolder("restorefiles");
+            FileRec taken = Shell.NewFile(folder, "c-" + folder.Id + ".txt", "old"), other = Shell.NewFile(folder, "a-" + folder.Id + ".txt", "a");
+            Store.DeleteFile(taken.MasterId);
+            Store.DeleteFile(other.MasterId);
+            Shell.NewFile(folder, taken.Name, "new");
+            Shell.SelectNode("Trash Bin");
+            Shell.SelectEntries(taken.Name, other.Name);
+            Shell.AnswerMessage("OK");
+            Shell.Command("TrashBin.RestoreFile");
+            Assert.True(taken.Deleted);
+            Assert.False(other.Deleted);
         }
 
         [Fact]

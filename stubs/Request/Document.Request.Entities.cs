@@ -172,9 +172,18 @@ namespace Connectivity.Request.Document.Request.TrashBin
         public TrashBinRestoreFiles(Connection connection, File[] files) { m_files = files ?? new File[0]; }
         protected override List<File> Run()
         {
-            var restored = new List<File>();
-            foreach (File f in m_files) { Store.RestoreFile(f.MasterId); restored.Add(Wrap.File(Store.GetFile(f.MasterId))); }
+            var restored = new List<File>(); var refused = new List<Autodesk.Connectivity.WebServices.VaultServiceErrorException>();
+            foreach (File f in m_files)
+                try { Store.RestoreFile(f.MasterId); restored.Add(Wrap.File(Store.GetFile(f.MasterId))); }
+                catch (Autodesk.Connectivity.WebServices.VaultServiceErrorException e) { refused.Add(e); }
+            Refuse(refused);
             return restored;
+        }
+
+        /// <summary>The refusals of a restore that went on past them, as one error.</summary>
+        internal static void Refuse(List<Autodesk.Connectivity.WebServices.VaultServiceErrorException> refused)
+        {
+            if (refused.Count > 0) throw new Autodesk.Connectivity.WebServices.VaultServiceErrorException(refused[0].ErrorCode, string.Join(Environment.NewLine, refused.Select(e => e.Message)));
         }
     }
 
@@ -185,12 +194,14 @@ namespace Connectivity.Request.Document.Request.TrashBin
         public TrashBinRestoreFolders(Connection connection, Folder[] folders, bool includeContents) { m_folders = folders ?? new Folder[0]; m_contents = includeContents; }
         protected override List<Folder> Run()
         {
-            var restored = new List<Folder>();
+            var restored = new List<Folder>(); var refused = new List<Autodesk.Connectivity.WebServices.VaultServiceErrorException>();
             foreach (Folder f in m_folders)
             {
-                Store.RestoreFolder(f.Id, m_contents);
+                try { Store.RestoreFolder(f.Id, m_contents); }
+                catch (Autodesk.Connectivity.WebServices.VaultServiceErrorException e) { refused.Add(e); continue; }
                 restored.Add(Wrap.Folder(f.Id));
             }
+            TrashBinRestoreFiles.Refuse(refused);
             return restored;
         }
     }
