@@ -44,6 +44,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RenameCustomObject_TakenNameIsRefused()
+        {
+            long id = Store.NewId();
+            EntityClassRec machines = Store.AddEntityClass("Machine" + id, "Machine", "Machines " + id);
+            Store.AddCustomEntity(machines.Id, "M-100");
+            CustomEntityRec renamed = Store.AddCustomEntity(machines.Id, "M-300");
+            Shell.SignInAgain();
+            Shell.SelectNode(machines.PluralName);
+            Shell.ClickRow("M-300");
+            Shell.Answer("RenameCustomEntityForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.All(f).OfType<TextBox>().Single().Text = "M-100"; Shell.Accept(f); f.Close(); })));
+            Shell.AnswerMessage("OK");
+            Shell.Command("CustomEntity.Rename");
+            Assert.Equal("M-300", renamed.Name);
+        }
+
+        [Fact]
         public void Link_FileDroppedOnACustomObjectIsListedThereAsALink()
         {
             long id = Store.NewId();

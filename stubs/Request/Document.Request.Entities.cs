@@ -91,7 +91,7 @@ namespace Connectivity.Request.Document.Request.CustomEntity
                 var r = new PropertyResult { PropDef = kv.Key, NewValue = kv.Value, OldValue = StoreEntities.GetValue(m_entity, kv.Key) };
                 try
                 {
-                    if (kv.Key.SystemName == "Name" || kv.Key.SystemName == "CustomEntityName") { CustomEntityRec rec = Store.GetCustomEntity(m_entity.Id); rec.Name = Convert.ToString(kv.Value); Store.RaiseChanged("CustomEntity", rec.Id); }
+                    if (kv.Key.SystemName == "Name" || kv.Key.SystemName == "CustomEntityName") Store.RenameCustomEntity(m_entity.Id, Convert.ToString(kv.Value));
                     else StoreEntities.SetValue(m_entity, kv.Key, kv.Value);
                     r.Success = true;
                 }

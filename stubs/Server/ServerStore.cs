@@ -606,10 +606,19 @@ namespace Stubs.Server
         public CustomEntityRec AddCustomEntity(long classId, string name)
         {
             if (!EntityClasses.ContainsKey(classId)) throw Error(ErrorCodes.EntityNotFound, "Entity class " + classId + " not found.");
-            if (CustomEntities.Values.Any(c => c.ClassId == classId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
-                throw Error(ErrorCodes.DuplicateCustomEntityName, "An object named " + name + " already exists.");
+            RefuseTakenEntityName(classId, name, 0);
             var e = new CustomEntityRec { Id = NewId(), ClassId = classId, Name = name, Number = name, CreateDate = DateTime.Now, CreateUser = CurrentUser.Name };
             CustomEntities[e.Id] = e; RaiseChanged("CustomEntity", e.Id); return e;
+        }
+        public void RenameCustomEntity(long id, string name)
+        {
+            var e = GetCustomEntity(id); RefuseTakenEntityName(e.ClassId, name, id);
+            e.Name = name; RaiseChanged("CustomEntity", id);
+        }
+        void RefuseTakenEntityName(long classId, string name, long id)
+        {
+            if (CustomEntities.Values.Any(c => c.Id != id && c.ClassId == classId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                throw Error(ErrorCodes.DuplicateCustomEntityName, "An object named " + name + " already exists.");
         }
         public CustomEntityRec GetCustomEntity(long id) => CustomEntities.TryGetValue(id, out var e) ? e : throw Error(ErrorCodes.EntityNotFound, "Entity " + id + " not found.");
         public void DeleteCustomEntity(long id) { GetCustomEntity(id); CustomEntities.Remove(id); RemoveLinksOf(id); Acls.Remove(id); RaiseChanged("CustomEntity", id); }
