@@ -18,7 +18,7 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("security");
             FileRec file = Shell.NewFile(folder, "part.txt", "x");
             // The file's override list (the server keeps it under the negated master id).
-            Store.SetAcl(-file.MasterId, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true, Read = true, Write = false, Delete = null } });
+            Store.SetAcl(-file.MasterId, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true, Read = true, Write = false, Delete = null, Download = false } });
             Shell.Select(Store.FolderPath(folder.Id), "part.txt");
             string[] shown = null;
             Exception error = null;
@@ -29,11 +29,12 @@ namespace Connectivity.Explorer.Document.Tests
                     TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
                     tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is FileSecurityControl);
                     DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tabs.SelectedTab);
-                    shown = new[] { "Read", "Modify", "Delete" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
+                    shown = new[] { "Read", "Modify", "Delete", "Download" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
                     Shell.All(tabs.SelectedTab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
-                    // The added user is given Modify in the grid before OK.
+                    // The added user is given Modify and denied Download in the grid before OK.
                     int row = Enumerable.Range(0, view.RowCount).Single(r => view.GetRowCellDisplayText(r, "Name") == Store.CurrentUser.Name);
                     ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Modify = "Allow";
+                    ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Download = "Deny";
                     // As the grid's permission editor reports a picked value.
                     UserAndGroupControl grid = Shell.All(tabs.SelectedTab).OfType<UserAndGroupControl>().Single(c => c.Visible);
                     typeof(UserAndGroupControl).GetMethod("OnRepositoryItemComboBox_EditValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { null, EventArgs.Empty });
@@ -44,8 +45,8 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.AnswerAddUsersWithCurrentUser();
             Shell.Command("Document.Properties");
             Assert.Null(error);
-            Assert.Equal(new[] { "Allow", "Deny", "" }, shown); // delete not set
-            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read == true && a.Write == true);
+            Assert.Equal(new[] { "Allow", "Deny", "", "Deny" }, shown); // delete not set
+            Assert.Contains(Store.GetAcl(-file.MasterId), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup && a.Read == true && a.Write == true && a.Download == false);
         }
 
         [Fact]

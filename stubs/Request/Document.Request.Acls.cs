@@ -62,7 +62,7 @@ namespace Connectivity.Request.Document
             foreach (FolderRec sub in Store.DescendantFolders(folderId))
             {
                 long k = system ? -sub.Id : sub.Id;
-                if (propagate == PropagateType.Overwrite || !Store.Acls.ContainsKey(k)) Store.SetAcl(k, aces.Select(a => new AceRec { UserGroupId = a.UserGroupId, IsGroup = a.IsGroup, Read = a.Read, Write = a.Write, Delete = a.Delete }).ToList());
+                if (propagate == PropagateType.Overwrite || !Store.Acls.ContainsKey(k)) Store.SetAcl(k, aces.Select(a => new AceRec { UserGroupId = a.UserGroupId, IsGroup = a.IsGroup, Read = a.Read, Write = a.Write, Delete = a.Delete, Download = a.Download }).ToList());
                 else Store.Acls[k].AddRange(aces.Where(a => !Store.Acls[k].Any(x => x.UserGroupId == a.UserGroupId)));
             }
         }

@@ -86,7 +86,7 @@ namespace Connectivity.Request.Foundation.Currency
         internal static Ace FromRec(AceRec r) => new Ace
         {
             GroupUserId = r.UserGroupId,
-            AccessPermissions = new[] { r.Read, r.Write, r.Delete }.Select((v, i) => v == null ? null : new AccessPermission(i + 1, v.Value)).Where(p => p != null).ToList()
+            AccessPermissions = new[] { r.Read, r.Write, r.Delete, r.Download }.Select((v, i) => v == null ? null : new AccessPermission(i + 1, v.Value)).Where(p => p != null).ToList()
         };
 
         /// <summary>The right's value; null when the entry does not set it.</summary>
@@ -96,7 +96,7 @@ namespace Connectivity.Request.Foundation.Currency
         {
             UserGroupId = GroupUserId,
             IsGroup = ServerStore.Instance.Groups.ContainsKey(GroupUserId),
-            Read = Value(1), Write = Value(2), Delete = Value(3)
+            Read = Value(1), Write = Value(2), Delete = Value(3), Download = Value(4)
         };
     }
 
@@ -118,10 +118,11 @@ namespace Connectivity.Request.Foundation.Currency
         /// <summary>The grid's icon: one for a group, another for a user.</summary>
         public Image ImageToUse => m_image ?? (m_image = global::Connectivity.Explorer.Framework.FrameworkImages.MakeImage(GroupUserValue?.IsGroup == true ? "Group" : "User", 16));
         Image m_image;
-        /// <summary>The entry's read, modify and delete rights (the grid's columns): "Allow", "Deny", or null when not set; another value unsets it.</summary>
+        /// <summary>The entry's read, modify, delete and download rights (the grid's columns): "Allow", "Deny", or null when not set; another value unsets it.</summary>
         public string Read { get => Right(1); set => SetRight(1, value); }
         public string Modify { get => Right(2); set => SetRight(2, value); }
         public string Delete { get => Right(3); set => SetRight(3, value); }
+        public string Download { get => Right(4); set => SetRight(4, value); }
 
         string Right(long id) => AceValue?.AccessPermissions.LastOrDefault(p => p.Id == id) is AccessPermission p ? (p.Value ? "Allow" : "Deny") : null;
 

@@ -100,7 +100,7 @@ namespace Stubs.Server
     public class EntityClassRec { public long Id; public string Name, DispName, PluralName; public bool Active = true; }
     public class CustomEntityRec { public long Id, ClassId; public string Name, Number, CreateUser; public DateTime CreateDate; public Dictionary<long, object> Props = new Dictionary<long, object>(); }
     /// <summary>An access control entry; each right is allowed (true), denied (false) or not set (null).</summary>
-    public class AceRec { public long UserGroupId; public bool IsGroup; public bool? Read = true, Write = true, Delete = true; }
+    public class AceRec { public long UserGroupId; public bool IsGroup; public bool? Read = true, Write = true, Delete = true, Download = true; }
     public class UserRec { public long Id; public string Name, FirstName, LastName, Email; public bool IsActive = true; }
     public class GroupRec { public long Id; public string Name, Email; public bool IsActive = true; public List<long> Members = new List<long>(); }
     public class JobRec { public long Id; public string JobType, Description, Status = "Ready", CreateUser; public int Priority; public DateTime CreateDate; public Dictionary<string, string> Params = new Dictionary<string, string>(); }
