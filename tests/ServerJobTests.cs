@@ -237,6 +237,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void PackAndGo_RelatedDocumentationBringsTheContentDrawingThatUsesThePart()
+        {
+            FolderRec folder = Shell.NewFolder("packdoc");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "content-" + folder.Id)).FullName, target = local + "-package";
+            foreach (string name in new[] { "part.ipt", "part.idw" }) File.WriteAllText(Path.Combine(local, name), name);
+            File.WriteAllText(Path.Combine(local, "_relations.txt"), string.Format("{0}/part.idw uses {0}/part.ipt", Shell.PathOf(folder).Substring(2)));
+            // As the server loads its content at start.
+            Store.LoadTree(local, folder.Id);
+            Store.LoadRelations(Path.Combine(local, "_relations.txt"));
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            Shell.Answer("PackAndGoForm", Shell.Accept);
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, Directory.CreateDirectory(target).FullName));
+            Shell.Command("Document.PackAndGo");
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "part.zip")))
+                Assert.Contains(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>(), e => e.Name.Replace('\\', '/').EndsWith(folder.Name + "/part.idw"));
+        }
+
+        [Fact]
         public void DropFolder_LocalFolderAndItsFilesAreAdded()
         {
             FolderRec folder = Shell.NewFolder("drop");
