@@ -173,16 +173,14 @@ namespace Stubs.Server
         public void RaiseChanged(string kind, long id) => Changed?.Invoke(kind, id);
         public static VaultServiceErrorException Error(int code, string message) => new VaultServiceErrorException(code, message);
 
-        /// <summary>Drawings (the files the plug-in takes as drawings), which a design application's check-in classes as design documents; it leaves other files unclassed.</summary>
-        static readonly string[] s_drawings = { ".idw", ".dwg" };
-
-        /// <summary>Loads a local folder's tree below the given folder (one version per file, with the class a design application's check-in gives it).</summary>
+        /// <summary>Loads a local folder's tree below the given folder (one version per file, with the class a design application's check-in gives it:
+        /// drawings, the files the plug-in takes as drawings, are design documents; other files are unclassed).</summary>
         public void LoadTree(string localDir, long folderId)
         {
             foreach (string d in Directory.GetDirectories(localDir)) LoadTree(d, AddFolder(folderId, Path.GetFileName(d), false).Id);
             foreach (string f in Directory.GetFiles(localDir))
                 if (folderId != Root.Id || Path.GetFileName(f) != RelationsFile) AddFile(folderId, Path.GetFileName(f), System.IO.File.ReadAllBytes(f), "",
-                    s_drawings.Contains(Path.GetExtension(f).ToLowerInvariant()) ? FileClassification.DesignDocument : FileClassification.None, false, f);
+                    new[] { ".idw", ".dwg" }.Contains(Path.GetExtension(f).ToLowerInvariant()) ? FileClassification.DesignDocument : FileClassification.None, false, f);
         }
 
         /// <summary>Reads the relations file, one statement a line ('#' starts a comment; paths below the content folder, '/' between folders):
