@@ -155,17 +155,35 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefused()
+        public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefusedAndTheOtherReturns()
         {
             FolderRec folder = Shell.NewFolder("restoretwin");
-            FolderRec old = Store.AddFolder(folder.Id, "twin", false);
+            FolderRec old = Store.AddFolder(folder.Id, "twin", false), keep = Store.AddFolder(folder.Id, "keep-" + folder.Id, false);
             Store.DeleteFolder(old.Id);
             Store.AddFolder(folder.Id, "twin", false);
+            Store.DeleteFolder(keep.Id);
             Shell.SelectNode("Trash Bin");
-            Shell.SelectEntries(old.Name);
+            Shell.SelectEntries(old.Name, keep.Name);
             Shell.AnswerMessage("OK");
             Shell.Command("TrashBin.RestoreFolder");
             Assert.True(old.Deleted);
+            Assert.False(keep.Deleted);
+        }
+
+        [Fact]
+        public void RestoreFile_TakenNameIsRefusedAndTheOtherReturns()
+        {
+            FolderRec folder = Shell.NewFolder("restorefiles");
+            FileRec taken = Shell.NewFile(folder, "c-" + folder.Id + ".txt", "old"), other = Shell.NewFile(folder, "a-" + folder.Id + ".txt", "a");
+            Store.DeleteFile(taken.MasterId);
+            Store.DeleteFile(other.MasterId);
+            Shell.NewFile(folder, taken.Name, "new");
+            Shell.SelectNode("Trash Bin");
+            Shell.SelectEntries(taken.Name, other.Name);
+            Shell.AnswerMessage("OK");
+            Shell.Command("TrashBin.RestoreFile");
+            Assert.True(taken.Deleted);
+            Assert.False(other.Deleted);
         }
 
         [Fact]
@@ -203,6 +221,40 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.UpdateView");
             FileRec viz = Store.FilesInFolder(folder.Id, true).Single(f => f.Name == "a.ipt.dwf");
             Assert.Equal(viz.Latest.Id, Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId);
+        }
+
+        [Fact]
+        public void UpdateView_VersionCarryingTheEarlierViewGetsANewOne()
+        {
+            FolderRec folder = Content("updatecarry", "", "a.ipt");
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            // A check-in that keeps the view link, as the plug-in's check-in does without the visualization option.
+            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
+            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
+            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
+            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            Shell.Command("Document.UpdateView");
+            Assert.True(Store.Versions.ContainsKey(Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId));
+        }
+
+        [Fact]
+        public void PackAndGo_RelatedDocumentationBringsTheContentDrawingThatUsesThePart()
+        {
+            FolderRec folder = Shell.NewFolder("packdoc");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "content-" + folder.Id)).FullName, target = local + "-package";
+            foreach (string name in new[] { "part.ipt", "part.idw" }) File.WriteAllText(Path.Combine(local, name), name);
+            File.WriteAllText(Path.Combine(local, "_relations.txt"), string.Format("{0}/part.idw uses {0}/part.ipt", Shell.PathOf(folder).Substring(2)));
+            // As the server loads its content at start.
+            Store.LoadTree(local, folder.Id);
+            Store.LoadRelations(Path.Combine(local, "_relations.txt"));
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            Shell.Answer("PackAndGoForm", Shell.Accept);
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, Directory.CreateDirectory(target).FullName));
+            Shell.Command("Document.PackAndGo");
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "part.zip")))
+                Assert.Contains(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>(), e => e.Name.Replace('\\', '/').EndsWith(folder.Name + "/part.idw"));
         }
 
         [Fact]

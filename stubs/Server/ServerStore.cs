@@ -100,7 +100,7 @@ namespace Stubs.Server
     public class EntityClassRec { public long Id; public string Name, DispName, PluralName; public bool Active = true; }
     public class CustomEntityRec { public long Id, ClassId; public string Name, Number, CreateUser; public DateTime CreateDate; public Dictionary<long, object> Props = new Dictionary<long, object>(); }
     /// <summary>An access control entry; each right is allowed (true), denied (false) or not set (null).</summary>
-    public class AceRec { public long UserGroupId; public bool IsGroup; public bool? Read = true, Write = true, Delete = true; }
+    public class AceRec { public long UserGroupId; public bool IsGroup; public bool? Read = true, Write = true, Delete = true, Download = true; }
     public class UserRec { public long Id; public string Name, FirstName, LastName, Email; public bool IsActive = true; }
     public class GroupRec { public long Id; public string Name, Email; public bool IsActive = true; public List<long> Members = new List<long>(); }
     public class JobRec { public long Id; public string JobType, Description, Status = "Ready", CreateUser; public int Priority; public DateTime CreateDate; public Dictionary<string, string> Params = new Dictionary<string, string>(); }
@@ -173,12 +173,14 @@ namespace Stubs.Server
         public void RaiseChanged(string kind, long id) => Changed?.Invoke(kind, id);
         public static VaultServiceErrorException Error(int code, string message) => new VaultServiceErrorException(code, message);
 
-        /// <summary>Loads a local folder's tree below the given folder (one version per file).</summary>
+        /// <summary>Loads a local folder's tree below the given folder (one version per file, with the class a design application's check-in gives it:
+        /// drawings, the files the plug-in takes as drawings, are design documents; other files are unclassed).</summary>
         public void LoadTree(string localDir, long folderId)
         {
             foreach (string d in Directory.GetDirectories(localDir)) LoadTree(d, AddFolder(folderId, Path.GetFileName(d), false).Id);
             foreach (string f in Directory.GetFiles(localDir))
-                if (folderId != Root.Id || Path.GetFileName(f) != RelationsFile) AddFile(folderId, Path.GetFileName(f), System.IO.File.ReadAllBytes(f), "", FileClassification.None, false, f);
+                if (folderId != Root.Id || Path.GetFileName(f) != RelationsFile) AddFile(folderId, Path.GetFileName(f), System.IO.File.ReadAllBytes(f), "",
+                    new[] { ".idw", ".dwg" }.Contains(Path.GetExtension(f).ToLowerInvariant()) ? FileClassification.DesignDocument : FileClassification.None, false, f);
         }
 
         /// <summary>Reads the relations file, one statement a line ('#' starts a comment; paths below the content folder, '/' between folders):
@@ -606,10 +608,19 @@ namespace Stubs.Server
         public CustomEntityRec AddCustomEntity(long classId, string name)
         {
             if (!EntityClasses.ContainsKey(classId)) throw Error(ErrorCodes.EntityNotFound, "Entity class " + classId + " not found.");
-            if (CustomEntities.Values.Any(c => c.ClassId == classId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
-                throw Error(ErrorCodes.DuplicateCustomEntityName, "An object named " + name + " already exists.");
+            RefuseTakenEntityName(classId, name, 0);
             var e = new CustomEntityRec { Id = NewId(), ClassId = classId, Name = name, Number = name, CreateDate = DateTime.Now, CreateUser = CurrentUser.Name };
             CustomEntities[e.Id] = e; RaiseChanged("CustomEntity", e.Id); return e;
+        }
+        public void RenameCustomEntity(long id, string name)
+        {
+            var e = GetCustomEntity(id); RefuseTakenEntityName(e.ClassId, name, id);
+            e.Name = name; RaiseChanged("CustomEntity", id);
+        }
+        void RefuseTakenEntityName(long classId, string name, long id)
+        {
+            if (CustomEntities.Values.Any(c => c.Id != id && c.ClassId == classId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                throw Error(ErrorCodes.DuplicateCustomEntityName, "An object named " + name + " already exists.");
         }
         public CustomEntityRec GetCustomEntity(long id) => CustomEntities.TryGetValue(id, out var e) ? e : throw Error(ErrorCodes.EntityNotFound, "Entity " + id + " not found.");
         public void DeleteCustomEntity(long id) { GetCustomEntity(id); CustomEntities.Remove(id); RemoveLinksOf(id); Acls.Remove(id); RaiseChanged("CustomEntity", id); }
