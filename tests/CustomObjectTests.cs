@@ -67,5 +67,71 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.SelectEntries("sheet.txt");
             Shell.Run(() => Assert.NotNull(((Connectivity.Request.Foundation.Currency.IEntity)((Connectivity.Explorer.Framework.IExplorerObject)Shell.Form.ListSelection.Objects[0]).ContainedObject).LinkInfo));
         }
+
+        [Fact]
+        public void Node_CustomObjectSelectedInTheTreeShowsItsPagesAndPropertiesDialogAsItsRowDoes()
+        {
+            long id = Store.NewId();
+            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
+            Store.AddCustomEntity(pumps.Id, "P-3");
+            Shell.SignInAgain();
+            Shell.SelectNode(pumps.PluralName + "/P-3");
+            Shell.Run(() =>
+            {
+                TabPage general = Shell.All(Shell.Form).OfType<TabPage>().FirstOrDefault(t => t.Text == Resource.CustomEntityProperty_GeneralTabPage);
+                Assert.True(general != null, "No general tab: " + string.Join(", ", Shell.All(Shell.Form).OfType<TabPage>().Select(t => t.Text)));
+                Assert.Contains(Shell.All(general), c => c is Label && c.Text == "P-3");
+            });
+            Shell.Answer("CustomEntityPropertiesForm", f => f.Close());
+            Shell.Command("Document.Properties");
+        }
+
+        [Fact]
+        public void Link_LinkRowDroppedOnItsOwnCustomObjectIsRefusedAndStays()
+        {
+            long id = Store.NewId();
+            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-2");
+            FileRec file = Shell.NewFile(Shell.NewFolder("ownlink"), "sheet.txt", "x");
+            Store.AddLink("CUSTENT", valve.Id, "FILE", file.MasterId);
+            Shell.SignInAgain();
+            Shell.SelectNode(valves.PluralName + "/V-2");
+            Shell.SelectEntries("sheet.txt");
+            Shell.Run(() =>
+            {
+                // The list's rows drag from the tree's selection, as the shell drags them.
+                var self = Shell.Form.TreeSelection.GetSingleSelection();
+                var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(self, Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, false);
+                Assert.False(Shell.Form.Drop(self, new DataObject("VaultDataFormat", dragged), DragDropEffects.Move, false));
+            });
+            Assert.Equal(file.MasterId, Assert.Single(Store.LinksFrom(valve.Id)).ToId);
+        }
+
+        [Fact]
+        public void Link_RightButtonDragOntoACustomObjectAsksBeforeLinking()
+        {
+            long id = Store.NewId();
+            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-3");
+            FolderRec folder = Shell.NewFolder("rightdrag");
+            FileRec file = Shell.NewFile(folder, "sheet.txt", "x");
+            Shell.SignInAgain();
+            Shell.SelectNode(valves.PluralName + "/V-3");
+            Connectivity.Explorer.Framework.IExplorerObject target = null;
+            Shell.Run(() => target = Shell.Form.TreeSelection.GetSingleSelection());
+            Shell.Select(Shell.PathOf(folder), "sheet.txt");
+            Shell.Run(() =>
+            {
+                var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(Shell.Form.TreeSelection.GetSingleSelection(), Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, true);
+                // The button is up when it drops.
+                Assert.True(Shell.Form.Drop(target, new DataObject("VaultDataFormat", dragged), DragDropEffects.Link, false));
+                Assert.Empty(Store.LinksFrom(valve.Id));
+                ContextMenuStrip menu = ((System.Collections.Generic.List<System.WeakReference>)typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+                    .Select(w => w.Target).OfType<ContextMenuStrip>().Last(m => m.Visible);
+                Assert.Equal(new[] { Resource.AddLinkMenuCaption, Resource.cancelMenuItem }, menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
+                menu.Items[0].PerformClick();
+            });
+            Assert.Equal(file.MasterId, Assert.Single(Store.LinksFrom(valve.Id)).ToId);
+        }
     }
 }

@@ -32,9 +32,9 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
             Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
             Shell.Select(Shell.PathOf(folder), "part.txt");
-            Assert.Equal("2", Shell.Find<Label>(Tab("File.Versions"), "m_labelNumVersionsValue").Text);
-            Assert.Equal("0", Shell.Find<Label>(Tab("File.Uses"), "m_labelDirectChildrenValue").Text);
-            Assert.Equal("0", Shell.Find<Label>(Tab("File.WhereUsed"), "m_labelDirectParentsValue").Text);
+            Assert.Equal("2", Shell.Find<Label>(Tab(Resource.IDS_FILEPREVIEWTAB_VERSIONS), "m_labelNumVersionsValue").Text);
+            Assert.Equal("0", Shell.Find<Label>(Tab(Resource.IDS_FILEPREVIEWTAB_USES), "m_labelDirectChildrenValue").Text);
+            Assert.Equal("0", Shell.Find<Label>(Tab(Resource.IDS_FILEPREVIEWTAB_WHEREUSED), "m_labelDirectParentsValue").Text);
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace Connectivity.Explorer.Document.Tests
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Shell.LocalPath(folder, "part.txt")));
             System.IO.File.WriteAllText(Shell.LocalPath(folder, "part.txt"), "one");
             Shell.Select(Shell.PathOf(folder), "part.txt");
-            Control tab = Tab("File.Versions");
+            Control tab = Tab(Resource.IDS_FILEPREVIEWTAB_VERSIONS);
             ListView list = Shell.All(tab).OfType<ListView>().Single();
             Assert.Equal("Local file: Same as version 1", Shell.Find<Label>(tab, "m_secondeLocalSameAslabel").Text);
             Assert.Equal(new[] { "2" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
@@ -68,7 +68,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckIn(parent.MasterId, System.Text.Encoding.UTF8.GetBytes("two"), "second");
             Store.AddDependency(parent.Latest.Id, b.Latest.Id, "", false);
             Shell.Select(Shell.PathOf(folder), "parent.txt");
-            Control tab = Tab("File.Uses");
+            Control tab = Tab(Resource.IDS_FILEPREVIEWTAB_USES);
             ListView list = Shell.All(tab).OfType<ListView>().Single();
             Assert.Contains("b.txt", list.Items.Cast<ListViewItem>().Select(i => i.Text));
             Shell.Run(() => Shell.Find<ComboBox>(tab, "m_comboBoxVersionNum").SelectedIndex = 1);

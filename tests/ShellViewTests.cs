@@ -129,5 +129,25 @@ namespace Connectivity.Explorer.Document.Tests
             long title = Store.PropDefs.Values.First(p => p.SysName == "Title").Id;
             Assert.Equal("Plate", Store.GetProperty(Store.GetFile(file.MasterId).Latest.Id, title));
         }
+
+        [Fact]
+        public void SignOut_TheWindowShowsNothingAndOffersNoNewFolder()
+        {
+            FolderRec folder = Shell.NewFolder("signedout");
+            Shell.NewFile(folder, "part.txt", "x");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            try
+            {
+                Shell.MenuItem("File", "Sign Out");
+                Shell.Run(() =>
+                {
+                    Assert.Empty(((ListView)Shell.Form.ViewControl).Items);
+                    Assert.Empty(Shell.All(Shell.Form).OfType<TabPage>().Where(t => !(t.Parent.Parent is Connectivity.Explorer.Framework.ExplorerNavBarControl)));
+                    Assert.Equal(Connectivity.Explorer.Framework.ExplorerApp.Application.Title, Shell.Form.Text);
+                });
+                Assert.False(Shell.State("Document.CreateFolder").Enabled, "New Folder is offered while signed out");
+            }
+            finally { Shell.MenuItem("File", "Sign In"); }
+        }
     }
 }

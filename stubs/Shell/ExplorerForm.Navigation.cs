@@ -10,6 +10,7 @@ namespace Connectivity.Explorer.Framework
     {
         private TreeNode m_commandRenameNode;
         private DateTime m_dragEnded;
+        private TreeNode m_pressedNode;
 
         /// <summary>
         /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar and AddCustomEntitiesToNavBar
@@ -42,8 +43,10 @@ namespace Connectivity.Explorer.Framework
             m_tree.AfterLabelEdit += OnTreeLabelEdited;
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
-            m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { (e.Item as TreeNode)?.Tag }, e.Button);
-            m_list.ItemDrag += (s, e) => StartDrag(m_list, m_tree.SelectedNode?.Tag as IExplorerObject, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
+            // The node pressed drags (Mono's drag item is the node under the pointer when the drag begins), as its plug-in object; the list's rows drag from the tree's selection.
+            m_tree.MouseDown += (s, e) => m_pressedNode = m_tree.GetNodeAt(e.Location);
+            m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { PluginObject((m_pressedNode ?? e.Item as TreeNode)?.Tag) }, e.Button);
+            m_list.ItemDrag += (s, e) => StartDrag(m_list, TreeSelection.GetSingleSelection(), m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
             m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
             m_list.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_list, e.X, e.Y), e);
             m_tree.DragDrop += (s, e) => Drop(DropTargetAt(m_tree, e.X, e.Y), e.Data, e.Effect, (e.KeyState & 2) != 0);
@@ -101,9 +104,11 @@ namespace Connectivity.Explorer.Framework
             return handler.CanDrop(e.Data, out DragDropEffects allowed) & e.AllowedEffect;
         }
 
-        /// <summary>Hands the dropped data to the target object's drop handler (a right-button drop asks it for its menu); false when it takes none.</summary>
+        /// <summary>Hands the dropped data to the target object's drop handler (a right-button drag, as its data records, asks it for its menu); false when it takes none.</summary>
         public bool Drop(IExplorerObject target, IDataObject data, DragDropEffects effect, bool showMenu)
         {
+            // The button is released at the drop: the drag's data says which one began it.
+            showMenu |= (data.GetData("VaultDataFormat") as VaultDataFormat)?.RightClick == true;
             IExplorerDropHandler handler = DropHandlerOf(target);
             if (handler == null || handler.CanDrop(data, out DragDropEffects allowed) == DragDropEffects.None) return false;
             if (handler is IXtraExplorerDropHandler x) x.HostControl = this;

@@ -103,7 +103,10 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>The tree's selected object.</summary>
         public ExplorerSelectionContainer TreeSelection
-            => new ExplorerSelectionContainer(m_tree.SelectedNode?.Tag is IExplorerObject o ? new object[] { o } : new object[0]);
+            => new ExplorerSelectionContainer(PluginObject(m_tree.SelectedNode?.Tag) is IExplorerObject o ? new object[] { o } : new object[0]);
+
+        /// <summary>The object a tree node's tag stands for: a custom object's node is the plug-in's object of it, as its list row is.</summary>
+        private static IExplorerObject PluginObject(object tag) => (tag as Connectivity.Request.Foundation.Currency.CustomEntityNode)?.Object ?? tag as IExplorerObject;
 
         /// <summary>The selected entries of the current view.</summary>
         public ExplorerSelectionContainer ListSelection
@@ -309,7 +312,8 @@ namespace Connectivity.Explorer.Framework
             // A location gone (a deleted folder): its nearest remaining parent.
             while (path != null && !SelectPath(path)) path = path.Contains(m_tree.PathSeparator) ? path.Substring(0, path.LastIndexOf(m_tree.PathSeparator)) : null;
             if (m_tree.SelectedNode?.TreeView == null && m_tree.Nodes.Count > 0) m_tree.SelectedNode = m_tree.Nodes[0];
-            if (m_tree.SelectedNode == null) ShowLocation(null);
+            // Mono keeps a cleared tree's node selected: none is selected, and nothing shows.
+            if (m_tree.SelectedNode?.TreeView == null) { m_tree.SelectedNode = null; ShowLocation(null); }
         }
 
         /// <summary>Updates the views after a command changed data.</summary>
@@ -396,7 +400,7 @@ namespace Connectivity.Explorer.Framework
             m_activeView?.Deactivate();
             m_activeView = null;
             m_viewHost.Controls.Clear();
-            if (location == null) { m_list.Items.Clear(); m_viewHost.Controls.Add(m_list); ShowTabs(null); return; }
+            if (location == null) { m_list.Items.Clear(); m_viewHost.Controls.Add(m_list); ShowTabs(null); SetTitle(null); return; }
 
             IExplorerObjectType type = ExplorerApp.Application.ExplorerTypeManager[location.GetType()];
             IViewProvider vp = null;
@@ -417,16 +421,15 @@ namespace Connectivity.Explorer.Framework
                 m_viewHost.Controls.Add(m_list);
                 FillList(location as IExplorerTreenode);
             }
-            ShowTabs(location);
+            ShowTabs(PluginObject(location));
             SetTitle(location);
         }
 
         /// <summary>The title names the location and, when the user's option (Explorer Options, Show Working Folder) is on, a folder's local working folder.</summary>
         private void SetTitle(IExplorerObject location)
         {
-            if (location == null) return;
             bool showFolder = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Get("Explorer Options", "Show Working Folder", false);
-            Text = (ExplorerApp.Application?.Title ?? "Explorer") + " - " + location.Name
+            Text = (ExplorerApp.Application?.Title ?? "Explorer") + (location == null ? "" : " - " + location.Name)
                 + (showFolder && location is Connectivity.Services.Document.Folder folder ? " (" + Connectivity.Application.VaultBase.VaultExplorerAppBase.CurrentWorkingFolder?.Retrieve(folder.FullName) + ")" : "");
         }
 
@@ -556,7 +559,7 @@ namespace Connectivity.Explorer.Framework
         /// <summary>
         /// The tab pages a loaded plug-in's TabManager (static GetTabPages(Type)) holds for the object's type, base types
         /// and interfaces, and those of the domain object it contains, and the pages registered under other
-        /// interfaces that the object makes a model for; each description (Id, ControlType, CreateInstance()) builds its control.
+        /// interfaces that the object makes a model for; each description (Id, ControlType, CreateInstance()) builds its control, named by its Label.
         /// </summary>
         private static IEnumerable<Tuple<string, Control>> RegisteredTabs(IExplorerObject obj)
         {
@@ -573,9 +576,10 @@ namespace Connectivity.Explorer.Framework
                         string id = dt.GetProperty("Id")?.GetValue(d) as string ?? (dt.GetProperty("ControlType")?.GetValue(d) as Type)?.Name ?? d.ToString();
                         if (!seen.Add(id)) continue;
                         Control c;
-                        try { c = dt.GetMethod("CreateInstance", Type.EmptyTypes)?.Invoke(d, null) as Control; }
+                        string label = id;
+                        try { c = dt.GetMethod("CreateInstance", Type.EmptyTypes)?.Invoke(d, null) as Control; label = c?.GetType().GetProperty("Label")?.GetValue(c) as string ?? id; }
                         catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
-                        if (c != null) tabs.Add(Tuple.Create(id, c));
+                        if (c != null) tabs.Add(Tuple.Create(label, c));
                     }
             foreach (MethodInfo getPages in getters)
                 foreach (Type key in PageKeys.Value.Except(types))
