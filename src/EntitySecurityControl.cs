@@ -16,9 +16,17 @@ namespace Connectivity.Explorer.Document
     public class EntitySecurityControl : TabPageControl
     {
         /// <summary>
-        /// Set by the derived tab's InitializeControl before the tab loads.
+        /// Set by the derived tab's InitializeControl, before the tab loads or, in a preview, after it:
+        /// a loaded tab shows the list of the model it is handed.
         /// </summary>
-        protected IEntitySecurityProperties m_viewModel;
+        protected IEntitySecurityProperties m_viewModel
+        {
+            get { return m_model; }
+            set { m_model = value; if (m_loaded) ShowModel(); }
+        }
+
+        private IEntitySecurityProperties m_model;
+        private bool m_loaded;
 
         private readonly CheckBox m_overrideCheckBox;
         private readonly UserAndGroupControl m_userAndGroupControl;
@@ -71,7 +79,20 @@ namespace Connectivity.Explorer.Document
 
         private void OnLoad(object sender, EventArgs e)
         {
-            if (CommonApp.DesignMode || m_viewModel == null)
+            if (CommonApp.DesignMode)
+                return;
+
+            m_userAndGroupControl.InitializeControl();
+            m_userAndGroupControl.OnACEListChanged += OnAceListChanged;
+            // A permission changed in the grid is handed on as an add or remove is.
+            m_userAndGroupControl.OnPermissionChanged += (s, args) => OnAceListChanged(s, null);
+            m_loaded = true;
+            ShowModel();
+        }
+
+        private void ShowModel()
+        {
+            if (m_viewModel == null)
                 return;
 
             m_loading = true;
@@ -81,10 +102,6 @@ namespace Connectivity.Explorer.Document
                 m_overrideCheckBox.Checked = m_viewModel.OverrideMode;
                 m_overrideCheckBox.Enabled = HasAdminPermissions;
 
-                m_userAndGroupControl.InitializeControl();
-                m_userAndGroupControl.OnACEListChanged += OnAceListChanged;
-                // A permission changed in the grid is handed on as an add or remove is.
-                m_userAndGroupControl.OnPermissionChanged += (s, args) => OnAceListChanged(s, null);
                 m_userAndGroupControl.SetupButton("Copy", m_viewModel.SupportsCopy, false);
                 ShowCurrentList();
             }

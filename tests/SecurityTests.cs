@@ -75,5 +75,45 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Equal(new[] { "Allow", "Deny", "Allow" }, shown);
         }
+        /// <summary>The names in the security grid of the main pane's preview tab with this title, the tab selected as a user clicks it.</summary>
+        static string[] PreviewSecurityNames(string title)
+        {
+            string[] names = null;
+            Shell.Run(() =>
+            {
+                TabPage page = Shell.All(Shell.Form).OfType<TabPage>().First(t => t.Text == title && t.Controls[0] is EntitySecurityControl);
+                // The preview's own tab first, then its security page.
+                for (Control c = page.Parent; c != null; c = c.Parent)
+                    if (c is TabPage outer) ((TabControl)outer.Parent).SelectedTab = outer;
+                ((TabControl)page.Parent).SelectedTab = page;
+                DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.All(page).OfType<DevExpress.XtraGrid.GridControl>().Single().MainView as DevExpress.XtraGrid.Views.Base.ColumnView;
+                names = Enumerable.Range(0, view.RowCount).Select(r => view.GetRowCellDisplayText(r, "Name")).ToArray();
+            });
+            return names;
+        }
+
+        [Fact]
+        public void CustomObjectPreview_SecurityTabShowsTheServersList()
+        {
+            long id = Store.NewId();
+            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
+            Store.AddCustomEntity(pumps.Id, "P-1");
+            Shell.SignInAgain();
+            Shell.SelectNode(pumps.PluralName);
+            Shell.ClickRow("P-1");
+            Assert.Equal(new[] { Store.AdminGroup.Name }, PreviewSecurityNames(Resource.CustomEntityProperty_SecurityTabPage));
+        }
+
+        [Fact]
+        public void FolderPreview_SecurityTabShowsTheListChangedSinceItWasShown()
+        {
+            FolderRec folder = Shell.NewFolder("secured");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Assert.Equal(new[] { Store.AdminGroup.Name }, PreviewSecurityNames(Resource.FileProperty_SecurityTabPage));
+            // As the Properties dialog commits a changed list.
+            Store.SetAcl(folder.Id, new List<AceRec> { new AceRec { UserGroupId = Store.CurrentUser.Id, IsGroup = false, Read = true } });
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Assert.Equal(new[] { Store.CurrentUser.Name }, PreviewSecurityNames(Resource.FileProperty_SecurityTabPage));
+        }
     }
 }
