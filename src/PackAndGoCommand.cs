@@ -123,7 +123,9 @@ namespace Connectivity.Explorer.Document
             }
             if (versions.Count == 0)
             {
-                Library.ShowError(Resource.noFilesSelectedForPackAndGo, Resource.labelPackAndGoErrorCaption);
+                // A DWF or DWFx package keeps only view files: none left means none has a view file.
+                bool visualization = viewModel.PackageType == PackageEnum.DWF || viewModel.PackageType == PackageEnum.DWFx;
+                Library.ShowError(visualization ? Resource.noVisualizationFilesSelectedForPackAndGo : Resource.noFilesSelectedForPackAndGo, Resource.labelPackAndGoErrorCaption);
                 return;
             }
 

@@ -267,5 +267,19 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.False(Store.Files.ContainsKey(file.MasterId));
             Assert.Empty(Store.TrashFiles());
         }
+        [Fact]
+        public void PackAndGo_DwfxOfAFileWithoutViewFileSaysSo()
+        {
+            FolderRec folder = Shell.NewFolder("packview");
+            Shell.NewFile(folder, "notes.txt", "notes");
+            string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "viewpack-" + folder.Id)).FullName;
+            Shell.Select(Shell.PathOf(folder), "notes.txt");
+            Shell.Answer("PackAndGoForm", f => { Shell.Find<ComboBox>(f, "m_packageTypeComboBox").SelectedItem = ViewModel.PackageEnum.DWFx; Shell.Accept(f); });
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
+            string message = null;
+            Shell.Answer("*MessageBox*", m => { message = Shell.Field<string>(m, "msgbox_text"); Shell.Click(m, "OK"); });
+            Shell.Command("Document.PackAndGo");
+            Assert.Equal(Resource.noVisualizationFilesSelectedForPackAndGo, message);
+        }
     }
 }
