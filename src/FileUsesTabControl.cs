@@ -45,11 +45,13 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// Distinct versions below (children) or above (parents) the version, at any depth.
+        /// Distinct versions below (children) or above (parents) the version, at any depth; with
+        /// countFiles, the distinct files those versions belong to.
         /// </summary>
-        internal static int CountAll(FileVersion fileVersion, bool children)
+        internal static int CountAll(FileVersion fileVersion, bool children, bool countFiles = false)
         {
             HashSet<long> seen = new HashSet<long>();
+            HashSet<long> files = new HashSet<long>();
             Stack<FileVersion> pending = new Stack<FileVersion>();
             pending.Push(fileVersion);
             while (pending.Count > 0)
@@ -64,10 +66,13 @@ namespace Connectivity.Explorer.Document
                 {
                     FileVersion other = children ? dependency.Child : dependency.Parent;
                     if (other != null && other.Id != fileVersion.Id && seen.Add(other.Id))
+                    {
+                        files.Add(other.MasterId);
                         pending.Push(other);
+                    }
                 }
             }
-            return seen.Count;
+            return countFiles ? files.Count : seen.Count;
         }
     }
 }

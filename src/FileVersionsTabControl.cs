@@ -86,7 +86,8 @@ namespace Connectivity.Explorer.Document
                 return;
             }
             int checksum = Connectivity.Common.Checksum.CalcCRC32(localPath);
-            FileVersion same = versions.Find(v => v.Checksum == checksum);
+            // The list runs oldest first: the latest version with the same content is named.
+            FileVersion same = versions.FindLast(v => v.Checksum == checksum);
             if (same != null)
                 m_infoControl.SetLocalSameAs(true, same.VersionNumber, false);
             else

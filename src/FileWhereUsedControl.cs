@@ -60,7 +60,8 @@ namespace Connectivity.Explorer.Document
                 AddRow(new FileVersionExplorerObject(parent), parent.Name, parent.VersionNumber.ToString(), FormatDate(parent.CheckInDate));
 
             m_infoControl.DirectParents = shown.Count;
-            m_infoControl.TotalParents = FileUsesTabControl.CountAll(fileVersion, false);
+            // Counted as the direct parents are: files, or versions when parent versions are included.
+            m_infoControl.TotalParents = FileUsesTabControl.CountAll(fileVersion, false, !m_infoControl.IncludeParentVersions);
         }
     }
 }

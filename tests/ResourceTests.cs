@@ -15,7 +15,7 @@ namespace Connectivity.Explorer.Document.Tests
         static ServerStore Store => Shell.Store;
 
         /// <summary>The tab page of the main window with this title, and its control.</summary>
-        static Control Tab(string title)
+        internal static Control Tab(string title)
         {
             TabPage page = null;
             Shell.Run(() => page = Shell.All(Shell.Form).OfType<TabControl>()

@@ -117,5 +117,33 @@ namespace Connectivity.Explorer.Document.Tests
             FileRec copy = Store.FilesInFolder(folder.Id).Single(f => f.Name == "Copy of asm.iam"), partCopy = Store.FilesInFolder(folder.Id).Single(f => f.Name == "Copy of part.ipt");
             Assert.Equal(new[] { partCopy.Latest.Id }, Store.ChildrenOf(copy.Latest.Id, false).Select(d => d.ChildVersionId));
         }
+        [Fact]
+        public void VersionsTab_LocalCopyIsNamedAsTheLatestVersionWithItsContent()
+        {
+            FolderRec folder = Shell.NewFolder("samever");
+            FileRec file = Shell.NewFile(folder, "Part2.ipt", "same");
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
+            Store.CheckIn(file.MasterId, Encoding.UTF8.GetBytes("same"), "unchanged");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Shell.LocalPath(folder, "Part2.ipt")));
+            System.IO.File.WriteAllText(Shell.LocalPath(folder, "Part2.ipt"), "same");
+            Shell.Select(Shell.PathOf(folder), "Part2.ipt");
+            Assert.Equal(string.Format(Resource.previewPaneInfoControlLocalSameAsVersion, 2), Shell.Find<Label>(ResourceTests.Tab("File.Versions"), "m_labelLocalSameAsValue").Text);
+        }
+
+        [Fact]
+        public void WhereUsedTab_TotalCountsFilesAsTheDirectCountDoes()
+        {
+            FolderRec folder = Shell.NewFolder("whereused");
+            FileRec part = Shell.NewFile(folder, "Part1.ipt", "p"), assembly = Shell.NewFile(folder, "Assembly.iam", "a"), drawing = Shell.NewFile(folder, "Part1.idw", "d");
+            Store.AddDependency(assembly.Latest.Id, part.Latest.Id, "", false);
+            Store.AddDependency(drawing.Latest.Id, part.Latest.Id, "", false);
+            // The assembly's second version still uses the part's first.
+            Store.CheckOut(assembly.MasterId, System.Environment.MachineName, null);
+            Store.AddDependency(Store.CheckIn(assembly.MasterId, Encoding.UTF8.GetBytes("a2"), "").Id, part.Latest.Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "Part1.ipt");
+            Control tab = ResourceTests.Tab("File.WhereUsed");
+            Assert.Equal("2", Shell.Find<Label>(tab, "m_labelDirectParentsValue").Text);
+            Assert.Equal("2", Shell.Find<Label>(tab, "m_labelTotalParentsValue").Text);
+        }
     }
 }
