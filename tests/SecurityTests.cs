@@ -82,12 +82,12 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Run(() =>
             {
                 TabPage page = Shell.All(Shell.Form).OfType<TabPage>().First(t => t.Text == title && t.Controls[0] is EntitySecurityControl);
-                // The preview's own tab first, then its security page.
-                for (Control c = page.Parent; c != null; c = c.Parent)
-                    if (c is TabPage outer) ((TabControl)outer.Parent).SelectedTab = outer;
-                ((TabControl)page.Parent).SelectedTab = page;
+                // The preview's own tab first, then its security page; then back to the first pages, which the next selection opens on.
+                List<TabPage> pages = Shell.All(Shell.Form).OfType<TabPage>().Where(p => p.Contains(page) || p == page).ToList();
+                pages.ForEach(p => ((TabControl)p.Parent).SelectedTab = p);
                 DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.All(page).OfType<DevExpress.XtraGrid.GridControl>().Single().MainView as DevExpress.XtraGrid.Views.Base.ColumnView;
                 names = Enumerable.Range(0, view.RowCount).Select(r => view.GetRowCellDisplayText(r, "Name")).ToArray();
+                pages.ForEach(p => ((TabControl)p.Parent).SelectedIndex = 0);
             });
             return names;
         }
