@@ -125,15 +125,20 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_disabledCheckinCheckBox").Checked = true;
                 f.BeginInvoke((MethodInvoker)(() => { Shell.ClickInView(f, "m_defineFileTypesButton"); Shell.Click(f, "Close"); }));
             });
-            // A type the user adds shows in the tree at once, without its "*." prefix.
+            // The types the user adds show in the tree at once, selected, the last one focused.
             bool shown = false;
+            object[] selected = null;
+            object focused = null;
             Shell.Answer("DesignFilesOptionsDialog", d =>
             {
-                Shell.Enter(d, "fileExtensionToolStripTextBox", "Step2");
+                Shell.Enter(d, "fileExtensionToolStripTextBox", "Step2, abc");
                 Shell.Find<ToolStrip>(d, "m_fileExtensionToolStrip").Items["m_addFileExtensionButton"].PerformClick();
                 d.BeginInvoke((MethodInvoker)(() =>
                 {
-                    shown = Shell.All(d).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()).Any(r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.FormattedValue, "step2")));
+                    shown = Shell.All(d).OfType<DataGridView>().SelectMany(g => g.Rows.Cast<DataGridViewRow>()).Any(r => r.Cells.Cast<DataGridViewCell>().Any(c => Equals(c.FormattedValue, "*.step2")));
+                    DevExpress.XtraTreeList.TreeList tree = Shell.Field<DevExpress.XtraTreeList.TreeList>(Shell.All(d).OfType<Admin.DesignFilesOptionsControl>().Single(), "m_filesExtensionTreeView");
+                    selected = tree.Selection.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Select(n => n.GetValue("Name")).ToArray();
+                    focused = tree.FocusedNode?.GetValue("Name");
                     Shell.ClickInView(d, "m_buttonOK");
                 }));
             });
@@ -142,7 +147,9 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Menu("Tools", "Administration...");
                 Assert.Equal("true", Store.GetSetting("BlockExplorerDesignFileCheckin"));
                 Assert.True(shown, "The added type is not listed");
-                Assert.Contains("|step2:1", Store.GetSetting("DesignFileList"));
+                Assert.Equal(new object[] { "*.abc", "*.step2" }, selected);
+                Assert.Equal("*.step2", focused);
+                Assert.Contains("|*.abc:1,*.step2:1", Store.GetSetting("DesignFileList"));
             }
             finally { Store.SetSetting("BlockExplorerDesignFileCheckin", "false"); }
         }

@@ -448,11 +448,11 @@ namespace DevExpress.XtraTreeList
                 LoadDataSource();
             }
         }
-        /// <summary>A binding list that changes rebuilds the nodes (after the current paint or load).</summary>
+        /// <summary>A binding list that changes rebuilds the nodes at once (after the current paint), so the caller finds the new ones.</summary>
         void OnSourceListChanged(object sender, ListChangedEventArgs e)
         {
             if (e.ListChangedType == ListChangedType.ItemChanged) { Invalidate(); return; }
-            if (IsHandleCreated) BeginInvoke(new Action(LoadDataSource)); else LoadDataSource();
+            RefreshDataSource();
         }
         bool inPaint, paintRefreshDone;
         /// <summary>Rebuilds the nodes from the data source. Asked for while painting, it runs once, after the paint.</summary>
@@ -568,7 +568,10 @@ namespace DevExpress.XtraTreeList
             EnsureRows();
             var i = rows.IndexOf(node);
             if (i < 0) return;
+            // Focus set by code keeps the nodes selected so far (the grid's current-cell change would drop them).
+            var kept = OptionsSelection.MultiSelect ? SelectedRows.Cast<DataGridViewRow>().ToList() : new List<DataGridViewRow>();
             SetCurrentRow(i);
+            foreach (var r in kept) r.Selected = true;
             try { if (DisplayedRowCount(false) > 0 && (i < FirstDisplayedScrollingRowIndex || i >= FirstDisplayedScrollingRowIndex + DisplayedRowCount(false))) FirstDisplayedScrollingRowIndex = i; } catch (InvalidOperationException) { }
             CheckFocusChanged();
         }

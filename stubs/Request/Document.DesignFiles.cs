@@ -37,15 +37,16 @@ namespace Connectivity.Request.Document
         public BindingList<DesignFileGroup> GetAllGroups() => m_groups;
         public DesignFileGroup UserDefined => m_groups.First(g => g.Name == Resource.userDefinedGroupName);
 
-        /// <summary>The checked extensions (without dot, lower case).</summary>
-        public IEnumerable<string> CheckedExtensions => m_groups.SelectMany(g => g.Providers).Where(p => p.IsChecked).Select(p => p.Name.ToLowerInvariant()).Distinct();
+        /// <summary>The checked extensions (without "*." or dot, lower case).</summary>
+        public IEnumerable<string> CheckedExtensions => m_groups.SelectMany(g => g.Providers).Where(p => p.IsChecked).Select(p => p.Name.TrimStart('*', '.').ToLowerInvariant()).Distinct();
 
+        /// <summary>Adds the types under the names given ("*.xyz"), the names the tree shows and the plug-in then selects.</summary>
         public void AddExtension(IEnumerable<string> extensions)
         {
             foreach (string e in extensions ?? new string[0])
             {
-                string ext = e.Trim().TrimStart('*', '.').ToLowerInvariant();
-                if (ext.Length == 0 || UserDefined.Providers.Any(p => p.Name == ext)) continue;
+                string ext = e.Trim().ToLowerInvariant();
+                if (ext.TrimStart('*', '.').Length == 0 || UserDefined.Providers.Any(p => p.Name == ext)) continue;
                 UserDefined.Providers.Add(new DesignFileGroup(ext, true));
             }
             UserDefined.Providers.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
@@ -66,7 +67,7 @@ namespace Connectivity.Request.Document
             foreach (var d in s_defaults)
             {
                 var g = new DesignFileGroup(d.group, true);
-                g.Providers.AddRange(d.exts.Select(x => new DesignFileGroup(x, true)));
+                g.Providers.AddRange(d.exts.Select(x => new DesignFileGroup("*." + x, true)));
                 m_groups.Add(g);
             }
             m_groups.Add(new DesignFileGroup(Resource.userDefinedGroupName, true));
