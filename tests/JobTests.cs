@@ -281,5 +281,20 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.PackAndGo");
             Assert.Equal(Resource.noVisualizationFilesSelectedForPackAndGo, message);
         }
+        [Fact]
+        public void CreateLocalFolders_AFolderThatCannotBeCreatedIsReportedAsSuch()
+        {
+            FolderRec folder = Shell.NewFolder("blocked");
+            Store.AddFolder(folder.Id, "sub", false);
+            // A local file stands where the subfolder would be made.
+            Directory.CreateDirectory(Path.GetDirectoryName(Shell.LocalPath(folder, "sub")));
+            File.WriteAllText(Shell.LocalPath(folder, "sub"), "in the way");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            string shown = null;
+            Shell.Answer("*MessageBox*", m => { shown = Shell.Field<string>(m, "msgbox_text"); Shell.Click(m, "OK"); });
+            Shell.Command("Document.GetFolder");
+            Assert.StartsWith("Some local folders could not be created", shown);
+            Assert.Contains(Shell.LocalPath(folder, "sub"), shown);
+        }
     }
 }
