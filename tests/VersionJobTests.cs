@@ -127,7 +127,7 @@ namespace Connectivity.Explorer.Document.Tests
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Shell.LocalPath(folder, "Part2.ipt")));
             System.IO.File.WriteAllText(Shell.LocalPath(folder, "Part2.ipt"), "same");
             Shell.Select(Shell.PathOf(folder), "Part2.ipt");
-            Assert.Equal(string.Format(Resource.previewPaneInfoControlLocalSameAsVersion, 2), Shell.Find<Label>(ResourceTests.Tab("File.Versions"), "m_labelLocalSameAsValue").Text);
+            Assert.Equal(string.Format(Resource.previewPaneInfoControlLocalSameAsVersion, 2), Shell.Find<Label>(ResourceTests.Tab(Resource.IDS_FILEPREVIEWTAB_VERSIONS), "m_labelLocalSameAsValue").Text);
         }
 
         [Fact]
@@ -141,7 +141,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckOut(assembly.MasterId, System.Environment.MachineName, null);
             Store.AddDependency(Store.CheckIn(assembly.MasterId, Encoding.UTF8.GetBytes("a2"), "").Id, part.Latest.Id, "", false);
             Shell.Select(Shell.PathOf(folder), "Part1.ipt");
-            Control tab = ResourceTests.Tab("File.WhereUsed");
+            Control tab = ResourceTests.Tab(Resource.IDS_FILEPREVIEWTAB_WHEREUSED);
             Assert.Equal("2", Shell.Find<Label>(tab, "m_labelDirectParentsValue").Text);
             Assert.Equal("2", Shell.Find<Label>(tab, "m_labelTotalParentsValue").Text);
         }
