@@ -71,7 +71,10 @@ namespace Connectivity.Explorer.Document.Tests
             Control tab = Tab("File.Uses");
             ListView list = Shell.All(tab).OfType<ListView>().Single();
             Assert.Contains("b.txt", list.Items.Cast<ListViewItem>().Select(i => i.Text));
-            Shell.Run(() => Shell.Find<ComboBox>(tab, "m_comboBoxVersionNum").SelectedIndex = 1);
+            ComboBox versions = Shell.Find<ComboBox>(tab, "m_comboBoxVersionNum");
+            // The drop-down draws a row's text only where it fits the row.
+            Assert.True(TextRenderer.MeasureText((string)versions.Items[0], versions.Font).Height <= versions.ItemHeight, "Drop-down rows too low for their text");
+            Shell.Run(() => versions.SelectedIndex = 1);
             Assert.Equal(new[] { "a.txt" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
         }
 
