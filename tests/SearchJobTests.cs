@@ -94,16 +94,19 @@ namespace Connectivity.Explorer.Document.Tests
             FolderRec folder = Shell.NewFolder("sync");
             FileRec sheet = Shell.NewFile(folder, "sheet.idw", "sheet");
             sheet.Latest.Props[Store.FindPropDef("Revision").Id] = "A";
+            Store.CheckOut(sheet.MasterId, System.Environment.MachineName, null);
+            Store.CheckIn(sheet.MasterId, System.Text.Encoding.UTF8.GetBytes("sheet"), "second");
             Shell.Select(Store.FolderPath(folder.Id), "sheet.idw");
             int results = 0;
             Shell.Answer("Form", f => { results = Shell.All(f).OfType<DataGridView>().First().Rows.Count; Shell.Click(f, "Close"); });
             Shell.MenuItem("Actions", "Synchronize Properties");
             Assert.Equal(1, results);
             Assert.False(sheet.CheckedOut);
-            Assert.Equal(2, sheet.Versions.Count);
-            string[] lines = System.Text.Encoding.UTF8.GetString(sheet.Latest.Content).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            Assert.Equal(3, sheet.Versions.Count);
+            string[] lines = System.Text.Encoding.UTF8.GetString(sheet.Latest.Content).Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToArray();
             Assert.Equal(new[] { "sheet", "[Revision Table]", "REV\tDESCRIPTION\tDATE\tAPPROVED" }, lines.Take(3));
-            Assert.StartsWith("A\t", lines[3]);
+            // Two versions of revision A: one row, from the later one.
+            Assert.StartsWith("A\tsecond\t", Assert.Single(lines.Skip(3)));
         }
     }
 }

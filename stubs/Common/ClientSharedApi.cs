@@ -392,7 +392,7 @@ namespace Connectivity.ClientShared.Doc.API.RevisionBlock
                 ColumnMap.Select(kv => new XElement("Column", new XAttribute("Header", kv.Key), new XAttribute("Property", kv.Value ?? string.Empty)))).ToString());
     }
 
-    /// <summary>Builds the vault's revision rows of a file version from its checked-in versions.</summary>
+    /// <summary>Builds the vault's revision rows of a file version: a row a revision, from that revision's latest version up to the file version.</summary>
     public class FileDataProxy
     {
         private readonly Connectivity.Services.Document.FileVersion m_fileVersion;
@@ -412,7 +412,10 @@ namespace Connectivity.ClientShared.Doc.API.RevisionBlock
             {
                 FileRec file = ServerStore.Instance.Files.TryGetValue(m_fileVersion.MasterId, out var f) ? f : null;
                 if (file == null) throw new DataException("The file is not in the vault.");
-                versions = file.Versions.Where(v => v.VersionNumber <= m_fileVersion.VersionNumber).ToList();
+                PropDefRec revision = ServerStore.Instance.FindPropDef("Revision");
+                versions = file.Versions.Where(v => v.VersionNumber <= m_fileVersion.VersionNumber)
+                    .GroupBy(v => revision != null && v.Props.TryGetValue(revision.Id, out object r) ? Convert.ToString(r, CultureInfo.InvariantCulture) : string.Empty)
+                    .Where(g => g.Key.Length > 0).Select(g => g.Last()).ToList();
             }
             if (versions.Count == 0) throw DataException.CreateNoRevisionException();
             foreach (VersionRec v in versions.Skip(Math.Max(0, versions.Count - options.MaxRows)))
