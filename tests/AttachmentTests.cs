@@ -44,9 +44,10 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Click(f, "m_buttonAttach");
-                    // The file version provider names the grid's columns and fills them: neither attached file has attachments of its own.
-                    Assert.All(Shell.Find<DataGridView>(f, "m_gridAttachments").Rows.Cast<DataGridViewRow>(), r => Assert.Equal(Utilities.ResourceUtil.GetString("gridNoAttachmentsToolTip"),
-                        r.Cells.Cast<DataGridViewCell>().Single(c => c.OwningColumn.HeaderText == Utilities.ResourceUtil.GetString("propertyAttachmentsName")).FormattedValue));
+                    // The grid shows the plug-in's attachments layout, filled by the file version provider: each attached file's name, version, creator, check-in date and comment.
+                    DataGridView grid = Shell.Find<DataGridView>(f, "m_gridAttachments");
+                    Assert.Equal(new[] { "Name", "Version", "CreateUserName", "CheckInDate", "Comment" }, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText));
+                    Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(new object[] { "1", Store.CurrentUser.Name }, new[] { r.Cells[1].FormattedValue, r.Cells[2].FormattedValue }));
                     SelectRow(f, "spec.txt");
                     Shell.Click(f, "m_buttonDetach");
                     Shell.Click(f, "m_buttonOK");

@@ -280,12 +280,13 @@ namespace Connectivity.Request.Foundation.Currency
         public void Add(PropertyDefinition def) => this[def.SystemName] = def;
         /// <summary>
         /// The definition under the key, else the one whose bang-separated key ("CheckInDate!system!DateTime") has the key as its
-        /// system name: the first part, or "File!" and the first part for a client-computed file property (id 0, "File!VaultStatus").
+        /// system name: the first part, or "File!" and the first part for a client-computed file property (id 0, "File!VaultStatus"),
+        /// or the server's system name of its definition for a key by property set ("1!84f067ca-...!datetime", CheckInDate).
         /// </summary>
         public new PropertyDefinition this[string key]
         {
             get => TryGetValue(key, out PropertyDefinition def) ? def : Values.FirstOrDefault(d => d.SystemName != null && d.SystemName.Contains("!")
-                && (d.Id == 0 ? "File!" : "") + d.SystemName.Split('!')[0] == key) ?? base[key];
+                && ((d.Id == 0 ? "File!" : "") + d.SystemName.Split('!')[0] == key || d.Id != 0 && ServerStore.Instance.PropDefs.TryGetValue(d.Id, out PropDefRec rec) && rec.SysName == key)) ?? base[key];
             set => base[key] = value;
         }
     }

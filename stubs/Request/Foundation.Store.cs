@@ -14,7 +14,7 @@ namespace Connectivity.Request.Foundation
         static ServerStore Store => ServerStore.Instance;
 
         /// <summary>The file properties that folders have too (one definition for both).</summary>
-        static readonly string[] FolderSharedProps = { "Name", "CreateDate", "Category" };
+        static readonly string[] FolderSharedProps = { "Name", "CreateDate", "CreateUserName", "Category" };
 
         /// <summary>The store's entity-class name of a request entity class id (file versions are "FILE").</summary>
         public static string StoreClass(string entityClassId)

@@ -223,9 +223,9 @@ namespace Connectivity.Services.Document
                 public string DisplayName { get => Rec.DispName; set => Rec.DispName = value; }
                 public string OriginalDisplayName => Rec.SysName;
                 public string ColumnName => Rec.SysName;
-                public string PropertyIdentifier => Rec.SysName;
+                public string PropertyIdentifier => Rec.SetPropId ?? Rec.SysName;
                 public string PropertySetId => Rec.SetId ?? (Rec.IsSystem ? "System" : "User");
-                public string DataType => Rec.DataType;
+                public string DataType => Rec.SetType ?? Rec.DataType;
                 public bool IsDefaultProperty => Rec.IsSystem;
                 public StateEnum State { get => Rec.Active ? StateEnum.InUse : StateEnum.Voided; set => Rec.Active = value == StateEnum.InUse; }
                 public long UsageCount => ServerStore.Instance.Versions.Values.Count(v => v.Props.ContainsKey(Rec.Id));

@@ -88,8 +88,8 @@ namespace Stubs.Server
     {
         public long Id;
         public string SysName, DispName, DataType = "String", EntityClass = "FILE";
-        /// <summary>The property set of a system property the client knows by its set (else the system or user set).</summary>
-        public string SetId;
+        /// <summary>A system property the client knows by its set: the set, its id there and its column type (else the system or user set, the system name and the data type).</summary>
+        public string SetId, SetPropId, SetType;
         public bool IsSystem, Active = true, Basic;
         public object DefaultValue;
         public PropDefRec Copy() => (PropDefRec)MemberwiseClone();
@@ -152,12 +152,16 @@ namespace Stubs.Server
             Groups[AdminGroup.Id] = AdminGroup;
             Root = new FolderRec { Id = NewId(), ParentId = -1, Name = "$", CreateDate = DateTime.Now, CreateUser = CurrentUser.Name };
             Folders[Root.Id] = Root;
-            foreach (var p in new[] { "Name", "Version", "Comment", "CheckedOutBy", "CheckInDate", "CreateDate", "FileSize", "State", "Revision", "Title", "Description", "Author", "Category" })
+            foreach (var p in new[] { "Name", "Version", "Comment", "CheckedOutBy", "CheckInDate", "CreateDate", "CreateUserName", "FileSize", "State", "Revision", "Title", "Description", "Author", "Category" })
                 AddPropDef(p, p, p.EndsWith("Date") ? "DateTime" : p == "Version" || p == "FileSize" ? "Numeric" : "String", p != "Title" && p != "Description" && p != "Author");
+            // The version properties the client's grid layouts name by set, id and column type (its file name, version, creator, check-in date and comment).
+            foreach (var k in new[] { "Name!0!84f067ca-dcfb-4864-b2bd-7a5671bf553a!nvarchar", "Version!0!6da2a644-4bdd-411b-aeb5-972e2ca1504c!int", "CreateUserName!0!4f7c80a7-9a91-4be9-bddb-23bb47183ad0!nvarchar",
+                "CheckInDate!1!84f067ca-dcfb-4864-b2bd-7a5671bf553a!datetime", "Comment!1!6da2a644-4bdd-411b-aeb5-972e2ca1504c!nvarchar" })
+            { string[] part = k.Split('!'); PropDefRec d = FindPropDef(part[0]); d.SetPropId = part[1]; d.SetId = part[2]; d.SetType = part[3]; }
             // A version's number of attachments, property 0 of the set the client reads it from.
             AddPropDef("0", "AttachmentCount", "int", true).SetId = "e5fe04ec-9ff6-49c8-a8e2-dd06bbdfcec4";
-            // A folder's own system properties; it shares Name, CreateDate and Category with files.
-            foreach (var p in new[] { "Path", "CreateUserName" }) AddPropDef(p, p, "String", true, "FLDR");
+            // A folder's own system property; it shares Name, CreateDate, CreateUserName and Category with files.
+            AddPropDef("Path", "Path", "String", true, "FLDR");
             // A custom object's system properties (its name under the key the plug-in reads).
             foreach (var p in new[] { "CustomEntityName", "Number", "State", "CreateDate", "CreateUserName" })
                 AddPropDef(p, p == "CustomEntityName" ? "Name" : p, p == "CreateDate" ? "DateTime" : "String", true, "CUSTENT");
@@ -553,6 +557,7 @@ namespace Stubs.Server
                 case "Comment": return v.Comment;
                 case "CheckInDate": return v.CheckInDate;
                 case "CreateDate": return v.CreateDate;
+                case "CreateUserName": return v.CreateUser;
                 case "FileSize": return (long)v.Content.Length;
                 case "0" when d.SetId != null: return ChildrenOf(versionId, true).Count;
                 case "CheckedOutBy": var f = GetFile(v.MasterId); return f.CheckedOut && Users.TryGetValue(f.CheckedOutUserId, out var u) ? u.Name : "";

@@ -321,7 +321,7 @@ namespace Connectivity.Explorer.Framework
                 m_columnsProvider = Provider;
                 ReqCurrency.PropertyDefinitionDictionary defs = Safe(() => Provider.LoadDefinitions()) ?? new ReqCurrency.PropertyDefinitionDictionary();
                 GridState state = Customizer.State;
-                if (state.GetType() == typeof(GridState) && Safe(() => Activator.CreateInstance(Provider.GetPersistentGridStateType(ContextName))) is GridState own) Customizer.State = state = own;
+                if (state.GetType() == typeof(GridState) && Safe(() => Activator.CreateInstance(Provider.DefinitionProvider.GetPersistentGridStateType(ContextName))) is GridState own) Customizer.State = state = own;
                 try { if (state.IsNewInstance()) state.Reset(); state.OnGridAttached(Customizer); } catch (Exception) { }
                 List<string> keys = state.Columns.OfType<GridState.GridColumnData>().Select(c => c.PropertyKey).ToList();
                 if (keys.Count == 0) keys = state.DefaultColumns.Where(c => c != null).Select(c => c.PropertyKey).ToList();
@@ -701,7 +701,8 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Gives the properties (columns) and values of a kind of explorer object.</summary>
     public class PropertyProvider : PropertyProvider.IPropertyDefinitionProvider, PropertyProvider.IPropertyValueProvider
     {
-        public interface IPropertyDefinitionProvider { }
+        /// <summary>What a definition provider gives the grid: the grid state type of a grid context (a provider that declares this interface answers with its own method).</summary>
+        public interface IPropertyDefinitionProvider { Type GetPersistentGridStateType(string context); }
         public interface IPropertyValueProvider
         {
             IPropertyEditor PropertyEditor { get; set; }
