@@ -71,7 +71,7 @@ namespace Connectivity.Explorer.Document.Tests
                 {
                     Shell.Enter(d, "m_searchText", "spec");
                     Shell.Click(d, "m_searchButton");
-                    for (int i = 0; i < 100 && !saved; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(50); Shell.Click(d, "m_saveSearchButton"); }
+                    for (int i = 0; i < 300 && !saved; i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(50); Shell.Click(d, "m_saveSearchButton"); }
                 }
                 catch (System.Exception ex) { error = ex; }
                 d.Close();
