@@ -41,6 +41,8 @@ namespace Connectivity.Explorer.Document
             Label destinationLabel = new Label { Text = Utilities.ResourceUtil.GetString("packAndGoDestinationLabel"), Location = new Point(12, 47), AutoSize = true };
             m_destinationComboBox = new ComboBox { Name = "m_destinationComboBox", DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "DisplayName", Location = new Point(130, 44), Size = new Size(238, 22) };
             m_destinationComboBox.Items.AddRange(destinations.Cast<object>().ToArray());
+            // The picked destination's settings are the defaults the Settings dialog starts from (saved choices win).
+            m_destinationComboBox.SelectedIndexChanged += (s, e) => viewModel.ConfigureVaultFileHierarchy(Destination.VaultHierachySettings);
             m_destinationComboBox.SelectedItem = destination;
             Button settings = new Button { Name = "m_settingsButton", Text = Utilities.ResourceUtil.GetString("packAndGoSettingsButton"), Location = new Point(12, 100), Size = new Size(90, 26), Enabled = m_settingsClicked != null && (handler == null || handler.GetSettingButtonEnabledState()) };
             settings.Click += (s, e) => m_settingsClicked();

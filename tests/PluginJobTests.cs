@@ -69,6 +69,19 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void PackAndGo_SettingsStartFromTheDestinationsDefaults()
+        {
+            FolderRec folder = Shell.NewFolder("packset");
+            Shell.NewFile(folder, "top.iam", "assembly");
+            Shell.Select(Shell.PathOf(folder), "top.iam");
+            ViewModel.RelationshipOptions shown = ViewModel.RelationshipOptions.None;
+            Shell.Answer("PackAndGoForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_settingsButton"); Shell.Click(f, "m_cancelButton"); })));
+            Shell.Answer("RelationshipSettingsDialog", f => { shown = ((RelationshipSettingsDialog)f).RelationshipConfiguration.RelationshipOptions; Shell.Click(f, "m_cancelButton"); });
+            Shell.Command("Document.PackAndGo");
+            Assert.Equal(PackAndGoSettings.DefaultDependencyRelationSetting.RelationshipOptions, shown);
+        }
+
+        [Fact]
         public void Links_FileDroppedOnCustomObjectIsLinkedToIt()
         {
             FolderRec folder = Shell.NewFolder("link");
