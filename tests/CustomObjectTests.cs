@@ -59,24 +59,35 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("M-300", renamed.Name);
         }
 
-        [Fact]
-        public void Link_FileDroppedOnACustomObjectIsListedThereAsALink()
+        /// <summary>A new class with one object V-1, and a new folder's file "sheet.txt" selected in the list; the object as its tree node hands it.</summary>
+        static Connectivity.Explorer.Framework.IExplorerObject NewObjectAndSelectedFile(string prefix, out EntityClassRec valves, out CustomEntityRec valve, out FileRec file)
         {
             long id = Store.NewId();
-            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
-            CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-1");
-            FolderRec folder = Shell.NewFolder("linked");
-            FileRec file = Shell.NewFile(folder, "sheet.txt", "x");
+            valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            valve = Store.AddCustomEntity(valves.Id, "V-1");
+            FolderRec folder = Shell.NewFolder(prefix);
+            file = Shell.NewFile(folder, "sheet.txt", "x");
             Shell.SignInAgain();
             Shell.SelectNode(valves.PluralName + "/V-1");
             Connectivity.Explorer.Framework.IExplorerObject target = null;
             Shell.Run(() => target = Shell.Form.TreeSelection.GetSingleSelection());
             Shell.Select(Shell.PathOf(folder), "sheet.txt");
-            Shell.Run(() =>
-            {
-                var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(Shell.Form.TreeSelection.GetSingleSelection(), Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, false);
-                Assert.True(Shell.Form.Drop(target, new DataObject("VaultDataFormat", dragged), DragDropEffects.Link, false));
-            });
+            return target;
+        }
+
+        /// <summary>Drops the list's selection on the target, dragged from the tree's selection as the shell drags it, by the right
+        /// button or not (on the UI thread); whether the drop was taken.</summary>
+        static bool DropSelection(Connectivity.Explorer.Framework.IExplorerObject target, bool rightButton)
+        {
+            var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(Shell.Form.TreeSelection.GetSingleSelection(), Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, rightButton);
+            return Shell.Form.Drop(target, new DataObject("VaultDataFormat", dragged), DragDropEffects.Link, false);
+        }
+
+        [Fact]
+        public void Link_FileDroppedOnACustomObjectIsListedThereAsALink()
+        {
+            var target = NewObjectAndSelectedFile("linked", out EntityClassRec valves, out CustomEntityRec valve, out FileRec file);
+            Shell.Run(() => Assert.True(DropSelection(target, false)));
             Assert.Equal(file.MasterId, Assert.Single(Store.LinksFrom(valve.Id)).ToId);
             // The custom object's view lists the link, as the move code reads it.
             Shell.SelectNode(valves.PluralName + "/V-1");
@@ -126,21 +137,11 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void Link_RightButtonDragOntoACustomObjectAsksBeforeLinking()
         {
-            long id = Store.NewId();
-            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
-            CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-3");
-            FolderRec folder = Shell.NewFolder("rightdrag");
-            FileRec file = Shell.NewFile(folder, "sheet.txt", "x");
-            Shell.SignInAgain();
-            Shell.SelectNode(valves.PluralName + "/V-3");
-            Connectivity.Explorer.Framework.IExplorerObject target = null;
-            Shell.Run(() => target = Shell.Form.TreeSelection.GetSingleSelection());
-            Shell.Select(Shell.PathOf(folder), "sheet.txt");
+            var target = NewObjectAndSelectedFile("rightdrag", out _, out CustomEntityRec valve, out FileRec file);
             Shell.Run(() =>
             {
-                var dragged = new Connectivity.Explorer.Framework.VaultDataFormat(Shell.Form.TreeSelection.GetSingleSelection(), Shell.Form.ListSelection.Objects, Shell.Form.ViewControl, true);
                 // The button is up when it drops.
-                Assert.True(Shell.Form.Drop(target, new DataObject("VaultDataFormat", dragged), DragDropEffects.Link, false));
+                Assert.True(DropSelection(target, true));
                 Assert.Empty(Store.LinksFrom(valve.Id));
                 ContextMenuStrip menu = ((System.Collections.Generic.List<System.WeakReference>)typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
                     .Select(w => w.Target).OfType<ContextMenuStrip>().Last(m => m.Visible);

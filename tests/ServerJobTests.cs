@@ -25,6 +25,21 @@ namespace Connectivity.Explorer.Document.Tests
             return folder;
         }
 
+        /// <summary>A content part in a new folder, its view made by Update View and carried to its checked-in second version, as
+        /// the plug-in's check-in does without the visualization option; the part's file, selected again.</summary>
+        static FileRec PartCarryingItsView(string prefix, string name)
+        {
+            FolderRec folder = Content(prefix, "", name);
+            FileRec part = Store.FilesInFolder(folder.Id)[0];
+            Shell.Select(Shell.PathOf(folder), name);
+            Shell.Command("Document.UpdateView");
+            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
+            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
+            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
+            Shell.Select(Shell.PathOf(folder), name);
+            return part;
+        }
+
         [Fact]
         public void OpenDrawing_PartOffersTheDrawingsThatUseItAndOpensTheChosenOne()
         {
@@ -109,16 +124,8 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void VerifyView_VisualizationOfAnEarlierVersionIsMarkedVerified()
         {
-            FolderRec folder = Content("verifyold", "", "part.ipt");
-            FileRec part = Store.FilesInFolder(folder.Id)[0];
-            Shell.Select(Shell.PathOf(folder), "part.ipt");
-            Shell.Command("Document.UpdateView");
-            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
-            // A later check-in carries the visualization forward, as the plug-in's check-in does.
-            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
-            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
+            FileRec part = PartCarryingItsView("verifyold", "part.ipt");
             Assert.True(VerifyViewCommand.CanMarkVisualizationVerified(Connectivity.Services.Document.Wrap.Version(part.Latest)), "The visualization of the earlier version is not out of date");
-            Shell.Select(Shell.PathOf(folder), "part.ipt");
             Shell.Command("Document.VerifyView");
             Assert.Equal((int)Connectivity.Services.Document.DesignVisualizationAttachmentStatus.Verified, Store.VizStatus[part.Latest.Id]);
         }
@@ -226,15 +233,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void UpdateView_VersionCarryingTheEarlierViewGetsANewOne()
         {
-            FolderRec folder = Content("updatecarry", "", "a.ipt");
-            FileRec part = Store.FilesInFolder(folder.Id)[0];
-            Shell.Select(Shell.PathOf(folder), "a.ipt");
-            Shell.Command("Document.UpdateView");
-            // A check-in that keeps the view link, as the plug-in's check-in does without the visualization option.
-            long viz = Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId;
-            Store.CheckOut(part.MasterId, System.Environment.MachineName, null);
-            Store.AddDependency(Store.CheckIn(part.MasterId, Encoding.UTF8.GetBytes("changed"), "second").Id, viz, null, true);
-            Shell.Select(Shell.PathOf(folder), "a.ipt");
+            FileRec part = PartCarryingItsView("updatecarry", "a.ipt");
             Shell.Command("Document.UpdateView");
             Assert.True(Store.Versions.ContainsKey(Store.ChildrenOf(part.Latest.Id, true).Single().ChildVersionId));
         }

@@ -40,18 +40,21 @@ namespace Connectivity.Services.Document
         public void DeleteFolder(Folder current)
         {
             var r = DeleteRestrictionsOf(current.Id).FirstOrDefault();
-            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, r.File + (r.Code == Folder.DeleteRestriction.Reason.FILE_CHECKED_OUT ? " is checked out by "
-                : r.Code == Folder.DeleteRestriction.Reason.FILE_IS_ATTACHED ? " is attached to " : r.Code == Folder.DeleteRestriction.Reason.FILE_IS_LABELED ? " is in the label " : " is used by ") + r.Info + ".");
+            if (r != null) throw DeleteRefused(r.File, r.Code == Folder.DeleteRestriction.Reason.FILE_CHECKED_OUT, r.Code == Folder.DeleteRestriction.Reason.FILE_IS_ATTACHED,
+                r.Code == Folder.DeleteRestriction.Reason.FILE_IS_LABELED, r.Info);
             Store.DeleteFolder(current.Id, true);
         }
         public void DeleteFolderUnconditional(Folder current) => Store.DeleteFolder(current.Id, true);
         public void DeleteFile(Folder folder, File current)
         {
             var r = Files.DeleteRestrictionsOf(current.MasterId).FirstOrDefault();
-            if (r != null) throw ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, current.Name + (r.Code == File.DeleteRestriction.Reason.OtherCheckOut ? " is checked out by "
-                : r.Code == File.DeleteRestriction.Reason.AttachmentDependants ? " is attached to " : r.Code == File.DeleteRestriction.Reason.Label ? " is in the label " : " is used by ") + r.Info + ".");
+            if (r != null) throw DeleteRefused(current.Name, r.Code == File.DeleteRestriction.Reason.OtherCheckOut, r.Code == File.DeleteRestriction.Reason.AttachmentDependants,
+                r.Code == File.DeleteRestriction.Reason.Label, r.Info);
             Store.DeleteFile(current.MasterId);
         }
+        /// <summary>The server's refusal of a delete, as a sentence: the file is checked out by a user, attached to, in a label, or used by another file.</summary>
+        static Exception DeleteRefused(string file, bool checkedOut, bool attached, bool labeled, string info)
+            => ServerStore.Error(ErrorCodes.DeleteRestrictedByParent, file + (checkedOut ? " is checked out by " : attached ? " is attached to " : labeled ? " is in the label " : " is used by ") + info + ".");
         public void DeleteFileUnconditional(Folder folder, File current) => Store.DeleteFile(current.MasterId);
         public ArrayList GetFolderDeleteRestrictions(Folder current) => new ArrayList(DeleteRestrictionsOf(current.Id));
         public ArrayList GetFolderRenameRestrictions(Folder current, string newName) => new ArrayList(FolderServices.Instance.GetFolderRenameRestrictions(null, current, newName));
