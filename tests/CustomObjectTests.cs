@@ -13,10 +13,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void Tabs_SelectedCustomObjectShowsItsGeneralTabWithItsName()
         {
-            long id = Store.NewId();
-            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
-            Store.AddCustomEntity(pumps.Id, "P-1");
-            Store.AddCustomEntity(pumps.Id, "P-2");
+            EntityClassRec pumps = Shell.NewEntityClass("Pump", "P-1", "P-2");
             // A class the administrator added shows from the next sign-in.
             Shell.SignInAgain();
             Shell.SelectNode(pumps.PluralName);
@@ -32,9 +29,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void NewCustomObject_ExistingNameIsRefused()
         {
-            long id = Store.NewId();
-            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
-            Store.AddCustomEntity(valves.Id, "V-1");
+            EntityClassRec valves = Shell.NewEntityClass("Valve", "V-1");
             Shell.SignInAgain();
             Shell.SelectNode(valves.PluralName);
             Shell.Answer("AddCustomEntityForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.All(f).OfType<TextBox>().Single().Text = "v-1"; Shell.Accept(f); f.Close(); })));
@@ -46,9 +41,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void RenameCustomObject_TakenNameIsRefused()
         {
-            long id = Store.NewId();
-            EntityClassRec machines = Store.AddEntityClass("Machine" + id, "Machine", "Machines " + id);
-            Store.AddCustomEntity(machines.Id, "M-100");
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100");
             CustomEntityRec renamed = Store.AddCustomEntity(machines.Id, "M-300");
             Shell.SignInAgain();
             Shell.SelectNode(machines.PluralName);
@@ -62,8 +55,7 @@ namespace Connectivity.Explorer.Document.Tests
         /// <summary>A new class with one object V-1, and a new folder's file "sheet.txt" selected in the list; the object as its tree node hands it.</summary>
         static Connectivity.Explorer.Framework.IExplorerObject NewObjectAndSelectedFile(string prefix, out EntityClassRec valves, out CustomEntityRec valve, out FileRec file)
         {
-            long id = Store.NewId();
-            valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            valves = Shell.NewEntityClass("Valve");
             valve = Store.AddCustomEntity(valves.Id, "V-1");
             FolderRec folder = Shell.NewFolder(prefix);
             file = Shell.NewFile(folder, "sheet.txt", "x");
@@ -98,9 +90,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void Node_CustomObjectSelectedInTheTreeShowsItsPagesAndPropertiesDialogAsItsRowDoes()
         {
-            long id = Store.NewId();
-            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
-            Store.AddCustomEntity(pumps.Id, "P-3");
+            EntityClassRec pumps = Shell.NewEntityClass("Pump", "P-3");
             Shell.SignInAgain();
             Shell.SelectNode(pumps.PluralName + "/P-3");
             Shell.Run(() =>
@@ -116,8 +106,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void Link_LinkRowDroppedOnItsOwnCustomObjectIsRefusedAndStays()
         {
-            long id = Store.NewId();
-            EntityClassRec valves = Store.AddEntityClass("Valve" + id, "Valve", "Valves " + id);
+            EntityClassRec valves = Shell.NewEntityClass("Valve");
             CustomEntityRec valve = Store.AddCustomEntity(valves.Id, "V-2");
             FileRec file = Shell.NewFile(Shell.NewFolder("ownlink"), "sheet.txt", "x");
             Store.AddLink("CUSTENT", valve.Id, "FILE", file.MasterId);

@@ -96,9 +96,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void CustomObjectPreview_SecurityTabShowsTheServersList()
         {
-            long id = Store.NewId();
-            EntityClassRec pumps = Store.AddEntityClass("Pump" + id, "Pump", "Pumps " + id);
-            Store.AddCustomEntity(pumps.Id, "P-1");
+            EntityClassRec pumps = Shell.NewEntityClass("Pump", "P-1");
             Shell.SignInAgain();
             Shell.SelectNode(pumps.PluralName);
             Shell.ClickRow("P-1");

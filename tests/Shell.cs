@@ -265,6 +265,15 @@ namespace Connectivity.Explorer.Document.Tests
         public static FileRec NewFile(FolderRec folder, string name, string content)
             => Store.AddFile(folder.Id, name, System.Text.Encoding.UTF8.GetBytes(content), "first", Autodesk.Connectivity.WebServices.FileClassification.None, false, null);
 
+        /// <summary>A new custom-object class of the kind ("Pump": plural "Pumps" and its number) with these objects; it shows from the next sign-in.</summary>
+        public static EntityClassRec NewEntityClass(string kind, params string[] objects)
+        {
+            long id = Store.NewId();
+            EntityClassRec entityClass = Store.AddEntityClass(kind + id, kind, kind + "s " + id);
+            foreach (string name in objects) Store.AddCustomEntity(entityClass.Id, name);
+            return entityClass;
+        }
+
         /// <summary>Clicks the grid cell showing this text, as a user picks a row by what it reads.</summary>
         public static void PickCell(Control owner, string text)
         {
