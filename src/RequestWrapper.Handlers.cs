@@ -456,12 +456,14 @@ namespace Connectivity.Explorer.Document
             bool isRevisionSupported, bool includeRelatedDocuments, bool includeParents, bool recurseParents, bool includeDependents,
             bool includeAttachments, out List<PluginOperationNode> nodes, out PluginOperationNode projectNode)
         {
-            nodes = BuildOperationNodes(fileVersion, null, getLatest, isRevisionSupported && releasedBiased, includeDependents || includeAttachments, true);
+            // Hidden children too: the view files FilterList keeps for DWF packages.
+            nodes = BuildOperationNodes(fileVersion, null, getLatest, isRevisionSupported && releasedBiased, includeDependents || includeAttachments, true, File.Attributes.Hidden);
             Dictionary<File, PluginOperationNode> byFile = nodes.ToDictionary(node => node.FileVersion.File);
             if (includeParents || includeRelatedDocuments)
             {
-                Queue<PluginOperationNode> pending = new Queue<PluginOperationNode>();
-                pending.Enqueue(nodes[0]);
+                // Documents are looked for from each packed file, other parents from the version only.
+                HashSet<PluginOperationNode> dependents = new HashSet<PluginOperationNode>(nodes.Skip(1));
+                Queue<PluginOperationNode> pending = new Queue<PluginOperationNode>(nodes);
                 while (pending.Count > 0)
                 {
                     PluginOperationNode child = pending.Dequeue();
@@ -469,7 +471,7 @@ namespace Connectivity.Explorer.Document
                     {
                         FileVersion parentVersion = dependency.Parent;
                         bool isDocument = (int)parentVersion.FileClass == (int)Autodesk.Connectivity.WebServices.FileClassification.DesignDocument;
-                        if (byFile.ContainsKey(parentVersion.File) || !(includeParents || isDocument))
+                        if (byFile.ContainsKey(parentVersion.File) || !(includeParents && !dependents.Contains(child) || isDocument))
                             continue;
                         PluginOperationNode parentNode = CreateOperationNode(parentVersion, null);
                         parentNode.AddChild(child, false, dependency.LinkType, dependency.RefId, false, null);

@@ -147,7 +147,7 @@ namespace Connectivity.Explorer.Document
         /// its file lives in.
         /// </summary>
         private static List<PluginOperationNode> BuildOperationNodes(FileVersion root, Folder rootFolder, bool getLatest,
-            bool releasedBiased, bool includeChildren, bool recurseChildren)
+            bool releasedBiased, bool includeChildren, bool recurseChildren, File.Attributes childAttributes = File.Attributes.None)
         {
             Dictionary<File, PluginOperationNode> nodes = new Dictionary<File, PluginOperationNode>();
             List<PluginOperationNode> ordered = new List<PluginOperationNode>();
@@ -162,7 +162,7 @@ namespace Connectivity.Explorer.Document
             {
                 PluginOperationNode parent = pending.Dequeue();
                 foreach (FileVersion.Dependency dependency in GetChildDependenciesRequestWrapper(parent.FileVersion, false, getLatest,
-                    File.Attributes.None, releasedBiased))
+                    childAttributes, releasedBiased))
                 {
                     PluginOperationNode child;
                     if (!nodes.TryGetValue(dependency.Child.File, out child))
