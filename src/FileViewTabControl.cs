@@ -96,6 +96,7 @@ namespace Connectivity.Explorer.Document
             m_dwfControl.Dock = DockStyle.Fill;
             m_dwfControl.Visible = false;
             m_dwfControl.CreateViewer(m_model.EnableMarkup);
+            m_dwfControl.FileNameGenerator = fileName => Path.Combine(Path.GetDirectoryName(fileName), m_viewableVersion.Name);
             m_dwfControl.OnFileAddedToVault += OnMarkupAddedToVault;
 
             m_msgControl = new Controls.PreviewMSGFileUserControl();

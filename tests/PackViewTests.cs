@@ -1,11 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Stubs.Server;
 using Xunit;
 
 namespace Connectivity.Explorer.Document.Tests
 {
-    /// <summary>Pack and Go's view files and related documentation of the packed parts.</summary>
+    /// <summary>Pack and Go's view files and related documentation of the packed parts; the name the View tab offers for a markup.</summary>
     public class PackViewTests
     {
         static ServerStore Store => Shell.Store;
@@ -31,6 +32,26 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Contains(names, n => n.EndsWith(folder.Name + "/part.ipt.dwf"));
                 Assert.Contains(names, n => n.EndsWith(folder.Name + "/part.idw"));
             }
+        }
+
+        [Fact]
+        public void ViewTab_MarkupSaveOffersTheFilesOwnName()
+        {
+            FolderRec folder = Shell.NewFolder("markupname");
+            string name = "sheet" + folder.Id, offered = null;
+            Shell.NewFile(folder, name + ".dwf", "drawing");
+            Shell.Select(Shell.PathOf(folder), name + ".dwf");
+            Shell.Answer("SelectEntityDialog", d => { offered = Shell.Field<TextBox>(d, "m_name").Text; Shell.Click(d, "Cancel"); });
+            Shell.Run(() =>
+            {
+                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
+                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                Connectivity.EDMDwfWrapper.DwfWrapperControl viewer = Shell.All(tab).OfType<Connectivity.EDMDwfWrapper.DwfWrapperControl>().Single();
+                ToolStripItemCollection tools = Shell.All(viewer).OfType<Label>().Single().ContextMenuStrip.Items;
+                tools[0].PerformClick();
+                tools[1].PerformClick();
+            });
+            Assert.Equal(name, offered);
         }
     }
 }
