@@ -392,7 +392,7 @@ namespace Connectivity.Services.Document
             Children = 1, Child = 1, CHILDREN = 1, DependencyRelationChildren = 1,
             Parents = 2, Parent = 2, DependencyRelationParents = 2,
             Both = 3, All = 3, DependencyRelationAll = 3,
-            Dependency = 4, Attachments = 8, AllAssociations = 15, RequiresReferenceId = 16, CHILDREN_DATA = 32
+            Dependency = 4, Attachments = 8, AllAssociations = Children | Dependency | Attachments, RequiresReferenceId = 16, CHILDREN_DATA = 32
         }
 
         /// <summary>A dependency (or attachment) from a parent version to a child version.</summary>
