@@ -26,5 +26,23 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains("leaf.ipt", listed);
             Assert.DoesNotContain("top.iam", listed);
         }
+
+        [Fact]
+        public void GetCheckout_AnEmptiedLocalPathGivesTheWorkingFolderAgain()
+        {
+            FolderRec folder = Shell.NewFolder("getpath");
+            Shell.NewFile(folder, "plan.txt", "plan");
+            Shell.NewFile(folder, "cherry.txt", "cherry");
+            string elsewhere = Path.Combine(Shell.WorkingFolder + "-elsewhere", folder.Name);
+            Shell.Select(Shell.PathOf(folder), "plan.txt");
+            Shell.Answer("AcquireFilesDialog", f => { Shell.All(f).OfType<TextBox>().Single().Text = elsewhere; Shell.Accept(f); });
+            Shell.Command("Document.GetCheckout");
+            // The dialog opens with the path kept from the last time; the user empties it.
+            Shell.Select(Shell.PathOf(folder), "cherry.txt");
+            Shell.Answer("AcquireFilesDialog", f => { Shell.All(f).OfType<TextBox>().Single().Text = ""; Shell.Accept(f); });
+            Shell.Command("Document.GetCheckout");
+            Assert.Equal("plan", File.ReadAllText(Path.Combine(elsewhere, "plan.txt")));
+            Assert.Equal("cherry", File.ReadAllText(Shell.LocalPath(folder, "cherry.txt")));
+        }
     }
 }

@@ -373,6 +373,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
             var ops = model.GetFileOperations().ToList();
             if (settings is InteractiveAcquireFileSettings interactive)
             {
+                string openedPath = interactive.LocalPath?.FullPath ?? string.Empty;
                 using (var dlg = new AcquireFilesDialog(interactive, ops))
                 {
                     dlg.Shown += (s, e) => GetCheckoutDialog_Shown?.Invoke(dlg, EventArgs.Empty);
@@ -380,7 +381,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
                     var owner = interactive.ParentWindow == IntPtr.Zero ? null : Control.FromHandle(interactive.ParentWindow);
                     if (dlg.ShowDialog(owner) != DialogResult.OK) return new AcquireFilesResults(new List<FileAcquisitionResult>(), true);
                 }
-                if (interactive.LocalPath != null && !string.IsNullOrEmpty(interactive.LocalPath.FullPath))
+                if ((interactive.LocalPath?.FullPath ?? string.Empty) != openedPath)
                 {
                     model.Refresh();
                     ops = model.GetFileOperations().ToList();
