@@ -44,5 +44,18 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal("plan", File.ReadAllText(Path.Combine(elsewhere, "plan.txt")));
             Assert.Equal("cherry", File.ReadAllText(Shell.LocalPath(folder, "cherry.txt")));
         }
+
+        [Fact]
+        public void QuickCheckOut_ChecksOutTheSelectedFileOnly()
+        {
+            FolderRec folder = Shell.NewFolder("quick");
+            FileRec part = Shell.NewFile(folder, "Part2.ipt", "part");
+            FileRec sub = Shell.NewFile(folder, "Sub.ipt", "sub");
+            Store.AddDependency(part.Latest.Id, sub.Latest.Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "Part2.ipt");
+            Shell.Command("Document.QuickCheckout");
+            Assert.True(part.CheckedOut);
+            Assert.False(sub.CheckedOut);
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Settings
             /// <summary>Relationship options for files.</summary>
             public class FileRelationships
             {
-                public bool IncludeChildren { get; set; } = true;
+                public bool IncludeChildren { get; set; }
                 public bool RecurseChildren { get; set; } = true;
                 public bool IncludeAttachments { get; set; }
                 public bool IncludeParents { get; set; }

@@ -56,6 +56,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings
         public InteractiveAcquireFileSettings(Connection connection, IntPtr parentWindow, string caption, bool allowCancel) : base(connection)
         {
             ParentWindow = parentWindow; Caption = caption; AllowCancel = allowCancel; DefaultAcquisitionOption = AcquisitionOption.DownloadAndCheckout; HistoricalMode = false;
+            OptionsRelationshipGathering.FileRelationshipSettings.IncludeChildren = true;
         }
         public IntPtr ParentWindow { get; }
         public string Caption { get; }
