@@ -100,7 +100,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Models
 {
     using Autodesk.DataManagement.Client.Framework.Vault.Settings;
 
-    /// <summary>Turns the entities of the settings into explicit file operations (folders give their files, files their dependencies).</summary>
+    /// <summary>Turns the entities of the settings into explicit file operations (folders give their files, files the dependencies asked for).</summary>
     public class AcquireFilesModel
     {
         readonly AcquireFilesSettings m_settings;
@@ -181,7 +181,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Models
                 var op = new FileAcquisitionOperation(file, LocalPathOf(conn, target), files[i].Value);
                 byMaster[file.EntityMasterId] = op;
                 order.Add(op);
-                // Dependencies (and attachments when asked for) of the version that is acquired.
+                // Dependencies and attachments, when asked for, of the version that is acquired.
                 if (rel.IncludeChildren || rel.IncludeAttachments)
                     if (rel.RecurseChildren || i < requested)
                         foreach (var dep in store.ChildrenOf(target.EntityIterationId, rel.IncludeChildren && rel.IncludeAttachments ? (bool?)null : rel.IncludeAttachments))
