@@ -44,7 +44,7 @@ namespace Connectivity.Request.Common
             {
                 var applying = entries.Where(e => e.GroupUserId == id || (Store.Groups.TryGetValue(e.GroupUserId, out GroupRec g) && g.Members.Contains(id))).ToList();
                 var ace = new Ace { GroupUserId = id };
-                for (long perm = 1; perm <= 3; perm++)
+                for (long perm = 1; perm <= 4; perm++)
                 {
                     var values = applying.SelectMany(a => a.AccessPermissions).Where(p => p.Id == perm).Select(p => p.Value).ToList();
                     if (values.Count > 0) ace.AccessPermissions.Add(new AccessPermission(perm, !values.Contains(false)));
