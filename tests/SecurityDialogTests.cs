@@ -38,5 +38,38 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Equal("Deny", shown);
         }
+
+        [Fact]
+        public void CustomObjectProperties_SecurityPageKeepsADeniedDownloadOnOK()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100");
+            CustomEntityRec machine = Store.CustomEntities.Values.Single(e => e.ClassId == machines.Id);
+            Shell.SignInAgain();
+            Shell.SelectNode(machines.PluralName);
+            Shell.ClickRow("M-100");
+            Exception error = null;
+            Shell.Answer("CustomEntityPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is CustomEntitySecurityControl);
+                    Shell.All(tabs.SelectedTab).OfType<CheckBox>().Single().Checked = true;
+                    Shell.All(tabs.SelectedTab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tabs.SelectedTab);
+                    int row = Enumerable.Range(0, view.RowCount).Single(r => view.GetRowCellDisplayText(r, "Name") == Store.CurrentUser.Name);
+                    ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Download = "Deny";
+                    // As the grid's permission editor reports a picked value.
+                    UserAndGroupControl grid = Shell.All(tabs.SelectedTab).OfType<UserAndGroupControl>().Single(c => c.Visible);
+                    typeof(UserAndGroupControl).GetMethod("OnRepositoryItemComboBox_EditValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { null, EventArgs.Empty });
+                    Shell.Click(f, "OK");
+                }
+                catch (Exception ex) { error = ex; f.Close(); }
+            })));
+            Shell.AnswerAddUsersWithCurrentUser();
+            Shell.Command("Document.Properties");
+            Assert.Null(error);
+            Assert.Contains(Store.GetAcl(-machine.Id), a => a.UserGroupId == Store.CurrentUser.Id && a.Download == false);
+        }
     }
 }

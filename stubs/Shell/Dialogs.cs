@@ -512,13 +512,13 @@ namespace Connectivity.Explorer.Framework
             FormClosing += (s, e) => { if (DialogResult == DialogResult.OK) e.Cancel = !Commit(); };
         }
 
-        /// <summary>The tab's interface property of this name, or calls its interface method (tabs implement the plug-in's interface).</summary>
+        /// <summary>The tab's interface property of this name, or calls its interface method with the arguments it takes (tabs implement the plug-in's interface).</summary>
         private static object Call(Control page, string member, params object[] args)
         {
             foreach (Type i in page.GetType().GetInterfaces())
             {
                 if (args.Length == 0 && i.GetProperty(member) != null) return i.GetProperty(member).GetValue(page);
-                if (args.Length > 0 && i.GetMethod(member) != null) return i.GetMethod(member).Invoke(page, args);
+                if (args.Length > 0 && i.GetMethod(member) != null) return i.GetMethod(member).Invoke(page, args.Take(i.GetMethod(member).GetParameters().Length).ToArray());
             }
             return null;
         }
@@ -541,7 +541,8 @@ namespace Connectivity.Explorer.Framework
         public bool IsPermissionChanged() => m_permissionChanged;
     }
 
-    public class CustomEntityPropertiesForm : PropertiesFormBase
+    /// <summary>A custom object's properties on the plug-in's tabs that take them (general, security), committed as the folder's are.</summary>
+    public class CustomEntityPropertiesForm : FolderPropertiesForm
     {
         public CustomEntityPropertiesForm(object customEntityProperties) : base(customEntityProperties, "Properties") { }
     }
