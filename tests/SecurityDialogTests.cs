@@ -71,5 +71,20 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Null(error);
             Assert.Contains(Store.GetAcl(-machine.Id), a => a.UserGroupId == Store.CurrentUser.Id && a.Download == false);
         }
+
+        [Fact]
+        public void DeleteFile_EveryFileRefused_DeleteAnywayAndCloseDeletes()
+        {
+            FolderRec folder = Shell.NewFolder("delanyway");
+            FileRec part = Shell.NewFile(folder, "part.ipt", "p");
+            Store.AddDependency(Shell.NewFile(folder, "asm.iam", "a").Latest.Id, part.Latest.Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "part.ipt");
+            Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            string text = null;
+            Shell.Answer("RestrictionsDialog", f => { text = Shell.TextOf(f); Shell.All(f).OfType<CheckBox>().Single().Checked = true; Shell.Click(f, "Close"); });
+            Shell.Command("Delete");
+            Assert.Contains(Resource.deleteOverrideError, text);
+            Assert.True(part.Deleted);
+        }
     }
 }

@@ -254,6 +254,7 @@ namespace Connectivity.Explorer.Framework
         private readonly ListView m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true };
         private readonly FlowLayoutPanel m_buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
         private readonly CheckBox m_override = new CheckBox { Dock = DockStyle.Bottom, Visible = false };
+        private readonly Label m_overrideExplanation = new Label { Dock = DockStyle.Bottom, Height = 30, Visible = false };
 
         public RestrictionsDialog() : this(new ArrayList()) { }
 
@@ -268,6 +269,7 @@ namespace Connectivity.Explorer.Framework
             Controls.Add(m_info);
             Controls.Add(m_title);
             Controls.Add(m_warning);
+            Controls.Add(m_overrideExplanation);
             Controls.Add(m_override);
             Controls.Add(m_buttons);
             Load += (s, e) => Fill();
@@ -294,6 +296,7 @@ namespace Connectivity.Explorer.Framework
             SetMessagesExplicit(title, info, warning, listing);
             HasOverride = true;
             m_override.Text = overrideText;
+            m_overrideExplanation.Text = overrideExplanation;
         }
 
         public void SetColumnHeadersExplicit(string first, string second)
@@ -315,7 +318,7 @@ namespace Connectivity.Explorer.Framework
                 m_info.Text += Environment.NewLine + NameOf(Restrictions[0]) + ": " + ReasonOf(Restrictions[0]);
                 m_info.Height = 80;
             }
-            m_override.Visible = HasOverride;
+            m_override.Visible = m_overrideExplanation.Visible = HasOverride;
             foreach (object o in Restrictions)
                 m_list.Items.Add(new ListViewItem(new[] { NameOf(o), ReasonOf(o) }));
             void Add(string text, DialogResult r) { Button b = new Button { Text = text, DialogResult = r, Width = 80 }; m_buttons.Controls.Add(b); }
@@ -327,7 +330,8 @@ namespace Connectivity.Explorer.Framework
                 case ButtonConfiguration.OkCancel: Add("Cancel", DialogResult.Cancel); Add("OK", DialogResult.OK); break;
                 case ButtonConfiguration.AbortRetryIgnore: Add("Ignore", DialogResult.Ignore); Add("Retry", DialogResult.Retry); Add("Abort", DialogResult.Abort); break;
                 case ButtonConfiguration.NoButton: break;
-                case ButtonConfiguration.Close: Add("Close", DialogResult.Cancel); break;
+                // Close goes on (OK) while the override box is ticked: the caller then deletes anyway.
+                case ButtonConfiguration.Close: Add("Close", DialogResult.Cancel); m_override.CheckedChanged += (s, e) => ((Button)m_buttons.Controls[0]).DialogResult = m_override.Checked ? DialogResult.OK : DialogResult.Cancel; break;
                 default: Add("OK", DialogResult.OK); break;
             }
         }
