@@ -381,6 +381,7 @@ namespace Connectivity.Explorer.Document
                 string warningMessage = Resource.checkInRestrictionWarning;
                 string listingMessage = Resource.checkInRestrictionListing;
                 dlg.SetMessagesExplicit(titleMessage, infoMessage, warningMessage, listingMessage);
+                dlg.Buttons = RestrictionsDialog.ButtonConfiguration.Ok;
                 dlg.ShowDialog();
                 dlg.Dispose();
                 return;

@@ -387,6 +387,7 @@ namespace Connectivity.Explorer.Document
             Restrictionsdialog rDialog = new Restrictionsdialog(rrList);
             // The item list is shown only when there is more than one entry.
             rDialog.ItemsDisplay = rrList.Count > 1;
+            rDialog.Buttons = DialogButtonConfiguration.Ok;
 
             string title;
             string info;

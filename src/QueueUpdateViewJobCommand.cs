@@ -170,6 +170,7 @@ namespace Connectivity.Explorer.Document
                     // The item list is shown only when more than one entry failed; a single
                     // failure is named in the message.
                     dlg.ItemsDisplay = (unsupportedJobsList.Count > 1);
+                    dlg.Buttons = RestrictionsDialog.ButtonConfiguration.Ok;
                     dlg.ShowDialog();
                 }
             }
