@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Connectivity.Explorer.Document.Tests
 {
-    /// <summary>Boxes that tell what a command did (OK only).</summary>
+    /// <summary>Boxes that tell what a command did (OK only), and the main pane's folder security page shown read-only.</summary>
     public class MessageBoxTests
     {
         static ServerStore Store => Shell.Store;
@@ -70,6 +70,25 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Empty(Store.FilesInFolder(folder.Id));
             }
             finally { Store.SetSetting("EnforceUniqueFileNames", "false"); }
+        }
+
+        [Fact]
+        public void FolderPreview_SecurityPageIsShownReadOnly()
+        {
+            FolderRec folder = Shell.NewFolder("roacl");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            bool[] usable = null;
+            Shell.Run(() =>
+            {
+                TabPage page = Shell.All(Shell.Form).OfType<TabPage>().First(t => t.Text == Resource.FileProperty_SecurityTabPage && t.Controls[0] is FolderSecurityControl);
+                var pages = Shell.All(Shell.Form).OfType<TabPage>().Where(p => p.Contains(page) || p == page).ToList();
+                pages.ForEach(p => ((TabControl)p.Parent).SelectedTab = p);
+                // Add and the permission grid, as a user finds them on the page.
+                usable = new[] { Shell.All(page).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").Enabled,
+                    Shell.All(page).OfType<DevExpress.XtraGrid.GridControl>().Single().Enabled };
+                pages.ForEach(p => ((TabControl)p.Parent).SelectedIndex = 0);
+            });
+            Assert.Equal(new[] { false, false }, usable);
         }
     }
 }

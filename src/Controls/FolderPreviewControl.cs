@@ -224,7 +224,11 @@ namespace Connectivity.Explorer.Document.Controls
                 if( ActiveExplorerControl != null )
                     ActiveExplorerControl.Activate( m_activeFolder );
                 else if( m_activeFolder != null && m_tabDescriptionToControlMap[m_activePageDesc] is FolderSecurityControl )
+                {
                     ( (FolderSecurityControl)m_tabDescriptionToControlMap[m_activePageDesc] ).InitializeControl( new ViewModel.FolderProperties( m_activeFolder.Folder ) );
+                    // Shown read-only, as the main pane's other properties tabs: Edit > Properties... changes the rights.
+                    m_tabDescriptionToControlMap[m_activePageDesc].Enabled = false;
+                }
                 m_controlPopulated[m_activePageDesc] = true;
             }
         }
