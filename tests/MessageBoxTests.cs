@@ -54,7 +54,7 @@ namespace Connectivity.Explorer.Document.Tests
         public void AddFiles_NameTakenElsewhereWithUniqueNamesAddsNothingAndTheBoxSaysSo()
         {
             FolderRec other = Shell.NewFolder("taken"), folder = Shell.NewFolder("adduniq");
-            string name = "same-" + folder.Id + ".txt";
+            string name = "same-" + folder.Id + ".ipt";
             Shell.NewFile(other, name, "there");
             string local = Path.Combine(Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "uniq-" + folder.Id)).FullName, name);
             File.WriteAllText(local, "here");
