@@ -311,13 +311,14 @@ namespace Connectivity.Application.VaultBase
         /// <summary>Keeps the share-view proxy's log lines.</summary>
         public void ShareViewProxyLog(object sender, string message) { lock (ShareViewLog) ShareViewLog.Add(message); }
 
-        /// <summary>Signs in through the SDK (one user, no password check), then raises AppSignin.</summary>
+        /// <summary>Signs in through the SDK (one user, no password check), raises AppSignin and reads the shortcuts.</summary>
         public void SignIn(string server, string vault, string user)
         {
             VDFConnection connection = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.SignIn(server, vault, user);
             VaultManager.Connection = new VaultConnection(connection);
             ActiveVault = new Vault(VaultManager.Connection.VaultName);
             AppSignin?.Invoke(this, EventArgs.Empty);
+            ExplorerApp.ShortcutMgr.Load();
         }
 
         public void SignOut()
@@ -331,6 +332,7 @@ namespace Connectivity.Application.VaultBase
             CurrentWorkingFolder?.Enforce(null, null);
             VaultManager.Connection = null;
             ActiveVault = null;
+            ExplorerApp.ShortcutMgr.Load();
         }
     }
 

@@ -732,7 +732,6 @@ namespace Connectivity.Explorer.Framework
 
             PluginLoader.Load(pluginType);
             app.SignIn(store.Host, store.VaultName, store.CurrentUser?.Name);
-            ExplorerApp.ShortcutMgr.Load();
 
             ExplorerForm form = new ExplorerForm { Text = app.Title };
             app.MainForm = form;

@@ -831,10 +831,11 @@ namespace Connectivity.Explorer.Framework
         const string SharedSetting = "Explorer.SharedShortcuts";
         static Stubs.Server.ServerStore Store => Stubs.Server.ServerStore.Instance;
 
-        /// <summary>Reads the kept shortcuts again (those whose folder, file or object is gone are left out).</summary>
+        /// <summary>Reads the kept shortcuts again (those whose folder, file or object is gone are left out); signed out, there are none until Sign In reads them.</summary>
         public void Load()
         {
             Root.Children.Clear();
+            if (Connectivity.Application.VaultBase.VaultExplorerAppBase.Instance?.ActiveVault == null) { Changed?.Invoke(this, EventArgs.Empty); return; }
             string personal = System.IO.File.Exists(FilePath) ? System.IO.File.ReadAllText(FilePath) : "";
             foreach (var (text, shared) in new[] { (personal, false), (Store.GetSetting(SharedSetting, ""), true) })
                 foreach (string[] line in text.Split('\n').Select(l => l.Split('\t')).Where(l => l.Length == 2))

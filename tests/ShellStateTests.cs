@@ -1,0 +1,39 @@
+// Tests: the shell's state across sign-out and theme changes, as the shell runs it.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    public class ShellStateTests
+    {
+        static ListBox Shortcuts => Shell.Form.Controls.Find("VaultExplorerShortcutPanel", true).Single().Controls.OfType<ExplorerShortcutControl>().Single().Controls.OfType<ListBox>().Single();
+
+        [Fact]
+        public void SignOut_ShortcutsSelectNothingUntilSignIn()
+        {
+            FolderRec folder = Shell.NewFolder("signedOutShortcut");
+            Shell.SelectFolder(Shell.PathOf(folder));
+            Shell.Command("Document.CreateShortcut");
+            try
+            {
+                Shell.MenuItem("File", "Sign Out");
+                Shell.Run(() =>
+                {
+                    for (int i = 0; i < Shortcuts.Items.Count; i++)
+                    {
+                        Shortcuts.SelectedIndex = i;
+                        typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Shortcuts, new object[] { EventArgs.Empty });
+                    }
+                    Assert.Equal(ExplorerApp.Application.Title, Shell.Form.Text);
+                });
+            }
+            finally { Shell.MenuItem("File", "Sign In"); }
+            Shell.Run(() => Assert.Contains(folder.Name, Shortcuts.Items.Cast<object>().Select(i => i.ToString())));
+        }
+    }
+}
