@@ -35,5 +35,26 @@ namespace Connectivity.Explorer.Document.Tests
             finally { Shell.MenuItem("File", "Sign In"); }
             Shell.Run(() => Assert.Contains(folder.Name, Shortcuts.Items.Cast<object>().Select(i => i.ToString())));
         }
+
+        [Fact]
+        public void DarkTheme_TabsShownAfterwardsTakeIt()
+        {
+            FolderRec folder = Shell.NewFolder("darkTabs");
+            Shell.NewFile(folder, "part.txt", "x");
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Find<DevExpress.XtraEditors.ComboBoxEdit>(f, "m_skinsComboBox").SelectedIndex = 1;
+                Shell.Accept(f);
+            })));
+            Shell.AnswerMessage("OK");
+            try
+            {
+                Shell.MenuItem("Tools", "Options...");
+                Shell.Select(Shell.PathOf(folder), "part.txt");
+                Shell.Run(() => Assert.DoesNotContain(Shell.All(Shell.Form).OfType<TabPage>().Where(t => !(t.Parent.Parent is ExplorerNavBarControl)).SelectMany(Shell.All),
+                    c => c.Visible && c.ForeColor.GetBrightness() > 0.8 && c.BackColor.GetBrightness() > 0.8));
+            }
+            finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }
+        }
     }
 }

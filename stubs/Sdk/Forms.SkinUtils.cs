@@ -49,7 +49,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
             OnApplyTheme?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Sets the theme colours on the control and all its children.</summary>
+        /// <summary>Sets the theme colours on the control and all its children, those added later among them.</summary>
         public void ApplyThemeToForm(Control control)
         {
             if (control == null) return;
@@ -83,8 +83,13 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
                 if (c is LinkLabel link && orig.Item3.HasValue) link.LinkColor = orig.Item3.Value;
                 m_original.Remove(c);
             }
+            // A control added later (the tabs the shell shows for a new selection) takes the theme as it is added.
+            c.ControlAdded -= OnControlAdded;
+            c.ControlAdded += OnControlAdded;
             foreach (Control child in c.Controls) Apply(child);
         }
+
+        void OnControlAdded(object sender, ControlEventArgs e) => Apply(e.Control);
     }
 
     /// <summary>The images the dialogs show, drawn on request.</summary>
