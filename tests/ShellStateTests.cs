@@ -1,5 +1,6 @@
 // Tests: the shell's state across sign-out and theme changes, as the shell runs it.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -47,14 +48,16 @@ namespace Connectivity.Explorer.Document.Tests
                 Shell.Accept(f);
             })));
             Shell.AnswerMessage("OK");
+            IEnumerable<Control> Tabs() => Shell.All(Shell.Form).OfType<TabPage>().Where(t => !(t.Parent.Parent is ExplorerNavBarControl)).SelectMany(Shell.All).Where(c => c.Visible);
             try
             {
                 Shell.MenuItem("Tools", "Options...");
                 Shell.Select(Shell.PathOf(folder), "part.txt");
-                Shell.Run(() => Assert.DoesNotContain(Shell.All(Shell.Form).OfType<TabPage>().Where(t => !(t.Parent.Parent is ExplorerNavBarControl)).SelectMany(Shell.All),
-                    c => c.Visible && c.ForeColor.GetBrightness() > 0.8 && c.BackColor.GetBrightness() > 0.8));
+                Shell.Run(() => Assert.DoesNotContain(Tabs(), c => c.ForeColor.GetBrightness() > 0.8 && c.BackColor.GetBrightness() > 0.8));
             }
             finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }
+            // Back to Light, they are light again.
+            Shell.Run(() => Assert.DoesNotContain(Tabs(), c => c.BackColor.GetBrightness() < 0.5));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
         /// <summary>Bar and docking controllers carry no colours of their own here; their bars follow the form.</summary>
         public void ApplyThemeToLookAndFeel(object controller) { }
 
-        /// <summary>The colours a control had before the dark theme changed them, to give them back.</summary>
+        /// <summary>The colours a control had before the dark theme changed them, to give them back (empty: the colour it takes from its parent).</summary>
         readonly System.Runtime.CompilerServices.ConditionalWeakTable<Control, Tuple<Color, Color, Color?>> m_original =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Control, Tuple<Color, Color, Color?>>();
 
@@ -72,7 +72,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
             if (CurrentTheme == Theme.DarkTheme)
             {
                 if (!m_original.TryGetValue(c, out _))
-                    m_original.Add(c, Tuple.Create(c.BackColor, c.ForeColor, c is LinkLabel l0 ? l0.LinkColor : (Color?)null));
+                    m_original.Add(c, Tuple.Create(c.BackColor == c.Parent?.BackColor ? Color.Empty : c.BackColor, c.ForeColor == c.Parent?.ForeColor ? Color.Empty : c.ForeColor, c is LinkLabel l0 ? l0.LinkColor : (Color?)null));
                 c.BackColor = c is TextBoxBase || c is ListControl || c is ListView || c is TreeView || c is DataGridView ? ThemeState.WindowColor : Color.FromArgb(45, 52, 64);
                 c.ForeColor = ThemeState.WindowTextColor;
                 if (c is LinkLabel link) link.LinkColor = ThemeState.HyperLinkColor;
