@@ -49,7 +49,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
             OnApplyTheme?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Sets the theme colours on the control and all its children.</summary>
+        /// <summary>Sets the theme colours on the control and all its children, those added later among them.</summary>
         public void ApplyThemeToForm(Control control)
         {
             if (control == null) return;
@@ -63,7 +63,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
         /// <summary>Bar and docking controllers carry no colours of their own here; their bars follow the form.</summary>
         public void ApplyThemeToLookAndFeel(object controller) { }
 
-        /// <summary>The colours a control had before the dark theme changed them, to give them back.</summary>
+        /// <summary>The colours a control had before the dark theme changed them, to give them back (empty: the colour it takes from its parent).</summary>
         readonly System.Runtime.CompilerServices.ConditionalWeakTable<Control, Tuple<Color, Color, Color?>> m_original =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Control, Tuple<Color, Color, Color?>>();
 
@@ -72,7 +72,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
             if (CurrentTheme == Theme.DarkTheme)
             {
                 if (!m_original.TryGetValue(c, out _))
-                    m_original.Add(c, Tuple.Create(c.BackColor, c.ForeColor, c is LinkLabel l0 ? l0.LinkColor : (Color?)null));
+                    m_original.Add(c, Tuple.Create(c.BackColor == c.Parent?.BackColor ? Color.Empty : c.BackColor, c.ForeColor == c.Parent?.ForeColor ? Color.Empty : c.ForeColor, c is LinkLabel l0 ? l0.LinkColor : (Color?)null));
                 c.BackColor = c is TextBoxBase || c is ListControl || c is ListView || c is TreeView || c is DataGridView ? ThemeState.WindowColor : Color.FromArgb(45, 52, 64);
                 c.ForeColor = ThemeState.WindowTextColor;
                 if (c is LinkLabel link) link.LinkColor = ThemeState.HyperLinkColor;
@@ -83,8 +83,13 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
                 if (c is LinkLabel link && orig.Item3.HasValue) link.LinkColor = orig.Item3.Value;
                 m_original.Remove(c);
             }
+            // A control added later (the tabs the shell shows for a new selection) takes the theme as it is added.
+            c.ControlAdded -= OnControlAdded;
+            c.ControlAdded += OnControlAdded;
             foreach (Control child in c.Controls) Apply(child);
         }
+
+        void OnControlAdded(object sender, ControlEventArgs e) => Apply(e.Control);
     }
 
     /// <summary>The images the dialogs show, drawn on request.</summary>
