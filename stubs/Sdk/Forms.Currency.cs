@@ -119,7 +119,7 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.Currency
                 case DialogResult.Yes: answer = def != null && def.AcceptAnswer == PromptAnswer.Ok ? PromptAnswer.Ok : PromptAnswer.YES; break;
                 case DialogResult.No: answer = PromptAnswer.No; break;
                 case DialogResult.Cancel when multiple: answer = PromptAnswer.NoAll; break;
-                default: answer = def?.DefaultAnswer ?? PromptAnswer.Cancel; if (answer == PromptAnswer.None) answer = PromptAnswer.Cancel; break;
+                default: answer = PromptAnswer.Cancel; break;
             }
             if (answer == PromptAnswer.NoAll || answer == PromptAnswer.YesAll) ctx?.Add(promptId ?? string.Empty, answer);
             if (instruction == PromptInstruction.OnceForSession) lock (s_definitions) s_remembered[promptId ?? string.Empty] = answer;
