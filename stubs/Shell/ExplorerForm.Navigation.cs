@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Connectivity.Explorer.Framework
@@ -83,7 +84,11 @@ namespace Connectivity.Explorer.Framework
 
         private void StartDrag(Control source, IExplorerObject location, IList selections, MouseButtons button)
         {
-            if (VaultDataFormat.DoDragDrop(source, location, selections, button)) m_dragEnded = DateTime.Now;
+            if (!VaultDataFormat.DoDragDrop(source, location, selections, button)) return;
+            m_dragEnded = DateTime.Now;
+            // Mono's drag loop takes the button release: the list's rows get it now (off the rows, as no button's click), or they keep the pressed row for the next press.
+            if (source == m_list) typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_list), new object[] { new MouseEventArgs(MouseButtons.None, 0, -1, -1, 0) });
         }
 
         /// <summary>The object under the point (screen coordinates): a tree node's, a list entry's, else the location the list shows.</summary>
