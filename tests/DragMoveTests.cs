@@ -43,15 +43,20 @@ namespace Connectivity.Explorer.Document.Tests
             {
                 list = Shell.Field<ListView>(Shell.Form, "m_list");
                 rows = (Control)typeof(ListView).GetField("item_control", Inner).GetValue(list);
-                // The button's release, which Mono's drag loop takes, is waiting when the drag begins.
+                // Escape is waiting when the drag begins: Mono's drag loop takes it and ends the drag where it began.
                 Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI"), msg = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
-                xplat.GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null).Invoke(null, new object[] { list.Handle, Enum.ToObject(msg, 0x202), IntPtr.Zero, IntPtr.Zero });
+                xplat.GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null).Invoke(null, new object[] { list.Handle, Enum.ToObject(msg, 0x100), (IntPtr)Keys.Escape, IntPtr.Zero });
                 System.Drawing.Rectangle row = list.Items[3].Bounds;
                 press.Invoke(rows, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Y + 3, 0) });
                 typeof(Control).GetMethod("OnMouseMove", Inner).Invoke(rows, new object[] { new MouseEventArgs(MouseButtons.Left, 0, row.X + 80, row.Y + 60, 0) });
             });
             Shell.SelectFolder(Shell.PathOf(one));
-            Shell.Run(() => press.Invoke(rows, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, list.Items[0].Bounds.Bottom + 40, 0) }));
+            Shell.Run(() =>
+            {
+                MouseEventArgs blank = new MouseEventArgs(MouseButtons.Left, 1, 5, list.Items[0].Bounds.Bottom + 40, 0);
+                press.Invoke(rows, new object[] { blank });
+                typeof(Control).GetMethod("OnMouseUp", Inner).Invoke(rows, new object[] { blank });
+            });
         }
     }
 }
