@@ -464,7 +464,7 @@ namespace Connectivity.Explorer.Framework
         {
             Model = model;
             Text = title;
-            Size = new Size(480, 520);
+            Size = new Size(560, 520);
             StartPosition = FormStartPosition.CenterParent;
             Grid.SelectedObject = model;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
