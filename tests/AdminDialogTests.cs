@@ -114,7 +114,7 @@ namespace Connectivity.Explorer.Document.Tests
                 {
                     DialogTests.Check(Shell.Find<Control>(f, "m_checkBoxEnableDuplicateSearch"));
                     PickFolderAfter(f, searched.Name);
-                    Shell.All(f).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addFolderButton").PerformClick();
+                    Shell.ToolButton(f, b => b.Name == "m_addFolderButton").PerformClick();
                     Shell.Click(f, "m_buttonOK");
                 })));
                 DialogTests.Define("DuplicateSearchConfigrationControl", "m_duplicateSearchOptionsButton1");

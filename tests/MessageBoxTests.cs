@@ -84,7 +84,7 @@ namespace Connectivity.Explorer.Document.Tests
                 var pages = Shell.All(Shell.Form).OfType<TabPage>().Where(p => p.Contains(page) || p == page).ToList();
                 pages.ForEach(p => ((TabControl)p.Parent).SelectedTab = p);
                 // Add and the permission grid, as a user finds them on the page.
-                usable = new[] { Shell.All(page).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").Enabled,
+                usable = new[] { Shell.ToolButton(page, b => b.Name == "m_addButton").Enabled,
                     Shell.All(page).OfType<DevExpress.XtraGrid.GridControl>().Single().Enabled };
                 pages.ForEach(p => ((TabControl)p.Parent).SelectedIndex = 0);
             });

@@ -27,7 +27,7 @@ namespace Connectivity.Explorer.Document.Tests
                 {
                     Control tab = Shell.All(f).OfType<EntityEffectiveSecurityControl>().Single();
                     Shell.Find<TabControl>(f, "m_tabs").SelectedTab = (TabPage)tab.Parent;
-                    Shell.All(tab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.ToolButton(tab, b => b.Name == "m_addButton").PerformClick();
                     shown = Shell.GridOf(tab).GetRowCellDisplayText(0, "Download");
                 }
                 catch (Exception ex) { error = ex; }
@@ -55,7 +55,7 @@ namespace Connectivity.Explorer.Document.Tests
                     TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
                     tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is CustomEntitySecurityControl);
                     Shell.All(tabs.SelectedTab).OfType<CheckBox>().Single().Checked = true;
-                    Shell.All(tabs.SelectedTab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.ToolButton(tabs.SelectedTab, b => b.Name == "m_addButton").PerformClick();
                     DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tabs.SelectedTab);
                     int row = Enumerable.Range(0, view.RowCount).Single(r => view.GetRowCellDisplayText(r, "Name") == Store.CurrentUser.Name);
                     ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Download = "Deny";

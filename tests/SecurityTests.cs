@@ -30,7 +30,7 @@ namespace Connectivity.Explorer.Document.Tests
                     tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is FileSecurityControl);
                     DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tabs.SelectedTab);
                     shown = new[] { "Read", "Modify", "Delete", "Download" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
-                    Shell.All(tabs.SelectedTab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.ToolButton(tabs.SelectedTab, b => b.Name == "m_addButton").PerformClick();
                     // The added user is given Modify and denied Download in the grid before OK.
                     int row = Enumerable.Range(0, view.RowCount).Single(r => view.GetRowCellDisplayText(r, "Name") == Store.CurrentUser.Name);
                     ((Connectivity.Request.Foundation.Currency.AceWrapper)view.GetRow(row)).Modify = "Allow";
@@ -64,7 +64,7 @@ namespace Connectivity.Explorer.Document.Tests
                 {
                     Control tab = Shell.All(f).OfType<EntityEffectiveSecurityControl>().Single();
                     Shell.Find<TabControl>(f, "m_tabs").SelectedTab = (TabPage)tab.Parent;
-                    Shell.All(tab).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(b => b.Name == "m_addButton").PerformClick();
+                    Shell.ToolButton(tab, b => b.Name == "m_addButton").PerformClick();
                     DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(tab);
                     shown = new[] { "Read", "Modify", "Delete" }.Select(c => view.GetRowCellDisplayText(0, c)).ToArray();
                 }

@@ -13,7 +13,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class SettingsJobTests
     {
         static ServerStore Store => Shell.Store;
-        static void ClickTool(Control owner, System.Func<ToolStripButton, bool> which) => Shell.All(owner).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(which).PerformClick();
 
         [Fact]
         public void SetWorkingFolder_RootIsMappedThereAndGetDownloadsThere()
@@ -72,7 +71,7 @@ namespace Connectivity.Explorer.Document.Tests
             {
                 try
                 {
-                    ClickTool(f, b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings);
+                    Shell.ToolButton(f, b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings).PerformClick();
                     Shell.Click(f, "m_cancelButton");
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }
@@ -104,7 +103,7 @@ namespace Connectivity.Explorer.Document.Tests
                 try
                 {
                     Shell.Find<TabControl>(f, "m_tabs").SelectedIndex = 1;
-                    ClickTool(Shell.Find<TabControl>(f, "m_tabs").SelectedTab, b => b.Name == "m_addButton");
+                    Shell.ToolButton(Shell.Find<TabControl>(f, "m_tabs").SelectedTab, b => b.Name == "m_addButton").PerformClick();
                     Shell.Click(f, "OK");
                 }
                 catch (System.Exception ex) { error = ex; f.Close(); }

@@ -161,6 +161,9 @@ namespace Connectivity.Explorer.Document.Tests
             return (T)c;
         }
 
+        /// <summary>The tool-strip button on the control that matches.</summary>
+        public static ToolStripButton ToolButton(Control owner, System.Func<ToolStripButton, bool> which) => All(owner).OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripButton>()).Single(which);
+
         /// <summary>Types the text into the named field.</summary>
         public static void Enter(Control owner, string name, string text) => Find<Control>(owner, name).Text = text;
 
