@@ -320,10 +320,24 @@ namespace Connectivity.Explorer.Framework
         public void OnDataChange(ExplorerChangeList changes)
         {
             if (changes == null || changes.IsEmpty) return;
+            // An updated object that a tree shows (a custom object's node is the shell's own) renews its node's name, in every group's tree.
+            foreach (ExplorerChangeList.UpdateContext u in changes.Updates)
+                foreach (TreeNode n in NavigationTrees(this).Append(m_tree).Distinct().SelectMany(t => NodesShowing(t.Nodes, u.Object)))
+                {
+                    n.Text = ((IExplorerTreenode)n.Tag).DisplayName ?? ((IExplorerTreenode)n.Tag).Name;
+                    if (n == m_tree.SelectedNode) m_selectedPath = n.FullPath;
+                }
             // Added or removed objects, or a tree node to refresh (the trash bin after a restore), change the tree.
             if (changes.Additions.Count + changes.Removals.Count > 0 || changes.Updates.Cast<ExplorerChangeList.UpdateContext>().Any(u => u.Refresh && u.Object is IExplorerTreenode)) RefreshAll();
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
+
+        /// <summary>The shell's object trees under the control: each navigation group's (the window's tree among them).</summary>
+        private static IEnumerable<TreeView> NavigationTrees(Control c) => c.Controls.Cast<Control>().SelectMany(x => x is ExplorerTreeView v ? new[] { v.Tree } : NavigationTrees(x));
+
+        /// <summary>The loaded tree nodes that show the object (a custom object's node stands for the plug-in's object of it).</summary>
+        private static IEnumerable<TreeNode> NodesShowing(TreeNodeCollection nodes, IExplorerObject obj)
+            => nodes.Cast<TreeNode>().SelectMany(n => (n.Tag is IExplorerTreenode && Equals(PluginObject(n.Tag), obj) ? new[] { n } : new TreeNode[0]).Concat(NodesShowing(n.Nodes, obj)));
 
         /// <summary>A docked panel: a strip along the window's bottom with its text (shown again, it is replaced).</summary>
         public void ShowDockPanel(string id, string text)
