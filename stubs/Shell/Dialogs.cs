@@ -88,7 +88,8 @@ namespace Connectivity.Explorer.Framework
         /// <summary>Whether OnApplyTheme runs again when the application theme changes.</summary>
         public bool AddThemeChangedHandler { get; set; }
         protected virtual void XtraCommonDialog_Load(object sender, EventArgs e) { }
-        protected virtual void OnApplyTheme(object sender, EventArgs e) { }
+        /// <summary>Applies the current theme to the dialog and its controls.</summary>
+        protected virtual void OnApplyTheme(object sender, EventArgs e) => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.ApplyThemeToForm(this);
     }
 
     /// <summary>State of a wizard button that pages switch.</summary>

@@ -1,0 +1,63 @@
+// Tests: the plug-in's dialogs take the theme the user chose in Tools > Options, as the shell shows them.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    public class DialogThemeTests
+    {
+        /// <summary>Tools > Options, the theme at this index of its list, OK.</summary>
+        static void ChooseTheme(int index)
+        {
+            Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Find<DevExpress.XtraEditors.ComboBoxEdit>(f, "m_skinsComboBox").SelectedIndex = index;
+                Shell.Accept(f);
+            })));
+            Shell.AnswerMessage("OK");
+            Shell.MenuItem("Tools", "Options...");
+        }
+
+        /// <summary>Opens Options, Check In... and Labels... and names each dialog control whose background is not of the theme.</summary>
+        static List<string> Unthemed(string folderPath, bool dark)
+        {
+            var wrong = new List<string>();
+            void Answer(string dialog, string close) => Shell.Answer(dialog, f =>
+            {
+                wrong.AddRange(Shell.All(f).Prepend(f).Where(c => c.BackColor.GetBrightness() > 0.5 == dark).Select(c => dialog + ": " + c.GetType().Name));
+                Shell.Click(f, close);
+            });
+            Answer("OptionsForm", "m_cancelButton");
+            Shell.MenuItem("Tools", "Options...");
+            Shell.Select(folderPath, "part.txt");
+            Answer("CheckInForm", "m_cancelButton");
+            Shell.Command("Document.CheckIn");
+            Answer("LabelsForm", "m_closeButton");
+            Shell.Command("Document.Labels");
+            return wrong.Distinct().ToList();
+        }
+
+        [Fact]
+        public void DarkTheme_DialogsAreDarkThenLightAgain()
+        {
+            FolderRec folder = Shell.NewFolder("darkDialogs");
+            FileRec file = Shell.NewFile(folder, "part.txt", "one");
+            string local = Shell.LocalPath(folder, "part.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, "two");
+            Shell.Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            try
+            {
+                ChooseTheme(1);
+                Assert.Empty(Unthemed(Shell.PathOf(folder), true));
+                ChooseTheme(0);
+                Assert.Empty(Unthemed(Shell.PathOf(folder), false));
+            }
+            finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }
+        }
+    }
+}
