@@ -10,16 +10,19 @@ namespace Connectivity.Explorer.Document.Tests
 {
     public class DialogThemeTests
     {
-        /// <summary>Tools > Options, the theme at this index of its list, OK.</summary>
-        static void ChooseTheme(int index)
+        /// <summary>Tools > Options, the theme at this index of its list, OK; whether the open dialog took it at once.</summary>
+        static bool ChooseTheme(int index, bool dark)
         {
+            bool followed = false;
             Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
             {
                 Shell.Find<DevExpress.XtraEditors.ComboBoxEdit>(f, "m_skinsComboBox").SelectedIndex = index;
+                followed = f.BackColor.GetBrightness() < 0.5 == dark;
                 Shell.Accept(f);
             })));
             Shell.AnswerMessage("OK");
             Shell.MenuItem("Tools", "Options...");
+            return followed;
         }
 
         /// <summary>Opens Options, Check In... and Labels... and names each dialog control whose background is not of the theme.</summary>
@@ -52,9 +55,9 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
             try
             {
-                ChooseTheme(1);
+                Assert.True(ChooseTheme(1, true));
                 Assert.Empty(Unthemed(Shell.PathOf(folder), true));
-                ChooseTheme(0);
+                Assert.True(ChooseTheme(0, false));
                 Assert.Empty(Unthemed(Shell.PathOf(folder), false));
             }
             finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }

@@ -82,7 +82,13 @@ namespace Connectivity.Explorer.Framework
     {
         public XtraExplorerDialog()
         {
-            Load += (s, e) => { XtraCommonDialog_Load(s, e); OnApplyTheme(s, e); };
+            Load += (s, e) =>
+            {
+                XtraCommonDialog_Load(s, e); OnApplyTheme(s, e);
+                if (!AddThemeChangedHandler) return;
+                Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.OnApplyTheme += OnApplyTheme;
+                FormClosed += (o, a) => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.OnApplyTheme -= OnApplyTheme;
+            };
         }
 
         /// <summary>Whether OnApplyTheme runs again when the application theme changes.</summary>
