@@ -12,6 +12,8 @@ namespace Connectivity.Explorer.Framework
         private TreeNode m_commandRenameNode;
         private DateTime m_dragEnded;
         private TreeNode m_pressedNode;
+        private ExplorerNavBarControl m_navBar;
+        private int m_sessionGroupsFrom;
 
         /// <summary>
         /// The navigation pane: the loaded plug-ins fill a navigation bar through their static InitializeNavBar and AddCustomEntitiesToNavBar
@@ -20,17 +22,38 @@ namespace Connectivity.Explorer.Framework
         /// </summary>
         private Control BuildNavigationPane(out TreeView tree)
         {
-            ExplorerNavBarControl bar = new ExplorerNavBarControl { Dock = DockStyle.Fill };
-            foreach (string name in new[] { "InitializeNavBar", "AddCustomEntitiesToNavBar" })
-                foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod(name, new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
-                    try { init.Invoke(null, new object[] { bar }); }
-                    catch (System.Reflection.TargetInvocationException ex) { System.Diagnostics.Trace.WriteLine(name + ": " + ex.InnerException?.Message); }
-            TreeView[] trees = bar.Groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree).ToArray();
-            foreach (TreeView other in trees.Skip(1)) other.AfterSelect += (s, e) => SelectInTree(e.Node?.Tag as IExplorerObject);
-            tree = trees.FirstOrDefault();
-            if (tree != null) return bar;
+            m_navBar = new ExplorerNavBarControl { Dock = DockStyle.Fill };
+            tree = AddNavigationGroups("InitializeNavBar").FirstOrDefault();
+            m_sessionGroupsFrom = m_navBar.Groups.Count;
+            AddNavigationGroups("AddCustomEntitiesToNavBar");
+            // The custom-object groups are the session's (its classes and object types): sign-out removes them, each sign-in builds them again as the start does.
+            if (ExplorerApp.Application is Connectivity.Application.VaultBase.VaultExplorerAppBase vault)
+            {
+                vault.AppSignout += (s, e) => BuildSessionGroups(false);
+                vault.AppSignin += (s, e) => BuildSessionGroups(true);
+            }
+            if (tree != null) return m_navBar;
             tree = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
             return tree;
+        }
+
+        /// <summary>Adds the groups the loaded plug-ins' static method of that name gives the navigation bar; their trees (a node picked in one but the window's tree is selected there).</summary>
+        private TreeView[] AddNavigationGroups(string name)
+        {
+            int first = m_navBar.Groups.Count;
+            foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod(name, new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
+                try { init.Invoke(null, new object[] { m_navBar }); }
+                catch (System.Reflection.TargetInvocationException ex) { System.Diagnostics.Trace.WriteLine(name + ": " + ex.InnerException?.Message); }
+            TreeView[] trees = m_navBar.Groups.Skip(first).SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree).ToArray();
+            foreach (TreeView t in trees) t.AfterSelect += (s, e) => { if (t != m_tree) SelectInTree(e.Node?.Tag as IExplorerObject); };
+            return trees;
+        }
+
+        /// <summary>Removes the custom-object groups; signed in, builds them again for the session.</summary>
+        private void BuildSessionGroups(bool signedIn)
+        {
+            while (m_navBar.Groups.Count > m_sessionGroupsFrom) m_navBar.RemoveGroup(m_navBar.Groups.Last());
+            if (signedIn) AddNavigationGroups("AddCustomEntitiesToNavBar");
         }
 
         /// <summary>The tree's in-place rename (F2 or a second click) and dragging and dropping on the tree and the list.</summary>

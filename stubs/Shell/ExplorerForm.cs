@@ -628,7 +628,7 @@ namespace Connectivity.Explorer.Framework
                 if (shows is bool b && !b) { c.Dispose(); return null; }
             }
             catch (Exception ex) { c = new Label { Text = (ex.InnerException ?? ex).Message }; }
-            return Tuple.Create(controlType.GetProperty("Label")?.GetValue(c) as string ?? dt.GetProperty("Id")?.GetValue(description) as string ?? controlType.Name, c);
+            return Tuple.Create((controlType.IsInstanceOfType(c) ? controlType.GetProperty("Label")?.GetValue(c) as string : null) ?? dt.GetProperty("Id")?.GetValue(description) as string ?? controlType.Name, c);
         }
 
         private static object ModelFor(Type modelType, IExplorerObject obj)

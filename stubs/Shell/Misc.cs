@@ -909,7 +909,9 @@ namespace Connectivity.Explorer.Framework
             Types = types;
             Controls.Add(m_list);
             m_list.Click += OnClick;
-            ExplorerApp.ShortcutMgr.Changed += (s, e) => Reload();
+            EventHandler reload = (s, e) => Reload();
+            ExplorerApp.ShortcutMgr.Changed += reload;
+            Disposed += (s, e) => ExplorerApp.ShortcutMgr.Changed -= reload;
             Reload();
         }
 

@@ -273,6 +273,16 @@ namespace Connectivity.Explorer.Framework
             m_pages.TabPages.Add(g.Page);
             return g;
         }
+
+        /// <summary>Removes the group; its page and controls are disposed.</summary>
+        public void RemoveGroup(Group g)
+        {
+            Groups.Remove(g);
+            // Mono keeps a removed selected page's index, and paints a tab that is gone: the first page is selected before.
+            if (m_pages.SelectedTab == g.Page) m_pages.SelectedIndex = 0;
+            m_pages.TabPages.Remove(g.Page);
+            g.Page.Dispose();
+        }
     }
 
     /// <summary>A tree of explorer tree nodes from a tree node provider.</summary>

@@ -1,0 +1,52 @@
+// Tests: the navigation pane's custom-object groups across File > Sign Out and Sign In, as the shell runs them.
+using System.Linq;
+using System.Windows.Forms;
+using Connectivity.Explorer.Framework;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    public class SignInNavigationTests
+    {
+        static TabPage Group(EntityClassRec c) => Shell.All(Shell.Form).OfType<ExplorerNavBarControl>().Single().Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(p => p.Text == c.PluralName);
+        static TreeView TreeOf(EntityClassRec c) => Shell.All(Group(c)).OfType<TreeView>().Single();
+        static string[] ShortcutsOf(EntityClassRec c) => Shell.All(Group(c)).OfType<ListBox>().Single().Items.Cast<object>().Select(i => i.ToString()).ToArray();
+
+        /// <summary>Clicks the class's tab in the navigation pane, expands its tree and clicks the object there, as a user does.</summary>
+        static void ClickInGroup(EntityClassRec c, string name) => Shell.Run(() =>
+        {
+            ((TabControl)Group(c).Parent).SelectedTab = Group(c);
+            TreeNode root = TreeOf(c).Nodes.Cast<TreeNode>().Single();
+            root.Expand();
+            TreeOf(c).SelectedNode = root.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
+        });
+
+        [Fact]
+        public void SignOut_CustomObjectTreeIsEmptyAndSignInFillsItAgain()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
+            Shell.SignInAgain();
+            ClickInGroup(machines, "M-200");
+            Shell.MenuItem("File", "Sign Out");
+            try { Shell.Run(() => Assert.DoesNotContain(Shell.All(Shell.Form).OfType<ExplorerNavBarControl>().SelectMany(Shell.All).OfType<TreeView>(), t => t.Nodes.Count > 0)); }
+            finally { Shell.MenuItem("File", "Sign In"); }
+            ClickInGroup(machines, "M-100");
+            Shell.Run(() => Assert.Contains(Shell.All(Shell.Form).OfType<TabPage>().Where(t => t.Text == Resource.CustomEntityProperty_GeneralTabPage).SelectMany(Shell.All), c => c is Label && c.Text == "M-100"));
+        }
+
+        [Fact]
+        public void SignInAgain_CustomObjectShortcutsShowAndANewOneShowsAtOnce()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
+            Shell.SignInAgain();
+            Shell.SelectNode(machines.PluralName + "/M-200");
+            Shell.Command("CustomEntity.CreateShortcut");
+            Shell.SignInAgain();
+            Shell.Run(() => Assert.Equal(new[] { "M-200" }, ShortcutsOf(machines)));
+            Shell.SelectNode(machines.PluralName + "/M-100");
+            Shell.Command("CustomEntity.CreateAdminShortcut");
+            Shell.Run(() => Assert.Equal(new[] { "M-200", "M-100 (shared)" }, ShortcutsOf(machines)));
+        }
+    }
+}
