@@ -434,6 +434,9 @@ namespace Connectivity.Explorer.Document
                     var viewModel = new Connectivity.Explorer.Document.ViewModel.CustomEntityProperties(m_selectedCustomEntity, provider);
                     (m_tabDescriptionToControlMap[m_activePageDesc] as CustomEntityGeneralTabControl)?.InitializeControl(viewModel);
                     (m_tabDescriptionToControlMap[m_activePageDesc] as CustomEntitySecurityControl)?.InitializeControl(viewModel);
+                    // Shown read-only, as the main pane's other properties tabs: Edit > Properties... changes the rights.
+                    if (m_tabDescriptionToControlMap[m_activePageDesc] is CustomEntitySecurityControl)
+                        m_tabDescriptionToControlMap[m_activePageDesc].Enabled = false;
                 }
                 m_controlPopulated[m_activePageDesc] = true;
             }

@@ -46,7 +46,7 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Select(Shell.PathOf(folder), "Part1.ipt", "Project.ipj");
             string[] shown = AnswerRestrictionsOk("RestrictionsForm");
             Shell.Command("Document.QueueUpdateViewJob");
-            Assert.Contains("The jobs for the other files were queued.", shown[0]);
+            Assert.Contains("Any jobs for the other files were queued.", shown[0]);
             Assert.Contains(Store.Jobs, j => j.Params.Values.Contains(part.Latest.Id.ToString()));
         }
 
