@@ -25,16 +25,17 @@ namespace Connectivity.Explorer.Document.Tests
             return followed;
         }
 
-        /// <summary>Opens Options, Check In... and Labels... and names each dialog control whose background is not of the theme.</summary>
+        /// <summary>Opens Options (and its check-in settings), Check In... and Labels... and names each dialog control whose background is not of the theme.</summary>
         static List<string> Unthemed(string folderPath, bool dark)
         {
             var wrong = new List<string>();
-            void Answer(string dialog, string close) => Shell.Answer(dialog, f =>
+            void Answer(string dialog, params string[] clicks) => Shell.Answer(dialog, f =>
             {
                 wrong.AddRange(Shell.All(f).Prepend(f).Where(c => c.BackColor.GetBrightness() > 0.5 == dark).Select(c => dialog + ": " + c.GetType().Name));
-                Shell.Click(f, close);
+                f.BeginInvoke((MethodInvoker)(() => { foreach (string click in clicks) Shell.Click(f, click); }));
             });
-            Answer("OptionsForm", "m_cancelButton");
+            Answer("OptionsForm", "m_checkInSettingsButton", "m_cancelButton");
+            Answer("CheckInOptionsSettingsForm", "OK");
             Shell.MenuItem("Tools", "Options...");
             Shell.Select(folderPath, "part.txt");
             Answer("CheckInForm", "m_cancelButton");

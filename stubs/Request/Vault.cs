@@ -179,15 +179,14 @@ namespace Connectivity.Request.Vault.Request.InventorProjectFile
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
             ok.Click += (s, e) => { foreach (var r in m_rows) if (r.combo.SelectedItem is global::Connectivity.Request.Document.Currency.ExtensionHandler.FileOpenBehaviorDefinition b) UserOptions.Set("OpenBehavior." + r.handler.GetType().FullName, b.Key); };
             Controls.Add(table); Controls.Add(ok); AcceptButton = ok;
+            ApplyTheme();
         }
-        public void ApplyTheme() { BackColor = System.Drawing.SystemColors.Control; ForeColor = System.Drawing.SystemColors.ControlText; }
+        public void ApplyTheme() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.ApplyThemeToForm(this);
     }
 }
 
 namespace Connectivity.Request.Document.Exceptions
 {
-    using System.Drawing;
-
     /// <summary>Check-in options of the user: keep files checked out, delete the working copies after check-in.</summary>
     public class CheckInOptionsSettingsForm : Form
     {
@@ -200,12 +199,13 @@ namespace Connectivity.Request.Document.Exceptions
             m_deleteWorkingCopies.Checked = global::Connectivity.Request.Vault.UserOptions.Get("CheckIn.DeleteWorkingCopies", false);
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
             Controls.Add(m_deleteWorkingCopies); Controls.Add(m_keepCheckedOut); Controls.Add(ok); AcceptButton = ok;
+            ApplyTheme();
         }
         public void SaveOptionSettings()
         {
             global::Connectivity.Request.Vault.UserOptions.Set("CheckIn.KeepCheckedOut", m_keepCheckedOut.Checked);
             global::Connectivity.Request.Vault.UserOptions.Set("CheckIn.DeleteWorkingCopies", m_deleteWorkingCopies.Checked);
         }
-        public void ApplyTheme() { BackColor = SystemColors.Control; ForeColor = SystemColors.ControlText; }
+        public void ApplyTheme() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.ApplyThemeToForm(this);
     }
 }
