@@ -48,5 +48,21 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("CustomEntity.CreateAdminShortcut");
             Shell.Run(() => Assert.Equal(new[] { "M-200", "M-100 (shared)" }, ShortcutsOf(machines)));
         }
+
+        [Fact]
+        public void CustomObjectShortcut_ShowsItsClassWithItsRowCurrent()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
+            Shell.SignInAgain();
+            Shell.SelectNode(machines.PluralName + "/M-200");
+            Shell.Command("CustomEntity.CreateShortcut");
+            Shell.Run(() =>
+            {
+                ListBox shortcuts = Shell.All(Group(machines)).OfType<ListBox>().Single();
+                shortcuts.SelectedIndex = System.Array.IndexOf(ShortcutsOf(machines), "M-200");
+                typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(shortcuts, new object[] { System.EventArgs.Empty });
+            });
+            Shell.Run(() => Assert.Equal("M-200", (Shell.GridOf(Shell.Form.ViewControl).GetFocusedRow() as IExplorerObject)?.Name));
+        }
     }
 }

@@ -233,7 +233,7 @@ namespace Connectivity.Explorer.Framework
             SelectionSet.ProcessChanges(new ArrayList(m_selected));
         }
 
-        public void SetSelection(IExplorerObject o, object callback)
+        public virtual void SetSelection(IExplorerObject o, object callback)
         {
             m_selected.Clear();
             if (o != null) m_selected.Add(o);
@@ -290,6 +290,13 @@ namespace Connectivity.Explorer.Framework
         protected virtual void OnUpdateDockedPropertiesGrid(VerticalGridManager.ReasonForUpdate reasonForUpdate) { }
         protected virtual ExplorerContextMenu GetContextMenu(int rowHandle, DevExpress.XtraGrid.Columns.GridColumn column, IExplorerObject explorerObject)
             => explorerObject == null ? null : ExplorerContextMenu.GetMenu(explorerObject.GetType());
+
+        /// <summary>Selects the object, and the grid's focused row follows it (a shortcut's target shown in its class's grid).</summary>
+        public override void SetSelection(IExplorerObject o, object callback)
+        {
+            base.SetSelection(o, callback);
+            if (o != null && GridControl?.MainView is DevExpress.XtraGrid.Views.Base.ColumnView view) view.FocusedRowHandle = view.FindRow(o);
+        }
 
         private DevExpress.XtraGrid.Views.Base.ColumnView m_hookedView;
 
