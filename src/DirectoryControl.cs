@@ -65,6 +65,17 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
+        /// Checks the field as a dialog's OK does: false for a bad or empty entry, which is then flagged.
+        /// </summary>
+        public new bool Validate()
+        {
+            bool valid = IsDirectoryValid;
+            if (!valid && m_errorNotification)
+                m_errorProvider.SetError(m_textBox, Utilities.ResourceUtil.GetString("invalidDirectoryError") ?? string.Empty);
+            return valid;
+        }
+
+        /// <summary>
         /// Turns the error icon for a bad entry on or off; turning it off clears a shown error.
         /// </summary>
         public void EnableErrorNotification(bool enable)

@@ -181,6 +181,25 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void GetLatestVersion_EmptiedLocalFolderKeepsTheDialogOpenAndGetsNothing()
+        {
+            FolderRec folder = Shell.NewFolder("getlatest-nofolder");
+            Shell.NewFile(folder, "part.txt", "v1");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            bool stayed = false;
+            Shell.Answer("GetLatestVersionForm", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.All(f).OfType<DirectoryControl>().Single().Directory = "";
+                Shell.Click(f, "m_okButton");
+                stayed = f.Visible && f.DialogResult == DialogResult.None;
+                Shell.Click(f, "m_cancelButton");
+            })));
+            Shell.Command("Document.GetLatestVersion");
+            Assert.True(stayed);
+            Assert.False(File.Exists(Shell.LocalPath(folder, "part.txt")));
+        }
+
+        [Fact]
         public void RestoreFromTrashBin_DeletedFileReappearsInItsFolder()
         {
             FolderRec folder = Shell.NewFolder("restore");

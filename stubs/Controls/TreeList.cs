@@ -828,10 +828,10 @@ namespace DevExpress.XtraTreeList
             try
             {
                 base.OnPaint(e);
-                if (CustomDrawEmptyArea != null)
+                // The empty area of a tree without rows (a list with no files to show).
+                if (CustomDrawEmptyArea != null && RowCount == 0)
                 {
                     var top = ColumnHeadersVisible ? ColumnHeadersHeight : 0;
-                    if (RowCount > 0) { var last = GetRowDisplayRectangle(RowCount - 1, false); if (!last.IsEmpty) top = last.Bottom; else if (DisplayedRowCount(false) > 0) top = ClientSize.Height; }
                     var r = new Rectangle(0, top, ClientSize.Width, ClientSize.Height - top);
                     // An empty-area look without its own font draws in the tree's.
                     var look = Appearance.Empty.Clone();
