@@ -67,10 +67,10 @@ namespace Connectivity.Explorer.Framework
             m_tree.AfterLabelEdit += OnTreeLabelEdited;
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
-            // The node pressed drags (Mono's drag item is the node under the pointer when the drag begins), as its plug-in object; the list's rows drag from the tree's selection.
+            // The node pressed drags (Mono's drag item is the node under the pointer when the drag begins), as its plug-in object; the list's rows drag as the tree's node does, the first row the drag's source.
             m_tree.MouseDown += (s, e) => m_pressedNode = m_tree.GetNodeAt(e.Location);
             m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { PluginObject((m_pressedNode ?? e.Item as TreeNode)?.Tag) }, e.Button);
-            m_list.ItemDrag += (s, e) => StartDrag(m_list, TreeSelection.GetSingleSelection(), m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
+            m_list.ItemDrag += (s, e) => StartDrag(m_list, null, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
             m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
             m_list.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_list, e.X, e.Y), e);
             m_tree.DragDrop += (s, e) => Drop(DropTargetAt(m_tree, e.X, e.Y), e.Data, e.Effect, (e.KeyState & 2) != 0);
