@@ -176,6 +176,8 @@ namespace Stubs.Server
         public long NewId() { lock (Sync) return m_nextId++; }
         public void RaiseChanged(string kind, long id) => Changed?.Invoke(kind, id);
         public static VaultServiceErrorException Error(int code, string message) => new VaultServiceErrorException(code, message);
+        /// <summary>A refusal whose restriction names the entity and gives the reason, as the client's exception parser reads it.</summary>
+        public static VaultServiceErrorException Refusal(int code, string entityName, string message) => new VaultServiceErrorException(code, message) { Restrictions = new[] { entityName, message } };
 
         /// <summary>Loads a local folder's tree below the given folder (one version per file, with the class a design application's check-in gives it:
         /// drawings, the files the plug-in takes as drawings, are design documents; other files are unclassed).</summary>
@@ -384,8 +386,8 @@ namespace Stubs.Server
         public FileRec CheckOut(long masterId, string machine, string localPath)
         {
             var f = GetFile(masterId);
-            if (f.CheckedOut && f.CheckedOutUserId != CurrentUser.Id) throw Error(ErrorCodes.FileCheckedOutByOther, f.Name + " is checked out by another user.");
-            if (f.Locked) throw Error(ErrorCodes.NoPermission, f.Name + " is locked.");
+            if (f.CheckedOut && f.CheckedOutUserId != CurrentUser.Id) throw Refusal(ErrorCodes.FileCheckedOutByOther, f.Name, f.Name + " is checked out by another user.");
+            if (f.Locked) throw Refusal(ErrorCodes.NoPermission, f.Name, f.Name + " is locked.");
             f.CheckedOut = true; f.CheckedOutUserId = CurrentUser.Id; f.CheckedOutMachine = machine ?? Environment.MachineName;
             f.CheckedOutLocalPath = localPath; f.CheckedOutDate = DateTime.Now;
             RaiseChanged("File", masterId); return f;

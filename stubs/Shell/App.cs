@@ -23,6 +23,7 @@ namespace Connectivity.Explorer.Framework
             Services.Add(new VerticalGridManager());
             Services.Add(new Connectivity.Services.Job.ImportContentSourcePropDefService());
             Services.Add(new CustomEntityHandler());
+            Services.Add<Connectivity.Explorer.Foundation.Services.IChangeStateService, string>(new Connectivity.Explorer.Foundation.Services.ChangeStateService(), "FILE");
         }
 
         public ExplorerForm ExplorerForm { get; set; }

@@ -180,6 +180,16 @@ namespace Connectivity.Explorer.Foundation.Services
     {
         void BuildRestrictionAndReason(Autodesk.DataManagement.Client.Framework.Currency.ExceptionRestriction restriction, ref string fileName, ref string reason);
     }
+
+    /// <summary>Explains a server refusal as its restriction gives it: the entity the server named and the server's reason.</summary>
+    public class ChangeStateService : IChangeStateService
+    {
+        public void BuildRestrictionAndReason(Autodesk.DataManagement.Client.Framework.Currency.ExceptionRestriction restriction, ref string fileName, ref string reason)
+        {
+            fileName = restriction.EntityName;
+            reason = restriction.Reason;
+        }
+    }
 }
 
 namespace Connectivity.Explorer.Foundation.ExtensionMethods

@@ -1,0 +1,28 @@
+// Tests: a check-out the server refuses, as the shell runs the plug-in's Check Out.
+using System.Linq;
+using System.Windows.Forms;
+using Stubs.Server;
+using Xunit;
+
+namespace Connectivity.Explorer.Document.Tests
+{
+    public class CheckOutRefusalTests
+    {
+        static ServerStore Store => Shell.Store;
+
+        [Fact]
+        public void QuickCheckOut_LockedFileIsListedWithTheServersReason()
+        {
+            FolderRec folder = Shell.NewFolder("lockedCheckOut");
+            FileRec cherry = Shell.NewFile(folder, "cherry.ipt", "c");
+            Shell.Select(Shell.PathOf(folder), "cherry.ipt");
+            Shell.Command("Document.FileLock");
+            Shell.SelectEntries("cherry.ipt");
+            string[] row = null;
+            Shell.Answer("RestrictionsDialog", f => { row = Shell.All(f).OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "Yes"); });
+            Shell.Command("Document.QuickCheckout");
+            Assert.Equal(new[] { "cherry.ipt", "cherry.ipt is locked." }, row);
+            Assert.False(cherry.CheckedOut);
+        }
+    }
+}
