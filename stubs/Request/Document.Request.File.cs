@@ -315,6 +315,7 @@ namespace Connectivity.Request.Document.Request.File
             foreach (File f in m_files)
             {
                 var parents = Store.ParentsOfFile(f.MasterId, false).Where(d => string.IsNullOrEmpty(d.Source)).Select(d => Store.FileOfVersion(d.ParentVersionId)).Where(p => !p.Deleted).Distinct().ToList();
+                var warnedBy = new List<string>();
                 foreach (FileRec p in parents)
                 {
                     if (p.CheckedOut && p.CheckedOutUserId != Store.CurrentUser.Id)
@@ -324,11 +325,13 @@ namespace Connectivity.Request.Document.Request.File
                     }
                     else
                     {
-                        FilesWithWarning.Add(f); WarningReasons.Add(p.Name + " references it without a reference id; the reference will be given one.");
+                        warnedBy.Add(p.Name);
                         File parent = Wrap.File(p);
                         if (!ParentsNeedingReferenceIds.Contains(parent)) ParentsNeedingReferenceIds.Add(parent);
                     }
                 }
+                // One warning a file, its reason naming every parent.
+                if (warnedBy.Count > 0) { FilesWithWarning.Add(f); WarningReasons.Add(string.Join(", ", warnedBy) + (warnedBy.Count == 1 ? " references" : " reference") + " it without a reference id; the reference will be given one."); }
             }
             return list;
         }
@@ -488,7 +491,7 @@ namespace Connectivity.Request.Document.Request.File
     {
         readonly List<File> m_files;
         public GetFileDeleteRestrictions(Connection connection, List<File> files, List<Folder> folders) { m_files = files ?? new List<File>(); }
-        protected override List<List<File.DeleteRestriction>> Run() => m_files.Select(f => FileRequests.Svc.GetFileDeleteRestrictions(f).Cast<File.DeleteRestriction>().ToList()).ToList();
+        protected override List<List<File.DeleteRestriction>> Run() => FileRequests.Svc.GetFileDeleteRestrictions(m_files.ToArray(), null).Select(r => r.Cast<File.DeleteRestriction>().ToList()).ToList();
     }
 
     // ---------- check-in / check-out helpers ----------

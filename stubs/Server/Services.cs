@@ -164,8 +164,13 @@ namespace Connectivity.Services.Document
         public ArrayList[] GetParentFoldersByMasterIds(long[] ids) => ids.Select(id => new ArrayList { Wrap.Folder(Store.GetFile(id).FolderId) }).ToArray();
 
         public ArrayList GetFileDeleteRestrictions(File current) => new ArrayList(DeleteRestrictionsOf(current.MasterId));
-        public ArrayList[] GetFileDeleteRestrictions(File[] files, Folder[] folders) => files.Select(GetFileDeleteRestrictions).ToArray();
-        internal static List<File.DeleteRestriction> DeleteRestrictionsOf(long masterId)
+        /// <summary>Each file's restrictions; a parent among the files is deleted with them and restricts none.</summary>
+        public ArrayList[] GetFileDeleteRestrictions(File[] files, Folder[] folders)
+        {
+            var batch = new HashSet<long>(files.Select(f => f.MasterId));
+            return files.Select(f => new ArrayList(DeleteRestrictionsOf(f.MasterId, batch))).ToArray();
+        }
+        internal static List<File.DeleteRestriction> DeleteRestrictionsOf(long masterId, ICollection<long> deletedWith = null)
         {
             var f = Store.GetFile(masterId);
             var list = new List<File.DeleteRestriction>();
@@ -173,7 +178,7 @@ namespace Connectivity.Services.Document
             foreach (var d in Store.ParentsOfFile(masterId))
             {
                 var p = Store.FileOfVersion(d.ParentVersionId);
-                if (!p.Deleted) list.Add(new File.DeleteRestriction(d.IsAttachment ? File.DeleteRestriction.Reason.AttachmentDependants : File.DeleteRestriction.Reason.Dependants, p.Name));
+                if (!p.Deleted && (deletedWith == null || !deletedWith.Contains(p.MasterId))) list.Add(new File.DeleteRestriction(d.IsAttachment ? File.DeleteRestriction.Reason.AttachmentDependants : File.DeleteRestriction.Reason.Dependants, p.Name));
             }
             foreach (var l in Store.Labels.Values.Where(l => f.Versions.Any(v => l.VersionIds.Contains(v.Id))))
                 list.Add(new File.DeleteRestriction(File.DeleteRestriction.Reason.Label, l.Name));
