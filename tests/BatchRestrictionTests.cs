@@ -31,6 +31,11 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains("kept.ipt", listed);
             Assert.All(new[] { asm, part, viewed, view }, f => Assert.True(f.Deleted, f.Name));
             Assert.False(kept.Deleted);
+            // Emptying the trash bin, which lists no hidden file, purges the view with its file.
+            Shell.SelectNode("Trash Bin");
+            Shell.AnswerMessage("Yes");
+            Shell.Command("TrashBin.Empty");
+            Assert.False(Store.Files.ContainsKey(view.MasterId));
         }
 
         [Fact]
