@@ -24,5 +24,20 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(new[] { "cherry.ipt", "cherry.ipt is locked." }, row);
             Assert.False(cherry.CheckedOut);
         }
+
+        [Fact]
+        public void GetCheckOutDialog_LockedFileIsReportedWithTheServersReason()
+        {
+            FolderRec folder = Shell.NewFolder("lockedGetCheckOut");
+            FileRec cherry = Shell.NewFile(folder, "cherry.ipt", "c");
+            cherry.Locked = true;
+            Shell.Select(Shell.PathOf(folder), "cherry.ipt");
+            string text = null;
+            Shell.Answer("AcquireFilesDialog", f => { Shell.All(f).OfType<ComboBox>().Single().SelectedIndex = 1; Shell.Accept(f); });
+            Shell.Answer("*MessageBox*", f => { text = Shell.Field<string>(f, "msgbox_text"); Shell.Click(f, "OK"); });
+            Shell.Command("Document.GetCheckout");
+            Assert.Contains("cherry.ipt: cherry.ipt is locked.", text);
+            Assert.False(cherry.CheckedOut);
+        }
     }
 }

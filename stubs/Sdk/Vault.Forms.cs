@@ -394,6 +394,10 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
             Cursor.Current = Cursors.WaitCursor;
             try { foreach (var op in ops) results.Add(Acquire(settings, ext, op)); }
             finally { Cursor.Current = old; }
+            // The dialog's acquisition tells the user which files it could not get or check out, and why.
+            var failed = results.Where(r => r.Status == FileAcquisitionResult.AcquisitionStatus.Failed).Select(r => r.File.EntityName + ": " + r.Message).ToList();
+            if (settings is InteractiveAcquireFileSettings && failed.Count > 0)
+                MessageBox.Show(string.Join(Environment.NewLine, failed), "Get/Check Out", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return new AcquireFilesResults(results, false);
         }
 
