@@ -78,7 +78,8 @@ namespace DevExpress.XtraEditors
             toolTipController?.Attach(c);
             properties.Appearance.ApplyTo(c);
         }
-        protected override void OnCreateControl() { OnPropertiesChanged(); base.OnCreateControl(); }
+        /// <summary>Lays the hosted control out again once made: Mono gives a docked multi-line box its single-line height as its window is made.</summary>
+        protected override void OnCreateControl() { OnPropertiesChanged(); base.OnCreateControl(); PerformLayout(); }
 
         protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); if (Inner != null && Inner.CanFocus) Inner.Focus(); }
         public new bool Focus() => Inner != null && Inner.CanFocus ? Inner.Focus() : base.Focus();

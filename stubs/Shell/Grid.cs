@@ -333,8 +333,9 @@ namespace Connectivity.Explorer.Framework
                 List<string> keys = state.Columns.OfType<GridState.GridColumnData>().Select(c => c.PropertyKey).ToList();
                 if (keys.Count == 0) keys = state.DefaultColumns.Where(c => c != null).Select(c => c.PropertyKey).ToList();
                 if (keys.Count == 0) keys = defs.Keys.ToList();
-                // Columns the provider can fill: its definitions and the members of its object type.
-                keys = keys.Where(k => k != null && (defs.ContainsKey(k) || Provider.ObjectType?.GetProperty(k) != null)).Distinct().ToList();
+                // Columns the provider can fill: its definitions, the members of its object type and, for files, the shell's file fields.
+                bool files = typeof(Connectivity.Services.Document.File).IsAssignableFrom(Provider.ObjectType ?? typeof(object));
+                keys = keys.Where(k => k != null && (defs.ContainsKey(k) || Provider.ObjectType?.GetProperty(k) != null || files && s_fileFields.ContainsKey(k))).Distinct().ToList();
                 if (!(m_providerColumns = keys.Count > 0)) return;
                 m_columnDefs = keys.Where(defs.ContainsKey).ToDictionary(k => k, k => defs[k]);
                 view.OptionsBehavior.AutoPopulateColumns = false;
@@ -342,7 +343,7 @@ namespace Connectivity.Explorer.Framework
                 foreach (string key in keys)
                 {
                     defs.TryGetValue(key, out ReqCurrency.PropertyDefinition def);
-                    var column = new DevExpress.XtraGrid.Columns.GridColumn { FieldName = key, Caption = def?.DisplayName ?? key, UnboundType = DevExpress.Data.UnboundColumnType.Object };
+                    var column = new DevExpress.XtraGrid.Columns.GridColumn { FieldName = key, Caption = def?.DisplayName ?? (s_fileFields.TryGetValue(key, out string caption) ? caption : key), UnboundType = DevExpress.Data.UnboundColumnType.Object };
                     column.OptionsColumn.AllowEdit = (state.ColumnSetupInfo[key] as GridState.ColumnMetaData)?.Editable == true;
                     column.DisplayFormat.FormatString = (def as PropertyDefinition)?.FormatString ?? "";
                     column.ColumnEdit = Safe(() => state.CreateUIElement(key)) as DevExpress.XtraEditors.Repository.RepositoryItem;
@@ -366,8 +367,13 @@ namespace Connectivity.Explorer.Framework
                 Provider.ValueProvider.PropertyEditor.ValidatePropertyEdit(row, def, e.Value, ref error);
                 m_values.Merge(Safe(() => Provider.ValueProvider.GetPropertyValues(new PropertyProvider.PropertyRetrievalArguments(new[] { row }, m_columnDefs.Values))), row);
             }
-            if (e.IsGetData) e.Value = m_values.HasValues(row) && m_values.GetObjectsValues(row).ContainsKey(key) ? m_values.GetValue(row, key) : row.GetType().GetProperty(key)?.GetValue(row);
+            if (e.IsGetData) e.Value = m_values.HasValues(row) && m_values.GetObjectsValues(row).ContainsKey(key) ? m_values.GetValue(row, key)
+                : row is Connectivity.Services.Document.File file && s_fileFields.ContainsKey(key) ? FileField(file, key) : row.GetType().GetProperty(key)?.GetValue(row);
         }
+
+        /// <summary>The fields the shell itself gives a file row (grid states name them), with their captions: its file name and its folder's path.</summary>
+        private static readonly Dictionary<string, string> s_fileFields = new Dictionary<string, string> { ["ClientFileName"] = "File Name", ["FolderPath"] = "Folder Path" };
+        private static object FileField(Connectivity.Services.Document.File f, string key) => key == "ClientFileName" ? f.Name : f.FilePath?.Folder?.FullName;
 
         private static T Safe<T>(Func<T> get) where T : class { try { return get(); } catch (Exception) { return null; } }
 
@@ -511,6 +517,8 @@ namespace Connectivity.Explorer.Framework
                 PageContext ctx = new PageContext { PropertyProvider = provider, InitialGridSort = sort ?? new List<ReqCurrency.PropertySortDefinition>() };
                 IList<IExplorerObject> page = m_loader.LoadPage(ctx, out string bookmark, out int total, out _, out _);
                 TotalRowCount = total;
+                // The page's provider gives the grid its columns and values.
+                if (m_driver != null && provider != null && m_driver.Provider != provider) m_driver.SetContext(provider);
                 if (clear) m_driver?.ClearObjects();
                 m_driver?.AddObjects(page?.ToList());
                 FirstPageLoaded?.Invoke(this, new PageLoadedEventArgs(page, total));
