@@ -22,6 +22,16 @@ namespace Connectivity.Explorer.Document.Tests
             TreeOf(c).SelectedNode = root.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
         });
 
+        /// <summary>A new class with M-100 and M-200, read at a sign-in, and a personal shortcut to M-200.</summary>
+        static EntityClassRec MachinesWithShortcutToM200()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
+            Shell.SignInAgain();
+            Shell.SelectNode(machines.PluralName + "/M-200");
+            Shell.Command("CustomEntity.CreateShortcut");
+            return machines;
+        }
+
         [Fact]
         public void SignOut_CustomObjectTreeIsEmptyAndSignInFillsItAgain()
         {
@@ -38,10 +48,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void SignInAgain_CustomObjectShortcutsShowAndANewOneShowsAtOnce()
         {
-            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
-            Shell.SignInAgain();
-            Shell.SelectNode(machines.PluralName + "/M-200");
-            Shell.Command("CustomEntity.CreateShortcut");
+            EntityClassRec machines = MachinesWithShortcutToM200();
             Shell.SignInAgain();
             Shell.Run(() => Assert.Equal(new[] { "M-200" }, ShortcutsOf(machines)));
             Shell.SelectNode(machines.PluralName + "/M-100");
@@ -52,10 +59,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void CustomObjectShortcut_ShowsItsClassWithItsRowCurrent()
         {
-            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100", "M-200");
-            Shell.SignInAgain();
-            Shell.SelectNode(machines.PluralName + "/M-200");
-            Shell.Command("CustomEntity.CreateShortcut");
+            EntityClassRec machines = MachinesWithShortcutToM200();
             Shell.Run(() =>
             {
                 ListBox shortcuts = Shell.All(Group(machines)).OfType<ListBox>().Single();

@@ -1,6 +1,7 @@
 // Stand-in for the host explorer shell: the main window's navigation pane (the plug-in's navigation bar), in-place rename of tree nodes, drag and drop, and going to an object's folder.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -44,10 +45,13 @@ namespace Connectivity.Explorer.Framework
             foreach (System.Reflection.MethodInfo init in PluginLoader.Plugins.Select(p => p.GetType().GetMethod(name, new[] { typeof(ExplorerNavBarControl) })).Where(m => m != null && m.IsStatic))
                 try { init.Invoke(null, new object[] { m_navBar }); }
                 catch (System.Reflection.TargetInvocationException ex) { System.Diagnostics.Trace.WriteLine(name + ": " + ex.InnerException?.Message); }
-            TreeView[] trees = m_navBar.Groups.Skip(first).SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree).ToArray();
+            TreeView[] trees = TreesOf(m_navBar.Groups.Skip(first)).ToArray();
             foreach (TreeView t in trees) t.AfterSelect += (s, e) => { if (t != m_tree) SelectInTree(e.Node?.Tag as IExplorerObject); };
             return trees;
         }
+
+        /// <summary>The object trees of the navigation groups.</summary>
+        private static IEnumerable<TreeView> TreesOf(IEnumerable<ExplorerNavBarControl.Group> groups) => groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree);
 
         /// <summary>Removes the custom-object groups; signed in, builds them again for the session.</summary>
         private void BuildSessionGroups(bool signedIn)

@@ -322,7 +322,7 @@ namespace Connectivity.Explorer.Framework
             if (changes == null || changes.IsEmpty) return;
             // An updated object that a tree shows (a custom object's node is the shell's own) renews its node's name, in every group's tree.
             foreach (ExplorerChangeList.UpdateContext u in changes.Updates)
-                foreach (TreeNode n in NavigationTrees(this).Append(m_tree).Distinct().SelectMany(t => NodesShowing(t.Nodes, u.Object)))
+                foreach (TreeNode n in TreesOf(m_navBar.Groups).Append(m_tree).Distinct().SelectMany(t => NodesShowing(t.Nodes, u.Object)))
                 {
                     n.Text = ((IExplorerTreenode)n.Tag).DisplayName ?? ((IExplorerTreenode)n.Tag).Name;
                     if (n == m_tree.SelectedNode) m_selectedPath = n.FullPath;
@@ -331,9 +331,6 @@ namespace Connectivity.Explorer.Framework
             if (changes.Additions.Count + changes.Removals.Count > 0 || changes.Updates.Cast<ExplorerChangeList.UpdateContext>().Any(u => u.Refresh && u.Object is IExplorerTreenode)) RefreshAll();
             else ShowLocation(m_tree.SelectedNode?.Tag as IExplorerObject);
         }
-
-        /// <summary>The shell's object trees under the control: each navigation group's (the window's tree among them).</summary>
-        private static IEnumerable<TreeView> NavigationTrees(Control c) => c.Controls.Cast<Control>().SelectMany(x => x is ExplorerTreeView v ? new[] { v.Tree } : NavigationTrees(x));
 
         /// <summary>The loaded tree nodes that show the object (a custom object's node stands for the plug-in's object of it).</summary>
         private static IEnumerable<TreeNode> NodesShowing(TreeNodeCollection nodes, IExplorerObject obj)
