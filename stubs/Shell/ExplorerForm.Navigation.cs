@@ -53,6 +53,24 @@ namespace Connectivity.Explorer.Framework
         /// <summary>The object trees of the navigation groups.</summary>
         private static IEnumerable<TreeView> TreesOf(IEnumerable<ExplorerNavBarControl.Group> groups) => groups.SelectMany(g => g.Panels).Select(p => p.Item2).OfType<ExplorerTreeView>().Select(t => t.Tree);
 
+        /// <summary>Builds the groups' other trees (a custom-object class's) again from their providers, the expanded nodes expanded again.</summary>
+        private void RenewGroupTrees()
+        {
+            foreach (TreeView t in TreesOf(m_navBar.Groups).Where(t => t != m_tree))
+            {
+                string[] expanded = ExpandedPaths(t.Nodes).ToArray();
+                ((ExplorerTreeView)t.Parent).RefreshControl();
+                Expand(t.Nodes, expanded);
+            }
+        }
+
+        private static IEnumerable<string> ExpandedPaths(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Where(n => n.IsExpanded).SelectMany(n => new[] { n.FullPath }.Concat(ExpandedPaths(n.Nodes)));
+
+        private static void Expand(TreeNodeCollection nodes, string[] paths)
+        {
+            foreach (TreeNode n in nodes.Cast<TreeNode>().Where(n => paths.Contains(n.FullPath))) { n.Expand(); Expand(n.Nodes, paths); }
+        }
+
         /// <summary>Removes the custom-object groups; signed in, builds them again for the session.</summary>
         private void BuildSessionGroups(bool signedIn)
         {

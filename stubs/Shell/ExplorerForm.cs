@@ -292,7 +292,7 @@ namespace Connectivity.Explorer.Framework
             }
         }
 
-        /// <summary>Rebuilds the tree from every registered object type's root node, keeping the selection path.</summary>
+        /// <summary>Rebuilds the tree from every registered object type's root node, keeping the selection path, and the navigation groups' other trees.</summary>
         public void RefreshAll()
         {
             // The path of the last selection (a cleared tree may still name its old, detached node).
@@ -308,6 +308,8 @@ namespace Connectivity.Explorer.Framework
                 if (root != null) m_tree.Nodes.Add(ExplorerTreeViewHelper.MakeNode(root));
             }
             m_tree.EndUpdate();
+            // The navigation groups' other trees fill a node once: they are built again too.
+            RenewGroupTrees();
             // Selecting a node shows its location (AfterSelect).
             // A location gone (a deleted folder): its nearest remaining parent.
             while (path != null && !SelectPath(path)) path = path.Contains(m_tree.PathSeparator) ? path.Substring(0, path.LastIndexOf(m_tree.PathSeparator)) : null;
