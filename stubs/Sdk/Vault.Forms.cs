@@ -440,7 +440,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
                         localPath = store.Download(version.Id, Path.GetDirectoryName(localPath), Path.GetFileName(localPath));
                         var written = new FileInfo(localPath);
                         written.LastWriteTime = version.CheckInDate == default(DateTime) ? version.CreateDate : version.CheckInDate;
-                        written.IsReadOnly = !checkout;
+                        written.IsReadOnly = true;
                         // The local copy is the version's bytes: remember that, so its identity compares equal to the version.
                         Vault.Internal.VaultLocalFileMetaDataUtils.WriteMetaData(
                             new Vault.Currency.FileSystem.VaultLocalFileMetaData(version.Checksum, version.ModDate, version.CreateDate, version.Checksum), new FilePathAbsolute(localPath));
