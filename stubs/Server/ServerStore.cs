@@ -486,13 +486,13 @@ namespace Stubs.Server
             f.FolderId = target; f.Deleted = false;
             RaiseChanged("File", masterId);
         }
-        /// <summary>Removes a file and all its versions for good, with the hidden files attached to it that were deleted with it (its view),
-        /// which the trash bin does not list.</summary>
-        public void PurgeFile(long masterId)
+        /// <summary>Removes a file and all its versions for good; withViews also the hidden files attached to it that were deleted with it (its view),
+        /// which Empty Trash Bin does not list (Delete Permanently gathers the view and purges it itself).</summary>
+        public void PurgeFile(long masterId, bool withViews = false)
         { lock (Sync)
         {
             var f = GetFile(masterId);
-            foreach (var hidden in f.Versions.SelectMany(v => ChildrenOf(v.Id, true)).Select(d => FileOfVersion(d.ChildVersionId)).Where(c => c.Deleted && c.Latest.Hidden).Distinct().ToList())
+            if (withViews) foreach (var hidden in f.Versions.SelectMany(v => ChildrenOf(v.Id, true)).Select(d => FileOfVersion(d.ChildVersionId)).Where(c => c.Deleted && c.Latest.Hidden).Distinct().ToList())
                 PurgeFile(hidden.MasterId);
             foreach (var v in f.Versions) { Versions.Remove(v.Id); Dependencies.RemoveAll(d => d.ParentVersionId == v.Id || d.ChildVersionId == v.Id); foreach (var l in Labels.Values) l.VersionIds.Remove(v.Id); }
             Files.Remove(masterId); Acls.Remove(masterId); RemoveLinksOf(masterId);

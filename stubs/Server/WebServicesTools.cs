@@ -38,11 +38,11 @@ namespace Autodesk.Connectivity.WebServices
         }
         public bool GetTrashBinEnabled() => !bool.TryParse(Store.GetSetting("TrashBinEnabled"), out var b) || b;
         public void SetTrashBinEnabled(bool enabled) => Store.SetSetting("TrashBinEnabled", enabled.ToString().ToLowerInvariant());
-        /// <summary>Deletes trashed files (by master id) of one folder for good.</summary>
+        /// <summary>Deletes trashed files (by master id) of one folder for good, with their trashed views.</summary>
         public void DeleteTrashedFilesFromFolder(long[] fileMasterIds, long folderId)
         {
             foreach (var id in fileMasterIds)
-                if (Store.Files.TryGetValue(id, out var f) && f.Deleted && f.FolderId == folderId) Store.PurgeFile(id);
+                if (Store.Files.TryGetValue(id, out var f) && f.Deleted && f.FolderId == folderId) Store.PurgeFile(id, true);
         }
     }
 
