@@ -467,7 +467,7 @@ namespace Connectivity.Explorer.Document
                 while (pending.Count > 0)
                 {
                     PluginOperationNode child = pending.Dequeue();
-                    foreach (FileVersion.Dependency dependency in GetParentDependenciesRequestWrapper(child.FileVersion, false, getLatest, File.Attributes.None, releasedBiased))
+                    foreach (FileVersion.Dependency dependency in GetParentDependenciesRequestWrapper(child.FileVersion, false, getLatest, File.Attributes.None, releasedBiased).OrderByDescending(parent => parent.Parent.VersionNumber))
                     {
                         FileVersion parentVersion = dependency.Parent;
                         bool isDocument = (int)parentVersion.FileClass == (int)Autodesk.Connectivity.WebServices.FileClassification.DesignDocument;
