@@ -298,7 +298,7 @@ namespace Connectivity.Explorer.Document
             Dictionary<File, PluginOperationNode> byFile = nodes.ToDictionary(node => node.FileVersion.File);
             foreach (PluginOperationNode node in nodes)
             {
-                foreach (FileVersion.Dependency dependency in GetParentDependenciesRequestWrapper(node.FileVersion, false, false, File.Attributes.None, false))
+                foreach (FileVersion.Dependency dependency in GetParentDependenciesRequestWrapper(node.FileVersion, false, false, File.Attributes.None, false).OrderByDescending(parent => parent.Parent.VersionNumber))
                 {
                     FileVersion parentVersion = dependency.Parent;
                     if (byFile.ContainsKey(parentVersion.File) || !IsSupportingDocumentationRequestWrapper(context, parentVersion))

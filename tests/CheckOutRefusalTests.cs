@@ -38,6 +38,8 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.GetCheckout");
             Assert.Contains("cherry.ipt: cherry.ipt is locked.", text);
             Assert.False(cherry.CheckedOut);
+            // The downloaded copy stays read-only: the file was not checked out.
+            Assert.True(new System.IO.FileInfo(Shell.LocalPath(folder, "cherry.ipt")).IsReadOnly);
         }
     }
 }

@@ -1,8 +1,11 @@
 using System.Collections;
+using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using DevExpress.XtraTreeList;
 using Stubs.Server;
 using Xunit;
 
@@ -166,6 +169,47 @@ namespace Connectivity.Explorer.Document.Tests
             var named = Connectivity.Explorer.Document.Resource.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, true).Cast<DictionaryEntry>()
                 .Where(e => e.Value is string text && role.IsMatch((string)e.Key) && Words((string)e.Key) == Words(text)).Select(e => (string)e.Key);
             Assert.Empty(named);
+        }
+
+        [Fact]
+        public void CheckIn_EachFileRowDrawsItsTickBox()
+        {
+            FolderRec folder = Shell.NewFolder("tickbox");
+            foreach (string name in new[] { "notes.txt", "plan.dwg" })
+            {
+                string local = Shell.LocalPath(folder, name);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                Shell.Store.CheckOut(Shell.NewFile(folder, name, name).MasterId, System.Environment.MachineName, local);
+            }
+            Shell.Select(Shell.PathOf(folder), "notes.txt", "plan.dwg");
+            int drawn = -1;
+            Shell.Answer("CheckInForm", f =>
+            {
+                TreeList tree = Shell.All(f).OfType<TreeList>().Single(t => t.Visible);
+                using (Bitmap shot = new Bitmap(tree.Width, tree.Height))
+                {
+                    tree.DrawToBitmap(shot, new Rectangle(Point.Empty, tree.Size));
+                    // The file rows whose tick box (the select image the user clicks) shows a dark frame or tick.
+                    drawn = (from x in Enumerable.Range(0, tree.Width) from y in Enumerable.Range(0, tree.Height)
+                             let hit = tree.CalcHitInfo(x, y)
+                             where hit.HitInfoType == HitInfoType.SelectImage && !hit.Node.HasChildren && shot.GetPixel(x, y).GetBrightness() < 0.3f
+                             select hit.Node).Distinct().Count();
+                }
+                Shell.Click(f, "m_cancelButton");
+            });
+            Shell.Command("Document.CheckIn");
+            Assert.Equal(2, drawn);
+        }
+
+        [Fact]
+        public void ViewTab_FilterListReadsAsLabels()
+        {
+            FolderRec folder = Shell.NewFolder("filters");
+            Shell.NewFile(folder, "notes.txt", "notes");
+            Shell.Select(Shell.PathOf(folder), "notes.txt");
+            string[] filters = null;
+            Shell.Run(() => filters = Shell.Find<ComboBox>(Shell.All(Shell.Form).OfType<FileViewTabControl>().Single(), "m_filterComboBox").Items.Cast<string>().ToArray());
+            Assert.Equal(new[] { "All files", "Primary file", "Attached files" }, filters);
         }
     }
 }

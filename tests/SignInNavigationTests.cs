@@ -68,5 +68,22 @@ namespace Connectivity.Explorer.Document.Tests
             });
             Shell.Run(() => Assert.Equal("M-200", (Shell.GridOf(Shell.Form.ViewControl).GetFocusedRow() as IExplorerObject)?.Name));
         }
+
+        [Fact]
+        public void CustomObjectTree_ShowsNewObjectsAndDropsDeletedOnes()
+        {
+            EntityClassRec machines = Shell.NewEntityClass("Machine", "M-100");
+            Shell.SignInAgain();
+            ClickInGroup(machines, "M-100");
+            string[] Objects() { string[] names = null; Shell.Run(() => names = TreeOf(machines).Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()); return names; }
+            Shell.SelectNode(machines.PluralName);
+            Shell.Answer("AddCustomEntityForm", f => { f.Controls.OfType<TextBox>().Single().Text = "M-300"; Shell.Accept(f); });
+            Shell.Command("CustomEntity.New");
+            Assert.Equal(new[] { "M-100", "M-300" }, Objects());
+            Shell.ClickRow("M-300");
+            Shell.AnswerMessage("Yes");
+            Shell.Command("CustomEntity.Delete");
+            Assert.Equal(new[] { "M-100" }, Objects());
+        }
     }
 }
