@@ -29,7 +29,7 @@ namespace Connectivity.Explorer.Document.Admin.Dialogs
 
         public ConfigureAutoEmptyTrashBinDialog()
         {
-            Text = GetText("configureAutoEmptyTrashBinTitle", "Recycle Bin");
+            Text = GetText("configureAutoEmptyTrashBinTitle", "Trash Bin");
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MinimizeBox = false;
             MaximizeBox = false;
@@ -40,7 +40,7 @@ namespace Connectivity.Explorer.Document.Admin.Dialogs
             m_storedDays = ReadDays();
 
             m_autoEmptyCheckBox = new CheckBox();
-            m_autoEmptyCheckBox.Text = GetText("configureAutoEmptyTrashBinCheck", "Empty the recycle bin automatically");
+            m_autoEmptyCheckBox.Text = GetText("configureAutoEmptyTrashBinCheck", "Empty the trash bin automatically");
             m_autoEmptyCheckBox.Location = new Point(12, 12);
             m_autoEmptyCheckBox.AutoSize = true;
             m_autoEmptyCheckBox.Checked = m_storedDays > 0;
