@@ -42,6 +42,9 @@ namespace Connectivity.Explorer.Document
             Controls.Add(m_browseButton);
             Height = m_textBox.PreferredHeight;
             m_errorProvider.BlinkStyle = ErrorBlinkStyle.NeverBlink;
+            // The error icon stands in the room left of the field, not over the browse button.
+            Padding = new Padding(20, 0, 0, 0);
+            m_errorProvider.SetIconAlignment(m_textBox, ErrorIconAlignment.MiddleLeft);
         }
 
         public string Directory
