@@ -297,6 +297,9 @@ namespace Connectivity.Explorer.Document
         private void OnMarkupAddedToVault(Connectivity.Services.Document.File markupFile)
         {
             m_nameLabel.Text = markupFile.Name;
+            ExplorerCommandContext ctx = new ExplorerCommandContext(false);
+            ctx.ChangeList.OnAddition(new FileExplorerObject(markupFile), null);
+            ExplorerApp.Instance.OnDataChange(ctx.ChangeList);
         }
 
         private void OnViewClick(object sender, EventArgs e)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Connectivity.Explorer.Document.Tests
 {
-    /// <summary>Pack and Go's view files and related documentation of the packed parts; the name the View tab offers for a markup.</summary>
+    /// <summary>Pack and Go's view files and related documentation of the packed parts; the name the View tab offers for a markup, and the folder's list showing the saved markup.</summary>
     public class PackViewTests
     {
         static ServerStore Store => Shell.Store;
@@ -52,6 +52,26 @@ namespace Connectivity.Explorer.Document.Tests
                 tools[1].PerformClick();
             });
             Assert.Equal(name, offered);
+        }
+
+        [Fact]
+        public void ViewTab_SavedMarkupShowsInTheFoldersList()
+        {
+            // The save dialog starts at the root folder: the markup goes beside its file there.
+            string name = "sheet" + Store.NewId();
+            Shell.NewFile(Store.Root, name + ".dwf", "drawing");
+            Shell.Select(Shell.PathOf(Store.Root), name + ".dwf");
+            Shell.Answer("SelectEntityDialog", d => { Shell.Field<TextBox>(d, "m_name").Text = name + "-mk"; Shell.Accept(d); });
+            Shell.Run(() =>
+            {
+                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
+                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                Control viewer = Shell.All(tab).OfType<Connectivity.EDMDwfWrapper.DwfWrapperControl>().Single();
+                ToolStripItemCollection tools = Shell.All(viewer).OfType<Label>().Single().ContextMenuStrip.Items;
+                tools[0].PerformClick();
+                tools[1].PerformClick();
+            });
+            Shell.SelectEntries(name + "-mk.dwf");
         }
 
         [Fact]
