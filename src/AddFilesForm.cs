@@ -30,7 +30,8 @@ namespace Connectivity.Explorer.Document
 
         /// <summary>
         /// One local file or folder to add, with its vault path and, once known, the vault folder
-        /// it goes into.
+        /// it goes into. It is also the base of the other dialogs' items (EnhancedHierarchyItem),
+        /// since the shared list view reads every model item as this type.
         /// </summary>
         public class AddFilesVaultHierarchyItem : VaultHierarchyItem
         {
@@ -57,9 +58,22 @@ namespace Connectivity.Explorer.Document
                 }
             }
 
+            /// <summary>
+            /// For another dialog's item, its own local path (EnhancedHierarchyItem.LocalPath).
+            /// </summary>
+            protected AddFilesVaultHierarchyItem(string virtualPath)
+                : base(virtualPath)
+            {
+                m_localPath = string.Empty;
+            }
+
             public string LocalPath
             {
-                get { return m_localPath; }
+                get
+                {
+                    EnhancedHierarchyItem ehi = this as EnhancedHierarchyItem;
+                    return ehi != null ? ehi.LocalPath : m_localPath;
+                }
             }
 
             /// <summary>

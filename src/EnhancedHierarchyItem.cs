@@ -26,7 +26,7 @@ namespace Connectivity.Explorer.Document
     /// node lives under. (This allows view, folder comparison, etc., which are by 
     /// FileVersion, to get to that FileVersion.)
     /// </summary>
-    public class EnhancedHierarchyItem : VaultHierarchyItem
+    public class EnhancedHierarchyItem : AddFilesForm.AddFilesVaultHierarchyItem
     {
         /// <summary>
         /// This is a Vault DataSet item, but we're saving an instance of it here

@@ -75,6 +75,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckOut_ListViewShowsTheFile()
+        {
+            FolderRec folder = Shell.NewFolder("checkoutlist");
+            Shell.NewFile(folder, "part.txt", "server copy");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            string row = null;
+            Shell.Answer("CheckOutForm", f =>
+            {
+                Shell.Click(f, "m_displayListButton");
+                var view = Shell.GridOf(f);
+                row = view.GetRowCellValue(0, "Name") + " | " + view.GetRowCellValue(0, "VirtualPath");
+                Shell.Click(f, "m_cancelButton");
+            });
+            Shell.Command("Document.CheckOut");
+            Assert.Equal("part.txt | " + Shell.PathOf(folder) + "/part.txt", row);
+        }
+
+        [Fact]
         public void CheckIn_LocalEditsBecomeNewVersionAndFileIsCheckedIn()
         {
             FolderRec folder = Shell.NewFolder("checkin");
