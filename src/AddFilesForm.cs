@@ -338,7 +338,8 @@ namespace Connectivity.Explorer.Document
 
             /// <summary>
             /// Checking a node checks its item and everything below it; a locked item keeps its
-            /// state and the node follows it.
+            /// state and the node follows it. Each folder above stays checked while any node below
+            /// it is, and the owner's file totals are counted again.
             /// </summary>
             private void OnAfterCheck(object sender, TreeViewEventArgs e)
             {
@@ -348,11 +349,22 @@ namespace Connectivity.Explorer.Document
                 try
                 {
                     SetChecked(e.Node, e.Node.Checked);
+                    for (TreeNode parent = e.Node.Parent; parent != null; parent = parent.Parent)
+                    {
+                        bool anyChecked = false;
+                        foreach (TreeNode child in parent.Nodes)
+                            anyChecked |= child.Checked;
+                        VaultHierarchyItem item = parent.Tag as VaultHierarchyItem;
+                        if (item != null)
+                            item.Checked = anyChecked;
+                        parent.Checked = item != null ? item.Checked : anyChecked;
+                    }
                 }
                 finally
                 {
                     m_updating = false;
                 }
+                m_owner.RecalculateFileTotals();
             }
 
             private static void SetChecked(TreeNode node, bool value)

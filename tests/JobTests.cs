@@ -93,6 +93,28 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckOut_UntickingTheFileInTheFolderViewUpdatesTheCountAndItsFolder()
+        {
+            FolderRec folder = Shell.NewFolder("checkouttick");
+            Shell.NewFile(folder, "part.txt", "server copy");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            string label = null;
+            bool folderTicked = true;
+            Shell.Answer("CheckOutForm", f =>
+            {
+                TreeNode file = Shell.All(f).OfType<TreeView>().Single().Nodes[0];
+                while (file.Text != "part.txt") file = file.Nodes[0];
+                file.Checked = false;
+                folderTicked = file.Parent.Checked;
+                label = Shell.TextOf(f);
+                Shell.Click(f, "m_cancelButton");
+            });
+            Shell.Command("Document.CheckOut");
+            Assert.Contains(string.Format(Resource.selectedFilesCountLabel, 0, 1), label);
+            Assert.False(folderTicked);
+        }
+
+        [Fact]
         public void CheckIn_LocalEditsBecomeNewVersionAndFileIsCheckedIn()
         {
             FolderRec folder = Shell.NewFolder("checkin");
