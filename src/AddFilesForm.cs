@@ -30,7 +30,8 @@ namespace Connectivity.Explorer.Document
 
         /// <summary>
         /// One local file or folder to add, with its vault path and, once known, the vault folder
-        /// it goes into.
+        /// it goes into. It is also the base of the other dialogs' items (EnhancedHierarchyItem),
+        /// since the shared list view reads every model item as this type.
         /// </summary>
         public class AddFilesVaultHierarchyItem : VaultHierarchyItem
         {
@@ -57,9 +58,22 @@ namespace Connectivity.Explorer.Document
                 }
             }
 
+            /// <summary>
+            /// For another dialog's item, its own local path (EnhancedHierarchyItem.LocalPath).
+            /// </summary>
+            protected AddFilesVaultHierarchyItem(string virtualPath)
+                : base(virtualPath)
+            {
+                m_localPath = string.Empty;
+            }
+
             public string LocalPath
             {
-                get { return m_localPath; }
+                get
+                {
+                    EnhancedHierarchyItem ehi = this as EnhancedHierarchyItem;
+                    return ehi != null ? ehi.LocalPath : m_localPath;
+                }
             }
 
             /// <summary>
@@ -324,7 +338,8 @@ namespace Connectivity.Explorer.Document
 
             /// <summary>
             /// Checking a node checks its item and everything below it; a locked item keeps its
-            /// state and the node follows it.
+            /// state and the node follows it. Each folder above stays checked while any node below
+            /// it is, and the owner's file totals are counted again.
             /// </summary>
             private void OnAfterCheck(object sender, TreeViewEventArgs e)
             {
@@ -334,11 +349,22 @@ namespace Connectivity.Explorer.Document
                 try
                 {
                     SetChecked(e.Node, e.Node.Checked);
+                    for (TreeNode parent = e.Node.Parent; parent != null; parent = parent.Parent)
+                    {
+                        bool anyChecked = false;
+                        foreach (TreeNode child in parent.Nodes)
+                            anyChecked |= child.Checked;
+                        VaultHierarchyItem item = parent.Tag as VaultHierarchyItem;
+                        if (item != null)
+                            item.Checked = anyChecked;
+                        parent.Checked = item != null ? item.Checked : anyChecked;
+                    }
                 }
                 finally
                 {
                     m_updating = false;
                 }
+                m_owner.RecalculateFileTotals();
             }
 
             private static void SetChecked(TreeNode node, bool value)
