@@ -147,6 +147,23 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RenameFolder_RootIsNotOfferedOnTheTreesMenu()
+        {
+            Shell.SelectFolder("$");
+            Shell.Run(() =>
+            {
+                TreeView tree = Shell.Field<TreeView>(Shell.Form, "m_tree");
+                // Right-click on the root's node, as a user opens its menu.
+                typeof(TreeView).GetMethod("OnNodeMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.SelectedNode, MouseButtons.Right, 1, 5, 5) });
+                ContextMenuStrip menu = ((System.Collections.Generic.List<System.WeakReference>)typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+                    .Select(w => w.Target).OfType<ContextMenuStrip>().Last(m => m.Visible);
+                menu.Close();
+                Assert.False(menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Rename Folder...").Enabled, "The root can be renamed");
+            });
+        }
+
+        [Fact]
         public void Labels_NewLabelHoldsLatestVersionsUnderRoot()
         {
             FolderRec folder = Shell.NewFolder("label");

@@ -254,7 +254,8 @@ namespace Connectivity.Explorer.Framework
             ExplorerContextMenu menu = Connectivity.Common.CommonApp.Instance.ContextManager.GetDefaultConfiguration<ExplorerContextMenu>(first.GetType()).FirstOrDefault();
             if (menu == null) return;
             ExplorerCommandContext ctx = CreateContext();
-            ctx.CurrentSelectionSet = selection;
+            // The tree's menu hands the navigation selection itself, so commands see that the tree has the focus.
+            ctx.CurrentSelectionSet = owner == m_tree ? ctx.NavSelectionSet : selection;
             menu.BuildMenu(ctx).Show(owner, location);
         }
 
