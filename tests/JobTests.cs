@@ -137,6 +137,18 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DeleteFile_ReturnInTheConfirmationDeletes()
+        {
+            FolderRec folder = Shell.NewFolder("deletekey");
+            FileRec doomed = Shell.NewFile(folder, "old.txt", "x");
+            Shell.Select(Shell.PathOf(folder), "old.txt");
+            // Return presses the default button, Escape the cancel one.
+            Shell.Answer("DeleteConfirmForm", f => { Assert.Equal(DialogResult.Cancel, f.CancelButton.DialogResult); Shell.Accept(f); });
+            Shell.Command("Delete");
+            Assert.True(doomed.Deleted);
+        }
+
+        [Fact]
         public void RenameFolder_FolderGetsNewName()
         {
             FolderRec folder = Shell.NewFolder("rename");

@@ -437,8 +437,10 @@ namespace Connectivity.Explorer.Framework
             Label info = new Label { Dock = DockStyle.Top, Height = 36, Text = usesTrashBin ? "Move the selected items to the trash bin?" : "Permanently delete the selected items?" };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
             // The plug-in deletes on OK (DeleteUtil): Yes answers OK.
-            buttons.Controls.Add(new Button { Text = "No", DialogResult = DialogResult.Cancel });
-            buttons.Controls.Add(new Button { Text = "Yes", DialogResult = DialogResult.OK });
+            Button yes = new Button { Text = "Yes", DialogResult = DialogResult.OK }, no = new Button { Text = "No", DialogResult = DialogResult.Cancel };
+            buttons.Controls.AddRange(new Control[] { no, yes });
+            // Return answers Yes, Escape No.
+            AcceptButton = yes; CancelButton = no;
             Controls.AddRange(new Control[] { list, info, buttons });
         }
     }
