@@ -139,5 +139,26 @@ namespace Connectivity.Explorer.Document.Tests
             });
             Assert.Equal(file.MasterId, Assert.Single(Store.LinksFrom(valve.Id)).ToId);
         }
+
+        [Fact]
+        public void Grid_RightClickOnACustomObjectRowOpensNoEmptyMenu()
+        {
+            EntityClassRec fans = Shell.NewEntityClass("Fan", "F-1");
+            Shell.SignInAgain();
+            Shell.SelectNode(fans.PluralName);
+            Shell.ClickRow("F-1");
+            Shell.Run(() =>
+            {
+                DataGridView grid = (DataGridView)Shell.GridOf(Shell.Form.ViewControl).GridControl;
+                System.Drawing.Rectangle row = grid.GetRowDisplayRectangle(grid.CurrentRow.Index, false);
+                typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, row.X + 5, row.Y + 3, 0) });
+                var open = ((System.Collections.Generic.List<System.WeakReference>)typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+                    .Select(w => w.Target).OfType<ContextMenuStrip>().Where(m => m.Visible).ToList();
+                open.ForEach(m => m.Close());
+                // The plug-in gives custom objects no context menu: none opens.
+                Assert.Empty(open);
+            });
+        }
     }
 }

@@ -397,7 +397,9 @@ namespace Connectivity.Explorer.Framework
                 if (menu == null) return;
                 ExplorerCommandContext ctx = ExplorerApp.Application?.ExplorerForm?.CreateContext() ?? new ExplorerCommandContext();
                 ctx.CurrentSelectionSet = new ExplorerSelectionContainer(GetSelectedObjects());
-                menu.BuildMenu(ctx).Show(GridControl, e.Location);
+                // A menu without items opens nowhere (custom objects' rows have no menu).
+                ContextMenuStrip strip = menu.BuildMenu(ctx);
+                if (strip.Items.Count > 0) strip.Show(GridControl, e.Location);
             };
         }
 
