@@ -546,6 +546,9 @@ namespace Connectivity.Explorer.Framework
 
         /// <summary>The conditions the server evaluates (a list of search conditions; also usable as an ArrayList).</summary>
         public ServerConditionList GetServerConditions() => new ServerConditionList(Conditions.OfType<ReqCurrency.SearchCondition>());
+
+        /// <summary>Its conditions, as the list's Details column shows a saved search.</summary>
+        public override string ToString() => string.Join("; ", Conditions);
     }
 
     /// <summary>Search conditions for the server; converts to an ArrayList for callers that take one.</summary>
