@@ -177,6 +177,18 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DeleteFile_ReturnInTheConfirmationDeletes()
+        {
+            FolderRec folder = Shell.NewFolder("deletekey");
+            FileRec doomed = Shell.NewFile(folder, "old.txt", "x");
+            Shell.Select(Shell.PathOf(folder), "old.txt");
+            // Return presses the default button, Escape the cancel one.
+            Shell.Answer("DeleteConfirmForm", f => { Assert.Equal(DialogResult.Cancel, f.CancelButton.DialogResult); Shell.Accept(f); });
+            Shell.Command("Delete");
+            Assert.True(doomed.Deleted);
+        }
+
+        [Fact]
         public void RenameFolder_FolderGetsNewName()
         {
             FolderRec folder = Shell.NewFolder("rename");
@@ -184,6 +196,23 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("SimpleFolderRenameForm", f => { Shell.Enter(f, "m_NewNameTextBox", "Renamed-" + folder.Id); Shell.Click(f, "m_Ok"); });
             Shell.Command("Document.SimpleRenameFolder");
             Assert.Equal("Renamed-" + folder.Id, Store.GetFolder(folder.Id).Name);
+        }
+
+        [Fact]
+        public void RenameFolder_RootIsNotOfferedOnTheTreesMenu()
+        {
+            Shell.SelectFolder("$");
+            Shell.Run(() =>
+            {
+                TreeView tree = Shell.Field<TreeView>(Shell.Form, "m_tree");
+                // Right-click on the root's node, as a user opens its menu.
+                typeof(TreeView).GetMethod("OnNodeMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.SelectedNode, MouseButtons.Right, 1, 5, 5) });
+                ContextMenuStrip menu = ((System.Collections.Generic.List<System.WeakReference>)typeof(ToolStripManager).GetField("toolstrips", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))
+                    .Select(w => w.Target).OfType<ContextMenuStrip>().Last(m => m.Visible);
+                menu.Close();
+                Assert.False(menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Rename Folder...").Enabled, "The root can be renamed");
+            });
         }
 
         [Fact]
