@@ -115,6 +115,32 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Contains(Store.GetAcl(sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
         }
 
+        [Fact]
+        public void FolderProperties_OverrideIsPropagatedToSubFolders()
+        {
+            FolderRec folder = Shell.NewFolder("aclover");
+            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            Shell.SelectFolder(Shell.PathOf(folder));
+            System.Exception error = null;
+            Shell.Answer("FolderPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
+                    tabs.SelectedIndex = 1;
+                    Shell.All(tabs.SelectedTab).OfType<CheckBox>().Single().Checked = true;
+                    Shell.ToolButton(tabs.SelectedTab, b => b.Name == "m_addButton").PerformClick();
+                    Shell.Click(f, "OK");
+                }
+                catch (System.Exception ex) { error = ex; f.Close(); }
+            })));
+            Shell.AnswerAddUsersWithCurrentUser();
+            Shell.Answer("PropagateForm", f => { Shell.Click(f, "m_replaceButton"); Shell.Click(f, "m_OK"); });
+            Shell.Command("Document.Properties");
+            Assert.Null(error);
+            Assert.Contains(Store.GetAcl(-sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
+        }
+
         /// <summary>An add-in's editor, registered beside the plug-in's own.</summary>
         class OtherEditor : IEditExtensionHandler
         {

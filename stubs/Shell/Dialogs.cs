@@ -538,7 +538,8 @@ namespace Connectivity.Explorer.Framework
         {
             if (m_pages.Any(p => Call(p, "ValidateToDismiss") is false)) return false;
             object security = Model.GetType().GetProperty("EntitySecurityProperties")?.GetValue(Model);
-            m_permissionChanged = security?.GetType().GetProperty("Modified")?.GetValue(security) is true;
+            // Override edits stay in the cached override list until the tabs commit.
+            m_permissionChanged = new[] { "Modified", "CachedOverrideAclModified" }.Any(m => security?.GetType().GetProperty(m)?.GetValue(security) is true);
             if (m_permissionChanged && Model.GetType().GetProperty("InitFolderNumberOfChildren")?.GetValue(Model) is int n && n > 0)
                 using (Form propagate = (Form)Activator.CreateInstance(Model.GetType().Assembly.GetType("Connectivity.Explorer.Document.PropagateForm", true)))
                 {
