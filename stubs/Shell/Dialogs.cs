@@ -465,7 +465,10 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Shows an object's properties (name/value pairs) from a property holder.</summary>
     public class PropertiesFormBase : Form
     {
-        protected readonly PropertyGrid Grid = new PropertyGrid { Dock = DockStyle.Fill, HelpVisible = false, ToolbarVisible = false };
+        protected readonly ListView Grid = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HeaderStyle = ColumnHeaderStyle.Nonclickable, Name = "m_generalList" };
+
+        /// <summary>The rows a folder's properties offer: label, then the property holder's member.</summary>
+        private static readonly string[][] Rows = { new[] { "Name", "InitFolderName" }, new[] { "Location", "InitFolderLocation" }, new[] { "Working folder", "CurrentWorkingFolder" }, new[] { "Sub-folders", "InitFolderNumberOfChildren" } };
 
         public PropertiesFormBase(object model, string title)
         {
@@ -473,17 +476,20 @@ namespace Connectivity.Explorer.Framework
             Text = title;
             Size = new Size(560, 520);
             StartPosition = FormStartPosition.CenterParent;
-            Grid.SelectedObject = model;
+            Grid.Columns.Add("Property", 160);
+            Grid.Columns.Add("Value", 360);
+            foreach (string[] row in Rows)
+                if (model.GetType().GetProperty(row[1]) is System.Reflection.PropertyInfo p) Grid.Items.Add(new ListViewItem(new[] { row[0], Convert.ToString(p.GetValue(model)) }));
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
-            buttons.Controls.Add(new Button { Text = "Cancel", DialogResult = DialogResult.Cancel });
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            buttons.Controls.Add(cancel);
             buttons.Controls.Add(new Button { Text = "OK", DialogResult = DialogResult.OK });
+            CancelButton = cancel;
             Controls.Add(Grid);
             Controls.Add(buttons);
-            Grid.PropertyValueChanged += (s, e) => Changed = true;
         }
 
         public object Model { get; }
-        public bool Changed { get; private set; }
     }
 
     /// <summary>A file's properties and the plug-in's tabs that take them (general, security), committed as the folder's are.</summary>
@@ -509,7 +515,7 @@ namespace Connectivity.Explorer.Framework
             m_pages = pages.Select(p => p.Item2).ToList();
             TabControl tabs = new TabControl { Dock = DockStyle.Fill, Name = "m_tabs" };
             Controls.Remove(Grid);
-            // The properties' own grid, unless the plug-in gives its own general tab (a file's).
+            // The properties' own list, unless the plug-in gives its own general tab (a file's).
             if (!pages.Any(p => p.Item1 == "General")) { tabs.TabPages.Add(new TabPage("General")); tabs.TabPages[0].Controls.Add(Grid); }
             foreach (Tuple<string, Control> p in pages)
             {
