@@ -79,9 +79,16 @@ namespace Connectivity.Explorer.Document
             Dictionary<string, object> values = definitions == null ? null : SafeRead(() => m_viewModel.GetProperties(definitions));
             if (definitions == null || values == null)
                 return;
-            // Values come keyed by their property; each shows under its property's display name.
+            // Values come keyed by their property (the check-in date, then the status); the check-in date shows
+            // under its label, the status under its display name as its description.
             foreach (KeyValuePair<string, object> value in values)
-                AddRow(definitions.Find(d => d != null && d.Moniker == value.Key)?.DisplayName ?? value.Key, value.Value == null ? string.Empty : value.Value.ToString());
+            {
+                int index = definitions.FindIndex(d => d != null && d.Moniker == value.Key);
+                if (index == 1)
+                    AddRow(definitions[1].DisplayName, m_viewModel.GetFileVaultStatusDescription());
+                else
+                    AddRow(index == 0 ? Utilities.ResourceUtil.GetString("generalTabCheckInDate") : value.Key, value.Value == null ? string.Empty : value.Value.ToString());
+            }
         }
 
         private void AddRow(string name, string value)

@@ -12,7 +12,7 @@ namespace Connectivity.Explorer.Document.Tests
         static string Rows(Control list) => string.Join(" | ", ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + "=" + i.SubItems[1].Text));
 
         [Fact]
-        public void FileProperties_PanelAndGeneralTabShowServerCheckInDate()
+        public void FileProperties_PanelAndGeneralTabShowServerCheckInDateAndStatus()
         {
             FolderRec folder = Shell.NewFolder("props");
             FileRec file = Shell.NewFile(folder, "bracket.ipt", "x");
@@ -27,7 +27,8 @@ namespace Connectivity.Explorer.Document.Tests
                 f.Close();
             })));
             Shell.Command("Document.Properties");
-            Shell.Run(() => Assert.Contains("CheckInDate=" + checkIn, general));
+            Shell.Run(() => Assert.Contains(Utilities.ResourceUtil.GetString("generalTabCheckInDate") + "=" + checkIn, general));
+            Assert.Contains(Utilities.ResourceUtil.GetString("propertyVaultStatusName") + "=" + Utilities.ResourceUtil.GetString("fileStatusNotCheckedOutMissing"), general);
         }
 
         static ServerStore Store => Shell.Store;
