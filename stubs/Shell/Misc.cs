@@ -324,7 +324,7 @@ namespace Connectivity.Explorer.Framework
                 using (Form results = new Form { Text = (string)modelType.GetProperty("ResultsCaption").GetValue(model), Size = new Size(760, 420), StartPosition = FormStartPosition.CenterParent })
                 {
                     Button close = new Button { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
-                    results.Controls.Add(new DataGridView { Dock = DockStyle.Fill, Name = "m_resultsGrid", ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false, DataSource = Results() });
+                    results.Controls.Add(ShowResults(new DataGridView { Dock = DockStyle.Fill, Name = "m_resultsGrid", ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false }, Results()));
                     results.Controls.Add(close);
                     results.CancelButton = close;
                     results.ShowDialog();
@@ -378,16 +378,29 @@ namespace Connectivity.Explorer.Framework
                 {
                     if (!grid.EndEdit()) return;
                     Call("SaveChanges", new object[] { null });
-                    grid.Columns.Clear();
                     grid.Name = "m_resultsGrid";
                     grid.ReadOnly = true;
-                    grid.DataSource = Results();
+                    ShowResults(grid, Results());
                     ok.Visible = false;
                     cancel.Text = "Close";
                     cancel.DialogResult = DialogResult.OK;
                 };
                 if (form.ShowDialog() == DialogResult.Cancel) Call("RevertChanges");
             }
+        }
+
+        /// <summary>The grid lists the results under the plug-in's result headers, the reason filling the rest of its width.</summary>
+        private static DataGridView ShowResults(DataGridView grid, List<object> results)
+        {
+            string[][] columns = { new[] { "EntityName", "1_FileName" }, new[] { "PropertyName", "2_Property" }, new[] { "Success", "3_Success" }, new[] { "OldValue", "4_Original" }, new[] { "NewValue", "5_New" }, new[] { "Message", "6_Reason" } };
+            grid.AutoGenerateColumns = false;
+            grid.Columns.Clear();
+            foreach (string[] c in columns)
+                grid.Columns.Add(new DataGridViewColumn(c[0] == "Success" ? new DataGridViewCheckBoxCell() : (DataGridViewCell)new DataGridViewTextBoxCell())
+                { Name = c[0], DataPropertyName = c[0], HeaderText = (string)RegisterUtil.PluginType("Resource").GetProperty("propertyEditResultGridColumn" + c[1]).GetValue(null) });
+            grid.Columns["Message"].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            grid.DataSource = results;
+            return grid;
         }
     }
 
