@@ -136,5 +136,26 @@ namespace Connectivity.Explorer.Document.Tests
             // Withdrawn again, so later sign-ins in other tests are not asked to take the server's values.
             finally { foreach (var i in client.GetLocalItems()) Store.SetSetting("DC." + client.GroupId + "." + i.Key, null); }
         }
+
+        [Fact]
+        public void AdminBreakLinks_OneClickOnTheCheckBoxTogglesIt()
+        {
+            object before = null, after = null;
+            Shell.Answer("CommandsDialog", d =>
+            {
+                DevExpress.XtraGrid.GridControl grid = Shell.All(d).OfType<DevExpress.XtraGrid.GridControl>().Single();
+                var view = (DevExpress.XtraGrid.Views.Base.ColumnView)grid.MainView;
+                before = view.GetRowCellValue(0, "BreakLinks");
+                // The user clicks the first row's Breaks links box: the window gets a press and a release there.
+                var cell = grid.GetCellDisplayRectangle(grid.Columns.Cast<DataGridViewColumn>().Single(c => (c.Tag as DevExpress.XtraGrid.Columns.GridColumn)?.FieldName == "BreakLinks").Index, 0, false);
+                MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+                foreach (int msg in new[] { 0x201, 0x202 })
+                    wndProc.Invoke(grid, new object[] { Message.Create(grid.Handle, msg, (System.IntPtr)(msg == 0x201 ? 1 : 0), (System.IntPtr)((cell.Y + cell.Height / 2) << 16 | (cell.X + cell.Width / 2))) });
+                after = view.GetRowCellValue(0, "BreakLinks");
+                Shell.Click(d, "Cancel");
+            });
+            OnAdminControl("VisualizationManagementControl", (f, c) => Shell.Click(c, "m_commandsButton"));
+            Assert.Equal(!(bool)before, after);
+        }
     }
 }

@@ -264,7 +264,15 @@ namespace DevExpress.XtraEditors.Container
         protected override void OnDoubleClick(EventArgs e) => base.OnDoubleClick(MouseArgs(e));
         protected override void OnMouseDown(MouseEventArgs e) => base.OnMouseDown(MouseArgs(e));
         protected override void OnMouseUp(MouseEventArgs e) => base.OnMouseUp(MouseArgs(e));
-        protected override void OnMouseClick(MouseEventArgs e) => base.OnMouseClick(MouseArgs(e));
+        /// <summary>A plain left click on an editable check cell goes to its editor (OnCellMouseClick toggles it), not to MouseClick handlers.</summary>
+        protected override void OnMouseClick(MouseEventArgs e)
+        {
+            var h = HitTest(e.X, e.Y);
+            var r = GetCellBounds(h.RowIndex, h.ColumnIndex);
+            if (e.Button == MouseButtons.Left && ModifierKeys == Keys.None && h.RowIndex >= 0 && h.ColumnIndex >= 0 && IsCheckCell(h.RowIndex, h.ColumnIndex) && CanEdit(h.RowIndex, h.ColumnIndex))
+                OnCellMouseClick(new DataGridViewCellMouseEventArgs(h.ColumnIndex, h.RowIndex, e.X - r.X, e.Y - r.Y, e));
+            else base.OnMouseClick(MouseArgs(e));
+        }
         protected override void OnMouseDoubleClick(MouseEventArgs e) => base.OnMouseDoubleClick(MouseArgs(e));
 
         /// <summary>Fills a cell's background (selection colour when selected) and draws its border.</summary>
