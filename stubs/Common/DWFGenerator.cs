@@ -109,7 +109,7 @@ namespace DWFGenerator.DWFLibrary.Utils
         public List<PublishOptionProperty> OptionList =>
             Properties().Select(p =>
             {
-                var prop = new PublishOptionProperty { Name = p.Name, PropertyName = p.GetSetMethod().Name, DataType = p.PropertyType, Value = p.GetValue(this) };
+                var prop = new PublishOptionProperty { Name = p.GetCustomAttribute<DisplayNameAttribute>()?.DisplayName ?? p.Name, PropertyName = p.GetSetMethod().Name, DataType = p.PropertyType, Value = p.GetValue(this) };
                 if (p.PropertyType.IsEnum) foreach (object v in Enum.GetValues(p.PropertyType)) prop.NameToValueMap[v.ToString()] = v;
                 return prop;
             }).ToList();
@@ -126,33 +126,33 @@ namespace DWFGenerator.DWFLibrary.Utils
     public class DrawingCommonOption : PublishOption
     {
         public DrawingCommonOption() : base("DwfOptions.AutoCAD.Common", "Drawings") { }
-        public SheetSelection Sheets { get; set; } = SheetSelection.AllSheets;
-        public bool OverrideSheetColor { get; set; }
-        public Color SheetColor { get; set; } = Color.White;
-        public bool IncludeLayerInformation { get; set; } = true;
-        public string LogFilePath { get; set; } = string.Empty;
+        [DisplayName("Sheets to publish")] public SheetSelection Sheets { get; set; } = SheetSelection.AllSheets;
+        [DisplayName("Override sheet color")] public bool OverrideSheetColor { get; set; }
+        [DisplayName("Sheet color")] public Color SheetColor { get; set; } = Color.White;
+        [DisplayName("Include layer information")] public bool IncludeLayerInformation { get; set; } = true;
+        [DisplayName("Log file path")] public string LogFilePath { get; set; } = string.Empty;
     }
 
     public class DrawingVariantOption : PublishOption
     {
         public DrawingVariantOption(string id, string name) : base(id, name) { }
-        public bool IncludeBlockProperties { get; set; } = true;
-        public Resolution RasterResolution { get; set; } = Resolution.Medium;
+        [DisplayName("Include block properties")] public bool IncludeBlockProperties { get; set; } = true;
+        [DisplayName("Raster resolution")] public Resolution RasterResolution { get; set; } = Resolution.Medium;
     }
 
     public class DesignModelOption : PublishOption
     {
         public DesignModelOption() : base("DwfOptions.DesignModel", "3D designs") { }
-        public bool PublishAllSheets { get; set; } = true;
-        public bool Enable3DPublishing { get; set; } = true;
-        public int MaxDrawingSize { get; set; } = 100;
+        [DisplayName("Publish all sheets")] public bool PublishAllSheets { get; set; } = true;
+        [DisplayName("Enable 3D publishing")] public bool Enable3DPublishing { get; set; } = true;
+        [DisplayName("Maximum drawing size")] public int MaxDrawingSize { get; set; } = 100;
     }
 
     public class Revit2012Option : PublishOption
     {
         public Revit2012Option() : base("DwfOptions.Revit.R2012", "Building models") { }
-        public bool PublishViews { get; set; } = true;
-        public bool PublishSheets { get; set; } = true;
+        [DisplayName("Publish views")] public bool PublishViews { get; set; } = true;
+        [DisplayName("Publish sheets")] public bool PublishSheets { get; set; } = true;
     }
 
     /// <summary>The publish options in use: read from and written to an XML text.</summary>
