@@ -162,6 +162,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RenameFolder_PartUsedFromOutsideIsListedWithItsReason()
+        {
+            FolderRec folder = Content("renused", "{0}/a.iam uses {0}/parts/b.ipt", "a.iam");
+            FolderRec parts = Store.AddFolder(folder.Id, "parts", false);
+            Shell.NewFile(parts, "b.ipt", "b");
+            Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "renused" + folder.Id + ".txt"));
+            Shell.SelectFolder(Shell.PathOf(parts));
+            string[] row = null;
+            Shell.Answer("SimpleFolderRenameForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.Enter(f, "m_NewNameTextBox", "renamed"); Shell.Click(f, "m_Ok"); Shell.Click(f, "m_Cancel"); })));
+            Shell.Answer("RestrictionsDialog", f => { row = Shell.All(f).OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "No"); });
+            Shell.Command("Document.SimpleRenameFolder");
+            Assert.Equal("parts", parts.Name);
+            Assert.Equal(new[] { "b.ipt", "A file outside the folder uses a file in it: a.iam." }, row);
+        }
+
+        [Fact]
         public void RestoreFolder_BesideALiveFolderOfTheSameNameIsRefusedAndTheOtherReturns()
         {
             FolderRec folder = Shell.NewFolder("restoretwin");

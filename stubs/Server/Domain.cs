@@ -125,10 +125,11 @@ namespace Connectivity.Services.Document
         {
             public enum Reason
             {
-                None, CheckedOut, Dependency, HasDependencies, IsCheckedOut, FILE_ATTACHED_TO_CHANGEORDER, FILE_ATTACHED_TO_FORUM_MESSAGE,
+                None, FILE_ATTACHED_TO_CHANGEORDER, FILE_ATTACHED_TO_FORUM_MESSAGE,
                 FILE_CHECKED_OUT, FILE_HAS_DEPENDENTS, FILE_IS_ATTACHED, FILE_IS_LABELED, FILE_IS_LINKED, FILE_IS_RELEASED,
                 FILE_LINK_REFERENCES_EXIST_IN_FOLDER_SUBTREE, FILE_LINK_REFERENCES_SHALLOW_DELETE_RESTRICTION,
-                FOLDER_LINK_REFERENCES_EXIST_IN_FOLDER_SUBTREE, FOLDER_LINK_REFERENCES_SHALLOW_DELETE_RESTRICTION
+                FOLDER_LINK_REFERENCES_EXIST_IN_FOLDER_SUBTREE, FOLDER_LINK_REFERENCES_SHALLOW_DELETE_RESTRICTION,
+                CheckedOut = FILE_CHECKED_OUT, IsCheckedOut = FILE_CHECKED_OUT, Dependency = FILE_HAS_DEPENDENTS, HasDependencies = FILE_HAS_DEPENDENTS
             }
             public DeleteRestriction(Reason code, string file, string info, bool canOverride) { Code = code; File = file; Info = info; CanOverride = canOverride; }
             public Reason Code { get; }
