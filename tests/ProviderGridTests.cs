@@ -52,5 +52,23 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Null(view.ActiveEditor);
             });
         }
+
+        [Fact]
+        public void TrashBin_ShowsTheFolderEachItemWasDeletedFrom()
+        {
+            FolderRec folder = Shell.NewFolder("trashgrid");
+            FileRec file = Shell.NewFile(folder, "gone-" + folder.Id + ".txt", "x");
+            FolderRec sub = Shell.Store.AddFolder(folder.Id, "sub-" + folder.Id, false);
+            Shell.Store.DeleteFile(file.MasterId);
+            Shell.Store.DeleteFolder(sub.Id);
+            Shell.SelectNode("Trash Bin");
+            Shell.Run(() =>
+            {
+                DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.GridOf(Shell.Form.ViewControl);
+                string PathOf(string name) => view.GetRowCellDisplayText(Enumerable.Range(0, view.RowCount).Single(h => view.GetRowCellDisplayText(h, "Name") == name), "FolderPath");
+                Assert.Equal(Shell.PathOf(folder), PathOf(file.Name));
+                Assert.Equal(Shell.PathOf(folder), PathOf(sub.Name));
+            });
+        }
     }
 }

@@ -333,8 +333,8 @@ namespace Connectivity.Explorer.Framework
                 List<string> keys = state.Columns.OfType<GridState.GridColumnData>().Select(c => c.PropertyKey).ToList();
                 if (keys.Count == 0) keys = state.DefaultColumns.Where(c => c != null).Select(c => c.PropertyKey).ToList();
                 if (keys.Count == 0) keys = defs.Keys.ToList();
-                // Columns the provider can fill: its definitions, the members of its object type and, for files, the shell's file fields.
-                bool files = typeof(Connectivity.Services.Document.File).IsAssignableFrom(Provider.ObjectType ?? typeof(object));
+                // Columns the provider can fill: its definitions, the members of its object type and, for files (or a provider over a file provider), the shell's file fields.
+                bool files = new[] { Provider }.Concat((Provider as MultiPropertyProvider)?.Providers ?? new List<PropertyProvider>()).Any(p => typeof(Connectivity.Services.Document.File).IsAssignableFrom(p.ObjectType ?? typeof(object)));
                 keys = keys.Where(k => k != null && (defs.ContainsKey(k) || Provider.ObjectType?.GetProperty(k) != null || files && s_fileFields.ContainsKey(k))).Distinct().ToList();
                 if (!(m_providerColumns = keys.Count > 0)) return;
                 m_columnDefs = keys.Where(defs.ContainsKey).ToDictionary(k => k, k => defs[k]);
@@ -859,6 +859,10 @@ namespace Connectivity.Explorer.Framework
         {
             PropertyRetrievalValues all = new PropertyRetrievalValues();
             foreach (PropertyProvider p in Providers) try { all.Merge(p.GetPropertyValues(args)); } catch (Exception) { }
+            // The shell's folder path of each file (its folder) and folder (its parent), kept with the row's values for owners that show other rows in their stead.
+            foreach (IExplorerObject o in args.RetrievalObjects)
+                if (o is Connectivity.Services.Document.File f) all.SetValue(o, "FolderPath", f.FilePath?.Folder?.FullName);
+                else if (o is Connectivity.Services.Document.Folder d) all.SetValue(o, "FolderPath", d.GetParentFolder()?.FullName);
             return all;
         }
 
