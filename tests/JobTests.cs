@@ -123,6 +123,22 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void UndoCheckOut_ReplacedLocalCopyIsReadOnlyAgain()
+        {
+            FolderRec folder = Shell.NewFolder("undoreplace");
+            FileRec file = Shell.NewFile(folder, "part.txt", "kept");
+            string local = Shell.LocalPath(folder, "part.txt");
+            Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, "edited");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            Shell.Answer("UndoCheckOutForm", f => { Shell.Field<DevExpress.XtraEditors.CheckEdit>(f, "m_replaceLocalCopyCheckBox").Checked = true; Shell.Click(f, "m_okButton"); });
+            Shell.Command("Document.UndoCheckOut");
+            Assert.Equal("kept", File.ReadAllText(local));
+            Assert.True(new FileInfo(local).IsReadOnly);
+        }
+
+        [Fact]
         public void DeleteFile_ConfirmedFileGoesToTrashBin()
         {
             FolderRec folder = Shell.NewFolder("delete");

@@ -200,7 +200,7 @@ namespace Connectivity.Services.Document
         public FileVersion UndoCheckout(File file, string downloadToPath)
         {
             var f = Store.UndoCheckOut(file.MasterId);
-            if (!string.IsNullOrEmpty(downloadToPath)) Store.DownloadTo(f.Latest.Id, downloadToPath);
+            if (!string.IsNullOrEmpty(downloadToPath)) new System.IO.FileInfo(Store.DownloadTo(f.Latest.Id, downloadToPath)).IsReadOnly = true;
             return Wrap.Version(f.Latest);
         }
         public void MoveFile(File file, Folder sourceFolder, Folder destinationFolder) => Store.MoveFile(file.MasterId, destinationFolder.Id);
