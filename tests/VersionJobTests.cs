@@ -70,6 +70,31 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void Purge_RestrictedVersionNamesItsFileAndTheFilesThatUseIt()
+        {
+            FolderRec folder = Shell.NewFolder("purgeused");
+            FileRec part = ThreeVersions(folder, "part.txt");
+            Store.AddDependency(Shell.NewFile(folder, "top.txt", "top").Latest.Id, part.Versions[0].Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            string reason = null, restrictions = null;
+            bool multiline = false;
+            Shell.Answer("ThemedWizardDialog", f =>
+            {
+                PurgeRules(f, null);
+                Shell.Click(f, "Next >");
+                ListView list = Shell.Find<ListView>(f, "m_reasonListView");
+                list.Items[0].Selected = true;
+                TextBox box = Shell.Find<TextBox>(f, "m_restrictionsTextBox");
+                reason = list.Items[0].Text; restrictions = box.Text; multiline = box.Multiline;
+                Shell.Click(f, "Cancel");
+            });
+            Shell.Command("Document.Purge");
+            Assert.Equal("Version 1 of " + Shell.PathOf(folder) + "/part.txt cannot be purged.", reason);
+            Assert.Equal("Used by:\r\n\t" + Shell.PathOf(folder) + "/top.txt (version 1)", restrictions);
+            Assert.True(multiline);
+        }
+
+        [Fact]
         public void PurgeFolder_AllButTheLatestVersionOfItsFilesGo()
         {
             FolderRec folder = Shell.NewFolder("purgefolder");

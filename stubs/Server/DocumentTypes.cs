@@ -407,7 +407,11 @@ namespace Connectivity.Services.Document.Purge
         public string RestrictionLabels { get; set; } = "";
         public string RestrictionLinks { get; set; } = "";
         public string RestrictionDependentFiles { get; set; } = "";
-        public virtual string RestrictionText => Code + RestrictionDependentFiles + RestrictionLabels + RestrictionLinks;
+        /// <summary>What keeps the version, then the details the client added (each starts its own line).</summary>
+        public virtual string RestrictionText => (Code == PurgeRestrictionCode.LatestFileVersion ? "It is the latest version."
+            : Code == PurgeRestrictionCode.DirtyParentExists ? "Used by:"
+            : Code == PurgeRestrictionCode.FileVersionHasLabels ? "In labels:"
+            : "Linked to other items:") + RestrictionDependentFiles + RestrictionLabels + RestrictionLinks;
         internal void Set(PurgeRestrictionCode code, VersionRec v, string param, string param2, bool canOverride)
         {
             Code = code; FileVersionId = v.Id; FileVersionNumber = v.VersionNumber; FileMasterId = v.MasterId; Param = param; Param2 = param2; CanOverride = canOverride;
