@@ -82,6 +82,20 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void PackAndGo_SettingsOfferNoFollowLinksOption()
+        {
+            FolderRec folder = Shell.NewFolder("packlinks");
+            Shell.NewFile(folder, "top.iam", "assembly");
+            Shell.Select(Shell.PathOf(folder), "top.iam");
+            bool followLinksShown = true;
+            Shell.Answer("PackAndGoForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.Click(f, "m_settingsButton"); Shell.Click(f, "m_cancelButton"); })));
+            Shell.Answer("RelationshipSettingsDialog", f => { followLinksShown = Shell.Find<Control>(f, "m_followLinksCheckBox").Visible || Shell.Find<Control>(f, "m_entityClassCombo").Visible; Shell.Click(f, "m_cancelButton"); });
+            Shell.Command("Document.PackAndGo");
+            // Pack and Go never fills the link classes, so neither the box nor its drop-down is shown.
+            Assert.False(followLinksShown);
+        }
+
+        [Fact]
         public void Links_FileDroppedOnCustomObjectIsLinkedToIt()
         {
             FolderRec folder = Shell.NewFolder("link");
