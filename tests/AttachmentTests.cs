@@ -61,5 +61,24 @@ namespace Connectivity.Explorer.Document.Tests
             DependencyRec attached = Assert.Single(Store.ChildrenOf(part.Latest.Id, true));
             Assert.Equal(notes.MasterId, Store.GetVersion(attached.ChildVersionId).MasterId);
         }
+
+        [Fact]
+        public void Attachments_DetachIsOfferedForTheRowSelectedAfterAttaching()
+        {
+            FolderRec folder = Shell.NewFolder("attachsel");
+            Shell.NewFile(folder, "part.txt", "part");
+            Shell.NewFile(folder, "spec.txt", "spec");
+            Shell.Select(Store.FolderPath(folder.Id), "part.txt");
+            Shell.Answer("SelectEntityDialog", d => Pick(d, "spec.txt"));
+            bool detachEnabled = false;
+            Shell.Answer("AttachmentsForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(f, "m_buttonAttach");
+                detachEnabled = Shell.Find<Control>(f, "m_buttonDetach").Enabled;
+                Shell.Click(f, "m_buttonCancel");
+            })));
+            Shell.Command("Document.Attachments");
+            Assert.True(detachEnabled);
+        }
     }
 }

@@ -55,12 +55,13 @@ namespace DevExpress.XtraGrid
         object dataSource;
         readonly List<GridColumn> shown = new List<GridColumn>();
         bool building;
+        object[] selectionTold = new object[0];
         int gridUpdates;
         DataGridViewCellPaintingEventArgs painting;
 
         public GridControl()
         {
-            SelectionChanged += (s, e) => { if (!building) View?.RaiseSelectionChanged(); };
+            SelectionChanged += (s, e) => { if (!building) { selectionTold = SelectedRowObjects(); View?.RaiseSelectionChanged(); } };
         }
         ColumnView View => mainView as ColumnView;
         GridView GView => mainView as GridView;
@@ -180,7 +181,11 @@ namespace DevExpress.XtraGrid
             building = true;
             try { SetRowCount(count, focus); }
             finally { building = false; }
+            // A rebuild that leaves other rows selected than the view last heard of tells it once.
+            var now = SelectedRowObjects();
+            if (now.Length > 0 && !now.SequenceEqual(selectionTold)) { selectionTold = now; View?.RaiseSelectionChanged(); }
         }
+        object[] SelectedRowObjects() => View == null ? new object[0] : SelectedRowHandles().Select(View.GetRow).ToArray();
         void ShowNothing() { building = true; try { HideEditor(); Rows.Clear(); Columns.Clear(); shown.Clear(); } finally { building = false; } }
         GridColumn ColumnAt(int col) => col >= 0 && col < shown.Count ? shown[col] : null;
         /// <summary>Row handle shown on a grid row (group rows have negative handles).</summary>
