@@ -11,22 +11,36 @@ namespace Connectivity.Explorer.Document.Tests
     {
         static ServerStore Store => Shell.Store;
 
+        /// <summary>A new folder loaded as content: top.iam uses part.ipt, part.idw documents it, with the further relation lines.</summary>
+        static FolderRec TopPartDrawing(string name, string moreRelations = "")
+        {
+            FolderRec folder = Shell.NewFolder(name);
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "content-" + folder.Id)).FullName;
+            foreach (string file in new[] { "top.iam", "part.ipt", "part.idw" }) File.WriteAllText(Path.Combine(local, file), file);
+            File.WriteAllText(Path.Combine(local, "_relations.txt"), string.Format("{0}/top.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt" + moreRelations, Shell.PathOf(folder).Substring(2)));
+            Store.LoadTree(local, folder.Id);
+            Store.LoadRelations(Path.Combine(local, "_relations.txt"));
+            return folder;
+        }
+
+        /// <summary>Pack and Go of the folder's top.iam to a zip in a new local folder; the zip.</summary>
+        static ICSharpCode.SharpZipLib.Zip.ZipFile PackTop(FolderRec folder)
+        {
+            string target = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "package-" + folder.Id)).FullName;
+            Shell.Select(Shell.PathOf(folder), "top.iam");
+            Shell.Answer("PackAndGoForm", Shell.Accept);
+            Shell.Answer("DialogForm", f => Shell.PickFolder(f, target));
+            Shell.Command("Document.PackAndGo");
+            return new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip"));
+        }
+
         [Fact]
         public void PackAndGo_ZipHoldsThePartsViewFileAndTheDrawingOfAPartItUses()
         {
-            FolderRec folder = Shell.NewFolder("packviewdoc");
-            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "content-" + folder.Id)).FullName, target = local + "-package";
-            foreach (string name in new[] { "top.iam", "part.ipt", "part.idw" }) File.WriteAllText(Path.Combine(local, name), name);
-            File.WriteAllText(Path.Combine(local, "_relations.txt"), string.Format("{0}/top.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt", Shell.PathOf(folder).Substring(2)));
-            Store.LoadTree(local, folder.Id);
-            Store.LoadRelations(Path.Combine(local, "_relations.txt"));
+            FolderRec folder = TopPartDrawing("packviewdoc");
             Shell.Select(Shell.PathOf(folder), "part.ipt");
             Shell.Command("Document.UpdateView");
-            Shell.Select(Shell.PathOf(folder), "top.iam");
-            Shell.Answer("PackAndGoForm", Shell.Accept);
-            Shell.Answer("DialogForm", f => Shell.PickFolder(f, Directory.CreateDirectory(target).FullName));
-            Shell.Command("Document.PackAndGo");
-            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip")))
+            using (var zip = PackTop(folder))
             {
                 string[] names = zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name.Replace('\\', '/')).ToArray();
                 Assert.Contains(names, n => n.EndsWith(folder.Name + "/part.ipt.dwf"));
@@ -77,20 +91,11 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void PackAndGo_ZipHoldsTheSynchronizedDrawingsLatestVersion()
         {
-            FolderRec folder = Shell.NewFolder("packlatest");
-            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "content-" + folder.Id)).FullName, target = local + "-package";
-            foreach (string name in new[] { "top.iam", "part.ipt", "part.idw" }) File.WriteAllText(Path.Combine(local, name), name);
-            File.WriteAllText(Path.Combine(local, "_relations.txt"), string.Format("{0}/top.iam uses {0}/part.ipt\n{0}/part.idw uses {0}/part.ipt\n{0}/part.idw revision B", Shell.PathOf(folder).Substring(2)));
-            Shell.Store.LoadTree(local, folder.Id);
-            Shell.Store.LoadRelations(Path.Combine(local, "_relations.txt"));
+            FolderRec folder = TopPartDrawing("packlatest", "\n{0}/part.idw revision B");
             Shell.Select(Shell.PathOf(folder), "part.idw");
             Shell.Answer("Form", f => Shell.Click(f, "Close"));
             Shell.MenuItem("Actions", "Synchronize Properties");
-            Shell.Select(Shell.PathOf(folder), "top.iam");
-            Shell.Answer("PackAndGoForm", Shell.Accept);
-            Shell.Answer("DialogForm", f => Shell.PickFolder(f, Directory.CreateDirectory(target).FullName));
-            Shell.Command("Document.PackAndGo");
-            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(target, "top.zip")))
+            using (var zip = PackTop(folder))
             using (var reader = new StreamReader(zip.GetInputStream(zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Single(e => e.Name.EndsWith("part.idw")))))
                 Assert.Contains("[Revision Table]", reader.ReadToEnd());
         }

@@ -25,6 +25,17 @@ namespace Connectivity.Explorer.Document.Tests
             return folder;
         }
 
+        /// <summary>A new folder whose a.iam uses parts/b.ipt; the sub-folder parts, selected.</summary>
+        static FolderRec PartsUsedFromOutside(string prefix)
+        {
+            FolderRec folder = Content(prefix, "{0}/a.iam uses {0}/parts/b.ipt", "a.iam");
+            FolderRec parts = Store.AddFolder(folder.Id, "parts", false);
+            Shell.NewFile(parts, "b.ipt", "b");
+            Store.LoadRelations(Path.Combine(Shell.WorkingFolder, prefix + folder.Id + ".txt"));
+            Shell.SelectFolder(Shell.PathOf(parts));
+            return parts;
+        }
+
         /// <summary>A content part in a new folder, its view made by Update View and carried to its checked-in second version, as
         /// the plug-in's check-in does without the visualization option; the part's file, selected again.</summary>
         static FileRec PartCarryingItsView(string prefix, string name)
@@ -145,11 +156,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void DeleteFolder_PartUsedFromOutsideStaysWithoutOverride()
         {
-            FolderRec folder = Content("delused", "{0}/a.iam uses {0}/parts/b.ipt", "a.iam");
-            FolderRec parts = Store.AddFolder(folder.Id, "parts", false);
-            Shell.NewFile(parts, "b.ipt", "b");
-            Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "delused" + folder.Id + ".txt"));
-            Shell.SelectFolder(Shell.PathOf(parts));
+            FolderRec parts = PartsUsedFromOutside("delused");
             Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
             // The list gives the file and why; go on without the override: the server's refusal says who uses it.
             string[] row = null, refusal = null;
@@ -164,11 +171,7 @@ namespace Connectivity.Explorer.Document.Tests
         [Fact]
         public void RenameFolder_PartUsedFromOutsideIsListedWithItsReason()
         {
-            FolderRec folder = Content("renused", "{0}/a.iam uses {0}/parts/b.ipt", "a.iam");
-            FolderRec parts = Store.AddFolder(folder.Id, "parts", false);
-            Shell.NewFile(parts, "b.ipt", "b");
-            Store.LoadRelations(Path.Combine(Shell.WorkingFolder, "renused" + folder.Id + ".txt"));
-            Shell.SelectFolder(Shell.PathOf(parts));
+            FolderRec parts = PartsUsedFromOutside("renused");
             string[] row = null;
             Shell.Answer("SimpleFolderRenameForm", f => f.BeginInvoke((MethodInvoker)(() => { Shell.Enter(f, "m_NewNameTextBox", "renamed"); Shell.Click(f, "m_Ok"); Shell.Click(f, "m_Cancel"); })));
             Shell.Answer("RestrictionsDialog", f => { row = Shell.All(f).OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text).ToArray(); Shell.Click(f, "No"); });

@@ -90,36 +90,13 @@ namespace Connectivity.Explorer.Document.Tests
             finally { Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Remove("CheckIn Dialog RelationshipOptions", "IncludeDependents"); }
         }
 
-        [Fact]
-        public void FolderProperties_AddedUserIsPropagatedToSubFolders()
+        /// <summary>Adds the current user on the folder's Security tab (with Override ticked first, or to a sub-folder
+        /// with an ACL of its own), OK, and answers the propagate form with Replace; the sub-folder's ACL afterwards.</summary>
+        static List<AceRec> AddUserAndPropagate(string name, bool tickOverride)
         {
-            FolderRec folder = Shell.NewFolder("acl");
+            FolderRec folder = Shell.NewFolder(name);
             FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
-            Store.SetAcl(sub.Id, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true } });
-            Shell.SelectFolder(Shell.PathOf(folder));
-            System.Exception error = null;
-            Shell.Answer("FolderPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
-            {
-                try
-                {
-                    Shell.Find<TabControl>(f, "m_tabs").SelectedIndex = 1;
-                    Shell.ToolButton(Shell.Find<TabControl>(f, "m_tabs").SelectedTab, b => b.Name == "m_addButton").PerformClick();
-                    Shell.Click(f, "OK");
-                }
-                catch (System.Exception ex) { error = ex; f.Close(); }
-            })));
-            Shell.AnswerAddUsersWithCurrentUser();
-            Shell.Answer("PropagateForm", f => { Shell.Click(f, "m_replaceButton"); Shell.Click(f, "m_OK"); });
-            Shell.Command("Document.Properties");
-            Assert.Null(error);
-            Assert.Contains(Store.GetAcl(sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
-        }
-
-        [Fact]
-        public void FolderProperties_OverrideIsPropagatedToSubFolders()
-        {
-            FolderRec folder = Shell.NewFolder("aclover");
-            FolderRec sub = Store.AddFolder(folder.Id, "sub", false);
+            if (!tickOverride) Store.SetAcl(sub.Id, new List<AceRec> { new AceRec { UserGroupId = Store.AdminGroup.Id, IsGroup = true } });
             Shell.SelectFolder(Shell.PathOf(folder));
             System.Exception error = null;
             Shell.Answer("FolderPropertiesForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
@@ -128,7 +105,7 @@ namespace Connectivity.Explorer.Document.Tests
                 {
                     TabControl tabs = Shell.Find<TabControl>(f, "m_tabs");
                     tabs.SelectedIndex = 1;
-                    Shell.All(tabs.SelectedTab).OfType<CheckBox>().Single().Checked = true;
+                    if (tickOverride) Shell.All(tabs.SelectedTab).OfType<CheckBox>().Single().Checked = true;
                     Shell.ToolButton(tabs.SelectedTab, b => b.Name == "m_addButton").PerformClick();
                     Shell.Click(f, "OK");
                 }
@@ -138,7 +115,19 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Answer("PropagateForm", f => { Shell.Click(f, "m_replaceButton"); Shell.Click(f, "m_OK"); });
             Shell.Command("Document.Properties");
             Assert.Null(error);
-            Assert.Contains(Store.GetAcl(-sub.Id), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
+            return Store.GetAcl(tickOverride ? -sub.Id : sub.Id);
+        }
+
+        [Fact]
+        public void FolderProperties_AddedUserIsPropagatedToSubFolders()
+        {
+            Assert.Contains(AddUserAndPropagate("acl", false), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
+        }
+
+        [Fact]
+        public void FolderProperties_OverrideIsPropagatedToSubFolders()
+        {
+            Assert.Contains(AddUserAndPropagate("aclover", true), a => a.UserGroupId == Store.CurrentUser.Id && !a.IsGroup);
         }
 
         /// <summary>An add-in's editor, registered beside the plug-in's own.</summary>
