@@ -1,5 +1,6 @@
 // Tests: the plug-in's dialogs take the theme the user chose in Tools > Options, as the shell shows them.
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -60,6 +61,34 @@ namespace Connectivity.Explorer.Document.Tests
                 Assert.Empty(Unthemed(Shell.PathOf(folder), true));
                 Assert.True(ChooseTheme(0, false));
                 Assert.Empty(Unthemed(Shell.PathOf(folder), false));
+            }
+            finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }
+        }
+
+        [Fact]
+        public void DarkTheme_SelectedNodeReadableWithoutFocus()
+        {
+            FolderRec folder = Shell.NewFolder("darkNode");
+            try
+            {
+                Assert.True(ChooseTheme(1, true));
+                Shell.SelectFolder(Shell.PathOf(folder));
+                float contrast = 0;
+                Shell.Run(() =>
+                {
+                    TreeView tree = Shell.Field<TreeView>(Shell.Form, "m_tree");
+                    Shell.Field<ListView>(Shell.Form, "m_list").Focus();
+                    Assert.False(tree.Focused);
+                    Rectangle node = Rectangle.Inflate(tree.SelectedNode.Bounds, -2, -2);
+                    using (var bmp = new Bitmap(tree.Width, tree.Height))
+                    {
+                        tree.DrawToBitmap(bmp, new Rectangle(Point.Empty, tree.Size));
+                        float back = bmp.GetPixel(node.Right - 1, node.Top).GetBrightness();
+                        for (int x = node.Left; x < node.Right; x++)
+                            for (int y = node.Top; y < node.Bottom; y++) contrast = System.Math.Max(contrast, System.Math.Abs(bmp.GetPixel(x, y).GetBrightness() - back));
+                    }
+                });
+                Assert.True(contrast > 0.3, "text to background " + contrast);
             }
             finally { Shell.Run(() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.SetUpMainFormTheme(Shell.Form, Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.Theme.LightTheme)); }
         }

@@ -83,6 +83,9 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
                 if (c is LinkLabel link && orig.Item3.HasValue) link.LinkColor = orig.Item3.Value;
                 m_original.Remove(c);
             }
+            // Under the dark theme the selected node or row keeps the highlight colours without the focus (the system draws it in the light text on a light bar).
+            if (c is TreeView tree) { tree.DrawMode = CurrentTheme == Theme.DarkTheme ? TreeViewDrawMode.OwnerDrawText : TreeViewDrawMode.Normal; tree.DrawNode -= DrawNode; tree.DrawNode += DrawNode; }
+            if (c is ListView list) { list.OwnerDraw = CurrentTheme == Theme.DarkTheme; list.DrawColumnHeader -= DrawHeader; list.DrawColumnHeader += DrawHeader; list.DrawItem -= DrawItem; list.DrawItem += DrawItem; list.DrawSubItem -= DrawSubItem; list.DrawSubItem += DrawSubItem; }
             // A control added later (the tabs the shell shows for a new selection) takes the theme as it is added.
             c.ControlAdded -= OnControlAdded;
             c.ControlAdded += OnControlAdded;
@@ -90,6 +93,23 @@ namespace Autodesk.DataManagement.Client.Framework.Forms.SkinUtils
         }
 
         void OnControlAdded(object sender, ControlEventArgs e) => Apply(e.Control);
+
+        static void DrawHeader(object sender, DrawListViewColumnHeaderEventArgs e) => e.DrawDefault = true;
+        static void DrawItem(object sender, DrawListViewItemEventArgs e) => e.DrawDefault = !e.Item.Selected || e.Item.ListView.ContainsFocus || e.Item.ListView.View != View.Details;
+        static void DrawSubItem(object sender, DrawListViewSubItemEventArgs e) => DrawText(e.Graphics, e.SubItem.Text, e.Item.Font, e.Bounds, SystemColors.Highlight, SystemColors.HighlightText);
+
+        /// <summary>Draws a node's text (an owner-drawn tree leaves each node's text on a white bar).</summary>
+        static void DrawNode(object sender, DrawTreeNodeEventArgs e)
+        {
+            TreeNode n = e.Node;
+            DrawText(e.Graphics, n.Text, n.NodeFont ?? n.TreeView.Font, n.Bounds, n.IsSelected ? SystemColors.Highlight : n.BackColor.IsEmpty ? n.TreeView.BackColor : n.BackColor, n.IsSelected ? SystemColors.HighlightText : n.ForeColor.IsEmpty ? n.TreeView.ForeColor : n.ForeColor);
+        }
+
+        static void DrawText(Graphics g, string text, Font font, Rectangle bounds, Color back, Color fore)
+        {
+            using (var brush = new SolidBrush(back)) g.FillRectangle(brush, bounds);
+            TextRenderer.DrawText(g, text, font, bounds, fore, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left | TextFormatFlags.NoPrefix);
+        }
     }
 
     /// <summary>The images the dialogs show, drawn on request.</summary>
