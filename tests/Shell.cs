@@ -125,7 +125,8 @@ namespace Connectivity.Explorer.Document.Tests
                 }
                 if (answer != null)
                 {
-                    s_seen.Remove(f);
+                    // An answered dialog may stay open while its answer runs; it is not reported.
+                    s_seen[f] = DateTime.MaxValue;
                     // A failed answer (a missing field or button) closes the dialog and fails the test.
                     try { answer.Item2(f); }
                     catch (Exception ex) { lock (s_unexpected) s_unexpected.Add(f.GetType().Name + ": answer failed: " + ex.Message); f.DialogResult = DialogResult.Cancel; f.Close(); }
