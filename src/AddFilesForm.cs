@@ -300,6 +300,37 @@ namespace Connectivity.Explorer.Document
             }
 
             /// <summary>
+            /// Shown again, the nodes re-read their items' ticks, which the list view may have
+            /// changed; each folder above is ticked while any node below it is, as OnAfterCheck does.
+            /// </summary>
+            public override void ActivateView()
+            {
+                m_updating = true;
+                try
+                {
+                    foreach (TreeNode node in m_treeView.Nodes)
+                        ReadChecked(node);
+                }
+                finally
+                {
+                    m_updating = false;
+                }
+                base.ActivateView();
+            }
+
+            private static bool ReadChecked(TreeNode node)
+            {
+                bool anyChecked = false;
+                foreach (TreeNode child in node.Nodes)
+                    anyChecked |= ReadChecked(child);
+                VaultHierarchyItem item = node.Tag as VaultHierarchyItem;
+                if (item != null && node.Nodes.Count > 0)
+                    item.Checked = anyChecked;
+                node.Checked = item != null ? item.Checked : anyChecked;
+                return node.Checked;
+            }
+
+            /// <summary>
             /// Nodes of a vault folder that holds items but is not itself one are made as plain
             /// folder nodes, so every item shows under its path.
             /// </summary>

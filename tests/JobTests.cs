@@ -115,6 +115,39 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckOut_FileUntickedInTheListViewShowsUntickedInTheFolderView()
+        {
+            FolderRec folder = Shell.NewFolder("checkoutviews");
+            FileRec notes = Shell.NewFile(folder, "notes.txt", "notes"), photo = Shell.NewFile(folder, "photo.png", "photo");
+            Shell.Select(Shell.PathOf(folder), "notes.txt", "photo.png");
+            bool photoTicked = true, folderTicked = false;
+            string label = null;
+            Shell.Answer("CheckOutForm", f =>
+            {
+                Shell.Click(f, "m_displayListButton");
+                var view = Shell.GridOf(f);
+                view.FocusedRowHandle = Enumerable.Range(0, view.RowCount).First(h => (string)view.GetRowCellValue(h, "Name") == "photo.png");
+                view.FocusedColumn = view.Columns.ColumnByFieldName("Checked");
+                DataGridViewCell cell = ((DataGridView)view.GridControl).CurrentCell;
+                typeof(DataGridView).GetMethod("OnCellMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(view.GridControl, new object[] { new DataGridViewCellMouseEventArgs(cell.ColumnIndex, cell.RowIndex, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                Shell.Click(f, "m_displayTreeButton");
+                TreeNode dir = Shell.All(f).OfType<TreeView>().Single().Nodes[0];
+                while (dir.Nodes[0].Nodes.Count > 0) dir = dir.Nodes[0];
+                photoTicked = dir.Nodes.Cast<TreeNode>().Single(n => n.Text == "photo.png").Checked;
+                folderTicked = dir.Checked;
+                label = Shell.TextOf(f);
+                Shell.Click(f, "m_okButton");
+            });
+            Shell.Command("Document.CheckOut");
+            Assert.False(photoTicked);
+            Assert.True(folderTicked);
+            Assert.Contains(string.Format(Resource.selectedFilesCountLabel, 1, 2), label);
+            Assert.True(notes.CheckedOut);
+            Assert.False(photo.CheckedOut);
+        }
+
+        [Fact]
         public void CheckIn_LocalEditsBecomeNewVersionAndFileIsCheckedIn()
         {
             FolderRec folder = Shell.NewFolder("checkin");
