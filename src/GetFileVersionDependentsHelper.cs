@@ -99,8 +99,8 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// The parents of each node, linked to it; all gives every version that uses the node,
-        /// otherwise only latest versions.
+        /// The parents of each node, linked to it; all looks at every version that uses the node
+        /// (each file's latest of them is kept), otherwise only latest versions.
         /// </summary>
         public List<PluginOperationNode> GetImmediateParents(List<PluginOperationNode> nodes, bool all, bool releasedBiased)
         {
@@ -127,7 +127,8 @@ namespace Connectivity.Explorer.Document
                 List<FileVersion.Dependency> dependencies = RequestWrapper.GetParentDependenciesRequestWrapper(node.FileVersion, false, false, query, releasedBiased);
                 if (dependencies == null)
                     continue;
-                foreach (FileVersion.Dependency dependency in dependencies)
+                // Latest parent version first: nodes of one file count as equal, so the first is kept.
+                foreach (FileVersion.Dependency dependency in dependencies.OrderByDescending(d => d.Parent == null ? 0 : d.Parent.VersionNumber))
                 {
                     if (dependency.Parent == null)
                         continue;

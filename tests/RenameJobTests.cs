@@ -36,6 +36,30 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void RenameWizard_ParentWithALaterVersionUsesTheRenamedVersion()
+        {
+            FolderRec folder = Shell.NewFolder("renamelater");
+            FileRec asm = Shell.NewFile(folder, "asm.iam", "a"), parent = Shell.NewFile(folder, "draw.idw", "d"), child = Shell.NewFile(folder, "part.ipt", "p");
+            Store.AddDependency(asm.Latest.Id, child.Latest.Id, "ref1", false);
+            Store.AddDependency(parent.Latest.Id, child.Latest.Id, "ref1", false);
+            // A later version of the parent (as Synchronize Properties checks in) still uses the child's version.
+            Store.CheckOut(parent.MasterId, null, null);
+            Store.AddDependency(Store.CheckIn(parent.MasterId, null, "synced").Id, child.Latest.Id, "ref1", false);
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                Shell.Click(w, "Next >");
+                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "gear" + folder.Id);
+                Shell.Click(w, "Next >");
+                Shell.Click(w, Resource.renameOKButtonLabel);
+            })));
+            Shell.Command("Document.Rename");
+            Assert.Equal(3, Store.GetFile(parent.MasterId).Versions.Count);
+            Assert.Equal(Store.GetFile(child.MasterId).Latest.Id, Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Single().ChildVersionId);
+        }
+
+        [Fact]
         public void RenameWizard_TwoRenamedChildrenOfOneParentAreBothUsedByItsNewVersion()
         {
             FolderRec folder = Shell.NewFolder("renametwo");
