@@ -27,5 +27,19 @@ namespace Connectivity.Explorer.Document.Tests
             }
             finally { category.DispName = before; }
         }
+
+        [Fact]
+        public void FileProperties_StateColumnShowsInUse()
+        {
+            string state = null;
+            Shell.Answer("PropertyManagementForm", d =>
+            {
+                // The user reads the Category row's State cell, then closes the dialog.
+                state = Shell.Find<TreeList>(d, "m_treeList").FindNode(n => (string)n.GetValue(1) == "Category").GetDisplayText(5);
+                Shell.Click(d, "m_cancelButton");
+            });
+            AdminJobTests.OnAdminControl("GlobalPropertiesControl", (f, c) => Shell.Click(c, "m_filePropertiesButton"));
+            Assert.Equal("In use", state);
+        }
     }
 }

@@ -203,9 +203,12 @@ namespace Connectivity.ClientShared.Doc.API.BASE
     public class AttachmentPublishOption : BasePublishOption
     {
         public AttachmentPublishOption() : base(OptionCategory.Publish) { }
-        [Category("Publish")] public string Publish_Folder_Location { get; set; } = string.Empty;
-        [Category("Publish")] public bool Publish_Folder_Structure { get; set; }
-        [Category("Publish")] public bool Create_Enabled { get; set; }
+        [Category("Publish"), DisplayName("Publish folder"), Description("The folder the created files are published to; empty when publishing to a folder is off.")]
+        public string Publish_Folder_Location { get; set; } = string.Empty;
+        [Category("Publish"), DisplayName("Keep folder structure"), Description("Whether the published files keep their vault folder structure in the publish folder instead of lying side by side.")]
+        public bool Publish_Folder_Structure { get; set; }
+        [Category("Publish"), DisplayName("Create command enabled"), Description("Whether the Create command is offered, queuing a job that makes this kind of file from each selected file of a supported type.")]
+        public bool Create_Enabled { get; set; }
     }
 
     /// <summary>Keeps a kind's option sets in the server's settings under its key.</summary>

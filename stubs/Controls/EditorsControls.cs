@@ -135,6 +135,7 @@ namespace DevExpress.XtraEditors.Controls
     {
         public ImageComboBoxItem() { }
         public ImageComboBoxItem(object value) { Value = value; }
+        public ImageComboBoxItem(string description) : this(description, -1) { }
         public ImageComboBoxItem(string description, object value) { Description = description; Value = value; }
         public ImageComboBoxItem(string description, object value, int imageIndex) : this(description, value) { ImageIndex = imageIndex; }
         public ImageComboBoxItem(string description, int imageIndex) { Description = description; ImageIndex = imageIndex; Value = description; }
