@@ -263,9 +263,13 @@ namespace Connectivity.ClientShared.Doc.API.PDF
     public class PdfGeneralOption : BasePublishOption
     {
         public PdfGeneralOption() : base(OptionCategory.General) { }
+        [Category("General"), DisplayName("All colors as black"), Description("Whether the PDF draws every line and fill in black.")]
         public bool AllColorsAsBlack { get; set; }
+        [Category("General"), DisplayName("Remove line weights"), Description("Whether the PDF draws every line at one weight.")]
         public bool RemoveLineWeights { get; set; }
+        [Category("General"), DisplayName("Resolution"), Description("The resolution of the PDF, in dots per inch.")]
         public int Resolution { get; set; } = 400;
+        [Category("General"), DisplayName("Sheets only"), Description("Whether only a drawing's sheets go into the PDF.")]
         public bool IncludeSheetsOnly { get; set; } = true;
     }
 
@@ -286,7 +290,9 @@ namespace Connectivity.ClientShared.Doc.API.STEP
     public class StepGeneralOption : BasePublishOption
     {
         public StepGeneralOption() : base(OptionCategory.General) { }
+        [Category("General"), DisplayName("Application protocol"), Description("The STEP application protocol the file is written in.")]
         public StepProtocol Protocol { get; set; } = StepProtocol.AP214;
+        [Category("General"), DisplayName("Include sketches"), Description("Whether the model's sketches are written to the STEP file.")]
         public bool IncludeSketches { get; set; }
     }
 
@@ -306,6 +312,7 @@ namespace Connectivity.ClientShared.Doc.API.DXF
     {
         public DxfGeneralOption() : base(OptionCategory.General) { }
         /// <summary>The vault path of the configuration (.ini) file to use, e.g. "$/Config/dxf.ini".</summary>
+        [Category("General"), DisplayName("Configuration file"), Description("The vault path of the configuration (.ini) file the DXF export uses.")]
         public string ConfigurationFile { get; set; } = string.Empty;
     }
 
