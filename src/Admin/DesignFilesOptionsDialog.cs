@@ -429,5 +429,15 @@ namespace Connectivity.Explorer.Document.Admin
             baseControlSize.Width = referenceControlForGettingSize.Width - toolStripMarginsWidth;            
             return baseControlSize;
         }
+
+        /// <summary>
+        /// The text box takes the item's width: Mono places the hosted control in the item's
+        /// bounds at the control's own (default 100 px) width.
+        /// </summary>
+        protected override void OnBoundsChanged()
+        {
+            this.Control.Width = this.Width;
+            base.OnBoundsChanged();
+        }
     }
 }

@@ -23,14 +23,14 @@ namespace Connectivity.Explorer.Admin
         protected List<UserControl> m_addtionalControls = new List<UserControl>();
         public IList<UserControl> AdditionalControls => m_addtionalControls;
 
-        /// <summary>Adds one control of each type below the page's controls (extensions to the page).</summary>
+        /// <summary>Adds one control of each type below the page's controls (extensions to the page), at the pages' 10-px margin.</summary>
         protected void AddAdditionalControls(IEnumerable<Type> controlTypes)
         {
-            int y = Controls.Count == 0 ? 0 : Controls.Cast<Control>().Max(c => c.Bottom);
+            int y = Controls.Count == 0 ? 10 : Controls.Cast<Control>().Max(c => c.Bottom);
             foreach (Type t in controlTypes ?? new Type[0])
             {
                 if (!(Activator.CreateInstance(t) is Control c)) continue;
-                c.Location = new System.Drawing.Point(0, y);
+                c.Location = new System.Drawing.Point(10, y);
                 y += c.Height;
                 Controls.Add(c);
                 if (c is UserControl uc) m_addtionalControls.Add(uc);
