@@ -25,6 +25,17 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CreateFolder_NameTypedAsTheDialogOpensNamesTheFolder()
+        {
+            FolderRec parent = Shell.NewFolder("typed");
+            Shell.SelectFolder(Shell.PathOf(parent));
+            // Typed into the control that has the focus when the dialog opens, then Enter (OK).
+            Shell.Answer("CreateFolderForm", f => { f.ActiveControl.Text = "Typed"; Shell.Accept(f); });
+            Shell.Command("Document.CreateFolder");
+            Assert.Contains(Store.ChildFolders(parent.Id), c => c.Name == "Typed");
+        }
+
+        [Fact]
         public void AddFiles_PickedLocalFileIsUploadedIntoSelectedFolder()
         {
             FolderRec folder = Shell.NewFolder("add");

@@ -570,8 +570,8 @@ namespace Connectivity.Explorer.Framework
     /// <summary>Edits a label's name and comment (the caller writes it to the server).</summary>
     public class EditLabelForm : Form
     {
-        private readonly TextBox m_name = new TextBox { Dock = DockStyle.Top, Name = "m_labelNameTextBox" };
-        private readonly TextBox m_comment = new TextBox { Dock = DockStyle.Fill, Multiline = true, Name = "m_labelCommentTextBox" };
+        private readonly TextBox m_name = new TextBox { Dock = DockStyle.Top, Name = "m_labelNameTextBox", TabIndex = 0 };
+        private readonly TextBox m_comment = new TextBox { Dock = DockStyle.Fill, Multiline = true, Name = "m_labelCommentTextBox", TabIndex = 1 };
 
         public EditLabelForm(object labelOrFolder)
         {
