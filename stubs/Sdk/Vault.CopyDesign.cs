@@ -131,6 +131,7 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
             buttons.Controls.AddRange(new Control[] { close, copy, add, folder, goTo, export });
             Controls.Add(m_grid); Controls.Add(buttons);
             close.Click += (s, e) => Close();
+            CancelButton = close;
             copy.Click += (s, e) => DoCopy();
             add.Click += (s, e) => AddEntities(settings.OptionsExtensibility.SelectEntitiesToCopy?.Invoke());
             folder.Click += (s, e) => ChooseFolder();

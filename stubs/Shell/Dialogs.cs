@@ -134,6 +134,8 @@ namespace Connectivity.Explorer.Framework
             BackButtonStyle = new WizardButtonStyle(m_back);
             NextButtonStyle = new WizardButtonStyle(m_next);
             CancelButtonStyle = new WizardButtonStyle(m_cancel);
+            AcceptButton = m_next;
+            CancelButton = m_cancel;
             m_back.Click += (s, e) => { BackButtonHit = true; NextButtonHit = false; if (PageBack()) PreviousPage(); };
             m_next.Click += (s, e) => { NextButtonHit = true; BackButtonHit = false; if (PageNext()) NextPage(); };
             m_cancel.Click += (s, e) => { CancelButtonEvent?.Invoke(this, EventArgs.Empty); DialogResult = DialogResult.Cancel; Close(); };
@@ -580,8 +582,8 @@ namespace Connectivity.Explorer.Framework
             Size = new Size(380, 260);
             StartPosition = FormStartPosition.CenterParent;
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft };
-            buttons.Controls.Add(new Button { Text = "Cancel", DialogResult = DialogResult.Cancel });
-            buttons.Controls.Add(new Button { Text = "OK", DialogResult = DialogResult.OK });
+            buttons.Controls.Add((Button)(CancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel }));
+            buttons.Controls.Add((Button)(AcceptButton = new Button { Text = "OK", DialogResult = DialogResult.OK }));
             Controls.Add(m_comment);
             Controls.Add(new Label { Text = "Comment", Dock = DockStyle.Top });
             Controls.Add(m_name);

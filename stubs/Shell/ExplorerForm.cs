@@ -497,7 +497,7 @@ namespace Connectivity.Explorer.Framework
                 foreach (IExplorerControl view in shown.Controls.OfType<IExplorerControl>()) { try { view.Deactivate(); } catch (Exception) { } }
             // The rebuild keeps the chosen tab where it can and gives focus back (Mono paints a cleared control's old index and throws).
             int selected = m_tabChoice;
-            Control focused = FocusedIn(this);
+            Control focused = FocusedIn(this) ?? ActiveIn(this);
             m_rebuildingTabs = true;
             if (m_tabs.TabCount > 0) m_tabs.SelectedIndex = 0;
             m_tabs.TabPages.Clear();
@@ -516,6 +516,9 @@ namespace Connectivity.Explorer.Framework
         private bool m_rebuildingTabs;
 
         private static Control FocusedIn(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(FocusedIn).FirstOrDefault(f => f != null);
+
+        /// <summary>The control the window last gave the focus to (Mono, back from a dialog, may leave the clicked control with the window's focus but not Focused).</summary>
+        private static Control ActiveIn(ContainerControl c) => c.ActiveControl is ContainerControl inner ? ActiveIn(inner) ?? inner : c.ActiveControl;
 
         private void AddTabs(IExplorerObject obj)
         {
