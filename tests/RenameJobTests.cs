@@ -35,6 +35,16 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(Store.GetFile(child.MasterId).Latest.Id, Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Single().ChildVersionId);
         }
 
+        /// <summary>The next Rename wizard: past its first two pages, the new names typed in its rows, then renamed and closed.</summary>
+        static void AnswerRenameWizard(params string[] newNames) => Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+        {
+            Shell.Click(w, "Next >");
+            Shell.Click(w, "Next >");
+            for (int i = 0; i < newNames.Length; i++) Shell.TypeInCell(Shell.GridOf(w), i, "NewName", newNames[i]);
+            Shell.Click(w, "Next >");
+            Shell.Click(w, Resource.renameOKButtonLabel);
+        })));
+
         [Fact]
         public void RenameWizard_ParentWithALaterVersionUsesTheRenamedVersion()
         {
@@ -46,14 +56,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.CheckOut(parent.MasterId, null, null);
             Store.AddDependency(Store.CheckIn(parent.MasterId, null, "synced").Id, child.Latest.Id, "ref1", false);
             Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
-            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
-            {
-                Shell.Click(w, "Next >");
-                Shell.Click(w, "Next >");
-                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "gear" + folder.Id);
-                Shell.Click(w, "Next >");
-                Shell.Click(w, Resource.renameOKButtonLabel);
-            })));
+            AnswerRenameWizard("gear" + folder.Id);
             Shell.Command("Document.Rename");
             Assert.Equal(3, Store.GetFile(parent.MasterId).Versions.Count);
             Assert.Equal(Store.GetFile(child.MasterId).Latest.Id, Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Single().ChildVersionId);
@@ -67,15 +70,7 @@ namespace Connectivity.Explorer.Document.Tests
             Store.AddDependency(parent.Latest.Id, one.Latest.Id, "ref1", false);
             Store.AddDependency(parent.Latest.Id, two.Latest.Id, "ref2", false);
             Shell.Select(Store.FolderPath(folder.Id), "p1.ipt", "p2.ipt");
-            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
-            {
-                Shell.Click(w, "Next >");
-                Shell.Click(w, "Next >");
-                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "n1-" + folder.Id);
-                Shell.TypeInCell(Shell.GridOf(w), 1, "NewName", "n2-" + folder.Id);
-                Shell.Click(w, "Next >");
-                Shell.Click(w, Resource.renameOKButtonLabel);
-            })));
+            AnswerRenameWizard("n1-" + folder.Id, "n2-" + folder.Id);
             Shell.Command("Document.Rename");
             var used = Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Select(d => d.ChildVersionId).OrderBy(i => i);
             Assert.Equal(new[] { Store.GetFile(one.MasterId).Latest.Id, Store.GetFile(two.MasterId).Latest.Id }.OrderBy(i => i), used);
