@@ -618,6 +618,8 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
             }
             Controls.Add(bottom);
             AcceptButton = m_ok; CancelButton = m_cancel;
+            // Saving (the name typed makes the action): the name box has the first focus.
+            if (settings.ActionButtonEnablementRule == SelectEntitySettings.ActionButtonEnablementRules.EnableOnNonEmptyText) ActiveControl = m_name;
 
             RefreshTree();
             m_tree.BeforeExpand += (s, e) => Library.FillFolderNode(m_connection, e.Node);

@@ -343,6 +343,10 @@ namespace Connectivity.Explorer.Framework
                 case ButtonConfiguration.Close: Add("Close", DialogResult.Cancel); m_override.CheckedChanged += (s, e) => ((Button)m_buttons.Controls[0]).DialogResult = m_override.Checked ? DialogResult.OK : DialogResult.Cancel; break;
                 default: Add("OK", DialogResult.OK); break;
             }
+            // Return takes Yes or OK (Cancel where that is the default); Escape takes Cancel, else No.
+            Button Of(string text) => m_buttons.Controls.OfType<Button>().FirstOrDefault(b => b.Text == text);
+            AcceptButton = Buttons == ButtonConfiguration.YesNoCancel_CancelDefault ? Of("Cancel") : Of("Yes") ?? Of("OK");
+            CancelButton = Of("Cancel") ?? Of("No");
         }
     }
 
@@ -408,7 +412,13 @@ namespace Connectivity.Explorer.Framework
             };
         }
 
-        private void AddButton(string text, DialogResult r) => m_buttons.Controls.Add(new Button { Text = text, DialogResult = r, Width = 80 });
+        /// <summary>Yes or OK takes Return, No or Cancel Escape.</summary>
+        private void AddButton(string text, DialogResult r)
+        {
+            Button b = new Button { Text = text, DialogResult = r, Width = 80 };
+            m_buttons.Controls.Add(b);
+            if (r == DialogResult.Yes || r == DialogResult.OK) AcceptButton = b; else CancelButton = b;
+        }
 
         /// <summary>Yes/No unless set: the callers that leave it go on only on Yes.</summary>
         public GenericWarningFormType Type { get; set; } = GenericWarningFormType.YesNo;
