@@ -36,6 +36,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckOut_TextTypedAsTheDialogOpensLeavesTheLocalFolder()
+        {
+            FolderRec folder = Shell.NewFolder("checkouttyped");
+            Shell.NewFile(folder, "part.txt", "server copy");
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            // Typed into the control that has the focus when the dialog opens, then Enter (OK).
+            Shell.Answer("CheckOutForm", f =>
+            {
+                Control focused = f;
+                while (focused is ContainerControl c && c.ActiveControl != null) focused = c.ActiveControl;
+                focused.Text = "first part";
+                Shell.Accept(f);
+            });
+            Shell.Command("Document.CheckOut");
+            Assert.Equal("server copy", File.ReadAllText(Shell.LocalPath(folder, "part.txt")));
+        }
+
+        [Fact]
         public void AddFiles_PickedLocalFileIsUploadedIntoSelectedFolder()
         {
             FolderRec folder = Shell.NewFolder("add");
