@@ -126,22 +126,6 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
-        public void Tabs_FileStaysSelectedWithItsTabsAfterACancelledCheckOut()
-        {
-            FolderRec folder = Shell.NewFolder("keptselection");
-            Shell.NewFile(folder, "kept.txt", "x");
-            Shell.Select(Shell.PathOf(folder), "kept.txt");
-            Shell.Answer("CheckOutForm", f => Shell.Click(f, "m_cancelButton"));
-            Shell.Command("Document.CheckOut");
-            Shell.Run(() =>
-            {
-                Assert.Equal(new[] { "kept.txt" }, Shell.Field<ListView>(Shell.Form, "m_list").SelectedItems.Cast<ListViewItem>().Select(i => i.Text));
-                ListView values = Shell.All(Tab(Resource.FileProperty_GeneralTabPage)).OfType<ListView>().Single();
-                Assert.Contains(values.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "kept.txt");
-            });
-        }
-
-        [Fact]
         public void EditProperties_ValueTypedFromThePropertiesPanelReachesTheServer()
         {
             FolderRec folder = Shell.NewFolder("editprops");

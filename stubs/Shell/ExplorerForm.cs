@@ -415,9 +415,6 @@ namespace Connectivity.Explorer.Framework
         /// <summary>Shows the location's view: its object type's content view if it has one, else a list of its contained objects.</summary>
         public void ShowLocation(IExplorerObject location)
         {
-            // The same list shown again (a command's change, a refresh): its selected entries that remain are selected again.
-            List<object> kept = m_activeView == null && location != null && Equals(location, m_shownLocation) ? m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList() : new List<object>();
-            m_shownLocation = location;
             m_activeView?.Deactivate();
             m_activeView = null;
             m_viewHost.Controls.Clear();
@@ -444,10 +441,7 @@ namespace Connectivity.Explorer.Framework
             }
             ShowTabs(PluginObject(location));
             SetTitle(location);
-            foreach (ListViewItem i in m_list.Items) if (kept.Contains(i.Tag)) i.Selected = true;
         }
-
-        private IExplorerObject m_shownLocation;
 
         /// <summary>The title names the location and, when the user's option (Explorer Options, Show Working Folder) is on, a folder's local working folder.</summary>
         private void SetTitle(IExplorerObject location)
