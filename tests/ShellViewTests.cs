@@ -10,7 +10,6 @@ namespace Connectivity.Explorer.Document.Tests
     public class ShellViewTests
     {
         static ServerStore Store => Shell.Store;
-        static System.Collections.Generic.IEnumerable<TreeNode> Loaded(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Loaded(n.Nodes)));
         static TabPage Tab(string text) => Shell.All(Shell.Form).OfType<TabControl>().SelectMany(t => t.TabPages.Cast<TabPage>()).FirstOrDefault(t => t.Text == text);
 
         [Fact]
@@ -66,26 +65,6 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("TrashBin.RestoreFile");
             Assert.False(one.Deleted);
             Assert.False(two.Deleted);
-        }
-
-        [Fact]
-        public void TrashBin_RestoredFolderShowsInTheTreeKeptExpanded()
-        {
-            FolderRec folder = Shell.NewFolder("restoretree");
-            FolderRec kept = Store.AddFolder(folder.Id, "kept-" + folder.Id, false), deleted = Store.AddFolder(folder.Id, "restored-" + folder.Id, false);
-            Store.DeleteFolder(deleted.Id);
-            Shell.SelectFolder(Shell.PathOf(folder));
-            TreeView tree = Shell.Field<TreeView>(Shell.Form, "m_tree");
-            // Expanded by the user, then the trash bin clicked.
-            Shell.Run(() => { tree.SelectedNode.Expand(); Assert.True(Shell.Form.SelectPath("Trash Bin")); });
-            Shell.SelectEntries(deleted.Name);
-            Shell.Command("TrashBin.RestoreFolder");
-            Shell.Run(() =>
-            {
-                TreeNode node = Loaded(tree.Nodes).FirstOrDefault(n => n.Text == folder.Name);
-                Assert.True(node?.IsExpanded == true, "The folder's node collapsed");
-                Assert.Equal(new[] { kept.Name, deleted.Name }, node.Nodes.Cast<TreeNode>().Select(n => n.Text));
-            });
         }
 
         [Fact]

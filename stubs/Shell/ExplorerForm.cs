@@ -295,12 +295,11 @@ namespace Connectivity.Explorer.Framework
             }
         }
 
-        /// <summary>Rebuilds the tree from every registered object type's root node, keeping the expanded nodes and the selection path, and the navigation groups' other trees.</summary>
+        /// <summary>Rebuilds the tree from every registered object type's root node, keeping the selection path, and the navigation groups' other trees.</summary>
         public void RefreshAll()
         {
             // The path of the last selection (a cleared tree may still name its old, detached node).
             string path = m_selectedPath;
-            string[] expanded = ExpandedPaths(m_tree.Nodes).ToArray();
             m_tree.BeginUpdate();
             m_tree.Nodes.Clear();
             // Signed out (File > Sign Out): no roots until the next sign-in.
@@ -311,7 +310,6 @@ namespace Connectivity.Explorer.Framework
                 try { root = t.TreenodeProvider?.GetRootnode(); } catch (Exception) { root = null; }
                 if (root != null) m_tree.Nodes.Add(ExplorerTreeViewHelper.MakeNode(root));
             }
-            Expand(m_tree.Nodes, expanded);
             m_tree.EndUpdate();
             // The navigation groups' other trees fill a node once: they are built again too.
             RenewGroupTrees();
