@@ -96,6 +96,8 @@ namespace Connectivity.Common
         }
 
         public new void Hide() { Visible = false; }
+
+        protected override void Dispose(bool disposing) { if (disposing) m_toolTip.Dispose(); base.Dispose(disposing); }
     }
 
     /// <summary>The message bar in the application's colour theme.</summary>

@@ -199,6 +199,8 @@ namespace Connectivity.EDMDwfWrapper
                 m_label.ContextMenuStrip = new ContextMenuStrip { Items = { new ToolStripMenuItem("Markup", null, (s, e) => Dirty = true), new ToolStripMenuItem("Save", null, (s, e) => Save(false, "")) } };
         }
 
+        protected override void Dispose(bool disposing) { if (disposing) m_label.ContextMenuStrip?.Dispose(); base.Dispose(disposing); }
+
         /// <summary>Saves the file shown (to target, or in place when target is empty).</summary>
         public bool Save(bool prompt, string target)
         {

@@ -500,7 +500,11 @@ namespace Connectivity.Explorer.Framework
             Control focused = FocusedIn(this) ?? ActiveIn(this);
             m_rebuildingTabs = true;
             if (m_tabs.TabCount > 0) m_tabs.SelectedIndex = 0;
+            List<TabPage> shownPages = m_tabs.TabPages.Cast<TabPage>().ToList();
             m_tabs.TabPages.Clear();
+            // Then given back: the pages and the views the shell built go; the preview view its provider keeps is only taken off.
+            m_preview?.Parent?.Controls.Remove(m_preview);
+            shownPages.ForEach(p => p.Dispose());
             try { AddTabs(obj); }
             finally
             {
@@ -514,6 +518,7 @@ namespace Connectivity.Explorer.Framework
 
         private int m_tabChoice;
         private bool m_rebuildingTabs;
+        private Control m_preview;
 
         private static Control FocusedIn(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(FocusedIn).FirstOrDefault(f => f != null);
 
@@ -529,6 +534,7 @@ namespace Connectivity.Explorer.Framework
             IViewProvider preview = null;
             try { preview = ExplorerApp.Application.ExplorerTypeManager[obj.GetType()]?.PreviewViewProvider(obj); }
             catch (Exception ex) { preview = null; m_statusLabel.Text = (ex.InnerException ?? ex).Message; }
+            m_preview = preview?.Control as Control;
             IEnumerable<Tuple<string, Control>> tabs = preview?.Control is Control pc
                 ? new[] { Tuple.Create(obj.Name ?? "", pc) }
                 : RegisteredTabs(obj);
