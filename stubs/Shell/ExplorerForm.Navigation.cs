@@ -90,7 +90,13 @@ namespace Connectivity.Explorer.Framework
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
             // The node pressed drags (Mono's drag item is the node under the pointer when the drag begins), as its plug-in object; the list's rows drag as the tree's node does, the first row the drag's source.
-            m_tree.MouseDown += (s, e) => m_pressedNode = m_tree.GetNodeAt(e.Location);
+            m_tree.MouseDown += (s, e) =>
+            {
+                m_pressedNode = m_tree.GetNodeAt(e.Location);
+                // A press that ends an in-place edit reaches the tree after Mono took its release: the release is given again, or the node is highlighted but not selected.
+                if (e.Button == MouseButtons.Left && (MouseButtons & MouseButtons.Left) == 0 && m_pressedNode != m_tree.SelectedNode)
+                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_tree, new object[] { e });
+            };
             m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { PluginObject((m_pressedNode ?? e.Item as TreeNode)?.Tag) }, e.Button);
             m_list.ItemDrag += (s, e) => StartDrag(m_list, null, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
             m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
