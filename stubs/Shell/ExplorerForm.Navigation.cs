@@ -90,13 +90,7 @@ namespace Connectivity.Explorer.Framework
 
             m_tree.AllowDrop = m_list.AllowDrop = true;
             // The node pressed drags (Mono's drag item is the node under the pointer when the drag begins), as its plug-in object; the list's rows drag as the tree's node does, the first row the drag's source.
-            m_tree.MouseDown += (s, e) =>
-            {
-                m_pressedNode = m_tree.GetNodeAt(e.Location);
-                // A press that ends an in-place edit reaches the tree after Mono took its release: the release is given again, or the node is highlighted but not selected.
-                if (e.Button == MouseButtons.Left && (MouseButtons & MouseButtons.Left) == 0 && m_pressedNode != m_tree.SelectedNode)
-                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_tree, new object[] { e });
-            };
+            m_tree.MouseDown += (s, e) => m_pressedNode = m_tree.GetNodeAt(e.Location);
             m_tree.ItemDrag += (s, e) => StartDrag(m_tree, null, new ArrayList { PluginObject((m_pressedNode ?? e.Item as TreeNode)?.Tag) }, e.Button);
             m_list.ItemDrag += (s, e) => StartDrag(m_list, null, m_list.SelectedItems.Cast<ListViewItem>().Select(i => i.Tag).ToList(), e.Button);
             m_tree.DragOver += (s, e) => e.Effect = CanDrop(DropTargetAt(m_tree, e.X, e.Y), e);
@@ -125,12 +119,24 @@ namespace Connectivity.Explorer.Framework
         /// <summary>A finished edit the rename command did not start goes to the node's tree commands (RENAME); the tree then shows the server's names.</summary>
         private void OnTreeLabelEdited(object sender, NodeLabelEditEventArgs e)
         {
+            BeginInvoke((MethodInvoker)ReleaseAfterEdit);
             bool byCommand = e.Node == m_commandRenameNode;
             m_commandRenameNode = null;
             if (e.Label == null || e.Label == e.Node.Text) return;
             if (!byCommand) e.CancelEdit = !(RenameTarget(e.Node)?.ExecuteCommand(Connectivity.Proxies.Utils.TreeOperation.RENAME, new object[] { e.Label.Trim() }) ?? false);
             TreeNode node = e.Node;
             BeginInvoke((MethodInvoker)(() => { if (node.TreeView != null) m_selectedPath = node.FullPath; RefreshAll(); }));
+        }
+
+        /// <summary>A press that ends an edit: Mono's EndEdit takes its release before the pressed control captures the mouse, so the control gets it now (else it keeps the mouse, the next click goes to it and a node pressed is highlighted but not selected).</summary>
+        private void ReleaseAfterEdit()
+        {
+            object[] grab = { IntPtr.Zero, false, System.Drawing.Rectangle.Empty };
+            typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("GrabInfo", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, grab);
+            if (!(Control.FromHandle((IntPtr)grab[0]) is Control pressed) || (MouseButtons & MouseButtons.Left) != 0) return;
+            System.Drawing.Point p = pressed.PointToClient(MousePosition);
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pressed, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
+            pressed.Capture = false;
         }
 
         private void StartDrag(Control source, IExplorerObject location, IList selections, MouseButtons button)
