@@ -135,7 +135,7 @@ namespace Connectivity.Explorer.Framework
             typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("GrabInfo", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, grab);
             if (!(Control.FromHandle((IntPtr)grab[0]) is Control pressed) || (MouseButtons & MouseButtons.Left) != 0) return;
             System.Drawing.Point p = pressed.PointToClient(MousePosition);
-            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pressed, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
+            GiveMouseUp(pressed, new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
             pressed.Capture = false;
         }
 
@@ -144,9 +144,11 @@ namespace Connectivity.Explorer.Framework
             if (!VaultDataFormat.DoDragDrop(source, location, selections, button)) return;
             m_dragEnded = DateTime.Now;
             // Mono's drag loop takes the button release: the list's rows get it now (off the rows, as no button's click), or they keep the pressed row for the next press.
-            if (source == m_list) typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_list), new object[] { new MouseEventArgs(MouseButtons.None, 0, -1, -1, 0) });
+            if (source == m_list) GiveMouseUp((Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_list), new MouseEventArgs(MouseButtons.None, 0, -1, -1, 0));
         }
+
+        /// <summary>Gives a control a button release that Mono took elsewhere.</summary>
+        private static void GiveMouseUp(Control c, MouseEventArgs e) => typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
 
         /// <summary>The object under the point (screen coordinates): a tree node's, a list entry's, else the location the list shows.</summary>
         private IExplorerObject DropTargetAt(Control target, int x, int y)
