@@ -456,7 +456,7 @@ namespace Connectivity.Explorer.Document
             Permissions p = GetPermissionFromGrid();
 
             List<Ace> aceList = new List<Ace>();
-            foreach (AceWrapper aceWrapper in m_aceWrapperList)
+            foreach (AceWrapper aceWrapper in m_aceWrapperList ?? new List<AceWrapper>())
             {
                 UpdateAceWrapper(aceWrapper, p.ReadBit,     1);                
                 UpdateAceWrapper(aceWrapper, p.ModifyBit,   2);
