@@ -281,7 +281,7 @@ namespace Connectivity.Explorer.Document
                             ButtonConfiguration.YesNo);
                     }
 
-                    if (buttonPressed == DialogResult.Abort)
+                    if (buttonPressed == DialogResult.Abort || buttonPressed == DialogResult.No)
                     {
                         e.Result = -1;
                         return;
