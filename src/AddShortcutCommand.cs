@@ -92,8 +92,8 @@ namespace Connectivity.Explorer.Document
                 return;
             }
 
-            // folder is expected to be set on every path that reaches here, because other object
-            // types return before this point.
+            // Other object types return before this point; a missing folder adds nothing.
+            if (folder == null) return;
             if (folder.Cloaked == true)
             {
                 Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(Resource.folderIsInaccessible, Resource.errorDlgTitle);
