@@ -227,6 +227,7 @@ namespace Connectivity.Explorer.Document.Admin
                 return true;
             }
 
+            bool succeeded = false;
             try
             {
                 //Define a filter which is looking for Name field which should be
@@ -332,11 +333,15 @@ namespace Connectivity.Explorer.Document.Admin
                         return false;
                     }
                 }
+                succeeded = true;
             }
             finally
             {
-                // Runs on every path that reaches the try, including the early false returns.
-                m_publishOptionsMgr.Save();
+                // Saves only when every value above was applied; the early false returns store nothing.
+                if (succeeded)
+                {
+                    m_publishOptionsMgr.Save();
+                }
             }
 
             return true;
