@@ -672,6 +672,10 @@ namespace Connectivity.Explorer.Document.Admin
                 this.m_dataCardPropertiesTabControl.SelectedTabPage = this.m_dataCardPropertiesTabControl.TabPages[activePageIdx];
                 this.m_dataCardPropertiesTabControl.TabPages.Remove(deletedPage);
 
+                // Rebuild the available list for the page now shown, whether or not the selection changed.
+                this.FillPropertyListBox();
+                this.RemoveUsedPropertyFromPropertyListBox(this.GetPropListBox(this.m_dataCardPropertiesTabControl.SelectedTabPage));
+
                 // Back to a single property page, which is also the selected one since the add tab
                 // never is, so its close button is hidden again.
                 if (this.m_dataCardPropertiesTabControl.TabPages.Count == 2)
