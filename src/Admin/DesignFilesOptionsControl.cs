@@ -306,7 +306,7 @@ namespace Connectivity.Explorer.Document.Admin
                 }
             }
 
-            return extenstions.Select(str => "*." + str).ToList();
+            return extenstions.Where(str => str.Length != 0).Select(str => "*." + str).ToList();
         }
 
         /// <summary>
@@ -370,6 +370,7 @@ namespace Connectivity.Explorer.Document.Admin
             }
 
             m_treeViewModel.AddExtension(extensions);
+            m_filesExtensionTreeView.RefreshDataSource();
             var parentNod = m_filesExtensionTreeView.FindNodeByFieldValue(TreeListColumnName, Connectivity.Request.Document.Resource.userDefinedGroupName);
             parentNod.Sort(m_treeListColumn, SortOrder.Ascending, false);
             m_filesExtensionTreeView.ClearSelection();
