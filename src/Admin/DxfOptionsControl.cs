@@ -241,12 +241,12 @@ namespace Connectivity.Explorer.Document.Admin
             {
                 DxfAdministrationCache.Instance.UpdateCreateEnabledOption(m_enableCreateDXFCheckBox.Checked);
             }
-            catch
+            catch (Exception ex)
             {
-                // Reverting raises CheckedChanged again, then the exception leaves the handler
-                // without Library.ShowError.
+                // Reverting raises CheckedChanged again, then the error is shown with
+                // Library.ShowError.
                 m_enableCreateDXFCheckBox.Checked = !m_enableCreateDXFCheckBox.Checked; // just to keep the existing value
-                throw;
+                Library.ShowError(ex);
             }
         }
         #endregion
