@@ -46,8 +46,9 @@ namespace Connectivity.Explorer.Document.Admin
 
 		public void DeleteScheme(long schemeId)
 		{
-			// The cached list still holds the deleted scheme until GetSchemes(true).
+			// The cached list is dropped so the next GetSchemes re-reads from the server.
 			Files.DeleteFileNamingScheme(schemeId);
+			m_schemes = null;
 		}
 
 	}
