@@ -77,12 +77,12 @@ namespace Connectivity.Explorer.Document.Admin {
 
 			try {
 				PdfAdministrationCache.Instance.UpdateCreateEnabledOption(m_enableCreatePDFCheckBox.Checked);
-			} catch {
-				// Put the checkbox back to its previous state, then rethrow so the caller still
-				// sees the error. The revert raises this handler again and stops at the check
+			} catch (Exception ex) {
+				// Put the checkbox back to its previous state, then show the error to the
+				// user. The revert raises this handler again and stops at the check
 				// above.
 				m_enableCreatePDFCheckBox.Checked = !m_enableCreatePDFCheckBox.Checked;
-				throw;
+				Library.ShowError(ex);
 			}
 		}
 
