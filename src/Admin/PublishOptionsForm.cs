@@ -70,7 +70,7 @@ namespace Connectivity.Explorer.Document.Admin
              IPublishOptionGuiPopulator gui = option as IPublishOptionGuiPopulator;
              // Revit2012Option groups appear only when the Manufacturing product is supported, and
              // any group with VisibleInGUI false is left out.
-             bool showOption = (!(option is Revit2012Option) || vaultMfg) && gui.VisibleInGUI;
+             bool showOption = gui != null && (!(option is Revit2012Option) || vaultMfg) && gui.VisibleInGUI;
              
              if (gui != null && showOption)
              {
