@@ -197,13 +197,12 @@ namespace Connectivity.Explorer.Document.Admin
             {
                 StepAdministrationCache.Instance.UpdateCreateEnabledOption(m_enableCreateSTEPCheckBox.Checked);
             }
-            catch
+            catch (Exception ex)
             {
-                // Flipping back raises CheckedChanged again before the exception continues.
+                // Flipping back raises CheckedChanged again before the error is reported.
                 m_enableCreateSTEPCheckBox.Checked = !m_enableCreateSTEPCheckBox.Checked; // just to keep the existing value
-                // The exception leaves the event handler; unlike the button handlers, nothing here
-                // calls Library.ShowError.
-                throw;
+                // As in the button handlers, the error is reported through Library.ShowError.
+                Library.ShowError(ex);
             }
         }
         #endregion
