@@ -276,7 +276,10 @@ namespace Connectivity.Explorer.Document
         public void Clear()
         {
             m_dataProvider.ClearCache();
-            RequestWrapper.DeleteLocalDirectoryRequestWrapper(new DirectoryInfo(m_tempFilesDir));
+            if (m_tempFilesDir != string.Empty)
+            {
+                RequestWrapper.DeleteLocalDirectoryRequestWrapper(new DirectoryInfo(m_tempFilesDir));
+            }
             m_tempFiles.Clear();
             m_tempFilesDir = string.Empty;
         }
