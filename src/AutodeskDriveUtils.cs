@@ -12,11 +12,11 @@ namespace Connectivity.Explorer.Document
     {
         public static bool IsPathUnderAutodeskDriveControl(string path)
         {
-            // A null, empty or whitespace path counts as under drive control and is never passed
+            // A null, empty or whitespace path counts as not under drive control and is never passed
             // to the workspace check.
             if (string.IsNullOrWhiteSpace(path))
             {
-                return true;
+                return false;
             }
 
             try
