@@ -117,6 +117,8 @@ namespace Connectivity.Explorer.Document
             {
                 
                 bomData = fileVer.BOMData(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection);
+                if (bomData == null)
+                    return null;
                 int numComponents = bomData.NumComponents;
                 
                 for (int compIndex = 0; compIndex < numComponents; compIndex++)
@@ -312,6 +314,10 @@ namespace Connectivity.Explorer.Document
 					{
 						String filePath = opNode.NewFilePath + Path.DirectorySeparatorChar + opNode.NewFileName;
 						String xRefName = RequestWrapper.GetComponentNameRequestWrapper(filePath, true);
+						if (xRefName != null)
+						{
+							bomData.SetComponentName(componentIndex, xRefName);
+						}
 						// An XRef id of -1 means no vault link, so only linked internal components
 						// get the new version id.
 						if (bomData.GetComponentXRefID(componentIndex) != -1)
