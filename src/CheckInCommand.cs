@@ -228,8 +228,8 @@ namespace Connectivity.Explorer.Document
                     fvSelectionList.AddRange(getCheckInfoRequest.Result.FileVersions);
                 }
 
-                // Result is dereferenced here without a null check, unlike the guard just above.
-                if (getCheckInfoRequest.Result.FilesLostFromSourceData)
+                // Result is checked for null here as well, like the guard just above.
+                if (getCheckInfoRequest.Result != null && getCheckInfoRequest.Result.FilesLostFromSourceData)
                 {
                     CriticalError(Resource.itemsLostFromSelectionSet);
                     return false;
