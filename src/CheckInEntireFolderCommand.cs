@@ -62,12 +62,12 @@ namespace Connectivity.Explorer.Document
 			bool showGetRootWarning = pref.Get(VaultUtils.DialogSettingsKey(), m_showWarningDialogRegKey, true);
 			if (showGetRootWarning)
 			{
-				if ((context.ViewSelectionSet != null) && (context.ViewSelectionSet.Objects.Count == 1))
+				if ((context.NavSelectionSet != null) && (context.NavSelectionSet.Objects.Count == 1))
 				{
-					Folder folder = context.ViewSelectionSet.Objects[0] as Folder;
-					// The warning is shown only when exactly one view object is selected and it is
+					Folder folder = context.NavSelectionSet.Objects[0] as Folder;
+					// The warning is shown only when exactly one navigation object is selected and it is
 					// the root folder.
-					if (folder == Folders.GetRootFolder())
+					if (folder != null && folder.Id == Folders.GetRootFolder().Id)
 					{
 						AddFilesWarningForm oFilesWarning = new AddFilesWarningForm();
 						oFilesWarning.Message = Utilities.ResourceUtil.GetString("getRootFolderWarning");
