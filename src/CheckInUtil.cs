@@ -448,7 +448,7 @@ namespace Connectivity.Explorer.Document
 			// Since this routine had been used in the plugin operation node path
 			// we do not need to specify the child and parent depndencies, since the
 			// data is already available in the plugin operation node.
-			return ExecuteCheckinUsingEnhancedHierarchyItems(ehis, comment, keepCheckedOutState, deleteLocalCopyState, allowCancel, breakDwfLinks);
+			return ExecuteCheckinUsingEnhancedHierarchyItems(ehis, comment, keepCheckedOutState, deleteLocalCopyState, allowCancel, false, breakDwfLinks);
 		}
 
 		#endregion //Inventor Check-In Using Bill of Material Data
