@@ -1159,8 +1159,9 @@ namespace Connectivity.Explorer.Document
 				}
 				catch (Exception ex)
 				{
-					// Once Abort has been chosen, later failures are passed over silently. Abort
-					// sets m_skipAll, not m_cancel, so the remaining files are still attempted.
+					// Abort sets m_cancel, so the remaining files are not attempted. Retry runs
+					// this item again after the attributes are restored.
+					bool retry = false;
 					if (!m_cancel && !m_skipAll)
 					{
 						DialogResult response = CommonMessageBox.Show(ex, Utilities.ResourceUtil.GetString(
@@ -1168,11 +1169,13 @@ namespace Connectivity.Explorer.Document
 
 						if (response == DialogResult.Abort)
 						{
-							m_skipAll = true;
+							m_cancel = true;
 						}
-						// m_cancel is only set on a Cancel result, which is not one of the
-						// Abort/Retry/Ignore buttons. After it is set, every later call returns
-						// false at once.
+						if (response == DialogResult.Retry)
+						{
+							retry = true;
+						}
+						// After m_cancel is set, every later call returns false at once.
 						if (response == DialogResult.Cancel) 
 						{
 							m_cancel = true;
@@ -1183,6 +1186,11 @@ namespace Connectivity.Explorer.Document
 					if (fileInfo != null && fileInfo.Exists)
 					{
 						fileInfo.Attributes = savedAttributes;
+					}
+
+					if (retry)
+					{
+						return DoCheckout(ehi);
 					}
 				}
 
