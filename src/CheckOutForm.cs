@@ -358,13 +358,15 @@ namespace Connectivity.Explorer.Document
 
 		/// <summary>
 		/// Refreshes the model and tree inside one model-event transaction so the listeners see a
-		/// single batch of changes. An exception before EndTransaction leaves the transaction open.
+		/// single batch of changes. The transaction is ended even when the refresh throws.
 		/// </summary>
 		private void SetDialogData()
 		{
 			// begin transaction of model data changes.  End transaction happens at bottom
 			// of this function
 			ExplorerModelEventManager.EventManager.BeginTransaction();
+			try
+			{
 			
 			ArrayList list = null;
 
@@ -411,7 +413,11 @@ namespace Connectivity.Explorer.Document
                 m_coDataModel.CheckOutDirectory = m_directoryControl.Directory;
             }
 
-			ExplorerModelEventManager.EventManager.EndTransaction();
+			}
+			finally
+			{
+				ExplorerModelEventManager.EventManager.EndTransaction();
+			}
 		}
 
 		/// <summary>
