@@ -76,9 +76,20 @@ namespace Connectivity.Shared.SVFExtractor
                 child.KillAllChildren();
                 // Windows can reuse a dead parent's id, so the parent link is read again before
                 // killing.
-                if (child.GetParentProcessId() == p.Id)
+                try
                 {
-                    child.KillAndWait();
+                    if (child.GetParentProcessId() == p.Id)
+                    {
+                        child.KillAndWait();
+                    }
+                }
+                catch (ManagementException e)
+                {
+                    // The child exited on its own after being listed; move on to the next one.
+                    if (e.ErrorCode != ManagementStatus.NotFound)
+                    {
+                        throw;
+                    }
                 }
             }
         }
