@@ -105,6 +105,7 @@ namespace Connectivity.Explorer.Document.Controls
             // Nodes are keyed by folder path so that each folder gets only one node, however many
             // files share it.
             fileFolderMapping.Add(VirtualFolder.FromVirtualFolderPath(commonRootPath), parentFolder);
+            TreeListNode rootFolder = parentFolder;
 
             parentFolder.ImageIndex = this.m_imageInfoList.GetImageIndex(FrameworkImages.ImageIds16.RoughWorkItem);
             parentFolder.SelectImageIndex = this.m_imageInfoList.GetImageIndex(FrameworkImages.ImageIds16.RoughWorkItem);
@@ -120,7 +121,7 @@ namespace Connectivity.Explorer.Document.Controls
                 else
                 {
                     List<VirtualFolder> folderList = origVp.GetSubFolderPaths();
-                    TreeListNode newParentNode = null;
+                    TreeListNode newParentNode = rootFolder;
                     foreach (VirtualFolder folder in folderList)
                     {
                         //hint that we actually need to create a new folder
