@@ -340,6 +340,9 @@ namespace Connectivity.Explorer.Document.Controls
             finally
             {
                 m_gridView.EndDataUpdate();
+
+                // Recalculate totals
+                m_owner.RecalculateFileTotals();
             }
         }
 
