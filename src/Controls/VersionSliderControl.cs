@@ -454,6 +454,10 @@ namespace Connectivity.Explorer.Document.Controls
 						// stays equal to the item's position.
 						foundIndex ++;
 					}
+					if (foundIndex == m_comboBoxVersionNum.Items.Count)
+					{
+						return; // version not listed, keep the current selection
+					}
 				}
 
 				if (m_useSpecialLatest && (value == -1))
