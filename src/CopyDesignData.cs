@@ -1563,9 +1563,9 @@ namespace Connectivity.Explorer.Document
                     !isNodeInRoot)
                 {
                     ArrayList pathSplitArray = CopyUtils.SplitVirtualPath(opNodePath);
-                    // The "as" applies to the whole concatenation, and root already ends in "/",
-                    // so the result has a double slash there.
-                    opNodePath = root + '/' + pathSplitArray[pathSplitArray.Count - 1] as string;
+                    // Root already ends in "/", so the last segment is appended directly after
+                    // it.
+                    opNodePath = root + (pathSplitArray[pathSplitArray.Count - 1] as string);
                 }
                 else
                 {
@@ -1991,7 +1991,7 @@ namespace Connectivity.Explorer.Document
             int lastSlash = copyToFolder.LastIndexOf("/");
             if (lastSlash == copyToFolder.Length - 1)
             {
-                lastSlash = copyToFolder.LastIndexOf("/", 0, copyToFolder.Length - 1);
+                lastSlash = copyToFolder.Substring(0, copyToFolder.Length - 1).LastIndexOf("/");
             }
 
             if (lastSlash == -1)
