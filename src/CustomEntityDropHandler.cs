@@ -258,6 +258,9 @@ namespace Connectivity.Explorer.Document
             // notify the move to system
             foreach (IEntity entity in m_entities)
             {
+                if (entity == null)
+                    continue;
+
                 // Both lookups come after the delete, and they use each entity's LinkInfo as it
                 // was captured at drag time.
                 IExplorerObject oldObject = service.GetExplorerObject(entity);
