@@ -104,8 +104,10 @@ namespace Connectivity.Explorer.Document
             // CustomEntityExplorerObject.
             m_selectedCustomEntity = activatedObject as CustomEntityExplorerObject;
             // Tabs must exist and m_activePageDesc must be set before ActivateTabControl runs.
-            CreateTabPages();
-            ActivateTabControl();
+            if (CreateTabPages())
+            {
+                ActivateTabControl();
+            }
         }
 
 		public void Deactivate()
@@ -268,8 +270,8 @@ namespace Connectivity.Explorer.Document
                         var removeTabPage = controlToRemove.Parent as XtraTabPage;
                         if (removeTabPage != null)
                         {
-                            m_tabControl.TabPages.Remove(removeTabPage);
                             m_tabPageDescs.Remove(removeTabDesc);
+                            m_tabControl.TabPages.Remove(removeTabPage);
                             m_tabDescriptionToControlMap.Remove(removeTabDesc);
                         }
                     }
