@@ -36,9 +36,12 @@ namespace Connectivity.Explorer.Document
                 return;
             }
 
-            // Only custom objects are kept; if the selection holds none, taking the first element
-            // below throws.
+            // Only custom objects are kept; if the selection holds none, there is nothing to delete.
             List<CustomEntityExplorerObject> deletableCustomEnts = new List<CustomEntityExplorerObject>(selectionSet.Objects.OfType<CustomEntityExplorerObject>());
+            if (deletableCustomEnts.Count == 0)
+            {
+                return;
+            }
            
                 //using the first custom entity, aquire the subtype. All entities should be of the same subtype.
                 CustomEntityExplorerObject firstCustomObj = deletableCustomEnts[0];  
