@@ -220,7 +220,7 @@ namespace Connectivity.Explorer.Document.Dialogs
             // 
             // m_HelpButton
             // 
-            this.m_HelpButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.m_HelpButton.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.m_HelpButton, "m_HelpButton");
             this.m_HelpButton.Name = "m_HelpButton";
             this.m_helpProviderDialog.SetShowHelp(this.m_HelpButton, ((bool)(resources.GetObject("m_HelpButton.ShowHelp"))));
