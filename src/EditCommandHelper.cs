@@ -252,7 +252,7 @@ namespace Connectivity.Explorer.Document
 			// Get the folder object from current working folder.
 			string virtualPath = VaultHierarchyItem.FindCommonRootPath(m_ehiDepList);
 			string srcLogRoot = VaultExplorerAppBase.CurrentWorkingFolder.Retrieve(virtualPath);
-			if (!Common.Vault.CurrentWorkingFolder.ValidateDirectoryName(srcLogRoot))
+			if (srcLogRoot != null && !Common.Vault.CurrentWorkingFolder.ValidateDirectoryName(srcLogRoot))
 			{
 				CommonMessageBox.Show(Utilities.ResourceUtil.GetString("directoryErrorMessage"),
 					Utilities.ResourceUtil.GetString("directoryErrorCaption"), ButtonType.OK);
