@@ -286,7 +286,7 @@ namespace Connectivity.Explorer.Document
                     }
                     else
                     {
-                        return !(m_currentValue.ToString() == m_propertyItem.Value.ToString());
+                        return m_currentValue == null || !(m_currentValue.ToString() == m_propertyItem.Value.ToString());
                     }
                 }
             }
@@ -923,12 +923,12 @@ namespace Connectivity.Explorer.Document
                         Utilities.ResourceUtil.GetString("checkoutForPropertyEditing"),
                         opNode.LocalPath , VaultUtils.CommandMultiSiteSyncProvider);
 
-                    opNode.FileVersion.DownloadFileVersion(opNode.LocalPath, VaultUtils.CommandMultiSiteSyncProvider);
-
                     // Only files checked out here go into m_checkedOutOpNodes, so only they are
                     // checked in, undone on cancel, or reported as failed by
                     // GetFilesFailedCheckin.
                     m_checkedOutOpNodes.Add(opNode);
+
+                    opNode.FileVersion.DownloadFileVersion(opNode.LocalPath, VaultUtils.CommandMultiSiteSyncProvider);
                 }
                 else
                 {
