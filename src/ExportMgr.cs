@@ -48,14 +48,18 @@ namespace Connectivity.Explorer.Document
 			{
 				for (int index1=0; index1 < strSource.GetLength(1); index1++)
 				{
-					// Null cells are skipped entirely, comma included, so later cells in that row
-					// shift left one column.
+					// Null cells are written as an empty value followed by a comma, so later cells
+					// in that row keep their columns.
 					if (strSource[index0, index1] != null)
 					{
 						// Values are written unquoted, so a value containing a comma or line break
 						// splits into extra columns or rows, and every row ends with a trailing
 						// comma.
 						tw.Write(strSource[index0, index1].ToString() + ",");
+					}
+					else
+					{
+						tw.Write(",");
 					}
 				}
 				tw.WriteLine();
