@@ -814,9 +814,10 @@ namespace Connectivity.Explorer.Document
 		{
             Dictionary<File, bool> files = inHash[m_currentVersion];
 
-            // The provider is built only while m_provider is null. It captures this version's
-            // files and the ReadOnly state at that moment and is reused for later rebuilds.
-            if (m_provider == null)
+            // The pinned-file provider is rebuilt on every call so that it captures the shown
+            // version's files and the current ReadOnly state. A provider of another type set
+            // through PropertyProvider is kept.
+            if (m_provider == null || m_provider is PinnedFileVersionObjectTypePropertyProvider)
             {
                 PinnedFileVersionObjectTypePropertyProvider provider = new PinnedFileVersionObjectTypePropertyProvider(files, m_supportPinning);
                 provider.ReadOnly = this.ReadOnly;
