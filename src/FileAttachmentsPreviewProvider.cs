@@ -113,9 +113,9 @@ namespace Connectivity.Explorer.Document
                 (!latest && m_gridDataCache.ContainsKey(fv.FileVersion.VersionNumber)))
             {
                 if (latest)
-                    m_gridData = m_gridDataCache[-1];
+                    m_gridData = new List<IExplorerObject>(m_gridDataCache[-1]);
                 else
-                    m_gridData = m_gridDataCache[fv.FileVersion.VersionNumber];
+                    m_gridData = new List<IExplorerObject>(m_gridDataCache[fv.FileVersion.VersionNumber]);
                 return;
             }
 
