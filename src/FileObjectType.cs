@@ -366,10 +366,9 @@ namespace Connectivity.Explorer.Document
 
             try
             {
-                // The last-iteration argument is fixed to true here, unlike the retry below, which
-                // passes LastIterationOnly.
+                // The last-iteration argument passes LastIterationOnly, as the retry below does.
                 files = Files.FindFileVersions((long[])folderIds.ToArray(typeof(long)), searchParameters.SearchSubfolders,
-                           serverconditions, searchParameters.LatestOnly, true,
+                           serverconditions, searchParameters.LatestOnly, searchParameters.LastIterationOnly,
                            fileAttribs, true); //Search all the stale versions as well
             }
 
