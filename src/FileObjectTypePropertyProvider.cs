@@ -870,9 +870,12 @@ namespace Connectivity.Explorer.Document
 			{
 			#region 12!688FF500-D1DC-4e9f-8CD6-5DF55D15F696!bit		//ONSITE
 				case "OnSite!688FF500-D1DC-4e9f-8CD6-5DF55D15F696!bit" :
-					// file is null when the object is a FileVersion. The vault-status case below
-					// guards against this; this case does not.
-					if (file.FileVersion.OnSite)
+					// file is null when the object is a FileVersion, so the version itself is
+					// used in that case.
+					FileVersion onSiteVersion = (null != file) ? file.FileVersion : explorerObject as FileVersion;
+					if (null == onSiteVersion)
+						break;
+					if (onSiteVersion.OnSite)
 					{
 						strTip = Utilities.ResourceUtil.GetString("isLocalToolTip");
 					}
