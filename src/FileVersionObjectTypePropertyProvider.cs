@@ -73,6 +73,10 @@ namespace Connectivity.Explorer.Document
             {
                 case "OnSite!688FF500-D1DC-4e9f-8CD6-5DF55D15F696!bit":
                     {
+                        if (curFileVersion == null)
+                        {
+                            break;
+                        }
                         if (curFileVersion.OnSite)
                         {
                             dataTip = Utilities.ResourceUtil.GetString("isLocalToolTip");
