@@ -50,6 +50,7 @@ namespace Connectivity.Explorer.Document
 		public void ClearSelection()
 		{
 			m_selections.Clear();
+			this.Text = "";
 		}
 
 		public void AddSelection(Connectivity.Services.Document.FileVersion selection)
