@@ -35,6 +35,7 @@ namespace Connectivity.Explorer.Document
 
         private Hashtable m_fileVersionIdToPropertiesHashtable = new Hashtable();
         private Hashtable m_fileVersionIdToPropertiesRequestedArrayList = new Hashtable();
+        private ArrayList m_dependenciesPath = new ArrayList();
 
         /// <summary>
         /// Constructor
@@ -360,21 +361,25 @@ namespace Connectivity.Explorer.Document
                 ArrayList fileVersions = null;
                 try
                 {
-                    // Bare catch: any failure, not only "no versions", returns with the files
-                    // already cleared and nothing reloaded.
+                    // Bare catch: on any failure, not only "no versions", the files are re-added
+                    // and no versions are reloaded.
                     fileVersions = Files.GetFileVersionsByMasterIds(fileIds);
                 }
                 catch 
                 {
                     //an exception was thrown in the web service probably
                     //because there are no file versions in the file
+                    foreach (File updatedFile in files)
+                    {
+                        m_fileIdToFile[updatedFile.MasterId] = updatedFile;
+                    }
                     return;
                 }
             
                 //just update the files, the versions are updated when they are requested if they exist
                 foreach (File updatedFile in files)
                 {
-                    // Files are re-added only after the version fetch succeeds.
+                    // Files are re-added here once the version fetch succeeds.
                     m_fileIdToFile[updatedFile.MasterId] = updatedFile;
                 }//foreach ( File updatedFile in updatedFiles ) 
 
@@ -711,13 +716,13 @@ namespace Connectivity.Explorer.Document
                     returnArray.Sort ( new FileVersionParentDependencyComparer ( ) );
                     m_fileVersionIdToAllDependencies.Add ( versionWrapper.VersionID,returnArray );
 
-                    // Add throws if the key already exists. If this version's id was earlier
-                    // filled in as a parent or child of another version's dependencies, these Adds
-                    // throw ArgumentException.
+                    // Empty entries are added only where this version's id has no entry yet.
                     if ( returnArray.Count == 0 )
                     {
-                        m_fileVersionIdToChildDependencies.Add ( versionWrapper.VersionID,new ArrayList() );
-                        m_fileVersionIdToParentDependencies.Add ( versionWrapper.VersionID,new ArrayList() );
+                        if ( m_fileVersionIdToChildDependencies.Contains ( versionWrapper.VersionID ) == false )
+                            m_fileVersionIdToChildDependencies.Add ( versionWrapper.VersionID,new ArrayList() );
+                        if ( m_fileVersionIdToParentDependencies.Contains ( versionWrapper.VersionID ) == false )
+                            m_fileVersionIdToParentDependencies.Add ( versionWrapper.VersionID,new ArrayList() );
                     }
                     else
                     {
@@ -927,8 +932,8 @@ namespace Connectivity.Explorer.Document
         /// <returns></returns>
         public void GetDependencies ( bool doParentDependencies, FileVersionWrapper versionWrapper,ArrayList addVersionWrapperList,ArrayList addDependencyWrapperList,bool includeVersions )
         {
-            // Unlike the tip walk, this recursion keeps no visited list. A cycle in the cached
-            // parent or child tables would recurse without end. The lock is re-entrant, so the
+            // Unlike the tip walk, this recursion tracks only the versions on the current path, so
+            // a cycle in the cached parent or child tables stops where it repeats. The lock is re-entrant, so the
             // nested calls take it again without blocking.
             lock ( this )
             {
@@ -954,6 +959,14 @@ namespace Connectivity.Explorer.Document
                 {
                     return;
                 }
+
+                if ( m_dependenciesPath.Contains ( versionWrapper.VersionID ) == true )
+                {
+                    return;
+                }
+                m_dependenciesPath.Add ( versionWrapper.VersionID );
+                try
+                {
 
                 // This sorts the cached list in place. Collapsed mode below needs entries for the
                 // same master id to be adjacent.
@@ -1011,6 +1024,11 @@ namespace Connectivity.Explorer.Document
                         this.GetDependencies ( doParentDependencies,childVersion,addVersionWrapperList,addDependencyWrapperList,includeVersions );
                     }
                 }//includeVersions == false
+                }
+                finally
+                {
+                    m_dependenciesPath.Remove ( versionWrapper.VersionID );
+                }
             }//lock
         }//GetDependencies
 
@@ -1025,7 +1043,10 @@ namespace Connectivity.Explorer.Document
             lock (this)
             {
                 //Add the file to the controls
-                this.AddFile(file);
+                if (m_fileIdToFile.Contains(file.MasterId) == false)
+                {
+                    this.AddFile(file);
+                }
 
                 SortedList sortedList = this.GetFileVersions(file);
 
