@@ -146,7 +146,7 @@ namespace Connectivity.Explorer.Document
 
             if (folders == null || folders.Any() == false)
             {
-                // Cancelling leaves e.Result unset, so the completed handler sees null and shows
+                // Cancelling leaves e.Result unset, so the completed handler returns and shows
                 // nothing.
                 e.Cancel = true;
                 return;
@@ -230,6 +230,17 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         private void OnGettingeFolder_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Library.ShowError(e.Error);
+                return;
+            }
+
+            if (e.Cancelled)
+            {
+                return;
+            }
+
             List<Restriction> restrictionList = e.Result as List<Restriction>;
 
             if (restrictionList == null || restrictionList.Count == 0)
