@@ -38,7 +38,7 @@ namespace Connectivity.Explorer.Document
 
 			//if calling this command from navigation window, get the parent folder from the list view.
 			//otherwise call this from the list view, get the parent folder from the file property
-			if (!Object.ReferenceEquals(selectionSet, context.ViewSelectionSet))
+			if (!Object.ReferenceEquals(context.CurrentSelectionSet, context.ViewSelectionSet))
 			{
 				// The selection came from the navigation window, so the first of the file's parent
 				// folders is used when it has several.
