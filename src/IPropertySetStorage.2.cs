@@ -172,7 +172,7 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public ushort usVersion;
         public ushort reserved;
-        public ulong ulSectorSize;
+        public uint ulSectorSize;
 
         [MarshalAs(UnmanagedType.LPWStr)]
         public string pwcsTemplateFile;
@@ -181,6 +181,7 @@ namespace Connectivity.Explorer.Document
     /// <summary>
     /// Describes the common information for a property set
     /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 4)]
     public struct StatPropSetStg
     {
         /// <summary>
