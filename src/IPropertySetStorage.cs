@@ -13,6 +13,7 @@ namespace Connectivity.Explorer.Document
     /// Returns an HRESULT instead of throwing, so callers must check the value; the new storage
     /// comes back through propStg only when the call succeeds.
     /// </summary>
+    [PreserveSig]
     int Create(
         [ In, MarshalAs(UnmanagedType.Struct)] ref Guid rfmtid,
         [ In, MarshalAs(UnmanagedType.Struct)] ref Guid pclsid,
@@ -27,6 +28,7 @@ namespace Connectivity.Explorer.Document
     /// one valid value, because STGM_READ and STGM_DIRECT are both zero and cannot be tested with a
     /// bit mask.
     /// </summary>
+    [PreserveSig]
     int Open(
         [In, MarshalAs(UnmanagedType.Struct)] ref Guid rfmtid,
         [In] Modes grfMode,
@@ -45,6 +47,7 @@ namespace Connectivity.Explorer.Document
     /// The enumerator is passed by ref with In and Out, so callers must pass in a variable, which
     /// may be null, and read the enumerator back from it after the call.
     /// </summary>
+    [PreserveSig]
     int Enum(
         [In, Out,MarshalAs(UnmanagedType.Interface)] ref IEnumSTATPROPSETSTG propEnum
         );
