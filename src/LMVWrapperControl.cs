@@ -151,7 +151,10 @@ namespace Connectivity.Explorer.Document
                 return;
 
             if (file == null)
+            {
+                GenrateSVFFile(url);
                 return;
+            }
 
             FileStatus status = FileStatus.ResourcePartNotExists;
             // Only Vault Professional asks the server for SVF; any error there falls back to local
@@ -182,7 +185,7 @@ namespace Connectivity.Explorer.Document
             // preview loaded.
             if ((response.StatusCode == 200) && request.ReferrerPolicy == CefSharp.ReferrerPolicy.Default)
             {
-                if (!string.IsNullOrEmpty(request.Url) && request.Url.Substring(request.Url.LastIndexOf("/") + 1).Equals(LATEST_CLEAR_FILE_IN_LOADING))
+                if (file != null && !string.IsNullOrEmpty(request.Url) && request.Url.Substring(request.Url.LastIndexOf("/") + 1).Equals(LATEST_CLEAR_FILE_IN_LOADING))
                 {
                     FilePreviewerManager.Instance.CurrentPreviewMasterId = file.MasterId;
                 }
