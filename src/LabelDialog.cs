@@ -157,6 +157,7 @@ namespace Connectivity.Explorer.Document
             // m_okButton
             // 
             resources.ApplyResources(this.m_okButton, "m_okButton");
+            this.m_okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.m_helpProviderDialog.SetShowHelp(this.m_okButton, ((bool)(resources.GetObject("m_okButton.ShowHelp"))));
             this.m_okButton.Click += new System.EventHandler(this.m_okButton_Click);
             // 
