@@ -74,7 +74,7 @@ namespace Connectivity.Explorer.Document
             // A selection whose first item is a folder keeps the command disabled.
             if (context.CurrentSelectionSet != null && context.CurrentSelectionSet.Objects.Count > 0 && !(context.CurrentSelectionSet.Objects[0] is DocFolder))
             {
-                commandState.Enabled = true;
+                commandState.Enabled = false;
                 foreach (var obj in context.CurrentSelectionSet.Objects)
                 {
                     Connectivity.Services.Document.File file = null;
@@ -95,15 +95,15 @@ namespace Connectivity.Explorer.Document
                         return;
                     }
 
-                    // Each pass overwrites Enabled, so the result depends only on the last file or
-                    // version in the selection, not on all of them.
+                    // Enabled becomes true if any file or version in the selection does not
+                    // already have the target status.
                     if (m_markAsNeedsUpdate)
                     {
-                        commandState.Enabled = file.FileStatus != FileStatus.NeedsUpdate;
+                        commandState.Enabled |= file.FileStatus != FileStatus.NeedsUpdate;
                     }
                     else
                     {
-                        commandState.Enabled = file.FileStatus != FileStatus.Latest;
+                        commandState.Enabled |= file.FileStatus != FileStatus.Latest;
                     }
                 }
             }
