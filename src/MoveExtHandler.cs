@@ -251,15 +251,16 @@ namespace Connectivity.Explorer.Document
 								ProcessParents(f, fvdh, opNodeFile);
 							}
 
-							PluginOperationNode node = opNodeFile[f] as PluginOperationNode;
+							ArrayList existing = opNodeFile[f] as ArrayList;
+							PluginOperationNode node = (existing != null && existing.Count > 0) ? existing[0] as PluginOperationNode : null;
 							if (node == null)
 							{
 								node = fvdh.BuildNode(f.FileVersion);
 								ArrayList list = new ArrayList();
 								list.Add(node);
-								// The new node is stored under the attachment file, not under f,
-								// so f is never added to the map as a key.
-								opNodeFile[file] = list;
+								// The new node is stored under f, so f is added to the map as a
+								// key.
+								opNodeFile[f] = list;
 							}
 							node.OperationType = PluginOperationNode.FileOperationType.Move;
 						}
