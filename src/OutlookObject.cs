@@ -221,7 +221,7 @@ namespace Connectivity.Explorer.Document
                 // Preset dictionary for LZFu: back-references can point into this text, so it must
                 // be put in front of the output before decoding begins.
                 RTFFormat = "{\\rtf1\\ansi\\mac\\deff0\\deftab720{\\fonttbl;}{\\f0\\fnil \\froman \\fswiss \\fmodern " +
-                    "\\fscript \\fdecor MS Sans SerifSymbolArialTimes New RomanCourier{\\colortbl\\red0\\green0\\blue0\n\r\\par " +
+                    "\\fscript \\fdecor MS Sans SerifSymbolArialTimes New RomanCourier{\\colortbl\\red0\\green0\\blue0\r\n\\par " +
                     "\\pard\\plain\\f0\\fs20\\b\\i\\u\\tab\\tx";
                 CreateCRC32Table();
             }
@@ -309,8 +309,8 @@ namespace Connectivity.Explorer.Document
                 {
                     return null;
                 }
-                // Data after header should have correct crc32
-                if (dataCRC != CalCRC32(bytes,16,bytes.Length - 16))
+                // Compressed data after header should have correct crc32; uncompressed data stores zero
+                if (tag != 0x414c454D && dataCRC != CalCRC32(bytes,16,bytes.Length - 16))
                 {
                     return null;
                 }
