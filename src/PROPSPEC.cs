@@ -7,13 +7,11 @@ namespace Connectivity.Explorer.Document
     /// ulKind decides whether Name_Or_ID is a pointer to a Unicode name or a numeric id held in the
     /// pointer itself.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit, Size = 8, CharSet = CharSet.Unicode)]
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct PROPSPEC
     {
-        [FieldOffset(0)]
         public int ulKind; // Can be (PDDSI.PRSPEC_LPWSTR or PDDSI.PRSPEC_PROPID)
 
-        [FieldOffset(4)]
         public IntPtr Name_Or_ID; // Pointer to either the name or ID
 
         /// <summary>
