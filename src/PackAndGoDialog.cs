@@ -441,9 +441,9 @@ namespace Connectivity.Explorer.Document
 
 			files.Reverse();
 
-			// selectedIndex must fall within the trimmed, reversed list, where 0 is the newest
-			// kept version.
-			return (FileVersion)(files[selectedIndex]);
+			// selectedIndex counts the combobox's "latest" label as entry 0, so both 0 and 1 map to
+			// the newest kept version.
+			return (FileVersion)(files[Math.Max(selectedIndex - 1, 0)]);
 		}
 
 		/// <summary>
