@@ -28,9 +28,8 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
-        /// Values are meant as bit flags in AvailableOperations; Move and Rename are hex literals,
-        /// 0x16 and 0x32 (22 and 50), so they share bits with Ignore, Replace and Copy and cannot
-        /// be told apart by masking alone.
+        /// Values are meant as bit flags in AvailableOperations; Copy to Rename each have their
+        /// own bit, so they can be told apart by masking alone.
         /// </summary>
         public enum FileOperationType
         {
@@ -39,8 +38,8 @@ namespace Connectivity.Explorer.Document
             Reuse = 2,
             Ignore = 4,
             Replace = 8, 
-            Move = 0x00000016, 
-            Rename = 0x00000032,
+            Move = 0x00000010, 
+            Rename = 0x00000020,
             Update, Checkin,
             Check_Only, Delete, Add,
             // Other names for the values above: a node left as it is, and the names the copy
@@ -328,8 +327,7 @@ namespace Connectivity.Explorer.Document
             return parents;
         }
         /// <summary>
-        /// Sets or clears the operation's bits in the available-operations mask; with the
-        /// overlapping Move and Rename values, clearing one can clear bits another still needs.
+        /// Sets or clears the operation's bit in the available-operations mask.
         /// </summary>
         public void SetOperationSupported(FileOperationType opType, bool isSupported)
         {
