@@ -177,11 +177,11 @@ namespace Connectivity.Explorer.Document
                 }
 
                 // A version at or above the highest checked-in number counts as awaiting check-in,
-                // for example MaxCheckedInVersionNumber 3 with VersionNumber 3 or 4. Its VersionId
-                // is stored, whereas matching later uses ObjectID.
+                // for example MaxCheckedInVersionNumber 3 with VersionNumber 3 or 4. Its file
+                // version id is stored, matching the ObjectID used later.
                 if (fileVersion.File.MaxCheckedInVersionNumber <= fileVersion.VersionNumber)
                 {
-                    waitingCheckinVirsionIds.Add(fileVersion.VersionId);
+                    waitingCheckinVirsionIds.Add(fileVersion.Id);
                 }
             }
 
