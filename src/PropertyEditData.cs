@@ -22,7 +22,7 @@ namespace Connectivity.Explorer.Document
         public List<IPropertyUpdateExtensionHandler> GetAllPropertyUpdateInterfaces(FileVersion fileVersion)
         {
             // Path.GetExtension returns an empty string for a name without an extension, and all
-            // such files share one cache entry.
+            // such files of one class share one cache entry.
             string extensionName = Path.GetExtension(fileVersion.Name);
 
             if ((extensionName != null) && (extensionName != string.Empty))
@@ -30,18 +30,19 @@ namespace Connectivity.Explorer.Document
                 extensionName = extensionName.ToLower();
             }
 
+            string cacheKey = extensionName + "|" + fileVersion.FileClass.ToString();
+
             if (m_extensionToPropertyUpdateInterface == null)
             {
                 m_extensionToPropertyUpdateInterface = new Dictionary<string, List<IPropertyUpdateExtensionHandler>>();
             }
-            else if (m_extensionToPropertyUpdateInterface.ContainsKey(extensionName))
+            else if (m_extensionToPropertyUpdateInterface.ContainsKey(cacheKey))
             {
-                return m_extensionToPropertyUpdateInterface[extensionName];
+                return m_extensionToPropertyUpdateInterface[cacheKey];
             }
 
             // Handlers are resolved from the file name and class of the first file seen with this
-            // extension. Later files with the same extension reuse that entry even if their class
-            // differs.
+            // extension and class. Later files with the same extension and class reuse that entry.
             object[] pUpdateHandlers = ExplorerApp.Instance.ExtHandlerManager.GetCommandHandler("document.propertyupdate", fileVersion.Name, fileVersion.FileClass.ToString());
 
             if (pUpdateHandlers == null || pUpdateHandlers.Length == 0)
@@ -57,7 +58,7 @@ namespace Connectivity.Explorer.Document
                 propertyUpdateHandlers.Add(pUpdateHandlers[i] as IPropertyUpdateExtensionHandler);
             }
 
-            m_extensionToPropertyUpdateInterface.Add(extensionName, propertyUpdateHandlers);
+            m_extensionToPropertyUpdateInterface.Add(cacheKey, propertyUpdateHandlers);
 
             return propertyUpdateHandlers;
         }
