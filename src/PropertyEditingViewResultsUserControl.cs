@@ -281,14 +281,15 @@ namespace Connectivity.Explorer.Document
             // collapsed state and not the whole data source.
             for (int i = 0; i < m_resultGridView.RowCount; i++)
             {
+                int rowHandle = m_resultGridView.GetVisibleRowHandle(i);
                 for (int j = 0; j < m_resultGridView.Columns.Count; j++)
                 {
-                    object value = m_resultGridView.GetRowCellValue(i, m_resultGridView.Columns[j]);
+                    object value = m_resultGridView.GetRowCellValue(rowHandle, m_resultGridView.Columns[j]);
                     // A null cell gives an empty field, but its delimiter is still written so the
                     // columns stay aligned.
                     if (value != null)
                     {
-                        allValues.Append(m_resultGridView.GetRowCellValue(i, m_resultGridView.Columns[j]).ToString());
+                        allValues.Append(m_resultGridView.GetRowCellValue(rowHandle, m_resultGridView.Columns[j]).ToString());
                     }
 
                     // No delimiter after the last column, so a row has Columns.Count - 1
