@@ -87,7 +87,7 @@ namespace Connectivity.Explorer.Document
             m_normalColor = m_repositoryItemTextEdit.Style.ForeColor;
 
             // Hide merge ui if controller doesn't support it
-            if (!m_controller.SupportsMerge)
+            if (m_controller != null && !m_controller.SupportsMerge)
             {
                 m_mergeButton.Visible = false;
                 m_unmergeButton.Visible = false;
@@ -95,13 +95,13 @@ namespace Connectivity.Explorer.Document
             }
 
             // Hide state column if controller doesn't support it
-            if (!m_controller.SupportsItemStates){
+            if (m_controller != null && !m_controller.SupportsItemStates){
                 m_stateCol.VisibleIndex = -1;
                 m_stateCol.OptionsColumn.ShowInCustomizationForm = false;
             }
 
             // Hide usage column if controller doesn't support it
-            if (!m_controller.SupportsUsageCount){
+            if (m_controller != null && !m_controller.SupportsUsageCount){
                 m_usageCol.VisibleIndex = -1;
                 m_usageCol.OptionsColumn.ShowInCustomizationForm = false;
             }
@@ -1109,10 +1109,10 @@ namespace Connectivity.Explorer.Document
                     break;
                 }
 
-                // Checks the dragged node, not the loop's node, so the intrinsic check covers only
-                // the node under the mouse. Any selected group still cancels the drag.
-                IPropertyManagementPropDef propDef = e.Node.Tag as IPropertyManagementPropDef;
-                if (propDef.IsDefaultProperty)
+                // Checks each selected node, so an intrinsic property anywhere in the selection
+                // cancels the drag. Any selected group also cancels the drag.
+                IPropertyManagementPropDef propDef = node.Tag as IPropertyManagementPropDef;
+                if (propDef != null && propDef.IsDefaultProperty)
                 {
                     e.CanDrag = false;
                     break;
