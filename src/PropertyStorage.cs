@@ -46,6 +46,8 @@ namespace Connectivity.Explorer.Document
 				hr = m_parentIPropSetStg.Open( ref propSetId,
 											   Modes.STGM_READWRITE | Modes.STGM_SHARE_EXCLUSIVE,
 											   out m_propStg);
+				if (hr != 0)
+					throw new COMException();
 			}
 			catch
 			{
@@ -57,6 +59,8 @@ namespace Connectivity.Explorer.Document
 					hr = m_parentIPropSetStg.Open( ref userPropSetId,
 												   Modes.STGM_READWRITE | Modes.STGM_SHARE_EXCLUSIVE,
 												   out m_propStg);
+					if (hr != 0)
+						throw new COMException();
 				}
 				catch
 				{
