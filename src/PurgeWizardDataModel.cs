@@ -161,6 +161,10 @@ namespace Connectivity.Explorer.Document
             foreach( File fileoid in m_selectedFiles )
             {
                 long fileMasterId = fileoid.MasterId;
+                if (m_purgeRestrictionList == null)
+                {
+                    break;
+                }
                 foreach (PurgeRestriction purgeRestriction in m_purgeRestrictionList)
                 {
 					if (purgeRestriction.FileMasterId == fileMasterId && (int)purgeRestriction.Code == 7)
