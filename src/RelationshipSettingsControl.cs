@@ -122,8 +122,15 @@ namespace Connectivity.Explorer.Document
                     relationshipConfiguration.RelationshipOptions &= ~RelationshipOptions.IncludeLinks;
                 }
 
-                // Only checked combo items are returned, so the link classes follow the user's
-                // current choice, not the initial configuration.
+                // Until the combo is filled, the initial link classes are returned. After that only
+                // checked combo items are returned, so the link classes follow the user's current choice.
+                if (!m_bEntityClassComboInitialized && m_initialRelationshipConfiguration != null)
+                {
+                    foreach (EntityClass initialEntityClass in m_initialRelationshipConfiguration.EntityClassesToRetrieveLinksFor)
+                    {
+                        relationshipConfiguration.EntityClassesToRetrieveLinksFor.Add(initialEntityClass);
+                    }
+                }
                 foreach (CheckedListBoxItem entityClass in m_entityClassCombo.Properties.Items)
                 {
                     if (entityClass.CheckState == CheckState.Checked)
