@@ -769,7 +769,7 @@ namespace Connectivity.Explorer.Document
                     newNameWithOutScheme = oldRecord.NewNameWithoutScheme;
                     // The previous scheme is kept only if it is still in the offered list;
                     // otherwise selectedScheme stays null.
-                    if (schemeIDs.Contains(oldRecord.NumberingScheme.SchemeID))
+                    if ((null != oldRecord.NumberingScheme) && schemeIDs.Contains(oldRecord.NumberingScheme.SchemeID))
                     {
                         foreach (INumberingScheme scheme in numberingSchemes)
                         {
@@ -973,7 +973,7 @@ namespace Connectivity.Explorer.Document
                 // A record gets a number object only once. Keeping an existing entry means names
                 // already generated survive a refresh. SchemeID must be above zero to count as a
                 // real scheme.
-                if ((record.NumberingScheme.SchemeID > 0) && !m_recordToGeneratedFileNumber.ContainsKey(record))
+                if ((null != record.NumberingScheme) && (record.NumberingScheme.SchemeID > 0) && !m_recordToGeneratedFileNumber.ContainsKey(record))
                 {
                     List<String> fieldList = new List<string>();
                     foreach(NumberingSchemeField field in record.NumberingScheme.Fields)
