@@ -300,9 +300,10 @@ namespace Connectivity.Explorer.Document
                             opNode.LocalRootDir = TempDir.FullName;
                             foreach (Folder folder in fv.File.ParentFolders(ConnectionManager.Instance.Connection))
                             {
-                                opNode.OrigVirtualPath = VirtualFolder.FromVirtualFilePath(folder.FullName);
+                                opNode.OrigVirtualPath = VirtualFolder.FromVirtualFolderPath(folder.FullName);
                             }
                             ReserveFile(opNode, opNode.FileVersion.File.ParentFolders(ConnectionManager.Instance.Connection)[0], ref restrictionList, reserveFile);
+                            restrictionReasonPairList.AddRange(restrictionList);
                         }
                     }
                 }
