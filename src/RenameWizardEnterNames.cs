@@ -422,6 +422,8 @@ namespace Connectivity.Explorer.Document
 			else
 			{
 				//put up dialog of restrictions in red
+				// Validation failed, so the wizard stays open and closing it must still roll back.
+				m_wizard.Closed += new EventHandler(m_wizard_CancelButtonEvent);
 				RestrictionsDialog restrictionDialog = new RestrictionsDialog(restrictionList);
 				restrictionDialog.ItemsDisplay = true;
 				string restrictionTitle = Utilities.ResourceUtil.GetString("renameRestrictionTitle");
