@@ -380,6 +380,9 @@ namespace Connectivity.Explorer.Document
 				if (dialog.ShowDialog() != DialogResult.Yes)
 				{
 					m_renameData.RemoveNonFixableFiles();
+
+					m_renameData.ResetCachedData();
+					nodeMap = m_renameData.GetRelatedFiles( ref restrictionList );
 				}
 
 				m_wizard.Activate();
