@@ -199,7 +199,7 @@ namespace Connectivity.Explorer.Document
                     // directly with a null sender.
                     m_progressBar_DoWork(null, args);
 
-                    progressBar_RunWorkerCompleted(null, new RunWorkerCompletedEventArgs(args.Result, null, false));
+                    progressBar_RunWorkerCompleted(null, new RunWorkerCompletedEventArgs(args.Result, null, args.Cancel));
                 }
 
                 m_progressBar = null;
@@ -309,6 +309,7 @@ namespace Connectivity.Explorer.Document
             catch (Exception ex)
             {
                 Autodesk.DataManagement.Client.Framework.Forms.Library.ShowError(ex, Resource.renameErrorGettingFiles);
+                isFailed = true;
                 e.Cancel = true;
             }
 
@@ -326,8 +327,8 @@ namespace Connectivity.Explorer.Document
             {
                 m_renameData.RenameFailureOccured = true;
 
-                // On an exception, this text becomes the report, and the failure flag tells the
-                // completion handler to release checkouts.
+                // On an exception, this text is the result, but the run is marked cancelled below,
+                // so the report shows the cancel text and the checkouts are released.
                 e.Result = Resource.renameError + Autodesk.DataManagement.Client.Framework.Library.ExceptionParser.GetMessage(ex) + "\r\n" + Resource.RenameUnsuccessfullyBecauseOfError;
 
                 string message = Resource.renameUnknownError;
