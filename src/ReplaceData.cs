@@ -236,6 +236,10 @@ namespace Connectivity.Explorer.Document
                         // The link type can pick a different handler than the parent's file type
                         // would, so one parent may be split across several handlers.
                         IReplaceExtensionHandler replaceInterface = GetReplaceInterface(parent.FileVersion, link);
+                        if (replaceInterface == null)
+                        {
+                            continue;
+                        }
                         List<PluginOperationNode> nodeList = null;
                         if (!replaceExtDictn.ContainsKey(replaceInterface) || replaceExtDictn[replaceInterface] == null)
                         {
@@ -466,9 +470,12 @@ namespace Connectivity.Explorer.Document
         override protected bool IsFixableReference(PluginOperationNode parent, PluginOperationNode child)
         {
             string linkType = GetLinkType(parent, child);
-            // The handler is not null-checked on either branch, so an unmatched link type or file
-            // type throws.
+            // An unmatched link type or file type is reported as not fixable.
             IReplaceExtensionHandler replaceHndlr = GetReplaceInterface(parent.FileVersion, linkType);
+            if (replaceHndlr == null)
+            {
+                return false;
+            }
             if (linkType != string.Empty)
             {
                 return replaceHndlr.IsFixableDependent(parent, child);
@@ -495,9 +502,8 @@ namespace Connectivity.Explorer.Document
             {
                 IReplaceExtensionHandler hndlr = GetReplaceInterface(fv, string.Empty);
 
-                // The handler is used here before the null test below, so a missing handler throws
-                // at this call instead of adding the restriction.
-                if (hndlr.IsPrecheckRequired(fv.Name))
+                // A missing handler goes on to the null test below, which adds the restriction.
+                if (hndlr == null || hndlr.IsPrecheckRequired(fv.Name))
                 {
                     // The file is downloaded into the temporary directory so the handler can
                     // inspect the local copy by its full path.
