@@ -205,9 +205,11 @@ namespace Connectivity.Explorer.Document
                     // Read-only text, so the value can only come from the browse button or a
                     // paste.
                     buttonEdit.ReadOnly = true;
+                    buttonEdit.ButtonClick -= OnSelectFileButtonClick;
                     buttonEdit.ButtonClick += OnSelectFileButtonClick;
-                    // Both handlers are removed again in OnControlRemoved, so re-initializing the
-                    // same editor does not stack subscriptions.
+                    // Both handlers are removed before being added, so re-initializing the same
+                    // editor does not stack subscriptions; OnControlRemoved also removes them.
+                    buttonEdit.ControlRemoved -= OnControlRemoved;
                     buttonEdit.ControlRemoved += OnControlRemoved;
                 }
             }
