@@ -71,6 +71,7 @@ namespace Connectivity.Explorer.Document
             m_file = file;
             m_parentFolderList = folderList;
             m_bSelectAll = bAllowSelectAll;
+            this.m_foldersTreeView.OptionsSelection.MultiSelect = m_bSelectAll;
             this.m_foldersTreeView.OptionsBehavior.KeepSelectedOnClick = true;
             this.m_treeListColumn.FieldName = "Name";
         }
