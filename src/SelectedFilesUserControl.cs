@@ -333,6 +333,9 @@ namespace Connectivity.Explorer.Document
 
 		private void m_addFilesButton_Click(object sender, System.EventArgs e)
 		{
+			if (m_editDataModel == null)
+				return;
+
 			ArrayList Errors = new ArrayList();
 			if(ExplorerApp.Application.ExplorerForm.NavigationControl != null && ExplorerApp.Application.ExplorerForm.NavigationControl.SelectionSet != null )
 			{
