@@ -121,7 +121,7 @@ namespace Connectivity.Explorer.Document.Services
 
             result = SearchProvider.FindEntities(searchObject, ref entities);
 
-            if (!result)
+            if (!result || ((BackgroundWorker)sender).CancellationPending)
             {
                 e.Result = null;
                 // A failed search is reported as cancelled, so completion skips updating results.
@@ -150,7 +150,7 @@ namespace Connectivity.Explorer.Document.Services
             // Decremented before the stale-result checks so that every finished worker is counted
             // down.
             Interlocked.Decrement(ref _isSearching);
-            if (e.Cancelled || this._searchWorker == null || !this._searchWorker.Equals(sender) || e.Result == null)
+            if (e.Cancelled || e.Error != null || ((BackgroundWorker)sender).CancellationPending || this._searchWorker == null || !this._searchWorker.Equals(sender) || e.Result == null)
                 return;
 
             var result = e.Result as SearchThreadResult;
