@@ -521,6 +521,7 @@ namespace Connectivity.Explorer.Document.Services
 
             if (!ValidSearchText(searchText))
             {
+                _searchWorker = null;
                 ClearSearchResultCache();
                 if (_navigationModel != null)
                     PopulateNavigationModelWithResults();
