@@ -99,13 +99,14 @@ namespace Connectivity.Explorer.Document.Services
 
 
                 // A name that is not in the lookup returns InvalidPropertyName but leaves
-                // PropertyName, Keyword and SearchString filled, and _searchState keeps its parsed
-                // value. An identical later call is then served by the cache and returns that
-                // state.
+                // PropertyName, Keyword and SearchString filled, and _searchState is set to
+                // InvalidPropertyName. An identical later call is then served by the cache and
+                // returns that state.
                 string propSysName = null;
                 if(!_propDisplaySysNameLookup.GetSysNameForDisplayName(PropertyDisplayName, out propSysName))
                 {//Invalid property name
-                    return SearchTextState.InvalidPropertyName;
+                    _searchState = SearchTextState.InvalidPropertyName;
+                    return _searchState;
                 }
 
                 PropertySystemName = propSysName;
