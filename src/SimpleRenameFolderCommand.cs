@@ -133,7 +133,7 @@ namespace Connectivity.Explorer.Document
             ExplorerSelectionSet navSelection = context.NavSelectionSet;
             // Hidden unless the navigation holds one folder and the current selection starts with
             // a folder.
-            if (navSelection == null || navSelection.GetSingleSelection(typeof(DocFolder)) == null || !(context.CurrentSelectionSet.Objects[0] is DocFolder))
+            if (navSelection == null || navSelection.GetSingleSelection(typeof(DocFolder)) == null || context.CurrentSelectionSet == null || context.CurrentSelectionSet.Objects.Count == 0 || !(context.CurrentSelectionSet.Objects[0] is DocFolder))
             {
                 return;
             }
@@ -2332,6 +2332,7 @@ namespace Connectivity.Explorer.Document
                     PluginOperationNode updatedNode = null;
                     var data = RequestWrapper.UpdateReferencesRequestWrapper(moveContext, keyValue.Value, Nodes, this);
                     currentStatusList = data.statusList;
+                    pluginErrorList.AddRange(currentStatusList);
                     updatedNode = data.projectNode;
 
                     // Only Add a status the first time, session stuff is updated after the loop completes.
@@ -2341,9 +2342,9 @@ namespace Connectivity.Explorer.Document
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Library.ShowError(ex);
+                throw;
             }
 
             return pluginErrorList;
