@@ -129,6 +129,9 @@ namespace Connectivity.Explorer.Document
             if(filesToDelete == null)
                 filesToDelete = RequestWrapper.GetTrashedFilesRequestWrapper(true, true);
 
+            if (filesToDelete == null)
+                return false;
+
             return filesToDelete.Any(file => ExplorerApp.IsDesiginDocument(file.Name));
         }
 
