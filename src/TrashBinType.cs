@@ -115,9 +115,9 @@ namespace Connectivity.Explorer.Document
             }
             string suffix = uri.Substring(TrashBinType.URIscheme.Length);
 
-            // Only "TrashBin:TrashBin:" resolves, since the suffix must itself equal the scheme;
-            // "TrashBin:$" from ConstructSearchURI does not match and gives null.
-            if (suffix == URIscheme)
+            // "TrashBin:$" from ConstructSearchURI resolves, as does "TrashBin:TrashBin:",
+            // whose suffix equals the scheme itself.
+            if (suffix == "$" || suffix == URIscheme)
             {
                return TrashBinNode;
             }
