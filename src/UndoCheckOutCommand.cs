@@ -439,8 +439,8 @@ namespace Connectivity.Explorer.Document
                 }
                 catch (Exception ex)
                 {
-                    // Once Abort is chosen, later failures are ignored without prompting, but the
-                    // loop still goes on through the remaining files.
+                    // Once Abort is chosen, the loop stops and the remaining files are not
+                    // processed.
                     if (!bAbortUndoCheckOut) // Only show the dialog once
                     {
                         DialogResult diaResult = Autodesk.DataManagement.Client.Framework.Forms.Library.ShowMessage(
@@ -451,6 +451,7 @@ namespace Connectivity.Explorer.Document
                         if (diaResult == DialogResult.Abort)
                         {
                             bAbortUndoCheckOut = true;
+                            break;
                         }
                         // Cancel ends the worker right away without setting e.Cancel; Retry and
                         // Ignore both carry on with the next file, and the failed file is not
@@ -575,14 +576,13 @@ namespace Connectivity.Explorer.Document
 
                 RequestRuntimeManager.Instance.RequestExecutor.Execute(getFileVersions);
 
-                // A null Result skips this step, but the FilesLostFromSourceData check below reads
-                // Result with no null guard.
+                // A null Result skips this step and the FilesLostFromSourceData check below.
                 if (getFileVersions.Result != null && getFileVersions.Result.FileVersions.Count > 0)
                     fvSelectionList.AddRange(getFileVersions.Result.FileVersions);
 
                 //if any of the files we had at refresh time were lost during the refresh, we need to kill
                 //then entire operation because the user may be deleting a file by mistake
-                if (getFileVersions.Result.FilesLostFromSourceData)
+                if (getFileVersions.Result != null && getFileVersions.Result.FilesLostFromSourceData)
                 {
                     CriticalError(Resource.itemsLostFromSelectionSet);
                     return false;
