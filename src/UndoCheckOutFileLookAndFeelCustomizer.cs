@@ -25,6 +25,7 @@ namespace Connectivity.Explorer.Document
         {
             ERelationshipFeatures implicitFeatures = ERelationshipFeatures.IncludeDependants |
                                                      ERelationshipFeatures.IncludeParents |
+                                                     ERelationshipFeatures.SupportsLinks |
                                                      ERelationshipFeatures.ShowVisualizationFiles |
                                                      (ERelationshipFeatures.MaskSupportsCollapsingVisualizationFileLinks &
                                                       ERelationshipFeatures.MaskCollapseVisualizationFileLinks | ERelationshipFeatures.RefreshView);
