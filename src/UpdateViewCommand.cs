@@ -62,7 +62,7 @@ namespace Connectivity.Explorer.Document
             if (!m_isSpecifiedFileVersonAssigned && context != null && context.CurrentSelectionSet != null)
             {
                 // Can return null when the first selected object is neither a file nor a file
-                // version; the checks below then read a null m_specifiedFileVersion.
+                // version; the refreshed file's version is then used below.
                 m_specifiedFileVersion = this.GetSelectFileVersion(context);
 
                 // We want to use the version associated with the latest file
@@ -84,7 +84,8 @@ namespace Connectivity.Explorer.Document
                 // If the original selected file version object is the same as the refreshed
                 // version, there's no point to switch it (any version is fine), but if we have a FileView
                 // already, we want to use that instead of FileVersion.
-                if (m_specifiedFileVersion.VersionNumber == iFileVersion.VersionNumber ||
+                if (m_specifiedFileVersion == null ||
+                    m_specifiedFileVersion.VersionNumber == iFileVersion.VersionNumber ||
                     context.CurrentSelectionSet.Objects[0] is FileExplorerObject)
                     m_specifiedFileVersion = iFileVersion;
             }
@@ -121,7 +122,7 @@ namespace Connectivity.Explorer.Document
                         // the list updates rather than the version entry.
                         FileVersionExplorerObject fveObject = ieObject as FileVersionExplorerObject;
                         Connectivity.Services.Document.File fileObject = fveObject.FileVersion.File;
-                        context.ChangeList.OnUpdate(fileObject as IExplorerObject, true);
+                        context.ChangeList.OnUpdate(new FileExplorerObject(fileObject), true);
                     }
                     else
                     {
@@ -144,10 +145,10 @@ namespace Connectivity.Explorer.Document
                     // removed in every parent folder of AddedDwf.
                     if (fr.DeleteOriginalDwfs())
                     {
-                        // Parent folders are read from AddedDwf even when only CheckedInDwf is
-                        // set.
+                        // Parent folders are read from AddedDwf, or from CheckedInDwf when only
+                        // that is set.
                         foreach (Connectivity.Services.Document.Folder parFolder in
-                            fr.AddedDwf.ParentFolders(ConnectionManager.Instance.Connection))
+                            (fr.AddedDwf ?? fr.CheckedInDwf).ParentFolders(ConnectionManager.Instance.Connection))
                         {
                             DocFolder explorerObject = new DocFolder(parFolder);
 
