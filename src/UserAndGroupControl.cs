@@ -177,11 +177,12 @@ namespace Connectivity.Explorer.Document
             catch(VaultServiceErrorException ex)
             {
                 // Only these two error codes mean no permission. Any other
-                // VaultServiceErrorException falls through and the method returns true.
+                // VaultServiceErrorException is passed on to the caller.
                 if (ex.ErrorCode == 303 || ex.ErrorCode == 309)
                 {
                     return false;
                 }
+                throw;
             }
 
             return true;
