@@ -44,7 +44,7 @@ namespace Connectivity.Explorer.Document
                 //Integer and Bool
                 case VarEnum.VT_I4:
                     // VT_I4 is read from the low 32 bits of the pointer-sized slot.
-                    retVal = this.Ptr.ToInt32();
+                    retVal = unchecked((int)this.@long);
                     break;
                 case VarEnum.VT_BOOL:
                     // Any nonzero low byte gives true; VARIANT_TRUE (-1) has low byte 0xFF.
@@ -62,11 +62,15 @@ namespace Connectivity.Explorer.Document
                     // released.
                     retVal = Marshal.PtrToStringAnsi(this.Ptr);
                     Marshal.FreeCoTaskMem(this.Ptr);
+                    this.Ptr = IntPtr.Zero;
+                    this.vt = (short)VarEnum.VT_EMPTY;
                     break;
                 //Unicode string
                 case VarEnum.VT_LPWSTR:
                     retVal = Marshal.PtrToStringUni(this.Ptr);
                     Marshal.FreeCoTaskMem(this.Ptr);
+                    this.Ptr = IntPtr.Zero;
+                    this.vt = (short)VarEnum.VT_EMPTY;
                     break;
 
                 case VarEnum.VT_FILETIME:
@@ -98,12 +102,12 @@ namespace Connectivity.Explorer.Document
                     if (UnicodeStrs)
                     {
                         this.vt = (short)VarEnum.VT_LPWSTR;
-                        this.Ptr = Marshal.StringToHGlobalUni((string)obj);
+                        this.Ptr = Marshal.StringToCoTaskMemUni((string)obj);
                     }
                     else
                     {
                         this.vt = (short)VarEnum.VT_LPSTR;
-                        this.Ptr = Marshal.StringToHGlobalAnsi((string)obj);
+                        this.Ptr = Marshal.StringToCoTaskMemAnsi((string)obj);
                     }
                     break;
                 case "DateTime":
@@ -158,7 +162,7 @@ namespace Connectivity.Explorer.Document
         {
             // Only string types own native memory here.
             if ((this.vt == (short)VarEnum.VT_LPWSTR) || (this.vt == (short)VarEnum.VT_LPSTR))
-                Marshal.FreeHGlobal(this.Ptr);
+                Marshal.FreeCoTaskMem(this.Ptr);
         }
     }
 }
