@@ -53,8 +53,8 @@ namespace Connectivity.Explorer.Document.ViewModel
             List<File> selectionList = m_prunedFileDictionary.GetFilesList();
             List<FileVersion> designVisualizationAttachmentsList = RequestWrapper.GetDesignVisualizationAttachmentsRequestWrapper(selectionList);
 
-            // i counts only non-null attachments, so each one is paired with the selected file at
-            // the same position; this assumes the service returns one entry per selected file in
+            // i counts every entry, so each attachment is paired with the selected file at the
+            // same position; this assumes the service returns one entry per selected file in
             // the same order.
             int i = 0;
             foreach (FileVersion designVisualizationAttachment in designVisualizationAttachmentsList)
@@ -68,8 +68,8 @@ namespace Connectivity.Explorer.Document.ViewModel
                         m_prunedFileDictionary.Replace(designVisualizationAttachment.File);
                         m_designVisualizationParent[designVisualizationAttachment.File.MasterId] = selectionList[i];
                     }
-                    i++;
                 }
+                i++;
             }
 
             // Parent folders are filled in after the attachments are added so the attachments get
@@ -158,6 +158,10 @@ namespace Connectivity.Explorer.Document.ViewModel
                             if (deleteFilesData.Unconditional || (!DeleteRestrictionGroup.IsFileRestricted(deleteFilesData.Restrictions, deleteFilesData.DesignVisualizationParent[currentfile.MasterId])))
                             {
                                 RequestWrapper.DeleteFileRequestWrapper(deleteFilesData.CurrentFolder, currentfile, deleteFilesData.Unconditional);
+                            }
+                            else
+                            {
+                                return;
                             }
                         }
                         else
@@ -282,16 +286,17 @@ namespace Connectivity.Explorer.Document.ViewModel
                 }
 
                 i = 0;
+                int removed = 0;
 
                 //Parent files/folders are restricted and will not be considered for checking
                 foreach (System.Collections.Generic.List<File.DeleteRestriction> dr in listOfRestrictions)
                 {
                     if ((dr != null) && (dr.Count > 0))
                     {
-                        // Remove takes the first equal entry, so with a file repeated across
-                        // folders the removed pair may differ from the one that was restricted.
-                        restrictedFiles.Remove(allFiles[i]);
-                        restrictedFolders.Remove(allFolders[i]);
+                        // Removing by position keeps the file and folder lists paired.
+                        restrictedFiles.RemoveAt(i - removed);
+                        restrictedFolders.RemoveAt(i - removed);
+                        removed++;
                     }
 
                     ++i;
