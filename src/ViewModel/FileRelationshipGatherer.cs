@@ -224,9 +224,9 @@ namespace Connectivity.Explorer.Document.ViewModel
         protected virtual List<List<EntityRelationship>> GetFileRelationships(List<FileVersion> initialSeletedFiles, RelationshipOptions relationshipOptions)
         {
             // Check the global hidden files setting flag
-            if (HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hide)
+            if (HiddenFilesVisibility.Setting == Connectivity.Services.Document.File.Attributes.Hidden)
             {
-                // With the hide setting active, hidden files are still requested here.
+                // Hidden files are requested only while they are shown (the Hidden setting).
                 relationshipOptions |= RelationshipOptions.IncludeHiddenFiles;
             }
 
@@ -412,8 +412,9 @@ namespace Connectivity.Explorer.Document.ViewModel
 
         public IDictionary<string, EntityRelationship> GetChildRelationships(IEntity entity)
         {
-            // Non-file entities become null here.
-            IDictionary<string, EntityRelationship> rels = GetChildRelationships(entity as FileVersion);
+            // Non-file entities get an empty map.
+            FileVersion fileVersion = entity as FileVersion;
+            IDictionary<string, EntityRelationship> rels = fileVersion != null ? GetChildRelationships(fileVersion) : new Dictionary<string, EntityRelationship>();
             return rels;
         }
 
@@ -457,7 +458,8 @@ namespace Connectivity.Explorer.Document.ViewModel
 
         public IDictionary<string, EntityRelationship> GetParentRelationships(IEntity entity)
         {
-            IDictionary<string, EntityRelationship> rels = GetParentRelationships(entity as FileVersion);
+            FileVersion fileVersion = entity as FileVersion;
+            IDictionary<string, EntityRelationship> rels = fileVersion != null ? GetParentRelationships(fileVersion) : new Dictionary<string, EntityRelationship>();
             return rels;
         }
 
