@@ -296,7 +296,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             string fileName = fileVersion.Name;
             // Only the single-selection entry is replaced, so later dependency gathering uses the
             // version the user picked.
-            fileVersion = GetNewValue(fileVersion, selectedIndex);
+            fileVersion = GetNewValue(fileVersion, selectedIndex > 0 ? selectedIndex - 1 : 0);
             FileVersionList[0] = fileVersion;
         }
 
