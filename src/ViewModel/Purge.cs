@@ -372,11 +372,10 @@ namespace Connectivity.Explorer.Document.ViewModel
 
             List<FilePath> filePaths = null;
 
-            if (m_cachedFileVersionPaths.Count != 0)
+            if (m_cachedFileVersionPaths.ContainsKey(fileVersionId))
             {
-                // The path cache is consulted whenever it holds any entry, so an id missing from
-                // it throws KeyNotFoundException instead of falling back to the server request
-                // below.
+                // The path cache is consulted only for ids it holds; any other id falls back to
+                // the server request below.
                 filePaths = m_cachedFileVersionPaths[fileVersionId];
             }
             else
