@@ -186,7 +186,7 @@ namespace Connectivity.Explorer.Document.ViewModel
                     fileResult = PublishToCollaborationUsingLMV(ref m_collabPath, m_shareViewName);
                     // Any status other than SUCCESS falls back to the intermediate-format route,
                     // which builds the package from scratch.
-                    if (fileResult.DwfGeneratorResult.Status != DWFGeneratorStatusEnum.SUCCESS)
+                    if (fileResult?.DwfGeneratorResult == null || fileResult.DwfGeneratorResult.Status != DWFGeneratorStatusEnum.SUCCESS)
                     {
                         fileResult = PublishToCollaborationUsingDWF(ref m_collabPath, m_shareViewName);
                     }
@@ -421,7 +421,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             collabFilePath = null;
             string newLMVName = System.IO.Path.GetRandomFileName();
             var lmvFileResult = CreateLMV();
-            if (lmvFileResult != null && lmvFileResult.DwfGeneratorResult.Status == DWFGeneratorStatusEnum.SUCCESS)
+            if (lmvFileResult?.DwfGeneratorResult != null && lmvFileResult.DwfGeneratorResult.Status == DWFGeneratorStatusEnum.SUCCESS)
             {
                 // Here the first generator output is taken as the web-viewable directory that gets
                 // zipped.
