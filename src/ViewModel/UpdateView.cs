@@ -1195,7 +1195,7 @@ namespace Connectivity.Explorer.Document.ViewModel
 
                 }
             }
-            else if (versionRecord.Version.File.CheckedOut && (versionRecord.Version.VersionNumber == m_fileRecord.VersionData[m_fileRecord.VersionData.Count - 1].Version.VersionNumber))
+            else if (versionRecord.Version.File.CheckedOut && m_fileRecord.VersionData.Count > 1 && (versionRecord.Version.VersionNumber == m_fileRecord.VersionData[m_fileRecord.VersionData.Count - 1].Version.VersionNumber))
             {
                 // The parent is checked out and this record is its newest version. No new DWF
                 // version is made here; the record reuses the DWF uploaded for the record just
