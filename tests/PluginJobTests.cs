@@ -218,6 +218,14 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckInEntireFolder_RootAsksFirstAndNoStops()
+        {
+            Shell.SelectFolder("$");
+            Shell.Answer("AddFilesWarningForm", f => Shell.Click(f, "m_noButton"));
+            Shell.Command("Document.CheckInEntireFolder");
+        }
+
+        [Fact]
         public void RestoreLabel_LabelledFirstVersionComesBackAsLatest()
         {
             FolderRec folder = Shell.NewFolder("restore");
