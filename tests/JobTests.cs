@@ -177,6 +177,27 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckOut_UncheckingTheSelectedRowsFromTheListMenuUpdatesTheCount()
+        {
+            FolderRec folder = Shell.NewFolder("checkoutuncheck");
+            Shell.NewFile(folder, "notes.txt", "notes");
+            Shell.NewFile(folder, "photo.png", "photo");
+            Shell.Select(Shell.PathOf(folder), "notes.txt", "photo.png");
+            string label = null;
+            Shell.Answer("CheckOutForm", f =>
+            {
+                Shell.Click(f, "m_displayListButton");
+                Shell.GridOf(f).SelectAll();
+                Control list = Shell.All(f).Single(c => c.GetType().Name == "VaultHierarchyListView");
+                Shell.Field<DevExpress.XtraBars.BarButtonItem>(list, "m_gridUncheckMenuItem").PerformClick();
+                label = Shell.TextOf(f);
+                Shell.Click(f, "m_cancelButton");
+            });
+            Shell.Command("Document.CheckOut");
+            Assert.Contains(string.Format(Resource.selectedFilesCountLabel, 0, 2), label);
+        }
+
+        [Fact]
         public void CheckIn_LocalEditsBecomeNewVersionAndFileIsCheckedIn()
         {
             FolderRec folder = Shell.NewFolder("checkin");
