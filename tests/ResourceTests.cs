@@ -211,5 +211,33 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Run(() => filters = Shell.Find<ComboBox>(Shell.All(Shell.Form).OfType<FileViewTabControl>().Single(), "m_filterComboBox").Items.Cast<string>().ToArray());
             Assert.Equal(new[] { "All files", "Primary file", "Attached files" }, filters);
         }
+
+        [Fact]
+        public void ViewTab_LatestStillShowsTheLatestVersionAfterOlderVersionsWerePicked()
+        {
+            FolderRec folder = Shell.NewFolder("viewversions");
+            FileRec file = Shell.NewFile(folder, "part.txt", "v1");
+            foreach (string text in new[] { "v2", "v3" })
+            {
+                Store.CheckOut(file.MasterId, System.Environment.MachineName, null);
+                Store.CheckIn(file.MasterId, System.Text.Encoding.UTF8.GetBytes(text), "");
+            }
+            Shell.Select(Shell.PathOf(folder), "part.txt");
+            string[] shown = null;
+            Shell.Run(() =>
+            {
+                FileViewTabControl tab = Shell.All(Shell.Form).OfType<FileViewTabControl>().Single();
+                ((TabControl)tab.Parent.Parent).SelectedTab = (TabPage)tab.Parent;
+                ComboBox versions = Shell.Find<ComboBox>(tab, "m_comboBoxVersionNum");
+                // Version 1, the latest, version 2, then the latest again (index 0 is the latest).
+                foreach (object pick in new object[] { "1", 0, "2", 0 })
+                {
+                    if (pick is int index) versions.SelectedIndex = index;
+                    else versions.SelectedItem = pick;
+                }
+                shown = Shell.All(tab).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+            });
+            Assert.Equal(new[] { "3" }, shown);
+        }
     }
 }
