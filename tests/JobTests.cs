@@ -433,6 +433,16 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void MarkNeedsUpdate_OfferedWhileAnySelectedFileIsNotMarked()
+        {
+            FolderRec folder = Shell.NewFolder("markmixed");
+            Shell.NewFile(folder, "a.txt", "a");
+            Shell.NewFile(folder, "b.txt", "b").Status = Connectivity.Proxies.Document.DocumentServiceProxy.FileStatus.NeedsUpdating;
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
+            Assert.True(Shell.State("Document.MarkFileOutOfDate").Enabled);
+        }
+
+        [Fact]
         public void Archive_IsHiddenWhileTheServerRefusesArchiving()
         {
             FolderRec folder = Shell.NewFolder("archive");
