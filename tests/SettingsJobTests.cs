@@ -90,6 +90,47 @@ namespace Connectivity.Explorer.Document.Tests
             finally { Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences.Remove("CheckIn Dialog RelationshipOptions", "IncludeDependents"); }
         }
 
+        [Fact]
+        public void RelationshipSettings_OkWithoutChangesKeepsTheLinkedFileInTheCheckIn()
+        {
+            FolderRec holder = Shell.NewFolder("holder"), other = Shell.NewFolder("other");
+            FileRec own = Shell.NewFile(holder, "own.ipt", "part"), linked = Shell.NewFile(other, "linked.ipt", "part");
+            Store.AddLink("FLDR", holder.Id, "FILE", linked.MasterId);
+            foreach (var pair in new[] { System.Tuple.Create(holder, own), System.Tuple.Create(other, linked) })
+            {
+                string local = Shell.LocalPath(pair.Item1, pair.Item2.Name);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                File.WriteAllText(local, "edited");
+                Store.CheckOut(pair.Item2.MasterId, System.Environment.MachineName, local);
+            }
+            var preferences = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences;
+            preferences.Set("CheckIn Dialog RelationshipOptions", "IncludeLinks", true);
+            try
+            {
+                Shell.SelectFolder(Shell.PathOf(holder));
+                System.Exception error = null;
+                Shell.Answer("CheckInForm", f => Shell.Form.BeginInvoke((MethodInvoker)(() =>
+                {
+                    try
+                    {
+                        Shell.ToolButton(f, b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_Settings).PerformClick();
+                        Shell.Click(f, "m_okButton");
+                    }
+                    catch (System.Exception ex) { error = ex; f.Close(); }
+                })));
+                Shell.Answer("RelationshipSettingsDialog", d => Shell.Click(d, "m_okButton"));
+                Shell.Command("Document.CheckIn");
+                Assert.Null(error);
+                Assert.False(own.CheckedOut);
+                Assert.False(linked.CheckedOut);
+            }
+            finally
+            {
+                preferences.Remove("CheckIn Dialog RelationshipOptions", "IncludeLinks");
+                preferences.Remove("CheckIn Dialog RelationshipOptions", "LinkTypes");
+            }
+        }
+
         /// <summary>Adds the current user on the folder's Security tab (with Override ticked first, or to a sub-folder
         /// with an ACL of its own), OK, and answers the propagate form with Replace; the sub-folder's ACL afterwards.</summary>
         static List<AceRec> AddUserAndPropagate(string name, bool tickOverride)
