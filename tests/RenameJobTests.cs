@@ -75,5 +75,26 @@ namespace Connectivity.Explorer.Document.Tests
             var used = Store.ChildrenOf(Store.GetFile(parent.MasterId).Latest.Id).Select(d => d.ChildVersionId).OrderBy(i => i);
             Assert.Equal(new[] { Store.GetFile(one.MasterId).Latest.Id, Store.GetFile(two.MasterId).Latest.Id }.OrderBy(i => i), used);
         }
+        [Fact]
+        public void RenameWizard_FileLeftOutAfterTheWarningIsNoLongerListed()
+        {
+            FolderRec folder = Shell.NewFolder("renamewarn");
+            FileRec parent = Shell.NewFile(folder, "asm.iam", "a"), warned = Shell.NewFile(folder, "p1.ipt", "1"), kept = Shell.NewFile(folder, "p2.ipt", "2");
+            Store.AddDependency(parent.Latest.Id, warned.Latest.Id, null, false);
+            Shell.Select(Store.FolderPath(folder.Id), "p1.ipt", "p2.ipt");
+            // No to the reference ids and No to the warning: p1.ipt, whose parent has no reference id for it, is left out.
+            Shell.AnswerMessage("No");
+            Shell.Answer("RestrictionsForm", f => Shell.Click(f, "No"));
+            string listed = null;
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                // The related files page, passed over when it has nothing to list.
+                listed = string.Join(",", Shell.All(w).OfType<DevExpress.XtraTreeList.TreeList>().SelectMany(t => ((System.Collections.IList)t.DataSource).Cast<RenameWizardRelatedFiles.RelatedFilesData>()).Select(r => r.ParentName));
+                Shell.Click(w, "Cancel");
+            })));
+            Shell.Command("Document.Rename");
+            Assert.DoesNotContain("p1.ipt", listed);
+        }
     }
 }
