@@ -29,5 +29,13 @@ namespace Connectivity.Explorer.Document.Tests
             Assert.Equal(SearchTextParser.SearchTextState.InvalidPropertyName, parser.Parse("Author:Bob", null));
             Assert.Equal(SearchTextParser.SearchTextState.EmptyKeyword, parser.Parse("Title:", null));
         }
+
+        [Fact]
+        public void AnyPropertyTextWithoutTheLabelInTheLookupIsRefusedEachTime()
+        {
+            var parser = Parser();
+            Assert.Equal(SearchTextParser.SearchTextState.InvalidPropertyName, parser.Parse("Bracket", null));
+            Assert.Equal(SearchTextParser.SearchTextState.InvalidPropertyName, parser.Parse("Bracket", null));
+        }
     }
 }
