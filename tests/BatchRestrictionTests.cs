@@ -39,6 +39,24 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DeleteFiles_ViewGoesWithItsFileWhenAFileBeforeItWithoutViewStays()
+        {
+            FolderRec folder = Shell.NewFolder("delview");
+            FileRec stays = Shell.NewFile(folder, "a.ipt", "a"), viewed = Shell.NewFile(folder, "b.ipt", "b");
+            Store.AddDependency(Shell.NewFile(folder, "a.idw", "d").Latest.Id, stays.Latest.Id, "", false);
+            Shell.Select(Shell.PathOf(folder), "b.ipt");
+            Shell.Command("Document.UpdateView");
+            FileRec view = Store.FileOfVersion(Store.ChildrenOf(viewed.Latest.Id, true).Single().ChildVersionId);
+            Shell.Select(Shell.PathOf(folder), "a.ipt", "b.ipt");
+            Shell.Answer("DeleteConfirmForm", f => Shell.Click(f, "Yes"));
+            Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "Yes"));
+            Shell.Command("Delete");
+            Assert.False(stays.Deleted);
+            Assert.True(viewed.Deleted);
+            Assert.True(view.Deleted);
+        }
+
+        [Fact]
         public void RenameWizard_FileUsedByTwoFilesIsCountedOnce()
         {
             FolderRec folder = Shell.NewFolder("renwarn");
