@@ -262,6 +262,21 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void UndoCheckOut_AbortInTheErrorStopsBeforeTheNextFile()
+        {
+            FolderRec folder = Shell.NewFolder("undoabort");
+            FileRec first = Shell.NewFile(folder, "a.txt", "a"), second = Shell.NewFile(folder, "b.txt", "b");
+            foreach (FileRec f in new[] { first, second }) Store.CheckOut(f.MasterId, System.Environment.MachineName, Shell.LocalPath(folder, f.Name));
+            // A folder stands where a.txt's replaced local copy is written, so replacing it fails.
+            Directory.CreateDirectory(Path.Combine(Shell.LocalPath(folder, "a.txt"), "a.txt"));
+            Shell.Select(Shell.PathOf(folder), "a.txt", "b.txt");
+            Shell.Answer("UndoCheckOutForm", f => { Shell.Field<DevExpress.XtraEditors.CheckEdit>(f, "m_replaceLocalCopyCheckBox").Checked = true; Shell.Click(f, "m_okButton"); });
+            Shell.AnswerMessage("Abort");
+            Shell.Command("Document.UndoCheckOut");
+            Assert.True(second.CheckedOut);
+        }
+
+        [Fact]
         public void DeleteFile_ConfirmedFileGoesToTrashBin()
         {
             FolderRec folder = Shell.NewFolder("delete");
