@@ -85,6 +85,28 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminPdfAttachments_MissingFolderAnsweredNoThenCancelLeavesTheStructure()
+        {
+            System.Func<bool> stored = () =>
+            {
+                PdfOptionsManager.Instance.Reset(null, false);
+                return (bool)((Dictionary<string, object>)PdfOptionsManager.Instance.PublishOptions.OptionByCategory(OptionCategory.Publish).NameValueMap)["Publish_Folder_Structure"];
+            };
+            bool before = stored();
+            // The user picks the other structure, names a folder that does not exist, answers No to using it, then cancels.
+            Shell.AnswerMessage("No");
+            Shell.Answer("PdfAttachmentsDialog", f => f.BeginInvoke((MethodInvoker)(() =>
+            {
+                DialogTests.Check(Shell.Find<Control>(f, before ? "m_flatList" : "m_duplicateStructure"));
+                Shell.Find<Admin.DirectoryControl>(f, "m_publisherFolderLocationDirectoryControl").Directory = System.IO.Path.Combine(Shell.WorkingFolder, "no-such-folder");
+                Shell.Click(f, "m_buttonOK");
+                Shell.Click(f, "m_buttonCancel");
+            })));
+            DialogTests.Define("PdfOptionsControl");
+            Assert.Equal(before, stored());
+        }
+
+        [Fact]
         public void AdminPdfOptions_OkSavesTheResolutionCancelLeavesIt()
         {
             // The user picks the General page and types a resolution in the grid.
