@@ -105,6 +105,35 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminDataCard_ClosingTheTabNotShownLeavesTheShownTabsPropertiesOutOfTheList()
+        {
+            if (Connectivity.ClientShared.Doc.API.DataCardOptionsManager.Instance.GetCardsLayoutLibrary(null, false).Cards[0].Tabs.Count == 0)
+                Shell.AnswerMessage("Yes");
+            string[] available = null;
+            Shell.Answer("DataCardAdminDialog", d => d.BeginInvoke((MethodInvoker)(() =>
+            {
+                var tabs = Shell.Find<DevExpress.XtraTab.XtraTabControl>(d, "m_dataCardPropertiesTabControl");
+                ListBox list = Shell.Find<ListBox>(d, "m_propertiesListBox");
+                // The user opens a new tab with the add tab, shows it, puts Author on it, then closes the first tab.
+                tabs.SelectedTabPage = tabs.TabPages[tabs.TabPages.Count - 1];
+                tabs.SelectedTabPage = tabs.TabPages[1];
+                list.SelectedIndex = list.FindStringExact("Author");
+                Shell.Click(d, "m_addButton");
+                Shell.AnswerMessage("Yes");
+                System.Drawing.Rectangle first = tabs.GetTabRect(0);
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(tabs, new object[] { new MouseEventArgs(MouseButtons.Left, 1, first.Right - 10, first.Y + first.Height / 2, 0) });
+                available = list.Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                // Cancel asks before discarding the change.
+                Shell.AnswerMessage("Yes");
+                Shell.Click(d, "m_cancelButton");
+            })));
+            OnAdminControl("GlobalPropertiesControl", (f, c) => Shell.Click(c, "m_dataCardAdminButton"));
+            Assert.DoesNotContain("Author", available);
+            Assert.Equal(available.Distinct(), available);
+        }
+
+        [Fact]
         public void AdminReports_ChartColorIsSaved()
         {
             Shell.Answer("ColorAssignmentDialog", d => d.BeginInvoke((MethodInvoker)(() =>
