@@ -146,6 +146,26 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void DropFiles_UploadErrorAnsweredNoStopsTheAdd()
+        {
+            FolderRec target = Shell.NewFolder("dropstop");
+            string local = Directory.CreateDirectory(Path.Combine(Shell.WorkingFolder, "dropstop-" + target.Id)).FullName;
+            string[] files = new[] { "Dup.txt", "dup.txt", "zz.txt" }.Select(n => Path.Combine(local, n)).ToArray();
+            foreach (string f in files) File.WriteAllText(f, "content");
+            Shell.SelectFolder(Shell.PathOf(target));
+            // The second name differs from the first in case only: the server refuses it; the user answers No to stop.
+            Shell.Answer("AddFilesForm", f => f.BeginInvoke((MethodInvoker)(() => Shell.Accept(f))));
+            Shell.AnswerMessage("No");
+            Shell.Run(() =>
+            {
+                IExplorerDropHandler drop = ((IExplorerTreenode)Shell.Form.CreateContext().NavSelectionSet.Objects[0]).DropHandler;
+                DataObject data = new DataObject(DataFormats.FileDrop, files);
+                drop.OnDrop(data, drop.CanDrop(data, out _));
+            });
+            Assert.DoesNotContain("zz.txt", Store.FilesInFolder(target.Id).Select(f => f.Name));
+        }
+
+        [Fact]
         public void GetPreviousVersion_TickedOlderVersionLandsInWorkingFolder()
         {
             FolderRec folder = Shell.NewFolder("previous");
