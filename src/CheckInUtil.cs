@@ -482,10 +482,8 @@ namespace Connectivity.Explorer.Document
 
 			string dialogTitle = string.Format(Resource.checkinBarTitle, "0", "1", m_itemCount.ToString());
 			string text3 = Resource.checkinBarLabel3;
-			// Fix defect #1426
 			m_progressDlg.ReportProgress(0, dialogTitle, m_progressDlg.Text1, m_progressDlg.Text2, text3);
 
-			// fix defect 2125
 			long cumulativeSizeOfUpload = 0;
 			// The total is taken from the stored version sizes, not from the local files.
 			foreach (CheckInWorkflow.ItemWithChildren iwc in orderedItemWithChildren)

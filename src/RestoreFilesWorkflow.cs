@@ -160,7 +160,7 @@ namespace Connectivity.Explorer.Document
 						PreProcessRestoreStepHandler.Invoke(fp);
 					}
 
-					//remove any filesystem attributes that would prevent a download of this file [TCDOC-449]
+					//remove any filesystem attributes that would prevent a download of this file
 					string path = fp.Folder.FullName.Substring(1, fp.Folder.FullName.Length - 1);
 					path = path.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
 					// The folder's full name starts with a separator, so the first character is

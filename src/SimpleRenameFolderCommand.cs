@@ -1843,7 +1843,7 @@ namespace Connectivity.Explorer.Document
 
             List<List<FileVersion.Dependency>> currentChildren = new List<List<FileVersion.Dependency>>();
             // Calculations have to be done in batches since the cached geometry's in some of the BOMs
-            // are too large to be serialized fully, see EXPD-4172.
+            // are too large to be serialized fully.
             for (int i = 0; i < parentIds.Length; i += batchSize)
             {
                 int numFileMasterIdsToQuery = Math.Min(batchSize, (parentIds.Length - i));

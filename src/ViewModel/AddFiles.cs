@@ -324,7 +324,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             this.m_filesToAdd = new List<AddFilesVaultHierarchyItem>(selectedItems.Count);
             int checkedItemCount = 0;
             canContinue = true;
-            // Defect fix CVDOC1-435, Drag & Drop sends invalid filenames after the file selection, loop through the selection list and check restrictions
+            // Drag & Drop sends invalid filenames after the file selection, loop through the selection list and check restrictions
             IEnumerator<VaultHierarchyItem> itor = selectedItems.GetEnumerator();
             while (itor.MoveNext())
             {
