@@ -293,12 +293,12 @@ namespace Connectivity.Explorer.Document
 				if (vaultStatusDefinitions.Count > 0)
 				{
 					//Check for worker.CancellationPending inside loop
-					const int minDivy = 32;
+					const int minChunkSize = 32;
 					// Vault status is reported in chunks of a tenth of the objects, with at least
 					// 32 objects per chunk. For example, 1000 objects give chunks of 100, and 200
 					// objects give chunks of 32.
-					int dive = (args.RetrievalObjects.Length / 10);
-					dive = (dive < minDivy ? minDivy : dive);
+					int chunkSize = (args.RetrievalObjects.Length / 10);
+					chunkSize = (chunkSize < minChunkSize ? minChunkSize : chunkSize);
 					Dictionary<long, IExplorerObject> subsetRetrievalObjects = new Dictionary<long, IExplorerObject>(1);
 					int idx = 0;
 					foreach (long cur in safeRetrievalObjects.Keys)
@@ -309,7 +309,7 @@ namespace Connectivity.Explorer.Document
 						subsetRetrievalObjects.Add(cur, safeRetrievalObjects[cur]);
 						// The last chunk is flushed when idx reaches the count of safe objects,
 						// even if it is smaller than a full chunk.
-						if (idx % dive == 0 || idx == safeRetrievalObjects.Count)
+						if (idx % chunkSize == 0 || idx == safeRetrievalObjects.Count)
 						{
 							inc = new PropertyRetrievalIncrementalResults();
 							inc.Values = this.GetPropertyValues(subsetRetrievalObjects, singleArgs);

@@ -89,44 +89,44 @@ namespace Connectivity.Explorer.Document
         /// </summary>
         public bool CanUpdateReferences(PluginOperationNode opNode)
         {
-			bool allVisibleFilesAreDesign = true;
+			bool canUpdate = true;
 
 			// For a move, a dependency that is neither visualization, moved, nor manually added
 			// would be left behind, so references cannot be updated.
 			if (opNode.OperationType == PluginOperationNode.FileOperationType.Move)
 			{
-				foreach (PluginVersionDependency parent in opNode.ChildDependencies)
+				foreach (PluginVersionDependency child in opNode.ChildDependencies)
 				{
-					if (parent.OperationNode.FileVersion.FileClass != DocumentServiceProxy.FileClassification.DesignVisualization
-						&& parent.OperationNode.OperationType != PluginOperationNode.FileOperationType.Move
-						&& !parent.ManualAdd)
+					if (child.OperationNode.FileVersion.FileClass != DocumentServiceProxy.FileClassification.DesignVisualization
+						&& child.OperationNode.OperationType != PluginOperationNode.FileOperationType.Move
+						&& !child.ManualAdd)
 					{
-						allVisibleFilesAreDesign = false;
+						canUpdate = false;
 						break;
 					}
 				}
 			}
 		    else if (opNode.OperationType != PluginOperationNode.FileOperationType.Reuse)
 		    {
-		        allVisibleFilesAreDesign = false;
+		        canUpdate = false;
 		    }
 		    else
 		    {
 				// For a reuse, the blocking case is reversed: a non-visualization dependency that
 				// is being moved away.
-				foreach (PluginVersionDependency parent in opNode.ChildDependencies)
+				foreach (PluginVersionDependency child in opNode.ChildDependencies)
 				{
-					if (parent.OperationNode.FileVersion.FileClass != DocumentServiceProxy.FileClassification.DesignVisualization
-						&& parent.OperationNode.OperationType == PluginOperationNode.FileOperationType.Move
-						&& !parent.ManualAdd)
+					if (child.OperationNode.FileVersion.FileClass != DocumentServiceProxy.FileClassification.DesignVisualization
+						&& child.OperationNode.OperationType == PluginOperationNode.FileOperationType.Move
+						&& !child.ManualAdd)
 					{
-						allVisibleFilesAreDesign = false;
+						canUpdate = false;
 						break;
 					}
 				}
 			}
 
-			return allVisibleFilesAreDesign;
+			return canUpdate;
 		}
 
 		#endregion

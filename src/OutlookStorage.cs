@@ -56,15 +56,15 @@ namespace Connectivity.Explorer.Document
 
             PInvoke.ILockBytes lockBytes;
             Marshal.ThrowExceptionForHR(PInvoke.CreateILockBytesOnHGlobal(IntPtr.Zero, true, out lockBytes));
-            IntPtr buffer2 = Marshal.AllocHGlobal(data.Length);
+            IntPtr hGlobal = Marshal.AllocHGlobal(data.Length);
             try
             {
-                Marshal.Copy(data, 0, buffer2, data.Length);
-                lockBytes.WriteAt(0, buffer2, data.Length, null);
+                Marshal.Copy(data, 0, hGlobal, data.Length);
+                lockBytes.WriteAt(0, hGlobal, data.Length, null);
             }
             finally
             {
-                Marshal.FreeHGlobal(buffer2);
+                Marshal.FreeHGlobal(hGlobal);
             }
 
             PInvoke.IStorage storage;

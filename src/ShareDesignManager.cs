@@ -443,8 +443,8 @@ namespace Connectivity.Explorer.Document
                 default:
                     {
                         // try and figure out what the error condition is by checking the internet connection
-                        Connectivity.Common.Vault.NetworkConnectivity lvl3 = new Connectivity.Common.Vault.NetworkConnectivity();
-                        if (!lvl3.IsInternetAvailable)
+                        Connectivity.Common.Vault.NetworkConnectivity networkConnectivity = new Connectivity.Common.Vault.NetworkConnectivity();
+                        if (!networkConnectivity.IsInternetAvailable)
                         {
                             message = Resource.ShareViewUploadNoInternetConnection;
                         }

@@ -114,8 +114,8 @@ namespace Connectivity.Explorer.Document.Admin
 				// A new controller and dialog are built on every click; nothing is kept between
 				// launches.
 				FileNamingController ctrl = new FileNamingController();
-				FileNamingSchemeDialog uwsd = new FileNamingSchemeDialog(ctrl);
-				uwsd.ShowDialog();
+				FileNamingSchemeDialog schemeDialog = new FileNamingSchemeDialog(ctrl);
+				schemeDialog.ShowDialog();
 			}
 			catch(Exception ex)
 			{

@@ -547,7 +547,7 @@ namespace Connectivity.Explorer.Document.ViewModel
             }
 
             // Check for entity class next
-            bool allTypesMatch = false;
+            bool anyTypeMatches = false;
             foreach (var type in propDef.AssociatedEntityClasses)
             {
                 // One matching associated class is enough. If none of the definition's classes
@@ -555,12 +555,12 @@ namespace Connectivity.Explorer.Document.ViewModel
                 // is asked.
                 if (type.EntityClass.Id.Equals(entity.ServerEntityClassId))
                 {
-                    allTypesMatch = true;
+                    anyTypeMatches = true;
                     break;
                 }
             }
 
-            if (!allTypesMatch)
+            if (!anyTypeMatches)
             {
                 reason = Resource.editPropertiesCantEditTypeMismatchErrorMessage;
                 return false;

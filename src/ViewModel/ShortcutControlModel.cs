@@ -194,14 +194,14 @@ public class ShortcutControlModel
 	{
 		if (SelectedShortcutEnity.EntityClass.Id == "FILE")
 		{
-			Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.FileIteration selectedShortcutEnity = SelectedShortcutEnity as Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.FileIteration;
-			Connectivity.Services.Document.FileVersion fileVersion = CSDConverter.ToCSDFileVersion(selectedShortcutEnity);
+			Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.FileIteration selectedFile = SelectedShortcutEnity as Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.FileIteration;
+			Connectivity.Services.Document.FileVersion fileVersion = CSDConverter.ToCSDFileVersion(selectedFile);
 			AddShortcut(fileVersion, isDistributed);
 		}
 		else if (SelectedShortcutEnity.EntityClass.Id == "FLDR")
 		{
-			Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.Folder selectedShortcutEnity2 = SelectedShortcutEnity as Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.Folder;
-			Connectivity.Services.Document.Folder csdFolder = CSDConverter.ToCSDFolder(selectedShortcutEnity2);
+			Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.Folder selectedFolder = SelectedShortcutEnity as Autodesk.DataManagement.Client.Framework.Vault.Currency.Entities.Folder;
+			Connectivity.Services.Document.Folder csdFolder = CSDConverter.ToCSDFolder(selectedFolder);
 			AddShortcut(csdFolder, isDistributed);
 		}
 	}
