@@ -309,7 +309,7 @@ namespace Connectivity.Explorer.Document
                             {
                                 for (int i = 0; i < sortThese.Count; i++)
                                 {
-                                    ItemWithChildren iwc2 = (ItemWithChildren)sortThese[i];
+                                    ItemWithChildren iwc2 = sortThese[i];
                                     // Only children that are themselves in the selection are
                                     // considered; a child outside the selection never blocks its
                                     // parent. Example: A depends on B and C, only B is selected,

@@ -154,7 +154,7 @@ namespace Connectivity.Explorer.Document
 			checkBox.Size = new System.Drawing.Size(300,m_heightIncrementValue);
 			// Uses the counter before incrementing, so the first button lands at y = 0.
 			checkBox.Location = new System.Drawing.Point(0, m_heightIncrementValue * m_radioButtonNumber++ - m_heightIncrementValue);
-			m_radioButtonPanel.Controls.Add((Control) checkBox);
+			m_radioButtonPanel.Controls.Add(checkBox);
 		}
 
 		private void m_btnOkClick(object sender, System.EventArgs e)

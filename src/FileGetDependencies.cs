@@ -153,7 +153,7 @@ namespace Connectivity.Explorer.Document
 						if (ehi.FileVersion.VersionNumber < path.FileVersion.VersionNumber)
 						{
 							newEhi = new EnhancedHierarchyItem( path.VirtualPath, path.FileVersion );
-							newEhi.Source = ((bool) masterIdList.Contains( path.FileVersion.MasterId ))?
+							newEhi.Source = masterIdList.Contains( path.FileVersion.MasterId )?
 								EnhancedHierarchyItem.EnhancedHierarchyItemSource.primaryFile:
 								EnhancedHierarchyItem.EnhancedHierarchyItemSource.childFile;
 							totalList[existingIndex] = newEhi;
@@ -162,7 +162,7 @@ namespace Connectivity.Explorer.Document
 					else 
 					{
 						EnhancedHierarchyItem newItem = new EnhancedHierarchyItem( path.VirtualPath, path.FileVersion );
-						newItem.Source = ((bool) masterIdList.Contains( path.FileVersion.MasterId ))?
+						newItem.Source = masterIdList.Contains( path.FileVersion.MasterId )?
 							EnhancedHierarchyItem.EnhancedHierarchyItemSource.primaryFile:
 							EnhancedHierarchyItem.EnhancedHierarchyItemSource.childFile;
 						totalList.Add( newItem );

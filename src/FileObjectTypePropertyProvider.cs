@@ -57,8 +57,8 @@ namespace Connectivity.Explorer.Document
 		{
 			this.Name = name;
 
-			this.DefinitionProvider = (IPropertyDefinitionProvider)this;
-			this.ValueProvider = (IPropertyValueProvider)this;
+			this.DefinitionProvider = this;
+			this.ValueProvider = this;
 
 			this.m_folderViewData = folderViewData;
 

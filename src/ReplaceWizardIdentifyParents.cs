@@ -369,7 +369,7 @@ namespace Connectivity.Explorer.Document
                     //currently only one node under the parent file,just the selected file itself
                     //1:parent file,and 2:related/link file
                     RestrictionsDialog.IRestrictionReasonPair p = new RestrictionsDialog.RestrictionReasonPair(file.Name, Resource.replaceNoParentRestriction);
-                    restrictions.Add((RestrictionsDialog.IRestrictionReasonPair)p);
+                    restrictions.Add(p);
                 }
             }
 

@@ -1566,8 +1566,8 @@ namespace Connectivity.Explorer.Document
 
                                 // Record the resolved "original name and path to expose in the Model.
                                 string newVirtPath = parentNode.VirtualPath
-                                    .ToString().Replace(((VirtualFolder)virtualOldFolder).ToString(),
-                                    ((VirtualFolder)virtualNewFolder).ToString())
+                                    .ToString().Replace(virtualOldFolder.ToString(),
+                                    virtualNewFolder.ToString())
                                     + parentNode.OriginalFileName;
 
                                 parentNode.NewVirtualPath = newVirtPath;
@@ -1670,8 +1670,8 @@ namespace Connectivity.Explorer.Document
 
                         // Record the resolved "new" virtual path to expose in the Model.
                         string newVirtPath = filePath.VirtualPath
-                            .Replace(((VirtualFolder)virtualOldFolder).ToString(),
-                            ((VirtualFolder)virtualNewFolder).ToString());
+                            .Replace(virtualOldFolder.ToString(),
+                            virtualNewFolder.ToString());
 
                         opNode.NewVirtualPath = newVirtPath;
                     }

@@ -213,8 +213,7 @@ namespace Connectivity.Explorer.Document.Admin
                 // Controls[0] is the list box added by AddListboxtoTabPage. A page with no
                 // controls, a first control of another type, or a null page throws here, and the
                 // catch turns all of these into null.
-                ListBoxControl propListBox = (ListBoxControl)page.Controls[0] as ListBoxControl;
-                return propListBox;
+                return (ListBoxControl)page.Controls[0];
             }
             catch (Exception)
             {

@@ -195,7 +195,7 @@ namespace Connectivity.Explorer.Document.ViewModel
 				if (restriction == null)
 				{
 					restriction = new DependencyRestrictionGroup(current);
-					restrictionList.Add((object)restriction);
+					restrictionList.Add(restriction);
 				}
 				restriction.AddRestriction(dependencyRestriction.Code, string.Format(Resource.attachRestrictionInfo, dependencyRestriction.Name));
 			}
