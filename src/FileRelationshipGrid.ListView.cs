@@ -111,7 +111,7 @@ namespace Connectivity.Explorer.Document
 					RaiseEntityCheckStateChangedEvent(updatedFiles);
 					// The row handle is a view position that changes with sorting and grouping, so
 					// it is mapped to the data-source index before the row is read.
-					int dataSourceIndex = ((ColumnView)m_gridView).GetDataSourceRowIndex(hitInfo.RowHandle);
+					int dataSourceIndex = m_gridView.GetDataSourceRowIndex(hitInfo.RowHandle);
 					UpdateFileErrorStates(m_gridDataSource.Rows[dataSourceIndex]);
 					SetWarningColumnVisibility();
 				}
@@ -121,7 +121,7 @@ namespace Connectivity.Explorer.Document
 			{
 				// Without a focused row there is nothing to toggle, and the mapping to a
 				// data-source index would fail.
-				if (((ColumnView)m_gridView).FocusedRowHandle == GridControl.InvalidRowHandle)
+				if (m_gridView.FocusedRowHandle == GridControl.InvalidRowHandle)
 				{
 					return;
 				}
@@ -136,9 +136,9 @@ namespace Connectivity.Explorer.Document
 				if (e.KeyData == Keys.Space)
 				{
 					Dictionary<long, bool> updatedFiles = new Dictionary<long, bool>();
-					SetGridViewNodeCheckState(((ColumnView)m_gridView).FocusedRowHandle, updatedFiles);
+					SetGridViewNodeCheckState(m_gridView.FocusedRowHandle, updatedFiles);
 					RaiseEntityCheckStateChangedEvent(updatedFiles);
-					int dataSourceIndex = ((ColumnView)m_gridView).GetDataSourceRowIndex(((ColumnView)m_gridView).FocusedRowHandle);
+					int dataSourceIndex = m_gridView.GetDataSourceRowIndex(m_gridView.FocusedRowHandle);
 					UpdateFileErrorStates(m_gridDataSource.Rows[dataSourceIndex]);
 					SetWarningColumnVisibility();
 				}
@@ -146,14 +146,14 @@ namespace Connectivity.Explorer.Document
 
 			private void OnGridViewShowingEditor(object sender, CancelEventArgs e)
 			{
-				if (((ColumnView)m_gridView).FocusedRowHandle == GridControl.InvalidRowHandle)
+				if (m_gridView.FocusedRowHandle == GridControl.InvalidRowHandle)
 				{
 					return;
 				}
 
-				DataRow row = m_gridView.GetDataRow(((ColumnView)m_gridView).FocusedRowHandle);
+				DataRow row = m_gridView.GetDataRow(m_gridView.FocusedRowHandle);
 				EntityTag tag = row[TagColumnName] as EntityTag;
-				RelationshipGridColumn relationshipGridColumn = ((ColumnView)m_gridView).FocusedColumn.Tag as RelationshipGridColumn;
+				RelationshipGridColumn relationshipGridColumn = m_gridView.FocusedColumn.Tag as RelationshipGridColumn;
 
 				// The file name column never asks its definition, so it stays editable unless a
 				// grid option blocks it.
@@ -208,7 +208,7 @@ namespace Connectivity.Explorer.Document
 				if (prevFocusedDataRow != null && prevFocusedDataRow.HasErrors)
 				{
 					// stop the focus change, since the prev value was bad
-					((ColumnView)m_gridView).FocusedRowHandle = e.PrevFocusedRowHandle;
+					m_gridView.FocusedRowHandle = e.PrevFocusedRowHandle;
 					return;
 				}
 			}
@@ -325,7 +325,7 @@ namespace Connectivity.Explorer.Document
 
 			private void m_gridSelectAllMenuItem_Click(object sender, ItemClickEventArgs e)
 			{
-				((ColumnView)m_gridView).SelectAll();
+				m_gridView.SelectAll();
 			}
 
 			private DevExpress.XtraGrid.Columns.GridColumn[] CreateGridColumns(List<RelationshipGridColumn> extraColumnDefs, int nextVisibleIndex)
@@ -392,20 +392,20 @@ namespace Connectivity.Explorer.Document
 				bool hasError = HasFileError;
 				// The column is shown or hidden only when the state really changes, so the refresh
 				// happens only on a switch and never on every click.
-				if (hasError && !((ColumnView)m_gridView).Columns[WarningIconColumnName].Visible)
+				if (hasError && !m_gridView.Columns[WarningIconColumnName].Visible)
 				{
-					((ColumnView)m_gridView).Columns[WarningIconColumnName].Visible = true;
-					((ColumnView)m_gridView).Columns[WarningIconColumnName].VisibleIndex = 0;
+					m_gridView.Columns[WarningIconColumnName].Visible = true;
+					m_gridView.Columns[WarningIconColumnName].VisibleIndex = 0;
 					// The customizer's stored index is kept in step with the column here;
 					// otherwise customizer.Apply would restore the old position or visibility of
 					// the warning column.
 					customizer.FixedColumnsVisibleIndexes.First(x => x.FieldName.Equals(WarningIconColumnName)).VisibleIndex = 0; // make warningIcon visible
 					m_gridControl.RefreshDataSource();
 				}
-				else if (!hasError && ((ColumnView)m_gridView).Columns[WarningIconColumnName].Visible)
+				else if (!hasError && m_gridView.Columns[WarningIconColumnName].Visible)
 				{
-					((ColumnView)m_gridView).Columns[WarningIconColumnName].Visible = false;
-					((ColumnView)m_gridView).Columns[WarningIconColumnName].VisibleIndex = -1;
+					m_gridView.Columns[WarningIconColumnName].Visible = false;
+					m_gridView.Columns[WarningIconColumnName].VisibleIndex = -1;
 					customizer.FixedColumnsVisibleIndexes.First(x => x.FieldName.Equals(WarningIconColumnName)).VisibleIndex = -1; // make the warning column hidden
 					m_gridControl.RefreshDataSource();
 				}
@@ -442,20 +442,20 @@ namespace Connectivity.Explorer.Document
 
 			private void SetGridViewNodeCheckState(int focusedRowHandle, Dictionary<long, bool> changedStates)
 			{
-				DataRow row = ((ColumnView)m_gridView).GetDataRow(focusedRowHandle);
+				DataRow row = m_gridView.GetDataRow(focusedRowHandle);
 				if ((row[TagColumnName] as EntityTag).IsLocked)
 				{
 					return;
 				}
 
-				((ColumnView)m_gridView).BeginSort(); // start batch change
+				m_gridView.BeginSort(); // start batch change
 				// The new state is the inverse of the StateImage column value, so this column and
 				// the tag's IsChecked must agree; CheckGridAllRows and
 				// UpdateCheckAllUncheckAllMenuItemState also read this column as a bool and fail
 				// on a DBNull.
 				bool newCheckState = !(bool)row[StateImageColumnName];
 				EntityTag tag = row[TagColumnName] as EntityTag;
-				int dataSourceIndex = ((ColumnView)m_gridView).GetDataSourceRowIndex(focusedRowHandle);
+				int dataSourceIndex = m_gridView.GetDataSourceRowIndex(focusedRowHandle);
 				(m_gridDataSource.Rows[dataSourceIndex][TagColumnName] as EntityTag).IsChecked = newCheckState;
 				m_gridDataSource.Rows[dataSourceIndex][StateImageColumnName] = newCheckState;
 				if (BindDesignVisualizationFilesToParent)
@@ -463,7 +463,7 @@ namespace Connectivity.Explorer.Document
 					BindDesignVisualizationFile(tag.Entity.EntityName, newCheckState, changedStates);
 				}
 				m_gridControl.RefreshDataSource();
-				((ColumnView)m_gridView).EndSort();
+				m_gridView.EndSort();
 				// This is added after the bound visualization file, so the toggled file comes
 				// after its partner in the dictionary; Add throws if the same id was already
 				// recorded in this dictionary.
@@ -636,7 +636,7 @@ namespace Connectivity.Explorer.Document
 					return null;
 				}
 
-				int[] selectedRows = ((ColumnView)m_gridView).GetSelectedRows();
+				int[] selectedRows = m_gridView.GetSelectedRows();
 				// With several rows selected, the tick and untick items follow the mix of states,
 				// and locked files are not taken into account; with one row, locked files turn off
 				// both items.
@@ -646,7 +646,7 @@ namespace Connectivity.Explorer.Document
 					bool hasCheckedFile = false;
 					foreach (int row in selectedRows)
 					{
-						DataRow aRow = ((ColumnView)m_gridView).GetDataRow(row);
+						DataRow aRow = m_gridView.GetDataRow(row);
 						EntityTag tag = aRow[TagColumnName] as EntityTag;
 						if (tag.IsChecked)
 						{
@@ -670,13 +670,13 @@ namespace Connectivity.Explorer.Document
 				{
 					// This assumes at least one selected row; with an empty selection, index 0
 					// throws.
-					DataRow selectedRow = ((ColumnView)m_gridView).GetDataRow(selectedRows[0]);
+					DataRow selectedRow = m_gridView.GetDataRow(selectedRows[0]);
 					EntityTag tag = selectedRow[TagColumnName] as EntityTag;
 					m_gridCheckMenuItem.Enabled = (!tag.IsLocked && !tag.IsChecked);
 					m_gridUncheckMenuItem.Enabled = (!tag.IsLocked && tag.IsChecked);
 				}
 				// Select all is available only while some rows are left unselected.
-				m_gridSelectAllMenuItem.Enabled = (selectedRows.Length < ((ColumnView)m_gridView).RowCount);
+				m_gridSelectAllMenuItem.Enabled = (selectedRows.Length < m_gridView.RowCount);
 				return m_listViewPopupMenu;
 			}
 
@@ -766,8 +766,8 @@ namespace Connectivity.Explorer.Document
 				}
 
 				m_gridControl.RefreshDataSource();
-				((ColumnView)m_gridView).FocusedRowHandle = 0;
-				((ColumnView)m_gridView).SelectRow(((ColumnView)m_gridView).FocusedRowHandle);
+				m_gridView.FocusedRowHandle = 0;
+				m_gridView.SelectRow(m_gridView.FocusedRowHandle);
 				SetWarningColumnVisibility();
 
 				// The customizer is applied last so its column layout comes after the visibility
