@@ -113,8 +113,8 @@ namespace Connectivity.Explorer.Document.Admin
             catch (Autodesk.Connectivity.WebServices.VaultServiceErrorException ex)
              {
                 ShowError(ex, null);
-                // A vault error with code 303 is shown but still counts as a successful
-                // initialization. Any other error fails it.
+                // A vault error with code 303 is shown and fails the initialization. Any other
+                // vault error is shown, and the initialization still counts as successful.
                 return (ex.ErrorCode != 303);
              }
              catch (Exception ex)
