@@ -550,11 +550,11 @@ namespace Connectivity.Explorer.Document
                         threadData.ProgressBarReporter.ReportProgress(0, threadData.ProgressBarReporter.Text1);
                         // The result gates the server move below: it moves files only when this
                         // call returns false.
-                        bool isDownloadSuccessful = CopyUtils.DownloadFiles(dependenciesList, threadData.ProgressBarReporter);
+                        bool downloadCancelled = CopyUtils.DownloadFiles(dependenciesList, threadData.ProgressBarReporter);
 
                         // Update the server - move the files
                         bool moveSucess = true;
-                        if (!isDownloadSuccessful)
+                        if (!downloadCancelled)
                         {
                             if (MoveFiles(dependenciesList))
                             {
@@ -1110,7 +1110,7 @@ namespace Connectivity.Explorer.Document
                                 }
                             }
                             data.ProgressBarReporter.ReportProgress(0, data.ProgressBarReporter.Text1);
-                            bool isDownloadSuccessful = CopyUtils.DownloadFiles(manualAddList, data.ProgressBarReporter);
+                            bool downloadCancelled = CopyUtils.DownloadFiles(manualAddList, data.ProgressBarReporter);
                         }
 
                         moveDesignData.GetRestrictions(restrictions, m_targetFolder, extHandler, files);

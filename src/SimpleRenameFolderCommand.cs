@@ -361,7 +361,7 @@ namespace Connectivity.Explorer.Document
                 List<FileVersion.Path> otherUpdateList = BuildOtherUpdateList();
 
                 m_selectedFiles = null;
-                bool started = false;
+                bool downloadCancelled = false;
                 Dictionary<PluginOperationNode, PluginOperationNode> projectNodeMap = null;
 
                 // Nodes are built only with no restrictions and at least one file to update;
@@ -549,9 +549,9 @@ namespace Connectivity.Explorer.Document
                     if (restrictions.Count == 0 && nodeList.Count > 0)
                     {
                         // Download latest version of everything in list
-                        started = CopyUtils.DownloadFiles(nodeList, m_renameProgressDlg);
+                        downloadCancelled = CopyUtils.DownloadFiles(nodeList, m_renameProgressDlg);
 
-                        if (!started)
+                        if (!downloadCancelled)
                         {
                             List<PluginStatus> pluginStatusList = DoMove(nodeList, oldFolderPath, newFolderPath, localTempPath.FullName, out projectNodeMap);
 
@@ -586,7 +586,7 @@ namespace Connectivity.Explorer.Document
                     rFolderData.ReturnValue = false;
                     return;
                 }
-                else if (!started)
+                else if (!downloadCancelled)
                 {
                     if (m_moveToFolder == null)
                     {
