@@ -37,6 +37,8 @@ namespace Connectivity.Explorer.Document.Tests
             // The user's settings and data folders are the run's own, so no run reads what an earlier one kept.
             foreach (string xdg in new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME" })
                 Environment.SetEnvironmentVariable(xdg, Directory.CreateDirectory(Path.Combine(WorkingFolder + "-home", xdg)).FullName);
+            // Mono's file dialogs open where the last one closed (~/.mono/mwf_config), maybe a folder an earlier run deleted.
+            typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig", true).GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", WorkingFolder });
             ExplorerForm started = null;
             Exception error = null;
             ManualResetEventSlim ready = new ManualResetEventSlim();
