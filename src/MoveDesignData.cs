@@ -90,10 +90,13 @@ namespace Connectivity.Explorer.Document
 
                 foreach (Connectivity.Services.Document.File file in parentFiles)
                 {
-                    // Every parent must be a key in parentToDeps with a non-empty list at this
-                    // point. Otherwise the indexer or currentList[0] throws. The earlier loop
-                    // tolerated missing keys, but this loop does not.
-                    List<PluginOperationNode> currentList = parentToDeps[file];
+                    // A parent with no entry in parentToDeps, or an empty list, is skipped, as
+                    // in the loop above.
+                    List<PluginOperationNode> currentList;
+                    if (!parentToDeps.TryGetValue(file, out currentList) || currentList == null || currentList.Count == 0)
+                    {
+                        continue;
+                    }
                     // Additional dependencies are gathered only for a root node, one that has no
                     // parent dependencies. They are appended without the duplicate check used
                     // above.
