@@ -292,8 +292,8 @@ namespace Connectivity.Explorer.Document
                     catch (Exception )
                     {
                         deleteFile = true;
-                        // The partial file is deleted in finally, then the exception goes on; only
-                        // HttpException is turned into false here.
+                        // The partial file is deleted in finally, then the exception goes on to the
+                        // outer catch, which turns any error into false.
                         throw;
                     }
                     finally
@@ -311,7 +311,7 @@ namespace Connectivity.Explorer.Document
                         }
                     }
                 }
-                catch (HttpException)
+                catch (Exception)
                 {
                     result = false;
                 }
