@@ -144,7 +144,7 @@ namespace Connectivity.Explorer.Document
 
 
 
-            if (worker.CancellationPending) return;
+            if (worker != null && worker.CancellationPending) return;
 
             PropertyProvider.PropertyRetrievalArguments stringArgs = new PropertyProvider.PropertyRetrievalArguments(args.RetrievalObjects, stringDefs.Values);
 
@@ -158,10 +158,10 @@ namespace Connectivity.Explorer.Document
 
                 // Integer division: with 3 parts, 100 / 3 = 33, so the first report is 33, not a
                 // full third.
-                worker.ReportProgress((int)((100 / partCount) * curPart), incResults);
+                worker?.ReportProgress((int)((100 / partCount) * curPart), incResults);
                 curPart++;
             }
-            if (worker.CancellationPending) return;
+            if (worker != null && worker.CancellationPending) return;
 
 
             // Continues the part count so image progress follows on from the string part.
