@@ -148,6 +148,40 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void AdminDuplicateSearch_TurnedOffAfterAnsweringNoToMergingIsSavedAtTheNextOk()
+        {
+            Assert.NotNull(Shell.Form); // started and signed in: the connection exists
+            var analytics = Autodesk.DataManagement.Client.Framework.Vault.Library.ConnectionManager.Instance.Connection.WebServiceManager.AnalyticsService;
+            var parent = Shell.NewFolder("searchedParent");
+            var sub = Shell.Store.AddFolder(parent.Id, "sub", false);
+            analytics.SetDuplicateSearchConfiguration(new Autodesk.Connectivity.WebServices.DuplicateSearchConfiguration
+            {
+                Enabled = true,
+                DuplicateSearchFolderConfigurationArray = new[] { new Autodesk.Connectivity.WebServices.DuplicateSearchFolderConfiguration { FolderId = sub.Id } }
+            });
+            try
+            {
+                // The user adds the parent, turns the search off and confirms, answers No to merging the folders, then OK again:
+                // confirms again and merges.
+                Shell.AnswerMessage("OK");
+                Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "No"));
+                Shell.AnswerMessage("OK");
+                Shell.Answer("RestrictionsDialog", f => Shell.Click(f, "Yes"));
+                Shell.Answer("DuplicateSearchSettingsDailog", f => f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    PickFolderAfter(f, parent.Name);
+                    Shell.ToolButton(f, b => b.Name == "m_addFolderButton").PerformClick();
+                    Shell.Find<DevExpress.XtraEditors.CheckEdit>(f, "m_checkBoxEnableDuplicateSearch").Checked = false;
+                    Shell.Click(f, "m_buttonOK");
+                    Shell.Click(f, "m_buttonOK");
+                })));
+                DialogTests.Define("DuplicateSearchConfigrationControl", "m_duplicateSearchOptionsButton1");
+                Assert.False(analytics.GetDuplicateSearchConfiguration().Enabled);
+            }
+            finally { analytics.SetDuplicateSearchConfiguration(new Autodesk.Connectivity.WebServices.DuplicateSearchConfiguration { Enabled = false }); }
+        }
+
+        [Fact]
         public void AdminJobQueueCount_OutOfRangeIsNotSavedInRangeIs()
         {
             int before = JobQueueOptionsCache.Instance.JobQueueMaximumDisplay, afterBadOk = 0;

@@ -394,10 +394,6 @@ namespace Connectivity.Explorer.Document.Admin
                         return; // Don't close the form
                     }
                 }
-
-                // The new state is written only when the box differs from the stored state.
-                // Turning the search off takes effect only after the user confirms.
-                m_dsSettings.Enabled = m_checkBoxEnableDuplicateSearch.Checked;
             }
             else
             {
@@ -426,6 +422,10 @@ namespace Connectivity.Explorer.Document.Admin
                 m_dsSettings.Folders = GridControlFolder.DiscardSubFolders(m_dsSettings.Folders);
             }
 
+            // The new state is written only once the save goes ahead, so a prompt answered No or
+            // Cancel leaves the stored state to compare against at the next OK. Turning the search
+            // off takes effect only after the user confirms.
+            m_dsSettings.Enabled = m_checkBoxEnableDuplicateSearch.Checked;
 
             AdjustControlsBeforeBackgroundOperation();
             DuplicateSearchSettingsThreadData retVal = await SaveSettingsAsync();
