@@ -1264,6 +1264,8 @@ namespace Connectivity.Explorer.Document
             if (m_undoCheckOutSettingForm != null)
                 m_undoCheckOutSettingForm.saveOptionSettings();
             ExplorerUndoCheckOutDialogOptions.Suppressed = this.m_undoCheckOutCheckBox.Checked;
+            if (m_fileOpenBehaviorForm != null)
+                m_fileOpenBehaviorForm.SaveOptionSettings();
 
             if (ExplorerEditItemAfterAssignItemDialogOptions.Setting != this.m_editItemAfterAssignItemCheckBox.Checked)
             {

@@ -303,6 +303,30 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void Options_FileOpenBehaviorIsKeptOnOkNotOnCancel()
+        {
+            string option = "OpenBehavior." + typeof(Connectivity.Request.Document.Currency.ExtensionHandler.DefaultOpenExtensionHandler).FullName;
+            // The user opens File Open Behavior and clicks its OK, then the options form's Cancel (then its OK).
+            System.Action<string> answer = button =>
+            {
+                Shell.Answer("OptionsForm", f => f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    Shell.Enter(f, "m_textBox_ProjectFilePath", "");
+                    Shell.Click(f, "btnFileOpenBehavior");
+                    Shell.Click(f, button);
+                })));
+                Shell.Answer("FileOpenBehaviorForm", b => Shell.Click(b, "OK"));
+            };
+            answer("m_cancelButton");
+            Shell.MenuItem("Tools", "Options...");
+            Assert.Equal("none", Connectivity.Request.Vault.UserOptions.Get(option, "none"));
+            answer("m_okButton");
+            Shell.AnswerMessage("OK");
+            Shell.MenuItem("Tools", "Options...");
+            Assert.Equal(Connectivity.Request.Document.Currency.ExtensionHandler.DefaultOpenExtensionHandler.Associated.Key, Connectivity.Request.Vault.UserOptions.Get(option, "none"));
+        }
+
+        [Fact]
         public void SendToMail_TheMailLinkGoesToTheOpener()
         {
             FolderRec folder = Shell.NewFolder("mail");

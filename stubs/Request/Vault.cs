@@ -151,7 +151,7 @@ namespace Connectivity.Request.Vault.Request.InventorProjectFile
 
     public class ClearInventorProjectFileCache : CommandBase { protected override void Run() { Cache.Current = null; Cache.LastUsed = null; } }
 
-    /// <summary>Lets the user pick, per registered open handler, how its files are opened (saved as user options by handler type).</summary>
+    /// <summary>Lets the user pick, per registered open handler, how its files are opened (saved as user options by handler type when the Options dialog saves).</summary>
     public class FileOpenBehaviorForm : Form
     {
         readonly List<(global::Connectivity.Request.Document.Currency.ExtensionHandler.IOpenExtensionHandler handler, ComboBox combo)> m_rows = new List<(global::Connectivity.Request.Document.Currency.ExtensionHandler.IOpenExtensionHandler, ComboBox)>();
@@ -177,9 +177,12 @@ namespace Connectivity.Request.Vault.Request.InventorProjectFile
                 m_rows.Add((h, combo));
             }
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-            ok.Click += (s, e) => { foreach (var r in m_rows) if (r.combo.SelectedItem is global::Connectivity.Request.Document.Currency.ExtensionHandler.FileOpenBehaviorDefinition b) UserOptions.Set("OpenBehavior." + r.handler.GetType().FullName, b.Key); };
             Controls.Add(table); Controls.Add(ok); AcceptButton = ok;
             ApplyTheme();
+        }
+        public void SaveOptionSettings()
+        {
+            foreach (var r in m_rows) if (r.combo.SelectedItem is global::Connectivity.Request.Document.Currency.ExtensionHandler.FileOpenBehaviorDefinition b) UserOptions.Set("OpenBehavior." + r.handler.GetType().FullName, b.Key);
         }
         public void ApplyTheme() => Autodesk.DataManagement.Client.Framework.Forms.SkinUtils.WinFormsTheme.Instance.ApplyThemeToForm(this);
     }
