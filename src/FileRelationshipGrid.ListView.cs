@@ -464,10 +464,10 @@ namespace Connectivity.Explorer.Document
 				}
 				m_gridControl.RefreshDataSource();
 				m_gridView.EndSort();
-				// This is added after the bound visualization file, so the toggled file comes
-				// after its partner in the dictionary; Add throws if the same id was already
-				// recorded in this dictionary.
-				changedStates.Add(tag.Entity.EntityIterationId, newCheckState);
+				// This is recorded after the bound visualization file, so the toggled file comes
+				// after its partner in the dictionary; a visualization file binds itself, so its
+				// id may already be recorded.
+				changedStates[tag.Entity.EntityIterationId] = newCheckState;
 			}
 
 			/// <summary>
@@ -489,10 +489,10 @@ namespace Connectivity.Explorer.Document
 							row[StateImageColumnName] = checkedState;
 							if (updatedFiles != null)
 							{
-								// Add throws on a duplicate id, for instance when a selection
+								// The id may be recorded already, for instance when a selection
 								// holds both a parent and its bound visualization file and both
 								// are processed.
-								updatedFiles.Add(file.EntityIterationId, checkedState);
+								updatedFiles[file.EntityIterationId] = checkedState;
 							}
 							// Only the first matching visualization file is bound to the parent;
 							// any further match is left unchanged.
@@ -529,7 +529,7 @@ namespace Connectivity.Explorer.Document
 							int dataSourceIndex = m_gridView.GetDataSourceRowIndex(selectedRow);
 							(m_gridDataSource.Rows[dataSourceIndex][TagColumnName] as EntityTag).IsChecked = checkState;
 							m_gridDataSource.Rows[dataSourceIndex][StateImageColumnName] = checkState;
-							updatedFiles.Add(file.EntityIterationId, checkState);
+							updatedFiles[file.EntityIterationId] = checkState;
 							if (BindDesignVisualizationFilesToParent)
 							{
 								BindDesignVisualizationFile(file.EntityName, checkState, updatedFiles);
@@ -566,7 +566,7 @@ namespace Connectivity.Explorer.Document
 						IEntity file = tag.Entity;
 						(row[TagColumnName] as EntityTag).IsChecked = checkState;
 						row[StateImageColumnName] = checkState;
-						updatedFiles.Add(file.EntityIterationId, checkState);
+						updatedFiles[file.EntityIterationId] = checkState;
 						if (BindDesignVisualizationFilesToParent)
 						{
 							BindDesignVisualizationFile(file.EntityName, checkState, updatedFiles);

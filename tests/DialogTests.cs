@@ -83,6 +83,44 @@ namespace Connectivity.Explorer.Document.Tests
         }
 
         [Fact]
+        public void CheckIn_ListChecksAllAndNoneWithVisualizationFilesBoundToTheirParents()
+        {
+            FolderRec folder = Shell.NewFolder("boundviz");
+            FileRec part = Shell.NewFile(folder, "Part1.ipt", "part");
+            FileRec viz = Store.AddFile(folder.Id, "Part1.dwf", System.Text.Encoding.UTF8.GetBytes("dwf"), "first", Autodesk.Connectivity.WebServices.FileClassification.DesignVisualization, false, null);
+            foreach (FileRec file in new[] { part, viz })
+            {
+                string local = Shell.LocalPath(folder, file.Name);
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                File.WriteAllText(local, "edited");
+                Store.CheckOut(file.MasterId, System.Environment.MachineName, local);
+            }
+            Shell.Select(Shell.PathOf(folder), "Part1.dwf", "Part1.ipt");
+            string none = null, all = null, selected = null;
+            Shell.Answer("CheckInForm", f =>
+            {
+                // The grid with its visualization files bound to their parents, as a form hosting it may set it; the list view is built with it.
+                FileRelationshipGrid grid = Shell.Field<FileRelationshipGrid>(f, "m_fileRelationshipGrid");
+                grid.BindDesignVisualizationFilesToParent = true;
+                Shell.ToolButton(grid, b => b.ToolTipText == Resource.FileRelationshipControl_Tooltip_ListView).PerformClick();
+                object list = Shell.Field<object>(grid, "m_view");
+                Shell.Field<DevExpress.XtraBars.BarButtonItem>(list, "m_gridUncheckAllMenuItem").PerformClick();
+                none = grid.StatusInfo;
+                Shell.Field<DevExpress.XtraBars.BarButtonItem>(list, "m_gridCheckAllMenuItem").PerformClick();
+                all = grid.StatusInfo;
+                // A selection holding both the parent and its visualization file.
+                Shell.GridOf(grid).SelectAll();
+                Shell.Field<DevExpress.XtraBars.BarButtonItem>(list, "m_gridUncheckMenuItem").PerformClick();
+                selected = grid.StatusInfo;
+                Shell.Click(f, "m_cancelButton");
+            });
+            Shell.Command("Document.CheckIn");
+            Assert.Equal(string.Format(Resource.FileRelationshipGrid_StatusInfo, 0, 2), none);
+            Assert.Equal(string.Format(Resource.FileRelationshipGrid_StatusInfo, 2, 2), all);
+            Assert.Equal(string.Format(Resource.FileRelationshipGrid_StatusInfo, 0, 2), selected);
+        }
+
+        [Fact]
         public void CopyLink_SelectedFilesLinksGoToClipboard()
         {
             FolderRec folder = Shell.NewFolder("link");
