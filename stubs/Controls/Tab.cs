@@ -64,8 +64,8 @@ namespace DevExpress.XtraTab
         public void Add(XtraTabPage page) => Pages.Add(page);
         public void AddRange(XtraTabPage[] pages) { foreach (var p in pages) Pages.Add(p); }
         public void Insert(int index, XtraTabPage page) => Pages.Insert(index, page);
-        public void Remove(XtraTabPage page) => Pages.Remove(page);
-        public void RemoveAt(int index) => Pages.RemoveAt(index);
+        public void Remove(XtraTabPage page) { Pages.Remove(page); owner.SelectionMoved(); }
+        public void RemoveAt(int index) { Pages.RemoveAt(index); owner.SelectionMoved(); }
         public void Clear() => Pages.Clear();
         public int IndexOf(XtraTabPage page) => Pages.IndexOf(page);
         public bool Contains(XtraTabPage page) => Pages.Contains(page);
@@ -137,10 +137,18 @@ namespace DevExpress.XtraTab
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
+            SelectionMoved();
+        }
+        /// <summary>Shows the selected page and raises SelectedPageChanged when it is another one; also after a page's removal,
+        /// which may leave another page at the selected index, where Mono neither shows it nor raises a change.</summary>
+        internal void SelectionMoved()
+        {
             if (quiet) return;
             var prev = current;
             current = SelectedTabPage;
-            if (prev != current) SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, current));
+            if (prev == current) return;
+            current?.Show();
+            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(prev, current));
         }
         protected override void OnControlAdded(ControlEventArgs e) { base.OnControlAdded(e); if (current == null) current = SelectedTabPage; UpdateDrawMode(); }
 
