@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Stubs.Server;
@@ -24,6 +25,39 @@ namespace Connectivity.Explorer.Document.Tests
                 ((TabControl)preview.Parent).SelectedTab = preview;
                 Assert.Contains(Shell.All(preview), c => c is FolderSecurityControl && Shell.All(c).Any(g => g.Text == "Administrators" || g is DataGridView));
             });
+        }
+
+        [Fact]
+        public void FolderPreview_SelectedTabNoLongerRegisteredLeavesTheNextTabShowingEachFolder()
+        {
+            FolderRec first = Shell.NewFolder("tabgone"), second = Shell.NewFolder("tabgone"), third = Shell.NewFolder("tabgone");
+            Store.SetAcl(third.Id, new List<AceRec> { new AceRec { UserGroupId = Store.CurrentUser.Id, IsGroup = false, Read = true } });
+            // A tab registered in front of the folder's security tab, as another plug-in may, picked and then taken off again.
+            TabPageDescription extra = new TabPageDescription("Folder.Extra", typeof(FolderSecurityControl));
+            TabManager.InsertPage(typeof(Connectivity.Services.Document.Folder), extra, 0);
+            try
+            {
+                Shell.SelectFolder(Shell.PathOf(first));
+                Shell.Run(() =>
+                {
+                    DevExpress.XtraTab.XtraTabControl tabs = Shell.All(Tab(first.Name)).OfType<DevExpress.XtraTab.XtraTabControl>().Single();
+                    Assert.Equal(2, tabs.TabPages.Count);
+                    tabs.SelectedTabPageIndex = 0;
+                });
+                TabManager.RemovePage(typeof(Connectivity.Services.Document.Folder), extra);
+                Shell.SelectFolder(Shell.PathOf(second));
+                Shell.SelectFolder(Shell.PathOf(third));
+                Shell.Run(() =>
+                {
+                    TabPage preview = Tab(third.Name);
+                    ((TabControl)preview.Parent).SelectedTab = preview;
+                    DevExpress.XtraTab.XtraTabControl tabs = Shell.All(preview).OfType<DevExpress.XtraTab.XtraTabControl>().Single();
+                    Assert.Equal(1, tabs.TabPages.Count);
+                    DevExpress.XtraGrid.Views.Base.ColumnView view = Shell.All(tabs.SelectedTabPage).OfType<DevExpress.XtraGrid.GridControl>().Single().MainView as DevExpress.XtraGrid.Views.Base.ColumnView;
+                    Assert.Equal(new[] { Store.CurrentUser.Name }, Enumerable.Range(0, view.RowCount).Select(r => view.GetRowCellDisplayText(r, "Name")));
+                });
+            }
+            finally { TabManager.RemovePage(typeof(Connectivity.Services.Document.Folder), extra); }
         }
 
         [Fact]

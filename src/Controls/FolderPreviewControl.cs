@@ -295,13 +295,14 @@ namespace Connectivity.Explorer.Document.Controls
                         // Strangely, the XtraTabControl does not host the control, the XtraTabPage does
                         DevExpress.XtraTab.XtraTabPage parentPage = removedControl.Parent as DevExpress.XtraTab.XtraTabPage;
                         // Only tabs whose control still sits on a tab page are removed. Otherwise
-                        // all their entries are kept.
+                        // all their entries are kept. The entries go before the page, so the
+                        // selection change its removal raises maps to the remaining tabs.
                         if( parentPage != null )
                         {
-                            m_tabControl.TabPages.Remove( parentPage );
-
                             m_tabPageDescs.Remove( removedDesc );
                             m_tabDescriptionToControlMap.Remove( removedDesc );
+
+                            m_tabControl.TabPages.Remove( parentPage );
                         }
                     }
                 }
