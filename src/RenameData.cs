@@ -240,9 +240,9 @@ namespace Connectivity.Explorer.Document
         /// <returns></returns>
         private bool HasHistoricalReleasedRevisions(Connectivity.Services.Document.FileVersion fv)
         {
-            // The default prefix and suffix are put around the current name to ask the server
-            // about a likely target name.
-            List<File.RenameRestriction> retrictionList = DocServices.Instance.GetFileRenameRestrictionsByMasterId(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection, fv.File.MasterId, NumberingSchemeState.GetDefaultRenamePrefix(true) + fv.File.Name + NumberingSchemeState.GetDefaultRenameSuffix(true));
+            // The default prefix and suffix are put around the current name, the suffix before
+            // its extension, to ask the server about a likely target name.
+            List<File.RenameRestriction> retrictionList = DocServices.Instance.GetFileRenameRestrictionsByMasterId(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection, fv.File.MasterId, NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(fv.File.Name) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(fv.File.Name));
 
             foreach (File.RenameRestriction restriction in retrictionList)
             {
@@ -303,7 +303,7 @@ namespace Connectivity.Explorer.Document
             {
                 Connectivity.Services.Document.File file = relationsEnumerator.Key as Connectivity.Services.Document.File;
                 string oldName = file.Name;
-                string newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + oldName + NumberingSchemeState.GetDefaultRenameSuffix(true);
+                string newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(oldName) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(oldName);
                 bool updatePartNumber = false;
                 bool supportsPartNumber = false;
                 //Check if it supports part number.
@@ -787,7 +787,7 @@ namespace Connectivity.Explorer.Document
                 {
                     //new file name prefix & suffix
                     if (fmsDefaultNumberingScheme == null)
-                        newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + oldName + NumberingSchemeState.GetDefaultRenameSuffix(true);
+                        newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(oldName) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(oldName);
                     else
                     {
                         string generatedFileNo = string.Empty;

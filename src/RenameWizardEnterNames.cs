@@ -731,8 +731,8 @@ namespace Connectivity.Explorer.Document
 			foreach (EnGridRecord record in m_gridRecordList)
 			{
 				// The new name is rebuilt from the old name every time, so applying again does not
-				// stack prefixes. The suffix follows the whole old name, extension included:
-				// prefix "X-" and suffix "-b" turn "A.ipt" into "X-A.ipt-b".
+				// stack prefixes. The old name holds no extension, so the suffix goes before the
+				// extension the record adds back: prefix "X-" and suffix "-b" turn "A.ipt" into "X-A-b.ipt".
 				record.NewName = record.OldName;
 				record.NewName = prefix + record.NewName + suffix;
 				if (controller.Options.IncrementChecked)

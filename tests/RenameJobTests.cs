@@ -96,5 +96,35 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.Rename");
             Assert.DoesNotContain("p1.ipt", listed);
         }
+
+        [Fact]
+        public void RenameWizard_SavedSuffixGoesBeforeTheExtensionOfTheOfferedName()
+        {
+            FolderRec folder = Shell.NewFolder("renamesuffix");
+            Shell.NewFile(folder, "part.ipt", "p");
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            // A suffix kept from an earlier rename, without a prefix.
+            var preferences = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences;
+            preferences.Set("RenameWizardGenerateName", "RenamePrefixChecked", false);
+            preferences.Set("RenameWizardGenerateName", "RenameSuffixChecked", true);
+            preferences.Set("RenameWizardGenerateName", "RenameSuffixText", "-b");
+            string offered = null;
+            try
+            {
+                Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+                {
+                    // No file uses it, so the related files page is passed over.
+                    Shell.Click(w, "Next >");
+                    offered = (string)Shell.GridOf(w).GetRowCellValue(0, "NewName");
+                    Shell.Click(w, "Cancel");
+                })));
+                Shell.Command("Document.Rename");
+            }
+            finally
+            {
+                foreach (string name in new[] { "RenamePrefixChecked", "RenameSuffixChecked", "RenameSuffixText" }) preferences.Remove("RenameWizardGenerateName", name);
+            }
+            Assert.Equal("part-b", offered);
+        }
     }
 }
