@@ -186,8 +186,8 @@ namespace Connectivity.Explorer.Document
                 progressNotifier.Status = string.Format(Resource.renameRenamingFile,
                          Path.GetFileName(oldPath), Path.GetFileName(newPath));
 
-                // A null result means the target already existed, so no result is recorded for
-                // that file, although progress still moves forward.
+                // A missing source or an existing target gives a failed result, which the
+                // results page reports and which stops the rename.
                 RenameResult renameResult = RenameFile(oldPath, newPath);
                 if (renameResult != null)
                 {
@@ -514,7 +514,7 @@ namespace Connectivity.Explorer.Document
                 return new RenameResult(fileNameOld, fileNameNew, true);
             }
 
-            return null;
+            return new RenameResult(fileNameOld, fileNameNew, false);
         }
         #endregion
         #endregion

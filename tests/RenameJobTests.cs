@@ -126,5 +126,27 @@ namespace Connectivity.Explorer.Document.Tests
             }
             Assert.Equal("part-b", offered);
         }
+
+        [Fact]
+        public void RenameWizard_RenameToItsOwnNameIsReportedAsFailedAndNothingIsCheckedIn()
+        {
+            FolderRec folder = Shell.NewFolder("renameexists");
+            FileRec file = Shell.NewFile(folder, "part.ipt", "p");
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            // The new name is the file's own, so the target of the local rename already exists.
+            string report = null;
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "part");
+                Shell.Click(w, "Next >");
+                report = Shell.Find<Control>(w, "m_viewResultsTextBox").Text;
+                Shell.Click(w, Resource.renameOKButtonLabel);
+            })));
+            Shell.Command("Document.Rename");
+            Assert.Contains(string.Format(Resource.renameRenameError, "part.ipt", "part.ipt"), report);
+            Assert.Single(Store.GetFile(file.MasterId).Versions);
+            Assert.False(Store.GetFile(file.MasterId).CheckedOut);
+        }
     }
 }
