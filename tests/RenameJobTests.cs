@@ -96,5 +96,57 @@ namespace Connectivity.Explorer.Document.Tests
             Shell.Command("Document.Rename");
             Assert.DoesNotContain("p1.ipt", listed);
         }
+
+        [Fact]
+        public void RenameWizard_SavedSuffixGoesBeforeTheExtensionOfTheOfferedName()
+        {
+            FolderRec folder = Shell.NewFolder("renamesuffix");
+            Shell.NewFile(folder, "part.ipt", "p");
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            // A suffix kept from an earlier rename, without a prefix.
+            var preferences = Autodesk.DataManagement.Client.Framework.Forms.Library.ApplicationPreferences;
+            preferences.Set("RenameWizardGenerateName", "RenamePrefixChecked", false);
+            preferences.Set("RenameWizardGenerateName", "RenameSuffixChecked", true);
+            preferences.Set("RenameWizardGenerateName", "RenameSuffixText", "-b");
+            string offered = null;
+            try
+            {
+                Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+                {
+                    // No file uses it, so the related files page is passed over.
+                    Shell.Click(w, "Next >");
+                    offered = (string)Shell.GridOf(w).GetRowCellValue(0, "NewName");
+                    Shell.Click(w, "Cancel");
+                })));
+                Shell.Command("Document.Rename");
+            }
+            finally
+            {
+                foreach (string name in new[] { "RenamePrefixChecked", "RenameSuffixChecked", "RenameSuffixText" }) preferences.Remove("RenameWizardGenerateName", name);
+            }
+            Assert.Equal("part-b", offered);
+        }
+
+        [Fact]
+        public void RenameWizard_RenameToItsOwnNameIsReportedAsFailedAndNothingIsCheckedIn()
+        {
+            FolderRec folder = Shell.NewFolder("renameexists");
+            FileRec file = Shell.NewFile(folder, "part.ipt", "p");
+            Shell.Select(Store.FolderPath(folder.Id), "part.ipt");
+            // The new name is the file's own, so the target of the local rename already exists.
+            string report = null;
+            Shell.Answer("ThemedWizardDialog", w => w.BeginInvoke((MethodInvoker)(() =>
+            {
+                Shell.Click(w, "Next >");
+                Shell.TypeInCell(Shell.GridOf(w), 0, "NewName", "part");
+                Shell.Click(w, "Next >");
+                report = Shell.Find<Control>(w, "m_viewResultsTextBox").Text;
+                Shell.Click(w, Resource.renameOKButtonLabel);
+            })));
+            Shell.Command("Document.Rename");
+            Assert.Contains(string.Format(Resource.renameRenameError, "part.ipt", "part.ipt"), report);
+            Assert.Single(Store.GetFile(file.MasterId).Versions);
+            Assert.False(Store.GetFile(file.MasterId).CheckedOut);
+        }
     }
 }
