@@ -231,6 +231,14 @@ namespace Connectivity.Explorer.Document
         }
 
         /// <summary>
+        /// The default prefix and suffix put around a file name, the suffix before its extension.
+        /// </summary>
+        private static string DefaultNewName(string fileName)
+        {
+            return NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(fileName) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(fileName);
+        }
+
+        /// <summary>
         /// Check to see if this file version has released revisions that are no longer in effect.  This check
         /// is needed in order to prevent those documents from being part of the rename operation.
         /// Associations need to have released revisions that are somewhere higher in the revision table in
@@ -240,9 +248,8 @@ namespace Connectivity.Explorer.Document
         /// <returns></returns>
         private bool HasHistoricalReleasedRevisions(Connectivity.Services.Document.FileVersion fv)
         {
-            // The default prefix and suffix are put around the current name, the suffix before
-            // its extension, to ask the server about a likely target name.
-            List<File.RenameRestriction> retrictionList = DocServices.Instance.GetFileRenameRestrictionsByMasterId(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection, fv.File.MasterId, NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(fv.File.Name) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(fv.File.Name));
+            // The default new name is sent to ask the server about a likely target name.
+            List<File.RenameRestriction> retrictionList = DocServices.Instance.GetFileRenameRestrictionsByMasterId(Connectivity.Application.VaultBase.ConnectionManager.Instance.Connection, fv.File.MasterId, DefaultNewName(fv.File.Name));
 
             foreach (File.RenameRestriction restriction in retrictionList)
             {
@@ -303,7 +310,7 @@ namespace Connectivity.Explorer.Document
             {
                 Connectivity.Services.Document.File file = relationsEnumerator.Key as Connectivity.Services.Document.File;
                 string oldName = file.Name;
-                string newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(oldName) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(oldName);
+                string newNameWithoutScheme = DefaultNewName(oldName);
                 bool updatePartNumber = false;
                 bool supportsPartNumber = false;
                 //Check if it supports part number.
@@ -787,7 +794,7 @@ namespace Connectivity.Explorer.Document
                 {
                     //new file name prefix & suffix
                     if (fmsDefaultNumberingScheme == null)
-                        newNameWithoutScheme = NumberingSchemeState.GetDefaultRenamePrefix(true) + System.IO.Path.GetFileNameWithoutExtension(oldName) + NumberingSchemeState.GetDefaultRenameSuffix(true) + System.IO.Path.GetExtension(oldName);
+                        newNameWithoutScheme = DefaultNewName(oldName);
                     else
                     {
                         string generatedFileNo = string.Empty;
